@@ -1,0 +1,17 @@
+using GARSALIA.Logging;
+using GARSALIA.Core;
+
+namespace GARSALIA.Fitting.Geometry.PrizMetrik
+{
+    /// <summary>
+    /// Units expected by the PrizMetrik library: millimetres and radians, set on construction.
+    /// </summary>
+    public class PrizMetrikUnitsProfile : UnitsProfile
+    {
+        public PrizMetrikUnitsProfile()
+        {
+            LengthUnits = UnitOfLength.UnitType.mm;
+            AngleUnits = UnitOfAngle.UnitType.Radians;
+        }
+    }
+}

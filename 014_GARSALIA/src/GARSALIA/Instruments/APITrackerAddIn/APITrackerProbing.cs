@@ -1,0 +1,415 @@
+using GARSALIA.Core;
+using GARSALIA.Instruments.AddInView;
+
+namespace GARSALIA.Instruments.APITrackerAddIn
+{
+    /// <summary>
+    /// Probing view: target selection, acquisition profiles, and forwarding measurement events to
+    /// the host.
+    /// </summary>
+    class APITrackerProbing : ProbeAddInView
+    {
+        private ProbeHostEventHandlers _hostProbingEventHandlers = null;
+        private APITrackerAddIn parent;
+        /// <summary>
+        /// Set to Single Point the first time GetAcquisitionProfiles builds the profiles; null
+        /// before that.
+        /// </summary>
+        private string activeProfile;
+        public ProgrammableButtons programmableRemoteButtons = null;
+        public bool isStablePtMeasuring = false;
+
+        public void SetParent(APITrackerAddIn _parent)
+        {
+            parent = _parent;
+        }
+        public override string GetProbeName()
+        {
+            return (parent.targetTypes[parent.selectedTargetIdx]);
+        }
+        public override double GetTipRad()
+        {
+            // The target table stores diameters; ×1000 / 2 gives the radius, so a diameter of
+            // 0.0381 becomes 19.05 mm.
+            return (parent.targetDiameters[parent.selectedTargetIdx] * 1000.0 / 2);
+        }
+        public override bool GetCurrentTarget(out double radiusMM, out string name, out bool isTargetSelectable, out TargetAttributes targAtt)
+        {
+            // While the laser is locked on, the stylus the device reports is used and cannot be
+            // chosen; otherwise the locally selected SMR is returned.
+            if (parent.rtInfo.bIsLaserLockonIP)
+            {
+                int targIdx = 0;
+                radiusMM = 0;
+                targAtt = new TargetAttributes();
+                targAtt.targType = targetType.TargetType_TrackerTargetUnknown;
+                isTargetSelectable = false;
+                if (!parent.GetActiveProbeStylus(ref radiusMM, out name, out targIdx, out targAtt.targType))
+                    return false;
+
+                switch (targAtt.targType)
+                {
+                    case targetType.TargetType_TrackerSMR:
+                        targAtt.canAccommodateTooling = true;
+                        break;
+                    case targetType.TargetType_TrackerTargetUnknown:
+                        targAtt.canAccommodateTooling = false;
+                        break;
+                    case targetType.TargetType_IgndMirror_1p5:
+                    case targetType.TargetType_IgndMirror_1p0:
+                    case targetType.TargetType_IgndMirror_0p5:
+                        targAtt.canAccommodateTooling = false;
+                        break;
+                    default:
+                        break;
+                }
+            }
+            else
+            {
+                radiusMM = parent.targetDiameters[parent.selectedTargetIdx] * 1000.0 / 2;
+                name = parent.targetTypes[parent.selectedTargetIdx];
+                isTargetSelectable = true;
+                targAtt = new TargetAttributes();
+                targAtt.targType = targetType.TargetType_TrackerSMR;
+                targAtt.canAccommodateTooling = true;
+            }
+            return true;
+        }
+        public override bool GetLastSelectedSelectableTarget(out double radiusMM, out string name, out TargetAttributes targAtt)
+        {
+            radiusMM = parent.targetDiameters[parent.selectedTargetIdx] * 1000.0 / 2;
+            name = parent.targetTypes[parent.selectedTargetIdx];
+            targAtt = new TargetAttributes();
+            targAtt.targType = targetType.TargetType_TrackerSMR;
+            return true;
+        }
+        public override SelectableTargets GetSelectableTargets()
+        {
+            SelectableTargets DS_Targets = new SelectableTargets();
+            bool bFoundSelected = false;
+            for (int i = 0; i < parent.targetTypes.Length; i++)
+            {
+                SelectableTarget dsTarget = new SelectableTarget(targetType.TargetType_TrackerSMR, true);
+                dsTarget.name = parent.targetTypes[i];
+                dsTarget.radialOffset = (parent.targetDiameters[i] * 1000.0 / 2);
+                // Planar and radial offsets both use the target radius.
+                dsTarget.planarOffset = (parent.targetDiameters[i] * 1000.0 / 2); 
+                if (i == parent.selectedTargetIdx)
+                {
+                    dsTarget.lastSelected = true;
+                    bFoundSelected = true;
+                }
+                else
+                {
+                    dsTarget.lastSelected = false;
+                }
+                DS_Targets.targets.Add(dsTarget);
+            }
+            // When the stored index matches no entry, the third target is marked, so this relies
+            // on the list holding at least three targets.
+            if (!bFoundSelected && DS_Targets.targets.Count > 0)
+            {
+                DS_Targets.targets[2].lastSelected = true;
+            }
+            return DS_Targets;
+        }
+        public override bool SelectTarget(string name)
+        {
+            for (int i = 0; i < parent.targetTypes.Length; ++i)
+            {
+                if (parent.targetTypes[i] == name)
+                {
+                    return parent.SetActiveTarget(i);
+                }
+            }
+            return false;
+        }
+
+        public override bool CanAcceptMeasureStopMeasureCommands()
+        {
+            return true;
+        }
+        public override ProgrammableButtons GetInitialProgrammableButtons()
+        {
+            return null;
+        }
+
+        public override bool SetProgrammableButtons(ProgrammableButtons progButtons)
+        {
+            return false;
+        }
+        public override bool ProgrammableButtonsAreActive()
+        {
+            return false;
+        }
+        public override ProgrammableButtons GetInitialProgrammableRemoteButtons()
+        {
+            if (programmableRemoteButtons == null)
+                programmableRemoteButtons = new ProgrammableButtons();
+            return programmableRemoteButtons;
+        }
+
+        public override bool SetProgrammableRemoteButtons(ProgrammableButtons progButtons)
+        {
+            if (progButtons == null)
+                return false;
+            // Assumes GetInitialProgrammableRemoteButtons has created the buttons; before that
+            // this would dereference null.
+            programmableRemoteButtons.Set(progButtons);
+            return true;
+        }
+        /// <summary>
+        /// Creates each profile only if it is missing, so repeated calls keep the parameter values
+        /// the host has set.
+        /// </summary>
+        public override ActionProfiles GetAcquisitionProfiles()
+        {
+            if (acProfiles == null)
+                acProfiles = new ActionProfiles();
+
+            //Single Point Profile
+            if (!acProfiles.HasActionByName("Single Point"))
+            {
+                InstrumentAction ip = new InstrumentAction(InstrumentAction.AcType.POINT);
+                ip.name = "Single Point";
+                ActionParamDoubleWithRange p0 = new ActionParamDoubleWithRange("MeasTime Sec", 1, 0.1, 60, InstrumentActionParameter.UnitType.sec);
+                ActionParamInt p1 = new ActionParamInt("Sigma", 2);
+                ip.parameters.Add(p0);
+                ip.parameters.Add(p1);
+                acProfiles.acs.Add(ip);
+                activeProfile = ip.name;
+            }
+
+            //Stable Point Profile
+            if (!acProfiles.HasActionByName("Stable Points"))
+            {
+                InstrumentAction isp = new InstrumentAction(InstrumentAction.AcType.STABLE_POINT);
+                isp.name = "Stable Points";
+                ActionParamDoubleWithRange psp0 = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.len);
+                ActionParamDoubleWithRange psp1 = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.sec);
+                isp.parameters.Add(psp0);
+                isp.parameters.Add(psp1);
+                acProfiles.acs.Add(isp);
+            }
+            //Continuous Distance Profile
+            if (!acProfiles.HasActionByName("Continuous Distance"))
+            {
+                InstrumentAction ipcd = new InstrumentAction(InstrumentAction.AcType.CONT_DIST);
+                ipcd.name = "Continuous Distance";
+                ActionParamDoubleWithRange pcd0 = new ActionParamDoubleWithRange("Increment", 5, 0.1, 200, InstrumentActionParameter.UnitType.len);
+                ActionParamBool bValOne = new ActionParamBool("Stable Start for SMR", true);
+                ActionParamBool bValTwo = new ActionParamBool("Loop to Iterate for SMR", false);
+                ActionParamBool bValThree = new ActionParamBool("Stable to Iterate for SMR", false);
+                ipcd.parameters.Add(pcd0);
+                ipcd.parameters.Add(bValOne);
+                ipcd.parameters.Add(bValTwo);
+                ipcd.parameters.Add(bValThree);
+                acProfiles.acs.Add(ipcd);
+            }
+            //Continuous Time Profile
+            if(!acProfiles.HasActionByName("Continuous Time"))
+            {
+                InstrumentAction ipct = new InstrumentAction(InstrumentAction.AcType.CONT_TIME);
+                ipct.name = "Continuous Time";
+                // Default 300 Hz, range 0.5 to 350; External Trigger uses the same default but a
+                // floor of 50.
+                ActionParamDoubleWithRange pct = new ActionParamDoubleWithRange("Frequency", 300, 0.5, 350, InstrumentActionParameter.UnitType.freq);
+                ActionParamBool bVal0 = new ActionParamBool("Stable Start for SMR", true);
+                ipct.parameters.Add(pct);
+                ipct.parameters.Add(bVal0);
+                acProfiles.acs.Add(ipct);
+            }
+
+            //External Trigger
+            if(!acProfiles.HasActionByName("External Trigger"))
+            {
+                InstrumentAction ipet = new InstrumentAction(InstrumentAction.AcType.EXTERNAL);
+                ipet.name = "External Trigger";
+                ActionParamDoubleWithRange p_val = new ActionParamDoubleWithRange("Frequency", 300, 50.0, 350, InstrumentActionParameter.UnitType.freq);
+                ipet.parameters.Add(p_val);
+                acProfiles.acs.Add(ipet);
+            }
+
+            return acProfiles;
+        }
+        public override bool SetAcquisitionProfiles(ActionProfiles acquisitionProfiles)
+        {
+            // Any running measurement is stopped before profile values change.
+            StopMeasure("");
+
+            if (acProfiles == null)
+                acProfiles = new ActionProfiles();
+
+            bool setOK = false;
+            foreach (InstrumentAction profile in acquisitionProfiles.acs)
+            {
+                if (acProfiles.HasActionByName(profile.name))
+                {
+                    foreach (InstrumentActionParameter p in profile.parameters)
+                    {
+                        acProfiles.GetActionByName(profile.name).GetParameterByName(p.name).SetEqualTo(p);
+                        setOK = true;
+                    }
+                }
+            }
+
+            // True once any parameter of a known profile has been copied; unknown profile names
+            // are skipped.
+            return setOK;
+        }
+        public override string GetCurrentAcquisitionProfile()
+        {
+            return activeProfile;
+        }
+        public override bool SetCurrentAcquisitionProfile(string acProfileName)
+        {
+            // While a stable-point or scan measurement is running, this call only clears those
+            // flags and reports success without changing the active profile. That lets Measure
+            // toggle the running measurement off.
+            if (isStablePtMeasuring || parent.wasPointScanning)
+            {
+                isStablePtMeasuring = false;
+                parent.wasPointScanning = false;
+                return true;
+            }
+            else if (acProfiles.HasActionByName(acProfileName))
+            {
+                activeProfile = acProfileName;
+                return true;
+            }
+
+            return false;
+        }
+
+        public override bool InstrumentActionButtonPress(InstrumentAction profile, out InstrumentAction updatedProfile)
+        {
+            updatedProfile = null;
+            return false;
+        }
+        public override bool Measure(string acquisitionName)
+        {
+            if (!SetCurrentAcquisitionProfile(acquisitionName))
+                return false;
+
+            InstrumentAction acProf = acProfiles.GetActionByName(acquisitionName);
+            if (acProf == null)
+                return false;
+            // Point measurements are refused until the laser is ready, and the HUD is reset to
+            // idle.
+            if (acProf.ActionType == InstrumentAction.AcType.POINT && !APITrackerAddIn.laserReady)
+            {
+                parent.SendHUDStatusMsg(hudStatusType.STATUS_TRVERSE_COLLECT_DONE);
+                parent.SendHUDStatusMsg(hudStatusType.STATUS_IDLE);
+                return false;
+            }
+            if (acProf.ActionType == InstrumentAction.AcType.CONT_DIST
+                || acProf.ActionType == InstrumentAction.AcType.CONT_TIME)
+            {
+                // With Stable Start on, continuous modes wait for the target to stop moving and
+                // let the parent restart the measurement.
+                ActionParamBool valPrm = acProf.GetParameterByName("Stable Start for SMR") as ActionParamBool;
+                if (valPrm != null)
+                {
+                    if (valPrm?.value == true)
+                    {
+                        parent.BeginWaitForStableAndRestartMeas();
+                        return true;
+                    }
+                }
+            }
+            // Stable Points works as a toggle: the first call starts waiting for stillness and the
+            // next call aborts it.
+            if (acProf.ActionType == InstrumentAction.AcType.STABLE_POINT)
+            {
+                if (!isStablePtMeasuring)
+                {
+                    isStablePtMeasuring = true;
+                    // wait for the motion to stop, then restart the measurement
+                    parent.BeginWaitForStableAndRestartMeas();
+                }
+                else
+                {
+                    isStablePtMeasuring = false;
+                    parent.Abort();
+                }
+                return true;
+            }
+
+            isStablePtMeasuring = false;
+            return parent.Measure(acProf);
+        }
+        /// <summary>
+        /// Clears the stable-point flag and cancels the motion wait before stopping, so a pending
+        /// wait cannot restart the measurement.
+        /// </summary>
+        public override bool StopMeasure(string acquisitionName)
+        {
+            // need to shutdown all state checking threads
+            isStablePtMeasuring = false;
+            parent.CancelWaitForMinMotion();
+            parent.StopMeasurement(true);
+            return true;
+        }
+        public override bool QueryPosition(out InstrumentAction pos)
+        {
+            pos = null;
+            return false;
+        }
+
+        public override bool HasGraphicViewCameraTransform()
+        {
+            return true;
+        }
+        public override NTransform GetGraphicViewCameraTransform()
+        {
+            NTransform T = new NTransform();
+            // The host's graphic view camera sits 50 units along negative z with no rotation.
+            NVector xlate = new NVector(0, 0, -50);
+            T.SetTranslation(xlate);
+            NAngleVector r = new NAngleVector();
+            T.SetRotation(r);
+
+            return T;
+        }
+
+        public override void RegisterProbeEventHandler(ProbeHostEventHandlers handler)
+        {
+            _hostProbingEventHandlers = handler;
+        }
+        public void OnTipChange(double radiusMM, string name, bool isTargetSelectable, TargetAttributes targAtt)
+        {
+            if (_hostProbingEventHandlers == null)
+                return;
+            _hostProbingEventHandlers.OnTipChange(radiusMM, name, isTargetSelectable, targAtt);
+        }
+
+        public void OnMeasureProfileChange(string name)
+        {
+            _hostProbingEventHandlers?.OnMeasureProfleChange(name);
+        }
+
+        public void OnPointScanStarted()
+        {
+            _hostProbingEventHandlers?.OnPointScanStarted();
+        }
+        public void OnPointScanStopped()
+        {
+            _hostProbingEventHandlers?.OnPointScanStopped();
+        }
+
+        public void OnProbingStarted()
+        {
+            _hostProbingEventHandlers?.OnPointProbingStarted();
+        }
+        public void OnProbingStopped()
+        {
+            _hostProbingEventHandlers?.OnPointProbingStopped();
+        }
+        
+        public void OnMeasurement(Measurement meas)
+        {
+            _hostProbingEventHandlers?.OnMeasurement(meas);
+        }
+    }
+
+}

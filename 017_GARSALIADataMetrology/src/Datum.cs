@@ -1,0 +1,63 @@
+using System.Xml.Serialization;
+
+using GARSALIA.Core;
+using GARSALIA.Geometry;
+using R = System.Windows;
+ 
+namespace GARSALIA.Data.Metrology
+{
+    /// <summary>
+    /// Which dimension of a feature a leader or dimension refers to; None means no dimension is
+    /// chosen.
+    /// </summary>
+    public enum DimensionableCharacteristicID
+    {
+        None,
+        LeaderLine,
+        Width,
+        Length,
+        Diameter,
+        SpanAngle,
+        IncludedAngle,
+        MinorAxis,
+        MajorAxis,
+    }
+
+    /// <summary>
+    /// How a construction gets its geometry. Unknown is the default value, so add new members at
+    /// the end to keep saved numbers valid.
+    /// </summary>
+    public enum ConstructionMethod
+    {
+        Unknown,
+        Auto,
+        FitToPoints,
+        FitToCloud,
+        SinglePointCircle,
+        ExtractFromCloud,
+        CylinderPlaneIntersection,
+        ConePlaneIntersection,
+        PlanePlaneIntersection,
+        LineProjectedToPlane,
+        MutualPerpendicular,
+        BetweenPointAndLine,
+        BetweenPointAndIPlanar,
+        FromObjectAxis,
+        LineLineBisector,
+        ParallelThroughPoint,
+        PlanePlaneBisector,
+        PointAndDirection,
+        OffsetPlane,
+        FromObject,
+        SinglePoint,
+        LinePlaneIntersection,
+        ThreePlaneIntersection,
+        PointProjectedToLine,
+        LineLineMutualPerpMidpoint,
+        ObjectMidPoint,
+        PlanarLineLineIntersection,
+        CopyPoints,
+        ProjectPoints,
+        ConeCylinderIntersection,
+    }
+}

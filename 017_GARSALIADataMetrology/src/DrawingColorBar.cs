@@ -1,0 +1,41 @@
+using System;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology.Drawings;
+
+namespace GARSALIA.Data.Metrology
+{
+    //The first crack at making drawings has some deficiencies.  For one thing, a lot of art objects are siblings of the toy they annotate.
+    //This does not satisfy the false requirement that, upon deleting an annotation, a view of the original toy is brought back to "remind"
+    //the user to perform annotations.  Also, there are issues where the annotations from a source toy do not necessarily end up in the correct drawing.
+    //The point now is to flatten the toys that go into a drawing, but maintain the concept of reminding the creator that something is an annotation.
+    [Serializable()]
+    public class DrawingColorBar : DrawingItemWithToy
+    {
+        #region View Model
+
+        /// <summary>
+        /// Slot 14, since slot 13 already holds the item toy from the base class. Null if empty or
+        /// of another type.
+        /// </summary>
+        public DrawingGraphicalBase GetDrawingGraphicsItem()
+        {
+            return GetPrescribedChildsToy(14) as DrawingGraphicalBase;
+        }
+
+        /// <summary>
+        /// Replaces the toy in place when slot 14 already exists, so repeated calls never pile up
+        /// children.
+        /// </summary>
+        public void SetDrawingGraphicsItem(DrawingGraphicalBase toyForItem)
+        {
+            Cubby existingchild = GetPrescribedChild(14);
+            if (existingchild != null)
+                existingchild.ReplaceToy(toyForItem, true);
+            else
+                AddChild(new Cubby(toyForItem, 14), true);
+        }
+
+        #endregion
+    }
+}

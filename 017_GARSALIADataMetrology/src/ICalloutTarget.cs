@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace GARSALIA.Data.Metrology
+{
+    /// <summary>
+    /// An item that can report the callouts attached to it.
+    /// </summary>
+    public interface ICalloutTarget
+    {
+        List<CalloutToy> GetMyCallouts();
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace GARSALIA.Data.Metrology.Play_Toys
+{
+    /// <summary>
+    /// Rudimentary playtoy that is used to set the probe being used when measuring
+    /// </summary>
+    [Serializable]
+    public class PlaySetProbe : PlayToyWithInstrument
+    {
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using UI.Navigation.ViewModels.Tree;
+using UI.Navigation.Wpf.Helpers;
+
+namespace UI.Navigation.Wpf.Views.Tree;
+
+public partial class SubMapView
+{
+    private PropertyMapViewModel _vm;
+    private IDisposable          _token;
+
+    public SubMapView()
+    {
+        InitializeComponent();
+        DataContextChanged += SubMapView_DataContextChanged;
+    }
+
+    private async void SubMapView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+        // A DataContext that is not a PropertyMapViewModel leaves the earlier view model and its
+        // subscription in place.
+        if (DataContext is not PropertyMapViewModel vm)
+            return;
+
+        _vm = vm;
+
+        // Drops the subscription to the previous view model, so map updates from it no longer
+        // redraw this panel.
+        _token?.Dispose();
+        _token = _vm.EventManager.Register(PropertyPanelViewModelBase.Events.UpdatedPropertyMap,
+                                           async _ => await InitializePanel());
+        // Draws straight away, because the update event fires only on later changes.
+        await InitializePanel();
+    }
+
+    private async System.Threading.Tasks.Task InitializePanel() 
+        => await WpfContainerMapRenderer.InitializePanel(this.Dispatcher, PropertyPanelContent, _vm);
+
+
+    private void SubMapView_OnUnloaded(object sender, RoutedEventArgs e)
+    {
+        _token?.Dispose();
+        // Once unloaded, the view stops listening even if it is loaded again later; a new
+        // DataContext no longer subscribes.
+        DataContextChanged -= SubMapView_DataContextChanged;
+    }
+}

@@ -1,0 +1,8 @@
+using UI.WpfCore.Base;
+
+namespace UI.WpfCore.Fonts
+{
+    public partial class FontDictionary : SharedResourceDictionary
+    {
+    }
+}

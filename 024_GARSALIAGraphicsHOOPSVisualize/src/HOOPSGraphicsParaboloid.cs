@@ -1,0 +1,293 @@
+using HPS;
+using GARSALIA.Core;
+using GARSALIA.Geometry;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LG = GARSALIA.Logging;
+
+namespace GARSALIA.Graphics.HOOPSVisualize
+{
+  internal class HOOPSGraphicsParaboloid : HOOPSGraphicsSurfaceGeometry, IGraphicsParaboloid
+  {
+    static private readonly LG.ILogIt logger =
+      LG.LogItFactory.Instance.GetLogger("HOOPSGraphicsParaboloid");
+
+    #region IGraphicsParaboloid
+
+    public double Length { get; set; }
+    public double K { get; set; }
+    public double ThetaStart { get; set; }
+    public double ThetaSpan { get; set; }
+    public double WallThickness { get; set; }
+
+    #endregion
+
+    private List<NVector> _points;
+    private List<NUnitVector> _normals;
+    private List<List<int>> _facets;
+
+    public override bool IsGeometryValid(out string msg)
+    {
+      if (!base.IsGeometryValid(out msg))
+        return false;
+
+      if (Length <= 1e-14)
+      {
+        msg = $"invalid length {Length}";
+        return false;
+      }
+
+      if (K <= 1e-14)
+      {
+        msg = $"invalid focal length {K}";
+        return false;
+      }
+
+      if (Math.Abs(ThetaSpan) <= 1e-14)
+      {
+        msg = $"invalid span angle {ThetaSpan}";
+        return false;
+      }
+
+      Paraboloid geom = new Paraboloid
+      {
+        Frame = new NTransform(Frame),
+        Length = Length,
+        FocalLength = K / 4.0
+      };
+      if (geom.ValidateGeometry() == false)
+      {
+        msg = "failed geom base validation";
+        return false;
+      }
+
+      return true;
+    }
+
+
+    private int LFacets { get; set; }
+    private int ThetaFacets { get; set; }
+
+    public HOOPSGraphicsParaboloid(HOOPSGraphicsProvider graphicsProvider)
+      : base(graphicsProvider)
+    {
+      Clear();
+      LFacets = 16;
+      ThetaFacets = 32;
+    }
+
+    protected override void PushToScene()
+    {
+      ValidateGeomKey();
+      if (!IsGeometryValid(out string msg))
+      {
+        logger.Warn("geom validation failed: " + msg);
+        InnerRemove();  // push will cause re-add
+        return;
+      }
+
+      ShellKey shell = GeomKey as ShellKey;
+      if (shell != null)
+      {
+        InnerRemove();  // push will cause re-add
+        shell = null;
+        GeomKey = null;
+      }
+
+      _graphicsProvider.SegMgr.GetSegment(this, out SegmentKey segment);
+
+      Generate();
+      Point[] toArray = new Point[_points.Count()];
+      for (int i = 0; i < _points.Count(); i++)
+      {
+        toArray[i] = _points[i].GetHPSPoint();
+      }
+
+      Vector[] normalsArray = new Vector[_normals.Count()];
+      for (int i = 0; i < _normals.Count(); i++)
+      {
+        normalsArray[i] = _normals[i].GetHPSVector();
+      }
+
+      int[] facetArray = new int[_facets.Count() * 5];
+      int counter = 0;
+      int index = 0;
+      while (counter < _facets.Count())
+      {
+        List<int> facetPoints = _facets[counter];
+        facetArray[index] = 4;
+        facetArray[index + 1] = facetPoints[0];
+        facetArray[index + 2] = facetPoints[1];
+        facetArray[index + 3] = facetPoints[2];
+        facetArray[index + 4] = facetPoints[3];
+        counter++;
+        index += 5;
+      }
+      shell = segment.InsertShell(toArray, facetArray);
+      GeomKey = shell;
+      if (ValidateGeomKey())
+      {
+        AddLiveKey(shell);
+        shell.SetVertexNormalsByRange(0, normalsArray);
+      }
+
+      Clear();
+    }
+
+    private void Clear()
+    {
+      _points = new List<NVector>();
+      _normals = new List<NUnitVector>();
+      _facets = new List<List<int>>();
+    }
+
+    int AddPoint(NVector pt, NUnitVector norm)
+    {
+      _points.Add(pt);
+      _normals.Add(norm);
+      int n = _points.Count() - 1;
+      return n;
+    }
+
+    int AddFacet(int p0, int p1, int p2, int p3)
+    {
+      List<int> tmpList = new List<int>();
+      tmpList.Add(p0);
+      tmpList.Add(p1);
+      tmpList.Add(p2);
+      tmpList.Add(p3);
+      _facets.Add(tmpList);
+      int n = _facets.Count() - 1;
+      return n;
+    }
+
+    void MultiplyBlob()
+    {
+      for (int i = 0; i < _points.Count(); i++)
+      {
+        _points[i] = Frame * _points[i];
+      }
+      for (int i = 0; i < _normals.Count(); i++)
+      {
+        _normals[i] = new NUnitVector(Frame.MultiplyRot(_normals[i]));
+      }
+    }
+
+    private void Generate()
+    {
+      Clear();
+
+      if (ThetaFacets < 3)
+      {
+        ThetaFacets = 3;
+      }
+
+      if (LFacets < 3)
+      {
+        LFacets = 3;
+      }
+
+      double angle = ThetaSpan / ThetaFacets;
+      double A = Math.Sqrt(Length * K);
+      double dz = A / LFacets;
+
+      int n1, nEnd;
+      n1 = 0;
+      int EndPoint = -1;
+
+      A = 0;
+      double B = -K / 4.0;
+
+      for (int i = 0; i <= LFacets; i++)
+      {
+        NUnitVector normal = new NUnitVector(-2 * A / K, 0, 1);
+        normal.Normalize();
+        EndPoint = AddPoint(new NVector(A, 0, (A * A / K) + B), normal);
+        A += dz;
+      }
+
+      for (int i = 0; i <= LFacets; i++)
+      {
+        A -= dz;
+        NUnitVector normal = new NUnitVector(2 * A / K, 0, -1);
+        normal.Normalize();
+        EndPoint = AddPoint(new NVector(A, 0, ((A * A) / K) + B - WallThickness), normal);
+      }
+
+      NTransform RotMat = new NTransform(0, 0, ThetaStart);
+      for (int i = 0; i < EndPoint; i++)
+      {
+        _points[i] = RotMat * _points[i];
+      }
+
+      if (ThetaSpan != 360.0)
+      {
+        for (int i = 0; i < LFacets; i++)
+        {
+          AddFacet(EndPoint - i, EndPoint - i - 1,
+                               i + 1, i);
+        }
+
+      }
+
+      NTransform Map = new NTransform(0, 0.0, angle);
+
+      nEnd = EndPoint;
+      for (int i = 0; i < ThetaFacets; i++)
+      {
+        int nStart = nEnd;
+        nEnd = JoinHollow(n1, nStart, Map);
+        n1 = nStart + 1;
+      }
+
+      if (ThetaSpan != 360.0)
+      {
+        for (int i = 0; i < LFacets; i++)
+        {
+          int ii = i + n1;
+          AddFacet(ii, ii + 1,
+                               nEnd - i - 1, nEnd - i);
+        }
+      }
+
+      MultiplyBlob();
+    }
+
+    private int JoinHollow(int nStart, int nEnd, NTransform Map)
+    {
+      int Join = MultiplyAndAppend(nStart, nEnd, Map);
+
+      int n3 = nEnd - nStart + 1;
+      int i = 0;
+      for (i = nStart; i < nEnd; i++)
+      {
+        AddFacet(i, i + 1,
+                             i + 1 + n3, i + n3);
+      }
+      AddFacet(i, nStart,
+                           nStart + n3, i + n3);
+
+      return Join;
+    }
+
+    private int MultiplyAndAppend(int nStart, int nEnd, NTransform Map)
+    {
+      NVector v1;
+      NVector v2;
+      NUnitVector normal;
+      int n = 0;
+
+      for (int i = nStart; i <= nEnd; i++)
+      {
+        v1 = _points[i];
+        v2 = Map * v1;
+        normal = new NUnitVector(Map.MultiplyRot(_normals[i]));
+        n = AddPoint(v2, normal);
+      }
+
+      return n;
+    }
+
+  }
+}

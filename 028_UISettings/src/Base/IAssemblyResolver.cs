@@ -1,0 +1,7 @@
+namespace UI.Settings.Base
+{
+    public interface IAssemblyResolver
+    {
+        bool ExitOnError { get; set; }
+    }
+}

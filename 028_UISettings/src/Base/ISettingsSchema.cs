@@ -1,0 +1,11 @@
+namespace UI.Settings.Base
+{
+    public interface ISettingsSchema
+    {
+        ulong FileSchema { get; }
+        bool LoadNew(ulong oldSchema);
+
+        bool DiskIsOlder { get; set; }
+        bool DiskIsNewer { get; set; }
+    }
+}

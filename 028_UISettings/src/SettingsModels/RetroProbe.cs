@@ -1,0 +1,8 @@
+namespace UI.Settings.SettingsModels
+{
+    public enum RetroProbe
+    {
+        Point,
+        Ball
+    }
+}

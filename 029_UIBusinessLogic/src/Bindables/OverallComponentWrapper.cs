@@ -1,0 +1,84 @@
+using System;
+using GARSALIA.Core.Enumerables;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using GARSALIA.Data.Metrology.WorkSteps;
+using UI.BusinessLogic.DisplayProperties;
+using UI.BusinessLogic.Sequences;
+using UI.BusinessLogic.Services;
+using UI.BusinessLogic.ViewModels.Toys.Adjustments;
+using UI.BusinessLogic.ViewModels.Toys.Adjustments.WizardSteps;
+using UI.BusinessLogic.ViewModels.Toys.Alignments;
+using UI.Interfaces.Data;
+using UI.Localization;
+using GARSALIA.Fitting.Defaults;
+using UI.BusinessLogic.Metrology.Lengths;
+using UI.BusinessLogic.Metrology.Vectors;
+using UI.Injection.DependencyInjection;
+using UI.BusinessLogic.ViewModels.Sequences;
+using UI.Interfaces.Commands;
+using UI.Interfaces.Commands.Base;
+using UI.BusinessLogic.Commands.CommandDisambiguation;
+using GARSALIA.Core;
+using UI.Interfaces.UserActions;
+using UI.Interfaces.Attributes;
+using UI.BusinessLogic.Commands.UserActions.Bindables;
+using UI.BusinessLogic.ViewModels.Toys;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Commands.PropertySetters;
+using UI.BusinessLogic.Metrology;
+using UI.BusinessLogic.ViewModels.Base;
+using UI.BusinessLogic.Commands.Base;
+
+namespace UI.BusinessLogic.Bindables
+{
+    /// <summary>
+    /// Wraps the overall weight of a WeightToy, treating any value above zero as the component
+    /// being in use.
+    /// </summary>
+    public class OverallComponentWrapper : WeightWrapperBase
+    {
+        private UnitlessValue _componentValue;
+        private BoolValue _usingComponent;
+
+        public OverallComponentWrapper(IFacade facade, WeightToyVector weight, Func<bool> componentValueVisible, Func<bool> checkBoxVisible) 
+            : base(facade, weight, componentValueVisible, checkBoxVisible)
+        {
+        }
+
+        /// <summary>
+        /// Ticked means OverallWeight is greater than zero; ticking sets it to 1 and unticking sets
+        /// it to 0, so a custom weight is lost on uncheck.
+        /// </summary>
+        [Refreshable]
+        public override BoolValue UsingComponent => _usingComponent ??= new BoolValue(() => Strings.Overall_Weight,
+            DisplayPropertyTooltip.None)
+        {
+            DataSource = () => ((WeightToy)Weight).OverallWeight > 0,
+            OnUserChanged = () => GetCommandForNewValue(_usingComponent.BuildingValue ? 1 : 0)
+        };
+
+        /// <summary>
+        /// MinValue of 0 keeps the weight non-negative, which keeps the checkbox state consistent
+        /// with the value.
+        /// </summary>
+        [Refreshable]
+        public override UnitlessValue ComponentValue => _componentValue ??= new UnitlessValue(() => _facade, () => Strings.Overall_Weight,
+            DisplayPropertyTooltip.None, false, -1)
+        {
+            MinValue = 0,
+            DataSource = () => ((WeightToy)Weight).OverallWeight,
+            OnUserChanged = () => GetCommandForNewValue(_componentValue.BuildingValue)
+        };
+
+        /// <summary>
+        /// Assumes Weight is a WeightToy, because the property name targeted is
+        /// WeightToy.OverallWeight.
+        /// </summary>
+        public override ICommandBase GetCommandForNewValue(double newValue)
+        {
+            return new SetPropertyOrFieldCommand(Weight.GetFacade(), Weight, nameof(WeightToy.OverallWeight),
+                newValue, Weight);
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GARSALIA.Data.Framework;
+using UI.BusinessLogic.Base;
+using UI.BusinessLogic.ViewModels.Toys;
+using UI.Commands;
+using UI.Interfaces.Data;
+using UI.Interfaces.Graphics;
+
+namespace UI.BusinessLogic.Commands
+{
+    /// <summary>
+    /// Before deletion, removes the temporary CAD marker targets of the given construction view
+    /// models. Undo adds them back from the pairs captured in Do.
+    /// </summary>
+    public class DeletingItemWithCadMarkerCommand : CommandBase
+    {
+        private Dictionary<Toy, LocationOnCADMarker> _items;
+        public IEnumerable<IToyViewModel> ToysToBeDeleted { get; }
+        
+        public DeletingItemWithCadMarkerCommand(IFacade facade, IEnumerable<IToyViewModel> toysToBeDeleted)
+            : base(facade)
+        {
+            ToysToBeDeleted = toysToBeDeleted;
+        }
+
+        public override async Task Do()
+        {
+            // Only construction view models with a temporary CAD marker count. Distinct drops a
+            // view model listed twice, which ToDictionary below would otherwise reject.
+            var vms = ToysToBeDeleted
+                .OfType<IConstructionToyVmBase>()
+                .Where(vm => vm.TemporaryCadMarker != null)
+                .Distinct();
+
+            // Keyed by toy, so two distinct view models that return the same toy make ToDictionary
+            // throw. The map is rebuilt on every Do.
+            _items = vms.ToDictionary(c => c.GetToy(), c => c.TemporaryCadMarker);
+            foreach (var toyCadmarkerPair in _items)
+            {
+                Facade.CadHelper.RemoveTarget(toyCadmarkerPair.Value.CadInfo.ComponentInfo);
+            }
+        }
+
+        /// <summary>
+        /// Relies on Do having run first, because _items is only assigned there.
+        /// </summary>
+        public override async Task Undo()
+        {
+            foreach (var toyCadmarkerPair in _items)
+            {
+                Facade.CadHelper.AddTargetToCad(toyCadmarkerPair.Value);
+            }
+        }
+
+        public override string Description { get; set; }
+    }
+}

@@ -1,0 +1,60 @@
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using UI.BusinessLogic.Base;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Facade;
+using UI.BusinessLogic.Managers;
+using UI.Interfaces.Data;
+using UI.Interfaces.Prompting;
+using UI.Localization;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace UI.BusinessLogic.Prompting
+{
+    /// <summary>
+    /// Adds picked point groups to the network alignment's point-groups bucket, repeating until the
+    /// prompt ends.
+    /// </summary>
+    public class AddPointGroupsToNetworkAlignmentStep : SelectionStep
+    {
+        private readonly Func<AlignmentNetwork> _networkAlignmentFunc;
+
+        public AddPointGroupsToNetworkAlignmentStep(Func<AlignmentNetwork> networkAlignmentFunc)
+            : base(() => Strings.ChoosePointGroupsForNetworkPrompt)
+        {
+            _networkAlignmentFunc = networkAlignmentFunc;
+        }
+
+        protected override IPromptStep OnMakeCopy()
+        {
+            return new AddPointGroupsToNetworkAlignmentStep(_networkAlignmentFunc);
+        }
+
+        public override SelectionManager.SelectionModes AllowedSelectionModes => SelectionManager.SelectionModes.Object;
+
+        public override bool IsSelectable(IToyViewModel toyVmCandidate)
+        {
+            var toy = toyVmCandidate.GetToy();
+            if (!(toy is PointGroupToy))
+                return false;
+            //Check not already been added
+            if (AmbiguityResolver.IsCounterpartOrCandidateAlreadyInBuckets(_networkAlignmentFunc().GetPointGroupsBucket().Yield(), toy))
+                return false;
+            return true;
+        }
+
+        protected override bool RepeatAfterSelection => true;
+
+        protected override async Task<IEnumerable<IPromptStep>> OnSelected(List<object> selectedObjects, SelectionSource selectionSource)
+        {
+            // Only the first pick is used, and its first holder is copied into the bucket.
+            var selectedCubby = ((IToyViewModel)selectedObjects[0]).GetToy().GetFirstHolderOfMe();
+            // The network is resolved again here, so the bucket is always the current network's.
+            var copyCmd = new CopyCommand(Facade, selectedCubby.Yield(), _networkAlignmentFunc().GetPointGroupsBucket(), false);
+            await copyCmd.Run();
+            return null;
+        }
+    }
+}

@@ -1,0 +1,128 @@
+#region Remarks
+
+#endregion
+#region Using
+
+
+using System;
+using System.Runtime.Serialization;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.DisplayProperties;
+using UI.BusinessLogic.Mapping;
+using UI.BusinessLogic.ViewModels.Bases;
+using UI.Interfaces.Data;
+using UI.Localization;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using UI.BusinessLogic.ViewModels.Toys;
+
+#endregion
+
+namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
+{
+    /// <summary>
+    /// Settings panel for a line behavior: projection plane offset, its direction flip and the
+    /// output direction flip.
+    /// </summary>
+    [Serializable]
+    public class LineBehaviorSettingsViewModel :
+        GeometryBehaviorSettingsViewModel<LineBehavior>
+    {
+        #region Constructor/Cleanup
+
+        protected LineBehaviorSettingsViewModel(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+
+        }
+
+        [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+        }
+
+        public LineBehaviorSettingsViewModel(IFacade facade, Construction toy, LineBehavior beh) : base(facade, toy, beh)
+        {
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Both projection options are shown only when the behavior evaluates to
+        /// ProjectedLineAlongProbingVector, and are enabled only when the single input plane is a
+        /// PlaneToy.
+        /// </summary>
+        private BoolValue _offsetLineInProjectionPlane;
+
+        [Property(Mapping.Group.Geomfit_Settings, true, 35, Composite = CompositeGroup.LineSetting)]
+        public BoolValue OffsetLineInProjectionPlane
+        {
+            get
+            {
+                if (_offsetLineInProjectionPlane == null)
+                {
+                    // A null input plane makes the enabled check false through the
+                    // null-conditional, so the option is greyed out and no exception is thrown.
+                    _offsetLineInProjectionPlane = new BoolValue(() => Strings.Offset_in_Projection_Plane, DisplayPropertyTooltip.None)
+                    {
+                        DataSource = () => Behavior.TypedSettings.OffsetLineInProjectionPlane,
+                        EnabledCheck = () => Toy.GetSingleInputPlane()?.toy is PlaneToy,
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineSettings.OffsetLineInProjectionPlane), val, Toy),
+                        VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector)
+                    };
+                }
+
+                return _offsetLineInProjectionPlane;
+            }
+        }
+
+        private BoolValue _reverseProjectionOffset;
+
+        [Property(Mapping.Group.Geomfit_Settings, true, 35, Composite = CompositeGroup.LineSetting)]
+        public BoolValue ReverseProjectionOffset
+        {
+            get
+            {
+                if (_reverseProjectionOffset == null)
+                {
+                    // The cast to LineBehavior is redundant with TypedSettings but reads the same
+                    // settings object that the command writes.
+                    _reverseProjectionOffset = new BoolValue(() => Strings.Reverse_Projection_Offset, DisplayPropertyTooltip.None)
+                    {
+                        DataSource = () => ((LineBehavior)Behavior).TypedSettings.ReverseOffsetDirectionOfLineInProjectionPlane,
+                        EnabledCheck = () => Toy.GetSingleInputPlane()?.toy is PlaneToy,
+                        VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector),
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineSettings.ReverseOffsetDirectionOfLineInProjectionPlane), val, Toy)
+                    };
+                }
+
+                return _reverseProjectionOffset;
+            }
+        }
+
+        private BoolValue _reverseDirection;
+
+        [Property(Mapping.Group.Output, true, 1000, PreferedTemplate = "BoolEntryLabelLeft", Order = 1)]
+        public BoolValue ReverseDirection
+        {
+            get
+            {
+                if (_reverseDirection == null)
+                {
+                    // No visibility or enabled check: the direction flip is always offered for
+                    // lines.
+                    _reverseDirection = new BoolValue(() => Strings.Reverse_Direction, DisplayPropertyTooltip.None)
+                    {
+                        DataSource = () => Behavior.TypedSettings.ReverseDirection,
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), Behavior.TypedSettings, nameof(LineSettings.ReverseDirection), val, Toy)
+                    };
+                }
+
+                return _reverseDirection;
+            }
+        }
+        #endregion
+    }
+}

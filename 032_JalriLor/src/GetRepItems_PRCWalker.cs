@@ -1,0 +1,10 @@
+/// <summary>
+/// Limits the walk to representation item depth.
+/// </summary>
+internal class GetRepItems_PRCWalker : PRCWalker
+{
+    public override unsafe void VisitBegin(PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking)
+    {
+        SetDepthLimit(PRCEntityType.RepItem);
+    }
+}

@@ -1,0 +1,16 @@
+using GARSALIA.Data.Metrology;
+using UI.BusinessLogic.Reports;
+using UI.Interfaces.Data;
+
+namespace UI.Reporting.Wpf.Reports.AlignmentReports
+{
+    public class AlignmentReport : TableReport
+    {
+        protected AlignmentSettingsBase Settings => Alignment.Behavior.Settings;
+        /// <summary>
+        /// Is null when the reported toy is not an Alignment; Settings and derived reports then
+        /// throw on access.
+        /// </summary>
+        protected Alignment Alignment => ((IExposeToy)ToyVmToReport).GetToy() as Alignment;
+    }
+}

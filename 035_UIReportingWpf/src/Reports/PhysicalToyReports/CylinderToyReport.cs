@@ -1,0 +1,81 @@
+using N = GARSALIA.Data.Metrology.Construction;
+using NS = GARSALIA.Data.Metrology.Construction;
+using GARSALIA.Data.Metrology;
+using TV = GARSALIA.Data.Metrology.TV;
+using FrC = GARSALIA.Fitting.FrameConstructor;
+using FtR = GARSALIA.Fitting.FitResults;
+using LSFBF = GARSALIA.Fitting.LeastSquaresFitterBruteForce;
+using SMC = GARSALIA.Fitting.ScaledMetricsCalculator;
+using VW = UI.BusinessLogic.VectorWrappers;
+using GARSALIA.Framework;
+using GARSALIA.GDT.Strongly_Typed_Tolerances;
+using UI.Interfaces.Navigation.ViewModels.PropertyWindows;
+using UI.Interfaces.UserSettings;
+using GARSALIA.GDT;
+using GARSALIA.Fitting;
+using GARSALIA.Core;
+using DU1 = GARSALIA.Data.Units.DoubleUnits;
+using SLL = UI.Localization.Strings;
+using UI.BusinessLogic.DisplayableWrappers;
+using UI.BusinessLogic.ViewModels.Toys;
+using System.Windows.Documents;
+using System.Windows;
+using UI.BusinessLogic.ReportGeneration;
+using UI.BusinessLogic.Reporting;
+using UI.Interfaces.Data;
+using System.Windows.Controls;
+using System.Collections.Generic;
+
+namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
+{
+  /// <summary>
+  /// Reports a cylinder's end points, direction, length, radius and diameter, and the projected
+  /// angles of its direction.
+  /// </summary>
+  public class CylinderToyReport: TableReport
+  {
+    public override void GenerateReportItems()
+    {
+      var cyl = ToyVmToReport.GetToy() as CylinderToy;
+      if(cyl is null) { return; }
+
+      var g = SetupNewTable(TableTitle(), ColumnFormats.EmptyXYZ, ToyVmToReport.IconResource);
+
+
+      // These stay null for an invalid cylinder, so the table keeps the same rows.
+      NVector begin = null;
+      NVector end = null;
+      double? length = null;
+      NUnitVector direction = null;
+      double? radius = null;
+      double? dia = null;
+
+      if (cyl.Valid)
+      {
+        // Both end points are filled through ref arguments in a single call.
+        cyl.CylinderGeom.GetEndPoints(ref begin, ref end);
+        length = cyl.CylinderGeom.Length;
+        direction = cyl.GetDirection();
+        // The radius comes from the toy, while the length and end points come from CylinderGeom.
+        radius = cyl.Radius;
+        // For example, a radius of 4.0 gives a diameter of 8.0.
+        dia = radius * 2;
+      }
+
+
+      AddNVector(ref g, SLL.Begin, begin, false);
+      AddNVector(ref g, SLL.End, end, false);
+      AddUnitVector(ref g, SLL.Direction__ijk_, direction);
+      AddRow(ref g, new[] { "" });
+      AddLength(ref g, SLL.Length, length);
+      AddLength(ref g, SLL.Radius, radius);
+      AddLength(ref g, SLL.Diameter, dia);
+      AddRow(ref g, new[] { "" });
+      AddIntermediateHeaderToTable(ref g, HorizontalAlignment.Right, new List<object> { "", SLL.Rx_from_Y, SLL.Ry_from_Z, SLL.Rz_from_X });
+      AddProjectedAngles(ref g, SLL.Projected_Angles, direction);
+
+      AddReportingFrameToTable(ref g);
+      FinalizeAndAddTable(g);
+    }
+    }
+}

@@ -1,0 +1,64 @@
+using GARSALIA.Data.Metrology;
+using TV = GARSALIA.Data.Metrology.TV;
+using FrC = GARSALIA.Fitting.FrameConstructor;
+using FtR = GARSALIA.Fitting.FitResults;
+using LSFBF = GARSALIA.Fitting.LeastSquaresFitterBruteForce;
+using SMC = GARSALIA.Fitting.ScaledMetricsCalculator;
+using VW = UI.BusinessLogic.VectorWrappers;
+using GARSALIA.Framework;
+using GARSALIA.GDT.Strongly_Typed_Tolerances;
+using UI.Interfaces.Navigation.ViewModels.PropertyWindows;
+using UI.Interfaces.UserSettings;
+using GARSALIA.GDT;
+using GARSALIA.Fitting;
+using GARSALIA.Core;
+using DU1 = GARSALIA.Data.Units.DoubleUnits;
+using SLL = UI.Localization.Strings;
+using UI.BusinessLogic.DisplayableWrappers;
+using UI.BusinessLogic.ViewModels.Toys;
+using System.Windows;
+using UI.BusinessLogic.ReportGeneration;
+using UI.BusinessLogic.Reporting;
+using UI.Interfaces.Data;
+using System.Windows.Controls;
+
+namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
+{
+  /// <summary>
+  /// Lists the coordinates of every point toy found below the group, one row per point.
+  /// </summary>
+  public class PointGroupToyReport: TableReport
+  {
+    public override void GenerateReportItems()
+    {
+      var pg = ToyVmToReport.GetToy() as PointGroupToy;
+
+      if (pg is null) { return; }
+      
+      // Only descendants of type PointToy are collected; other child toys are left out of the
+      // table.
+      var pt_toys = pg.GetSpecificDescendentToys<PointToy>();
+
+      // With no point toys the table keeps its title but has no rows and no reporting frame.
+      if (pt_toys.Count == 0)
+      {
+        var g = SetupNewTable(TableTitle(), ColumnFormats.NoData, ToyVmToReport.IconResource);
+        FinalizeAndAddTable(g);
+        return;
+      }
+      else
+      {
+        var grd_point = SetupNewTable(TableTitle(), ColumnFormats.EmptyXYZ, ToyVmToReport.IconResource);
+
+        foreach(var item in pt_toys)
+        {
+          // Rows follow the order the descendant list returns, keyed by each point's name.
+          AddNVector(ref grd_point, item.Name, item.Point, false);
+        }
+        AddReportingFrameToTable(ref grd_point);
+      
+        FinalizeAndAddTable(grd_point);
+      }
+    }
+  }
+}

@@ -1,0 +1,64 @@
+using N = GARSALIA.Data.Metrology.Construction;
+using NS = GARSALIA.Data.Metrology.Construction;
+using GARSALIA.Data.Metrology;
+using TV = GARSALIA.Data.Metrology.TV;
+using FrC = GARSALIA.Fitting.FrameConstructor;
+using FtR = GARSALIA.Fitting.FitResults;
+using LSFBF = GARSALIA.Fitting.LeastSquaresFitterBruteForce;
+using SMC = GARSALIA.Fitting.ScaledMetricsCalculator;
+using VW = UI.BusinessLogic.VectorWrappers;
+using GARSALIA.Framework;
+using GARSALIA.GDT.Strongly_Typed_Tolerances;
+using UI.Interfaces.Navigation.ViewModels.PropertyWindows;
+using UI.Interfaces.UserSettings;
+using GARSALIA.GDT;
+using GARSALIA.Fitting;
+using GARSALIA.Core;
+using DU1 = GARSALIA.Data.Units.DoubleUnits;
+using SLL = UI.Localization.Strings;
+using UI.BusinessLogic.DisplayableWrappers;
+using UI.BusinessLogic.ViewModels.Toys;
+using System.Windows;
+using UI.BusinessLogic.ReportGeneration;
+using UI.BusinessLogic.Reporting;
+using UI.Interfaces.Data;
+using System.Windows.Controls;
+
+namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
+{
+  /// <summary>
+  /// Reports a sphere's center, radius and diameter; a sphere has no direction, so there are no
+  /// projected angle rows.
+  /// </summary>
+  public class SphereToyReport: TableReport
+  {
+    public override void GenerateReportItems()
+    {
+      var sph = ToyVmToReport.GetToy() as SphereToy;
+      if(sph is null) { return; }
+
+      var g = SetupNewTable(TableTitle(), ColumnFormats.EmptyXYZ, ToyVmToReport.IconResource);
+
+      // These stay null for an invalid sphere, so the rows are still added.
+      NVector position = null;
+      double? rad = null;
+      double? dia = null;
+
+      if (sph.Valid)
+      {
+        position = sph.GetNVector();
+        rad = sph.Radius;
+        // For example, a radius of 3.0 gives a diameter of 6.0.
+        dia = 2 * rad;
+      }
+
+      AddNVector(ref g, SLL.Center, position, false);
+      AddRow(ref g, new[] { "" });
+      AddLength(ref g, SLL.Radius, rad);
+      AddLength(ref g, SLL.Diameter, dia);
+
+      AddReportingFrameToTable(ref g);
+      FinalizeAndAddTable(g);
+    }
+  }
+}

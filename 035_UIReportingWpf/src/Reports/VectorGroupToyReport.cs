@@ -1,0 +1,50 @@
+using GARSALIA.Core;
+using GARSALIA.Data.Metrology;
+using System.Windows;
+using System.Windows.Controls;
+using UI.BusinessLogic.ViewModels.Toys;
+using UI.BusinessLogic.ViewModels.Toys.ReportOptions;
+using UI.Interfaces.Data;
+using UI.Localization;
+using UI.Reporting.Wpf.Helper;
+using UI.Settings;
+using UI.Settings.Base;
+using UI.Settings.ProfileContainer;
+
+namespace UI.Reporting.Wpf.Reports
+{
+  /// <summary>
+  /// Vector group report that also works for a comparison whose child is a vector group.
+  /// </summary>
+  public class VectorGroupToyReport : ComparisonBaseReport
+  {
+    public override void GenerateReportItems()
+    {
+      VectorGroupToy vecGrp = ToyVmToReport.GetToy() as VectorGroupToy;
+      if (vecGrp == null)
+      {
+        // Falls back to the comparison's vector group child, so this report also serves comparison
+        // toys.
+        vecGrp = (((IExposeToy)ToyVmToReport).GetToy() as ComparisonToy)?.GetPrescribedChildsToy((int)ToyType.VectorGroup) as VectorGroupToy;
+      }
+
+      if (vecGrp == null)
+      {
+        return;
+      }
+
+      Grid firstTable = SetupNewTable(TableTitle(), ColumnFormats.StatisticValueLowTolHighTolAmtOut, ToyVmToReport.IconResource);
+      ReportSummaryStatistics(ref firstTable, (VectorGroupToyViewModel)ToyVmToReport);
+      AddReportingFrameToTable(ref firstTable);
+      FinalizeAndAddTable(firstTable);
+
+      ReportItemOptionsDetailsAndReportingFrameToyViewModel options = (ReportItemOptionsDetailsAndReportingFrameToyViewModel)ReportItemOptions;
+      if (options?.GetReportOption(OptionID.FitAndErrorDetailsGraphs.ErrorGraph) == true)
+      {
+        // The cast assumes the ShowOOTOnly option returns a value whenever the error graph option
+        // is on.
+        AddVectorGroupTable(vecGrp, (bool)options.GetReportOption(OptionID.FitAndErrorDetailsGraphs.ShowOOTOnly));
+      }
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace FennoVan.Core.Data.Primitives
+{
+  /// <summary>
+  /// End shape of a slot.
+  /// </summary>
+  public enum SlotType
+  {
+    Square,
+    Round
+  }
+}

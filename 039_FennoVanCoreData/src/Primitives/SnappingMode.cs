@@ -1,0 +1,12 @@
+namespace FennoVan.Core.Data.Primitives
+{
+  /// <summary>
+  /// What a snap targets: a point, a normal, or a full frame.
+  /// </summary>
+  public enum SnappingMode
+  {
+    Point,
+    Normal,
+    Frame
+  }
+}

@@ -1,0 +1,15 @@
+namespace GARSALIA.GDT
+{    
+    [System.Serializable]
+    public enum GDTMatMod
+    {
+        None,
+        /// <summary>
+        /// Kept so older stored values still map, but marked obsolete for new code.
+        /// </summary>
+        [System.Obsolete]
+        RFS,
+        MMC,
+        LMC,
+    }  
+}

@@ -1,0 +1,13 @@
+namespace LanreFen.FennoVan.Core.Data.Measurements
+{
+    public enum MeasurementType
+    {
+        /// <summary>
+        /// Every measurement is one of these four kinds.
+        /// </summary>
+        Single,
+        Stream,
+        Cloud,
+        Tile
+    };
+}

@@ -1,0 +1,15 @@
+using System;
+namespace LanreFen.FennoVan.Core.StatusObjects.SystemObjects
+{
+  /// <summary>
+  /// A fixed-text system error shown as a pop-up.
+  /// </summary>
+  [Serializable]
+  public class NotEnoughDiskSpaceError : SystemError
+  {
+    public NotEnoughDiskSpaceError() : base(Severity.Error) {}
+    public string Message { get { return "Not enough available disk space."; } }
+
+    public override bool PopMessage { get { return true; } }
+  }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+
+/// <summary>
+/// Contains automatic generated methods
+/// </summary>
+public sealed partial class CircleHandle : IDisposable
+{
+  private unsafe global::ZalviRio.Feature.FCircle* nativePointer;
+
+  /// <summary>
+  /// Volatile so the flag is visible across threads, including the finalizer.
+  /// </summary>
+  private volatile bool isDisposed;
+
+  public unsafe CircleHandle(NoInit cls_NoInit)
+  {
+    // Starts disposed with no pointer, so there is nothing to free.
+    this.isDisposed = true;
+    this.nativePointer = null;
+  }
+
+  private void Dispose2()
+  {
+    // Makes sure an explicit Dispose frees the native circle only once.
+    if (!this.isDisposed)
+    {
+      this.isDisposed = true;
+      this.Finalize2();
+    }
+  }
+
+  /// <summary>
+  /// this method releases the object (sets the pointer to null) - this method excludes the native destructor of this object to be called (useful when persistence is used)
+  /// </summary>
+  public unsafe void releasePtr()
+  {
+    if (!this.isDisposed)
+    {
+      // The pointer is dropped without being freed, so another owner must release the native
+      // object.
+      this.isDisposed = true;
+      this.nativePointer = null;
+    }
+  }
+
+  /// <summary>
+  /// this is the Indicates whether the current native instance is still valid or not (after an instance is disposed or the native memory has been released (releasePtr method) the instance is considered to be invalid)
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  public unsafe bool IsDisposed()
+  {
+    // A null pointer left by a failed allocation also counts as disposed.
+    return this.isDisposed || this.nativePointer == null;
+  }
+
+  /// <summary>
+  /// this is generator generated standard function (returns the native pointer to the native object instance)
+  /// </summary>
+  public unsafe global::ZalviRio.Feature.FCircle* get()
+  {
+    return this.nativePointer;
+  }
+
+  /// <summary>
+  /// also called from gc dispose. see comments here: https://msdn.microsoft.com/en-us/library/498928w2(v=vs.110).aspx
+  /// </summary>
+  [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+  protected void Dispose([MarshalAs(UnmanagedType.U1)] bool param)
+  {
+    if (param)
+    {
+      Dispose2();
+    }
+    else
+    {
+      // The finalizer path frees without checking the flag.
+      Finalize2();
+    }
+  }
+
+  /// <summary>
+  /// this is automatic C# .NET standard IDisposable pattern dispose() function
+  /// </summary>
+  public void Dispose()
+  {
+    this.Dispose(true);
+    global::System.GC.SuppressFinalize(this);
+  }
+
+  /// <summary>
+  /// this is the generator generated function init by native pointer
+  /// </summary>
+  /// <param name="inNativePointer">the passed native pointer</param>
+  public unsafe CircleHandle(global::ZalviRio.Feature.FCircle* inNativePointer)
+  {
+    this.nativePointer = inNativePointer;
+    this.isDisposed = false;
+  }
+
+  /// <summary>
+  /// constructor. Initializes the native pointer by calling the native constructor.
+  /// </summary>
+  public unsafe CircleHandle()
+  {
+    this.isDisposed = false;
+    // 216 bytes are requested for the circle, and the free below must use the same size.
+    var num = (global::ZalviRio.Feature.FCircle*)global::Module1.bnf(216uL);
+    var flag = false;
+    global::ZalviRio.Feature.FCircle* gcInnerNativeThis;
+    try
+    {
+      if (num != null)
+      {
+        gcInnerNativeThis = global::Module1.bmz(num);
+        // Set only once construction has succeeded, so the finally frees the block only if
+        // construction threw.
+        flag = true;
+      }
+      else
+      {
+        // A failed allocation leaves a null pointer and no exception.
+        gcInnerNativeThis = null;
+        flag = true;
+      }
+    }
+    finally
+    {
+      if (!flag)
+      {
+        global::Module1.FreeBlockSized(num, 216uL);
+      }
+    }
+    this.nativePointer = gcInnerNativeThis;
+  }
+}

@@ -1,0 +1,248 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using ZalviRio;
+using ZalviRio.Cloud;
+using ZalviRio.Feature;
+using ZalviRio.General;
+
+namespace ZalviRio.Cloud;
+
+public partial class MGCloud : MGComp, IMGCloud
+{
+	/// <summary>
+	/// Every method below passes this handle's pointer; once it is released or disposed the native
+	/// calls get null.
+	/// </summary>
+	private readonly CloudHandle m_GCloud;
+
+	public virtual unsafe void OpenCloudFile()
+	{
+		Module1.bsw(getGCloud());
+	}
+
+	public virtual unsafe void CloseCloudFile()
+	{
+		Module1.bsv(getGCloud());
+	}
+
+	public virtual unsafe float GetMeanDistance()
+	{
+		float result = Module1.bsr(getGCloud());
+		return result;
+	}
+
+	public virtual unsafe double GetMaxDimension()
+	{
+		return Module1.bsn(getGCloud());
+	}
+
+	public virtual unsafe void Empty()
+	{
+		Module1.bsl(getGCloud());
+	}
+
+	public virtual unsafe float GetValMin()
+	{
+		float result = Module1.bsj(getGCloud());
+		return result;
+	}
+
+	public virtual unsafe float GetValMax()
+	{
+		float result = Module1.bsi(getGCloud());
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual unsafe bool IsScanningDirectionDefinedOnAllPoints()
+	{
+		return Module1.bse(getGCloud());
+	}
+
+	public virtual unsafe void SetColor(float iRed, float iGreen, float iBlue, [MarshalAs(UnmanagedType.U1)] bool iOverWrite)
+	{
+		Module1.bsc(getGCloud(), iRed, iGreen, iBlue, iOverWrite);
+	}
+
+	public virtual unsafe void SetThreadSafe()
+	{
+		Module1.brz(getGCloud());
+	}
+
+	public virtual unsafe void Sort()
+	{
+		Module1.bry(getGCloud());
+	}
+
+	/// <summary>
+	/// iFeature is required; a null argument fails at the cast.
+	/// </summary>
+	public virtual unsafe void ComputeDeviationsToFeature(IMGFeature iFeature)
+	{
+		GFeature* feature = (GFeature*)((IWrapper)iFeature).@get();
+		Module1.brv(getGCloud(), feature);
+	}
+
+	public virtual unsafe double GetMeanDist2Cone(IMFCone iCone)
+	{
+		return Module1.brr(getGCloud(), (FCone*)((IWrapper)iCone).@get());
+	}
+
+	public virtual unsafe uint GetSplitEDataPartNumber()
+	{
+		return Module1.bqv(getGCloud());
+	}
+
+	public virtual unsafe uint GetSplitEDataColorTypes()
+	{
+		return Module1.bqu(getGCloud());
+	}
+
+	/// <summary>
+	/// The inside and outside clouds are optional and go through as null; the feature is required.
+	/// </summary>
+	public virtual unsafe int AddPointsInOutFeature(IMGFeature iFeatureType, double iTolerance, IMGCloud oInsidePoints, IMGCloud oOutsidePoints)
+	{
+		GCloud* outsideCloud = null;
+		GCloud* insideCloud = null;
+		GFeature* feature = (GFeature*)((IWrapper)iFeatureType).@get();
+		if (oInsidePoints != null)
+		{
+			insideCloud = (GCloud*)((IWrapper)oInsidePoints).@get();
+		}
+		if (oOutsidePoints != null)
+		{
+			outsideCloud = (GCloud*)((IWrapper)oOutsidePoints).@get();
+		}
+		return Module1.bqn(getGCloud(), feature, iTolerance, insideCloud, outsideCloud);
+	}
+
+	public virtual unsafe int Purge()
+	{
+		return Module1.bqc(getGCloud());
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual unsafe bool Compact([MarshalAs(UnmanagedType.U1)] bool iIgnoreMemoryGain)
+	{
+		return Module1.bqa(getGCloud(), iIgnoreMemoryGain);
+	}
+
+	public virtual unsafe void OptimStructDisable()
+	{
+		Module1.bpy(getGCloud());
+	}
+
+	public virtual unsafe int GetOptimStructState()
+	{
+		return Module1.bpx(getGCloud());
+	}
+
+	public virtual unsafe double NormalTableGetSize([MarshalAs(UnmanagedType.U1)] bool iOption)
+	{
+		return Module1.bpu(getGCloud(), iOption);
+	}
+
+	public virtual unsafe void NormalTableOrient()
+	{
+		Module1.bpt(getGCloud());
+	}
+
+	public virtual unsafe void NormalTableReset()
+	{
+		Module1.bps(getGCloud());
+	}
+
+	public virtual unsafe int NormalTableGetCloud(IMGCloud outCloud)
+	{
+		return Module1.bpq(getGCloud(), (GCloud*)((IWrapper)outCloud).@get());
+	}
+
+	/// <summary>
+	/// Both output clouds are required here and are not checked for null.
+	/// </summary>
+	public virtual unsafe int NoiseReductionSplit(uint Threshold, IMGCloud GoodPoints, IMGCloud BadPoints)
+	{
+		GCloud* goodCloud = (GCloud*)((IWrapper)GoodPoints).@get();
+		GCloud* iBadCloud = (GCloud*)((IWrapper)BadPoints).@get();
+		return Module1.bpo(getGCloud(), Threshold, goodCloud, iBadCloud);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual unsafe bool IsScanningDirectionDefinedInPatch([MarshalAs(UnmanagedType.U1)] bool iDefinedOnAllPatches)
+	{
+		return Module1.boo(getGCloud(), iDefinedOnAllPatches);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual unsafe bool IsScanningPositionDefinedInPatch([MarshalAs(UnmanagedType.U1)] bool iDefinedOnAllPatches)
+	{
+		return Module1.bon(getGCloud(), iDefinedOnAllPatches);
+	}
+
+	public override unsafe void* GetPointer()
+	{
+		return m_GCloud.GetPointer();
+	}
+
+	public override void releasePtr()
+	{
+		m_GCloud.releasePtr();
+	}
+
+	public virtual unsafe GCloud* getGCloud()
+	{
+		return (GCloud*)GetPointer();
+	}
+
+	public override bool IsDisposed
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			return m_GCloud.IsDisposed();
+		}
+	}
+
+	public static unsafe MGCloud GcNew(GCloud* pNative)
+	{
+		return new MGCloud(pNative);
+	}
+
+	public void ResetCloudState()
+	{
+	}
+
+	/// <summary>
+	/// The handle is disposed in an inner finally, so it is released even if the base disposal
+	/// throws.
+	/// </summary>
+	[HandleProcessCorruptedStateExceptions]
+	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			try
+			{
+			}
+			finally
+			{
+				try
+				{
+					base.Dispose(disposing: true);
+				}
+				finally
+				{
+					((IDisposable)m_GCloud).Dispose();
+				}
+			}
+		}
+		else
+		{
+			// Finalization does not dispose the handle; the handle's own finalization path deals
+			// with it.
+			base.Dispose(disposing: false);
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System.Runtime.ExceptionServices;
+using ZalviRio;
+using ZalviRio.Cloud;
+
+namespace ZalviRio.Cloud;
+
+public class MGCloudStatic : IMGCloudStatic
+{
+	/// <summary>
+	/// Both clouds must wrap native clouds; neither is checked for null.
+	/// </summary>
+	public virtual unsafe int Swap(IMGCloud Cloud1, IMGCloud Cloud2)
+	{
+		void* first = ((IWrapper)Cloud1).@get();
+		GCloud* second = (GCloud*)((IWrapper)Cloud2).@get();
+		return Module1.btq((GCloud*)first, second);
+	}
+}

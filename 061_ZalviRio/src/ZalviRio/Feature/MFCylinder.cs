@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace ZalviRio.Feature
+{
+  using System.Runtime.CompilerServices;
+
+  using System.Runtime.ExceptionServices;
+
+  /// <summary>
+  /// this is the generator generated .NET api class.
+  /// </summary>
+  public partial class MFCylinder : MGFeature, IMFCylinder
+  {
+        /// <summary>
+    /// Contains a FCylinder (native object, which will be 
+    /// destroyed, when this object will be GC'ed)
+    /// </summary>
+    private readonly global::CylinderHandle m_FCylinder;
+
+    /// <summary>
+    /// This method overrides the IWrapper method - calling this method
+    /// is the same as calling getFCylinder.
+    /// </summary>
+    /// <returns>The native object</returns>
+    public override unsafe void* GetPointer()
+    {
+      // Returns null after the handle is released or disposed.
+      return this.m_FCylinder.get();
+    }
+
+    /// <summary>
+    /// This method overrides the IWrapper method. It marks the native
+    /// object, so it only will be released on the .NET side (and not
+    /// destroyed).
+    /// </summary>
+    public override void releasePtr()
+    {
+      // The native cylinder then outlives this wrapper.
+      this.m_FCylinder.releasePtr();
+    }
+
+    public virtual unsafe FCylinder* getFCylinder()
+    {
+      return (FCylinder*)GetPointer();
+    }
+
+    /// <summary>
+    /// Indicates whether the current native instance is still valid or not
+    /// (after an instance is disposed or the native memory has been released (releasePtr method) the instance is considered to be invalid)
+    /// </summary>    
+    public override bool IsDisposed
+    {
+      [return: MarshalAs(UnmanagedType.U1)]
+      get
+      {
+        var ret = this.m_FCylinder.IsDisposed();
+        return ret;
+      }
+    }
+
+    /// <summary>
+    /// generator generated static GcNew method, which is used to create a new C# instance of this class.
+    /// </summary>
+    public static unsafe MFCylinder GcNew(FCylinder* pNative)
+    {
+      // The wrapper takes ownership of pNative.
+      return new MFCylinder(pNative);
+    }
+
+    public void ReservedCylinder()
+    {
+    }
+
+    /// <summary>
+    /// also called from gc dispose. see comments here: https://msdn.microsoft.com/en-us/library/498928w2(v=vs.110).aspx
+    /// </summary>
+    [HandleProcessCorruptedStateExceptions]
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+      if (A_0)
+      {
+        try
+        {
+          // The base class is disposed first, then the handle, which is disposed even if the base
+          // throws.
+          return;
+        }
+        finally
+        {
+          try
+          {
+            base.Dispose(true);
+          }
+          finally
+          {
+            ((System.IDisposable)this.m_FCylinder).Dispose();
+          }
+        }
+      }
+      // Only the finalizer path reaches this line.
+      base.Dispose(false);
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace ZalviRio.Feature
+{
+    using global::System;
+    
+    /// <summary>Class MFLine.</summary>
+    public class MFLineStatic : IMFLineStatic
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalviRio.Feature
+{
+    using global::System;
+    
+    /// <summary>Class MFRoundSlot.</summary>
+    public class MFRoundSlotStatic : IMFRoundSlotStatic
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalviRio.Feature
+{
+    using global::System;
+    
+    /// <summary>Class MFSphere.</summary>
+    public class MFSphereStatic : IMFSphereStatic
+    {
+    }
+}

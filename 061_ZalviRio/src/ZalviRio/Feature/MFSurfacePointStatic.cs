@@ -1,0 +1,9 @@
+namespace ZalviRio.Feature
+{
+    using global::System;
+    
+    /// <summary>Class MFSurfacePoint.</summary>
+    public class MFSurfacePointStatic : IMFSurfacePointStatic
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalviRio.Feature {
+/// <summary>
+/// Holds no members. It only implements the static-side interface.
+/// </summary>
+public class MMF_CircleStatic : IMMF_CircleStatic {
+}
+}

@@ -1,0 +1,159 @@
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using ZalviRio;
+using ZalviRio.Feature;
+using ZalviRio.Feature.VWMM;
+using ZalviRio.General;
+using ZalviRio.PolyLine;
+
+namespace ZalviRio.Feature;
+
+/// <summary>
+/// Base for measured feature wrappers; calls pass this object's native pointer together with the
+/// native pointers of the other wrappers.
+/// </summary>
+public abstract class MMFeature : MGComp, IMMFeature
+{
+	public abstract override unsafe void* GetPointer();
+
+	public abstract override void releasePtr();
+
+	public abstract override bool IsDisposed
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get;
+	}
+
+	private void Destroy()
+	{
+	}
+
+	/// <summary>
+	/// Each optional argument may be null and is then passed to the native call as a null pointer.
+	/// </summary>
+	public virtual unsafe int SpecificCompute(MComputationMethod iComputationMethod, IMInputParameter iInputParameters, IMOutputInformation oOutputInfo, IMGComp iComp)
+	{
+		GComp* comp = null;
+		OutputInformation* outputInfo = null;
+		InputParameter* inputParameter = null;
+		if (iInputParameters != null)
+		{
+			inputParameter = (InputParameter*)((IWrapper)iInputParameters).@get();
+		}
+		if (oOutputInfo != null)
+		{
+			outputInfo = (OutputInformation*)((IWrapper)oOutputInfo).@get();
+		}
+		if (iComp != null)
+		{
+			comp = (GComp*)((IWrapper)iComp).@get();
+		}
+		return Module1.cem((MFeature*)GetPointer(), iComputationMethod, inputParameter, outputInfo, comp);
+	}
+
+	public virtual unsafe void ClearNominalTable()
+	{
+		Module1.cel((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe void ClearMeasuredOnTable()
+	{
+		Module1.cek((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe void SetMeasuredOn(IMGComp iComp)
+	{
+		GComp* comp = null;
+		if (iComp != null)
+		{
+			comp = (GComp*)((IWrapper)iComp).@get();
+		}
+		Module1.cej((MFeature*)GetPointer(), comp);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual unsafe bool IsInitialized(MMF_ELEMENT WhichElement)
+	{
+		return Module1.ceh((MFeature*)GetPointer(), WhichElement);
+	}
+
+	public virtual unsafe void DeleteFeature(MMF_ELEMENT WhichElement)
+	{
+		Module1.cec((MFeature*)GetPointer(), WhichElement);
+	}
+
+	public virtual unsafe void Discretize(MMF_ELEMENT WhichElement, float DiscValue, IMGMultiLine DiscretCurve)
+	{
+		// DiscretCurve is required; unlike the optional arguments in SpecificCompute it has no
+		// null check and fails at the cast if null.
+		GMultiLine* multiLine = (GMultiLine*)((IWrapper)DiscretCurve).@get();
+		Module1.cdy((MFeature*)GetPointer(), WhichElement, DiscValue, multiLine);
+	}
+
+	public virtual unsafe MComputationMethod GetComputationMethod()
+	{
+		return Module1.cdv((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe uint GetFeatureType()
+	{
+		return Module1.cdu((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe void SetFeatureType(MComputationMethod iComputationMethod, uint iFeatureType)
+	{
+		Module1.cdt((MFeature*)GetPointer(), iComputationMethod, iFeatureType);
+	}
+
+	public virtual unsafe uint GetNumberOfComments()
+	{
+		return Module1.cdq((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe void RemoveAllComments()
+	{
+		Module1.cdo((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe uint GetNumberOfSettings()
+	{
+		return Module1.cdh((MFeature*)GetPointer());
+	}
+
+	public virtual unsafe uint GetNumberOfStrategies()
+	{
+		return Module1.cdb((MFeature*)GetPointer());
+	}
+
+	public unsafe MFeature* getMFeature()
+	{
+		return (MFeature*)GetPointer();
+	}
+
+	public static unsafe MMFeature GcNew(MFeature* pNative)
+	{
+		return Module1.GcNewHelper(pNative);
+	}
+
+	/// <summary>
+	/// Base disposal runs in a finally so a thread abort cannot skip it.
+	/// </summary>
+	[HandleProcessCorruptedStateExceptions]
+	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			try
+			{
+			}
+			finally
+			{
+				base.Dispose(disposing: true);
+			}
+		}
+		else
+		{
+			base.Dispose(disposing: false);
+		}
+	}
+}

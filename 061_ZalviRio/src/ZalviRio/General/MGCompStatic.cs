@@ -1,0 +1,9 @@
+namespace ZalviRio.General
+{
+    using global::System;
+    
+    /// <summary>Class MGComp.</summary>
+    public class MGCompStatic : IMGCompStatic
+    {
+    }
+}

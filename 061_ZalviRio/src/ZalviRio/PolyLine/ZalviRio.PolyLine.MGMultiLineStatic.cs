@@ -1,0 +1,28 @@
+namespace ZalviRio.PolyLine
+{
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// <para>Set of static methods for MGMultiLine</para>
+    /// </summary>
+    public unsafe class MGMultiLineStatic : IMGMultiLineStatic
+    {
+        #region Public Methods
+
+        /// <summary>
+        /// <para>Tests if two polylines are equal within the given accuracy</para>
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool IsEqual(global::ZalviRio.PolyLine.IMGMultiLine iMult1, global::ZalviRio.PolyLine.IMGMultiLine iMult2, float iAccuracy)
+        {
+            // Both arguments must wrap GMultiLine objects, because the casts are not checked.
+            var iMult1_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iMult1).get();
+            var iMult2_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iMult2).get();
+            // iAccuracy is the tolerance used to compare the two lines. Neither line is changed.
+            var __return__ = Module1.bwy(iMult1_, iMult2_, iAccuracy);
+            return __return__;
+        }
+
+        #endregion Public Methods
+    }
+}

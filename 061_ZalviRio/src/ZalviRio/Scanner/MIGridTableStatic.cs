@@ -1,0 +1,29 @@
+namespace ZalviRio.Scanner
+{
+    using global::System;
+    using global::System.Runtime.InteropServices;
+    
+    /// <summary>Class MIGridTable.</summary>
+    public class MIGridTableStatic : IMIGridTableStatic
+    {
+        
+        public virtual unsafe IMIGridTable
+        /* IMIGridTable   */ Create(/* System.Double */double
+        /* System.Double  */ iGridSize)
+        {
+            return (new MIGridTable(Module1.bty(iGridSize)));
+        }
+        
+        public virtual unsafe IMIGridTable
+        /* IMIGridTable   */ Create(/* System.Double */double
+        /* System.Double  */ iGridSize, IMGridOptions
+        /* IMGridOptions  */ iGridOptions)
+        {
+            // iGridOptions must implement IWrapper; the cast throws otherwise.
+            GridOptions* gridOptions = ((GridOptions*)(((global::ZalviRio.IWrapper)(iGridOptions)).get()));
+            // The native options are dereferenced and passed by value, so a null pointer from a
+            // disposed wrapper is not guarded.
+            return (new MIGridTable(Module1.bty(iGridSize, (*gridOptions))));
+        }
+    }
+}
