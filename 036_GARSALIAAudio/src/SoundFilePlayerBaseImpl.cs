@@ -12,6 +12,7 @@ namespace GARSALIA.Audio
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("SoundFilePlayerBaseImpl");
 
         private WaveOutEvent m_Previous = null;
+        private WaveStream m_PreviousChannel = null;
 
         /// <summary>
         /// Converts a normalized float (0 to 1) to a UInt value
@@ -48,23 +49,20 @@ namespace GARSALIA.Audio
                 {
                     m_Previous.Stop();
                     m_Previous.Dispose();
+                    m_PreviousChannel?.Dispose();
                 }
                 if (soundStream != null)
                 {
-                    using (soundStream)
-                    {
-                        // The reader and channel are disposed when this block ends, right after
-                        // Play starts playback.
-                        using (var channel = new NAudio.Wave.WaveChannel32(new NAudio.Wave.WaveFileReader(soundStream)))
-                        {
-                            m_Previous = new WaveOutEvent();
-                            // Volume is passed through as given, so values outside 0 to 1 reach
-                            // the device unclamped.
-                            m_Previous.Volume = (float)volume;
-                            m_Previous.Init(channel);
-                            m_Previous.Play();
-                        }
-                    }
+                    // The channel (and with it the reader and stream) stays open while the sound
+                    // plays; it is disposed when the next sound replaces it.
+                    var channel = new NAudio.Wave.WaveChannel32(new NAudio.Wave.WaveFileReader(soundStream));
+                    m_PreviousChannel = channel;
+                    m_Previous = new WaveOutEvent();
+                    // Volume is passed through as given, so values outside 0 to 1 reach
+                    // the device unclamped.
+                    m_Previous.Volume = (float)volume;
+                    m_Previous.Init(channel);
+                    m_Previous.Play();
                 }
             }
             catch (Exception e)

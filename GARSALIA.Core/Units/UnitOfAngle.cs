@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+
+namespace GARSALIA.Core
+{
+    /// <summary>
+    /// Angle units and conversion between them. Factors are radians per unit.
+    /// </summary>
+    public static class UnitOfAngle
+    {
+        public enum UnitType
+        {
+            Degree,
+            Radian,
+            Gons,
+            MilliRadians,
+            ArcMinutes,
+            ArcSeconds,
+        }
+
+        private static readonly Dictionary<UnitType, double> RadiansPerUnit = new Dictionary<UnitType, double>
+        {
+            { UnitType.Degree, Math.PI / 180.0 },
+            { UnitType.Radian, 1.0 },
+            { UnitType.Gons, Math.PI / 200.0 },
+            { UnitType.MilliRadians, 1e-3 },
+            { UnitType.ArcMinutes, Math.PI / (180.0 * 60.0) },
+            { UnitType.ArcSeconds, Math.PI / (180.0 * 3600.0) },
+        };
+
+        /// <summary>Factor f with value_in_to = value_in_from * f.</summary>
+        public static double GetConversionFactor(UnitType from, UnitType to)
+        {
+            if (from == to) return 1.0;
+            return RadiansPerUnit[from] / RadiansPerUnit[to];
+        }
+
+        public static double GetConversionFactor(UnitsProfile from, UnitsProfile to)
+        {
+            return GetConversionFactor(from.AngleUnits, to.AngleUnits);
+        }
+
+        public static double Convert(double value, UnitType from, UnitType to)
+        {
+            if (from == to) return value;
+            return value * GetConversionFactor(from, to);
+        }
+
+        public static double Convert(double value, UnitsProfile from, UnitsProfile to)
+        {
+            return Convert(value, from.AngleUnits, to.AngleUnits);
+        }
+    }
+}
