@@ -82,6 +82,7 @@ namespace ZalviRio.Cloud {
 			/// Force le centre du rectangle.
 			/// </summary>
 		    FORCE_CENTER = (1 << (7)),
+		    EXTEND_MINIMIZE_BOUNDARY = (1 << (8)),
 		}
 
 		/// <summary>
@@ -121,6 +122,7 @@ namespace ZalviRio.Cloud {
 			/// Force le centre du rectangle.
 			/// </summary>
 		    RS_FORCE_CENTER = (1 << (7)),
+		    EXTEND_MINIMIZE_BOUNDARY = (1 << (8)),
 		}
 
 

@@ -5,6 +5,7 @@ namespace ZalviRio.Feature
         UNDEFINED = 0,
         BASIC = 1,
         VW = 2,
+        Expecting = 3,
     }
 
     public enum MGFeatureType

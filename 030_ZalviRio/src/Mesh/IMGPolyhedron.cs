@@ -291,6 +291,7 @@ namespace ZalviRio.Mesh
 	    NoOptions                     = 0, // Use the default extraction
 	    SeparateAutocrossingContour   = 1, // Auto crossing contour will be kept and not merged
 	    MergeToGetLongestExternalContour = 2, // The longest external contours are extracted
+	    FullyCovered = 4,
     };
 
     /// <summary>

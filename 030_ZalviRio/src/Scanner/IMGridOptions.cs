@@ -28,6 +28,11 @@ namespace ZalviRio.Scanner
         UpdateOnlyCellsToBeShown = 0x200 , //!< Enable this option to calculate interpolation and overlapping only on cells to be shown.
         FastOutUpdateCells = 0x400 , //!< Enable this option to stop the calculation if the dirty boxes attached to the grid have not been updated.
         FastOutBoundingBox = 0x800 , //!< Enable this option to stop the calculation if the bounding box attached to the grid has not been changed.
+        OPT_FORCE_GRID_CONNECTIVITY = 0x1000 ,
+        OPT_ALLOW_KNOWN_NEGATIVE_ANGLE_TO_FORM_TRIANGLES = 0x2000 ,
+        OPT_USE_SIZE_TEST = 0x4000 ,
+        OPT_USE_ANGLE_TEST = 0x8000 ,
+        OPT_USE_RELAX_ANGLE_TEST = 0x10000 ,
     } ;
 
     /*

@@ -9,7 +9,7 @@ namespace ZalviRio.Scanner
 {
     /// <summary>
     /// Result of checking a stripe against a grid table. The codes run 0 to 5 plus 255, and only 0
-    /// means compatible.
+    /// means compatible; 256 to 260 are the insertion outcomes (fail, reverse, continue, new mesh).
     /// </summary>
     public enum MGridStripeInsertion 
 	{
@@ -23,7 +23,12 @@ namespace ZalviRio.Scanner
 		 /// incompatible.
 		 /// </summary>
 		 WarningImmobileScanningPosition = 5,		// Incompatible because scanning position is immobile from one stripe to the next
-		 InvalidStripe = 255		// Invalid stipe, do not use it
+		 InvalidStripe = 255,		// Invalid stipe, do not use it
+		 MG_STRIPE_INSERT_FAIL = 256,
+		 MG_STRIPE_INSERT_REVERSE = 257,
+		 MG_STRIPE_INSERT_CONTINUE_LEFT = 258,
+		 MG_STRIPE_INSERT_CONTINUE_RIGHT = 259,
+		 MG_STRIPE_INSERT_NEW_MESH = 260,
     }
 
 	/*

@@ -101,6 +101,9 @@ namespace ZalviRio.Feature.VWMM
         VW_PROCESSING_VA = 64, // Concentricite used to process Straighteness and Concentricity in a unified method
         VW_PROCESSING_VC = 65, // Concentricite PROCESSING
         VW_PROCESSING_MD = 66, // Diameter sur cylindre
+        EXPECTING_COMPARISON_CIRCLE = 67,
+        EXPECTING_COMPARISON_ROUND_SLOT = 68,
+        EXPECTING_COMPARISON_SQUARE_SLOT = 69,
     };
 
     /// <summary>
@@ -401,6 +404,10 @@ namespace ZalviRio.Feature.VWMM
         /// </summary>
         VW_GLOBAL_STRATEGY__FORCE_COMPUTATION = 49, //*[] Not used, only for B3D retrocompatibility
         VW_GLOBAL_STRATEGY__ACCURATE_CALCULATION = 50, //*[][BOOL_NO] Replace mean point tolerance calculation through the sharp calculation
+        MIN_GAP = 51,
+        MAX_GAP = 52,
+        EXPECTING_DISPLAY_OUTLIERS = 53,
+        EXPECTING_RECOMPUTE = 54,
         /// <summary>
         /// A flag value kept far outside the contiguous parameter range.
         /// </summary>

@@ -4,7 +4,7 @@ using ZalviRio.Cloud;
 
 namespace ZalviRio.Cloud;
 
-public class MGCloudStatic : IMGCloudStatic
+public partial class MGCloudStatic : IMGCloudStatic
 {
 	/// <summary>
 	/// Both clouds must wrap native clouds; neither is checked for null.

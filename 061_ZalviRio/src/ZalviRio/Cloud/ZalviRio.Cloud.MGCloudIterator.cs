@@ -8,7 +8,7 @@ namespace ZalviRio.Cloud
     /// <summary>
     /// <para>Iterator pattern class for parsing a cloud of n-dim points</para>
     /// </summary>
-    public unsafe class MGCloudIterator : IMGCloudIterator
+    public unsafe partial class MGCloudIterator : IMGCloudIterator
     {
         /// <summary>
         /// The one owner of the native iterator for this wrapper. Disposing the wrapper disposes

@@ -10,7 +10,7 @@ namespace ZalviRio.Feature;
 /// Base for geometric feature wrappers; the native object is reached through GetPointer in each
 /// subclass.
 /// </summary>
-public abstract class MGFeature : MGComp, IMGFeature
+public abstract partial class MGFeature : MGComp, IMGFeature
 {
 	public abstract override unsafe void* GetPointer();
 

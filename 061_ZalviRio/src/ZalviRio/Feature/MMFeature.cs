@@ -12,7 +12,7 @@ namespace ZalviRio.Feature;
 /// Base for measured feature wrappers; calls pass this object's native pointer together with the
 /// native pointers of the other wrappers.
 /// </summary>
-public abstract class MMFeature : MGComp, IMMFeature
+public abstract partial class MMFeature : MGComp, IMMFeature
 {
 	public abstract override unsafe void* GetPointer();
 

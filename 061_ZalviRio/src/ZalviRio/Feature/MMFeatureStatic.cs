@@ -3,7 +3,7 @@ namespace ZalviRio.Feature
     using global::System;
     
     /// <summary>Class MMFeatureStatic.</summary>
-    public class MMFeatureStatic : IMMFeatureStatic
+    public partial class MMFeatureStatic : IMMFeatureStatic
     {
     }
 }

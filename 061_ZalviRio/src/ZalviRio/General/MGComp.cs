@@ -9,7 +9,7 @@ namespace ZalviRio.General;
 /// Base for wrappers of native components; subclasses own the native pointer and report whether it
 /// is still live.
 /// </summary>
-public abstract class MGComp : IMGComp
+public abstract partial class MGComp : IMGComp
 {
 	private void Destroy()
 	{

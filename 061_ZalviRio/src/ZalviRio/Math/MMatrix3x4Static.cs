@@ -7,7 +7,7 @@ namespace ZalviRio.Math
   /// <summary>
   /// Contains the .NET wrapper for the static object Matrix3x4
   /// </summary>
-  public class MMatrix3x4Static : IMMatrix3x4Static
+  public partial class MMatrix3x4Static : IMMatrix3x4Static
   {
     /// <summary>
     /// Holds no state; the class only fulfils the static interface.

@@ -3,7 +3,7 @@ namespace ZalviRio.Mesh
     /// <summary>
     /// <para>Set of static methods for MGPolyhedron</para>
     /// </summary>
-    public unsafe class MGPolyhedronStatic : IMGPolyhedronStatic
+    public unsafe partial class MGPolyhedronStatic : IMGPolyhedronStatic
     {
         #region Public Methods
 

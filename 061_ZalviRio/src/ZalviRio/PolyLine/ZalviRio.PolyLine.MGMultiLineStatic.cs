@@ -5,7 +5,7 @@ namespace ZalviRio.PolyLine
     /// <summary>
     /// <para>Set of static methods for MGMultiLine</para>
     /// </summary>
-    public unsafe class MGMultiLineStatic : IMGMultiLineStatic
+    public unsafe partial class MGMultiLineStatic : IMGMultiLineStatic
     {
         #region Public Methods
 

@@ -6,7 +6,7 @@ namespace ZalviRio.Security
     /// <summary>
     /// This is stateless; each call goes straight to the native library.
     /// </summary>
-    public class MLicense : IMLicenseStatic
+    public partial class MLicense : IMLicenseStatic
     {
         
         public virtual int

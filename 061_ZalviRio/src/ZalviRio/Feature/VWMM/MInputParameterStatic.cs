@@ -3,7 +3,7 @@ namespace ZalviRio.Feature.VWMM
     using global::System;
     
     /// <summary>Class MInputParameter.</summary>
-    public class MInputParameterStatic : IMInputParameterStatic
+    public partial class MInputParameterStatic : IMInputParameterStatic
     {
     }
 }

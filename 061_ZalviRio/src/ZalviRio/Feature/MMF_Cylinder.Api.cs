@@ -1,0 +1,62 @@
+// Members of the interface this class implements that the wrapper source lacks (lost from the
+// decompiled wrapper). Members the jobs use go to the kernel stand-in (which computes nothing and
+// returns empty results); the others are not wrapped in this build.
+using System;
+using System.Collections.Generic;
+using ZalviRio;
+using ZalviRio.Cloud;
+using ZalviRio.Feature;
+using ZalviRio.Feature.VWMM;
+using ZalviRio.General;
+using ZalviRio.Math;
+using ZalviRio.Mesh;
+using ZalviRio.Point;
+using ZalviRio.PolyLine;
+using ZalviRio.Scanner;
+using ZalviRio.Security;
+
+namespace ZalviRio.Feature
+{
+    public unsafe partial class MMF_Cylinder
+    {
+        public virtual void Reset(bool FullDelete = true)
+        {
+            Module1.KernelCall("IMMF_Cylinder.Reset");
+        }
+
+        public virtual int UpdateMeasuredFeature(IMGCloud OtherPoints = null, ProgressDelegate _iProgressBar = null)
+        {
+            throw new NotSupportedException("IMMF_Cylinder.UpdateMeasuredFeature is not wrapped in this build.");
+        }
+
+        public virtual int UpdateNominalFeature()
+        {
+            throw new NotSupportedException("IMMF_Cylinder.UpdateNominalFeature is not wrapped in this build.");
+        }
+
+        public virtual int ExtractCloud()
+        {
+            throw new NotSupportedException("IMMF_Cylinder.ExtractCloud is not wrapped in this build.");
+        }
+
+        public virtual double GetMinRadius()
+        {
+            throw new NotSupportedException("IMMF_Cylinder.GetMinRadius is not wrapped in this build.");
+        }
+
+        public virtual double GetMaxRadius()
+        {
+            throw new NotSupportedException("IMMF_Cylinder.GetMaxRadius is not wrapped in this build.");
+        }
+
+        public virtual double GetCylindricity()
+        {
+            throw new NotSupportedException("IMMF_Cylinder.GetCylindricity is not wrapped in this build.");
+        }
+
+        public virtual int LaunchVWProcessing(IMInputParameter iInputParameters, IMOutputInformation oOutputInfo)
+        {
+            throw new NotSupportedException("IMMF_Cylinder.LaunchVWProcessing is not wrapped in this build.");
+        }
+    }
+}
