@@ -1308,7 +1308,7 @@ namespace GARSALIA.Data.Framework
 
             {
                 var allowedNotificationThings = changedDirty.Except(NotificationsToBlock.OfType<IDirtManagement>());
-                AddNotificationToQueue(new NotificationDirty(allowedNotificationThings));  // Signal that the item(s) changed their dirty flag.
+                AddNotificationToQueue(new NotificationDirty(allowedNotificationThings, false));  // Signal that the item(s) changed their dirty flag.
             }
         }
 
@@ -1441,7 +1441,7 @@ namespace GARSALIA.Data.Framework
 
                             //always set the controlling computables of computables?  Need to go up the tree.
                             var outputMyPrescribedCubbiesDirty = computable.SetPrescribedOutputsDirtyFlag(true);
-                            changedParents.Append(outputMyPrescribedCubbiesDirty);
+                            changedParents.AddRange(outputMyPrescribedCubbiesDirty);
                         }
 
                         lastParent = thing;
