@@ -33,6 +33,7 @@ namespace FennoVan.Communication.Messaging
         /// <summary>
         /// The host application itself, as opposed to External senders.
         /// </summary>
-        FennoVan
+        FennoVan,
+        Metrology
     }
 }

@@ -36,6 +36,15 @@ namespace FennoVan.Core.Data
     /// <summary>
     /// Draws lines only, with no solid or edges.
     /// </summary>
-    Line
+    Line,
+    Wireframe,
+    Shaded,
+    Simple,
+    Surface,
+    Basic,
+    Both,
+    TransparentFilled,
+    DetailedWithDimensionsAndRenderedAnnotation,
+    DiameterDimension
   }
 }

@@ -1,6 +1,5 @@
 using LanreFen.FennoVan.Core.Framework;
 using LanreFen.FennoVan.Core.Interfaces.Settings;
-using LanreFen.FennoVan.Core.Interfaces.Services;
 using System;
 
 namespace FennoVan.Communication.Messaging.Settings

@@ -1,4 +1,3 @@
-using FennoVan.Backend.Model.Communication;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Interfaces;
 using FennoVan.Core.Data;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using FennoVan.Backend.Model.Collections;
-using FennoVan.Backend.Model.Communication;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Dependencies;
 using FennoVan.Backend.Model.Interfaces;

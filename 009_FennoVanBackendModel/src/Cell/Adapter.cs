@@ -3,7 +3,6 @@ using FennoVan.Backend.Model.Attributes;
 using FennoVan.Backend.Model.Collections;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Interfaces;
-using FennoVan.Backend.Model.Messages;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data;
 using FennoVan.Core.Data.Primitives;

@@ -13,7 +13,7 @@ namespace FennoVan.Backend.Model.Collections
     /// which list changed. Incoming change events from elsewhere are applied without publishing
     /// again.
     /// </summary>
-    public class ObservableCollection : IObservableList<Item>
+    public class ObservableCollection : IObservableList<Item>, IThreadSafeList<Item>
     {
         private readonly List<Item> _inner = new List<Item>();
         private readonly Item _owner;

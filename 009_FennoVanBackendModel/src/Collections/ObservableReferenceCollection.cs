@@ -13,7 +13,7 @@ namespace FennoVan.Backend.Model.Collections {
     /// A list of items guarded by locking on the instance itself, which is also the lock other
     /// lists take through GetLock.
     /// </summary>
-    public class ObservableReferenceCollection : IObservableList<Item> {
+    public class ObservableReferenceCollection : IObservableList<Item>, IThreadSafeList<Item> {
         /// <summary>
         /// Every member is registered with its item's dependency manager while it is in this list.
         /// </summary>

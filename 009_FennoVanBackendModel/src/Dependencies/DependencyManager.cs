@@ -1,4 +1,3 @@
-using FennoVan.Backend.Common.Helper;
 using FennoVan.Backend.Model.Collections;
 using FennoVan.Backend.Model.Interfaces;
 using FennoVan.Backend.Model.Measurements;

@@ -2,19 +2,6 @@ using FennoVan.Backend.Model.Primitives;
 
 namespace FennoVan.Backend.Model.Interfaces
 {
-    /// <summary>
-    /// Names of the built-in CAD primitives for object and frame axes.
-    /// </summary>
-    public enum SystemCadNames
-    {
-        ObjectX,
-        ObjectY,
-        ObjectZ,
-        FrameX,
-        FrameY,
-        FrameZ
-    }
-
     public interface IModelFactory
     {
         T Create<T>() where T : Item;

@@ -9,7 +9,6 @@ using LanreFen.FennoVan.Core.Math;
 using LanreFen.FennoVan.Core.Threading;
 using LanreFen.FennoVan.Core.Logging;
 using FennoVan.Backend.Common;
-using FennoVan.Backend.Common.Helper;
 using FennoVan.Backend.Model.Interfaces;
 using FennoVan.Backend.Model.Modelling;
 using FennoVan.Backend.Model.Conversion;

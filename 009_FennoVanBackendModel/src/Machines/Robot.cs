@@ -1,4 +1,3 @@
-using FennoVan.Backend.Common.Helper;
 using FennoVan.Backend.Model.Collections;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Fixtures;
@@ -8,7 +7,6 @@ using FennoVan.Communication.Messaging.Data;
 using FennoVan.Communication.Messaging.Services.Business;
 using FennoVan.Communication.Messaging.Services.Preview;
 using FennoVan.Core.Data.Machines;
-using FennoVan.Core.Data.Validation;
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Logging;
 using LanreFen.FennoVan.Core.Math;

@@ -6,7 +6,6 @@ using FennoVan.Core.Data;
 using FennoVan.Core.Data.Measurements;
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Data;
-using LanreFen.FennoVan.Core.Math.MathNet.Numerics.LinearAlgebra;
 using LanreFen.FennoVan.Core.Math;
 using System;
 using LanreFen.FennoVan.Core.Interfaces;
@@ -80,7 +79,7 @@ namespace FennoVan.Backend.Model.Measurements
             return Tool.Id;
         }
 
-        internal override void Convert(ModelToDataConverter converter, Item item)
+        internal override void Convert(ModelToDataConverter converter, Core.Data.Item item)
         {
             if (item is FennoVan.Core.Data.Measurements.PointCalibration calPoint)
             {

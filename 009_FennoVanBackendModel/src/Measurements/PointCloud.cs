@@ -5,7 +5,6 @@ using FennoVan.Backend.Model.Attributes;
 using FennoVan.Backend.Model.Collections;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Interfaces;
-using FennoVan.Backend.Model.Messages;
 using FennoVan.Backend.Model.Primitives;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data.Measurements;

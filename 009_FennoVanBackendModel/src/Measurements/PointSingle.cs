@@ -2,7 +2,6 @@ using System.Linq;
 using FennoVan.Backend.Model.Attributes;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Interfaces;
-using FennoVan.Backend.Model.Messages;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data.Measurements;
 using LanreFen.FennoVan.Core.Attributes;

@@ -10,6 +10,7 @@ using FennoVan.Core.Data.Primitives;
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Data;
 using LanreFen.FennoVan.Core.Math;
+using Cloud = FennoVan.Backend.Model.Primitives.Cloud;
 
 
 namespace FennoVan.Backend.Model.Measurements
@@ -85,7 +86,7 @@ namespace FennoVan.Backend.Model.Measurements
             DependencyManager.NotifyDependeesOnChange();
         }
 
-        internal override void Convert(ModelToDataConverter converter, Item item)
+        internal override void Convert(ModelToDataConverter converter, Core.Data.Item item)
         {
             if (item is FennoVan.Core.Data.Measurements.PointTile pointTile)
             {

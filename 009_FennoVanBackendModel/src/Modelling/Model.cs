@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using FennoVan.Backend.Common.Extensions;
 using FennoVan.Backend.Model.Attributes;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Modelling.Components.Offsets;
@@ -10,8 +9,6 @@ using FennoVan.Backend.Model.Modelling.Components;
 using FennoVan.Backend.Model.Modelling.Joints;
 using FennoVan.Backend.Model.Tools;
 using FennoVan.Core.Data;
-using FennoVan.Core.Data.Visuals;
-using FennoVan.Core.Data.Tools.Modifications;
 using ModelData = FennoVan.Core.Data.Modelling.Model;
 using LinkData = FennoVan.Core.Data.Modelling.Components.Link;
 
@@ -61,7 +58,7 @@ public class Model : Item
         // The root link is converted with the same converter as the model and then parented to it.
         // A missing root leaves the model empty.
         _root = (Link)converter.Create<Item>(dataModel.Root);
-        _root.DependencyManager.SetParent(this);
+        _root.DependencyManager.SetParent(this, null);
     }
 
     #endregion Internal Constructors
@@ -93,7 +90,7 @@ public class Model : Item
                 return;
             }
 
-            _root.DependencyManager.SetParent(this);
+            _root.DependencyManager.SetParent(this, null);
             // The physical parent is the enclosing machine, if there is one, not this model.
             _root.PhysicalParent = FindParent<Machines.Machine>();
         }
@@ -252,7 +249,7 @@ public class Model : Item
 
             if (_root is not null)
             {
-                _root.DependencyManager.SetParent(this);
+                _root.DependencyManager.SetParent(this, null);
                 _root.PhysicalParent = FindParent<Machines.Machine>();
             }
         }

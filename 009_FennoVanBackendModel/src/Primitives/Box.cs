@@ -9,7 +9,6 @@ using FennoVan.Core.Data.Features;
 using FennoVan.Core.Data.Primitives;
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Math;
-using LanreFen.FennoVan.Core.Types;
 using Point = LanreFen.FennoVan.Core.Math.Point;
 
 namespace FennoVan.Backend.Model.Primitives
@@ -136,7 +135,7 @@ namespace FennoVan.Backend.Model.Primitives
         /// The box sizes are copied before the base conversion, so any other fields are written
         /// afterwards by the base.
         /// </summary>
-        internal override void Convert( ModelToDataConverter converter, Item item )
+        internal override void Convert( ModelToDataConverter converter, Core.Data.Item item )
         {
             if ( item is FennoVan.Core.Data.Primitives.Box )
             {

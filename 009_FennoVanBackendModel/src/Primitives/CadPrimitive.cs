@@ -100,7 +100,7 @@ namespace FennoVan.Backend.Model.Primitives
             return primitiveVisitor.Visit( this );
         }
 
-        internal override void Convert( ModelToDataConverter converter, Item item )
+        internal override void Convert( ModelToDataConverter converter, Core.Data.Item item )
         {
             if ( item is FennoVan.Core.Data.Primitives.CadPrimitive )
             {

@@ -9,7 +9,6 @@ using FennoVan.Core.Data.Features;
 using FennoVan.Core.Data.Primitives;
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Math;
-using LanreFen.FennoVan.Core.Types;
 using Point = LanreFen.FennoVan.Core.Math.Point;
 using Quaternion = LanreFen.FennoVan.Core.Math.Quaternion;
 
@@ -132,7 +131,7 @@ namespace FennoVan.Backend.Model.Primitives
             return primitiveVisitor.Visit( this );
         }
 
-        internal override void Convert( ModelToDataConverter converter, Item item )
+        internal override void Convert( ModelToDataConverter converter, Core.Data.Item item )
         {
             if (item is FennoVan.Core.Data.Primitives.Ellipse ellipse)
             {

@@ -3,6 +3,7 @@ namespace FennoVan.Backend.Model.Primitives
     using System;
     using System.Collections.Generic;
     using FennoVan.Backend.Model.Attributes;
+    using FennoVan.Backend.Model.Conversion;
     using FennoVan.Backend.Model.Interfaces;
     using FennoVan.Core.Data.Features;
     using FennoVan.Core.Data.Primitives;

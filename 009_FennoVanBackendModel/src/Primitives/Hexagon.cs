@@ -6,7 +6,6 @@ namespace FennoVan.Backend.Model.Primitives
     using FennoVan.Backend.Model.Interfaces;
     using FennoVan.Core.Data.Features;
     using FennoVan.Core.Data.Primitives;
-    using FennoVan.Core.Data.VisualItems;
     using LanreFen.FennoVan.Core.Attributes;
     using LanreFen.FennoVan.Core.Math;
 

@@ -1,6 +1,5 @@
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Math;
-using LanreFen.FennoVan.Core.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,7 +74,7 @@ namespace FennoVan.Backend.Model.Primitives
             return primitiveVisitor.Visit( this );
         }
 
-        internal override void Convert( ModelToDataConverter converter, Item item )
+        internal override void Convert( ModelToDataConverter converter, Core.Data.Item item )
         {
             if ( item is FennoVan.Core.Data.Primitives.Mesh )
             {

@@ -3,13 +3,11 @@ using System.Linq;
 
 using FennoVan.Backend.Model.Attributes;
 using FennoVan.Backend.Model.Conversion;
-using FennoVan.Backend.Model.Interfaces.Visual;
 using FennoVan.Core.Data;
 using PolyLineData = FennoVan.Core.Data.Primitives.PolyLine;
 
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Math;
-using LanreFen.FennoVan.Core.Visuals.Interfaces.Shapes;
 
 using DataItem = FennoVan.Core.Data.Item;
 using FennoVan.Backend.Model.Interfaces;

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 
-using FennoVan.Backend.Common.Extensions;
 using FennoVan.Backend.Model.Attributes;
 using FennoVan.Backend.Model.Conversion;
-using FennoVan.Backend.Model.Interfaces.Visual;
 using FennoVan.Core.Data;
 using PolySurfaceData = FennoVan.Core.Data.Primitives.PolySurface;
 
 using LanreFen.FennoVan.Core.Attributes;
 using LanreFen.FennoVan.Core.Math;
 using LanreFen.FennoVan.Core.Math.ConvexHull;
-using LanreFen.FennoVan.Core.Visuals.Interfaces.Shapes;
 
 using DataItem = FennoVan.Core.Data.Item;
 using FennoVan.Backend.Model.Interfaces;

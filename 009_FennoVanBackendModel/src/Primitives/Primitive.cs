@@ -9,11 +9,11 @@ namespace FennoVan.Backend.Model.Primitives
     using FennoVan.Backend.Model.Interfaces;
     using FennoVan.Core.Data.Features;
     using FennoVan.Core.Data.Primitives;
-    using FennoVan.Core.Data.VisualItems;
     using LanreFen.FennoVan.Core.Attributes;
     using LanreFen.FennoVan.Core.Math;
 
     using CoreItem = FennoVan.Core.Data.Item;
+    using Feature = FennoVan.Backend.Model.Features.Feature;
     using CorePrimitive = FennoVan.Core.Data.Primitives.Primitive;
 
     /// <summary>

@@ -22,6 +22,9 @@ namespace FennoVan.Core.Data.Features
     PolyLine,
     PolySurface,
     Slot,
-    Sphere
+    Sphere,
+    Volume,
+    Area,
+    SlotedHexagon
   }
 }

@@ -12,6 +12,10 @@ namespace FennoVan.Core.Data.Primitives
 
     Tool = 2,
 
-    ToolExtension = 4
+    ToolExtension = 4,
+
+    OriginOnly = 8,
+
+    Set = 16
   }
 }

@@ -6,6 +6,8 @@ namespace FennoVan.Core.Data.Primitives
   public enum PrimitiveType
   {
     Nominal,
-    Actual
+    Actual,
+    Point,
+    Unspecified
   }
 }

@@ -6,6 +6,10 @@ namespace FennoVan.Core.Data.Primitives
   public enum SlotType
   {
     Square,
-    Round
+    Round,
+    Outer,
+    Circular,
+    Arc,
+    Linear
   }
 }

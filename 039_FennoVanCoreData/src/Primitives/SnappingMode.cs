@@ -7,6 +7,9 @@ namespace FennoVan.Core.Data.Primitives
   {
     Point,
     Normal,
-    Frame
+    Frame,
+    Offset,
+    AbsoluteSnappingPoint,
+    SnapUp
   }
 }

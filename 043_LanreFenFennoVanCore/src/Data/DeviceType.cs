@@ -15,6 +15,16 @@ namespace LanreFen.FennoVan.Core.Data
         TMAC,
         TPROBE,
         BPROBE,
-        LAS
+        LAS,
+        // Tracker targets that carry a serial number
+        Tracker,
+        BallDirect,
+        MagnetDirect,
+        RMP,
+        Gimbal,
+        TrackerAlrinor,
+        AlrinorTScan,
+        AlrinorTMac,
+        TrackerAlrinorTwoTb
     }
 }

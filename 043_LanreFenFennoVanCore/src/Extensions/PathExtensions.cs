@@ -38,7 +38,7 @@ namespace LanreFen.FennoVan.Core.Extensions
             if (string.IsNullOrEmpty(path))
                 path = string.Empty;
 
-            string directoryPath = path + @"\" + directoryName;
+            string directoryPath = Path.Combine(path, directoryName);
 
             if (!Directory.Exists(directoryPath))
                 Directory.CreateDirectory(directoryPath);

@@ -14,7 +14,7 @@ namespace LanreFen.FennoVan.Core.Math {
 
         public int ColumnCount { get; }
 
-        public bool HasValues => this._data.Length > 1;
+        public bool HasValues => this._data.Length > 0;
 
         public bool HasNaN => this._data.Any(double.IsNaN);
 

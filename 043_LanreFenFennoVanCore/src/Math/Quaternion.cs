@@ -89,10 +89,7 @@ namespace LanreFen.FennoVan.Core.Math
             {
                 double length = BfMath.Sqrt(X * X + Y * Y + Z * Z);
 
-                if (length > 1.0e-6)
-                    return 2 * BfMath.Atan2(length, W) / length;
-                else
-                    return 2 * BfMath.Atan2(length, W);
+                return 2 * BfMath.Atan2(length, W);
             }
         }
 

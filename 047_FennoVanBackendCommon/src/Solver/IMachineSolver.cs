@@ -42,7 +42,7 @@ namespace FennoVan.Backend.Common.Solver
     /// <param name="set">The joint set.</param>
     /// <param name="type">The type.</param>
     /// <returns>The Configuration. <code>null</code> in case this is not a robot solver.</returns>
-    IConfiguration GetConfiguration(JointSet set, RobotType type = default(RobotType));
+    LanreFen.FennoVan.Core.Data.Motion.IConfiguration GetConfiguration(JointSet set, RobotType type = default(RobotType));
 
     /// <summary>
     /// Converts the specified internal and external joint values into a readable representation for this specific robot.

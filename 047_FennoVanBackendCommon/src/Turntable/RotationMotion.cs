@@ -29,6 +29,14 @@ namespace FennoVan.Backend.Common.Turntable
         /// </summary>
         public RotationMotionParameters Parameters { get; set; }
 
+        /// <summary>
+        /// The combined angle of the internal and external axis positions, in the angle unit of units.
+        /// </summary>
+        public RotationPosition Convert(RotationPosition internalValues, RotationPosition externalValues, IUnitSystem units)
+        {
+            return new RotationPosition(units.Convert(internalValues.Angle + externalValues.Angle, LanreFen.FennoVan.Core.Math.Units.UnitType.Angle));
+        }
+
         #endregion
 
     }

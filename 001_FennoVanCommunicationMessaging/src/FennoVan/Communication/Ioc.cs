@@ -17,7 +17,7 @@ namespace FennoVan.Communication
         public static void RegisterTypes(IFennoVanContainer container)
         {
             container
-                .RegisterType<IBus, Bus>(TypeLifeTime.PerProcess)
+                .RegisterType<IBus, Bus>(TypeLifeTime.Singleton)
                 .RegisterType<IPubSubProvider, PubSubProvider>();
         }
     }

@@ -9,6 +9,13 @@ namespace FennoVan.Communication.Messaging.Services.Business
         /// Before and After place the item next to the target at the same level; Inside makes it a
         /// child.
         /// </summary>
-        Inside, Before, After
+        Inside, Before, After,
+        Into,
+        InsideLast,
+        None,
+        Above,
+        Within,
+        Child,
+        Parent
     }
 }

@@ -1,6 +1,5 @@
 using FennoVan.Communication.Messaging.Services.Business;
 using FennoVan.Core.Data;
-using FennoVan.Core.Data.Plugins;
 using LanreFen.FennoVan.Core.Data;
 using LanreFen.FennoVan.Core.Math;
 using System;

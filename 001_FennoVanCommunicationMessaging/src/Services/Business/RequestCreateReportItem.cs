@@ -1,5 +1,4 @@
 using LanreFen.FennoVan.Core.Data;
-using LanreFen.FennoVan.Core.Data.High;
 using LanreFen.FennoVan.Core.Math;
 using Newtonsoft.Json;
 using System;

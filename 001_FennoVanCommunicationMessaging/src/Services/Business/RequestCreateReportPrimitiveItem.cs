@@ -1,4 +1,3 @@
-using LanreFen.FennoVan.Core.Data.High;
 using FennoVan.Core.Data.Primitives;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,6 @@
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Communication.Messaging.Services;
 using LanreFen.FennoVan.Core.Data;
-using LanreFen.FennoVan.Core.Data.Programs.Instructions;
 
 namespace FennoVan.Communication.Messaging.Services.Model
 {

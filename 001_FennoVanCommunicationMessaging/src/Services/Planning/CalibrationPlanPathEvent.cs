@@ -1,6 +1,5 @@
 using FennoVan.Core.Data;
 using LanreFen.FennoVan.Core.Data;
-using LanreFen.FennoVan.Core.Data.Kinematics;
 using LanreFen.FennoVan.Core.Interfaces.Settings;
 using Newtonsoft.Json;
 

@@ -85,12 +85,12 @@ namespace FennoVan.Communication.Messaging.Services.RequestResponse
         }
 
         /// <summary>
-        /// Replies to other requests share this type, so anything with a different ResponseId is
-        /// dropped.
+        /// Requests (including this awaiter's own) and replies to other requests share this type,
+        /// so anything that is not a response with the expected ResponseId is dropped.
         /// </summary>
         private void OnEventArrived<T>(T response) where T: RequestResponseEvent
         {
-            if (response.ResponseId != _expectedResponseId)
+            if (!response.IsResponse || response.ResponseId != _expectedResponseId)
             {
                 return;
             }

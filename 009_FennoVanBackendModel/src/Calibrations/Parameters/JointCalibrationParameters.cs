@@ -1,5 +1,4 @@
 using System;
-using FennoVan.Backend.Model.Communication;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Dependencies;
 using FennoVan.Backend.Model.Interfaces;

@@ -12,11 +12,9 @@ namespace FennoVan.Backend.Model.Modelling.Components
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using static Items;
     using LanreFen.FennoVan.Core.Data.Collision;
     using LanreFen.FennoVan.Core.Math;
     using System.Collections.ObjectModel;
-    using FennoVan.Backend.Model.Modelling.Primitives;
     using BfKey = LanreFen.FennoVan.Core.Data.BfKey;
     using Data = FennoVan.Core.Data;
 

@@ -6,7 +6,6 @@ using FennoVan.Backend.Model.Dependencies;
 using FennoVan.Backend.Model.Modelling.Components;
 using FennoVan.Communication.Messaging.Data;
 using LanreFen.FennoVan.Core.Data;
-using LanreFen.FennoVan.Core.Lists;
 using CoreAxis = FennoVan.Core.Data.Modelling.Joints.Axis;
 using FennoVan.Backend.Model.Interfaces;
 using FennoVan.Backend.Model.Modelling.Joints.Couplings;

@@ -1,7 +1,6 @@
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Interfaces;
 using LanreFen.FennoVan.Core.Attributes;
-using FennoVan.Backend.Model.Motion;
 using FennoVan.Core.Data.Programs.Motions;
 using LanreFen.FennoVan.Core.Math;
 

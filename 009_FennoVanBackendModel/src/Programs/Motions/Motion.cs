@@ -1,5 +1,4 @@
 using System;
-using FennoVan.Backend.Common.Exceptions;
 using FennoVan.Backend.Common.Solver;
 using FennoVan.Backend.Model.Collections;
 using FennoVan.Backend.Model.Conversion;
@@ -8,13 +7,11 @@ using FennoVan.Backend.Model.Interfaces;
 using FennoVan.Backend.Model.Machines;
 using FennoVan.Backend.Model.Modelling;
 using FennoVan.Backend.Model.Modelling.Joints;
-using FennoVan.Backend.Model.Modelling.Kinematics;
 using FennoVan.Backend.Model.Programs.Commands;
 using FennoVan.Backend.Model.Tools;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data;
 using FennoVan.Core.Data.Framework;
-using FennoVan.Core.Data.Motion;
 using FennoVan.Core.Data.Primitives;
 using FennoVan.Core.Data.Programs.Motions;
 using LanreFen.FennoVan.Core.Attributes;
@@ -63,17 +60,17 @@ namespace FennoVan.Backend.Model.Programs.Motions
         {
             // Only the machine dependency is created with dependeeUsed true; parent and tool are
             // held as references without that flag.
-            _physicalParent = new DependencyProperty(this, nameof(PhysicalParent), dependeeUsed: false);
-            _machine = new DependencyProperty(this, nameof(Machine), dependeeUsed: true);
-            _tool = new DependencyProperty(this, nameof(Tool), dependeeUsed: false);
+            _physicalParent = new DependencyProperty(this, nameof(PhysicalParent), deleteOnRelease: false);
+            _machine = new DependencyProperty(this, nameof(Machine), deleteOnRelease: true);
+            _tool = new DependencyProperty(this, nameof(Tool), deleteOnRelease: false);
             Primitives = new ObservableCollection(this, nameof(Primitives), ModelManager);
         }
 
         internal Motion(IModelManager modelManager, IConverter converter, object item, bool keepDataId) : base(modelManager, converter, item, keepDataId)
         {
-            _physicalParent = new DependencyProperty(this, nameof(PhysicalParent), dependeeUsed: false);
-            _machine = new DependencyProperty(this, nameof(Machine), dependeeUsed: true);
-            _tool = new DependencyProperty(this, nameof(Tool), dependeeUsed: false);
+            _physicalParent = new DependencyProperty(this, nameof(PhysicalParent), deleteOnRelease: false);
+            _machine = new DependencyProperty(this, nameof(Machine), deleteOnRelease: true);
+            _tool = new DependencyProperty(this, nameof(Tool), deleteOnRelease: false);
             Primitives = new ObservableCollection(this, nameof(Primitives), ModelManager);
 
             // Any item that is not a motion data object leaves every motion field at its default,
@@ -349,7 +346,7 @@ namespace FennoVan.Backend.Model.Programs.Motions
             JointTarget = jointValues;
         }
 
-        public IConfiguration GetConfiguration(RobotType type)
+        public LanreFen.FennoVan.Core.Data.Motion.IConfiguration GetConfiguration(RobotType type)
         {
             var solverManager = Services.Get<ISolverManager>();
             var targetSolver = solverManager.GetSolver(Machine.Id);

@@ -86,7 +86,7 @@ namespace FennoVan.Backend.Model.Programs.Sensors
                 }
             }
             // An empty drop list also passes TrueForAll, so it adds nothing and returns.
-            if (dropPosition == DropPosition.Into && dropItems.TrueForAll(item => item is Feature || item is Calibration))
+            if (dropPosition == DropPosition.Into && dropItems.TrueForAll(item => item is Feature || item is Calibrations.Calibration))
             {
                 Associations.AddRange(dropItems);
                 return;

@@ -1,5 +1,4 @@
 using FennoVan.Backend.Model.Collections;
-using FennoVan.Backend.Model.Commands;
 using FennoVan.Backend.Model.Conversion;
 using FennoVan.Backend.Model.Interfaces;
 using FennoVan.Backend.Model.Programs.Commands;

@@ -77,6 +77,6 @@ namespace FennoVan.Core.Data.Machines.Configurations
         /// <summary>
         ///     The type of robot this configuration is defining.
         /// </summary>
-        public virtual RobotType Type { get; } = RobotType.Undefined;
+        public virtual RobotType Type { get; } = RobotType.OTHER;
     }
 }

@@ -19,7 +19,7 @@ namespace FennoVan.Core.Data.Machines.Configurations
         /// <summary>
         ///     The type of robot this configuration is defining.
         /// </summary>
-        public override RobotType Type => RobotType.Fanuc;
+        public override RobotType Type => RobotType.FANUC;
 
         /// <summary>
         /// The flip/no-flip state of the robot.

@@ -15,6 +15,7 @@ namespace FennoVan.Core.Data.Modelling.Joints
     None,
     X,
     Y,
-    Z
+    Z,
+    Spherical
   }
 }

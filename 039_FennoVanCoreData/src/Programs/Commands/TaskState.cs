@@ -1,4 +1,3 @@
-using FennoVan.Core.Data.Modelling.Commands;
 
 using LanreFen.FennoVan.Core.Data;
 

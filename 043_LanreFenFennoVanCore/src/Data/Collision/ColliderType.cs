@@ -8,6 +8,12 @@ namespace LanreFen.FennoVan.Core.Data.Collision
         /// </summary>
         Kinematic,
         Static,
-        Dynamic
+        Dynamic,
+        Automatic,
+        Box,
+        External,
+        Capsule,
+        NoCollider,
+        AABB
     }
 }

@@ -10,6 +10,7 @@ namespace LanreFen.FennoVan.Core.Data.Machines
         /// </summary>
         Teach1,
         Teach2,
-        Automatic
+        Automatic,
+        Unknown
     }
 }

@@ -37,6 +37,11 @@ namespace LanreFen.FennoVan.Core.Data.Motion
         /// <summary>
         /// Unknown
         /// </summary>
-        OTHER
+        OTHER,
+
+        /// <summary>
+        /// Closed kinematic chain used for planning only
+        /// </summary>
+        ClosedKinematicPlanning
     }
 }

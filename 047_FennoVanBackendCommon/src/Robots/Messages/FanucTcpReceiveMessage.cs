@@ -150,9 +150,7 @@ namespace FennoVan.Backend.Common.Robots.Messages
         {
             var bldr = new StringBuilder();
             bldr.AppendLine("FanucTcpReceiveMessage: ");
-            // CommandNum already maps unknown numbers to CmdNone, so both printed values show the
-            // mapped name, not the raw number.
-            bldr.AppendFormat($"_commandNum:  {CommandNum} ({CommandNum}), ");
+            bldr.AppendFormat($"_commandNum:  {CommandNum} ({_commandNum}), ");
             bldr.AppendFormat($"_jointTarget_A1: {_jointTarget_A1}, ");
             bldr.AppendFormat($"_jointTarget_A2: {_jointTarget_A2}, ");
             bldr.AppendFormat($"_jointTarget_A3: {_jointTarget_A3}, ");

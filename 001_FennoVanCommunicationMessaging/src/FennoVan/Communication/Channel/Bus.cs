@@ -18,22 +18,38 @@ namespace FennoVan.Communication.Channel
         private readonly Dictionary<Type, List<IEventInvoker>> _dataChannel = new Dictionary<Type, List<IEventInvoker>>();
         private readonly object _serviceLock = new object();
         private readonly object _dataLock = new object();
+        private readonly Dictionary<int, Bus> _indexBuses = new Dictionary<int, Bus>();
 
         public virtual void Initialize(params string[] args)
         {
         }
 
         /// <summary>
-        /// The index is ignored; each call returns a new publisher on the same bus.
+        /// Each index is a channel of its own: a publisher reaches only the subscribers of its index,
+        /// as on the network buses. Index 0 is this bus.
         /// </summary>
         public IPublisher GetPublisher(int index = 0)
         {
-            return new Publisher(this);
+            return new Publisher(GetIndexBus(index));
         }
 
         public ISubscriber GetSubscriber(int index = 0)
         {
-            return new Subscriber(this);
+            return new Subscriber(GetIndexBus(index));
+        }
+
+        private Bus GetIndexBus(int index)
+        {
+            if (index == 0) return this;
+            lock (_indexBuses)
+            {
+                if (!_indexBuses.TryGetValue(index, out var bus))
+                {
+                    bus = new Bus();
+                    _indexBuses[index] = bus;
+                }
+                return bus;
+            }
         }
 
         internal ISubscriptionToken Subscribe<T>(Action<T> handler) where T : Event
@@ -90,9 +106,8 @@ namespace FennoVan.Communication.Channel
         {
 
             var eventType = handler.Type;
-            // This routing test differs from Subscribe's; a DataChannelEvent type not listed here
-            // is looked for in the service map and stays subscribed.
-            if (typeof (DataEvent).IsAssignableFrom(eventType) || eventType == typeof(UndoTransactionEvent) || eventType==typeof(CompositeEvent))
+            // Same routing test as Subscribe, so every handler is looked for in the map it was put in.
+            if (typeof (DataChannelEvent).IsAssignableFrom(eventType))
             {
                 lock (_dataLock)
                 {

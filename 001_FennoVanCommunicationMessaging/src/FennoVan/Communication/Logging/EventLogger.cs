@@ -43,9 +43,7 @@ namespace FennoVan.Communication.Logging
                 // The name holds only hours, minutes and seconds, so runs at the same clock time
                 // on other days reuse the same file.
                 var fileName = "EventLog_" + DateTime.Now.ToString("HHmmss") + "." + _extension;
-                // OpenOrCreate does not truncate, so writing over an older, longer file leaves its
-                // tail bytes in place.
-                var fileStream = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+                var fileStream = File.Open(fileName, FileMode.Create, FileAccess.Write);
                 _writer = new StreamWriter(fileStream);
             }
             catch (Exception e)
@@ -54,8 +52,20 @@ namespace FennoVan.Communication.Logging
             }
         }
         
+        /// <summary>
+        /// While enabled, writes the event as one serialized line (the entries Load reads back).
+        /// </summary>
         public void Log(Event bfEvent)
         {
+            if (!_enalbed || _writer == null) return;
+            if (_serializer.TrySerialize(bfEvent, out var line))
+            {
+                lock (_writer)
+                {
+                    _writer.WriteLine(line);
+                    _writer.Flush();
+                }
+            }
         }
 
         public void Enable(bool enabled)

@@ -105,7 +105,7 @@ namespace FennoVan.Backend.Model.Tools.Tracker.Alrinor
             => new ScanningMeasurementSettings();
 
         /// <inheritdoc />
-        internal override void Convert(ModelToDataConverter converter, Item item)
+        internal override void Convert(ModelToDataConverter converter, Core.Data.Item item)
         {
             // Settings and address are copied by reference into the stored item before the base
             // conversion runs.

@@ -38,7 +38,7 @@ namespace LanreFen.FennoVan.Core.Services.Serialization.Binary
         {
             try
             {
-                using (var outstream = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var outstream = File.Open(fileName, FileMode.Create, FileAccess.Write))
                 {
                     GetSerializer().Serialize(outstream, data);
                 }

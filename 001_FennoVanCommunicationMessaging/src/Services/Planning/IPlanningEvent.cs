@@ -1,0 +1,9 @@
+namespace FennoVan.Communication.Messaging.Services.Planning
+{
+    /// <summary>
+    /// Marks the events that ask for or report a planning run.
+    /// </summary>
+    public interface IPlanningEvent
+    {
+    }
+}

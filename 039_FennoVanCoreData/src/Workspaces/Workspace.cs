@@ -1,0 +1,9 @@
+using System;
+
+namespace FennoVan.Core.Data.Workspaces
+{
+  [Serializable]
+  public class Workspace : VisualItem
+  {
+  }
+}
