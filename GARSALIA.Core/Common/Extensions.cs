@@ -6,8 +6,8 @@ using System.Text.RegularExpressions;
 
 namespace GARSALIA.Core
 {
-    /// <summary>Small general extension methods on sequences, lists and objects.</summary>
-    public static class CommonExtensions
+    /// <summary>Small general extension methods on sequences, lists and single objects.</summary>
+    public static class IEnumerableExtensions
     {
         /// <summary>True when the sequence is not null and holds at least one element.</summary>
         public static bool HasElements<T>(this IEnumerable<T> items) => items != null && items.Any();
@@ -21,6 +21,15 @@ namespace GARSALIA.Core
         /// <summary>The item as a one-element list.</summary>
         public static List<T> YieldList<T>(this T item) => new List<T> { item };
 
+
+        /// <summary>Adds the items to the end of the list, in place (unlike Enumerable.Append).</summary>
+        public static void Append<T>(this List<T> list, IEnumerable<T> items)
+        {
+            if (items != null)
+            {
+                list.AddRange(items);
+            }
+        }
 
         public static void Swap<T>(this IList<T> list, int index1, int index2)
         {

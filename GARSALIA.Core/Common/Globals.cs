@@ -40,7 +40,7 @@ namespace GARSALIA.Core
         public static GarsaliaRandom Rand { get; } = new GarsaliaRandom();
 
         /// <summary>
-        /// Folder of the per-user settings files (%APPDATA%\ZenmeRen\Inspire\Settings by default),
+        /// Folder of the per-user settings files (%APPDATA%\ZenmeRen\Settings by default),
         /// created on first use.
         /// </summary>
         public static string SettingsFilePath
@@ -49,7 +49,7 @@ namespace GARSALIA.Core
             {
                 if (_settingsFilePath == null)
                 {
-                    _settingsFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZenmeRen", "Inspire", "Settings");
+                    _settingsFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZenmeRen", "Settings");
                 }
                 Directory.CreateDirectory(_settingsFilePath);
                 return _settingsFilePath;

@@ -79,11 +79,14 @@ namespace GARSALIA.Core
     }
 
     /// <summary>
-    /// Copies: an object is deep-copied through binary serialization ([Serializable] types); a
-    /// list gives a new list holding the same items.
+    /// Copies: an object of a [Serializable] type is deep-copied through binary serialization,
+    /// any other object gets a member-wise copy; a list gives a new list holding the same items.
     /// </summary>
     public static class CloningExtensions
     {
+        private static readonly System.Reflection.MethodInfo MemberwiseCloneMethod =
+            typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
         public static List<T> MakeCopy<T>(this List<T> source) => source == null ? null : new List<T>(source);
 
         public static List<T> MakeCopy<T>(this IList<T> source) => source == null ? null : new List<T>(source);
@@ -93,6 +96,10 @@ namespace GARSALIA.Core
             if (source == null)
             {
                 return default(T);
+            }
+            if (!source.GetType().IsSerializable)
+            {
+                return (T)MemberwiseCloneMethod.Invoke(source, null);
             }
             using (var stream = new MemoryStream())
             {

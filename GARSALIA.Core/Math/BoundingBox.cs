@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GARSALIA.Core
 {
@@ -76,15 +77,16 @@ namespace GARSALIA.Core
                 yield return new NVector((i & 1) == 0 ? Min.x : Max.x, (i & 2) == 0 ? Min.y : Max.y, (i & 4) == 0 ? Min.z : Max.z);
         }
 
-        /// <summary>The axis-aligned box around this box's eight corners mapped by t.</summary>
+        /// <summary>Replaces this box by the axis-aligned box around its eight corners mapped by t; returns this.</summary>
         public BoundingBox Map(NTransform t)
         {
-            var b = new BoundingBox();
             if (IsEmpty())
-                return b;
-            foreach (var c in GetCorners())
-                b.ExpandToIncludePoint(t * c);
-            return b;
+                return this;
+            var corners = GetCorners().Select(c => t * c).ToList();
+            SetMinHighAndMaxLow();
+            foreach (var c in corners)
+                ExpandToIncludePoint(c);
+            return this;
         }
     }
 }

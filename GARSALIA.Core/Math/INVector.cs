@@ -5,4 +5,10 @@ namespace GARSALIA.Core
     {
         NVector GetNVector();
     }
+
+    /// <summary>Anything that has a frame (a placed toy or shape).</summary>
+    public interface INTransform
+    {
+        NTransform Transform { get; }
+    }
 }

@@ -10,7 +10,6 @@ namespace GARSALIA.Core
         public NFreeVector(double x, double y, double z) : base(x, y, z) { }
         public NFreeVector(NVector v) : base(v.x, v.y, v.z) { }
 
-        public double[] ToArray() => new[] { x, y, z };
         public new NFreeVector MakeCopy() => new NFreeVector(x, y, z);
 
         public new NFreeVector Normalize()

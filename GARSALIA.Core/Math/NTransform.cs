@@ -345,6 +345,16 @@ namespace GARSALIA.Core
             return new NVector(scale * v.x + tx, scale * v.y + ty, scale * v.z + tz);
         }
 
+        /// <summary>Maps p into the existing vector result (no allocation of a new result).</summary>
+        public void Multiply(NVector p, NVector result)
+        {
+            double x = p.x, y = p.y, z = p.z;
+            result.Set(
+                scale * (r[0, 0] * x + r[0, 1] * y + r[0, 2] * z) + tx,
+                scale * (r[1, 0] * x + r[1, 1] * y + r[1, 2] * z) + ty,
+                scale * (r[2, 0] * x + r[2, 1] * y + r[2, 2] * z) + tz);
+        }
+
         public NTransform Inverse()
         {
             var inv = new NTransform();

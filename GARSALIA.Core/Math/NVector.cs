@@ -89,6 +89,7 @@ namespace GARSALIA.Core
         public NFreeVector ToFreeVector() => new NFreeVector(x, y, z);
         public NPoint ToNPoint() => new NPoint(x, y, z);
         public NVector MakeCopy() => new NVector(x, y, z);
+        public double[] ToArray() => new[] { x, y, z };
 
         public void Set(double x, double y, double z)
         {

@@ -230,6 +230,39 @@ namespace GARSALIA.Core
         public StatisticsDouble ComputeRegionalValueStatistics() => CanHaveRegionalValues() ? new StatisticsDouble(GetAllValues()) : null;
     }
 
+    /// <summary>A fixed set of points indexed (sorted by x) for box queries.</summary>
+    public class CloudSpatialQuery
+    {
+        private readonly List<NPoint> _points;
+        private readonly int[] _byX;
+        private readonly double[] _xs;
+
+        public CloudSpatialQuery(IList<NPoint> points)
+        {
+            _points = points.ToList();
+            _byX = Enumerable.Range(0, _points.Count).OrderBy(i => _points[i].x).ToArray();
+            _xs = _byX.Select(i => _points[i].x).ToArray();
+        }
+
+        /// <summary>The points inside the box, with their indexes in the original list (ascending).</summary>
+        public List<NPoint> GetPointsInBoundingBox(BoundingBox box, out List<int> indices)
+        {
+            indices = new List<int>();
+            if (box == null || box.IsEmpty() || _xs.Length == 0)
+                return new List<NPoint>();
+            int lo = Array.BinarySearch(_xs, box.Min.x);
+            if (lo < 0)
+                lo = ~lo;
+            while (lo > 0 && _xs[lo - 1] >= box.Min.x)
+                lo--;
+            for (int k = lo; k < _xs.Length && _xs[k] <= box.Max.x; k++)
+                if (box.IsPointInBox(_points[_byX[k]]))
+                    indices.Add(_byX[k]);
+            indices.Sort();
+            return indices.Select(i => _points[i]).ToList();
+        }
+    }
+
     /// <summary>
     /// A voxelized cloud: space is cut into cubes of VoxelSize and each occupied cube keeps the
     /// first point that fell in it. Point indexes follow the order the voxels were filled.

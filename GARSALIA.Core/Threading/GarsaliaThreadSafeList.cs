@@ -59,6 +59,13 @@ namespace GARSALIA.Core
 
         public int RemoveAll(Predicate<T> match) { lock (_lock) return _list.RemoveAll(match); }
 
+        /// <summary>Removes every occurrence of the item; returns how many were removed.</summary>
+        public int RemoveAll(T item)
+        {
+            var comparer = EqualityComparer<T>.Default;
+            lock (_lock) return _list.RemoveAll(x => comparer.Equals(x, item));
+        }
+
         public void Clear() { lock (_lock) _list.Clear(); }
 
         public bool Contains(T item) { lock (_lock) return _list.Contains(item); }

@@ -882,15 +882,14 @@ namespace UI.WpfCore.ViewModels
       }
 
       /// <summary>
-      /// Deletes every file in the per-user application data settings folder whose name contains
+      /// Deletes every file in the settings folder the settings are saved to whose name contains
       /// "Settings". Subfolders are not searched, and a missing folder is not an error. Any file
       /// that cannot be deleted throws and stops the rest of the loop, and nothing in this method
       /// catches it.
       /// </summary>
       private static async System.Threading.Tasks.Task DeleteSettingsFiles()
       {
-         var settingsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-            "ZenmeRen", "Inspire", "Settings");
+         var settingsPath = GARSALIA.Core.Globals.SettingsFilePath;
          if (!Directory.Exists(settingsPath))
          {
             return;
