@@ -145,18 +145,6 @@ namespace GARSALIA.Core
             Vertices = vertices;
         }
 
-        public NPolygon() : this(new List<NVector2D>()) { }
-
-        /// <summary>Area by the shoelace formula (always positive).</summary>
-        public double GetArea()
-        {
-            double a = 0;
-            for (int i = 0; i < Vertices.Count; i++)
-                a += Vertices[i].Cross(Vertices[(i + 1) % Vertices.Count]);
-            return System.Math.Abs(a) / 2;
-        }
-
-        public bool IsPointInside(NVector2D p) => Vertices.Select(v => new NVector(v.x, v.y, 0)).ToList().IsPointInPolygon(new NVector(p.x, p.y, 0));
     }
 
     /// <summary>

@@ -107,7 +107,5 @@ namespace GARSALIA.Core
         }
 
         public new NValueMesh MakeCopy() => new NValueMesh(this);
-
-        public bool HasValues() => Values != null && Values.Count == Vertices.Count && Vertices.Count > 0;
     }
 }

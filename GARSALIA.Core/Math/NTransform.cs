@@ -19,6 +19,10 @@ namespace GARSALIA.Core
         private double tx, ty, tz;
         protected double scale = 1.0;
 
+        // The angles last given to SetRotation while the rotation has not changed since: they are
+        // handed back as given (an angle past 90 degrees is not folded into an equal rotation).
+        private NAngleVector angles;
+
         public NTransform() { }
 
         public NTransform(NTransform t)
@@ -41,16 +45,12 @@ namespace GARSALIA.Core
             SetRotation(new NAngleVector(rx, ry, rz));
         }
 
-        public NTransform(double x, double y, double z, double rx, double ry, double rz)
-        {
-            Set(x, y, z, rx, ry, rz);
-        }
-
         public void Set(NTransform t)
         {
             Array.Copy(t.r, r, 9);
             tx = t.tx; ty = t.ty; tz = t.tz;
             scale = t.scale;
+            angles = t.angles?.MakeCopy();
         }
 
         public void Set(double x, double y, double z, double rx, double ry, double rz)
@@ -70,7 +70,7 @@ namespace GARSALIA.Core
 
         public double GetScale() => scale;
 
-        public double this[int row, int col]
+        protected double this[int row, int col]
         {
             get
             {
@@ -91,7 +91,7 @@ namespace GARSALIA.Core
             tx = t.x; ty = t.y; tz = t.z;
         }
 
-        public void SetTranslation(double x, double y, double z)
+        private void SetTranslation(double x, double y, double z)
         {
             tx = x; ty = y; tz = z;
         }
@@ -213,14 +213,22 @@ namespace GARSALIA.Core
         {
             for (int i = 0; i < 3; i++)
             {
+                angles = null;
                 r[i, 1] = -r[i, 1];
                 r[i, 2] = -r[i, 2];
             }
         }
 
         // ---- rotation ----
+        private void SetRotationMatrix(double[,] m)
+        {
+            Array.Copy(m, r, 9);
+            angles = null;
+        }
+
         private void SetRotationMatrix(double r00, double r01, double r02, double r10, double r11, double r12, double r20, double r21, double r22)
         {
+            angles = null;
             r[0, 0] = r00; r[0, 1] = r01; r[0, 2] = r02;
             r[1, 0] = r10; r[1, 1] = r11; r[1, 2] = r12;
             r[2, 0] = r20; r[2, 1] = r21; r[2, 2] = r22;
@@ -259,7 +267,8 @@ namespace GARSALIA.Core
         /// <summary>Fixed-axis rotation: X by rX, then Y by rY, then Z by rZ (degrees). Translation kept.</summary>
         public void SetRotation(NAngleVector a)
         {
-            Array.Copy(Mul(RotZ(a.rZ), Mul(RotY(a.rY), RotX(a.rX))), r, 9);
+            SetRotationMatrix(Mul(RotZ(a.rZ), Mul(RotY(a.rY), RotX(a.rX))));
+            angles = a.MakeCopy();
         }
 
         /// <summary>Rotation of angle degrees about axis (right hand). Translation kept.</summary>
@@ -273,9 +282,14 @@ namespace GARSALIA.Core
                 z * x * k - y * s, z * y * k + x * s, c + z * z * k);
         }
 
-        /// <summary>Inverse of SetRotation(NAngleVector); rY in [-90, 90]. At rY = +-90 rX is reported 0.</summary>
+        /// <summary>
+        /// Inverse of SetRotation(NAngleVector): the angles last set when the rotation has not
+        /// changed since, else angles with rY in [-90, 90] (at rY = +-90 rX is reported 0).
+        /// </summary>
         public NAngleVector GetRotation()
         {
+            if (angles != null)
+                return angles.MakeCopy();
             double sy = -r[2, 0];
             sy = System.Math.Max(-1.0, System.Math.Min(1.0, sy));
             double ry = System.Math.Asin(sy);
@@ -307,7 +321,7 @@ namespace GARSALIA.Core
         /// <summary>ZXZ Euler angles (degrees): about Z by rX, the new X by rY, the new Z by rZ.</summary>
         public void SetZXZEulerRotation(NAngleVector a)
         {
-            Array.Copy(Mul(RotZ(a.rX), Mul(RotX(a.rY), RotZ(a.rZ))), r, 9);
+            SetRotationMatrix(Mul(RotZ(a.rX), Mul(RotX(a.rY), RotZ(a.rZ))));
         }
 
         /// <summary>Re-orthonormalises the rotation, keeping the Z axis and the X axis's plane.</summary>
@@ -336,7 +350,7 @@ namespace GARSALIA.Core
         /// <summary>Sets this rotation to a's rotation times b's; the translation is left as it is.</summary>
         public void MultiplyRot(NTransform a, NTransform b)
         {
-            Array.Copy(Mul(a.r, b.r), r, 9);
+            SetRotationMatrix(Mul(a.r, b.r));
         }
 
         public NVector Multiply(NVector p)
@@ -353,6 +367,12 @@ namespace GARSALIA.Core
                 scale * (r[0, 0] * x + r[0, 1] * y + r[0, 2] * z) + tx,
                 scale * (r[1, 0] * x + r[1, 1] * y + r[1, 2] * z) + ty,
                 scale * (r[2, 0] * x + r[2, 1] * y + r[2, 2] * z) + tz);
+        }
+
+        /// <summary>Sets this transform to a * b (either may be this one).</summary>
+        public void Multiply(NTransform a, NTransform b)
+        {
+            Set((NTransform)a * (NTransform)b);
         }
 
         public NTransform Inverse()

@@ -233,12 +233,23 @@ namespace GARSALIA.Core
             return n;
         }
 
-        /// <summary>The component of largest magnitude (X on ties, in X, Y, Z order).</summary>
-        public Component GetDominantComponent()
+        /// <summary>
+        /// The component of largest magnitude (X on ties, in X, Y, Z order). With an angle
+        /// tolerance (degrees), Component.All when the vector is farther than that from its
+        /// dominant axis.
+        /// </summary>
+        public Component GetDominantComponent(double angleToleranceDeg = double.NaN)
         {
             double ax = System.Math.Abs(x), ay = System.Math.Abs(y), az = System.Math.Abs(z);
-            if (ax >= ay && ax >= az) return Component.X;
-            return ay >= az ? Component.Y : Component.Z;
+            Component c = ax >= ay && ax >= az ? Component.X : ay >= az ? Component.Y : Component.Z;
+            if (!double.IsNaN(angleToleranceDeg))
+            {
+                double len = Length();
+                double cos = len > 0 ? System.Math.Max(ax, System.Math.Max(ay, az)) / len : 0;
+                if (System.Math.Acos(System.Math.Min(1.0, cos)) * 180.0 / System.Math.PI > angleToleranceDeg)
+                    return Component.All;
+            }
+            return c;
         }
 
         /// <summary>Signed distance of this point along the axis through pt with direction dir.</summary>

@@ -28,8 +28,6 @@ namespace GARSALIA.Core
             SetCartesian(v);
         }
 
-        public NVectorSpheric(NVectorSpheric s) : this(s.r, s.theta, s.phi) { }
-
         public NVector GetCartesian()
         {
             double t = theta * System.Math.PI / 180.0, p = phi * System.Math.PI / 180.0;
@@ -43,8 +41,6 @@ namespace GARSALIA.Core
             theta = System.Math.Atan2(v.y, v.x) * 180.0 / System.Math.PI;
             phi = r > 0 ? System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, v.z / r))) * 180.0 / System.Math.PI : 0;
         }
-
-        public NVectorSpheric MakeCopy() => new NVectorSpheric(r, theta, phi);
 
         public override string ToString() => string.Format(CultureInfo.CurrentCulture, "(r {0}, theta {1}, phi {2})", r, theta, phi);
     }

@@ -70,9 +70,6 @@ namespace GARSALIA.Core
     public class NPointCloud
     {
         public List<NPoint> Points = new List<NPoint>();
-
-        public NPointCloud() { }
-        public NPointCloud(IEnumerable<NPoint> pts) { Points.AddRange(pts); }
     }
 
     /// <summary>

@@ -87,7 +87,8 @@ namespace GARSALIA.Core
     public class ColorizerStyle
     {
         public ColorizerStyleType StyleType { get; set; }
-        public List<ColorizerStop> Stops { get; set; } = new List<ColorizerStop>();
+        internal readonly List<ColorizerStop> StopList = new List<ColorizerStop>();
+        public IReadOnlyList<ColorizerStop> Stops => StopList;
         /// <summary>True: colours blend from stop to stop; false: each band has one colour.</summary>
         public bool Gradient { get; set; }
     }
@@ -101,7 +102,7 @@ namespace GARSALIA.Core
         public static ColorizerStyle GetStyleFromStyleType(ColorizerStyleType type)
         {
             var style = new ColorizerStyle { StyleType = type };
-            var stops = style.Stops;
+            var stops = style.StopList;
             switch (type)
             {
                 case ColorizerStyleType.Continuous:

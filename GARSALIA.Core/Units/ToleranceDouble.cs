@@ -121,13 +121,6 @@ namespace GARSALIA.Core
             return TolResult.WithinTol;
         }
 
-        public bool IsEqualWithinTolerance(ToleranceDouble other, double tol = 1e-12)
-        {
-            if (other == null) return false;
-            return UseHigh == other.UseHigh && UseLow == other.UseLow &&
-                   Math.Abs(HighTol - other.HighTol) <= tol && Math.Abs(LowTol - other.LowTol) <= tol;
-        }
-
         public override string ToString()
         {
             string high = UseHigh ? HighTol.ToString() : "+inf";

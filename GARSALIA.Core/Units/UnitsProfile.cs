@@ -34,7 +34,7 @@ namespace GARSALIA.Core
             Set(source);
         }
 
-        public void Set(UnitsProfile source)
+        private void Set(UnitsProfile source)
         {
             LengthUnits = source.LengthUnits;
             AngleUnits = source.AngleUnits;

@@ -9,14 +9,21 @@ namespace GARSALIA.Core.Tests
     {
         private const double Tol = 1e-9;
 
+        private static NTransform Frame(double x, double y, double z, double rx, double ry, double rz)
+        {
+            var t = new NTransform();
+            t.Set(x, y, z, rx, ry, rz);
+            return t;
+        }
+
         private static void Near(NVector expected, NVector actual) =>
             Assert.True(expected.IsEqualWithinTolerance(actual, Tol), $"expected {expected}, got {actual}");
 
         [Fact]
         public void TransformComposeInverseAndMapping()
         {
-            var a = new NTransform(1, 2, 3, 10, 20, 30);
-            var b = new NTransform(-4, 5, 0.5, -35, 60, 170);
+            var a = Frame(1, 2, 3, 10, 20, 30);
+            var b = Frame(-4, 5, 0.5, -35, 60, 170);
             var p = new NVector(0.3, -7, 2);
 
             Near(a * (b * p), (a * b) * p);
@@ -24,7 +31,7 @@ namespace GARSALIA.Core.Tests
             Assert.True((a * !a).IsIdentity(Tol));
 
             // Points take the translation, free vectors and directions only the rotation.
-            var t = new NTransform(5, 0, 0, 0, 0, 90);
+            var t = Frame(5, 0, 0, 0, 0, 90);
             Near(new NVector(5, 1, 0), t * new NVector(1, 0, 0));
             Near(new NVector(0, 1, 0), t * new NFreeVector(1, 0, 0));
             Near(new NVector(0, 1, 0), t * new NUnitVector(1, 0, 0));
@@ -61,6 +68,12 @@ namespace GARSALIA.Core.Tests
             // One Euler component can be changed, the others stay.
             t.SetRotationComponent(NAngleVector.Component.yaw, 10);
             Assert.True(t.GetRotation().IsEqualWithinTolerance(new NAngleVector(25, -40, 10), 1e-9));
+
+            // A joint angle past 90 degrees is not folded into another Euler triple on the next update.
+            var link = new NTransform();
+            link.SetRotationComponent(NAngleVector.Component.Phi, 100);
+            link.SetRotationComponent(NAngleVector.Component.Theta, 30);
+            Assert.True(link.IsEqualWithinTolerance(new NTransform(0, 100, 30), Tol));
 
             // ZXZ: a turn about Z, about the new X, about the new Z.
             var zxz = new NTransform();

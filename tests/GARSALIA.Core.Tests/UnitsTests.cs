@@ -69,5 +69,29 @@ namespace GARSALIA.Core.Tests
             Assert.False(off.IsActive());
             Assert.False(off.IsOutsideTolerance(double.MaxValue));
         }
+
+        [Fact]
+        public void Colorizer_stops_follow_tolerance_and_colour_bands()
+        {
+            var tol = new ToleranceDouble(0.1);
+            var c = new Colorizer(() => new System.Collections.Generic.List<double> { -0.5, 0.0, 0.3 }, () => tol)
+            {
+                CurrentStyleType = ColorizerStyleType.TolerancedGoNoGo,
+                PercentOfHighTolerance = 300,
+            };
+            c.UpdateStops();
+            Assert.Equal(0.3, c.GetStopFromStopType(ColorizerStopType.HighLimit).Val, 12);
+            Assert.Equal(-0.2, c.GetStopFromStopType(ColorizerStopType.LowLimit).Val, 12);
+            Assert.Equal(System.Drawing.Color.Lime.ToArgb(), c.GetColor(0.05).ToArgb());
+            Assert.Equal(System.Drawing.Color.Red.ToArgb(), c.GetColor(0.2).ToArgb());
+            Assert.True(c.StopsInOrder);
+
+            c.SetStopValTypeFromStopType(ColorizerStopType.LowLimit, StopValDataType.MinError);
+            Assert.Equal(-0.5, c.GetStopFromStopType(ColorizerStopType.LowLimit).Val, 12);
+            tol.UseLow = false;
+            c.UpdateStops();
+            Assert.True(c.GetStopFromStopType(ColorizerStopType.LowTolerance).IgnoreStop);
+            Assert.True(Colorizer.AvoidUsingPercentToleranceType(c));
+        }
     }
 }
