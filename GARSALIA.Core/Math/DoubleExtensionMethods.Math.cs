@@ -1,8 +1,17 @@
 namespace GARSALIA.Core
 {
-    /// <summary>Numeric helpers on double (this part: roots, rounding, angle wrapping).</summary>
+    /// <summary>Numeric helpers on double (this part: comparisons, roots, rounding, angle wrapping).</summary>
     public static partial class DoubleExtensionMethods
     {
+        /// <summary>True when the two values differ by at most tol.</summary>
+        public static bool IsEqualWithinTolerance(this double a, double b, double tol = 1e-12) => System.Math.Abs(a - b) <= tol;
+
+        /// <summary>Both null, or both set and within tol.</summary>
+        public static bool IsEqualWithinTolerance(this double? a, double? b, double tol = 1e-12) =>
+            a.HasValue ? b.HasValue && a.Value.IsEqualWithinTolerance(b.Value, tol) : !b.HasValue;
+
+        public static bool IsZeroWithinTolerance(this double v, double tol = 1e-12) => System.Math.Abs(v) <= tol;
+
         public static double Square(this double v) => v * v;
 
         public static double Abs(this double v) => System.Math.Abs(v);

@@ -347,6 +347,12 @@ namespace GARSALIA.Core
             result = MultiplyRot(v);
         }
 
+        /// <summary>Rotates v into the existing vector result.</summary>
+        public void MultiplyRot(NVector v, NVector result)
+        {
+            result.Set(MultiplyRot(v));
+        }
+
         /// <summary>Sets this rotation to a's rotation times b's; the translation is left as it is.</summary>
         public void MultiplyRot(NTransform a, NTransform b)
         {

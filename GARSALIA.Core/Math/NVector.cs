@@ -136,11 +136,11 @@ namespace GARSALIA.Core
             return dx * dx + dy * dy + dz * dz;
         }
 
-        /// <summary>Unsigned angle to v in degrees (0..180), or in radians when degrees is false.</summary>
-        public double AngleBetween(NVector v, bool degrees = true)
+        /// <summary>Unsigned angle to v in degrees (0..180); with ignoreSign, between the lines (0..90).</summary>
+        public double AngleBetween(NVector v, bool ignoreSign = false)
         {
-            double a = System.Math.Atan2(Cross(v).Length(), Dot(v));
-            return degrees ? a * 180.0 / System.Math.PI : a;
+            double a = System.Math.Atan2(Cross(v).Length(), Dot(v)) * 180.0 / System.Math.PI;
+            return ignoreSign && a > 90.0 ? 180.0 - a : a;
         }
 
         /// <summary>Unsigned angle in degrees; axis receives the (unnormalized) rotation axis this x v.</summary>
@@ -151,11 +151,7 @@ namespace GARSALIA.Core
         }
 
         /// <summary>Angle in degrees between the lines of the two vectors, ignoring direction (0..90).</summary>
-        public double AngleBetweenIgnoreSign(NVector v)
-        {
-            double a = AngleBetween(v);
-            return a > 90.0 ? 180.0 - a : a;
-        }
+        public double AngleBetweenIgnoreSign(NVector v) => AngleBetween(v, true);
 
         public bool IsEqualWithinTolerance(NVector v, double tol = 1e-12)
         {

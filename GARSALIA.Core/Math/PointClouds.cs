@@ -139,10 +139,10 @@ namespace GARSALIA.Core
         }
 
         public ulong ComputePointCount() => (ulong)Lines.Sum(l => (long)l.points.Count);
-        public bool HasData() => Lines.Any(l => l.points.Count > 0);
+        public bool HasData() => Lines.Any(l => l != null && l.points.Count > 0);
 
-        /// <summary>True when the lines carry scanner frames (real stripes, not loose points).</summary>
-        public bool HasStripeData() => Lines.Any(l => l.scannerFrame != null && l.points.Count > 0);
+        /// <summary>True when there are points and every line holding points has its scanner frame (real stripes, not loose points).</summary>
+        public bool HasStripeData() => HasData() && Lines.All(l => l == null || l.points.Count == 0 || l.scannerFrame != null);
 
         public List<NPoint> GetAllPoints() => Lines.SelectMany(l => l.points).ToList();
 

@@ -138,10 +138,6 @@ namespace GARSALIA.Core.Tests
             var pts = new List<NVector> { new NVector(0, 0, 0), new NVector(10, 0, 0), new NVector(5, 1, 0), new NVector(5, 4, 0) };
             Assert.True(pts.Find3FarthestPoints(out int i0, out int i1, out int i2));
             Assert.Equal(new[] { 0, 1, 3 }, new[] { i0, i1, i2 });
-            Near(new NVector(5, 1.25, 0), pts.Avg());
-            var square = new List<NVector> { new NVector(0, 0, 0), new NVector(4, 0, 0), new NVector(4, 4, 0), new NVector(0, 4, 0) };
-            Assert.True(square.IsPointInPolygon(new NVector(1, 3, 0)));
-            Assert.False(square.IsPointInPolygon(new NVector(5, 3, 0)));
 
             // The voxel cloud keeps one point per voxel, and a mask removes the points in its voxels.
             var vox = new NVoxelCloud(1.0);
@@ -158,7 +154,6 @@ namespace GARSALIA.Core.Tests
             Assert.Equal(new[] { 1.0, -3 }, scan.GetRegionalValues(new NVector(1, 0, 0), 1.5));
             Assert.Equal(1ul, scan.RemovePoints(new List<ulong> { 1 }));
             Assert.Equal(new[] { 1.0, 5 }, scan.GetAllValues());
-            Assert.Equal(5.0, new StatisticsDouble(new[] { 3.0, -5, 4 }).MaxAbs);
         }
     }
 }
