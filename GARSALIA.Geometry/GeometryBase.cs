@@ -148,6 +148,13 @@ namespace GARSALIA.Geometry
             ScaleLength(s);
         }
 
+        /// <summary>Scales lengths by sLength and angles by sAngle.</summary>
+        public void Scale(double sLength, double sAngle)
+        {
+            ScaleLength(sLength);
+            ScaleAngle(sAngle);
+        }
+
         /// <summary>A copy expressed in other units.</summary>
         public GeometryBase Convert(UnitsProfile from, UnitsProfile to)
         {

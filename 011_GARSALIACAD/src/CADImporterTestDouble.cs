@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using GARSALIA.Core;
 
 namespace GARSALIA.CAD
 {

@@ -42,7 +42,13 @@ namespace GARSALIA.Graphics
         HorizontalBar,
         SolidTriangleUp,
         SolidTriangleDown,
-        Splat
+        Splat,
+        X_Symbol,
+        Point,
+        Triangle,
+        Square,
+        Star,
+        SolidCrossAndCircle
     }
 
     public enum CloudPointMarkerType

@@ -8,6 +8,7 @@ namespace GARSALIA.GDT
     /// <summary>
     /// Part feature, holding nominal and actual geometry and the probe points taken on it.
     /// </summary>
+    [System.Serializable]
     public class GDTFeature
     {
         public string Name { get; set; }

@@ -6,6 +6,7 @@ namespace GARSALIA.GDT
     /// One probe hit: contact point, probing direction, probe radius and optional projection onto
     /// the nominal geometry.
     /// </summary>
+    [System.Serializable]
     public class GDTMeasurement
     {          
         public NVector Point { get; set; }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GARSALIA.Core;
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfLength;
 using System.Threading;
 
 namespace GARSALIA.Meshing

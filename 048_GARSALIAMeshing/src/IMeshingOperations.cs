@@ -1,6 +1,6 @@
 using GARSALIA.CAD;
 using GARSALIA.Core;
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfLength;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,7 +1,7 @@
 using GARSALIA.Core;
 using GARSALIA.Logging;
 using GARSALIA.CAD;
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfLength;
 
 namespace GARSALIA.Meshing
 {

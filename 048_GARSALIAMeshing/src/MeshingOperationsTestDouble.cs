@@ -4,7 +4,7 @@ using GARSALIA.Core;
 using GARSALIA.Logging;
 using System.Threading;
 using GARSALIA.CAD;
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfLength;
 
 namespace GARSALIA.Meshing
 {

@@ -576,6 +576,7 @@ namespace GARSALIA.Meshing
         public double GridSize;
         public bool SmoothStripes;
         public bool Finalize;
+        public bool DetectSharpFeatures;
 
         public MeshCreationGridSettings()
         {
@@ -617,6 +618,7 @@ namespace GARSALIA.Meshing
             GridSize = src.GridSize;
             SmoothStripes = src.SmoothStripes;
             Finalize = src.Finalize;
+            DetectSharpFeatures = src.DetectSharpFeatures;
         }
 
 
