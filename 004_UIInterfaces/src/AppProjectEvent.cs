@@ -12,6 +12,11 @@ namespace UI.Interfaces
         RequestApplicationClose,
         Dispose,
 		DidGenerateFacade,
-		FacadeWillDie
+		FacadeWillDie,
+		PostApplicationReady,
+		StartupHasCompleted,
+		WindowClosing,
+		OnClose,
+		ProjectSavedToFile
 	}
 }

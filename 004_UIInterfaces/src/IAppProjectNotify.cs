@@ -25,6 +25,6 @@ public interface IAppProjectNotify
 	/// <param name="evt">The event type to fire.</param>
 	/// <param name="payload">The payload to pass along with the event.</param>
 	/// <returns>A task to await on..</returns>
-	Task FireAppEvent(AppProjectEvent evt, object payload);
+	Task FireAppEvent(AppProjectEvent evt, object payload = null);
 }
 }

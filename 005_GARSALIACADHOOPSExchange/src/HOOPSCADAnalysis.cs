@@ -218,7 +218,7 @@ namespace GARSALIA.CAD.HOOPSExchange
             // the call is refused.
             if (sourceUnits.Count > 1)
             {
-                errCode = CADAnalysisErrorCode.CreateModelFromFace_FacesHaveDifferentUnits;
+                errCode = CADAnalysisErrorCode.MixedUnits;
                 return null;
             }
             var desiredUnits = sourceUnits[0];
@@ -242,14 +242,14 @@ namespace GARSALIA.CAD.HOOPSExchange
 
             if (entityPointersHpsInterop.Count == 0 || entityPointersHpsInterop.Count != entityPathsHpsInterop.Count)
             {
-                errCode = CADAnalysisErrorCode.CreateModelFromFace_AllOrNoFacesSelected;
+                errCode = CADAnalysisErrorCode.InvalidArgs;
                 return null;
             }
 
             var fileName = JalriLor.Operations.CreateNewCADModelFromSelectedFaces(entityPointersHpsInterop, entityPathsHpsInterop);
             if (fileName == IntPtr.Zero)
             {
-                errCode = CADAnalysisErrorCode.CreateModelFromFace_FileCreationFailed;
+                errCode = CADAnalysisErrorCode.FailedToCreateCADModelFromFaces;
                 return null;
             }
             var importOptions = HPS.Exchange.ModelFileImportOptionsKit.GetDefault();
@@ -258,7 +258,7 @@ namespace GARSALIA.CAD.HOOPSExchange
             createdFromExchange.Wait();
             if (createdFromExchange.Status() != HPS.IOResult.Success)
             {
-                errCode = CADAnalysisErrorCode.CreateModelFromFace_ImportFailed;
+                errCode = CADAnalysisErrorCode.FailedToLoadNewCADModel;
                 return null;
             }
 

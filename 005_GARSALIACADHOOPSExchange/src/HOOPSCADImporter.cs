@@ -292,7 +292,7 @@ namespace GARSALIA.CAD.HOOPSExchange
 
                         var hpscadModel = importNotifier.GetCADModel();
                         var units2 = UnitsFromString(units);
-                        if (units2 == CADModelUnits.Undefined)
+                        if (units2 == CADModelUnits.Unknown)
                         {
                             wasUnknownType = true;
                             try
@@ -483,7 +483,7 @@ namespace GARSALIA.CAD.HOOPSExchange
         /// </summary>
         private static CADModelUnits UnitsFromString(string unitStr)
         {
-            CADModelUnits units = CADModelUnits.Undefined;
+            CADModelUnits units = CADModelUnits.Unknown;
             if (string.Compare(unitStr, "Millimeter", true) == 0) { units = CADModelUnits.Millimeter; }
             else if (string.Compare(unitStr, "Centimeter", true) == 0) { units = CADModelUnits.Centimeter; }
             else if (string.Compare(unitStr, "Meter", true) == 0) { units = CADModelUnits.Meter; }
@@ -493,7 +493,7 @@ namespace GARSALIA.CAD.HOOPSExchange
             else if (string.Compare(unitStr, "Inch", true) == 0) { units = CADModelUnits.Inch; }
             else if (string.Compare(unitStr, "Foot", true) == 0) { units = CADModelUnits.Foot; }
             else if (string.Compare(unitStr, "Yard", true) == 0) { units = CADModelUnits.Yard; }
-            else if (string.Compare(unitStr, "Unit", true) == 0) { units = CADModelUnits.Unit; }
+            else if (string.Compare(unitStr, "Unit", true) == 0) { units = CADModelUnits.Unknown; }
             return units;
         }
     }

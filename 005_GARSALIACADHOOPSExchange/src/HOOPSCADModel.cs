@@ -432,7 +432,7 @@ namespace GARSALIA.CAD.HOOPSExchange
         {
             // The state is UnStarted while preparation runs and is set to Success or Error only
             // after the caches are built.
-            this.PrepForAnalysisState = AnalysisPrepState.UnStarted;
+            this.PrepForAnalysisState = AnalysisPrepState.None;
 
             var timer = System.Diagnostics.Stopwatch.StartNew();
 
@@ -451,7 +451,7 @@ namespace GARSALIA.CAD.HOOPSExchange
 
             if (success == false)
             {
-                this.PrepForAnalysisState = AnalysisPrepState.Error;
+                this.PrepForAnalysisState = AnalysisPrepState.Fail;
                 logger.Error("failed to generate caches for CAD model");
             }
             else
@@ -728,7 +728,7 @@ namespace GARSALIA.CAD.HOOPSExchange
                 }
 
                 // Reset first, so that an early return leaves the state as UnStarted.
-                this.PrepForAnalysisState = AnalysisPrepState.UnStarted;
+                this.PrepForAnalysisState = AnalysisPrepState.None;
 
                 IntPtr pModelFile = JalriLor.Operations.DeserializeCADModelFromByteArray(_serBuf);
                 if (pModelFile == IntPtr.Zero)

@@ -105,9 +105,7 @@ namespace GARSALIA.Instruments.AddInSideAdapter
             conStatus = null;
             try
             {
-                // The view takes these values by ref, so it sees the nulls set above and can leave
-                // them unchanged.
-                result = this._view.Connect(inputConnectionAttributes, ref connectedConnectionAttributes, ref conStatus);
+                result = this._view.Connect(inputConnectionAttributes, out connectedConnectionAttributes, out conStatus);
             }
             catch (Exception e)
             {
@@ -280,7 +278,7 @@ namespace GARSALIA.Instruments.AddInSideAdapter
                 {
                     // InvokeShutdown is marshalled onto the dispatcher's own thread and runs
                     // there.
-                    _view.MainDispatcher.Invoke(() => _view.MainDispatcher.InvokeShutdown());
+                    _view.MainDispatcher.Invoke((Delegate)new Action(() => _view.MainDispatcher.InvokeShutdown()));
                 }
             }
             catch

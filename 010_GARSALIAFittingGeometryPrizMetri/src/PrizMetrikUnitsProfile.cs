@@ -10,8 +10,8 @@ namespace GARSALIA.Fitting.Geometry.PrizMetrik
     {
         public PrizMetrikUnitsProfile()
         {
-            LengthUnits = UnitOfLength.UnitType.mm;
-            AngleUnits = UnitOfAngle.UnitType.Radians;
+            LengthUnits = UnitOfLength.UnitType.Millimeter;
+            AngleUnits = UnitOfAngle.UnitType.Radian;
         }
     }
 }

@@ -36,8 +36,8 @@ namespace WorkSpace.FennoVan
             AngleUnits = UnitOfAngle.UnitType.Radian,
             LengthUnits = UnitOfLength.UnitType.Millimeter,
             TemperatureUnits = UnitOfTemperature.UnitType.Celsius,
-            PressureUnits = UnitOfPressure.UnitType.Kpa,
-            TimeUnits = UnitOfTime.UnitType.Second
+            PressureUnits = UnitOfPressure.UnitType.Kilopascal,
+            TimeUnits = UnitOfTime.UnitType.Seconds
         };
 
         public readonly string BFInstrumentName = "FennoVan Simulator";
@@ -138,7 +138,7 @@ namespace WorkSpace.FennoVan
                             criterion.Criteria.EvaluateTolerance();
                             // A criterion with no ToleranceResult does not count against
                             // tolerance.
-                            if (criterion.Criteria.ToleranceResult != null && criterion.Criteria.ToleranceResult.Result != GARSALIA.Core.ToleranceDouble.TolResult.InTol)
+                            if (criterion.Criteria.ToleranceResult != null && criterion.Criteria.ToleranceResult.Result != GARSALIA.Core.ToleranceDouble.TolResult.WithinTol)
                             {
                                 inTolerance = false;
                                 break;
@@ -454,6 +454,8 @@ namespace WorkSpace.FennoVan
                 MetrologyCadPrimitive newBFCad = new MetrologyCadPrimitive(cadToy.SerialNumber);
                 newBFCad.Name = cadNameOnly;
                 newBFCad.CadId = cadNameAndExt;
+                // FennoVan asks for the model through the CAD primitive; the file is the answer.
+                newBFCad.RequestCadModelFromMetrology += (s, e) => newBFCad.SetCadObject(File.ReadAllBytes(cadFullPath));
                 fennoVanCad = newBFCad;
                 InspireToFennoVanMapping.Add(cadToy.SerialNumber, fennoVanCad);
             }

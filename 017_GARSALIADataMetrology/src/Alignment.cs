@@ -178,8 +178,6 @@ namespace GARSALIA.Data.Metrology
                     return false; // can't do alignment without instrument.
 
                 // 1.1) if they want to skip the computation, then do that now.
-                if (ActivateFromLastResultsWithoutComputing)
-                    ActivateFromLastResultsWithoutComputing = false; // this is just flag for next time if
                 if (ActivateFromLastResultsWithoutComputing && Active == true)
                 {
                     ActivateFromLastResultsWithoutComputing = false; // this is just flag for next time if
@@ -187,8 +185,8 @@ namespace GARSALIA.Data.Metrology
                     {
                         // restore the instrument transform from the alignment instead of computing it.
                         NScalingTransform currentInstTrans = instrument.InstTrans;
+                        NTransform delta = LastInstrumentTransform * !(instrument.InstTrans);
                         currentInstTrans.Set(LastInstrumentTransform);
-                        NTransform delta = !(instrument.InstTrans) * LastInstrumentTransform;
                         spawnedChanges.Add(new SpawnedChangeInstrumentTransform(delta.ToScalingTransform(), instrument, this.YieldList<Toy>()));
                         logger.Info(string.Format("RESTORED INSTRUMENT trans = {0}; delta: {1}", currentInstTrans, delta));
                         ComputationValid = true;
@@ -401,7 +399,7 @@ namespace GARSALIA.Data.Metrology
 		{
 			Cubby cubby = GetPrescribedChildOrAdd(def.PrescChildTypeIds.Instrument);
 			// Existing child cubbies under the holder are kept when the instrument is attached.
-			cubby.AttachToy(instrumentToAlign,keepChildrenCubbies:true);
+			cubby.AttachToy(instrumentToAlign);
 		}
 
 		public Instrument GetInstrument()
@@ -419,7 +417,7 @@ namespace GARSALIA.Data.Metrology
 			}
 				
 			Cubby cubby = GetPrescribedChildOrAdd(def.PrescChildTypeIds.Frame);
-			cubby.ReplaceToy(frameOfRef, keepChildrenCubbies: true);
+			cubby.ReplaceToy(frameOfRef);
 			cubby.OnThingChanged();
 		}
 

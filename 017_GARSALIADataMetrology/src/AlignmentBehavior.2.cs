@@ -40,7 +40,7 @@ namespace GARSALIA.Data.Metrology
 		}
 
 		public AlignmentQuickAlignSettings TypedSettings => Settings as AlignmentQuickAlignSettings;
-		public override (NScalingTransform trans, bool success) PerformAlignment(Alignment align, CancellationTokenSource cancelToken)
+		public override (NScalingTransform newTransform, bool shouldAdjustInstrument) PerformAlignment(Alignment align, CancellationTokenSource cancelToken)
 		{
 			if (!align.Active)
 			{
@@ -158,7 +158,7 @@ namespace GARSALIA.Data.Metrology
 						int inputsCount = 0, outputsCount = 0;
 						// Evaluates the fit system at the approximate transform so the error set
 						// and statistics describe that transform, not an unfitted one.
-						pointFit.GetSystemSize(ref inputsCount, ref outputsCount);
+						pointFit.GetSystemSize(out inputsCount, out outputsCount);
 						var outputsArray = new double[outputsCount];
 						pointFit.trans = finalTrans.MakeCopy();
 						pointFit.EvaluateSystem(outputsArray, false, cancelToken);

@@ -47,7 +47,7 @@ namespace GARSALIA.Data.Metrology
         /// the instrument, matching and fit failures, but not for an inactive alignment or missing
         /// buckets.
         /// </summary>
-        public override (NScalingTransform transform, bool success) PerformAlignment(Alignment align, CancellationTokenSource cancelToken)
+        public override (NScalingTransform newTransform, bool shouldAdjustInstrument) PerformAlignment(Alignment align, CancellationTokenSource cancelToken)
         {
             if (!align.Active)
             {
@@ -155,7 +155,7 @@ namespace GARSALIA.Data.Metrology
                     }).ToList();
                     // If the approximate alignment fails, execution falls through to the regular
                     // matching attempts below.
-                    if (BestFitPointsHelper.PerformApproximateAlignment(bfPoints, out var transform, out var fitResults, out var errorSet, out var msg))
+                    if (PerformApproximateAlignment(bfPoints, out var transform, out var fitResults, out var errorSet, out var msg))
                     {
                         align.LastFitResults = fitResults;
                         align.LastAlignmentWasApproximate = true;

@@ -50,7 +50,7 @@ namespace GARSALIA.Data.Metrology
 
 		public AlignmentCloudtoCADOrMeshSettings TypedSettings => Settings as AlignmentCloudtoCADOrMeshSettings;
 
-		public override (NScalingTransform toTransform, bool success) PerformAlignment(
+		public override (NScalingTransform newTransform, bool shouldAdjustInstrument) PerformAlignment(
 			Alignment align,
 			CancellationTokenSource cancelToken = null )
 		{

@@ -90,7 +90,7 @@ namespace GARSALIA.Data.Metrology
 			return null;
 		}
 
-		public override (NScalingTransform toTransform, bool success) PerformAlignment(
+		public override (NScalingTransform newTransform, bool shouldAdjustInstrument) PerformAlignment(
 			Alignment align,
 			System.Threading.CancellationTokenSource cancelToken = null )
 		{

@@ -93,7 +93,7 @@ namespace GARSALIA.Data.Metrology
 
         //===========================
 
-        public override (NScalingTransform transform, bool motionToInstrument) PerformAlignment(Alignment align, CancellationTokenSource cancelToken)
+        public override (NScalingTransform newTransform, bool shouldAdjustInstrument) PerformAlignment(Alignment align, CancellationTokenSource cancelToken)
         {
             // Stored so that ComputeResiduals, which the fitter triggers through
             // IResidualComputationTrigger, can reach the alignment being solved.

@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using GARSALIA.Data.Framework.Properties;
 using GARSALIA.Logging;
 using GARSALIA.Meshing;
 using GARSALIA.Optimization;
@@ -161,7 +160,7 @@ namespace GARSALIA.Data.Metrology
             return SelectedBehavior.GetCriteriaSetInFrame(frameOfReference);
         }
 
-        public override (double measuredValue, GDTSimpleFormCheckType type)? GetLastFormCheckResult()
+        public override (double Value, GDTSimpleFormCheckType Type)? GetLastFormCheckResult()
         {
             return SelectedBehavior.GetLastFormCheckResult();
         }

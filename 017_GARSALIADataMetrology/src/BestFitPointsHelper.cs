@@ -54,7 +54,7 @@ namespace GARSALIA.Data.Metrology
         /// </summary>
         /// <param name="bft"></param>
         /// <returns></returns>
-        public static ErrorSet GetErrorSetFromFit(BestFitPointsToPoints bft)
+        public static ErrorSet GetErrorSetFromFit(this BestFitPointsToPoints bft)
         {
             if (bft.points.Count == 0)
                 return null;

@@ -6,7 +6,6 @@ using GARSALIA.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GARSALIA.Geometry.Degenerate;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -26,7 +26,7 @@ namespace GARSALIA.Data.Metrology
         public CADToy(CADModel model)
         {
             this.Model = model;
-            Valid = model.PrepForAnalysisState == CADModel.AnalysisPrepState.ReadyForAnalysis;
+            Valid = model.PrepForAnalysisState == CADModel.AnalysisPrepState.Success;
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace GARSALIA.Data.Metrology
             {
                 this.Transform = new NTransform();
             }
-            Valid = Model.PrepForAnalysisState == CADModel.AnalysisPrepState.ReadyForAnalysis;
+            Valid = Model.PrepForAnalysisState == CADModel.AnalysisPrepState.Success;
         }
 
     }

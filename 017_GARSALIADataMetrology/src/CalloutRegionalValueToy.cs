@@ -64,7 +64,7 @@ namespace GARSALIA.Data.Metrology
             var locationCubby = GetPrescribedChildOrAdd((int)StockChildIds.Location);
             // The old location toy is detached with events before the new one is attached, so the
             // slot holds one toy at a time.
-            locationCubby.DetachToy(publishEvents: true);
+            locationCubby.DetachToy(notify: true);
             locationCubby.AttachToy(lToy);
         }
 

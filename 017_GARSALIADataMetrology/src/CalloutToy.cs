@@ -48,7 +48,7 @@ namespace GARSALIA.Data.Metrology
                 return false;
             //--------------------------------------
             var lBuilding = this.GetBuilding();
-            lBuilding?.RemoveCubby(dataCubby, publishThingChanged: true);
+            lBuilding?.RemoveCubby(dataCubby, onThingChanged: true);
             //--------------------------------------
             return true;
         }   //-----------------------------------------

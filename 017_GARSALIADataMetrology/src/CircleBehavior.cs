@@ -177,8 +177,8 @@ namespace GARSALIA.Data.Metrology {
 			}
 
 			var physToySets = DataExtractionHelpers.GetNominalAndActualToys(inputToys);
-			var nominalPhysToys = physToySets.nominalObjects;
-			var actualPhysToys = physToySets.actualObjects;
+			var nominalPhysToys = physToySets.nominal;
+			var actualPhysToys = physToySets.actual;
 
 			var nominalMethod = PickCircleConstructionMethod(nominalPhysToys);
 			var actualMethod = PickCircleConstructionMethod(actualPhysToys);

@@ -110,7 +110,7 @@ namespace GARSALIA.Data.Metrology
 				// failed compute leaves no stale arcs behind.
 				foreach (Toy t in dimNode.GetChildToysAndDrillContainers())
 				{
-					metBuilding?.RemoveToy(t, destroyIt: true);
+					metBuilding?.RemoveToy(t);
 				}
 			}
 
@@ -335,7 +335,7 @@ namespace GARSALIA.Data.Metrology
 			foreach (var dimension in dimensions)
 			{
 				dimension.ShowDimensions = true;
-				dimNode?.AddChild( new Cubby( dimension ), putInAssembly: true );
+				dimNode?.AddChild( new Cubby( dimension ) );
 			}
 
 			ComputationValid = true;

@@ -1312,7 +1312,7 @@ namespace GARSALIA.Data.Metrology
 		/// Prefers the voxel cloud. Otherwise it concatenates the passes' points, returning null
 		/// for both parts when there are none.
 		/// </summary>
-		public (List<PointToy> onlyMarkedAsExported, List<NPoint> cloudIncludingFiductials) GetPointsForExport()
+		public (List<PointToy> ptToyList, List<NPoint> cloudPointList) GetPointsForExport()
 		{
 			var structured = GetVoxelReducedCloud();
 			if (structured != null)
@@ -1326,9 +1326,9 @@ namespace GARSALIA.Data.Metrology
 			foreach (var ct in retCt)
 			{
 				var retCt2 = ct.GetPointsForExport();
-				if ((retCt2.cloudIncludingFiductials?.Any()) == true)
+				if ((retCt2.cloudPointList?.Any()) == true)
 				{
-					allPts.AddRange(retCt2.cloudIncludingFiductials);
+					allPts.AddRange(retCt2.cloudPointList);
 				}
 			}
 

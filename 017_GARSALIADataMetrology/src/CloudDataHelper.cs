@@ -17,7 +17,7 @@ namespace GARSALIA.Data.Metrology
         /// so the result order does not depend on thread timing. A maxPointCount of 0 or less means
         /// no limit.
         /// </summary>
-        public static List<NPoint> GetLimitedNumberOfClippedCloudPoints(IEnumerable<CloudToy> cloudsIn, int maxPointCount = 0)
+        public static List<NPoint> GetLimitedNumberOfClippedCloudPoints(this IEnumerable<CloudToy> cloudsIn, int maxPointCount = 0)
         {
             Stopwatch sw = Stopwatch.StartNew();
             List<CloudToy> clouds = cloudsIn.ToList();
@@ -85,7 +85,7 @@ namespace GARSALIA.Data.Metrology
         }
 
         
-        public static List<NPoint> GetClippedCloud(List<NPoint> fullCloud, IClippingSet clip )
+        public static List<NPoint> GetClippedCloud(this List<NPoint> fullCloud, IClippingSet clip )
         {
             return fullCloud.Where(nPoint => !clip.IsPointClipped(nPoint)).ToList();
         }

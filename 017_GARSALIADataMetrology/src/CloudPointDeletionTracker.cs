@@ -18,7 +18,7 @@ namespace GARSALIA.Data.Metrology
         /// </summary>
         public void RemoveDuplicates()
         {
-            AffectedClouds = AffectedClouds.DistinctBy(p => p.AffectedCloud).ToList();
+            AffectedClouds = AffectedClouds.GroupBy(p => p.AffectedCloud).Select(g => g.First()).ToList();
         }
     }
 

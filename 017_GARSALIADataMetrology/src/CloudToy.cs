@@ -721,7 +721,7 @@ namespace GARSALIA.Data.Metrology
 		}
 		#endregion
 
-		public (List<PointToy> ptToys, List<NPoint> points) GetPointsForExport()
+		public (List<PointToy> ptToyList, List<NPoint> cloudPointList) GetPointsForExport()
 		{
 			var allPoints = GetClippedPointsInWorldFrame();
 			// No point toys are exported, only the clipped world-frame points.

@@ -413,7 +413,7 @@ namespace GARSALIA.Data.Metrology
         /// tolerance of 0.5, a signed distance of -0.7 is dropped and 0.4 is kept. points and
         /// ptList are paired by index and are read only when hasPoints is true.
         /// </summary>
-        public static void PerformComparisonProjection(List<PointToy> points, bool hasPoints, List<NVector> ptList, List<IProjectionTarget> projectionTargets, out List<ProbeOffsetCompensationBundle> probeBundle, CancellationTokenSource cancelToken, bool ignoreEdgeProjections, double outlierRejectionTolerance = 0)
+        public static void PerformComparisonProjection(List<PointToy> points, bool hasPoints, List<NVector> ptList, List<IProjectionTarget> projectionTargets, out List<ProbeOffsetCompensationBundle> probeBundle, CancellationTokenSource cancelToken = null, bool ignoreEdgeProjections = true, double outlierRejectionTolerance = 0)
         {
             logger.Info($"Projecting {ptList.Count} points....");
             Stopwatch watch = Stopwatch.StartNew();

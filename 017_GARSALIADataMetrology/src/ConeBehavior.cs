@@ -6,13 +6,10 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Runtime.Serialization;
 using GARSALIA.Core;
-using GARSALIA.MetrologyBase;
 using GARSALIA.Data.Framework;
-using GARSALIA.DataSource;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Geometry;
 using GARSALIA.GDT;
-using GARSALIA.Licenses;
 using GARSALIA.Logging;
 
 namespace GARSALIA.Data.Metrology

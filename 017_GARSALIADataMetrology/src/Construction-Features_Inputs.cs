@@ -1,7 +1,6 @@
 using GARSALIA.Geometry;
 using GARSALIA.Logging;
 using GARSALIA.Fitting.Geometry;
-using GARSALIA.CADCore.Alignment;
 using GARSALIA.CADAlignment;
 using GARSALIA.GDT;
 
@@ -9,8 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GARSALIA.Data.Framework;
-using GARSALIA.Geometry.Interrogation;
-using GARSALIA.Geometry.Meshing;
 using GARSALIA.Core;
 using GARSALIA.CAD;
 using GARSALIA.Fitting;
@@ -231,7 +228,7 @@ namespace GARSALIA.Data.Metrology
         /// <param name="setCurrentToyIfSameType">True if the current
         /// Computed Nominal should just have its properties updated
         /// if they're the same Type.</param>
-        public Cubby SetComputedNominal(PhysicalToy computedNominal, bool setCurrentToyIfSameType)
+        public Cubby SetComputedNominal(PhysicalToy computedNominal, bool setCurrentToyIfSameType = true)
         {
             // The caller's toy is renamed before anything else, even when only its properties end
             // up being copied into the existing toy.

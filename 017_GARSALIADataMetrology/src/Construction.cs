@@ -4,7 +4,6 @@ using GARSALIA.Fitting;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Geometry;
 using GARSALIA.GDT;
-using GARSALIA.GDT.Geometry;
 using GARSALIA.Logging;
 using System;
 using System.Collections.Generic;

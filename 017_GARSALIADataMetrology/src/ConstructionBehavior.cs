@@ -333,7 +333,7 @@ namespace GARSALIA.Data.Metrology
     /// <param name="legacyLastConstructionMethod"></param>
     /// <param name="incrementLastConstructionMethod"></param>
     protected void ConvertLegacyConstructionMethodToNonLegacy<TLegacyConstructionMethod>(
-      TLegacyConstructionMethod legacyDesiredConstructionMethod, TLegacyConstructionMethod legacyLastConstructionMethod, bool incrementLastConstructionMethod)
+      TLegacyConstructionMethod legacyDesiredConstructionMethod, TLegacyConstructionMethod legacyLastConstructionMethod, bool incrementLastConstructionMethod = false)
     {
       // Name order must match declaration order, because the increment below steps to the next
       // declared member.

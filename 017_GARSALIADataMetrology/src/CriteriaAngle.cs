@@ -1,4 +1,5 @@
 using System;
+using GARSALIA.Core;
 
 namespace GARSALIA.Data.Metrology
 {
@@ -18,9 +19,9 @@ namespace GARSALIA.Data.Metrology
         /// </summary>
         public void UnwrapAngles(bool angleRepresentation360=false)
         {
-            Nominal?.UnwrapAngle(angleRepresentation360);
-            Actual?.UnwrapAngle(angleRepresentation360);
-            Delta?.UnwrapAngle(angleRepresentation360);
+            Nominal = angleRepresentation360 ? Nominal?.UnwrapAngle360() : Nominal?.UnwrapAngle180();
+            Actual = angleRepresentation360 ? Actual?.UnwrapAngle360() : Actual?.UnwrapAngle180();
+            Delta = angleRepresentation360 ? Delta?.UnwrapAngle360() : Delta?.UnwrapAngle180();
         }
     }
 }

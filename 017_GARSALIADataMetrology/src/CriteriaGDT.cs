@@ -31,9 +31,9 @@ namespace GARSALIA.Data.Metrology
             {
                 switch (Results?.OverallStatus)
                 {
-                    case GDTResults.Status.Passed:
+                    case GDTResults.Status.Pass:
                         return true;
-                    case GDTResults.Status.Failed:
+                    case GDTResults.Status.Fail:
                         return false;
                 }
                 return null;

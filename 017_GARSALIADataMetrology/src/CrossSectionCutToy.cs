@@ -16,6 +16,9 @@ namespace GARSALIA.Data.Metrology
     [Serializable]
     public class CrossSectionCutToy : MetrologyBuildingToy
     {
+        /// <summary>Prescribed slot of the features node (featuresNodeId below).</summary>
+        public enum Tag { FEATURES = 20 }
+
         public CrossSectionCutToy()
             : base ()
         {
@@ -42,7 +45,7 @@ namespace GARSALIA.Data.Metrology
 			get
 			{
 				var g = GetVectorGroup ();
-				if (g.IsNull ())
+				if (g == null)
 					return null;
 
                 return g.Vectors.Select( w => w.GetSignedMagnitude()).ToList ();

@@ -69,7 +69,7 @@ namespace GARSALIA.Data.Metrology
 
 		#endregion Properties
 
-		public override (double cylindricity, GDTSimpleFormCheckType formCheckType)? GetLastFormCheckResult()
+		public override (double Value, GDTSimpleFormCheckType Type)? GetLastFormCheckResult()
 		{
 			if (!lastCylindricity.HasValue) 
 				return null;
@@ -696,7 +696,7 @@ namespace GARSALIA.Data.Metrology
 
 			CloudExtractionSettings = new CylinderCloudExtractionSettings();
 
-			DesiredFitAlgorithm = CylinderFit.FitType.Generic;
+			DesiredFitAlgorithm = CylinderFit.FitType.LeastSquares;
 		}
 	}
 

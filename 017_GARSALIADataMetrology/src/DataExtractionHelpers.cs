@@ -19,7 +19,7 @@ namespace GARSALIA.Data.Metrology
         /// Pull all Point or PointReducible types from the list. If it has an underlying point then use that.
         /// </summary>
         /// <param name="inputToys">The list of toys.</param>
-        public static List<PointToy> ExtractPointsOrReduciblePoints(List<Toy> inputToys)
+        public static List<PointToy> ExtractPointsOrReduciblePoints(this List<Toy> inputToys)
         {
             List<PointToy> inputPoints = new List<PointToy>();
 
@@ -89,7 +89,7 @@ namespace GARSALIA.Data.Metrology
         /// </summary>
         /// <param name="originResults">Optional set of \Origins. If it is null, the function will continue as normal. If not null, the origin will be used
         ///  for \Origin/\XAxis extractions</param>
-        public static AxisExtractionResults ExtractAxisFromBucket(this MetrologyBuildingToy thisToy, OriginExtractionResults originResults)
+        public static AxisExtractionResults ExtractAxisFromBucket(this MetrologyBuildingToy thisToy, OriginExtractionResults originResults = null)
         {
             AxisExtractionResults axisResults = new AxisExtractionResults();
 
@@ -195,7 +195,7 @@ namespace GARSALIA.Data.Metrology
         /// Returns the Nominal portion of a list.
         /// Because the nominal is not necessary, a fallback is attempted if the orig. value is null
         /// </summary>
-        public static (List<PhysicalToy> nomToys, List<PhysicalToy> actToys) GetNominalAndActualToys(this List<Toy> inputToys)
+        public static (List<PhysicalToy> nominal, List<PhysicalToy> actual) GetNominalAndActualToys(this List<Toy> inputToys)
         {
             (List<Construction> constructions, List<PhysicalToy> indepentantPhysicalToys) = GetConstructionsAndIndependantPhysicalToys(inputToys);
 

@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 
 using GARSALIA.Core;
 using GARSALIA.Geometry;
-using R = System.Windows;
  
 namespace GARSALIA.Data.Metrology
 {

@@ -691,9 +691,9 @@ namespace GARSALIA.Data.Metrology
             {
                 this.BuildingUnits = new UnitsProfile
                 {
-                    AngleUnits = UnitOfAngle.UnitType.Degrees,
-                    LengthUnits = UnitOfLength.UnitType.Inches,
-                    TemperatureUnits = UnitOfTemperature.UnitType.Farenheight,
+                    AngleUnits = UnitOfAngle.UnitType.Degree,
+                    LengthUnits = UnitOfLength.UnitType.Inch,
+                    TemperatureUnits = UnitOfTemperature.UnitType.Fahrenheit,
                     PressureUnits = UnitOfPressure.UnitType.PSI,
                     TimeUnits = UnitOfTime.UnitType.Seconds
                 };

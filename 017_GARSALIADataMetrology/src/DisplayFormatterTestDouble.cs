@@ -37,10 +37,10 @@ namespace GARSALIA.Data.Metrology
             this.PressureDecimalsDisplayed = 5;
             this.TemperatureDecimalsDisplayed = 2;
             this.TimeDecimalsDisplayed = 3;
-            this.LengthUnits = UnitOfLength.UnitType.Inches;
-            this.AngleUnits = UnitOfAngle.UnitType.Degrees;
+            this.LengthUnits = UnitOfLength.UnitType.Inch;
+            this.AngleUnits = UnitOfAngle.UnitType.Degree;
             this.PressureUnits = UnitOfPressure.UnitType.PSI;
-            this.TemperatureUnits = UnitOfTemperature.UnitType.Farenheight;
+            this.TemperatureUnits = UnitOfTemperature.UnitType.Fahrenheit;
             this.TimeUnits = UnitOfTime.UnitType.Seconds;
         }
     }

@@ -91,7 +91,7 @@ namespace GARSALIA.Data.Metrology
 				{
 					return "";
 				}
-				else if (Value.ToleranceResult.Result == ToleranceDouble.TolResult.PASS) //no out amount
+				else if (Value.ToleranceResult.Result == ToleranceDouble.TolResult.WithinTol) //no out amount
 				{
 					return string.Empty;
 				}

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using GARSALIA.Data.Metrology.EnumTools;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using GARSALIA.Stubs;
 using GARSALIA.Core;
-using GARSALIA.Core.Extensions;
 using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Data.Framework.Serialization;
-using GARSALIA.Data.Metrology.GDT;
 using GARSALIA.Geometry;
 using GARSALIA.Logging;
 using GARSALIA.Optimization;

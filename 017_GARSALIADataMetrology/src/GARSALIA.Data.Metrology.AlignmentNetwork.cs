@@ -16,6 +16,9 @@ namespace GARSALIA.Data.Metrology
     [System.Serializable]
     public class AlignmentNetwork : Alignment
     {
+        /// <summary>Prescribed slots, apart from those of the Alignment it extends.</summary>
+        public enum Ids { Instruments = 43, PointGroups = 44, NominalPoints = 46, CompositeGroup = 47 }
+
         private static ILogIt logger = LogItFactory.Instance.GetLogger("AlignmentNetwork");
 
         private FitResults nominalFitResults = null;

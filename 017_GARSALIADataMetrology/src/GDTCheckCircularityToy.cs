@@ -4,7 +4,6 @@ using GARSALIA.Geometry;
 using GARSALIA.GDT;
 using GARSALIA.Logging;
 using GARSALIA.Data.Framework;
-using GARSALIA.Data.Metrology.ViewSupportToys;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -34,9 +34,9 @@ namespace GARSALIA.Data.Metrology
         {  
             base.Set(source);
             GDTCheckOrientationToy pt = source as GDTCheckOrientationToy;
-            // A source that is not an orientation check gets Two_Planes and no cross-section
+            // A source that is not an orientation check gets Planar and no cross-section
             // criteria.
-            ZoneType = pt?.ZoneType ?? GDTOrientationZoneType.Two_Planes;
+            ZoneType = pt?.ZoneType ?? GDTOrientationZoneType.Planar;
             CrossSectionCriteria = pt?.CrossSectionCriteria;
         }
 

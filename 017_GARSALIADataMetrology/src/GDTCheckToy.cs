@@ -77,11 +77,11 @@ namespace GARSALIA.Data.Metrology
                 return true;
 
             base.ComputeCheck();
-            // Cleared before evaluating so that a null result or an UnknownError status leaves the
+            // Cleared before evaluating so that a null result or an Unknown status leaves the
             // check marked invalid.
             this.ComputationValid = false;
             GDTResults evalResults = Evaluate();
-            if (evalResults != null && evalResults.OverallStatus != GDTResults.Status.UnknownError)
+            if (evalResults != null && evalResults.OverallStatus != GDTResults.Status.Unknown)
                 this.ComputationValid = true;
             return this.ComputationValid;
         }
@@ -187,8 +187,8 @@ namespace GARSALIA.Data.Metrology
             else
             {
                 // Other checks report only the deviation as delta, and only when the evaluation
-                // did not end in UnknownError.
-                if (evalCopy != null && evalCopy.OverallStatus != GDTResults.Status.UnknownError)
+                // did not end in Unknown.
+                if (evalCopy != null && evalCopy.OverallStatus != GDTResults.Status.Unknown)
                     rslt.Delta = evalCopy.MeasuredDeviation;
             }
 

@@ -376,7 +376,7 @@ namespace GARSALIA.Data.Metrology
 
         /// <summary>
         /// Looks only at datum features whose modifier is something other than None or
-        /// RegardlessOfFeatureSize; a datum with no modifier child is ignored.
+        /// RFS; a datum with no modifier child is ignored.
         /// </summary>
         public static void FindRelatedCheckToysByDatumOrder(this GDTCheckToy checkToy, GDTDatumOrder datumOrder, List<GDTCheckToy> relatedCheckToys, List<GeometryConstruction> featsMissingSizeChecks)
         {
@@ -402,7 +402,7 @@ namespace GARSALIA.Data.Metrology
                     GDTMatModToy datumMod = bucketCubby.GetSpecificSingleChild<GDTMatModToy>();
                     if (datumMod != null && 
                         datumMod.Mod != GDTMatMod.None && 
-                        datumMod.Mod != GDTMatMod.RegardlessOfFeatureSize)
+                        datumMod.Mod != GDTMatMod.RFS)
                     {
                         GeometryConstruction geom = bucketCubby.GetToy() as GeometryConstruction;
                         if (geom != null)
@@ -431,12 +431,12 @@ namespace GARSALIA.Data.Metrology
             //    1) the primary check includes both low and high tolerances and the check tolerance zone is applied with modifier MMC or LMC - OR -
             //    2) the primary check is a composite check (must include both upper and lower tiers) with one or more of the tiers sporting an MMC or LMC modifier.
             bool needsSizeCheck = false;
-            // A modifier other than None or RegardlessOfFeatureSize on the check's own zone makes
+            // A modifier other than None or RFS on the check's own zone makes
             // a size check necessary.
             GDTCheckBasicTolWithMatModToy checkToyWithMatMod = checkToy as GDTCheckBasicTolWithMatModToy;
             if (checkToyWithMatMod != null &&
                 checkToyWithMatMod.Mod != GDTMatMod.None &&
-                checkToyWithMatMod.Mod != GDTMatMod.RegardlessOfFeatureSize)
+                checkToyWithMatMod.Mod != GDTMatMod.RFS)
             {
                 needsSizeCheck = true;
             }
@@ -444,14 +444,14 @@ namespace GARSALIA.Data.Metrology
             if (compositeCheck != null)
             {
                 if (compositeCheck.Mod != GDTMatMod.None &&
-                    compositeCheck.Mod != GDTMatMod.RegardlessOfFeatureSize)
+                    compositeCheck.Mod != GDTMatMod.RFS)
                 {
                     needsSizeCheck = true;
                 }
                 // For a composite position check a modifier on either tier alone is enough to
                 // require a size check.
                 if (compositeCheck.ModLowerTier != GDTMatMod.None &&
-                    compositeCheck.ModLowerTier != GDTMatMod.RegardlessOfFeatureSize)
+                    compositeCheck.ModLowerTier != GDTMatMod.RFS)
                 {
                     needsSizeCheck = true;
                 }
@@ -515,7 +515,7 @@ namespace GARSALIA.Data.Metrology
                 checkToy is GDTCheckTotalRunoutToy;
 
             //2. GDT constructor needs geometry (nominal and actual) and points (actual only)
-            check.Features = checkToy.GetGDTFeatures(reuseMgr, !usingConstructedToleranceZoneAsDatums, GDTDatumOrder.None, res);
+            check.Features = checkToy.GetGDTFeatures(reuseMgr, !usingConstructedToleranceZoneAsDatums, GDTDatumOrder.Invalid, res);
             // A null feature list signals an error already written to res; an empty list is not an
             // error and passes through.
             if (check.Features == null) return null;

@@ -286,9 +286,9 @@ namespace GARSALIA.Data.Metrology
             base.Set(source);
 
             var src = source as GDTCheckFlatnessToy;
-            // A non-flatness source resets the type to NotPerUnitArea and clears all per-unit-area
+            // A non-flatness source resets the type to None and clears all per-unit-area
             // sizes.
-            PerUnitAreaType = src?.PerUnitAreaType ?? GDTFlatnessPerUnitAreaType.NotPerUnitArea;
+            PerUnitAreaType = src?.PerUnitAreaType ?? GDTFlatnessPerUnitAreaType.None;
             PerUnitAreaLength = src?.PerUnitAreaLength;
             PerUnitAreaWidth = src?.PerUnitAreaWidth;
             PerUnitAreaDiameter = src?.PerUnitAreaDiameter;
@@ -492,9 +492,9 @@ namespace GARSALIA.Data.Metrology
             base.Set(source);
 
             var src = source as GDTCheckStraightnessToy;
-            // Defaults to NotDiametralZone when the source is another check type. The
+            // Defaults to Surface when the source is another check type. The
             // parameterless constructor leaves the enum's zero value instead.
-            ZoneType = src?.ZoneType ?? GDTStraightnessZoneType.NotDiametralZone;
+            ZoneType = src?.ZoneType ?? GDTStraightnessZoneType.Surface;
             PerUnitLength = src?.PerUnitLength;
             PerUnitLengthStepOverPercent = src?.PerUnitLengthStepOverPercent;
             CrossSectionCriteria = src?.CrossSectionCriteria;

@@ -1,6 +1,5 @@
 using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
-using GARSALIA.Optimization.Toolset;
 using System;
 
 namespace GARSALIA.Data.Metrology

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GARSALIA.Data.Framework;
 using System.Threading;
-using Strings=GARSALIA.Data.Metrology.Properties.Resources;
 
 namespace GARSALIA.Data.Metrology
 {
@@ -24,7 +23,7 @@ namespace GARSALIA.Data.Metrology
             get { return true; }
         }
 
-        public void ComputeChecks(bool transformOnly)
+        public void ComputeChecks(bool transformOnly = false)
         {
             foreach (var geometryConstructionGdtCheck in GetChecks())
             {

@@ -3,7 +3,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Logging;
 using System.Threading;
-using Strings = GARSALIA.Data.Metrology.Properties.Resources;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -3,18 +3,11 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 using GARSALIA.GDT;
 using GARSALIA.Logging;
-using GARSALIA.Math;
 using GARSALIA.Optimization;
-using GARSALIA.Optimization.Solver;
-using GARSALIA.Optimization.CostFunction;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using GARSALIA.Data.Metrology.EnumTools;
-using GARSALIA.Optimization.Constraint;
-using GARSALIA.Optimization.Toolset;
-using GARSALIA.Optimization.DataFit;
 
 namespace GARSALIA.Data.Metrology
 {
@@ -89,7 +82,7 @@ namespace GARSALIA.Data.Metrology
         /// <summary>
         /// Default has no form check result; derived behaviors override.
         /// </summary>
-        public virtual (double length, GDTSimpleFormCheckType type)? GetLastFormCheckResult()
+        public virtual (double Value, GDTSimpleFormCheckType Type)? GetLastFormCheckResult()
         {
             return null;
         }
@@ -441,7 +434,7 @@ namespace GARSALIA.Data.Metrology
 
         #region FORMS REPORTING PARAMETERS
 
-        public (double length, GDTSimpleFormCheckType type)? GetLastFormCheckResult()
+        public (double Value, GDTSimpleFormCheckType Type)? GetLastFormCheckResult()
         {
             return TypedBehavior.GetLastFormCheckResult();
         }
@@ -595,7 +588,7 @@ namespace GARSALIA.Data.Metrology
 
         #region IExportablePoints
 
-        public (List<PointToy>, List<NPoint>) GetPointsForExport()
+        public (List<PointToy> ptToyList, List<NPoint> cloudPointList) GetPointsForExport()
         {
             var inputBucket = GetInputBucket();
 

@@ -11,7 +11,7 @@ namespace GARSALIA.Data.Metrology
         /// <summary>
         /// Each point keeps its PointToy as source entity, so per-point errors can be traced back.
         /// </summary>
-        public static void PushDataIntoFit(List<PointToy> data, GeometryFit fit, Plane projectionPlane = null)
+        public static void PushDataIntoFit(this List<PointToy> data, GeometryFit fit, Plane projectionPlane = null)
         {
             foreach (var p in data)
             {
@@ -101,7 +101,7 @@ namespace GARSALIA.Data.Metrology
             }
         }
 
-        public static ErrorSet GetErrorSet(GeometryFit fit)
+        public static ErrorSet GetErrorSet(this GeometryFit fit)
         {
             // Only circle and slot fits get the radial and planar split.
             bool showRadialPlanarErrors = (fit is CircleFit || fit is SlotFit);
@@ -139,7 +139,7 @@ namespace GARSALIA.Data.Metrology
         /// Returns null, not an empty set, for null or empty input; items carry only a value, with
         /// no name or source.
         /// </summary>
-        public static ErrorSet GetErrorSet(IList<double> errors)
+        public static ErrorSet GetErrorSet(this IList<double> errors)
         {
             if ((errors != null) && errors.Any())
             {

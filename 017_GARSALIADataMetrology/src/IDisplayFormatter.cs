@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using GARSALIA.Core;
 using GARSALIA.Geometry;
-using R = System.Windows;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using GARSALIA.Core;
-using GARSALIA.Core.IO;
 using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 using GARSALIA.Logging;
-using R = System.Windows;
 
 namespace GARSALIA.Data.Metrology
 {
@@ -19,6 +17,6 @@ namespace GARSALIA.Data.Metrology
         /// give me the list of points the caller will put in
         /// the IEnumerable that I need for export.
         /// </summary>
-        (List<PointToy>, List<NPoint>) GetPointsForExport();
+        (List<PointToy> ptToyList, List<NPoint> cloudPointList) GetPointsForExport();
     }
 }

@@ -184,7 +184,7 @@ namespace GARSALIA.Data.Metrology
         }
 
         //=========================================================================================
-        public (List<PointToy> pntToys, List<NPoint> npPoints) GetPointsForExport()
+        public (List<PointToy> ptToyList, List<NPoint> cloudPointList) GetPointsForExport()
         {
             var lBinContents = GetChildToysAndDrillContainers();
             if (lBinContents == null)
@@ -201,8 +201,8 @@ namespace GARSALIA.Data.Metrology
             foreach (var lCloud in lClouds)
             {
                 var lShotPoints = lCloud.GetPointsForExport();
-                if (lShotPoints.npPoints?.Any() ?? false)
-                    lPressedPoints.AddRange(lShotPoints.npPoints);
+                if (lShotPoints.cloudPointList?.Any() ?? false)
+                    lPressedPoints.AddRange(lShotPoints.cloudPointList);
             }
 
             // Both items are null when neither points nor cloud points were found.

@@ -122,7 +122,7 @@ namespace GARSALIA.Data.Metrology
         /// Null means no straightness was obtained on the last build, for example when the method
         /// was not a fit or the check failed with more than two points.
         /// </summary>
-        public override (double value, GDTSimpleFormCheckType type)? GetLastFormCheckResult()
+        public override (double Value, GDTSimpleFormCheckType Type)? GetLastFormCheckResult()
         {
             if (!lastStraightness.HasValue)
                 return null;

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using GARSALIA.Geometry;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Core.Extensions;
 using System;
-using GARSALIA.Stubs;
 
 namespace GARSALIA.Data.Metrology
 {

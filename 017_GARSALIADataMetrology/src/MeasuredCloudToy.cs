@@ -1,9 +1,7 @@
 using GARSALIA.Core;
-using GARSALIA.Core.Extensions;
 using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 using System;
-using GARSALIA.Stubs;
 using System.Collections.Generic;
 using System.Threading;
 

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using GARSALIA.Geometry;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Core.Extensions;
 using GARSALIA.Meshing;
 using System;
-using GARSALIA.Stubs;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Drawing;
@@ -189,7 +187,7 @@ namespace GARSALIA.Data.Metrology
             var pMesh = GetProjectableMesh();
 
             var result = new List<PointAndNormal>();
-            if (pMesh.MeshProjectPoints(measuredPts, out result, null))
+            if (pMesh.MeshProjectPoints(measuredPts, ref result, null))
             {
                 return result;
             }

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using GARSALIA.AdaptoServe;
+using GARSALIA.CAD;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Data.Metrology.DimensionUnit;
-using GARSALIA.Data.Metrology.GDT_Toys;
 using GARSALIA.Data.Metrology.Import;
 using GARSALIA.Data.Metrology.MetrologyBuilding_Toys;
 using GARSALIA.Data.Metrology.Play_Toys;
@@ -77,11 +75,11 @@ namespace GARSALIA.Data.Metrology
         #region AddMetroData
         Metrology.Construction GetConstruction(Thing firstParent)
         {
-            Metrology.Construction construction = firstParent.GetToy() as Metrology.Construction;
+            Metrology.Construction construction = firstParent?.GetToy() as Metrology.Construction;
             if (null != construction)
                 return construction;
 
-            InputBucket inputBucket = firstParent.GetToy() as InputBucket;
+            InputBucket inputBucket = firstParent?.GetToy() as InputBucket;
             if (null == inputBucket)
                 return null;
 
@@ -386,7 +384,6 @@ namespace GARSALIA.Data.Metrology
         /// <summary>
         /// The instrument transform is copied, so later moves of the instrument do not shift this
         /// cloud's base. Reading the cloud empties the scan buffer, so each buffer transfers once.
-        /// Note that the method returns false even after a successful transfer.
         /// </summary>
         public bool TransferMeasuredCloudData(MeasuredCloudToy destinationCloud, ScanBuffer data)
         {
@@ -427,7 +424,7 @@ namespace GARSALIA.Data.Metrology
                 logger.Trace($"Transferred Scan Buffer to MeasuredCloudToy.  Points = {buffPts}, buffer timestamp = {destinationCloud.TimeStamp}");
             }
             OnThingChanged(destinationCloud);
-            return false;
+            return true;
         }
 
         public bool TransferMeasuredMeshData(MeshToy destMesh, NMesh meshData, NScalingTransform instT)
@@ -680,9 +677,7 @@ namespace GARSALIA.Data.Metrology
         public IList<Alignment> SetAlignmentActive(Alignment align, bool active)
         {
             var instruments = align.GetAffectedInstruments();
-            // When instruments is null, "null < 1" is false, so a null list falls through to the
-            // multi-instrument path rather than taking this early return.
-            if (instruments?.Count < 1)
+            if ((instruments?.Count ?? 0) < 1)
             {
                 align.Active = active;
                 OnToyCosmeticChange(align);
@@ -1634,7 +1629,7 @@ namespace GARSALIA.Data.Metrology
         }
 
         /// <summary>
-        /// In removeMeasDatOnDownstreamDel mode the target's remaining holders are added to the
+        /// In RemoveTarget mode the target's remaining holders are added to the
         /// deletion. Otherwise a point replacement is recorded in the tracker, so the target
         /// survives as a point and no extra cubbies are returned.
         /// </summary>
@@ -1644,7 +1639,7 @@ namespace GARSALIA.Data.Metrology
             DeletionTrackerMetrologyBuildingSettings buildingSettings = new DeletionTrackerMetrologyBuildingSettings();
             buildingSettings.Set(tracker.settings);
 
-            if (buildingSettings.measDeletionMode == DeletionTrackerMetrologyBuildingSettings.ModeMeasDeletion.removeMeasDatOnDownstreamDel)
+            if (buildingSettings.measDeletionMode == DeletionTrackerMetrologyBuildingSettings.MeasurementDeletionMode.RemoveTarget)
             {
                 ret.AddRange(tracker.GetRemainingHoldersOfToy(target));
             }
@@ -1677,7 +1672,7 @@ namespace GARSALIA.Data.Metrology
             DeletionTrackerMetrologyBuildingSettings buildingSettings = new DeletionTrackerMetrologyBuildingSettings();
             buildingSettings.Set(tracker.settings);
 
-            if (buildingSettings.measDeletionMode == DeletionTrackerMetrologyBuildingSettings.ModeMeasDeletion.removeMeasDatOnDownstreamDel)
+            if (buildingSettings.measDeletionMode == DeletionTrackerMetrologyBuildingSettings.MeasurementDeletionMode.RemoveTarget)
             {
                 ret.AddRange(tracker.GetRemainingHoldersOfToy(cloudToy));
             }

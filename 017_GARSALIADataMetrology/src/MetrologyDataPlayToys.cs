@@ -65,7 +65,7 @@ namespace GARSALIA.Data.Metrology
             {
                 // The cubby is attached empty, and the toy is placed later by ReplaceToy. The
                 // change is reported upward so the parent sees the new child.
-                AddChildWithoutToy(ret, reportToyChangeToParent: true);
+                AddChildWithoutToy(ret, notify: true);
             }
             else
             {
@@ -123,7 +123,7 @@ namespace GARSALIA.Data.Metrology
 
             if (ret != null)
             {
-                AddChildWithoutToy(ret, reportToyChangeToParent: true);
+                AddChildWithoutToy(ret, notify: true);
             }
             else
             {

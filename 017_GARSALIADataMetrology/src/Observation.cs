@@ -10,6 +10,10 @@ namespace GARSALIA.Data.Metrology
     [Serializable()]
     public class Observation : MetrologyBuildingToy, INVector
     {
+        /// <summary>Prescribed slot holding the observing instrument (callers use both names).</summary>
+        public enum Ids { ChildInstrument = 4 }
+        public enum Tag { INSTRUMENT = Ids.ChildInstrument }
+
         /// <summary>
         /// Environment readings are nullable so that "not recorded" can be told apart from a
         /// reading of zero.

@@ -2,7 +2,6 @@ using System;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Logging;
-using GARSALIA.Data.Fit;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Geometry;
 

@@ -1,9 +1,7 @@
 using GARSALIA.Geometry;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Core.Extensions;
 using System;
-using GARSALIA.Stubs;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 using GARSALIA.Core;
-using GARSALIA.Core.Fitting;
 
 namespace GARSALIA.Data.Metrology
 {
@@ -82,7 +81,7 @@ namespace GARSALIA.Data.Metrology
         /// </summary>
         /// <param name="target">The measurement target.</param>
         /// <returns>The Proximity to a feature if the toy is in front of the target, otherwise null.</returns>
-        public virtual double? GetProximityToFeature(TargetToy target, bool useRadialOffset)
+        public virtual double? GetProximityToFeature(TargetToy target, bool useRadialOffset = false)
         {
             var geom = GetGeometry();
             if (geom == null)

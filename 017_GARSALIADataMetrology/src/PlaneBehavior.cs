@@ -88,7 +88,7 @@ namespace GARSALIA.Data.Metrology
             }
         }
 
-        public override (double fitAccuracy, GDTSimpleFormCheckType tolType)? GetLastFormCheckResult()
+        public override (double Value, GDTSimpleFormCheckType Type)? GetLastFormCheckResult()
         {
             if (lastFlatness.HasValue)
             {

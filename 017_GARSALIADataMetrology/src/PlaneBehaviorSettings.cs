@@ -51,7 +51,7 @@ namespace GARSALIA.Data.Metrology
 			base.SetDefaults(c);
 			PlaneOffset = 0.5;
 			OppositeBisectorPlane = false;
-			DesiredFitAlgorithm = PlaneFit.FitType.FittedPlane;
+			DesiredFitAlgorithm = PlaneFit.FitType.LeastSquares;
 		}
 	}
 }

@@ -194,7 +194,7 @@ namespace GARSALIA.Data.Metrology
 				// unprojectable points, are deleted.
 				foreach (var extraDestToy in destPoints.Where(pointToy => !destToSourceDictionary.ContainsKey(pointToy)))
 				{
-					b?.RemoveToy(extraDestToy, reindex: true, removeVectorGroup: false);
+					b?.RemoveToy(extraDestToy);
 				}
 			}
 
@@ -214,7 +214,7 @@ namespace GARSALIA.Data.Metrology
 			foreach (var output in outputs)
 			{
 				// Removes every output point, leaving the group empty but in place.
-				b?.RemoveToy(output, reindex: true, removeVectorGroup: false); // Empty is empty
+				b?.RemoveToy(output); // Empty is empty
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace GARSALIA.Data.Metrology
 			if (_schema < 1)
 			{
 				this.ConvertLegacyConstructionMethodToNonLegacy(desiredConstructionMethod, lastConstructionMethod, 
-					useOnlyLegacyDesired: false);
+					incrementLastConstructionMethod: false);
 			}
 
 			_schema = FileSchema;

@@ -93,7 +93,7 @@ namespace GARSALIA.Data.Metrology
         /// <summary>
         /// The second element is always null; callers read the point toys only.
         /// </summary>
-        public (List<PointToy> pointToys, List<NPoint>) GetPointsForExport()
+        public (List<PointToy> ptToyList, List<NPoint> cloudPointList) GetPointsForExport()
         {
             var pointToys = GetSpecificChildToysAndDrillContainers<PointToy>();
             return (pointToys, null);

@@ -26,7 +26,6 @@ namespace GARSALIA.Data.Metrology
 
         private static IGDTAnalysis gdtAnalysis;
         private static IMeshingOperations meshingOperations;
-        private static IFeatureExtractionProvider featureExtractionProvider;
 
         private static ICADImporter cadImporter;
         private static ICADAlignment cadAlignment;
@@ -73,12 +72,13 @@ namespace GARSALIA.Data.Metrology
         }
 
         /// <summary>
-        /// For stubbing FE provider
+        /// For stubbing FE provider. The one slot is FeatureExtractionProviderInstance's, which the
+        /// extraction classes read.
         /// </summary>
         public static IFeatureExtractionProvider FeatureExtractionProvider
         {
-            get => featureExtractionProvider;
-            set => Interlocked.Exchange(ref featureExtractionProvider, value);
+            get => FeatureExtractionProviderInstance.featureExtractionProvider;
+            set => Interlocked.Exchange(ref FeatureExtractionProviderInstance.featureExtractionProvider, value);
         }
 
         /// <summary>

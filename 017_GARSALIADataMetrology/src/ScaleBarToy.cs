@@ -9,6 +9,9 @@ namespace GARSALIA.Data.Metrology
     [Serializable()]
     public class ScaleBarToy : MetrologyBuildingToy, IComputable, IDirtManagement, IMeasurementTarget
     {
+        /// <summary>Prescribed slots: the measured inputs and the actual curve.</summary>
+        public enum Ids { ChildInputBucket = 1, ChildActualCurve = 3 }
+
         /// <summary>
         /// A nominal length of zero marks the bar as unset. The ratio then stays 0 and no
         /// correction is offered.

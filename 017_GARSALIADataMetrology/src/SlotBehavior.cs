@@ -636,7 +636,7 @@ namespace GARSALIA.Data.Metrology
 
                 if (Automatic)
                 {
-                    extractor2.desiredExtractionMethod = SlotExtraction.SlotExtractionMethod.Automatic;
+                    extractor2.desiredExtractionMethod = SlotExtraction.SlotExtractionMethod.Auto;
                 }
                 else
                 {
@@ -648,7 +648,7 @@ namespace GARSALIA.Data.Metrology
             }
         }
 
-        public SlotExtraction.SlotExtractionMethod DesiredExtractionMethod = SlotExtraction.SlotExtractionMethod.Low;
+        public SlotExtraction.SlotExtractionMethod DesiredExtractionMethod = SlotExtraction.SlotExtractionMethod.Thick;
         public double RadialOffset = 0.1, RadialBandwith = 0.1, DepthOffset = 0.1, DepthBandwith = 0.4;
 
         /// <summary>

@@ -5,7 +5,6 @@ using GARSALIA.CADAlignment;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
-using BoundingBox = GARSALIA.CADAlignment.BoundingBox;
 
 namespace GARSALIA.Data.Metrology
 {

@@ -367,7 +367,7 @@ namespace GARSALIA.Data.Metrology
 			if (_schema < 1)
 			{
 				this.ConvertLegacyConstructionMethodToNonLegacy(desiredConstructionMethod, lastConstructionMethod, 
-					useOnlyLegacyDesired: false);
+					incrementLastConstructionMethod: false);
 			}
 
 			// Stamped after conversion so that a later save and load does not convert again.

@@ -1,6 +1,6 @@
 using GARSALIA.Core;
-using GARSALIA.Core.UnitOfAngle;
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfAngle;
+using static GARSALIA.Core.UnitOfLength;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Data.Metrology.Import;
 using GARSALIA.Logging;

@@ -239,7 +239,7 @@ namespace UI.Navigation.ViewModels
             ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha4, PresetView.Bottom));
             ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha5, PresetView.Left));
             ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha6, PresetView.Right));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha7, PresetView.Isometric));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha7, PresetView.Oblique));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => OnAppConfig.Execute(null), InputKey.T, InputModifierKeys.LeftAlt));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => new ForceRefreshUserAction
             {

@@ -417,10 +417,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // These units must agree with the LMF unit settings applied in Connect (degrees,
             // millimetres, Celsius). Pressure is declared here as Pascals while Connect sets LMF
             // to Millibar.
-            return new UnitsProfile { AngleUnits = UnitOfAngle.UnitType.Degrees,
-                                      LengthUnits = UnitOfLength.UnitType.Millimeters,
-                                      TemperatureUnits = UnitOfTemperature.UnitType.Celcius,
-                                      PressureUnits = UnitOfPressure.UnitType.Pascals 
+            return new UnitsProfile { AngleUnits = UnitOfAngle.UnitType.Degree,
+                                      LengthUnits = UnitOfLength.UnitType.Millimeter,
+                                      TemperatureUnits = UnitOfTemperature.UnitType.Celsius,
+                                      PressureUnits = UnitOfPressure.UnitType.Pascal 
             };
         }
 

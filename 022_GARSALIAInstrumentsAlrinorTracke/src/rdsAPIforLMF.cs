@@ -221,7 +221,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
               if ((arm.ExternalTemperature <= 170) && (arm.ExternalTemperature != (byte)255) && (arm.ExternalTemperature != (byte)0))
               {
                 double thermometerTemperature = arm.ExternalTemperature * 0.5;
-                double thermCConversion = UnitOfTemperature.Convert(thermometerTemperature, UnitOfTemperature.UnitType.DEGREES_CENTIGRADE, UnitOfTemperature.UnitType.DEGREES_FAHRENHEIT);
+                double thermCConversion = UnitOfTemperature.Convert(thermometerTemperature, UnitOfTemperature.UnitType.Celsius, UnitOfTemperature.UnitType.Fahrenheit);
               }
             }
 

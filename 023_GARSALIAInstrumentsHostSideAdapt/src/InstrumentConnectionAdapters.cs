@@ -83,8 +83,36 @@ namespace GARSALIA.Instruments.HostSideAdapter
             _actionForNoticeToApp = msgPush;
         }
 
+        private System.Threading.Timer _heartbeatTimer;
+
+        /// <summary>
+        /// Asks the add-in for a heartbeat every heartBeat milliseconds (the beat comes back through
+        /// OnHeartbeat). A request that fails means the add-in is gone: the lost-contract notice is
+        /// sent once and the beating stops; it also stops once the add-in is disconnected.
+        /// </summary>
         public override void InitializeHeartbeat(int heartBeat)
         {
+            HeartbeatMilliseconds = heartBeat;
+            _heartbeatTimer?.Dispose();
+            _heartbeatTimer = heartBeat > 0 ? new System.Threading.Timer(_ => Heartbeat(), null, heartBeat, System.Threading.Timeout.Infinite) : null;
+        }
+
+        private void Heartbeat()
+        {
+            try
+            {
+                if (_alive)
+                {
+                    _contract.RequestHeartbeat();
+                    _heartbeatTimer?.Change(HeartbeatMilliseconds, System.Threading.Timeout.Infinite);
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                OnLostContract(ex.Message);
+            }
+            _heartbeatTimer?.Dispose();
         }
 
         public override ConnectionAttributes GetConnectionParameters(string forThisModelID)
@@ -127,9 +155,9 @@ namespace GARSALIA.Instruments.HostSideAdapter
             {
                 // ContractAccess is null-propagated, so the result is a bool? and "== true" turns
                 // both a null contract and a false reply into false. The out values were set to
-                // null first because C# requires out parameters to be assigned, and they are then
-                // passed by ref to the contract.
-                retVal = ContractAccess?.Connect(inputConnectionAttributes,ref connectedConnectionAttributes,ref conStatus) == true;
+                // null first because C# requires out parameters to be assigned, and the contract
+                // may not be reached.
+                retVal = ContractAccess?.Connect(inputConnectionAttributes,out connectedConnectionAttributes,out conStatus) == true;
             }
             catch (TypeInitializationException tie)
             {
@@ -210,7 +238,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
             try
             {
                 // sysInfo stays null whenever the call fails or the contract is missing.
-                return ContractAccess?.GetSystemInfo(ref sysInfo) == true;
+                return ContractAccess?.GetSystemInfo(out sysInfo) == true;
             }
             catch (Exception ex)
             {
@@ -238,7 +266,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
             try
             {
                 // settingsNames stays null whenever the call fails or the contract is missing.
-                return ContractAccess?.HasSettingsToShow(ref settingsNames) == true;
+                return ContractAccess?.HasSettingsToShow(out settingsNames) == true;
             }
             catch (Exception ex)
             {
@@ -253,7 +281,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
             try
             {
                 // results stays null whenever the call fails or the contract is missing.
-                return ContractAccess?.ShowSettings(settingsName,ref results) == true;
+                return ContractAccess?.ShowSettings(settingsName,out results) == true;
             }
             catch (Exception ex)
             {

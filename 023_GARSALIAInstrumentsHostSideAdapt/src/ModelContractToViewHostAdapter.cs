@@ -49,7 +49,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
         {
             _alive = false;
             
-            _actionForNoticeToApp?.Invoke(new HostViewNoticeToApp(this, "Connectivity Lost With Add-In IDrive Interface, discovered during attempted use" + Environment.NewLine + txt, false));
+            _actionForNoticeToApp?.Invoke(new HostViewNoticeToApp(this, "Connectivity Lost With Add-In IModel Interface, discovered during attempted use" + Environment.NewLine + txt, false));
             
             return null;
         }

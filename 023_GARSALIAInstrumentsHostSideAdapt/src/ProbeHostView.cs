@@ -135,7 +135,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
 			{
 				// ReSharper disable once RedundantAssignment
 				//... avoid problem due to contract out/ref prefix , betraying a pass by value rather than ref!
-				return ContractAccess?.GetCurrentTarget(ref radius, ref name, ref isTargetSelectable, ref targAtt) ?? false;
+				return ContractAccess?.GetCurrentTarget(out radius, out name, out isTargetSelectable, out targAtt) ?? false;
 			}
 			catch (Exception e)
 			{
@@ -154,7 +154,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
 			targAtt = new TargetAttributes();
 			try
 			{
-				return ContractAccess?.GetLastSelectedSelectableTarget(ref radiusMM, ref name, ref targAtt) ?? false;
+				return ContractAccess?.GetLastSelectedSelectableTarget(out radiusMM, out name, out targAtt) ?? false;
 			}
 			catch (Exception e)
 			{
@@ -342,7 +342,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
 			updatedProfile = null;
 			try
 			{
-				return ContractAccess?.InstrumentActionButtonPress(profile, ref updatedProfile) ?? false;
+				return ContractAccess?.InstrumentActionButtonPress(profile, out updatedProfile) ?? false;
 			}
 			catch (Exception e)
 			{

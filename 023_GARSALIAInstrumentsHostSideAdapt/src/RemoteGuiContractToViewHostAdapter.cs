@@ -55,7 +55,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
         private IRemoteGui OnLostContract(string txt)
         {
             _alive = false;
-            _actionForNoticeToApp?.Invoke(new HostViewNoticeToApp(this, "Connectivity Lost With Add-In IDrive Interface, discovered during attempted use" + Environment.NewLine + txt, false));
+            _actionForNoticeToApp?.Invoke(new HostViewNoticeToApp(this, "Connectivity Lost With Add-In IRemoteGui Interface, discovered during attempted use" + Environment.NewLine + txt, false));
             return null;
         }
 

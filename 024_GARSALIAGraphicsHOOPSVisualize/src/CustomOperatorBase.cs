@@ -1380,18 +1380,18 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 											}
 										}
 
-										CADModelEntity.EntityType entityType = CADModelEntity.EntityType.Undefined;
+										CADModelEntity.EntityType entityType = CADModelEntity.EntityType.Invalid;
 										if (components[0].GetComponentType() == HPS.Component.ComponentType.ExchangeTopoFace)
 										{
-											entityType = CADModelEntity.EntityType.Part;
+											entityType = CADModelEntity.EntityType.Face;
 										}
 										else if (components[0].GetComponentType() == HPS.Component.ComponentType.ExchangeTopoEdge)
 										{
-											entityType = CADModelEntity.EntityType.Model;
+											entityType = CADModelEntity.EntityType.Edge;
 										}
 										else if (components[0].GetComponentType() == HPS.Component.ComponentType.ExchangeRIPolyBRepModel)
 										{
-											entityType = CADModelEntity.EntityType.Occurrence;
+											entityType = CADModelEntity.EntityType.PolyBrep;
 										}
 
 										// The cache key joins the model ID with the component
@@ -1456,7 +1456,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 													{
 														var hoSlot = _graphicsProvider.AddSlot() as HOOPSGraphicsSlot;
 														hoSlot.Frame = new NTransform(slot.Frame);
-														hoSlot.Shape = slot.SlotType == GARSALIA.Geometry.Slot.TypeOfSlot.Obround ? SlotShape.Obround : SlotShape.Rectangle;
+														hoSlot.Shape = slot.SlotType == GARSALIA.Geometry.Slot.TypeOfSlot.Round ? SlotShape.Round : SlotShape.Square;
 														hoSlot.Length = slot.Length;
 														hoSlot.Width = slot.Width;
 														hoSlot.HighlightHOK = _graphicsProvider.HighlightCADEntityHOK;

@@ -174,7 +174,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         {
             switch (p)
             {
-                case HPS.Camera.Projection.Orthographic: return Projection.Orthographic;
+                case HPS.Camera.Projection.Orthographic: return Projection.Ortho;
                 case HPS.Camera.Projection.Perspective:
                 // Any projection other than Orthographic, including Stretched, becomes
                 // Perspective.
@@ -187,7 +187,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         {
             switch (p)
             {
-                case Projection.Orthographic: return HPS.Camera.Projection.Orthographic;
+                case Projection.Ortho: return HPS.Camera.Projection.Orthographic;
                 case Projection.Perspective:
                 // Anything not Orthographic maps to Perspective.
                 default: return HPS.Camera.Projection.Perspective;

@@ -176,7 +176,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 .SetLines(false);
             // In shaded modes lines are always shown, and SuppressEdges has an effect only in the
             // other display modes.
-            if (_graphicsProvider.DisplayMode == DisplayMode.HighlyShaded || _graphicsProvider.DisplayMode == DisplayMode.Shaded)
+            if (_graphicsProvider.DisplayMode == DisplayMode.ShadedWithEdges || _graphicsProvider.DisplayMode == DisplayMode.Artistic)
             {
                 attrKey.GetVisibilityControl()
                     .SetLines(true);
@@ -187,9 +187,9 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     .SetLines(!SuppressEdges);
             }
 
-            if (_graphicsProvider.DisplayMode == DisplayMode.HighlyShaded ||
-                _graphicsProvider.DisplayMode == DisplayMode.Shaded ||
-                _graphicsProvider.DisplayMode == DisplayMode.Rendered)
+            if (_graphicsProvider.DisplayMode == DisplayMode.ShadedWithEdges ||
+                _graphicsProvider.DisplayMode == DisplayMode.Artistic ||
+                _graphicsProvider.DisplayMode == DisplayMode.ShadedWithEdges)
             {
                 // Formats in the perimeter-edge list get perimeter edges only in shaded or
                 // rendered modes, and only when lines are visible.
@@ -228,8 +228,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 attrKey.GetAttributeLockControl()
                     .SetLock(AttributeLock.Type.MaterialFaceDiffuseAlpha);
             }
-            if (OverrideColorRGB && (_graphicsProvider.DisplayMode == DisplayMode.HighlyShaded ||
-                _graphicsProvider.DisplayMode == DisplayMode.Shaded))
+            if (OverrideColorRGB && (_graphicsProvider.DisplayMode == DisplayMode.ShadedWithEdges ||
+                _graphicsProvider.DisplayMode == DisplayMode.Artistic))
             {
                 attrKey.GetMaterialMappingControl()                    
                     .SetLineColor(color);

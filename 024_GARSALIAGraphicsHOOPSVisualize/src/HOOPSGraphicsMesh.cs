@@ -91,10 +91,10 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             segKey.GetVisibilityControl()
                 .SetLights(EnableLighting);
 
-            // Small highlight sets a black specular colour, which gives no visible shine. Large
+            // Low sets a black specular colour, which gives no visible shine. Default
             // sets 0.35 grey. The front and back materials are both read, changed and written
             // back.
-            if (Specular == SpecularType.SmallHighlight)
+            if (Specular == SpecularType.Low)
             {
                 segKey.GetMaterialMappingControl().ShowFrontFaceMaterial(out var type, out var kit, out var num);
                 kit.SetSpecular(new RGBAColor(0f, 0f, 0f, 1f));
@@ -103,7 +103,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 kit.SetSpecular(new RGBAColor(0f, 0f, 0f, 1f));
                 segKey.GetMaterialMappingControl().SetBackFaceMaterial(kit);
             }
-            else if (Specular == SpecularType.LargeHighlight)
+            else if (Specular == SpecularType.Default)
             {
                 segKey.GetMaterialMappingControl().ShowFrontFaceMaterial(out var type, out var kit, out var num);
                 kit.SetSpecular(new RGBAColor(0.35f, 0.35f, 0.35f, 1f));
@@ -113,7 +113,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 segKey.GetMaterialMappingControl().SetBackFaceMaterial(kit);
             }
 
-            if(_graphicsProvider.DisplayMode == DisplayMode.HighlyShaded || _graphicsProvider.DisplayMode == DisplayMode.Shaded)
+            if(_graphicsProvider.DisplayMode == DisplayMode.ShadedWithEdges || _graphicsProvider.DisplayMode == DisplayMode.Artistic)
             {
                 //In highly shaded or shaded display modes the edges and perimeter edges are always shown
                 segKey.GetVisibilityControl()

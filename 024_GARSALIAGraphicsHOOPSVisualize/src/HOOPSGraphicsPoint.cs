@@ -144,7 +144,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 case PointMarkerType.Triangle       : defaultGlyph = Glyph.Default.Triangle; break;
                 case PointMarkerType.Square         : defaultGlyph = Glyph.Default.Square; break;
                 case PointMarkerType.Star           : defaultGlyph = Glyph.Default.Star; break;
-                case PointMarkerType.SolidTriangle  : defaultGlyph = Glyph.Default.Solid_Triangle; break;
+                case PointMarkerType.SolidTriangleUp  : defaultGlyph = Glyph.Default.Solid_Triangle; break;
             }
 
             // The glyph name holds the marker type so each type gets its own entry in the
@@ -175,7 +175,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             // Units not listed stay in pixels.
             switch (PointSizeUnits)
             {
-                case PointSizeUnits.Pixel: sizeUnits = Marker.SizeUnits.Pixels; break;
+                case PointSizeUnits.Pixels: sizeUnits = Marker.SizeUnits.Pixels; break;
                 case PointSizeUnits.World: sizeUnits = Marker.SizeUnits.WorldSpace; break;
             }
             seg.GetMarkerAttributeControl().SetSize((float)PointSize, sizeUnits).

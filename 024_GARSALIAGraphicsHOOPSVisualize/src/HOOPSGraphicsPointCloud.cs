@@ -315,8 +315,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         {
             this.PointMarker = CloudPointMarkerType.Dot;
             this.PointSize = 1.0;
-            this.PointSizeUnits = CloudPointSizeUnits.Pixel;
-            this.PerfMode = CloudPerformanceMode.Performance;
+            this.PointSizeUnits = CloudPointSizeUnits.Pixels;
+            this.PerfMode = CloudPerformanceMode.Static;
 
             this.ClippingPlanes = new List<GARSALIA.Geometry.Plane>();
             _points = new List<NPoint>();
@@ -367,7 +367,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
             switch (this.PointSizeUnits)
             {
-                case CloudPointSizeUnits.Pixel:
+                case CloudPointSizeUnits.Pixels:
                     hpsPointUnits = Marker.SizeUnits.Pixels;
                     break;
                 default: //metric
@@ -444,11 +444,11 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             //------------------------------------------------------------
             switch (this.PerfMode)
             {
-                case CloudPerformanceMode.Lean:
+                case CloudPerformanceMode.Dynamic:
                     seg.GetPerformanceControl().SetDisplayLists(Performance.DisplayLists.Geometry);
                     break;
 
-                case CloudPerformanceMode.Performance:
+                case CloudPerformanceMode.Static:
                 default:
                     seg.GetPerformanceControl().SetDisplayLists(Performance.DisplayLists.Segment);
                     break;

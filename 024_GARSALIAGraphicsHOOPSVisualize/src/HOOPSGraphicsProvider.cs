@@ -784,7 +784,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 				vmmc.SetWindowColor(bgColor);
 				vmmc.SetWindowContrastColor(bgColor);
 
-				if (DisplayMode == DisplayMode.On_Silhouette)
+				if (DisplayMode == DisplayMode.Artistic)
 				{
 					// force refresh
 					DisplayMode = DisplayMode;
@@ -937,15 +937,15 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
 			switch (DisplayMode)
 			{
-				case DisplayMode.On_WhenMoving:
+				case DisplayMode.Wireframe:
 					View.SetRenderingMode(Rendering.Mode.Wireframe);
 					break;
-				case DisplayMode.On_HiddenLinesDimmed:
+				case DisplayMode.Technical:
 					View.SetRenderingMode(Rendering.Mode.FastHiddenLine);
 					ModelKey.GetSubwindowControl().SetRenderingAlgorithm(Subwindow.RenderingAlgorithm.FastHiddenLine);
 					ModelKey.GetHiddenLineAttributeControl().SetVisibility(true).SetDimFactor((float) _hiddenLineDimFactor);
 					break;
-				case DisplayMode.On_Silhouette:
+				case DisplayMode.Artistic:
 					View.SetRenderingMode(Rendering.Mode.Flat);
 					WindowKey.GetSubwindowControl().SetBackground(Subwindow.Background.SolidColor);
 					// In silhouette mode, faces are painted with the background colour and locked,
@@ -959,7 +959,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 					ModelKey.GetVisibilityControl().SetPerimeterEdges(true).SetLights(false).SetLines(true);
 					WindowKey.GetPostProcessEffectsControl().SetSilhouetteEdges(true, 1.0f, true);
 					break;
-				case DisplayMode.On_LinesOnly:
+				case DisplayMode.Pen:
 					View.SetRenderingMode(Rendering.Mode.FastHiddenLine);
 					ModelKey.GetSubwindowControl().SetRenderingAlgorithm(Subwindow.RenderingAlgorithm.FastHiddenLine);
 					ModelKey.GetVisibilityControl().SetFaces(true).SetEdges(false).SetPerimeterEdges(false).SetLines(true);
@@ -967,7 +967,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 					ModelKey.GetHiddenLineAttributeControl().SetVisibility(false); // draws all lines
 					WindowKey.GetPostProcessEffectsControl().SetSilhouetteEdges(true, 1.0f, true);
 					break;
-				case DisplayMode.On_NeverHides:
+				case DisplayMode.ShadedWithEdges:
 					View.SetRenderingMode(Rendering.Mode.GouraudWithLines);
 					ModelKey.GetSubwindowControl().SetRenderingAlgorithm(Subwindow.RenderingAlgorithm.ZBuffer);
 					break;
@@ -1626,9 +1626,9 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 				SelectionBoxOutlineColor = Color.FromArgb(255, 255, 255);
 				SelectionBoxFillColor = Color.FromArgb(50, 255, 255, 255);
 				PMITextColor = Color.FromArgb(255, 255, 255, 255);
-				DisplayMode = DisplayMode.On_WhenMoving;
+				DisplayMode = DisplayMode.Wireframe;
 
-				SetPresetView(PresetView.Isometric, false);
+				SetPresetView(PresetView.Oblique, false);
 				SetProjection(Projection.Perspective);
 				ShowAxisTriad = true;
 				ShowFPSMeter = false;
@@ -2024,7 +2024,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 					viewingDirection = new NUnitVector(1.0, 0.0, 0.0);
 					upDirection = new NUnitVector(0.0, 0.0, 1.0);
 					break;
-				case PresetView.Isometric:
+				case PresetView.Oblique:
 				default:
 					cameraPosition = new NVector(1.0, -1.0, 1.0);
 					viewingDirection = new NUnitVector(-1.0, 1.0, -1.0);
@@ -2054,7 +2054,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			}
 
 			_curProjection = p;
-			if (p == Projection.Orthographic)
+			if (p == Projection.Ortho)
 			{
 				ViewKey.GetCameraControl().SetProjection(Camera.Projection.Orthographic);
 			}
@@ -3321,11 +3321,11 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			Action<CustomOperatorBase, MouseState> action = null;
 			switch (eventAction)
 			{
-				case MouseEventActionType.Up:
+				case MouseEventActionType.ButtonUp:
 					act = MouseEvent.Action.ButtonUp;
 					action = (op, ms) => op.OnMouseUp(ms);
 					break;
-				case MouseEventActionType.Down:
+				case MouseEventActionType.ButtonDown:
 					act = MouseEvent.Action.ButtonDown;
 					action = (op, ms) => op.OnMouseDown(ms);
 					break;
@@ -3333,11 +3333,11 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 					act = MouseEvent.Action.Move;
 					action = (op, ms) => op.OnMouseMove(ms);
 					break;
-				case MouseEventActionType.Wheel:
+				case MouseEventActionType.Scroll:
 					act = MouseEvent.Action.Scroll;
 					action = (op, ms) => op.OnMouseWheel(ms);
 					break;
-				case MouseEventActionType.LeftDoubleClick:
+				case MouseEventActionType.Enter:
 					// noop
 					act = MouseEvent.Action.Enter;
 					break;
@@ -3505,19 +3505,19 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			switch (e.Action)
 			{
 				case MouseEvent.Action.ButtonUp:
-					eventAction = MouseEventActionType.Up;
+					eventAction = MouseEventActionType.ButtonUp;
 					break;
 				case MouseEvent.Action.ButtonDown:
-					eventAction = MouseEventActionType.Down;
+					eventAction = MouseEventActionType.ButtonDown;
 					break;
 				case MouseEvent.Action.Move:
 					eventAction = MouseEventActionType.Move;
 					break;
 				case MouseEvent.Action.Scroll:
-					eventAction = MouseEventActionType.Wheel;
+					eventAction = MouseEventActionType.Scroll;
 					break;
 				case MouseEvent.Action.Enter:
-					eventAction = MouseEventActionType.LeftDoubleClick;
+					eventAction = MouseEventActionType.Enter;
 					break;
 				case MouseEvent.Action.Leave:
 					eventAction = MouseEventActionType.Leave;

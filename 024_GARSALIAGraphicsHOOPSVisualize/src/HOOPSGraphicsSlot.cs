@@ -54,9 +54,9 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 return false;
             }
 
-            // Only Round and Oblong are drawable. Any other enum value, for example a cast
+            // Only Round and Square are drawable. Any other enum value, for example a cast
             // integer, is rejected and its numeric value logged.
-            if(Shape != SlotShape.Round && Shape != SlotShape.Oblong)
+            if(Shape != SlotShape.Round && Shape != SlotShape.Square)
             {
                 msg = $"invalid slot shape {Shape}, {(int) Shape}";
                 return false;
@@ -67,7 +67,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 Frame = new NTransform(Frame),
                 Length = Length,
                 Width = Width,
-                SlotType = Shape == SlotShape.Round ? Slot.TypeOfSlot.Round : Slot.TypeOfSlot.Oblong
+                SlotType = Shape == SlotShape.Round ? Slot.TypeOfSlot.Round : Slot.TypeOfSlot.Square
             };
 
             if (!geom.ValidateGeometry())

@@ -13,7 +13,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         {
             base.InitNewSegment(seg);
 
-            var displayMode = DisplayMode.Render;
+            var displayMode = DisplayMode.ShadedWithEdges;
             // The style segment is keyed by the group tags plus display mode, so entities with
             // equal tags share one style segment.
             _graphicsProvider.SegMgr.GetStyleSegment(GetSegmentGroupTags() + ": " + displayMode.ToString(), out var styleSeg);

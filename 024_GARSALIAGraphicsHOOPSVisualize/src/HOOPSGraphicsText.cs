@@ -115,7 +115,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 // mode. It draws overlaid with Z values there, so the background stays in front.
                 if (AlwaysOnTop)
                 {
-                    var displayMode = DisplayMode.Hidden;
+                    var displayMode = DisplayMode.Technical;
                     _graphicsProvider.SegMgr.GetStyleSegment($"{GetSegmentGroupTags()}: {displayMode}", out SegmentKey hidden);
                     hidden.GetDrawingAttributeControl().SetOverlay(Drawing.Overlay.WithZValues);
        
@@ -137,7 +137,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             // Default is a 16-point label anchored centre-left.
             Font = "Open Sans";
             Size = 16;
-            SizeUnits = TextSizeUnits.Size_Factor;
+            SizeUnits = TextSizeUnits.Points;
             Alignment = TextAlignmentType.CenterLeft;
         }
 
@@ -174,15 +174,15 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
             switch (SizeUnits)
             {
-                // Size_Factor maps to points and Size_Space to a size relative to the window.
-                // Size_World and any unknown value map to world-space units.
-                case TextSizeUnits.Size_Factor:
+                // Points maps to points and Pixels to a size relative to the window.
+                // World and any unknown value map to world-space units.
+                case TextSizeUnits.Points:
                     sizeUnit = HPS.Text.SizeUnits.Points;
                     break;
-                case TextSizeUnits.Size_Space:
+                case TextSizeUnits.Pixels:
                     sizeUnit = HPS.Text.SizeUnits.WindowRelative;
                     break;
-                case TextSizeUnits.Size_World:
+                case TextSizeUnits.World:
                 default:
                     sizeUnit = HPS.Text.SizeUnits.WorldSpace;
                     break;

@@ -24,7 +24,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             // Wires draw edges only; faces stay off even though the base class set a face color.
             seg.GetVisibilityControl().SetFaces(false).SetEdges(true);
 
-            var displayMode = DisplayMode.Render;
+            var displayMode = DisplayMode.ShadedWithEdges;
             _graphicsProvider.SegMgr.GetStyleSegment(GetSegmentGroupTags() + ": " + displayMode.ToString(), out var styleSeg);
 
             styleSeg.GetVisibilityControl().SetEdges(true);

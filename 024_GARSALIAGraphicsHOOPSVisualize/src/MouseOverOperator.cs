@@ -40,7 +40,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             if (_wasDisabledDueToOverrideOper == false && _prevSelEntityInfo != null)
             {
                 _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(_prevSelEntityInfo,
-                    MouseOverEventType.EntityOut, null);
+                    MouseOverEventType.Leave, null);
                 _prevSelEntityInfo = null;
             }
             return false;
@@ -76,7 +76,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                         if (_prevSelEntityInfo != null)
                         {
                             _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(_prevSelEntityInfo, 
-                                MouseOverEventType.EntityOut, null);
+                                MouseOverEventType.Leave, null);
                             _prevSelEntityInfo = null;
                         }
                         IsActive = false;
@@ -87,7 +87,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                         if (_wasDisabledDueToOverrideOper && _prevSelEntityInfo != null)
                         {
                             _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(_prevSelEntityInfo,
-                                MouseOverEventType.EntityOut, null);
+                                MouseOverEventType.Leave, null);
                             _prevSelEntityInfo = null;
                         }
                     }
@@ -108,7 +108,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             if (_wasDisabledDueToOverrideOper && _prevSelEntityInfo != null)
             {
                 _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(_prevSelEntityInfo, 
-                    MouseOverEventType.EntityOut, null);
+                    MouseOverEventType.Leave, null);
                 _prevSelEntityInfo = null;
             }
             
@@ -151,7 +151,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 else if (previousGraphicsEntity == null && curSelGraphicsEntity != null)
                 {
                     _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(selEntityInfo, 
-                        MouseOverEventType.EntityIn, selectionRay);
+                        MouseOverEventType.Enter, selectionRay);
                     _prevSelEntityInfo = selEntityInfo;
                 }
                 else if (previousGraphicsEntity != null && curSelGraphicsEntity != null)
@@ -161,21 +161,21 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     if (previousGraphicsEntity == curSelGraphicsEntity)
                     {
                         _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(selEntityInfo, 
-                            MouseOverEventType.EntityOver, selectionRay);
+                            MouseOverEventType.Loiter, selectionRay);
                     }
                     else
                     {
                         _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(_prevSelEntityInfo, 
-                            MouseOverEventType.EntityOut, selectionRay);
+                            MouseOverEventType.Leave, selectionRay);
                         _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(selEntityInfo,
-                            MouseOverEventType.EntityIn, selectionRay);
+                            MouseOverEventType.Enter, selectionRay);
                         _prevSelEntityInfo = selEntityInfo;
                     }
                 }
                 else if (previousGraphicsEntity != null && curSelGraphicsEntity == null)
                 {
                     _graphicsProvider.GetContainer().OnGraphicsEntityMouseOver(_prevSelEntityInfo, 
-                        MouseOverEventType.EntityOut, selectionRay);
+                        MouseOverEventType.Leave, selectionRay);
                     _prevSelEntityInfo = null;
                 }
             }

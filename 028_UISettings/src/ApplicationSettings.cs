@@ -12,7 +12,6 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.InstrumentInterfaces;
-using UI.Interfaces.Logging;
 using UI.Interfaces.Settings;
 using UI.Localization;
 using UI.Settings.Base;
@@ -450,7 +449,7 @@ namespace UI.Settings
         {
             TrackChanges = true;
             ColorTheme = ColorTheme.System;
-            AngleUnits = global::GARSALIA.Core.UnitOfAngle.UnitType.Degrees;
+            AngleUnits = global::GARSALIA.Core.UnitOfAngle.UnitType.Degree;
             TimeUnits = global::GARSALIA.Core.UnitOfTime.UnitType.Seconds;
 
             // Off to begin with, so nothing is saved until the user turns it on.
@@ -537,7 +536,7 @@ namespace UI.Settings
             // Units follow whether the current region is metric. The region is read when the
             // defaults load, so the same saved-less profile can start differently on different
             // machines.
-            LengthUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfLength.UnitType.Millimeters : UnitOfLength.UnitType.Inches );
+            LengthUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfLength.UnitType.Millimeter : UnitOfLength.UnitType.Inch );
             TemperatureUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfTemperature.UnitType.Celsius : UnitOfTemperature.UnitType.Fahrenheit );
             PressureUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfPressure.UnitType.PSI : UnitOfPressure.UnitType.Bar );
 
@@ -576,9 +575,9 @@ namespace UI.Settings
             // The comparison relies on the numeric order of the UnitOfLength enum members. Only
             // units that sort after Inches, up to and including Millimeters, take the converted
             // step; every other unit keeps 0.001.
-            if ( LengthUnits > UnitOfLength.UnitType.Inches && LengthUnits <= UnitOfLength.UnitType.Millimeters )
+            if ( LengthUnits > UnitOfLength.UnitType.Inch && LengthUnits <= UnitOfLength.UnitType.Millimeter )
             {
-                quantization = UnitOfLength.Convert( 0.02, UnitOfLength.UnitType.Millimeters, UnitOfLength.UnitType.Inches );
+                quantization = UnitOfLength.Convert( 0.02, UnitOfLength.UnitType.Millimeter, UnitOfLength.UnitType.Inch );
             }
 
             QuantizeToNearest = quantization;

@@ -50,7 +50,7 @@ namespace UI.Settings
         {
             // Going through the property setter also publishes ApplicationOptionChanged during
             // construction.
-            PreferredImportCADModelUnits = CADModelUnits.Millimiters;
+            PreferredImportCADModelUnits = CADModelUnits.Millimeter;
         }
 
         /// <summary>
@@ -61,27 +61,27 @@ namespace UI.Settings
         {
             switch (unit)
             {
-                case CADModelUnits.None:
+                case CADModelUnits.Unknown:
                     return "";
-                case CADModelUnits.Millimiters:
+                case CADModelUnits.Millimeter:
                     return Strings.Millimeters;
-                case CADModelUnits.Centimeters:
+                case CADModelUnits.Centimeter:
                     return Strings.Centimeters;
-                case CADModelUnits.Meters:
+                case CADModelUnits.Meter:
                     return Strings.Meters;
-                case CADModelUnits.Kilometers:
+                case CADModelUnits.Kilometer:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Kilometers;
-                case CADModelUnits.Points:
+                case CADModelUnits.Point:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Points;
-                case CADModelUnits.Picas:
+                case CADModelUnits.Pica:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Picas;
-                case CADModelUnits.Inches:
+                case CADModelUnits.Inch:
                     return Strings.Inches;
-                case CADModelUnits.Feet:
+                case CADModelUnits.Foot:
                     return Strings.Feet;
-                case CADModelUnits.Yards:
+                case CADModelUnits.Yard:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Yards;
-                case CADModelUnits.Miles:
+                case CADModelUnits.Mile:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Miles;
                 default:
                     throw new ArgumentOutOfRangeException();

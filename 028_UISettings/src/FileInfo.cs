@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using System;
 using UI.Settings.Base;
 

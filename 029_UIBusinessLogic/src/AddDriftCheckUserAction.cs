@@ -8,6 +8,7 @@ using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using GARSALIA.Core;
+using UI.BusinessLogic.Base;
 using IFacade = UI.Interfaces.Data.IFacade;
 
 namespace UI.BusinessLogic

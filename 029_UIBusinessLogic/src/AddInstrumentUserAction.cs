@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Commands;
-using UI.BusinessLogic.Commands.DataRetrieval;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Data;

@@ -1,4 +1,3 @@
-using Measure.GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
@@ -9,13 +8,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reactive;
-using GARSALIA.FileIO;
 using GARSALIA.Fitting.Geometry;
 using UI.Interfaces.Data;
 using UI.BusinessLogic.Facade;
 using GARSALIA.Instruments;
 using GARSALIA.Instruments.Interface;
-using GARSALIA.Data.Metrology.DataAdapters.Deprecated_1_0;
 using GARSALIA.GDT;
 using UI.BusinessLogic.ViewModels.Behaviors.Settings;
 using UI.Injection;

@@ -81,7 +81,7 @@ namespace UI.BusinessLogic
         /// <summary>
         /// Creates new instance with default settings.
         /// </summary>
-        public GraphicSettings(DisplayMode displayMode = DisplayMode.SolidWithEdges, Projection projectionMode = Projection.Perspective)
+        public GraphicSettings(DisplayMode displayMode = DisplayMode.ShadedWithEdges, Projection projectionMode = Projection.Perspective)
         {
 
             _displayMode = displayMode;

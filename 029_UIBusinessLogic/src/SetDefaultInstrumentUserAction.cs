@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using UI.Localization;
 using IFacade = UI.Interfaces.Data.IFacade;
 using UI.Settings.Base;
+using UI.BusinessLogic.Commands;
 
 namespace UI.BusinessLogic
 {

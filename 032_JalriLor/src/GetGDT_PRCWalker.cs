@@ -164,25 +164,25 @@ internal class GetGDT_PRCWalker : PRCWalker
         GDTCheckOrientation resultAsOrientation = result as GDTCheckOrientation;
         if (resultAsOrientation != null)
         {
-            resultAsOrientation.ZoneType = GDTOrientationZoneType.GDTOrientationZoneType_Cylindrical;
+            resultAsOrientation.ZoneType = GDTOrientationZoneType.Cylindrical;
             logger.Trace(indent + ">> set cylindrical tolerance zone");
         }
         GDTCheckStraightness resultAsStraightness = result as GDTCheckStraightness;
         if (resultAsStraightness != null)
         {
-            resultAsStraightness.ZoneType = GDTStraightnessZoneType.GDTStraightnessZoneType_Cylindrical;
+            resultAsStraightness.ZoneType = GDTStraightnessZoneType.Cylindrical;
             logger.Trace(indent + ">> set cylindrical tolerance zone");
         }
         GDTCheckTruePosition resultAsPos = result as GDTCheckTruePosition;
         if (resultAsPos != null)
         {
-            resultAsPos.ZoneType = GDTTruePositionZoneType.GDTTruePositionZoneType_Cylindrical;
+            resultAsPos.ZoneType = GDTTruePositionZoneType.Cylindrical;
             logger.Trace(indent + ">> set cylindrical tolerance zone");
         }
         GDTCheckCompositeTruePosition resultAsCompositePos = result as GDTCheckCompositeTruePosition;
         if (resultAsCompositePos != null)
         {
-            resultAsCompositePos.ZoneType = GDTTruePositionZoneType.GDTTruePositionZoneType_Cylindrical;
+            resultAsCompositePos.ZoneType = GDTTruePositionZoneType.Cylindrical;
             logger.Trace(indent + ">> set cylindrical tolerance zone");
         }
     }
@@ -194,11 +194,11 @@ internal class GetGDT_PRCWalker : PRCWalker
         GDTMatMod mat;
         if (sym == A3DEMarkupSymbol.A3DEMarkupSymbol_MaterialConditionsMaximum)
         {
-            mat = GDTMatMod.GDTMatMod_Maximum;
+            mat = GDTMatMod.MMC;
         }
         else if (sym == A3DEMarkupSymbol.A3DEMarkupSymbol_MaterialConditionsLeastMaximum)
         {
-            mat = GDTMatMod.GDTMatMod_Least;
+            mat = GDTMatMod.LMC;
         }
         else
         {
@@ -224,11 +224,11 @@ internal class GetGDT_PRCWalker : PRCWalker
         switch (mod)
         {
             case EA3DMDGDTModifierType.KEA3DGDTModifierMax:
-                return GDTMatMod.GDTMatMod_Maximum;
+                return GDTMatMod.MMC;
             case EA3DMDGDTModifierType.KEA3DGDTModifierMin:
-                return GDTMatMod.GDTMatMod_Least;
+                return GDTMatMod.LMC;
             default:
-                return GDTMatMod.GDTMatMod_RegardlessOfFeatureSize;
+                return GDTMatMod.RFS;
         }
     }
 }

@@ -29,16 +29,16 @@ internal unsafe partial class Module1
         // Each entry is the size of one unit in millimetres. For example, 1 inch is 25.4 and 1
         // foot is 304.8.
         Dictionary<CADModelUnits, double> modelUnitsValueMap = new Dictionary<CADModelUnits, double>();
-        modelUnitsValueMap[CADModelUnits.millimeters] = 1.0;
-        modelUnitsValueMap[CADModelUnits.centimeters] = 10.0;
-        modelUnitsValueMap[CADModelUnits.meters] = 1000.0;
-        modelUnitsValueMap[CADModelUnits.kilometers] = 1000000.0;
-        modelUnitsValueMap[CADModelUnits.points] = 0.35277777777777775;
-        modelUnitsValueMap[CADModelUnits.picas] = 4.23;
-        modelUnitsValueMap[CADModelUnits.inches] = 25.4;
-        modelUnitsValueMap[CADModelUnits.feet] = 304.8;
-        modelUnitsValueMap[CADModelUnits.yard] = 914.4;
-        modelUnitsValueMap[CADModelUnits.miles] = 1609000.0;
+        modelUnitsValueMap[CADModelUnits.Millimeter] = 1.0;
+        modelUnitsValueMap[CADModelUnits.Centimeter] = 10.0;
+        modelUnitsValueMap[CADModelUnits.Meter] = 1000.0;
+        modelUnitsValueMap[CADModelUnits.Kilometer] = 1000000.0;
+        modelUnitsValueMap[CADModelUnits.Point] = 0.35277777777777775;
+        modelUnitsValueMap[CADModelUnits.Pica] = 4.23;
+        modelUnitsValueMap[CADModelUnits.Inch] = 25.4;
+        modelUnitsValueMap[CADModelUnits.Foot] = 304.8;
+        modelUnitsValueMap[CADModelUnits.Yard] = 914.4;
+        modelUnitsValueMap[CADModelUnits.Mile] = 1609000.0;
 
         // Zero, negative and tiny values end at points, the smallest size in the map (about 0.353
         // mm).

@@ -105,16 +105,14 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         /// </summary>
         public override bool DriveToPoint(InstrumentAction driveToPointParams, NVector driveToPoint)
         {
-            // Saves the previous target before overwriting it, so the approach vector below comes
-            // from the point driven from, not the new one.
-            lastDrivenPoint = currentDrivePoint;
-            parent.SendHUDStatusMsg(hudStatusType.StatusDriving);
+            parent.SendHUDStatusMsg(hudStatusType.driving);
 
             InsertDelay(1500);
 
             parent.lastDrivenPoint = driveToPoint;
             parent.hasDrivenPoint = true;
             currentDrivePoint = driveToPoint;
+            lastDrivenPoint = driveToPoint;
            
             NVectorSpheric spheric = new NVectorSpheric(driveToPoint);
             // Link 1 takes the azimuth and link 3 the elevation, shifted by 90 degrees so that a
@@ -128,7 +126,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             // 6)/1000.
             meas.Add3dProbeMeas(parent.lastDrivenPoint,approachVector, DateTime.Now, rand.Next(65, 72), null, null, ((double)rand.Next(1, 6)) / 1000.0); 
             parent.SendProbeUpdate(meas);
-            parent.SendHUDStatusMsg(hudStatusType.StatusWaitingforController);
+            parent.SendHUDStatusMsg(hudStatusType.waitingForController);
 
             // The host is told of completion only after the status has gone back to waiting.
             _hostEventHandler?.OnDriveToPointCompleted(true);
@@ -153,14 +151,14 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         {
             if (targetSearch == null)
             {
-                targetSearch = new InstrumentAction(InstrumentAction.AcType.FindTarget);
+                targetSearch = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
                 targetSearch.name = "No Parameters Needed";
             }
         }
         public override bool CanDoTargetSearch(out InstrumentAction targetSearchParams)
         {
             CreateTargetSearchParameters();
-            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.FindTarget);
+            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
             targetSearchParams.name = targetSearch.name;
             foreach (InstrumentActionParameter param in targetSearch.parameters)
             {
@@ -185,10 +183,10 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         }
         public override bool DoTargetSearch(InstrumentAction targetSearchParams)
         {
-            parent.SendHUDStatusMsg(hudStatusType.StatusStabilizing);
+            parent.SendHUDStatusMsg(hudStatusType.waitingForStable);
 
             InsertDelay(1500);
-            parent.SendHUDStatusMsg(hudStatusType.StatusWaitingforController);
+            parent.SendHUDStatusMsg(hudStatusType.waitingForController);
             return true;
         }
         public override bool AbortTargetSearch()
@@ -214,10 +212,10 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         }
         public override bool ChangeFace()
         {
-            parent.SendHUDStatusMsg(hudStatusType.StatusChangingFace);
+            parent.SendHUDStatusMsg(hudStatusType.changingFace);
 
             InsertDelay(150);
-            parent.SendHUDStatusMsg(hudStatusType.StatusWaitingforController);
+            parent.SendHUDStatusMsg(hudStatusType.waitingForController);
             return true;
         }
 

@@ -67,10 +67,10 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         {
             UnitsProfile profile = new UnitsProfile()
             {
-                AngleUnits = UnitOfAngle.UnitType.Degrees,
-                LengthUnits = UnitOfLength.UnitType.Metre,
-                TemperatureUnits = UnitOfTemperature.UnitType.DegreesC,
-                PressureUnits = UnitOfPressure.UnitType.kPascal
+                AngleUnits = UnitOfAngle.UnitType.Degree,
+                LengthUnits = UnitOfLength.UnitType.Meter,
+                TemperatureUnits = UnitOfTemperature.UnitType.Celsius,
+                PressureUnits = UnitOfPressure.UnitType.Kilopascal
             };
 
             return profile;
@@ -123,6 +123,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             driving.SetParent(this);
 
             (_level as FakeLevel).SetParent(this);
+            (_weather as FakeWeather).SetParent(this);
 
             conStatus = new StatusChangedEventArgs();
 
@@ -133,8 +134,8 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 // The date is added so that each day's connection gets a distinct instrument name.
                 SendInstrumentName("SimGARSALIA|Fake Inst|" + DateTime.Today.Date.ToString());
 
-                SendHUDStatusMsg(hudStatusType.StatusConnected);
-                SendHUDStatusMsg(hudStatusType.StatusWaitingforController);
+                SendHUDStatusMsg(hudStatusType.connected);
+                SendHUDStatusMsg(hudStatusType.waitingForController);
             }
 
 
@@ -144,7 +145,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             lastDrivenPoint = new NVector(1000.0, 1100.0, 10);
             driving.DriveToPoint(driving.GetDriveParameters(), lastDrivenPoint);
 
-            conStatus.hudStat = hudStatusType.StatusConnected;
+            conStatus.hudStat = hudStatusType.connected;
             return true;
         }
         public override bool Reinitialize()
@@ -176,28 +177,28 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 switch (fakeInst.CurrentCondition)
                 {
                     case FakeInstrumentForm.econdition.waitingForController:
-                        statusEventArgs.hudStat = hudStatusType.StatusWaitingforControllerMsg;
+                        statusEventArgs.hudStat = hudStatusType.waitingForController;
                         break;
                     case FakeInstrumentForm.econdition.completedController:
-                        statusEventArgs.hudStat = hudStatusType.StatusCompleteController;
+                        statusEventArgs.hudStat = hudStatusType.completedController;
                         break;
                     case FakeInstrumentForm.econdition.error:
-                        statusEventArgs.hudStat = hudStatusType.StatusError;
+                        statusEventArgs.hudStat = hudStatusType.error;
                         break;
                     case FakeInstrumentForm.econdition.precondition:
-                        statusEventArgs.hudStat = hudStatusType.StatusPreconditionRequired;
+                        statusEventArgs.hudStat = hudStatusType.precondition;
                         break;
                     case FakeInstrumentForm.econdition.warning:
-                        statusEventArgs.hudStat = hudStatusType.StatusWarning;
+                        statusEventArgs.hudStat = hudStatusType.warning;
                         break;
                     case FakeInstrumentForm.econdition.warningDontUnpopOnReady:
-                        statusEventArgs.hudStat = hudStatusType.StatusWarningDontUnpopOnReady;
+                        statusEventArgs.hudStat = hudStatusType.warningDontUnpopOnReady;
                         break;
                     case FakeInstrumentForm.econdition.information:
-                        statusEventArgs.hudStat = hudStatusType.StatusInformation;
+                        statusEventArgs.hudStat = hudStatusType.information;
                         break;
                     case FakeInstrumentForm.econdition.disconnected:
-                        statusEventArgs.hudStat = hudStatusType.StatusDisconnected;
+                        statusEventArgs.hudStat = hudStatusType.disconnected;
                         break;
                 }
                 _hostConnectEventHandlers.OnStatusChangedHandler(statusEventArgs);
@@ -238,7 +239,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         {
             // An abort stops any measurement in progress before the status goes out, even when no
             // host handler is registered.
-            if (hudStatus == hudStatusType.StatusAborting)
+            if (hudStatus == hudStatusType.measureStopped)
             {
                 FakeProbing fakeProber = _probing as FakeProbing;
                 if (fakeProber != null)
@@ -293,13 +294,12 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         }
         public override bool Home()
         {
-            SendHUDStatusMsg(hudStatusType.StatusWaitingforController);
+            SendHUDStatusMsg(hudStatusType.waitingForController);
             return true;
         }
 
         /// <summary>
-        /// Waits 500 ms to mimic the disconnect time. Throws if the GUI was never popped, because
-        /// fakeInst is still null.
+        /// Waits 500 ms to mimic the disconnect time, then closes the window if it was popped.
         /// </summary>
         public override bool Disconnect()
         {
@@ -313,9 +313,9 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             waiter.WaitOne();
             delayTimer.Dispose();
 
-            fakeInst.Hide();
-            fakeInst.Dispose();
-            SendHUDStatusMsg(hudStatusType.StatusDisconnected);
+            fakeInst?.Hide();
+            fakeInst?.Dispose();
+            SendHUDStatusMsg(hudStatusType.disconnected);
             return true;
         }
 
@@ -364,8 +364,9 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         {
             // The target type chooses which instrument model the host should show. Types not
             // listed here cause no change.
-            if (targAtt.targType == targetType.FaroSMR_1p5_nominal ||
-                targAtt.targType == targetType.FaroSMR_3p0_nominal)
+            // The vendor target names (Faro SMRs, AtaTord hollow/solid corner cubes, RPG RCR) are
+            // not in targetType; each branch takes the reflector kind that stands for them.
+            if (targAtt.targType == targetType.tt_reflector_default)
             {
                 ConnectionAttributes attr = new ConnectionAttributes
                 {
@@ -375,8 +376,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
                 _hostConnectEventHandlers.OnConnectionAttributesChanged(attr);
             }
-            else if(targAtt.targType == targetType.AtaTordCornerCubeHollow_0p5_nominal ||
-                    targAtt.targType == targetType.AtaTordCornerCubeHollow_1p5_nominal)
+            else if(targAtt.targType == targetType.tt_reflector_cateye)
             {
                 ConnectionAttributes attr = new ConnectionAttributes
                 {
@@ -386,12 +386,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
                 _hostConnectEventHandlers.OnConnectionAttributesChanged(attr);
             }
-            else if(targAtt.targType == targetType.AtaTordCornerCubeSolid_0p500_nominal||
-                     targAtt.targType == targetType.AtaTordCornerCubeSolid_0p375_nominal||
-                     targAtt.targType == targetType.AtaTordCornerCubeSolid_0p250_nominal||
-                     targAtt.targType == targetType.AtaTordCornerCubeSolid_0p1875_nominal||
-                     targAtt.targType == targetType.AtaTordCornerCubeSolid_0p097_nominal||
-                     targAtt.targType == targetType.RPG_RCR_15_A)
+            else if(targAtt.targType == targetType.tt_reflector_sce)
             {
                 ConnectionAttributes attr = new ConnectionAttributes
                 {
@@ -413,7 +408,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         /// </summary>
         public bool SetActiveAcProfile(string acProfileName)
         {
-            AcquisitionProfile ap = (_probing as FakeProbing).GetAcquisitionProfiles();
+            ActionProfiles ap = (_probing as FakeProbing).GetAcquisitionProfiles();
             if (ap.HasActionByName(acProfileName))
             {
                 fakeInst.SetCurrentProbingAc(acProfileName);
@@ -481,7 +476,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             {
                 WeatherStationData data = new WeatherStationData();
                 data.sourceName = "Fake Weather Station";
-                data.sourceType = WeatherStationData.weatherSourceType.PortableOnlyWeatherSource;
+                data.sourceType = WeatherStationData.weatherSourceType.st_external;
                 data.partTemperature = new WeatherStationValue();
                 Random rand = new Random();
                 data.temperature.Value = rand.Next(18, 22);

@@ -46,7 +46,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         {
             if (this.measureLevel == null)
             {
-                this.measureLevel = new InstrumentAction(InstrumentAction.AcType.Level);
+                this.measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
                 this.measureLevel.name = "No Parameters Required";
             }
         }
@@ -58,7 +58,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         public override bool CanMeasureLevel(out InstrumentAction LevelMeasureParams)
         {
             this.CreateLevelMeasureParameters();
-            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.Level);
+            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMeasureParams.name = this.measureLevel.name;
             foreach (InstrumentActionParameter p in this.measureLevel.parameters)
             {
@@ -96,7 +96,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         /// </summary>
         public override bool MeasureLevel(InstrumentAction measureLevelParams)
         {
-            parent.SendHUDStatusMsg(hudStatusType.ACQUIRING, "Measuring Level");
+            parent.SendHUDStatusMsg(hudStatusType.measuring, "Measuring Level");
             double offsetRxDeg = Globals.Rand.GetDouble(0.001, 0.005);
             double offsetRyDeg = Globals.Rand.GetDouble(0.001, 0.005);
             #region CodeForLevelComp
@@ -112,7 +112,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             #endregion
             this.InsertDelay(500);
             this._hostLevelEventHandlers.OnLevelMeasurement(t);
-            parent.SendHUDStatusMsg(hudStatusType.CLEARPROMPT, "");
+            parent.SendHUDStatusMsg(hudStatusType.ready, "");
             return true;
         }
 
@@ -135,9 +135,9 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             {
                 this.monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
                 this.monitorLevel.name = "Simulated Inclination Monitor Parameters";
-                ActionParamDoubleWithRange periodparam = new ActionParamDoubleWithRange("IntervalMS", 10.0, 1.0, 600000.0, InstrumentActionParameter.UnitType.uTimeMS);  // value,Min,Max
+                ActionParamDoubleWithRange periodparam = new ActionParamDoubleWithRange("IntervalMS", 10.0, 1.0, 600000.0, InstrumentActionParameter.UnitType.time_milliSec);  // value,Min,Max
                 this.monitorLevel.parameters.Add(periodparam);
-                ActionParamDoubleWithRange thresholdparam = new ActionParamDoubleWithRange("ThresholdDeg", 0.001, 0.00001, 45, InstrumentActionParameter.UnitType.uAngle);  // value,Min,Max
+                ActionParamDoubleWithRange thresholdparam = new ActionParamDoubleWithRange("ThresholdDeg", 0.001, 0.00001, 45, InstrumentActionParameter.UnitType.angle);  // value,Min,Max
                 this.monitorLevel.parameters.Add(thresholdparam);
             }
         }
@@ -149,7 +149,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         public override bool CanMonitorLevel(out InstrumentAction LevelMonitorParams)
         {
             this.CreateLevelMeasureParameters();
-            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.Level);
+            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMonitorParams.name = this.measureLevel.name;
             foreach (InstrumentActionParameter p in this.monitorLevel.parameters)
             {

@@ -72,7 +72,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 radiusMM = 0.0;
                 name = "Fake Scanner";
                 isTargetSelectable = true;
-                targAtt = new TargetAttributes { targType = targetType.SCANNING };
+                targAtt = new TargetAttributes { targType = targetType.tt_scantarget };
                 return true;
             }
             else
@@ -89,7 +89,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 radiusMM = targ.planarOffset;
                 name = targ.name;
                 isTargetSelectable = true;
-                targAtt = new TargetAttributes { targType = targetType.SMR };
+                targAtt = new TargetAttributes { targType = targetType.tt_reflector_default };
                 return true;
             }
         }
@@ -106,7 +106,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             }
             radiusMM = targ.planarOffset;
             name = targ.name;
-            targAtt = new TargetAttributes { targType = targetType.SMR };
+            targAtt = new TargetAttributes { targType = targetType.tt_reflector_default };
             return true;
         }
 
@@ -117,10 +117,10 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 fakeSelectableTargets = new SelectableTargets();
                 // Offsets are half the ball diameter in mm. For example, a 38.1 mm (1.5 in) ball
                 // gives 19.05 mm and a 12.7 mm ball gives 6.35 mm.
-                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.RRR, true) { name = "RRR 1.5in Rad", planarOffset = 38.1 / 2.0 * 1.0, radialOffset = 38.1 / 2.0 * 1.0 });
-                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.RRR, true) { name = "RRR 0.5in Rad", planarOffset = 12.7 / 2.0 * 1.0, radialOffset = 12.7 / 2.0 * 1.0 });
-                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.BRR, true) { name = "BRR 1.5in Rad", planarOffset = 38.1 / 2.0 * 1.0, radialOffset = 38.1 / 2.0 * 1.0 });
-                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.BRR, true) { name = "BRR 0.5in Rad", planarOffset = 12.7 / 2.0 * 1.0, radialOffset = 12.7 / 2.0 * 1.0 });
+                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.tt_reflector_rrr, true) { name = "RRR 1.5in Rad", planarOffset = 38.1 / 2.0 * 1.0, radialOffset = 38.1 / 2.0 * 1.0 });
+                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.tt_reflector_rrr, true) { name = "RRR 0.5in Rad", planarOffset = 12.7 / 2.0 * 1.0, radialOffset = 12.7 / 2.0 * 1.0 });
+                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.tt_reflector_brr, true) { name = "BRR 1.5in Rad", planarOffset = 38.1 / 2.0 * 1.0, radialOffset = 38.1 / 2.0 * 1.0 });
+                fakeSelectableTargets.targets.Add(new SelectableTarget(targetType.tt_reflector_brr, true) { name = "BRR 0.5in Rad", planarOffset = 12.7 / 2.0 * 1.0, radialOffset = 12.7 / 2.0 * 1.0 });
 
                 // The first target starts out selected, so GetSelected has a result before the
                 // user picks anything.
@@ -170,14 +170,14 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             if (programmableButtons == null || programmableButtons?.name == "Not Set")
             {
                 var progButtons = new Dictionary<string, ProgrammableButton>(){ // name to buttonnum and hittype
-                    { "1", new ProgrammableButton(){buttonNum = 1, hitType = ProgrammableButton.HitType.UPHIT } },
-                    { "1L", new ProgrammableButton(){buttonNum = 1, hitType = ProgrammableButton.HitType.LONGHIT} },
-                    { "2", new ProgrammableButton(){buttonNum = 2, hitType = ProgrammableButton.HitType.UPHIT } },
-                    { "2L", new ProgrammableButton(){buttonNum = 2, hitType = ProgrammableButton.HitType.LONGHIT } },
-                    { "3", new ProgrammableButton(){buttonNum = 3, hitType = ProgrammableButton.HitType.UPHIT } },
-                    { "3L", new ProgrammableButton(){buttonNum = 3, hitType = ProgrammableButton.HitType.LONGHIT } },
-                    { "4", new ProgrammableButton(){buttonNum = 4, hitType = ProgrammableButton.HitType.UPHIT } },
-                    { "4L", new ProgrammableButton(){buttonNum = 4, hitType = ProgrammableButton.HitType.LONGHIT } }
+                    { "1", new ProgrammableButton(){buttonNum = 1, hitType = (int)ProgrammableButton.eButtonHitType.shortClick } },
+                    { "1L", new ProgrammableButton(){buttonNum = 1, hitType = (int)ProgrammableButton.eButtonHitType.longHold} },
+                    { "2", new ProgrammableButton(){buttonNum = 2, hitType = (int)ProgrammableButton.eButtonHitType.shortClick } },
+                    { "2L", new ProgrammableButton(){buttonNum = 2, hitType = (int)ProgrammableButton.eButtonHitType.longHold } },
+                    { "3", new ProgrammableButton(){buttonNum = 3, hitType = (int)ProgrammableButton.eButtonHitType.shortClick } },
+                    { "3L", new ProgrammableButton(){buttonNum = 3, hitType = (int)ProgrammableButton.eButtonHitType.longHold } },
+                    { "4", new ProgrammableButton(){buttonNum = 4, hitType = (int)ProgrammableButton.eButtonHitType.shortClick } },
+                    { "4L", new ProgrammableButton(){buttonNum = 4, hitType = (int)ProgrammableButton.eButtonHitType.longHold } }
                 };
                 programmableButtons = new ProgrammableButtons("Fake Buttons", progButtons);
                 // Functions must be added before SetButtonFunction can bind them. Long hits and
@@ -246,20 +246,20 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             }
             if (!this.acProfiles.HasActionByName("Single Point"))
             {
-                InstrumentAction sp = new InstrumentAction(InstrumentAction.AcType.Probe);
+                InstrumentAction sp = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                 sp.name = "Single Point";
-                ActionParamDoubleWithRange SampleTimeParam = new ActionParamDoubleWithRange("Sample Time", 0.1, 0.05, 10.0, InstrumentActionParameter.UnitType.uTime);  // value,Min,Max
+                ActionParamDoubleWithRange SampleTimeParam = new ActionParamDoubleWithRange("Sample Time", 0.1, 0.05, 10.0, InstrumentActionParameter.UnitType.time_sec);  // value,Min,Max
                 sp.parameters.Add(SampleTimeParam);
 
                 this.acProfiles.acs.Add(sp);
             }
             if (!this.acProfiles.HasActionByName("Spatial Scan"))
             {
-                InstrumentAction ptScan = new InstrumentAction(InstrumentAction.AcType.Scan);
+                InstrumentAction ptScan = new InstrumentAction(InstrumentAction.AcType.SpatialScan);
                 ptScan.name = "Spatial Scan";
                 // Separation defaults to 2.0 mm with range 0.1 to 25. The two point-rate
                 // parameters have no range.
-                ActionParamDoubleWithRange SpatialParam = new ActionParamDoubleWithRange("Separation", 2.0, 0.1, 25.0, InstrumentActionParameter.UnitType.uLength);  // value,Min,Max
+                ActionParamDoubleWithRange SpatialParam = new ActionParamDoubleWithRange("Separation", 2.0, 0.1, 25.0, InstrumentActionParameter.UnitType.length);  // value,Min,Max
                 ActionParamInt PtsPerSecond = new ActionParamInt("Points Per Second", 20);
                 ActionParamInt PtsPerPacket = new ActionParamInt("Points Per Packet", 10);
                 ptScan.parameters.Add(SpatialParam);
@@ -370,7 +370,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             {
                 return true;
             }
-            parent.SendHUDStatusMsg(hudStatusType.ACQUIRING);
+            parent.SendHUDStatusMsg(hudStatusType.measuring);
             if (acquisition == "Single Point")
             {
                 bool result = SendSingleMeasurement(); //specify distance or other conditions
@@ -382,8 +382,8 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 parent.lastDrivenPoint.x += X;
                 parent.lastDrivenPoint.y += Y;
                 parent.lastDrivenPoint.z += Z;
-                parent.SendHUDStatusMsg(hudStatusType.STOPACQUIRING);
-                parent.SendHUDStatusMsg(hudStatusType.CLEARPROMPT);
+                parent.SendHUDStatusMsg(hudStatusType.measureStopped);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 return result;
             }
             else if (acquisition == "Spatial Scan")
@@ -392,7 +392,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 // it.
                 if (isPtScanning)
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.STOPACQUIRING);
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                     return this.EndSpatialScan();
                 }
                 else
@@ -410,7 +410,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
         public override bool StopMeasure(string acquisition)
         {
-            parent.SendHUDStatusMsg(hudStatusType.STOPACQUIRING);
+            parent.SendHUDStatusMsg(hudStatusType.measureStopped);
             if (acquisition == "Single Point")
             {
                 return true;
@@ -548,7 +548,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             logger.Debug("Send and clear...\\n");
             this.SendPtScanData(true);
             OnPointScanStopped();
-            parent.SendHUDStatusMsg(hudStatusType.CLEARPROMPT);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             OnProbingStopped();
             return true;
         }

@@ -52,12 +52,12 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             //used if the device exposes GARSALIA filter settings
             if (GARSALIALineScanFilter == null)
             {
-                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.Scanning_Control);
+                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter);
                 GARSALIALineScanFilter.name = "Simulation Scanning Parameters";
 
                 // Default 40, range 40 to 100 percent. DoFakeScan reads this value by name as the
                 // simulated line width.
-                var ap = new ActionParamDoubleWithRange("Line Width",40,40,100,InstrumentActionParameter.UnitType.percentage);
+                var ap = new ActionParamDoubleWithRange("Line Width",40,40,100,InstrumentActionParameter.UnitType.percent);
                 ap.SetID(16);
                 GARSALIALineScanFilter.parameters.Add(ap);
             }
@@ -103,6 +103,10 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                     }
                 }
             return true;
+        }
+
+        public override void ChangeSettings()
+        {
         }
 
         public override bool SetScanRegion(InstrumentAction region)
@@ -215,7 +219,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 EndScan();
                 // A scan the host started also needs the host's HUD told that it stopped.
                 if(!scanStartedFromFakesWindow) //did not start from our window, need to call system 
-                    parent.SendHUDStatusMsg(hudStatusType.scanningSystemStopped);
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                 
             }
             else

@@ -607,13 +607,13 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         public void GetCurrentValuesInDegrees(out double Hz, out double V)
         {
-            Hz = UnitOfAngle.Convert(_lastAnglesInRadians.dHz, UnitOfAngle.UnitType.RADIAN, UnitOfAngle.UnitType.DEGREE);
-            V = UnitOfAngle.Convert(_lastAnglesInRadians.dV, UnitOfAngle.UnitType.RADIAN, UnitOfAngle.UnitType.DEGREE);
+            Hz = UnitOfAngle.Convert(_lastAnglesInRadians.dHz, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
+            V = UnitOfAngle.Convert(_lastAnglesInRadians.dV, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
         }
 
         public void GetCurrentDistanceInInches(out double distInInches)
         {
-            distInInches = DoubleExtensionMethods.Convert(_lastSlopeDistanceInMeters, UnitOfLength.UnitType.METER, UnitOfLength.UnitType.INCH);
+            distInInches = DoubleExtensionMethods.Convert(_lastSlopeDistanceInMeters, UnitOfLength.UnitType.Meter, UnitOfLength.UnitType.Inch);
         }
 
         public bool GetValues(bool bAnglesOnly)
@@ -678,8 +678,8 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         public bool SetOutAngles(double hInDegrees, double vInDegrees)
         {
-            double hInRadians = UnitOfAngle.Convert(hInDegrees, UnitOfAngle.UnitType.DEGREE, UnitOfAngle.UnitType.RADIAN);
-            double vInRadians = UnitOfAngle.Convert(vInDegrees, UnitOfAngle.UnitType.DEGREE, UnitOfAngle.UnitType.RADIAN);
+            double hInRadians = UnitOfAngle.Convert(hInDegrees, UnitOfAngle.UnitType.Degree, UnitOfAngle.UnitType.Radian);
+            double vInRadians = UnitOfAngle.Convert(vInDegrees, UnitOfAngle.UnitType.Degree, UnitOfAngle.UnitType.Radian);
             lock (this)
             {
                 _LastGeoComResult = _GeoCom.AUT_MakePositioning4(hInRadians, vInRadians, AUT_POSMODE.AUT_NORMAL, AUT_ATRMODE.AUT_POSITION, false);
@@ -944,8 +944,8 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             posDHV = new NVectorSpheric();
 
             // need temp variables to get pt3
-            posDHV.theta = 360 - UnitOfAngle.Convert(Horz, UnitOfAngle.UnitType.RADIAN, UnitOfAngle.UnitType.DEGREE);
-            posDHV.phi = UnitOfAngle.Convert(Vert, UnitOfAngle.UnitType.RADIAN, UnitOfAngle.UnitType.DEGREE);
+            posDHV.theta = 360 - UnitOfAngle.Convert(Horz, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
+            posDHV.phi = UnitOfAngle.Convert(Vert, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
             // In angles-only mode r stays at its default, so only direction is carried.
             if (!bAnglesOnly)
                 posDHV.r = Dist;
@@ -1837,9 +1837,9 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     double tx_meters, hz_ang_meters, v_ang_meters;
                     // region must hold at least one point; region[0].r is the reference distance,
                     // and a zero r gives an angle of pi/2.
-                    tx_meters = DoubleExtensionMethods.Convert(region[0].r, UnitOfLength.UnitType.METER, UnitOfLength.UnitType.INCH);
-                    hz_ang_meters = DoubleExtensionMethods.Convert(hzResInMeters, UnitOfLength.UnitType.METER, UnitOfLength.UnitType.INCH);
-                    v_ang_meters = DoubleExtensionMethods.Convert(vResInMeters, UnitOfLength.UnitType.METER, UnitOfLength.UnitType.INCH);
+                    tx_meters = DoubleExtensionMethods.Convert(region[0].r, UnitOfLength.UnitType.Meter, UnitOfLength.UnitType.Inch);
+                    hz_ang_meters = DoubleExtensionMethods.Convert(hzResInMeters, UnitOfLength.UnitType.Meter, UnitOfLength.UnitType.Inch);
+                    v_ang_meters = DoubleExtensionMethods.Convert(vResInMeters, UnitOfLength.UnitType.Meter, UnitOfLength.UnitType.Inch);
 
                     // The linear resolution is turned into an angle at the distance of the first
                     // region point: atan(resolution / distance). For example, 0.01 over 10 gives
@@ -1926,9 +1926,9 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         public bool AddScanPoint(double thetaInDeg, double phiInDeg, double distInches)
         {
-            double thetaInRad = UnitOfAngle.Convert(thetaInDeg, UnitOfAngle.UnitType.DEGREE, UnitOfAngle.UnitType.RADIAN);
-            double phiInRad = UnitOfAngle.Convert(phiInDeg, UnitOfAngle.UnitType.DEGREE, UnitOfAngle.UnitType.RADIAN);
-            double distInMeters = DoubleExtensionMethods.Convert(distInches, UnitOfLength.UnitType.INCH, UnitOfLength.UnitType.METER);
+            double thetaInRad = UnitOfAngle.Convert(thetaInDeg, UnitOfAngle.UnitType.Degree, UnitOfAngle.UnitType.Radian);
+            double phiInRad = UnitOfAngle.Convert(phiInDeg, UnitOfAngle.UnitType.Degree, UnitOfAngle.UnitType.Radian);
+            double distInMeters = DoubleExtensionMethods.Convert(distInches, UnitOfLength.UnitType.Inch, UnitOfLength.UnitType.Meter);
             lock (this)
             {
                 _LastGeoComResult = _GeoCom.SCN_AddScanPoint(thetaInRad, phiInRad, distInMeters);

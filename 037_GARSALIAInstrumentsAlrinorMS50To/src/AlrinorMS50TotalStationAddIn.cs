@@ -221,10 +221,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         {
             var profile = new UnitsProfile();
 
-            profile.AngleUnits = UnitOfAngle.UnitType.DEG;
-            profile.LengthUnits = UnitOfLength.UnitType.m;
-            profile.TemperatureUnits = UnitOfTemperature.UnitType.degC;
-            profile.PressureUnits = UnitOfPressure.UnitType.KPa;
+            profile.AngleUnits = UnitOfAngle.UnitType.Degree;
+            profile.LengthUnits = UnitOfLength.UnitType.Meter;
+            profile.TemperatureUnits = UnitOfTemperature.UnitType.Celsius;
+            profile.PressureUnits = UnitOfPressure.UnitType.Kilopascal;
 
             return profile;
         }

@@ -459,7 +459,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                                 {
                                     parent.Device.GetCurrentDistanceInInches(out param1.value);
                                     // convert to meters
-                                    param1.value = param1.value.Convert(UnitOfLength.UnitType.Inches, UnitOfLength.UnitType.Meters);
+                                    param1.value = param1.value.Convert(UnitOfLength.UnitType.Inch, UnitOfLength.UnitType.Meter);
                                 }
 
                             }

@@ -32,7 +32,7 @@ namespace GARSALIA.Fitting
 		/// <summary>
 		/// The default is given in mils; parsed values are in microns.
 		/// </summary>
-		public double VolumetricUncertainty = 0.038.Convert(UnitOfLength.UnitType.Mil, UnitOfLength.UnitType.Meter);
+		public double VolumetricUncertainty = 0.038.Convert(UnitOfLength.UnitType.MilliInch, UnitOfLength.UnitType.Meter);
 
 		public  override NFreeVector GetUncertaintyComponentsInMeasurementFrame(NVector measuredPtInInstrument)
 		{

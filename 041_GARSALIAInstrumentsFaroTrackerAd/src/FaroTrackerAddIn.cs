@@ -1773,10 +1773,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
             return new UnitsProfile()
             {
-                AngleUnits = UnitOfAngle.UnitType.Degrees,
-                LengthUnits = UnitOfLength.UnitType.Inches,
-                TemperatureUnits = UnitOfTemperature.UnitType.Farenheit,
-                PressureUnits = UnitOfPressure.UnitType.Kilopascals,
+                AngleUnits = UnitOfAngle.UnitType.Degree,
+                LengthUnits = UnitOfLength.UnitType.Inch,
+                TemperatureUnits = UnitOfTemperature.UnitType.Fahrenheit,
+                PressureUnits = UnitOfPressure.UnitType.Kilopascal,
             };
         }
 

@@ -305,8 +305,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 return false;
 
             // Tracker drive positions given in polar(deg)/azimuth(deg)/dist(mm).
-            dhv.theta = UnitOfAngle.Convert(dhv.theta, UnitOfAngle.UnitType.RAD, UnitOfAngle.UnitType.DEG);
-            dhv.phi = UnitOfAngle.Convert(dhv.phi, UnitOfAngle.UnitType.RAD, UnitOfAngle.UnitType.DEG);
+            dhv.theta = UnitOfAngle.Convert(dhv.theta, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
+            dhv.phi = UnitOfAngle.Convert(dhv.phi, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
 
             logger.Debug("Faro SetDriveDHVfromXYZ: xyzin " + xyz + " dhv out " + dhv);
 

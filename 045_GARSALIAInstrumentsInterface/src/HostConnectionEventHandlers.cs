@@ -31,7 +31,7 @@ namespace GARSALIA.Instruments.Interface
             logger.Debug("HostConnectionEventHandlers OnFailureNoticeFromAddin");
         }
 
-        public override void OnUpdate(Data.Metrology.Measurement data)
+        public override void OnUpdate(Measurement data)
         {
             // Null-conditional hops let updates that arrive after the wrapper or connector is gone
             // be dropped instead of throwing.
@@ -45,12 +45,12 @@ namespace GARSALIA.Instruments.Interface
             {
                 // The wrapper's connect or disconnect hook runs before the status packet is
                 // queued, so wrapper state is updated by the time a consumer reads the packet.
-                case hudStatusType.hudStatusConnected:
+                case hudStatusType.connected:
                     logger.Debug("Connected!");
                     MafWrapper?.OnConnect();
                     break;
 
-                case hudStatusType.hudStatusDisconnected:
+                case hudStatusType.disconnected:
                     logger.Debug("DisConnected!");
                     MafWrapper?.OnDisconnect();
                     break;
@@ -71,7 +71,7 @@ namespace GARSALIA.Instruments.Interface
             MafWrapper?.Connector?.AddToIncomingQueue(new InstPakConnectionAttributesUpdate() { attributesUpdate = attributes });
         }
 
-        public override void OnPopUIwithOkButton(Data.Metrology.InstrumentAction contents, string okButtonLabel)
+        public override void OnPopUIwithOkButton(InstrumentAction contents, string okButtonLabel)
         {
             MafWrapper?.Connector?.AddToIncomingQueue(new InstPakPopUIwithOkButton() { contents = contents, labelForOKButton = okButtonLabel });
         }

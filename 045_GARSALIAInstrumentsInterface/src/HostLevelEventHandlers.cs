@@ -18,7 +18,7 @@ namespace GARSALIA.Instruments.Interface
 
         //level handlers
 
-        public override void OnLevelChanged(Data.Metrology.LevelData levelData)
+        public override void OnLevelChanged(LevelData levelData)
         {
         }
 

@@ -23,7 +23,7 @@ namespace GARSALIA.Instruments.Interface
             MafWrapper.Connector.AddToIncomingQueue(new InstPakProbeButton() { button = ButtonIDandHitType });
         }
 
-        public override void OnMeasurement(Data.Metrology.Measurement data)
+        public override void OnMeasurement(Measurement data)
         {
             MafWrapper.Connector.AddToIncomingQueue(new InstPakProbeMeasurement() { data = data });
         }
@@ -43,22 +43,22 @@ namespace GARSALIA.Instruments.Interface
         {
             // Start and stop share one packet type and differ only by signal, so consumers rely on
             // queue order to pair them.
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointScanSignal() { signal = InstPakPointScanSignal.Signal.PointScanStart });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointScanSignal() { signal = InstPakPointScanSignal.Signal.ScanStarted });
         }
 
         public override void OnPointScanStopped()
         {
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointScanSignal() { signal = InstPakPointScanSignal.Signal.PointScanStop });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointScanSignal() { signal = InstPakPointScanSignal.Signal.ScanStopped });
         }
 
         public override void OnPointProbingStarted()
         {
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointProbingSignal() { signal = InstPakPointProbingSignal.Signal.ProbingStart });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointProbingSignal() { signal = InstPakPointProbingSignal.Signal.ProbingStarted });
         }
 
         public override void OnPointProbingStopped()
         {
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointProbingSignal() { signal = InstPakPointProbingSignal.Signal.ProbingStop });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakPointProbingSignal() { signal = InstPakPointProbingSignal.Signal.ProbingStopped });
         }
 
 

@@ -22,25 +22,25 @@ namespace GARSALIA.Instruments.Interface
             // Scanning state is reset before the power-on signal is queued, so consumers never see
             // power-on with stale state.
             MafWrapper.ResetScanningInterface();
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.Pow_on });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.ScannerOn });
         }
 
         public override void OnScannerSwitchedOff()
         {
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.Pow_off });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.ScannerOff });
         }
 
         public override void OnScanStarted()
         {
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.Scan_start });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.ScanStarted });
         }
 
         public override void OnScanStopped()
         {
-            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.Scan_stop });
+            MafWrapper.Connector.AddToIncomingQueue(new InstPakScanSignal() { signal = InstPakScanSignal.Signal.ScanStopped });
         }
 
-        public override void OnMeasurement(Data.Metrology.Measurement data)
+        public override void OnMeasurement(Measurement data)
         {
             // Mesh measurements go out as a separate packet type; all others become ordinary scan
             // measurements.
@@ -54,7 +54,7 @@ namespace GARSALIA.Instruments.Interface
             }
         }
 
-        public override void OnUpdate(Data.Metrology.Measurement data)
+        public override void OnUpdate(Measurement data)
         {
             MafWrapper.Connector.AddToIncomingQueue(new InstPakScanUpdate() { data =  data });
         }

@@ -15,7 +15,7 @@ namespace GARSALIA.Instruments.Interface
             MafWrapper = mafWrap;
         }
 
-        public override void OnEnvironmentalConditionsChanged(Data.Metrology.WeatherStationData weather)
+        public override void OnEnvironmentalConditionsChanged(WeatherStationData weather)
         {
             // Reports are dropped when no connector exists.
             MafWrapper.Connector?.AddToIncomingQueue(new InstPakWeatherReport() { weather = weather });

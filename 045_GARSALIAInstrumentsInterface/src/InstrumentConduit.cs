@@ -113,7 +113,7 @@ namespace GARSALIA.Instruments.Interface
             return ActiveMafWrap?.Connector;
         }
 
-        public Data.Metrology.ConnectionAttributes GetConnectionParams(string forThisModelID)
+        public ConnectionAttributes GetConnectionParams(string forThisModelID)
         {
             return ActiveMafWrap?.GetConnectionParams(forThisModelID);
         }
@@ -155,7 +155,7 @@ namespace GARSALIA.Instruments.Interface
             return ActiveMafWrap?.Home() ?? false;
         }
 
-        public bool ShowSettings(string settingsName, out Data.Metrology.InstrumentAction results)
+        public bool ShowSettings(string settingsName, out InstrumentAction results)
         {
             results = null;
             return ActiveMafWrap?.ShowSettings(settingsName,out results) ?? false; 
@@ -239,11 +239,11 @@ namespace GARSALIA.Instruments.Interface
             return ActiveMafWrap?.CanDriveToPoint(out driveToPointParams) ?? false;
         }
 
-        public Data.Metrology.ActionProfiles GetProbingProfiles()
+        public ActionProfiles GetProbingProfiles()
         {
             return ActiveMafWrap?.GetProbingProfiles();
         }
-        public bool? SetProbingProfiles(Data.Metrology.ActionProfiles acquisitionProfiles)
+        public bool? SetProbingProfiles(ActionProfiles acquisitionProfiles)
         {
             return ActiveMafWrap?.SetProbingProfiles(acquisitionProfiles);
         }
@@ -258,7 +258,7 @@ namespace GARSALIA.Instruments.Interface
             return ActiveMafWrap?.SetCurrentProbingProfile(acProfileName);
         }
 
-        public Data.Metrology.ProgrammableButtons GetInitialProgrammableButtons()
+        public ProgrammableButtons GetInitialProgrammableButtons()
         {
             return ActiveMafWrap?.GetInitialProgrammableButtons();
         }
@@ -268,7 +268,7 @@ namespace GARSALIA.Instruments.Interface
             return ActiveMafWrap?.ProgrammableButtonsAreActive();
         }
 
-        public bool? SetProgrammableButtons(Data.Metrology.ProgrammableButtons progButtons)
+        public bool? SetProgrammableButtons(ProgrammableButtons progButtons)
         {
             return ActiveMafWrap?.SetProgrammableButtons(progButtons);
         }
@@ -304,7 +304,7 @@ namespace GARSALIA.Instruments.Interface
         public bool SupportsModelingInterface() { return ActiveMafWrap?.SupportsModelingInterface() ?? false; }
 
 
-        public void AcceptModelAndBuildKinematics(Data.Metrology.InstrumentModel model, string modelingDirectory, string modelId)
+        public void AcceptModelAndBuildKinematics(InstrumentModel model, string modelingDirectory, string modelId)
         {
             ActiveMafWrap?.AcceptModelAndBuildKinematics(model,modelingDirectory,modelId);
         }
@@ -383,12 +383,12 @@ namespace GARSALIA.Instruments.Interface
             return ActiveMafWrap?.GetLastDrivenPoint(out lastDrivenPt);
         }
 
-        public Data.Metrology.InstrumentAction GetDriveParameters()
+        public InstrumentAction GetDriveParameters()
         {
             return ActiveMafWrap?.GetDriveParameters();
         }
 
-        public Data.Metrology.InstrumentAction GetTargetSearchParameters()
+        public InstrumentAction GetTargetSearchParameters()
         {
             return ActiveMafWrap?.GetTargetSearchParameters();
         }

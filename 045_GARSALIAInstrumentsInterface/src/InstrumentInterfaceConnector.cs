@@ -67,11 +67,11 @@ namespace GARSALIA.Instruments.Interface
     }
     public class InstInterfacePakProbeUpdate : InstInterfacePak
     {
-        public Data.Metrology.Measurement data;
+        public Measurement data;
     }
     public class InstInterfacePakScanUpdate : InstInterfacePak
     {
-        public Data.Metrology.Measurement data;
+        public Measurement data;
     }
     public class InstInterfacePakMadeNewMeshDestination : InstInterfacePak
     {

@@ -49,7 +49,7 @@ namespace GARSALIA.Instruments.Interface {
     public InstrumentConnectHostView AddIn { get; set; }
     public InstrumentConnector Connector { get; set; }
 
-    private Backplane BackPlane { get; set; }
+    private Backplane.Backplane BackPlane { get; set; }
     public InstrumentConduit InstConduit { get; set; }
 
     /// <summary>
@@ -117,7 +117,7 @@ namespace GARSALIA.Instruments.Interface {
     /// Returns false and changes nothing when AddIn or bp is null. Connect needs this to have
     /// succeeded first, because it works only when Connector is non-null.
     /// </summary>
-    public bool PrepareConnectionMessaging(Backplane bp, Instrument toy) {
+    public bool PrepareConnectionMessaging(Backplane.Backplane bp, Instrument toy) {
       bool rvBool = false;
       if (AddIn != null && bp != null) {
         BackPlane = bp;
@@ -176,7 +176,7 @@ namespace GARSALIA.Instruments.Interface {
         // connect with instrument
         UP = Connector.Units;
 
-        bool retVal = AddIn.Connect(inputConnectionAttributes, ref connectedConnectionAttributes, ref conStatus);
+        bool retVal = AddIn.Connect(inputConnectionAttributes, out connectedConnectionAttributes, out conStatus);
 
         if (!retVal) {
           logger.Error("AddIn.Connect Failed => " + conStatus?.generalStatusMsg);
@@ -457,7 +457,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool? InstrumentActionButtonPress(InstrumentAction actionIn, out InstrumentAction actionOut) {
       actionOut = null;
-      return probing?.InstrumentActionButtonPress(actionIn, ref actionOut);
+      return probing?.InstrumentActionButtonPress(actionIn, out actionOut);
     }
 
     public bool? SelectTarget(string targetName) {
@@ -474,7 +474,7 @@ namespace GARSALIA.Instruments.Interface {
       isTargetSelectable = false;
       targAtt = null;
 
-      return probing?.GetCurrentTarget(ref radius, ref name, ref isTargetSelectable, ref targAtt);
+      return probing?.GetCurrentTarget(out radius, out name, out isTargetSelectable, out targAtt);
     }
 
     /// <summary>
@@ -484,7 +484,7 @@ namespace GARSALIA.Instruments.Interface {
       radiusMM = 0.0;
       name = null;
       targAtt = null;
-      return probing?.GetLastSelectedSelectableTarget(ref radiusMM, ref name, ref targAtt) ?? false;
+      return probing?.GetLastSelectedSelectableTarget(out radiusMM, out name, out targAtt) ?? false;
     }
 
     public bool? StopMeasure(string acquisition) {
@@ -509,7 +509,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool? HasPowerLock(out string powerLockName) {
       powerLockName = null;
-      return driving?.HasPowerLock(ref powerLockName);
+      return driving?.HasPowerLock(out powerLockName);
     }
 
     public bool? TogglePowerLock(bool lockOn) {
@@ -533,7 +533,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool CanDoTargetSearch(out InstrumentAction targetSearchParams) {
       targetSearchParams = null;
-      bool? anyTargSearch = driving?.CanDoTargetSearch(ref targetSearchParams);
+      bool? anyTargSearch = driving?.CanDoTargetSearch(out targetSearchParams);
       return anyTargSearch.GetValueOrDefault();
     }
 
@@ -542,7 +542,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool CanDriveToPoint(out InstrumentAction driveToPointParams) {
       driveToPointParams = null;
-      bool? anyDrives = driving?.CanDriveToPoint(ref driveToPointParams);
+      bool? anyDrives = driving?.CanDriveToPoint(out driveToPointParams);
       return anyDrives.GetValueOrDefault();
     }
 
@@ -575,7 +575,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool? GetLastDrivenPoint(out NVector lastDrivenPt) {
       lastDrivenPt = null;
-      return driving?.GetLastDrivenPoint(ref lastDrivenPt);
+      return driving?.GetLastDrivenPoint(out lastDrivenPt);
     }
 
     public InstrumentAction GetDriveParameters() {
@@ -596,7 +596,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool? CanMeasureLevel(out InstrumentAction measureLevelParams) {
       measureLevelParams = null;
-      return level?.CanMeasureLevel(ref measureLevelParams);
+      return level?.CanMeasureLevel(out measureLevelParams);
     }
 
     public bool? SetLevelMeasureParameters(InstrumentAction driveToPointParameters) {
@@ -628,7 +628,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool? CanMonitorLevel(out InstrumentAction monitorLevelParams) {
       monitorLevelParams = null;
-      return level?.CanMonitorLevel(ref monitorLevelParams);
+      return level?.CanMonitorLevel(out monitorLevelParams);
     }
 
     public bool? SetLevelMonitorParameters(InstrumentAction driveToPointParameters) {
@@ -664,7 +664,7 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     public bool? ReadLevel(out double levelX, out double levelY) {
       levelX = levelY = 0.0;
-      return level?.ReadLevel(ref levelX, ref levelY);
+      return level?.ReadLevel(out levelX, out levelY);
     }
 
     // Scanning Methods

@@ -74,7 +74,7 @@ namespace GARSALIA.Instruments.Interface
             return bSuccess;
         }
 
-        public bool PrepareConnectionMessaging(Backplane bp, Instrument toy)
+        public bool PrepareConnectionMessaging(Backplane.Backplane bp, Instrument toy)
         {
             // A null DeviceConduit means LoadAddIn has not run, so this reports false and no
             // Processor is created.
@@ -113,7 +113,7 @@ namespace GARSALIA.Instruments.Interface
                                out conStatus) ?? false;
             if (success)
             {
-                // This blocks until InitiateSetup runs on the HUD_CONNECTED status, which comes
+                // This blocks until InitiateSetup runs on the connected status, which comes
                 // through the Processor queue. So PrepareConnectionMessaging must already have
                 // created the Processor, or this wait never returns.
                 _initiated.WaitOne();
@@ -516,7 +516,7 @@ namespace GARSALIA.Instruments.Interface
             };
             timer.Start();
 
-            // The waiter is reset before the measure starts, so only a HUD_MEASURE_STOPPED status
+            // The waiter is reset before the measure starts, so only a measureStopped status
             // or this call's timer can release the wait.
             _takingMeasurementWaiter.Reset();
             //run in background
@@ -545,13 +545,13 @@ namespace GARSALIA.Instruments.Interface
             {
                 // This runs the whole capability setup on the packet-processing thread before the
                 // status is forwarded to the host.
-                case (hudStatusType.HUD_CONNECTED):
+                case (hudStatusType.connected):
                     InitiateSetup();
                     break;
-                case (hudStatusType.HUD_MEASURE_STARTED):
+                case (hudStatusType.measuring):
                     logger.Trace("MeasureStarted!");
                     break;
-                case (hudStatusType.HUD_MEASURE_STOPPED):
+                case (hudStatusType.measureStopped):
                     logger.Trace("MeasureStopped!");
                     // Any stop status counts as a successful measurement and wakes
                     // TakeMeasurement, even when no TakeMeasurement is waiting.
@@ -651,32 +651,29 @@ namespace GARSALIA.Instruments.Interface
         private async Task OnInstPakScanSignal(InstPakScanSignal pak)
         {
             logger.Info($@"Scan signal = {pak.signal}");
-            // && binds tighter than ||, so END always finalizes the buffer, while
-            // VERTICAL_SCAN_END finalizes it only when the previous signal was START.
-            if (pak.signal == InstPakScanSignal.Signal.END || pak.signal == InstPakScanSignal.Signal.VERTICAL_SCAN_END && LastScanSignal == InstPakScanSignal.Signal.START)
+            // The end of a scan finalizes the buffer.
+            if (pak.signal == InstPakScanSignal.Signal.ScanStopped)
             {
-                Processor?.AddToIncomingQueue(new InstPakScanBufferAction() { operation = InstPakScanBufferAction.Operation.FINALIZE });
+                Processor?.AddToIncomingQueue(new InstPakScanBufferAction() { operation = InstPakScanBufferAction.Operation.CommitToBuilding });
             }
 
-            if (pak.signal == InstPakScanSignal.Signal.IDLE)
+            if (pak.signal == InstPakScanSignal.Signal.ScannerOff)
             {
-                // An IDLE signal re-reads the scanning capabilities, since they may differ after a
+                // The scanner going idle (switched off) re-reads the scanning capabilities, since they may differ after a
                 // scan ends.
                 SetupScanning();
             }
 
-            if (pak.signal == InstPakScanSignal.Signal.START)
+            if (pak.signal == InstPakScanSignal.Signal.ScanStarted)
             {
                 scanning = true;
             }
 
-            if (pak.signal == InstPakScanSignal.Signal.END)
+            if (pak.signal == InstPakScanSignal.Signal.ScanStopped)
             {
                 scanning = false;
             }
 
-            // LastScanSignal is updated after the checks above, because the VERTICAL_SCAN_END test
-            // must compare against the signal before this one.
             LastScanSignal = pak.signal;
             InterfaceConnector.AddToOutgoingQueue(new InstInterfacePakScanSignal());
         }
@@ -1197,7 +1194,7 @@ namespace GARSALIA.Instruments.Interface
         public void SetCurrentActionProfile(InstrumentAction curPro) //command
         {
             // For a scan profile the stored ScanFilterProfile is sent, not curPro itself.
-            if (curPro.ActionType == InstrumentAction.AcType.ACQ_TYPE_SCAN)
+            if (curPro.ActionType == InstrumentAction.AcType.SpatialScan)
             {
                 DeviceConduit?.SetGARSALIAFilterParameters(ScanFilterProfile);
             }
@@ -1212,7 +1209,7 @@ namespace GARSALIA.Instruments.Interface
 
         public void UpdateApplyUiWithOkButton(InstrumentAction action, bool closedWithOK)
         {
-            if (action.ActionType != InstrumentAction.AcType.ACQ_TYPE_APPLY_UI_WITH_OK_BUTTON)
+            if (action.ActionType != InstrumentAction.AcType.PopUIwithOkButton)
             {
                 throw new InvalidOperationException();
             }
@@ -1227,7 +1224,7 @@ namespace GARSALIA.Instruments.Interface
         /// </summary>
         public void UpdateActionProfile(InstrumentAction ac)
         {
-            if (ac.ActionType == InstrumentAction.AcType.ACQ_TYPE_DRIVE)
+            if (ac.ActionType == InstrumentAction.AcType.DriveToPoint)
             {
                 if (DeviceConduit?.SupportsDrivingInterface() == true)
                 {
@@ -1236,7 +1233,7 @@ namespace GARSALIA.Instruments.Interface
                 }
             }
 
-            if (ac.ActionType == InstrumentAction.AcType.ACQ_TYPE_SRCH)
+            if (ac.ActionType == InstrumentAction.AcType.TargetSearch)
             {
                 if (DeviceConduit?.SupportsDrivingInterface() == true)
                 {
@@ -1245,7 +1242,7 @@ namespace GARSALIA.Instruments.Interface
                 }
             }
 
-            if (ac.ActionType == InstrumentAction.AcType.ACQ_TYPE_LEVEL_MEASURE)
+            if (ac.ActionType == InstrumentAction.AcType.LevelMeas)
             {
                 if (DeviceConduit?.SupportsLevelInterface() == true)
                 {
@@ -1254,7 +1251,7 @@ namespace GARSALIA.Instruments.Interface
                 }
             }
 
-            if (ac.ActionType == InstrumentAction.AcType.ACQ_TYPE_SCAN)
+            if (ac.ActionType == InstrumentAction.AcType.SpatialScan)
             {
                 if (DeviceConduit?.SupportsScanningInterface() == true)
                 {
@@ -1263,7 +1260,7 @@ namespace GARSALIA.Instruments.Interface
                 }
             }
 
-            if (ac.ActionType == InstrumentAction.AcType.ACQ_TYPE_APPLY_UI_WITH_OK_BUTTON)
+            if (ac.ActionType == InstrumentAction.AcType.PopUIwithOkButton)
             {
                 DeviceConduit?.ApplyUIwithOkButton(ac, true);
                 return;

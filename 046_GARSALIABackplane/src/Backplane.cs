@@ -578,7 +578,7 @@ namespace GARSALIA.Backplane
         }
 
         /// <summary>
-        /// Any signal other than ProbeBeginning, including ones added later, is treated as the end
+        /// Any signal other than ProbingStarted, including ones added later, is treated as the end
         /// of a probe scan.
         /// </summary>
         private void HandleProbeSignal(InstPakPointProbingSignal pak)
@@ -586,7 +586,7 @@ namespace GARSALIA.Backplane
             var connector = pak.Connector;
             switch (pak.signal)
             {
-                case InstPakPointProbingSignal.Signal.ProbeBeginning:
+                case InstPakPointProbingSignal.Signal.ProbingStarted:
                     connector.MeasurementPlacement.OnBeginProbeScan();
                     break;
 

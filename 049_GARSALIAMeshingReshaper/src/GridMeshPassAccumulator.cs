@@ -651,7 +651,7 @@ namespace GARSALIA.Meshing.Reshaper
         }
         /// <summary>
         /// How much cached work survives depends on how the new settings compare with the current
-        /// ones. Reset discards stripes and mini grids, Invalid keeps the stripes but rebuilds the
+        /// ones. needsStripeFiltering discards stripes and mini grids, needsMiniGrids keeps the stripes but rebuilds the
         /// mini grids, and any other outcome only stores the settings and keeps all output.
         /// </summary>
         public void ApplyMeshSettings(MeshCreationGridSettings newSettings)
@@ -659,7 +659,7 @@ namespace GARSALIA.Meshing.Reshaper
             MeshCreationGridSettings.CompareOutcomes flag = GridMeshOpts.SettingsCompare(newSettings);
             switch (flag)
             {
-                case MeshCreationGridSettings.CompareOutcomes.Reset:
+                case MeshCreationGridSettings.CompareOutcomes.needsStripeFiltering:
                     ResetGridOutput();
                     GridMeshValid = false;
                     FinalMeshValid = false;
@@ -672,7 +672,7 @@ namespace GARSALIA.Meshing.Reshaper
                     // built with the settings in place before this line.
                     GridMeshOpts.Set(newSettings);
                     return;
-                case MeshCreationGridSettings.CompareOutcomes.Invalid:
+                case MeshCreationGridSettings.CompareOutcomes.needsMiniGrids:
                     ResetGridOutput();
                     GridMeshValid = false;
                     FinalMeshValid = false;
@@ -682,7 +682,7 @@ namespace GARSALIA.Meshing.Reshaper
                     }
                     GridMeshOpts.Set(newSettings);
                     return;
-                case MeshCreationGridSettings.CompareOutcomes.Partial:
+                case MeshCreationGridSettings.CompareOutcomes.needsFinalize:
                     GridMeshOpts.Set(newSettings);
                     return;
                 default:

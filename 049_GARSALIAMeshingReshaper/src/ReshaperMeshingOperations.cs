@@ -70,7 +70,7 @@ namespace GARSALIA.Meshing.Reshaper
             bool result = false;
             // Meshes are taken as millimetres; the factor converts them to the requested export
             // unit.
-            double scaleFactor = UnitOfLength.GetConversionFactor(UnitOfLength.UnitType.enumUnitMillimeter, exportUnits);
+            double scaleFactor = UnitOfLength.GetConversionFactor(UnitOfLength.UnitType.Millimeter, exportUnits);
             try
             {
                 // Any exception from the writer is swallowed and reported as false.

@@ -83,10 +83,10 @@ namespace GARSALIA.Instruments.FaroArmAddIn
         {
             return new UnitsProfile()
             {
-                AngleUnits = UnitOfAngle.UnitType.degree,
-                LengthUnits = UnitOfLength.UnitType.mm,
-                TemperatureUnits = UnitOfTemperature.UnitType.F,
-                PressureUnits = UnitOfPressure.UnitType.BusHg
+                AngleUnits = UnitOfAngle.UnitType.Degree,
+                LengthUnits = UnitOfLength.UnitType.Millimeter,
+                TemperatureUnits = UnitOfTemperature.UnitType.Fahrenheit,
+                PressureUnits = UnitOfPressure.UnitType.InchesOfMercury
             };
         }
 

@@ -8,7 +8,6 @@ using FennoVan.Communication.Interfaces;
 using FennoVan.Communication.Messaging;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Communication.Messaging.Services;
-using FennoVan.Communication.Messaging.Services.CameraDetailViewer.Data;
 using FennoVan.Communication.Messaging.Services.Metrology;
 using FennoVan.Communication.Messaging.Services.Sensors;
 using FennoVan.Communication.Messaging.Services.Status;
@@ -411,7 +410,7 @@ namespace LanreFen.A2M.API
             if (listChangedMsg.ListName.Equals("Parts"))
             {
                 if (listChangedMsg is ListItemAddedEvent itemAdded
-                    && Bf2Metrology.TryGetValue(itemAdded.ItemId, out var metrologyProject))
+                    && Bf2Metrology.TryGetValue(itemAdded.Item, out var metrologyProject))
                 {
                     metrologyProject.Parent = Projects;
                     Projects.FireProjectAdded(metrologyProject as MetrologyProject);

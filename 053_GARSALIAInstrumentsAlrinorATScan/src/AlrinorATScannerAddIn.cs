@@ -226,7 +226,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             UnitsProfile theProfile = new UnitsProfile();
             theProfile.AngleUnits = UnitOfAngle.UnitType.Degree;
             theProfile.LengthUnits = UnitOfLength.UnitType.Millimeter;
-            theProfile.TemperatureUnits = UnitOfTemperature.UnitType.Celcius;
+            theProfile.TemperatureUnits = UnitOfTemperature.UnitType.Celsius;
             theProfile.PressureUnits = UnitOfPressure.UnitType.Pascal;
             return theProfile;
         }

@@ -31,7 +31,7 @@ namespace GARSALIA.Fitting.Geometry
         {
             if (points.Count < GetRequiredPointCount())
                 return false;
-            IGeomFitProvider provider = GARSALIA.Fitting.GeomFitProviderInstance.geomFitProvider;
+            IGeomFitProvider provider = GARSALIA.Fitting.Geometry.GeomFitProviderInstance.geomFitProvider;
 
 
             UnitsProfile unitsProfile = new UnitsProfile();
@@ -61,7 +61,7 @@ namespace GARSALIA.Fitting.Geometry
             FitSuccessful = false;
             if (points.Count < GetRequiredPointCount())
                 return false;
-            IGeomFitProvider provider = GARSALIA.Fitting.GeomFitProviderInstance.geomFitProvider;
+            IGeomFitProvider provider = GARSALIA.Fitting.Geometry.GeomFitProviderInstance.geomFitProvider;
             Ellipse buildOn = new Ellipse(this.ellipseGeom) { InwardPositiveNormals = !MeasuredOutside };
 
             UnitsProfile unitsProfile = new UnitsProfile();

@@ -48,6 +48,11 @@ namespace GARSALIA.Fitting.Geometry
             Set(source);
         }
 
+        public FitPoint MakeCopy()
+        {
+            return new FitPoint(this);
+        }
+
         public void Set(FitPoint source)
         {
             this.name = source.name;

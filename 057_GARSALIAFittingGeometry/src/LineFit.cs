@@ -256,7 +256,7 @@ namespace GARSALIA.Fitting.Geometry
 
             NUnitVector direction = new NUnitVector(Vt[0, minSingValIndex], Vt[1, minSingValIndex], Vt[2, minSingValIndex]);
             Line line = new Line();
-            line.Set(centroid, direction);
+            line.Set(new Ray(centroid, direction));
 
             return line;
         }

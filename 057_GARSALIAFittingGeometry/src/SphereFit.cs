@@ -34,7 +34,7 @@ namespace GARSALIA.Fitting.Geometry
             string warning = null;
             // First guess is the sphere through the four farthest points. If those are coplanar,
             // no sphere is made and the fallback runs.
-            if (points.FindFarthestPoints(4, out var pointsIn) && SphereFactory.MakeSphere(pointsIn[0], pointsIn[1], pointsIn[2], pointsIn[3], ref geom, ref warning))
+            if (points.FindFarthestPoints(4, out var pointsIn) && SphereFactory.MakeSphere(pointsIn[0], pointsIn[1], pointsIn[2], pointsIn[3], out geom, out warning))
                 SetParamsFromGeometry(geom);
 
             if (geom == null)

@@ -1752,7 +1752,7 @@ namespace GARSALIA.GraphicsPanes
 					//  So now we permit multiple mouse[over/move] events and add SingleClickSelect-style
 					//  optimizations to drop events that are in the way and already queued up behind other events.
 					//
-					if (ev.EventAction == MouseEventActionType.Over)
+					if (ev.EventAction == MouseEventActionType.Move)
 					{
 						// Only the newest mouse-over in the batch is kept. Down events and other
 						// actions are not thinned here.
@@ -1766,7 +1766,7 @@ namespace GARSALIA.GraphicsPanes
 						}
 
                     }
-                    else if (ev.EventAction == MouseEventActionType.Down)
+                    else if (ev.EventAction == MouseEventActionType.ButtonDown)
                     {
 						//
 						//  always insert at the front of the list so we get MouseDown events processed in the correct order.

@@ -72,7 +72,7 @@ namespace GARSALIA.GDT.PrizMetrik
             _prizMetrikUnitsProfile = new UnitsProfile()
             {
                 AngleUnits = UnitOfAngle.UnitType.Degree,
-                LengthUnits = UnitOfLength.UnitType.MM
+                LengthUnits = UnitOfLength.UnitType.Millimeter
             };
         }
         #endregion Class Construction/Destruction - END

@@ -1,7 +1,6 @@
 using System;
 
 using UI.Interfaces.Commands.Base;
-using UI.Interfaces.Commands.UserActions;
 
 namespace UI.Interfaces.Data
 {

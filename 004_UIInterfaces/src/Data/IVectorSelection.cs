@@ -1,12 +1,10 @@
-using GARSALIA.Core;
-using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
 
 namespace UI.Interfaces.Data {
     /// <summary>
-    /// Index-based selection over a Lines toy; ReduceToBestVector narrows it down.
+    /// Index-based selection over a vector group toy.
     /// </summary>
     public interface IVectorSelection : IIndexBasedComponentSelection {
-        Lines LinesToy { get; }
-        void ReduceToBestVector();
+        VectorGroupToy VectorToy { get; }
     }
 }

@@ -76,7 +76,7 @@ namespace GARSALIA.Data.Metrology.Constructions
             base.SetDefaults(c);
             CloudExtractionSettings = new CircleCloudExtractionSettings();
             UseNominalCircleForSinglePointCircleProjectionPlane = false;
-            DesiredFitAlgorithm = CircleFit.FitType.AlgebraicAlgorithim;
+            DesiredFitAlgorithm = CircleFit.FitType.LeastSquares;
             MakeVectorGroupForNominalAxisToActualCenter = MakeVectorGroupForNominalCenterToActualCenter = false;
         }
     }

@@ -16,7 +16,7 @@ namespace GARSALIA.Data.Metrology.Constructions
         /// Band offsets and widths are in building length units; these initial values hold until
         /// they are set automatically or by the user.
         /// </summary>
-        public CircleExtraction.CircleExtractionMethod DesiredExtractionMethod = CircleExtraction.CircleExtractionMethod.RadiusBandWidth;
+        public CircleExtraction.CircleExtractionMethod DesiredExtractionMethod = CircleExtraction.CircleExtractionMethod.Auto;
         public double RadialOffset = 0.1;
         public double RadialBandwith = 0.1;
         public double DepthOffset = 0.1;

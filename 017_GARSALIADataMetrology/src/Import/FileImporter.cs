@@ -47,7 +47,7 @@ namespace GARSALIA.Data.Metrology.Import
             
             // A specific copy of the invariant culture is used because the invariant culture's own
             // number format is read-only and cannot take the file's separators.
-            CultureInfo customCultureInfo = (System.Globalization.CultureInfo.CreateSpecificCulture(CultureInfo.InvariantCulture.Name));
+            CultureInfo customCultureInfo = (CultureInfo)CultureInfo.InvariantCulture.Clone();
 
             NumberFormatInfo customNumberInfo = customCultureInfo.NumberFormat;
 
@@ -200,8 +200,8 @@ namespace GARSALIA.Data.Metrology.Import
             switch (type)
             {
                 case ImportType.Points:
-                case ImportType.PointCloud:
-                case ImportType.Measurements:
+                case ImportType.CloudPoints:
+                case ImportType.PointFeatures:
                     return new PointImportResult();
             }
 

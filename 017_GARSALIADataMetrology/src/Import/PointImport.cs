@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic; 
 using System.Linq;
 using System.Threading;
-using System.Windows;
 
 using GARSALIA.Core;
 using GARSALIA.Geometry;
 
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology.Constructions;
-using GARSALIA.Data.Metrology.Displays;
-using GARSALIA.Data.Readers;
  
 namespace GARSALIA.Data.Metrology.Import
 {

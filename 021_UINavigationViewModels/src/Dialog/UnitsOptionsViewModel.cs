@@ -101,12 +101,12 @@ namespace UI.Navigation.ViewModels.Dialog
                 // affecting other selectors; the order here is the order shown to the user.
                 return new List<UnitOfLength.UnitType>
                 {
-                    UnitOfLength.UnitType.Millimeters, 
-                    UnitOfLength.UnitType.Centimeters, 
-                    UnitOfLength.UnitType.Meters, 
-                    UnitOfLength.UnitType.Microns, 
-                    UnitOfLength.UnitType.Picometers, 
-                    UnitOfLength.UnitType.Nanometers
+                    UnitOfLength.UnitType.Millimeter, 
+                    UnitOfLength.UnitType.Centimeter, 
+                    UnitOfLength.UnitType.Meter, 
+                    UnitOfLength.UnitType.Micron, 
+                    UnitOfLength.UnitType.Picometer, 
+                    UnitOfLength.UnitType.Nanometer
                 };
             }
         }
@@ -119,11 +119,11 @@ namespace UI.Navigation.ViewModels.Dialog
                 return
                     new List<UnitOfAngle.UnitType>
                     {
-                        UnitOfAngle.UnitType.Deg, 
-                        UnitOfAngle.UnitType.Rad, 
-                        UnitOfAngle.UnitType.Grad, 
-                        UnitOfAngle.UnitType.Min, 
-                        UnitOfAngle.UnitType.Sec
+                        UnitOfAngle.UnitType.Degree, 
+                        UnitOfAngle.UnitType.Radian, 
+                        UnitOfAngle.UnitType.Gons, 
+                        UnitOfAngle.UnitType.ArcMinutes, 
+                        UnitOfAngle.UnitType.ArcSeconds
                     };
             }
         }
@@ -133,7 +133,7 @@ namespace UI.Navigation.ViewModels.Dialog
         {
             get
             {
-                return new List<UnitOfTemperature.UnitType> { UnitOfTemperature.UnitType.Celcius, UnitOfTemperature.UnitType.Fahrenheit };
+                return new List<UnitOfTemperature.UnitType> { UnitOfTemperature.UnitType.Celsius, UnitOfTemperature.UnitType.Fahrenheit };
             }
         }
 

@@ -8,12 +8,6 @@ using UI.Localization;
 
 namespace UI.Settings.SettingsModels
 {
-    public interface IHaveRadialAndPlanarOffsets
-    {
-        double RadialOffset { get; set; } 
-        double PlanarOffset { get; set; } 
-    }
-
     [Serializable]
     public abstract class ToolingType : SettingsViewModelBase, IHaveRadialAndPlanarOffsets, ISerializable
     {
@@ -331,7 +325,7 @@ namespace UI.Settings.SettingsModels
                 }
 
                 return BuildNameDiameterAndUnitString(ProfileName, ForProbeRadius,
-                    UnitOfLength.UnitType.INCH, ProbeUnits);
+                    UnitOfLength.UnitType.Inch, ProbeUnits);
             }
         }
 
@@ -365,12 +359,12 @@ namespace UI.Settings.SettingsModels
                 }
 
                 finalStr += displayedValue.ToString();
-                if (to == UnitOfLength.UnitType.INCH)
+                if (to == UnitOfLength.UnitType.Inch)
                 {
                     finalStr += "\"";
                 }
 
-                if (to == UnitOfLength.UnitType.METER)
+                if (to == UnitOfLength.UnitType.Meter)
                 {
                     finalStr += "mm";
                 }

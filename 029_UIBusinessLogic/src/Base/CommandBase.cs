@@ -1,4 +1,3 @@
-using GARSALIA.Fitting.Base;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;

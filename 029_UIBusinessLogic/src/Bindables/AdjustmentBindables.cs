@@ -2,12 +2,9 @@ using System;
 
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.Bindables.Base;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Commands.Base;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.DisplayProperties.XamlAttributes;
-using UI.BusinessLogic.Metrology.Lengths;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using Prism.Commands;
-using UI.BusinessLogic.Bindables.Base;
 using UI.BusinessLogic.Commands.Base;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.ViewModels.Base;

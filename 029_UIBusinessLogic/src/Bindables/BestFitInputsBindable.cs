@@ -3,7 +3,6 @@ using UI.Interfaces.Data;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using System.Collections.Generic;
-using UI.BusinessLogic.Injection;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Prompting;
 using UI.BusinessLogic.ViewModels.Base;
@@ -13,7 +12,6 @@ using UI.Localization;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces.Prompting;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.ViewModels.Workspace.PromptSteps;
 
 namespace UI.BusinessLogic.Bindables
 {

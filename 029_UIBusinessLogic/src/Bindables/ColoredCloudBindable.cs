@@ -5,8 +5,6 @@ using UI.Interfaces.Data;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using System.Collections.Generic;
 using System.Linq;
-using UI.BusinessLogic.Injection;
-using UI.BusinessLogic.Vm;
 using GARSALIA.Data.Framework;
 using UI.Interfaces.Commands.Base;
 using UI.BusinessLogic.Commands;

@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using GARSALIA.Core;
-using GARSALIA.Data.Line;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
-using GARSALIA.Data.Metrology.Deviation;
-using GARSALIA.Data.Metrology.Units;
-using GARSALIA.Fitting.Geometry.Cloud;
 using GARSALIA.Geometry;
 using UI.BusinessLogic.Bindables.Components;
 using UI.BusinessLogic.Commands;
@@ -22,10 +17,8 @@ using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 // ReSharper disable CheckNamespace
 using UI.Interfaces.Commands;
 using UI.Interfaces.Data;
-using UI.Interfaces.Mapping;
 using UI.Interfaces.Prompting;
 using UI.Localization;
-using UI.Localization.Extensions;
 
 namespace UI.BusinessLogic.Bindables
 // ReSharper restore CheckNamespace
@@ -85,7 +78,7 @@ namespace UI.BusinessLogic.Bindables
             base.ProcessorRefresh();
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public BoolValue ShowColorbarInMainGraphicsDisplay
         {
             get
@@ -124,7 +117,7 @@ namespace UI.BusinessLogic.Bindables
                 ColorizerStyleType.XButterfly_0_f_f_f
             };
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public SelectableValue<ColorizerStyleType> ColorizerStyle
         {
             get
@@ -147,7 +140,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
         
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public HighOrLowLimitWrapper HighLimitWrapper
         {
             get
@@ -156,7 +149,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public HighOrLowLimitWrapper LowLimitWrapper
         {
             get
@@ -165,7 +158,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public HighOrLowWarningWrapper HighWarningWrapper
         {
             get
@@ -174,7 +167,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public HighOrLowWarningWrapper LowWarningWrapper
         {
             get
@@ -183,19 +176,19 @@ namespace UI.BusinessLogic.Bindables
             }
         }
         
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public HighOrLowToleranceWrapper HighToleranceWrapper
         {
             get { return _highToleranceWrapper ?? (_highToleranceWrapper = new HighOrLowToleranceWrapper(_facade, this, MaxOrMinLimit.MaxLimit)); }
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public HighOrLowToleranceWrapper LowToleranceWrapper
         {
             get { return _lowToleranceWrapper ?? (_lowToleranceWrapper = new HighOrLowToleranceWrapper(_facade, this, MaxOrMinLimit.MinLimit)); }
         }
         
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public TextValue WarningMessage
         {
             get
@@ -220,7 +213,7 @@ namespace UI.BusinessLogic.Bindables
 
         public bool AreStopsInOrder => Colorizer.StopsInOrder;
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public List<DisplayStop> ReverseDisplayStopList
         {
             get
@@ -241,7 +234,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public LengthValue ZeroTick
         {
             get
@@ -257,7 +250,7 @@ namespace UI.BusinessLogic.Bindables
 
         }
 
-        [Property(true, CompositeGroup = CompositeGroup.Colorizer)]
+        [Property(intersectable: true, Composite = CompositeGroup.Colorizer)]
         public double ValueSpan
         {
             // ReverseDisplayStopList builds a new list on every read, so this getter builds it up
@@ -283,30 +276,30 @@ namespace UI.BusinessLogic.Bindables
                 // styles). First and Last throw if no stop of that type exists.
                 if (red.Stop.IgnoreStop) // If the red stop is ignored (have to use blues+greens for the calc, instead of reds+greens)
                 {
-                    var greenLeft = ReverseDisplayStopList.Last(displayStop => displayStop.Stop.StopType == ColorizerStopType.Limit2);
+                    var greenLeft = ReverseDisplayStopList.Last(displayStop => displayStop.Stop.StopType == ColorizerStopType.LowLimit);
 
                     if (Colorizer.WorkingStyle.StyleType == ColorizerStyleType.Shrinking)
                     {
                         // Example: a Warning2 value of 0.5 and a Limit2 value of -0.2 give a span
                         // of 0.7. This result is not passed through Math.Abs, so a reversed order
                         // gives a negative span.
-                        return ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.Warning2).BuildingValue - greenLeft.BuildingValue;
+                        return ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.LowWarning).BuildingValue - greenLeft.BuildingValue;
                     }
 
-                    return ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.Tolerance2).BuildingValue - greenLeft.BuildingValue;
+                    return ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.LowTolerance).BuildingValue - greenLeft.BuildingValue;
                 }
                 else if (blue.Stop.IgnoreStop) // if the blue stop is ignored (have to use greens+reds for the calc, instead of the greens+blues)
                 {
                     // Mirror of the red case: the span runs from the first Warning1 or Tolerance1
                     // stop up to the first Limit1 stop, which can also come out negative.
-                    var greenRight = ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.Limit1);
+                    var greenRight = ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.HighLimit);
 
                     if (Colorizer.WorkingStyle.StyleType == ColorizerStyleType.Shrinking)
                     {
-                        return greenRight.BuildingValue - ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.Warning1).BuildingValue;
+                        return greenRight.BuildingValue - ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.HighWarning).BuildingValue;
                     }
 
-                    return greenRight.BuildingValue - ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.Tolerance1).BuildingValue;
+                    return greenRight.BuildingValue - ReverseDisplayStopList.First(displayStop => displayStop.Stop.StopType == ColorizerStopType.HighTolerance).BuildingValue;
                 }
 
                 // With both ends in use the span is the absolute gap between them, so stop order

@@ -6,7 +6,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Commands.DimensionUserActions;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.Extensions;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Prompting;

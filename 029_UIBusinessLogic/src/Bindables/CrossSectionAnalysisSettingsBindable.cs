@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.Bindables
 
         private bool _inPickNominalPrompt;
         private PromptToggleButtonValue _pickNominal;
-        [Property(Group.None, visible: true, 10, "CapsuleToggleLabelLeft")]
+        [Property(Group.None, intersectable: true, 10, "CapsuleToggleLabelLeft")]
         public PromptToggleButtonValue PickNominal
         {
             get
@@ -108,7 +108,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private PromptInputsWrapper _actualInputs;
-        [Property(Group.None, visible: true, 20, "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, intersectable: true, 20, "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper ActualInputs => _actualInputs ?? (_actualInputs = GetPromptInputsWrapper(new List<Toy> { Toy }));
 
         private EditLinearToleranceBindable _editTolerance;
@@ -117,7 +117,7 @@ namespace UI.BusinessLogic.Bindables
         public EditLinearToleranceBindable EditMaxTolerance => _editTolerance ?? (_editTolerance = new EditLinearToleranceBindable(_facade, EditToleranceHelper.GetLinearToleranceHelper(Toy.GetViewModel<IHaveLinearToleranceValue>())));
 
         private LengthValue _sectionThickness;
-        [Property(Group.None, visible: true, 40, "TextEntryLabelLeft")]
+        [Property(Group.None, intersectable: true, 40, "TextEntryLabelLeft")]
         public LengthValue SectionThickness => _sectionThickness ?? (_sectionThickness = new LengthValue(() => _facade, () => Strings.Section_Thickness)
         {
             DataSource = () => Settings.SectionThickness,
@@ -125,7 +125,7 @@ namespace UI.BusinessLogic.Bindables
         });
 
         private LengthValue _sectionVoxelSize;
-        [Property(Group.None, visible: true, 45, "TextEntryLabelLeft")]
+        [Property(Group.None, intersectable: true, 45, "TextEntryLabelLeft")]
         public LengthValue SectionVoxelSize => _sectionVoxelSize ?? (_sectionVoxelSize = new LengthValue(() => _facade, () => Strings.Voxel_Size)
         {
             DataSource = () => Settings.SectionVoxelSize,
@@ -134,7 +134,7 @@ namespace UI.BusinessLogic.Bindables
         });
 
         private IntValue _maxPointCount;
-        [Property(Group.None, visible: true, 50, "TextEntryLabelLeft")]
+        [Property(Group.None, intersectable: true, 50, "TextEntryLabelLeft")]
         public IntValue MaxPointCount => _maxPointCount ?? (_maxPointCount = new IntValue(() => _facade, () => Strings.Max_Point_Count)
         {
             DataSource = () => Toy.Settings.MaxPointCountPerSection,
@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.Bindables
         /// <summary>
         /// The display order of 50 is shared with MaxPointCount.
         /// </summary>
-        [Property(Group.None, visible: true, 50, "BoolEntryLabelLeft")]
+        [Property(Group.None, intersectable: true, 50, "BoolEntryLabelLeft")]
         public BoolValue IsFrozen => _isFrozen ?? (_isFrozen = new BoolValue(() => Strings.Frozen)
         {
             DataSource = () => !Toy.ActivelyComputed,
@@ -166,7 +166,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private CollectionValue<ResultItemBindable> _cutToys;
-        [Property(Group.CrossSections, visible: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
+        [Property(Group.CrossSections, intersectable: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
         public CollectionValue<ResultItemBindable> CutToys
         {
             get
@@ -206,7 +206,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private ButtonValue _viewSelectedSectionCut;
-        [Property(Group.CrossSections, visible: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
+        [Property(Group.CrossSections, intersectable: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
         public ButtonValue ViewSelectedSectionCut
         {
             get
@@ -250,7 +250,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private PromptToggleButtonValue _onMakeCopies;
-        [Property(Group.CrossSections, visible: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
+        [Property(Group.CrossSections, intersectable: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
         public PromptToggleButtonValue OnMakeCopies
         {
             get
@@ -283,7 +283,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private PromptToggleButtonValue _onCreateSections;
-        [Property(Group.CrossSections, visible: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
+        [Property(Group.CrossSections, intersectable: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
         public PromptToggleButtonValue OnCreateSections
         {
             get
@@ -310,7 +310,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private PromptToggleButtonValue _addInputs;
-        [Property(Group.CrossSections, visible: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
+        [Property(Group.CrossSections, intersectable: false, 0, Composite = CompositeGroup.CrossSectionFitResults)]
         public PromptToggleButtonValue AddInputs
         {
             get
@@ -336,11 +336,11 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Vectors, visible: true, 10, PreferedTemplate = "UpDownLabelLeft")]
+        [Property(Group.Vectors, intersectable: true, 10, PreferedTemplate = "UpDownLabelLeft")]
         public IIterativeValue WiskerMagnification => Toy.GetViewModel<CrossSectionAnalysisToyViewModel>(_facade)?.VectorGroupBindable?.VectorMagnificationDisplay;
 
 
-        [Property(Group.Vectors, visible: true, 30, PreferedTemplate = "ToyLengthValueSlider")]
+        [Property(Group.Vectors, intersectable: true, 30, PreferedTemplate = "ToyLengthValueSlider")]
         public IIterativeValue LineThicknessDisplay => Toy.GetViewModel<CrossSectionAnalysisToyViewModel>(_facade)?.VectorGroupBindable?.LineThicknessDisplay;
 
         public bool InPickNominalPrompt

@@ -6,7 +6,6 @@ using UI.BusinessLogic.Commands.DimensionUserActions;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Prompting;
-using UI.BusinessLogic.Selection;
 using UI.BusinessLogic.ViewModels.Base;
 
 using UI.Interfaces.Data;

@@ -10,7 +10,6 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
-using Property = UI.BusinessLogic.Mapping.Property;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Data;
 

@@ -35,7 +35,7 @@ namespace UI.BusinessLogic.Bindables
             _frameConstructionVm = frameConstructionVm;
         }
 
-        [Property(Group.FrameFeature, false, 10, Templates.FrameInputButtonTemplate, CompositeGroup.None)]
+        [Property(Group.FrameFeature, false, 10, PropertyTemplate.FrameInputButtonTemplate, CompositeGroup.None)]
         public PromptToggleButtonValue PickObjectInput
         {
             get
@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Bindables
         /// Order 20 places this list directly after the object picker (10), and the origin pair
         /// follows at 30 and 40.
         /// </summary>
-        [Property(Group.FrameFeature, false, 20, Templates.FrameInputListTemplate , CompositeGroup.None)]
+        [Property(Group.FrameFeature, false, 20, PropertyTemplate.FrameInputListTemplate , CompositeGroup.None)]
         public CollectionValue<InputWrapperItem> ObjectInputs
         {
             get
@@ -95,7 +95,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.FrameFeature, false, 30, Templates.FrameInputButtonTemplate, CompositeGroup.None)]
+        [Property(Group.FrameFeature, false, 30, PropertyTemplate.FrameInputButtonTemplate, CompositeGroup.None)]
         public PromptToggleButtonValue PickOriginInput
         {
             get
@@ -123,7 +123,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.FrameFeature, false, 40, Templates.FrameInputListTemplate , CompositeGroup.None)]
+        [Property(Group.FrameFeature, false, 40, PropertyTemplate.FrameInputListTemplate , CompositeGroup.None)]
         public CollectionValue<InputWrapperItem> OriginInputs
         {
             get

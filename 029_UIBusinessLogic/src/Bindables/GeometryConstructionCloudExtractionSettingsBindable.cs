@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Data.Metrology.Constructions;
-using GARSALIA.Fitting.Geometry.CircleExtraction;
+using static GARSALIA.Fitting.Geometry.CircleExtraction;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
@@ -12,7 +12,6 @@ using UI.BusinessLogic.ViewModels.Behaviors.Settings;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
-using Property = UI.BusinessLogic.Mapping.Property;
 using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables

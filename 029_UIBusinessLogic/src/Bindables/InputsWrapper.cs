@@ -10,7 +10,6 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Properties.ValueTypes;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Bindables

@@ -35,7 +35,7 @@ namespace UI.BusinessLogic.Bindables
         /// <summary>
         /// Orders 6, 7 and 8 fix where these three rows appear in the settings group.
         /// </summary>
-        [Property(Group.Settings, true, 6, Templates.TextEntryLabelLeft, CompositeGroup.None)]
+        [Property(Group.Settings, true, 6, PropertyTemplate.TextEntryLabelLeft, CompositeGroup.None)]
         public LengthValue MaxTriangleSize
         {
             get
@@ -56,7 +56,7 @@ namespace UI.BusinessLogic.Bindables
                 return _maxTriangleSize;
             }
         }
-        [Property(Group.Settings, true, 7, Templates.TextEntryLabelLeft, CompositeGroup.None)]
+        [Property(Group.Settings, true, 7, PropertyTemplate.TextEntryLabelLeft, CompositeGroup.None)]
         public LengthValue SmallestHoleDiameterDisplay
         {
             get
@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Settings, true, 8, Templates.BoolEntryLabelLeft, CompositeGroup.None)]
+        [Property(Group.Settings, true, 8, PropertyTemplate.BoolEntryLabelLeft, CompositeGroup.None)]
         public BoolValue FinalizeDisplay
         {
             get

@@ -33,7 +33,7 @@ namespace UI.BusinessLogic.Bindables
         /// Shares the GridSize composite group and sort value with GridSize, so the toggle and the
         /// length are grouped together.
         /// </summary>
-        [Property(Group.Settings, propTypeSort: 6, Composite = CompositeGroup.GridSize)]
+        [Property(Group.Settings, order: 6, Composite = CompositeGroup.GridSize)]
         public BoolValue AutoGridSize => _autoGridSize ??
                   (_autoGridSize = new BoolValue(() => Strings.Auto, tooltip: DisplayPropertyTooltip.None)
                     {
@@ -45,7 +45,7 @@ namespace UI.BusinessLogic.Bindables
         /// Created on first read and then reused, so the entry's delegates always see the current
         /// settings object.
         /// </summary>
-        [Property(Group.Settings, propTypeSort: 6, Composite = CompositeGroup.GridSize)]
+        [Property(Group.Settings, order: 6, Composite = CompositeGroup.GridSize)]
         public LengthValue GridSize => _gridSize ??
             (_gridSize = new LengthValue(() => _facade, () => Strings.Grid_Size, tooltip: DisplayPropertyTooltip.None, isReadOnly: false)
             {
@@ -55,7 +55,7 @@ namespace UI.BusinessLogic.Bindables
                 MinValue = 0.000001
             });
 
-        [Property(Group.Settings, true, 6, "BoolEntryLabelLeft", composite: CompositeGroup.None)]
+        [Property(Group.Settings, true, 6, "BoolEntryLabelLeft", compositeGroup: CompositeGroup.None)]
         public BoolValue Smooth => _smooth ??
             (_smooth = new BoolValue(() => Strings.Smooth_Data, tooltip: DisplayPropertyTooltip.None)
             {
@@ -63,7 +63,7 @@ namespace UI.BusinessLogic.Bindables
                 CommandWhenChanged = value => new SetPropertyOrFieldCommand(_facade, _meshMaker.Settings.GridSettings.Yield(), nameof(MeshMakerGridSettings.SmoothStripes), value, _meshMaker.Yield()),
             });
 
-        [Property(Group.Settings, true, 7, "BoolEntryLabelLeft", composite: CompositeGroup.None)]
+        [Property(Group.Settings, true, 7, "BoolEntryLabelLeft", compositeGroup: CompositeGroup.None)]
         public BoolValue FinalizeDisplay => _finalizeDisplay ??
             (_finalizeDisplay = new BoolValue(() => Strings.Finalize, tooltip: DisplayPropertyTooltip.None)
             {

@@ -46,7 +46,7 @@ namespace UI.BusinessLogic.Bindables
         #region Modes
         private SelectableValue<GeometryPlanarSettings.Mode> _modes;
         [Property(group: Group.Geomfit_Settings,
-                  displayOrder: 35, PreferedTemplate = "SelectableValueLabelLeft")]
+                  order: 35, PreferedTemplate = "SelectableValueLabelLeft")]
         public SelectableValue<GeometryPlanarSettings.Mode> Modes
         {
             get

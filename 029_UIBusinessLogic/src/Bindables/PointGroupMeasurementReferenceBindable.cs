@@ -17,7 +17,6 @@ using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
-using GARSALIA.Data.Framework.Interfaces;
 using UI.BusinessLogic.Facade;
 
 namespace UI.BusinessLogic.Bindables

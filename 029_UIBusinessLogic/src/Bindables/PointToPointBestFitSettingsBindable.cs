@@ -10,8 +10,6 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
 
-using UI.BusinessLogic.Events;
-using UI.Interfaces.HelpTopics;
 
 namespace UI.BusinessLogic.Bindables
 {

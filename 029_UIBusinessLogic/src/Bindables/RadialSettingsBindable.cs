@@ -47,8 +47,8 @@ namespace UI.BusinessLogic.Bindables
         #region OffsetModes
         private SelectableValue<GeometryRadialSettings.OffsetMode> _offsetModes;
         [Property(group: Group.None,
-                  displayOrder: 30,
-                  composite: CompositeGroup.RadialSettings)]
+                  order: 30,
+                  compositeGroup: CompositeGroup.RadialSettings)]
         public SelectableValue<GeometryRadialSettings.OffsetMode> OffsetModes
         {
             get
@@ -83,8 +83,8 @@ namespace UI.BusinessLogic.Bindables
         #region SurfaceDirections
         private SelectableValue<GeometryRadialSettings.SurfaceDirection> _surfaceDirections;
         [Property(group: Group.None,
-                  displayOrder: 30,
-                  composite: CompositeGroup.RadialSettings)]
+                  order: 30,
+                  compositeGroup: CompositeGroup.RadialSettings)]
         public SelectableValue<GeometryRadialSettings.SurfaceDirection> SurfaceDirections
         {
             get

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.DisplayProperties.XamlAttributes;
 using GARSALIA.Core;
 using UI.Interfaces.Attributes;
 using UI.BusinessLogic.DisplayProperties;
 using UI.Localization;
 using UI.Interfaces.Data;
-using UI.BusinessLogic.DisplayProperties.AttributeAdditions;
 using System.Linq;
 using UI.BusinessLogic.Bindables;
 using GARSALIA.Data.Metrology;

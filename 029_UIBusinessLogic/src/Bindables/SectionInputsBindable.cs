@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 
 using GARSALIA.Data.Framework;
-using GARSALIA.Data.Framework.Interfaces;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Prompting;

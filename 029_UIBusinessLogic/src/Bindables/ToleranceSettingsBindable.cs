@@ -1,12 +1,10 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Graphics.Elements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using UI.BusinessLogic.Factories.Facade;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys;

@@ -39,7 +39,7 @@ namespace UI.BusinessLogic.Bindables
 
         private BoolValue _showLabelsDisplay;
         [Mapping.Property(Group.None, true, 1, null,
-            composite: CompositeGroup.VectorGroup)]
+            compositeGroup: CompositeGroup.VectorGroup)]
         public BoolValue ShowLabelsDisplay
         {
             get
@@ -57,7 +57,7 @@ namespace UI.BusinessLogic.Bindables
 
         private ScaleIterator _vectorMagnificationDisplay;
         [Mapping.Property(Group.None, true, 1, null,
-            composite: CompositeGroup.VectorGroup)]
+            compositeGroup: CompositeGroup.VectorGroup)]
         public IIterativeValue VectorMagnificationDisplay
         {
             get
@@ -86,7 +86,7 @@ namespace UI.BusinessLogic.Bindables
 
         private SelectableValue<VectorGraphicType> _graphicTypeDisplay;
         [Mapping.Property(Group.None, true, 1, null,
-            composite: CompositeGroup.VectorGroup)]
+            compositeGroup: CompositeGroup.VectorGroup)]
         public SelectableValue<VectorGraphicType> GraphicTypeDisplay
         {
             get
@@ -111,7 +111,7 @@ namespace UI.BusinessLogic.Bindables
 
         private LengthIterator _spikeRadiusDisplay;
         [Mapping.Property(Group.None, true, 1, null,
-            composite: CompositeGroup.VectorGroup)]
+            compositeGroup: CompositeGroup.VectorGroup)]
         public LengthIterator SpikeRadiusDisplay
         {
             get
@@ -141,7 +141,7 @@ namespace UI.BusinessLogic.Bindables
 
         private IntIterator _lineThickness;
         [Mapping.Property(Group.None, true, 1, null,
-            composite: CompositeGroup.VectorGroup)]
+            compositeGroup: CompositeGroup.VectorGroup)]
         public IIterativeValue LineThicknessDisplay
         {
             get

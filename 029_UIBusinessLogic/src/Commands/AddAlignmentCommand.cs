@@ -9,6 +9,7 @@ using UI.Settings;
 using UI.Settings.Base;
 using IFacade = UI.Interfaces.Data.IFacade;
 using GARSALIA.Logging;
+using GARSALIA.Core;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Helpers;
-using UI.BusinessLogic.Metrology.Scene;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toasts;
@@ -168,7 +167,7 @@ namespace UI.BusinessLogic.Commands
                         ProviderStubHub.CADAnalysis.PrepareCADModelsForAnalysis(newCadToy.Model.Yield(), CancelToken);
                         // The toy is valid only if analysis prep reached Ready; a cancelled or
                         // failed prep leaves it invalid but still added.
-                        newCadToy.Valid = newCadToy.Model.PrepForAnalysisState == CADModel.AnalysisPrepState.Ready;
+                        newCadToy.Valid = newCadToy.Model.PrepForAnalysisState == CADModel.AnalysisPrepState.Success;
 
                         // Enable the PMI Display view for this CAD model in case it has GD&T data
                         var cadToyViewModel = Facade.ViewModelForToy(newCadToy);
@@ -438,11 +437,8 @@ namespace UI.BusinessLogic.Commands
                 // the default unit type, which is compared as is.
                 var unitEquator = new List<(UnitOfLength.UnitType, CADModelUnits)>
                 {
-                    (UnitOfLength.UnitType.Micron, CADModelUnits.Micrometer),
-                    (UnitOfLength.UnitType.MilliInch, CADModelUnits.MilliInch),
                     (UnitOfLength.UnitType.Millimeter, CADModelUnits.Millimeter),
                     (UnitOfLength.UnitType.Centimeter, CADModelUnits.Centimeter),
-                    (UnitOfLength.UnitType.FootInch, CADModelUnits.FootInch),
                     (UnitOfLength.UnitType.Meter, CADModelUnits.Meter),
                     (UnitOfLength.UnitType.Inch, CADModelUnits.Inch),
                     (UnitOfLength.UnitType.Kilometer, CADModelUnits.Kilometer),

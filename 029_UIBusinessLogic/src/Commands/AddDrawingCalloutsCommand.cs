@@ -6,7 +6,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.BusinessLogic.Facade;
 using GARSALIA.Data.Framework;
-using PluginComponents;
 using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Commands

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels;
-using UI.BusinessLogic.ViewModels.Toys.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
 

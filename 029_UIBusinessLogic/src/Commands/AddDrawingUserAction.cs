@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.Injection;
 using UI.Interfaces.Data;
-using UI.Interfaces.Licensing;
 using UI.Interfaces.Reports;
 using UI.Interfaces.Settings;
 using UI.Interfaces.UI;

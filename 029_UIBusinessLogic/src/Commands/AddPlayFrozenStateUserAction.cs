@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Commands.PlayJump;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;

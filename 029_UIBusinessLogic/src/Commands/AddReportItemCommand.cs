@@ -10,7 +10,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Localization;
 using UI.Interfaces.Reports;
-using UI.Reporting.Reports;
 
 namespace UI.BusinessLogic.Commands
 {

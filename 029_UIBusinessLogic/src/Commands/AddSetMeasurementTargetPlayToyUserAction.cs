@@ -2,7 +2,6 @@ using GARSALIA.Data.Metrology;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Commands.PlayJump;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;

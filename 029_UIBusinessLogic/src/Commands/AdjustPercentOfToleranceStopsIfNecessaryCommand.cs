@@ -68,12 +68,12 @@ namespace UI.BusinessLogic.Commands
                         Facade,
                         item.Item1.ToleranceSettingsBindable.ColorizerBindable,
                         stop.StopType,
-                        StopValDataType.Value))).ToList();
+                        StopValDataType.Custom))).ToList();
         }
 
         private static (IProvideColorizationSettingsViewModel, List<ColorizerStop>) GetStopsThatNeedPercentOfToleranceAdjustment(IProvideColorizationSettingsViewModel toyVm)
         {
-            return (toyVm, toyVm.ToleranceSettingsBindable.Colorizer.WorkingStyle.Stops.Where(stop => stop.ValType == StopValDataType.PercentTolerance).ToList());
+            return (toyVm, toyVm.ToleranceSettingsBindable.Colorizer.WorkingStyle.Stops.Where(stop => stop.ValType == StopValDataType.PercentOfToleranceRange).ToList());
         }
     }
 }

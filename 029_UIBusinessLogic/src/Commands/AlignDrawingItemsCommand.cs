@@ -9,6 +9,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.UI;
 using UI.Localization;
 using GARSALIA.Data.Metrology;
+using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -1,5 +1,4 @@
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Visitors;
 using GARSALIA.Logging;
 using System.Collections.Generic;
 using System.Linq;

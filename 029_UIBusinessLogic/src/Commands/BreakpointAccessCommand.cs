@@ -9,7 +9,7 @@ namespace UI.BusinessLogic.Commands
     /// A debug aid that builds the hierarchy from the building and from the first cubby view model,
     /// then breaks into the debugger when one is attached.
     /// </summary>
-    public class BreakpointAccessCommand : Base.CommandBase
+    public class BreakpointAccessCommand : UI.BusinessLogic.Base.CommandBase
     {
         public BreakpointAccessCommand(IFacade facade) : base(facade)
         {

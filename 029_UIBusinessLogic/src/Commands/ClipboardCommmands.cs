@@ -6,7 +6,6 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.Graphics;
 using GARSALIA.Instruments.Interface;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Facade.CubbyRelations;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;

@@ -3,8 +3,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Bindables;
-using UI.Interfaces.SettingsViewModels;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,7 +6,6 @@ using UI.BusinessLogic.Bindables.Instruments;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Injection;
 using UI.Interfaces.Data;
-using UI.Localization.Providers;
 
 namespace UI.BusinessLogic.Commands
 {

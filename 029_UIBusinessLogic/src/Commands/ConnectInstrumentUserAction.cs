@@ -1,6 +1,5 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Visitors;
 using GARSALIA.Instruments;
 using GARSALIA.Instruments.Interface;
 using GARSALIA.Logging;
@@ -8,9 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Extensions;
 using UI.BusinessLogic.Helpers;
-using UI.BusinessLogic.Helpers.Instruments;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;

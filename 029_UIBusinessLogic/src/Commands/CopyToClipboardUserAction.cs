@@ -10,7 +10,7 @@ namespace UI.BusinessLogic.Commands
     /// <summary>
     /// Copies the context items to the clipboard on Ctrl+C.
     /// </summary>
-    public class CopyToClipboardUserAction : UserAction
+    public class CopyToClipboardUserAction : UserAction, UI.Interfaces.Commands.Base.IMenuUserAction
     {
         public CopyToClipboardUserAction(IFacade facade)
             : base(facade)

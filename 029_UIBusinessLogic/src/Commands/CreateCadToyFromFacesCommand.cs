@@ -45,10 +45,10 @@ namespace UI.BusinessLogic.Commands
                 var emsg = Strings.Failed_to_create_CAD_model_from_faces;
                 switch (cadErr)
                 {
-                    case CADAnalysisErrorCode.InconsistentUnits:
+                    case CADAnalysisErrorCode.MixedUnits:
                         emsg = Strings.Selected_faces_belong_to_models_having_different_units;
                         break;
-                    case CADAnalysisErrorCode.FailedToLoadModel:
+                    case CADAnalysisErrorCode.FailedToLoadNewCADModel:
                         emsg = Strings.Failed_to_load_newly_created_CAD_model_from_faces;
                         break;
                 }

@@ -7,7 +7,6 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.Injection.ServiceLocator;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;

@@ -6,7 +6,6 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Facade;
-using UI.BusinessLogic.Facade.CubbyRelations;
 using UI.Interfaces.Data;
 using UI.Localization;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.Analytics;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys;

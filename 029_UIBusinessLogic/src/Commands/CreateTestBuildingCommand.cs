@@ -9,7 +9,7 @@ namespace UI.BusinessLogic.Commands
     /// Fills the current building with test data. Undo does nothing, so the data stays after an
     /// undo.
     /// </summary>
-    public class CreateTestBuildingCommand : Base.CommandBase
+    public class CreateTestBuildingCommand : UI.BusinessLogic.Base.CommandBase
     {
         public CreateTestBuildingCommand(IFacade facade) : base(facade)
         {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Metrology;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;

@@ -20,6 +20,7 @@ namespace UI.BusinessLogic.Commands
     using GARSALIA.Logging;
     using Prompting;
     using Injection;
+    using UI.BusinessLogic.Base;
 
 
     /// <summary>
@@ -267,7 +268,7 @@ namespace UI.BusinessLogic.Commands
 
             // Fails when none of the entries is a surface; if at least one is a surface, all
             // entries are still passed to ModifyFaces.
-            if (_facesToEdit.All(info => info.SubEntity.Entity.TypeOfEntity != CADModelEntity.EntityType.Surface))
+            if (_facesToEdit.All(info => info.SubEntity.Entity.TypeOfEntity != CADModelEntity.EntityType.Face))
             {
                 LastResult = false;
                 return;

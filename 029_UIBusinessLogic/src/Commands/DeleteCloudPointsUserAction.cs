@@ -16,7 +16,7 @@ namespace UI.BusinessLogic.Commands
     /// Menu action that starts an interactive prompt for picking cloud points to delete; the
     /// deletion itself happens in the prompt step.
     /// </summary>
-    public class DeleteCloudPointsUserAction : UserAction
+    public class DeleteCloudPointsUserAction : UserAction, IMenuUserAction
     {
         public DeleteCloudPointsUserAction(IFacade facade) : base(facade)
         {

@@ -11,16 +11,13 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Toasts;
-using UI.GraphicsPanes;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
-using UI.Interfaces.Ribbon;
 using UI.Interfaces.Reports;
 using UI.Injection;
-using UI.Interfaces.WorkspaceFile;
+using UI.Interfaces.Commands.Base;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,7 +6,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Interface;
 using UI.Data.Data;
 using UI.Interfaces.Data;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using GARSALIA.Data.Framework;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.Commands;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 

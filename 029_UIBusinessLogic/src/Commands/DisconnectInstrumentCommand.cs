@@ -3,14 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Logging;
-using GARSALIA.Logging.Statistics;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.BusinessLogic.Managers;
 using UI.Interfaces.Managers;
-using GARSALIA.Data.Properties.Metrology;
 
 
 namespace UI.BusinessLogic.Commands {

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using GARSALIA.Data.Metrology.AlignmentFeaturePoints;
+using static GARSALIA.Data.Metrology.AlignmentFeaturePoints;
 using UI.BusinessLogic.Prompting;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;

@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.Commands
     /// Exports every CAD toy model and every CAD piece of each instrument as a PRC file on the
     /// desktop. The results are logged per model and summed up in a toast. Undo does nothing.
     /// </summary>
-    public class ExportAllCADAndInstToPRCCommand : Base.CommandBase
+    public class ExportAllCADAndInstToPRCCommand : UI.BusinessLogic.Base.CommandBase
     {
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger(nameof(ExportAllCADAndInstToPRCCommand));
 

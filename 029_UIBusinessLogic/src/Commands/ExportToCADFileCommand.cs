@@ -8,11 +8,11 @@ namespace UI.BusinessLogic.Commands
     using Base;
     using Interfaces.Data;
     using GARSALIA.Core;
-    using GARSALIA.Core.XmlSerialization;
     using GARSALIA.Data.Framework;
     using GARSALIA.Data.Metrology;
     using GARSALIA.CAD;
     using UI.Injection;
+    using UI.BusinessLogic.Base;
 
     /// <summary>
     /// Exports the given toys to a CAD file in a chosen unit profile; this command cannot be

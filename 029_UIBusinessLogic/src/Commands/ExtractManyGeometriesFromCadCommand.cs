@@ -17,6 +17,7 @@ namespace UI.BusinessLogic.Commands
     using GARSALIA.Fitting;
     using GARSALIA.Geometry;
     using GARSALIA.Logging;
+    using UI.BusinessLogic.Base;
 
     /// <summary>
     /// Extracts circles and/or cylinders from CAD models, filters them by size, and creates a

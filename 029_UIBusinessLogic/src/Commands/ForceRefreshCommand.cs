@@ -8,7 +8,7 @@ namespace UI.BusinessLogic.Commands
     /// Forces a full refresh. The sweep and the queue must finish before the panels refresh, and
     /// the panel refreshes must finish before the graphics update. The command cannot be undone.
     /// </summary>
-    public class ForceRefreshCommand : Base.CommandBase
+    public class ForceRefreshCommand : UI.BusinessLogic.Base.CommandBase
     {
         public ForceRefreshCommand(IFacade facade) : base(facade)
         {

@@ -7,6 +7,7 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Dialogs;
+using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Commands
 {

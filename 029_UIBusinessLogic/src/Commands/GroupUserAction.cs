@@ -23,7 +23,7 @@ namespace UI.BusinessLogic.Commands
     /// Groups the selected cubbies into a new folder and then starts an in-place rename of that
     /// folder in the tree.
     /// </summary>
-    public class GroupUserAction : UserAction
+    public class GroupUserAction : UserAction, IMenuUserAction
     {
         public override string MenuTitle => Strings.Group;
         public override string InputGestureText => "Ctrl+G";

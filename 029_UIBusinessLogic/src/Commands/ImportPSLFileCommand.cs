@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Commands
         /// <summary>
         /// File coordinates are taken as inches unless changed; points are scaled to millimetres.
         /// </summary>
-        public UnitOfLength.UnitType FileUnits { get; set; } = UnitOfLength.UnitType.Inches;
+        public UnitOfLength.UnitType FileUnits { get; set; } = UnitOfLength.UnitType.Inch;
         private Instrument MeasurementInstrument { get; set; }
         public override string Description { get; set; } = Strings.Import_PSL_File;
 
@@ -67,7 +67,7 @@ namespace UI.BusinessLogic.Commands
             var lanroVelScanLineImporter = new LanroVelScanLineImporter();
             int i = 1;
             // Scale factor from FileUnits to millimetres, e.g. 25.4 for inches.
-            double sf = UnitOfLength.GetConversionFactor(FileUnits, UnitOfLength.UnitType.Milimeters);
+            double sf = UnitOfLength.GetConversionFactor(FileUnits, UnitOfLength.UnitType.Millimeter);
             if (lanroVelScanLineImporter.ImportPSLFile(FilePath))
             {
                 var name = Path.GetFileName(FilePath);

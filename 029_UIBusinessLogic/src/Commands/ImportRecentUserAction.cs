@@ -1,14 +1,12 @@
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Helpers;
-using UI.BusinessLogic.ViewModels.RxEvents;
 using UI.Injection;
 using UI.Interfaces.Data;
-using UI.Interfaces.ToyWrappers;
 using UI.Localization;
 using UI.Settings.Base;
 
 namespace UI.BusinessLogic.Commands {
-    public class ImportRecentUserAction : UserAction {
+    public class ImportRecentUserAction : UserAction, UI.Interfaces.Commands.Base.IMenuUserAction {
 
         #region Protected Methods
 

@@ -10,14 +10,8 @@ using System.Collections.Generic;
 using UI.Interfaces.Commands;
 using System.Linq;
 using UI.Localization;
-using UI.Interfaces.Events;
-using UI.BusinessLogic.Safety.Static_Classes;
-using UI.BusinessLogic.Services.FacilityBackplaneWOInjection;
 using System.Threading.Tasks;
-using UI.BusinessLogic.ViewModels.CloudFilters;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.BusinessLogic.ViewModels.SubItemViewModels;
-using UI.Interfaces.Events.EventArgs;
 using UI.BusinessLogic.Base;
 using System.Collections;
 

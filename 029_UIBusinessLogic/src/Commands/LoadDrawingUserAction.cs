@@ -5,8 +5,6 @@ using GARSALIA.Data.Framework;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Toasts;
 using UI.Interfaces;
-using UI.Interfaces.UI.LayoutTemplates;
-using UI.Localization.Providers;
 using UI.Injection;
 
 

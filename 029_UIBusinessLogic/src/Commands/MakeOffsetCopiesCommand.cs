@@ -7,7 +7,6 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Settings.Settings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.CommandRequests;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Commands

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.ViewModels.Managers;
 using UI.Localization;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;

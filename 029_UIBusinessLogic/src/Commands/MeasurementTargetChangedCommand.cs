@@ -11,7 +11,6 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Features.Functional.InstrumentInterface;
 using UI.Interfaces.InstrumentInterfaces;
 
 namespace UI.BusinessLogic.Commands

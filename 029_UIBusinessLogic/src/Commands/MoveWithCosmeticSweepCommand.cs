@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using GARSALIA.Data.Framework;
 using UI.Interfaces.Data;
+using UI.BusinessLogic.Commands.Base;
 
 namespace UI.BusinessLogic.Commands {
     /// <summary>

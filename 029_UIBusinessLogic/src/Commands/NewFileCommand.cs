@@ -5,7 +5,6 @@ using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Workspace;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Commands {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UI.Localization;
-using UI.BusinessLogic.Tools.ToolKit;
 using System;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;

@@ -7,11 +7,8 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Setup;
-using UI.BusinessLogic.ViewModels.Settings;
 using UI.Injection;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Workspace;
 using UI.Localization;
 using GARSALIA.WorkSpace;
 

@@ -5,15 +5,12 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Helpers;
-using UI.BusinessLogic.Model;
 using UI.BusinessLogic.ViewModels;
-using UI.BusinessLogic.ViewModels.RxEvents;
 using UI.BusinessLogic.ViewModels.Toasts;
 using UI.Injection;
 using UI.Injection.Services.Interfaces;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Workspace;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Commands {
@@ -117,7 +114,7 @@ namespace UI.BusinessLogic.Commands {
     /// <summary>
     /// This user action is used for opening a project file
     /// </summary>
-    public class OpenFileUserAction : OpenFileUserActionBase {
+    public class OpenFileUserAction : OpenFileUserActionBase, UI.Interfaces.Commands.Base.IMenuUserAction {
 
         #region Constructors
 
@@ -131,7 +128,7 @@ namespace UI.BusinessLogic.Commands {
     /// <summary>
     /// This user action is used for opening a project file
     /// </summary>
-    public class OpenAndRebuildFileUserAction : OpenFileUserActionBase {
+    public class OpenAndRebuildFileUserAction : OpenFileUserActionBase, UI.Interfaces.Commands.Base.IMenuUserAction {
 
         #region Constructors
 

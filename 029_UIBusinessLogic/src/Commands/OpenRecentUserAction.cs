@@ -1,9 +1,7 @@
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Helpers;
-using UI.BusinessLogic.ViewModels.RxEvents;
 using UI.Injection;
 using UI.Interfaces.Data;
-using UI.Interfaces.ToyWrappers;
 using UI.Localization;
 using UI.Settings.Base;
 
@@ -11,7 +9,7 @@ namespace UI.BusinessLogic.Commands {
     /// <summary>
     /// Placeholder menu entry for the recent-files submenu.
     /// </summary>
-    public class OpenRecentUserAction : UserAction {
+    public class OpenRecentUserAction : UserAction, UI.Interfaces.Commands.Base.IMenuUserAction {
 
         #region Protected Methods
 

@@ -11,6 +11,7 @@ namespace UI.BusinessLogic.Commands
     using GARSALIA.Core;
     using GARSALIA.Data.Framework;
     using GARSALIA.Data.Metrology;
+    using UI.BusinessLogic.Base;
 
     /// <summary>
     /// Aligns the instrument to CAD from one selected cloud point: it builds a CAD-surroundings

@@ -16,7 +16,7 @@ namespace UI.BusinessLogic.Commands
 	{
 		private static readonly GARSALIA.Logging.ILogIt logger = GARSALIA.Logging.LogItFactory.Instance.GetLogger("PointInstrumentCommand");
 
-		public Data.Metrology.Instrument Instrument { get; }
+		public GARSALIA.Data.Metrology.Instrument Instrument { get; }
 
 		public NVector Point { get; }
 
@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Commands
 
 		public override string Description { get; set; } = Strings.Point_Instrument;
 
-		public PointInstrumentCommand(IFacade facade, Data.Metrology.Instrument instrument, NVector point)
+		public PointInstrumentCommand(IFacade facade, GARSALIA.Data.Metrology.Instrument instrument, NVector point)
 			: base(facade)
 		{
 			Instrument = instrument;
@@ -100,7 +100,7 @@ namespace UI.BusinessLogic.Commands
 			Building.OnToyCosmeticChange(Instrument);
 		}
 
-		public static bool DriveFromWorldPoint(IFacade Facade, Data.Metrology.Instrument inst, Instruments.Interface.LiveInstrumentInterface liveInstrument, NVector driveBlg)
+		public static bool DriveFromWorldPoint(IFacade Facade, GARSALIA.Data.Metrology.Instrument inst, Instruments.Interface.LiveInstrumentInterface liveInstrument, NVector driveBlg)
 		{
 			logger.Debug("Drive to before map: " + driveBlg);
 			var driveInst = MapBuildingPointToInstrument(Facade, inst, driveBlg);
@@ -122,7 +122,7 @@ namespace UI.BusinessLogic.Commands
 		/// --position the instrument (instrumentdependent)
 		/// --measure the point. Result is building-space target point.
 		/// </summary>
-		private static NVector MapBuildingPointToInstrument(IFacade facade, Data.Metrology.Instrument instrument, NVector worldPt)
+		private static NVector MapBuildingPointToInstrument(IFacade facade, GARSALIA.Data.Metrology.Instrument instrument, NVector worldPt)
 		{
 			// The view model gives the instrument's length units, so an unwrapped instrument
 			// cannot be mapped.

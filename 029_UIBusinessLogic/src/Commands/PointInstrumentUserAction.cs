@@ -11,7 +11,6 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
-using UI.Localization.Twins;
 using Data = GARSALIA.Data;
 using Geometry = GARSALIA.Geometry;
 
@@ -25,12 +24,12 @@ namespace UI.BusinessLogic.Commands
 		/// Returns null for anything that is not an instrument view model or whose live instrument
 		/// is absent or cannot drive to a point.
 		/// </summary>
-		protected static Data.Metrology.Instrument GetConnectedPointableInstrumentOrNull(IToyViewModel vm)
+		protected static GARSALIA.Data.Metrology.Instrument GetConnectedPointableInstrumentOrNull(IToyViewModel vm)
 		{
 			var instrVm = vm as IInstrumentToyViewModel;
 			if (instrVm?.LiveInstrument?.CanDriveToPoint == true)
 			{
-				return (Data.Metrology.Instrument)instrVm.GetToy();
+				return (GARSALIA.Data.Metrology.Instrument)instrVm.GetToy();
 			}
 
 			return null;
@@ -58,7 +57,7 @@ namespace UI.BusinessLogic.Commands
 
 		protected override async Task OnExecute()
 		{
-			var instrumentHolder = new ToyHolder<Data.Metrology.Instrument>();
+			var instrumentHolder = new ToyHolder<GARSALIA.Data.Metrology.Instrument>();
 			// Set up a prompting workflow for selecting the instrument to point
 			var steps = new List<IPromptStep>
 			{
@@ -99,7 +98,7 @@ namespace UI.BusinessLogic.Commands
 			));
 		}
 
-		private Data.Metrology.Instrument GetSolePointableInstrument()
+		private GARSALIA.Data.Metrology.Instrument GetSolePointableInstrument()
 		{
 			var contextVms = ContextToyViewModels;
 			// Needs exactly one context item; zero or several give null and disable the action.
@@ -146,7 +145,7 @@ namespace UI.BusinessLogic.Commands
 				return;
 			}
 
-			var instrumentHolder = new ToyHolder<Data.Metrology.Instrument>();
+			var instrumentHolder = new ToyHolder<GARSALIA.Data.Metrology.Instrument>();
 
 			// Set up a prompting workflow for selecting the instrument to point
 			var steps = new List<IPromptStep>

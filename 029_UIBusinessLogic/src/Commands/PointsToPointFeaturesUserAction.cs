@@ -10,6 +10,8 @@ using UI.BusinessLogic.Facade;
 using UI.Interfaces;
 using UI.Interfaces.UI;
 using UI.Localization;
+using UI.Interfaces.Data;
+using UI.Interfaces.Commands.Base;
 
 namespace UI.BusinessLogic.Commands {
     /// <inheritdoc />

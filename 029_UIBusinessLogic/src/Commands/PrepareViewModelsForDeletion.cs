@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
-using UI.Commands;
 using UI.Interfaces;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;

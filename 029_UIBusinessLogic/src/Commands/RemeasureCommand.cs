@@ -1,12 +1,6 @@
-using CAD.Metadata;
-using CAD.Metadata.Interfaces;
 using GARSALIA.Core;
-using GARSALIA.Core.Std.Base;
-using GARSALIA.CoordinateSystems;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Calibration;
-using GARSALIA.Data.Metrology.Properties;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

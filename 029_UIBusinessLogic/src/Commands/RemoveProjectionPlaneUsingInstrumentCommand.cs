@@ -1,5 +1,3 @@
-using CAD.Metadata;
-using CAD.Metadata.Interfaces;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;

@@ -8,7 +8,7 @@ namespace UI.BusinessLogic.Commands
     /// <summary>
     /// Menu action that runs the command removing every feature that has no measurement.
     /// </summary>
-    public class RemoveUnMeasuredFeaturesUserAction : UserAction
+    public class RemoveUnMeasuredFeaturesUserAction : UserAction, UI.Interfaces.Commands.Base.IMenuUserAction
     {
         public RemoveUnMeasuredFeaturesUserAction(IFacade facade)
             : base(facade)

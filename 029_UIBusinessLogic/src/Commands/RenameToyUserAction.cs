@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.ViewModels;
 using UI.Interfaces.Data;
-using UI.Interfaces.InputGestures;
 using UI.Interfaces.UI;
 using UI.Localization;
 

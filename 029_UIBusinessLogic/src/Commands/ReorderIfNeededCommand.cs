@@ -13,7 +13,7 @@ namespace UI.BusinessLogic.Commands
     /// Undoable version of the reorder step; values are captured at construction, so it must be
     /// built after the edited value is set.
     /// </summary>
-    public class ReorderIfNeededCommand : Base.CommandBase
+    public class ReorderIfNeededCommand : UI.BusinessLogic.Base.CommandBase
     {
         private readonly object _instance;
         private readonly IPropFieldEx _modifiedProp;

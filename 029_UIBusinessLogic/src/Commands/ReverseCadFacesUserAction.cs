@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Prompting;
-using UI.BusinessLogic.Tools.ToolKit;
 using UI.Data.Data;
 using UI.Localization;
 

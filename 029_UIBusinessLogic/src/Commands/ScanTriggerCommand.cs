@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels;
 using UI.Interfaces.Commands.Base;
-using UI.Interfaces.Features.Functional.InstrumentInterface;
 using UI.Interfaces.InstrumentInterfaces;
 using UI.Interfaces.Data;
 using Data = GARSALIA.Data;
@@ -13,7 +12,7 @@ namespace UI.BusinessLogic.Commands
 	{
 		public override string Description { get; set; }
 
-		public Data.Metrology.Instrument Instrument { get; }
+		public GARSALIA.Data.Metrology.Instrument Instrument { get; }
 
 		public bool StartScan { get; }
 
@@ -23,7 +22,7 @@ namespace UI.BusinessLogic.Commands
 		/// </summary>
 		protected override bool Undoable => false;
 
-		public ScanTriggerCommand(IFacade facade, Data.Metrology.Instrument instrument, bool startScan)
+		public ScanTriggerCommand(IFacade facade, GARSALIA.Data.Metrology.Instrument instrument, bool startScan)
 			: base(facade)
 		{
 			Instrument = instrument;

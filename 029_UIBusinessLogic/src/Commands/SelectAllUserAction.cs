@@ -1,11 +1,10 @@
 using System.Threading.Tasks;
-using GARSALIA.Data.Framework.WorkerThread;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Commands
 {
-    public class SelectAllUserAction : UserAction
+    public class SelectAllUserAction : UserAction, UI.Interfaces.Commands.Base.IMenuUserAction
     {
         public SelectAllUserAction(UI.Interfaces.Data.IFacade facade)
             : base(facade)

@@ -9,9 +9,9 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
-using UI.Interfaces.Toys;
 using UI.Settings;
 using UI.Settings.Base;
+using GARSALIA.Data.Framework;
 using _Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands

@@ -8,7 +8,7 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Facade;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using GARSALIA.Fitting.Geometry.CircleExtraction;
+using static GARSALIA.Fitting.Geometry.CircleExtraction;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,8 +6,6 @@ using GARSALIA.Core;
 using System.Collections.Generic;
 using GARSALIA.GDT;
 using GARSALIA.Fitting;
-using UI.Interfaces.SettingsViewModels;
-using UI.Interfaces.Data.Bindables;
 using System.Linq;
 
 namespace UI.BusinessLogic.Commands

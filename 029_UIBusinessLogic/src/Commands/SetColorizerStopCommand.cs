@@ -15,7 +15,7 @@ namespace UI.BusinessLogic.Commands
         public List<Toy> Toys { get; }
         public ColorizerStopType StopType { get; }
         public double NewValue { get; }
-        readonly StopValDataType _valType = StopValDataType.ThisNumber;
+        readonly StopValDataType _valType = StopValDataType.Custom;
 
         readonly Dictionary<Toy, double> _previousValues = new Dictionary<Toy, double>();
 

@@ -7,7 +7,6 @@ using System.Linq;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Bindables;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Instruments;
 using UI.Localization;
 using static UI.Interfaces.Commands.Base.CommandExtensionMethods;
 

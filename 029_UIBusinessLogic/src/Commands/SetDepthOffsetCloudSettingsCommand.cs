@@ -6,9 +6,7 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.Data.Metrology.Constructions;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Extensions;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Toys.Behaviors;
 using UI.Localization;
 using GARSALIA.Core;
 

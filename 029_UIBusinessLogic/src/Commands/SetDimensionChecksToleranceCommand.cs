@@ -7,7 +7,6 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.GDT;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Commands.Base;
-using UI.Impl;
 using UI.Interfaces.Data;
 using UI.BusinessLogic.Base;
 

@@ -5,7 +5,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.GDT;
 using UI.BusinessLogic.Bindables.Components;
-using UI.Impl;
 using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Commands

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using UI.Impl;
 using UI.Interfaces.Data;
 using UI.Settings;
 using UI.Settings.Base;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Bindables.Components;
-using UI.Impl;
 using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Commands

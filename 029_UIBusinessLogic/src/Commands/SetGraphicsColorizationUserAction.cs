@@ -7,7 +7,6 @@ using UI.Data.Data;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.DataHelpers;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Managers;
 using UI.Localization;

@@ -15,7 +15,7 @@ namespace UI.BusinessLogic.Commands
     /// Toggles guidance on constructions; since the change is a flip, undo and redo repeat the same
     /// toggle.
     /// </summary>
-    public class SetGuidanceEnabledCommand : Base.CommandBase
+    public class SetGuidanceEnabledCommand : UI.BusinessLogic.Base.CommandBase
     {
         private List<Construction> _constructions;
         private readonly bool _newValue;

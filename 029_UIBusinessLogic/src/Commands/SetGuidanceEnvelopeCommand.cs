@@ -15,7 +15,7 @@ namespace UI.BusinessLogic.Commands
     /// Sets the guidance envelope by swapping stored and current values, so one method serves do,
     /// undo and redo.
     /// </summary>
-    public class SetGuidanceEnvelopeCommand : Base.CommandBase
+    public class SetGuidanceEnvelopeCommand : UI.BusinessLogic.Base.CommandBase
     {
         /// <summary>
         /// Duplicate constructions make the constructor throw, as Add rejects a repeated key.

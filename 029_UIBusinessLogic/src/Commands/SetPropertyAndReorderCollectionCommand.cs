@@ -12,7 +12,7 @@ namespace UI.BusinessLogic.Commands
     /// Sets one double in an ordered list of limits, then pushes its neighbours so the list stays
     /// ascending; undo restores them in reverse.
     /// </summary>
-    public class SetPropertyAndReorderCollectionCommand : Base.CommandBase
+    public class SetPropertyAndReorderCollectionCommand : UI.BusinessLogic.Base.CommandBase
     {
         private readonly double _newValue;
         private readonly IPropFieldEx _currentProperty;

@@ -13,7 +13,7 @@ namespace UI.BusinessLogic.Commands
     /// Sets one named property or field on many objects, remembering old values per object for
     /// undo, and can request a dirt sweep afterwards.
     /// </summary>
-    public class SetPropertyOrFieldCommand : Base.CommandBase
+    public class SetPropertyOrFieldCommand : UI.BusinessLogic.Base.CommandBase
     {
         protected readonly Dictionary<object, object> _oldValues = new Dictionary<object, object>();
         protected IList<object> _instances;

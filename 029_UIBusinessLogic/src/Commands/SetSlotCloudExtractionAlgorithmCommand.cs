@@ -1,6 +1,6 @@
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Fitting.Geometry.SlotExtraction;
+using static GARSALIA.Fitting.Geometry.SlotExtraction;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfLength;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels;

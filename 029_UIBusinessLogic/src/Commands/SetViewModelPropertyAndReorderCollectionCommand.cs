@@ -12,7 +12,7 @@ namespace UI.BusinessLogic.Commands
     /// Like the plain reorder command, but the instance is found again through the toy's current
     /// view model each time, so do and undo reach whichever wrapper is live.
     /// </summary>
-    public class SetViewModelPropertyAndReorderCollectionCommand : Base.CommandBase
+    public class SetViewModelPropertyAndReorderCollectionCommand : UI.BusinessLogic.Base.CommandBase
     {
         private readonly double _newValue;
         private readonly IPropFieldEx _propField;

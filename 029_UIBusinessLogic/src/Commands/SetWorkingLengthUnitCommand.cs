@@ -1,4 +1,4 @@
-using GARSALIA.Core.UnitOfLength;
+using static GARSALIA.Core.UnitOfLength;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;

@@ -10,7 +10,6 @@ using UI.Injection;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Reporting.Reports;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Graphics.SceneInterface;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Extensions;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces.Data;
 

@@ -1,5 +1,4 @@
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.ViewModels.Toys.AnalysisToys;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;

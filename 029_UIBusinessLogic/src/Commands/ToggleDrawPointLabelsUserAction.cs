@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
-using UI.BusinessLogic.Properties;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;

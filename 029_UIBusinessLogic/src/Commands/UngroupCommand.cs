@@ -7,6 +7,7 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using UI.BusinessLogic.Commands.Base;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -11,7 +11,7 @@ namespace UI.BusinessLogic.Commands
     /// <summary>
     /// Implementation of ungroup for the Context Menu..
     /// </summary>
-    public class UngroupUserAction : UserAction
+    public class UngroupUserAction : UserAction, UI.Interfaces.Commands.Base.IMenuUserAction
     {
         public override string IconResource { get; } = "UngroupIcon";
 

@@ -7,7 +7,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toasts;
-using UI.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;

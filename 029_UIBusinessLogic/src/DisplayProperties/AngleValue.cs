@@ -4,10 +4,8 @@ namespace UI.BusinessLogic.DisplayProperties
 
     using GARSALIA.Core;
     using GARSALIA.Data.Metrology;
-    using GARSALIA.Data.Metrology.Factories;
     using GARSALIA.Logging;
     using UI.Interfaces.Data;
-    using UI.Settings.Loaders.Metrology;
 
     using Strings = UI.Localization.Strings;
 

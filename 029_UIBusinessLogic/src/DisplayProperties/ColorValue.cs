@@ -3,10 +3,7 @@ using System.Windows.Input;
 using Prism.Commands;
 using UI.BusinessLogic.ViewModels.Base;
 using GARSALIA.Core;
-using GARSALIA.Core.Color;
 using UI.Interfaces.UI;
-using UI.Strings;
-using DisplayStorageRep = UI.BusinessLogic.DisplayProperties.DisplayValueStorage<System.Drawing.Color,System.Drawing.Color>;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

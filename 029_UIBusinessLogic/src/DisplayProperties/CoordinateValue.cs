@@ -2,11 +2,8 @@ using System;
 using System.Globalization;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Geometry.Coordinates;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
-using UI.Strings;
-using VectorStorageType = UI.BusinessLogic.DisplayProperties.VectorValueStorage<GARSALIA.Core.NVector,GARSALIA.Data.Metrology.DisplayCoordinate>;
 namespace UI.BusinessLogic.DisplayProperties
 {
     /// <summary>

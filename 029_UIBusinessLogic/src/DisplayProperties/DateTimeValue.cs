@@ -1,6 +1,4 @@
 using System;
-using UI.Strings;
-using DisplayStorageRep = UI.BusinessLogic.DisplayProperties.DisplayValueStorage<System.DateTime,System.Nullable<System.DateTime>>;
 namespace UI.BusinessLogic.DisplayProperties
 {
     /// <summary>

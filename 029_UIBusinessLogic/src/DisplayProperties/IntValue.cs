@@ -3,10 +3,8 @@ using System.Diagnostics;
 using System.Linq.Expressions;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using UI.Interfaces.CommandDescriptions.Annotations;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.View.DisplayProperties;
 using UI.Injection;
 using UI.Localization;
 

@@ -3,10 +3,8 @@ using GARSALIA.Data.Metrology;
 using System;
 using System.Diagnostics;
 using System.Linq.Expressions;
-using UI.Interfaces.CommandDescriptions.Annotations;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.View.DisplayProperties;
 using UI.Localization;
 
 namespace UI.BusinessLogic.DisplayProperties

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using GARSALIA.Core.Extensions;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Base;

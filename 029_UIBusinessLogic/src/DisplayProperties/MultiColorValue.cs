@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using GARSALIA.Core.Extensions;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;

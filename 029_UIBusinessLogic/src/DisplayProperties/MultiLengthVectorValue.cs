@@ -7,8 +7,6 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
-using UI.Localization.Properties;
-using Z.Core.Extensions;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

@@ -5,8 +5,6 @@ using GARSALIA.Core;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
-using UI.Localization.Properties;
-using Z.Core.Extensions;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

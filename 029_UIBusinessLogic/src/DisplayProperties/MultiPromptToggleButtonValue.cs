@@ -5,8 +5,6 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Interfaces.Prompting;
-using UI.Localization.Properties;
-using Z.Core.Extensions;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

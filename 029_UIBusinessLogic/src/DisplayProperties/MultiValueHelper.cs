@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using GARSALIA.Core.Extensions;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Managers;

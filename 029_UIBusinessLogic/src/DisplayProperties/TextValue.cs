@@ -2,7 +2,6 @@ using System.Diagnostics;
 using GARSALIA.Data.Framework;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Settings.Properties;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

@@ -2,7 +2,6 @@ using GARSALIA.Data.Framework;
 using System;
 using UI.Interfaces.Commands.Base;
 using UI.Settings;
-using UI.Settings.Commands.CommandConfig;
 
 namespace UI.BusinessLogic.DisplayProperties
 {  

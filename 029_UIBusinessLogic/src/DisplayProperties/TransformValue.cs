@@ -1,4 +1,3 @@
-using GARSALIA.Annotations;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
@@ -6,6 +5,7 @@ using UI.Localization;
 using GARSALIA.CAD;
 using System;
 using GARSALIA.Geometry;
+using JetBrains.Annotations;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

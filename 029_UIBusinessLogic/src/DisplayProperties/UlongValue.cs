@@ -1,5 +1,4 @@
 using System;
-using GARSALIA.Annotations;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Commands.Base;

@@ -1,5 +1,4 @@
 using System;
-using GARSALIA.Annotations;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Commands.Base;
@@ -7,6 +6,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Geometry;
 using GARSALIA.CAD;
+using JetBrains.Annotations;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GARSALIA.Core;
-using UI.Interfaces.Data.BuildProcedure;
 
 namespace UI.BusinessLogic.Facade
 {

@@ -11,8 +11,8 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Commands;
-using UI.Interfaces.Commands.AddInFramework;
 using UI.Interfaces.Data;
+using UI.Interfaces;
 using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Facade

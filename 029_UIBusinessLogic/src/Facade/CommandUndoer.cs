@@ -9,16 +9,13 @@ using System.Windows.Input;
 using GARSALIA.Core;
 using GARSALIA.Logging;
 using Prism.Commands;
-using UI.BusinessLogic.Base.Converters;
-using UI.BusinessLogic.Base.CustomEventArgs;
-using UI.BusinessLogic.CustomEventArgs;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
-using UI.Interfaces.CustomEventArgs;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using UI.Interfaces.Data;
 using Semaphore = System.Threading.SemaphoreSlim;
 
 namespace UI.BusinessLogic.Facade

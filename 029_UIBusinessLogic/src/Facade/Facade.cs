@@ -1,14 +1,10 @@
 using GARSALIA.Backplane;
-using GARSALIA.Backplane.Events;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Graphics;
 using GARSALIA.GraphicsPanes;
 using GARSALIA.Instruments.Interface;
-using GARSALIA.Instruments.Interface.Instruments;
-using GARSALIA.Instruments.Interface.Tools;
-using GARSALIA.Instruments.Interface.Tools.STools;
 using GARSALIA.Logging;
 using Prism.Commands;
 using Prism.Events;
@@ -39,7 +35,6 @@ using UI.Interfaces.Prompting;
 using UI.Interfaces.Reports;
 using UI.Interfaces.Settings;
 using UI.Interfaces.Settings.Instruments;
-using UI.Interfaces.Settings.Licensing;
 using UI.Interfaces.UI;
 using UI.Settings;
 using UI.Settings.Base;
@@ -147,7 +142,7 @@ namespace UI.BusinessLogic.Facade
 
             if (!info.GetValue("MainGraphicSettings", out _mainGraphicSettings))
             {
-                _mainGraphicSettings = new GraphicSettings(DisplayMode.Shaded, Projection.Isometric);
+                _mainGraphicSettings = new GraphicSettings(DisplayMode.Artistic, Projection.Ortho);
             }
             // A saved camera state is applied over whichever graphic settings were chosen, whether
             // loaded or the shaded isometric default.
@@ -1180,7 +1175,7 @@ namespace UI.BusinessLogic.Facade
         public IGraphicsPaneMgr GraphicsPaneMgr => _graphicsPaneMgr;
         public IGraphicSettings MainGraphicSettings
         {
-            get => _mainGraphicSettings ?? (_mainGraphicSettings = new GraphicSettings(DisplayMode.Shaded, Projection.Isometric));
+            get => _mainGraphicSettings ?? (_mainGraphicSettings = new GraphicSettings(DisplayMode.Artistic, Projection.Ortho));
         }
 
         public ObservableCollection<ISavedCameraView> SavedCameraViews

@@ -1,5 +1,4 @@
 using System;
-using UI.BusinessLogic.Base.Converters;
 using GARSALIA.Data.Framework;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Base;

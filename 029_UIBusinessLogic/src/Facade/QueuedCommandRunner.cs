@@ -6,15 +6,11 @@ using GARSALIA.Logging;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
-using UI.Interfaces.Context;
 using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
-using UI.Interfaces.Events;
-using UI.Interfaces.Helpers;
 using UI.Localization;
 using Unit = System.Reactive.Unit;
 using GARSALIA.Core;
-using GARSALIA.Core.Helpers;
 using UI.Settings;
 
 namespace UI.BusinessLogic.Facade

@@ -44,7 +44,7 @@ public class RunnerCleaner : GarsaliaLightVmBase, IRunnerCleaner
         Dispose();
     }
 
-    public async Task EmptyCommands(Func<string> name, bool wrap = true, bool undo = true, Func<(List<ICommandBase> cmds, IFacade facade, Func<string> name), ICommandBase> customWrapCommands = null)
+    public async Task EmptyCommands(Func<string> name, bool wrap = true, bool undo = true, Func<(List<ICommandBase> cmds, IFacade facade, Func<string> cmdName), ICommandBase> customWrapCommands = null)
     {
         if (_disposed)
         {

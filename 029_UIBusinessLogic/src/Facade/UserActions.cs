@@ -7,14 +7,11 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Localization;
-using UI.Localization.Interface;
 using UI.Settings;
-using UI.Settings.Serialize;
 using UI.Injection;
 using UI.BusinessLogic.Commands.AlignmentUserActions;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Text;
 using UI.BusinessLogic.Commands.DimensionUserActions;
 using GARSALIA.Core;
 

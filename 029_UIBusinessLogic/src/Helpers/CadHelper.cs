@@ -8,7 +8,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.GDT;
-using GARSALIA.GDT.Interfaces;
 using GARSALIA.GraphicsPanes;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Commands;

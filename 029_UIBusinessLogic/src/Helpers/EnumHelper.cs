@@ -6,31 +6,23 @@ using UI.Interfaces.Data;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting.Geometry;
-using GARSALIA.GDT.Extractor;
 using GARSALIA.Instruments;
-using GARSALIA.Instruments.Measurement;
+using static GARSALIA.Instruments.Measurement;
 using UI.Localization;
 using GARSALIA.GraphicsPanes;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.Report;
 using UI.BusinessLogic.ViewModels;
-using UI.Interfaces.Camera;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.InstrumentInterfaces;
 using UI.Interfaces.Reports;
 using UI.Interfaces.Settings;
 using UI.Settings;
-using GARSALIA.GDT.Extractor.GDTDatums;
-using GARSALIA.GraphicsPanes.GDTDatums;
 using GARSALIA.WorkSpace;
 using GARSALIA.CAD;
 using GARSALIA.Data.Metrology.Import;
 using GARSALIA.Geometry;
 using UI.Data;
-using UI.Localization.Language;
-using HistoryItem = UI.BusinessLogic.HistoryItem;
-using UI.BusinessLogic.Messaging;
 
 
 namespace UI.BusinessLogic.Helpers
@@ -67,9 +59,9 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (slotType)
             {
-                case Slot.TypeOfSlot.round:
+                case Slot.TypeOfSlot.Round:
                     return Strings.SlotType_Round;
-                case Slot.TypeOfSlot.square:
+                case Slot.TypeOfSlot.Square:
                     return Strings.SlotType_Square;
             }
 
@@ -492,9 +484,9 @@ namespace UI.BusinessLogic.Helpers
                     return abbreviated ? Strings.Inches_Abbreviated : Strings.Inches;
                 case UnitOfLength.UnitType.Meter:
                     return abbreviated ? Strings.Meters_Abbreviated : Strings.Meters;
-                case UnitOfLength.UnitType.CM:
+                case UnitOfLength.UnitType.Centimeter:
                     return abbreviated ? Strings.Centimeters_Abbreviated : Strings.Centimeters;
-                case UnitOfLength.UnitType.MM:
+                case UnitOfLength.UnitType.Millimeter:
                     return abbreviated ? Strings.Millimeters_Abbreviated : Strings.Millimeters;
                 case UnitOfLength.UnitType.Foot:
                     return abbreviated ? Strings.Feet_Abbreviated : Strings.Feet;
@@ -526,25 +518,25 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (cadUnitType)
             {
-                case CADModelUnits.Inches:
+                case CADModelUnits.Inch:
                     return Strings.Inches;
-                case CADModelUnits.Meters:
+                case CADModelUnits.Meter:
                     return Strings.Meters;
-                case CADModelUnits.Centimeters:
+                case CADModelUnits.Centimeter:
                     return Strings.Centimeters;
-                case CADModelUnits.Millimeters:
+                case CADModelUnits.Millimeter:
                     return Strings.Millimeters;
-                case CADModelUnits.Feet:
+                case CADModelUnits.Foot:
                     return Strings.Feet;
-                case CADModelUnits.Kilometers:
+                case CADModelUnits.Kilometer:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Kilometers;
                 case CADModelUnits.Point:
                     return Strings.Points;
-                case CADModelUnits.Picas:
+                case CADModelUnits.Pica:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Picas;
-                case CADModelUnits.Yards:
+                case CADModelUnits.Yard:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Yards;
-                case CADModelUnits.Miles:
+                case CADModelUnits.Mile:
                     return Strings.CADSettingsViewModel_GetStringForCADModelUnit_Miles;
                 case CADModelUnits.Unknown:
                     return Strings.Unknown;
@@ -561,9 +553,9 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (angleType)
             {
-                case UnitOfAngle.UnitType.Degrees:
+                case UnitOfAngle.UnitType.Degree:
                     return abbreviated ? Strings.Degrees_Abbreviated : Strings.Degrees;
-                case UnitOfAngle.UnitType.Radians:
+                case UnitOfAngle.UnitType.Radian:
                     return abbreviated ? Strings.Radians_Abbreviated : Strings.Radians;
                 case UnitOfAngle.UnitType.Gons:
                     return abbreviated ? Strings.Gons_Abbreviated : Strings.Gons;

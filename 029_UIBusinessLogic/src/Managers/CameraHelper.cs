@@ -17,8 +17,6 @@ using GARSALIA.Backplane;
 using GARSALIA.Instruments.Interface;
 using GARSALIA.Instruments;
 using System.Reactive.Linq;
-using GARSALIA.Instruments.Positioning;
-using UI.Settings.Enumerations;
 using System.Reactive.Concurrency;
 using System.Collections.Concurrent;
 using System.ComponentModel;
@@ -26,9 +24,7 @@ using GARSALIA.GraphicsPanes;
 
 using System.Windows;
 using System.Runtime.CompilerServices;
-using GARSALIA.Data.Framework.Lineage;
 using System.Timers;
-using Facade = UI.BusinessLogic.Data.Facade;
 
 namespace UI.BusinessLogic.Managers
 {

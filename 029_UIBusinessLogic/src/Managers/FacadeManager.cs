@@ -25,12 +25,9 @@ using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
 using GARSALIA.Geometry;
-using UI.Settings.Plugins.Options;
 using System.Diagnostics;
 using System.Security.Authentication;
 using GARSALIA.Instruments.HostView;
-using UI.BusinessLogic.Packages.FileExport;
-using GARSALIA.Core.Units;
 
 namespace UI.BusinessLogic.Managers
 {
@@ -325,7 +322,7 @@ namespace UI.BusinessLogic.Managers
             return (newFacade, data);
         }
 
-        public Task<(Cubby Cubby, LoadFileResult Result)> MergeFile(string filePath, Toy parentToy)
+        public Task<(Cubby mergeFolder, LoadFileResult loadStatus)> MergeFile(string filePath, Toy parentToy)
         {
             async Task<(Cubby Cubby, LoadFileResult Result)> Act()
             {

@@ -11,14 +11,10 @@ using GARSALIA.Instruments;
 using GARSALIA.Data.Framework;
 using System.Timers;
 using GARSALIA.Geometry;
-using GARSALIA.Data.Framework.Lineage;
-using UI.Interfaces.Data.WorkSpace;
-using Data.WorkSpace;
 using GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Instruments.HostView;
 using GARSALIA.Logging;
 using GARSALIA.Instruments.Interface;
-using GARSALIA.Instruments.InstrumentMessages.KMessages.S1;
 
 
 namespace UI.BusinessLogic.Managers

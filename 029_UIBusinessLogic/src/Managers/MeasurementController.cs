@@ -4,7 +4,6 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting;
 using GARSALIA.Geometry;
-using GARSALIA.GraphicsPanes.Rendering;
 using GARSALIA.Logging;
 using GARSALIA.Licensing;
 using Prism.Commands;

@@ -7,9 +7,7 @@ using System.Windows;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Data;
 using UI.Interfaces.Data;
-using UI.Interfaces.Instruments;
 using UI.Interfaces.Managers;
 using UI.Localization;
 

@@ -1,6 +1,5 @@
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Data;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
-using GARSALIA.Core.ToyPathMap;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting.Geometry;
@@ -15,10 +14,8 @@ using GARSALIA.Logging;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
-using UI.BusinessLogic.Capability;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Prompting;
-using UI.BusinessLogic.RegionData;
 using UI.BusinessLogic.ViewModels.Base;
 
 namespace UI.BusinessLogic.Managers

@@ -4,7 +4,6 @@ using System.Reflection;
 using Prism.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.Injection;
-using UI.Interfaces.AttributeDef;
 using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Mapping

@@ -6,10 +6,8 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Injection;
 using UI.Interfaces;
-using UI.Interfaces.AttributeDef;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Settings.ContainerSettings;
 
 namespace UI.BusinessLogic.Mapping
 {

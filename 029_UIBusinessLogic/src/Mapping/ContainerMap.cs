@@ -1,6 +1,5 @@
 using GARSALIA.Core;
 using GARSALIA.Logging;
-using UI.Interfaces.AttributeDef;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

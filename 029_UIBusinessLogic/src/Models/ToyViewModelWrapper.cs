@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GARSALIA.Core;
-using UI.BusinessLogic.ContextMenu;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;

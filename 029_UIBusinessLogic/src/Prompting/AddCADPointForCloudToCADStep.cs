@@ -82,7 +82,7 @@ namespace UI.BusinessLogic.Prompting
         /// </summary>
         protected override bool IsSelectable(CadComponentSelection cadSelection)
         {
-            return cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.Face || cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.TriangleMesh;
+            return cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.Face || cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.PolyBrep;
         }
 
         protected override async Task<IEnumerable<IPromptStep>> OnSelected(List<object> selectedObjects, SelectionSource source)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GARSALIA.CAD;
-using GARSALIA.CAD.Graphics;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
@@ -92,7 +91,7 @@ namespace UI.BusinessLogic.Prompting
             switch (cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity)
             {
                 case CADModelEntity.EntityType.Face:
-                    case CADModelEntity.EntityType.TriangleMesh:
+                    case CADModelEntity.EntityType.PolyBrep:
                         return true;
             }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.CAD;
-using GARSALIA.CAD.Graphics;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Managers;

@@ -6,7 +6,6 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Managers;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Specific;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using System;

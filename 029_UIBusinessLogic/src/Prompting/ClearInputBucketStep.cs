@@ -11,7 +11,6 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Managers;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.BusinessLogic.Managers.Drawing;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Prompting;
 

@@ -5,7 +5,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Models;
-using UI.BusinessLogic.Services.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Prompting;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.Services.Interfaces;
 using UI.Injection;
 using UI.Interfaces.Prompting;
 using UI.Injection.Services.Interfaces;

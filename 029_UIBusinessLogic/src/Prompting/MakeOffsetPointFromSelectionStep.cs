@@ -16,7 +16,6 @@ using System.Drawing;
 using GARSALIA.Core;
 using GARSALIA.Graphics;
 using UI.Interfaces.Commands.Base;
-using UI.Interfaces.Entities;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Prompting

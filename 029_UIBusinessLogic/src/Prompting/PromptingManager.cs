@@ -1,11 +1,9 @@
-using Microsoft.Practices.Prism.Events;
 using GARSALIA.Core;
 using GARSALIA.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using UI.BusinessLogic.Events;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;

@@ -10,8 +10,6 @@ using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Prompting.Events;
-using UI.BusinessLogic.Dialogs;
 using UI.Interfaces.Prompting;
 using GARSALIA.Data.Framework;
 using GARSALIA.Core;

@@ -11,7 +11,6 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.Prompting;
-using UI.Interfaces.Selection;
 using UI.Interfaces.UI;
 using UI.Localization;
 

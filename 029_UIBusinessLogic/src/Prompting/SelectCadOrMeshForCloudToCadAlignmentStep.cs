@@ -12,7 +12,6 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
-using UI.Interfaces.Selection;
 using UI.Localization;
 
 namespace UI.BusinessLogic.Prompting

@@ -16,7 +16,6 @@ using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Entities;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using UI.Settings;

@@ -273,15 +273,15 @@ namespace UI.BusinessLogic.Prompting
             {
                 case IToyViewModel toyViewModel:
                     return IsSelectable(toyViewModel);
-                case Facade.CadComponentSelection cadSelection:
+                case CadComponentSelection cadSelection:
                     return IsSelectable(cadSelection);
-                case Facade.CloudSelection cloudSelection:
+                case CloudSelection cloudSelection:
                     return IsSelectable(cloudSelection);
-                case Facade.MeshSelection meshSelection:
+                case MeshSelection meshSelection:
                     return IsSelectable(meshSelection);
-                case Facade.VectorSelection vectorSelection:
+                case VectorSelection vectorSelection:
                     return IsSelectable(vectorSelection);
-                case Facade.CrossSectionCutToySplineSelection splineSelection:
+                case CrossSectionCutToySplineSelection splineSelection:
                     return IsSelectable(splineSelection);
                 default:
                     return false;
@@ -320,26 +320,26 @@ namespace UI.BusinessLogic.Prompting
             return false;
         }
 
-        protected virtual bool IsSelectable(Facade.CadComponentSelection cadSelection)
+        protected virtual bool IsSelectable(CadComponentSelection cadSelection)
         {
             return false;
         }
 
-        protected virtual bool IsSelectable(Facade.CloudSelection cloudSelection)
+        protected virtual bool IsSelectable(CloudSelection cloudSelection)
         {
             return false;
         }
 
-        protected virtual bool IsSelectable(Facade.MeshSelection meshSelection)
+        protected virtual bool IsSelectable(MeshSelection meshSelection)
         {
             return false;
         }
-        protected virtual bool IsSelectable(Facade.VectorSelection vectorSelection)
+        protected virtual bool IsSelectable(VectorSelection vectorSelection)
         {
             return false;
         }
 
-        protected virtual bool IsSelectable(Facade.CrossSectionCutToySplineSelection splineSelection)
+        protected virtual bool IsSelectable(CrossSectionCutToySplineSelection splineSelection)
         {
             return false;
         }
@@ -479,7 +479,7 @@ namespace UI.BusinessLogic.Prompting
                 toyViewModel.SetGraphicallyHighlighted(true);
                 OnMouseEnter(toyViewModel);
             }
-            else if (item is Facade.VectorSelection vectorItem && IsSelectable(vectorItem))
+            else if (item is VectorSelection vectorItem && IsSelectable(vectorItem))
             {
                 OnMouseEnter(vectorItem);
                 if (this.Facade.ViewModelForToy(vectorItem.VectorToy) is VectorGroupToyViewModel vectorToy)
@@ -491,7 +491,7 @@ namespace UI.BusinessLogic.Prompting
                     this.TargetedGraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(vectorToy.Yield(), 999);
                 }
             }
-            else if (item is Facade.CrossSectionCutToySplineSelection splineItem && IsSelectable(splineItem))
+            else if (item is CrossSectionCutToySplineSelection splineItem && IsSelectable(splineItem))
             {
                 OnMouseEnter(splineItem);
                 if (this.Facade.ViewModelForToy(splineItem.CutToy) is CrossSectionCutToyViewModel cscToy)
@@ -501,7 +501,7 @@ namespace UI.BusinessLogic.Prompting
                     this.TargetedGraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(cscToy.Yield(), 999);
                 }
             }
-            else if (item is Facade.CadComponentSelection cadInfo && IsSelectable(cadInfo))
+            else if (item is CadComponentSelection cadInfo && IsSelectable(cadInfo))
             {
                 object onMouseEnterReturnData = OnMouseEnter(cadInfo);
                 // A subclass can return null from OnMouseEnter to suppress CAD highlighting for
@@ -510,7 +510,7 @@ namespace UI.BusinessLogic.Prompting
                     return;
                 switch (onMouseEnterReturnData)
                 {
-                    case Facade.CadComponentSelection cadComponentInfo:
+                    case CadComponentSelection cadComponentInfo:
                         this.CadHelper.HighlightCad(cadComponentInfo.ComponentInfo);
                         break;
                     // A subclass may return a marker instead of the component; it is shown only
@@ -527,16 +527,16 @@ namespace UI.BusinessLogic.Prompting
         {
         }
 
-        protected virtual object OnMouseEnter(Facade.CadComponentSelection candidate)
+        protected virtual object OnMouseEnter(CadComponentSelection candidate)
         {
             return candidate;
         }
 
-        protected virtual void OnMouseEnter(Facade.VectorSelection vectorItem)
+        protected virtual void OnMouseEnter(VectorSelection vectorItem)
         {
         }
 
-        protected virtual void OnMouseEnter(Facade.CrossSectionCutToySplineSelection splineItem)
+        protected virtual void OnMouseEnter(CrossSectionCutToySplineSelection splineItem)
         {
         }
 
@@ -552,15 +552,15 @@ namespace UI.BusinessLogic.Prompting
             {
                 OnMouseLoiter(toyViewModel);
             }
-            else if (item is Facade.VectorSelection vectorItem && IsSelectable(vectorItem))
+            else if (item is VectorSelection vectorItem && IsSelectable(vectorItem))
             {
                 OnMouseLoiter(vectorItem);
             }
-            else if (item is Facade.CrossSectionCutToySplineSelection splineItem && IsSelectable(splineItem))
+            else if (item is CrossSectionCutToySplineSelection splineItem && IsSelectable(splineItem))
             {
                 OnMouseLoiter(splineItem);
             }
-            else if (item is Facade.CadComponentSelection cadInfo && IsSelectable(cadInfo))
+            else if (item is CadComponentSelection cadInfo && IsSelectable(cadInfo))
             {
                 object onLoiterReturnData = OnMouseLoiter(cadInfo);
                 if (onLoiterReturnData == null)
@@ -579,16 +579,16 @@ namespace UI.BusinessLogic.Prompting
         {
         }
 
-        protected virtual object OnMouseLoiter(Facade.CadComponentSelection candidate)
+        protected virtual object OnMouseLoiter(CadComponentSelection candidate)
         {
             return candidate;
         }
 
-        protected virtual void OnMouseLoiter(Facade.VectorSelection vectorItem)
+        protected virtual void OnMouseLoiter(VectorSelection vectorItem)
         {
         }
 
-        protected virtual void OnMouseLoiter(Facade.CrossSectionCutToySplineSelection splineItem)
+        protected virtual void OnMouseLoiter(CrossSectionCutToySplineSelection splineItem)
         {
         }
 
@@ -603,28 +603,28 @@ namespace UI.BusinessLogic.Prompting
                 toyViewModel.SetGraphicallyHighlighted(false);
                 OnMouseLeave(toyViewModel);
             }
-            else if (item is Facade.CadComponentSelection cadInfo)
+            else if (item is CadComponentSelection cadInfo)
             {
                 ClearCadComponentHighlights(cadInfo);
                 OnMouseLeave(cadInfo);
             }
-            else if (item is Facade.VectorSelection vectorItem)
+            else if (item is VectorSelection vectorItem)
             {
                 ClearVectorComponentHighlights(vectorItem);
                 OnMouseLeave(vectorItem);
             }
-            else if (item is Facade.CrossSectionCutToySplineSelection splineItem)
+            else if (item is CrossSectionCutToySplineSelection splineItem)
             {
                 ClearSplineComponentHighlights(splineItem);
                 OnMouseLeave(splineItem);
             }
         }
 
-        protected virtual void OnMouseLeave(Facade.VectorSelection vectorItem)
+        protected virtual void OnMouseLeave(VectorSelection vectorItem)
         {
         }
 
-        protected virtual void OnMouseLeave(Facade.CrossSectionCutToySplineSelection splineItem)
+        protected virtual void OnMouseLeave(CrossSectionCutToySplineSelection splineItem)
         {
         }
 
@@ -632,17 +632,17 @@ namespace UI.BusinessLogic.Prompting
         {
         }
 
-        protected virtual void OnMouseLeave(Facade.CadComponentSelection cadInfo)
+        protected virtual void OnMouseLeave(CadComponentSelection cadInfo)
         {
         }
 
-        private void ClearCadComponentHighlights(Facade.CadComponentSelection cadComponent)
+        private void ClearCadComponentHighlights(CadComponentSelection cadComponent)
         {
             this.CadHelper.ClearHighlight();
             this.CadHelper.ClearMouseOverTarget();
         }
 
-        private void ClearVectorComponentHighlights(Facade.VectorSelection vec)
+        private void ClearVectorComponentHighlights(VectorSelection vec)
         {
             if (this.Facade.ViewModelForToy(vec.VectorToy) is VectorGroupToyViewModel vvm)
             {
@@ -651,7 +651,7 @@ namespace UI.BusinessLogic.Prompting
             }
         }
 
-        private void ClearSplineComponentHighlights(Facade.CrossSectionCutToySplineSelection spline)
+        private void ClearSplineComponentHighlights(CrossSectionCutToySplineSelection spline)
         {
             if (this.Facade.ViewModelForToy(spline.CutToy) is CrossSectionCutToyViewModel cviewModel)
             {
@@ -676,15 +676,15 @@ namespace UI.BusinessLogic.Prompting
                 {
                     toyViewModel.SetGraphicallyHighlighted(false);
                 }
-                else if (CurrentMouseOver.Item is Facade.CadComponentSelection cadComponent)
+                else if (CurrentMouseOver.Item is CadComponentSelection cadComponent)
                 {
                     ClearCadComponentHighlights(cadComponent);
                 }
-                else if (CurrentMouseOver.Item is Facade.VectorSelection vec)
+                else if (CurrentMouseOver.Item is VectorSelection vec)
                 {
                     ClearVectorComponentHighlights(vec);
                 }
-                else if (CurrentMouseOver.Item is Facade.CrossSectionCutToySplineSelection spline)
+                else if (CurrentMouseOver.Item is CrossSectionCutToySplineSelection spline)
                 {
                     ClearSplineComponentHighlights(spline);
                 }

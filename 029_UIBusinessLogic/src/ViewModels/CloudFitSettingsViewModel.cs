@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Raw;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
@@ -21,7 +20,7 @@ namespace UI.BusinessLogic.ViewModels
   {
     private LengthValue _toleranceValue;
 
-    public IDoubleDisplayValue ToleranceValue
+    public IDoubleBasedValue<double, double?> ToleranceValue
     {
       get
       {

@@ -4,7 +4,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
-using UI.BusinessLogic.ViewModels.Toys.PhysicalToys.Features;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;

@@ -22,7 +22,7 @@ namespace UI.BusinessLogic.ViewModels
     /// back to all of them through one command.
     /// </summary>
     public abstract class EditToleranceDoubleViewModel<TProperty> : RefreshableVmBase, IEditToleranceDoubleViewModel
-        where TProperty : IDoubleDisplayValue
+        where TProperty : IDoubleBasedValue<double, double?>
     {
         protected readonly IFacade _facade;
         private BoolValue _useHighTolerance;
@@ -140,7 +140,7 @@ namespace UI.BusinessLogic.ViewModels
         public bool AllowLowTolerances => _allowLowTolerance;
 
         [Refreshable]
-        public IDoubleDisplayValue HighTolerance
+        public IDoubleBasedValue<double, double?> HighTolerance
         {
             get
             {
@@ -159,7 +159,7 @@ namespace UI.BusinessLogic.ViewModels
         }
 
         [Refreshable]
-        public IDoubleDisplayValue LowTolerance
+        public IDoubleBasedValue<double, double?> LowTolerance
         {
             get
             {

@@ -13,7 +13,6 @@ using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using System.Threading.Tasks;
 using UI.BusinessLogic.DisplayProperties;
-using UI.Interfaces.Data.Transients;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -16,8 +16,8 @@ namespace UI.BusinessLogic.ViewModels
     {
         string ToleranceLabel { get; }
         ToleranceDouble Tolerance { get; }
-        IDoubleDisplayValue HighTolerance { get; }
-        IDoubleDisplayValue LowTolerance { get; }
+        IDoubleBasedValue<double, double?> HighTolerance { get; }
+        IDoubleBasedValue<double, double?> LowTolerance { get; }
         List<EditToleranceHelper> EditToleranceHelpers { get; }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Factories;
 using GARSALIA.Logging;
 using Prism.Commands;
 using UI.BusinessLogic.Bindables;
@@ -19,6 +18,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using UI.BusinessLogic.Behaviors;
 
 namespace UI.BusinessLogic.ViewModels
 {

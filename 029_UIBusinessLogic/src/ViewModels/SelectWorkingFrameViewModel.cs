@@ -5,7 +5,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Prompting;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.Interfaces.App.Metrology;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;

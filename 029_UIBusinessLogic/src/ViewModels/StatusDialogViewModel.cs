@@ -7,7 +7,6 @@ using GARSALIA.Core;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.Interfaces.App.Metrology;
 using UI.Localization;
 
 namespace UI.BusinessLogic.ViewModels

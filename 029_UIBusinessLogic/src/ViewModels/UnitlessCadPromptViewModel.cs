@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows.Input;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Settings;
 using UI.Localization;
 using GARSALIA.CAD;
 using Prism.Commands;
@@ -57,7 +56,7 @@ namespace UI.BusinessLogic.ViewModels
                     _preferredImportUnits = new SelectableValue<CADModelUnits>(
                         false, 
                         () => typeof(CADModelUnits).GetEnumValues().OfType<CADModelUnits>()
-                            .Where(u => u != CADModelUnits.Unspecified), 
+                            .Where(u => u != CADModelUnits.Unknown), 
                         () => CADSettings.PreferredImportCADModelUnits, 
                         () => Strings.ImportUnitlessCadIn);
 

@@ -81,7 +81,7 @@ namespace UI.Graphics3D.ViewModels
             // for Default, 3D otherwise. Only the Default mode gets a callout overlay.
             if (GraphicsPaneViewModel is null)
             {
-                GraphicsPaneViewModel = new GraphicsPaneViewModel(Facade, true, ViewMode == CrossSectionViewMode.Default ? GraphicViewRole.CrossSection2D : GraphicViewRole.CrossSection3D, new GraphicSettings(DisplayMode.CrossSection3D, Projection.Orthogonal));
+                GraphicsPaneViewModel = new GraphicsPaneViewModel(Facade, true, ViewMode == CrossSectionViewMode.Default ? GraphicViewRole.CrossSection2D : GraphicViewRole.CrossSection3D, new GraphicSettings(DisplayMode.Artistic, Projection.Ortho));
                 if (ViewMode == CrossSectionViewMode.Default)
                     CalloutOverlayViewModel = new CalloutOverlayViewModel(Facade, BuildCalloutList, GraphicsPaneViewModel);
             }

@@ -698,7 +698,7 @@ namespace UI.Graphics3D.ViewModels
 
             switch (mouseOverEventType)
             {
-                case MouseOverEventType.MouseEnter:
+                case MouseOverEventType.Enter:
                     ApplicationRuntimeState.Instance.MouseOverFeatureText = toy.GetPathDescription();
 
                     if (pm.PromptingActive)
@@ -716,7 +716,7 @@ namespace UI.Graphics3D.ViewModels
 
                     EventManager.Fire(GraphicsPaneEvent.GraphicsPaneMouseEnter, selObInfo);
                     break;
-                case MouseOverEventType.MouseMovement:
+                case MouseOverEventType.Loiter:
                     // Movement inside one toy can cross from one component to another, so leave
                     // and enter are generated here. Movement over the same component counts as
                     // loitering.
@@ -739,7 +739,7 @@ namespace UI.Graphics3D.ViewModels
                         }
                     }
                     break;
-                case MouseOverEventType.MouseLeave:
+                case MouseOverEventType.Leave:
                     ApplicationRuntimeState.Instance.MouseOverFeatureText = null;
                     // The tracked component is cleared on every leave, so the next movement starts
                     // with a fresh enter.

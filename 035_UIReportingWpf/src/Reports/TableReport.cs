@@ -308,7 +308,7 @@ namespace UI.Reporting.Wpf.Reports
                     {
                         // Any result other than Pass, not only Fail, is colored as out of
                         // tolerance; with no result the cell stays white.
-                        if (criteriaToDisplay.Value.ToleranceResult.Result == ToleranceDouble.TolResult.Pass)
+                        if (criteriaToDisplay.Value.ToleranceResult.Result == ToleranceDouble.TolResult.WithinTol)
                         {
                             SetCellBkgndColor(table, InToleranceColor, 5);
                         }

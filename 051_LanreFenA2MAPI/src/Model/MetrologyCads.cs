@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using FennoVan.Communication.Channel.Interfaces;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data;
-using FennoVan.Core.Data.Parameters;
 using LanreFen.A2M.API.Messages;
 using LanreFen.A2M.API.Model.Primitives;
 using LanreFen.FennoVan.Core.Data;

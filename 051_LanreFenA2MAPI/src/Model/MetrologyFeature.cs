@@ -5,7 +5,7 @@ using FennoVan.Communication.Messaging;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data.Features;
 using FennoVan.Core.Data.Primitives;
-using Lanrefen.A2M.API.Model;
+using LanreFen.A2M.API.Model;
 using LanreFen.A2M.API.Interfaces;
 using LanreFen.A2M.API.Messages;
 using LanreFen.A2M.API.Model.Primitives;

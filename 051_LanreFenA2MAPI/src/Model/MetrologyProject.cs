@@ -5,7 +5,7 @@ using FennoVan.Core.Data;
 using FennoVan.Core.Data.Features;
 using FennoVan.Core.Data.Parts;
 using FennoVan.Core.Data.Primitives;
-using Lanrefen.A2M.API.Model;
+using LanreFen.A2M.API.Model;
 using LanreFen.A2M.API.Interfaces;
 using LanreFen.A2M.API.Model.Primitives;
 using Newtonsoft.Json;

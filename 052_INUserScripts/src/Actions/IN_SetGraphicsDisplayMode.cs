@@ -52,19 +52,17 @@ namespace IN_UserScripts.Actions
 			// A typed Mode takes precedence over the GraphicsMode string; the string is parsed
 			// only when Mode or its GraphicsMode is null.
 			DisplayMode? displayMode = null;
-			// Wireframe, Technical and Artistic map to the differently named Wire, Tech and Shaded
-			// values, so the enums cannot be converted by name.
 			if(Mode?.GraphicsMode is not null)
 				switch(Mode.GraphicsMode)
 				{
 					case IN_GraphicsDisplayMode.IN_GraphicsDisplayModeType.Wireframe:
-						displayMode = DisplayMode.Wire;
+						displayMode = DisplayMode.Wireframe;
 						break;
 					case IN_GraphicsDisplayMode.IN_GraphicsDisplayModeType.Technical:
-						displayMode = DisplayMode.Tech;
+						displayMode = DisplayMode.Technical;
 						break;
 					case IN_GraphicsDisplayMode.IN_GraphicsDisplayModeType.Artistic:
-						displayMode = DisplayMode.Shaded;
+						displayMode = DisplayMode.Artistic;
 						break;
 					case IN_GraphicsDisplayMode.IN_GraphicsDisplayModeType.Pen:
 						displayMode = DisplayMode.Pen;
@@ -73,8 +71,7 @@ namespace IN_UserScripts.Actions
 						displayMode = DisplayMode.ShadedWithEdges;
 						break;
 				}
-			// GraphicsMode must be a DisplayMode name, for example "Wire" rather than "Wireframe",
-			// when it is the fallback.
+			// GraphicsMode must be a DisplayMode name when it is the fallback.
 			return new SetDisplayModeCommand(this.Facade, displayMode ?? this.GraphicsMode.ParseEnum<DisplayMode>(), this.Facade.MainGraphicsViewModel.GraphicsPaneViewModel);
 		}
 

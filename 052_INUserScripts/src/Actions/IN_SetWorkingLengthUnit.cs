@@ -28,19 +28,19 @@ namespace IN_UserScripts.Actions
             // in OnGetCommandFromThis, or that unit silently becomes Inches.
             switch (cmd.NewUnit)
             {
-                case GARSALIA.Core.UnitOfLength.UnitType.Inches:
+                case GARSALIA.Core.UnitOfLength.UnitType.Inch:
                     newUnit = IN_UnitOfLength.IN_UnitType.Inches;
                     break;
-                case GARSALIA.Core.UnitOfLength.UnitType.Meters:
+                case GARSALIA.Core.UnitOfLength.UnitType.Meter:
                     newUnit = IN_UnitOfLength.IN_UnitType.Meters;
                     break;
-                case GARSALIA.Core.UnitOfLength.UnitType.Centimeters:
+                case GARSALIA.Core.UnitOfLength.UnitType.Centimeter:
                     newUnit = IN_UnitOfLength.IN_UnitType.Centimeters;
                     break;
-                case GARSALIA.Core.UnitOfLength.UnitType.Millimeters:
+                case GARSALIA.Core.UnitOfLength.UnitType.Millimeter:
                     newUnit = IN_UnitOfLength.IN_UnitType.Millimeters;
                     break;
-                case GARSALIA.Core.UnitOfLength.UnitType.Feet:
+                case GARSALIA.Core.UnitOfLength.UnitType.Foot:
                     newUnit = IN_UnitOfLength.IN_UnitType.Feet;
                     break;
             }
@@ -50,25 +50,25 @@ namespace IN_UserScripts.Actions
 
         protected override SetWorkingLengthUnitCommand OnGetCommandFromThis()
         {
-            GARSALIA.Core.UnitOfLength.UnitType newUnit = GARSALIA.Core.UnitOfLength.UnitType.Inches;
+            GARSALIA.Core.UnitOfLength.UnitType newUnit = GARSALIA.Core.UnitOfLength.UnitType.Inch;
             // A null ScriptUnit makes the switch value null, which matches no case and so leaves
             // Inches. For example, an unset unit sets the working unit to inches, not a no-op.
             switch (ScriptUnit?.Unit)
             {
                 case IN_UnitOfLength.IN_UnitType.Inches:
-                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Inches;
+                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Inch;
                     break;
                 case IN_UnitOfLength.IN_UnitType.Meters:
-                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Meters;
+                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Meter;
                     break;
                 case IN_UnitOfLength.IN_UnitType.Centimeters:
-                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Centimeters;
+                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Centimeter;
                     break;
                 case IN_UnitOfLength.IN_UnitType.Millimeters:
-                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Millimeters;
+                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Millimeter;
                     break;
                 case IN_UnitOfLength.IN_UnitType.Feet:
-                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Feet;
+                    newUnit = GARSALIA.Core.UnitOfLength.UnitType.Foot;
                     break;
             }
 

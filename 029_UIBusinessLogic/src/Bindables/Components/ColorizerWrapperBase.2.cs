@@ -27,10 +27,10 @@ namespace UI.BusinessLogic.Bindables.Components
         /// <summary>
         /// MinLimit maps to the min limit stop, anything else to the max limit stop.
         /// </summary>
-        protected override ColorizerStopType StopType => Limit == MaxOrMinLimit.MinLimit ? ColorizerStopType.MinLimitStop : ColorizerStopType.MaxLimitStop;
+        protected override ColorizerStopType StopType => Limit == MaxOrMinLimit.MinLimit ? ColorizerStopType.LowLimit : ColorizerStopType.HighLimit;
 
-        private StopValDataType MaxMinStopVal => Limit == MaxOrMinLimit.MinLimit ? StopValDataType.Min : StopValDataType.Max;
-        private StopValDataType SigmaStopVal => Limit == MaxOrMinLimit.MinLimit ? StopValDataType.MinSigma : StopValDataType.MaxSigma;
+        private StopValDataType MaxMinStopVal => Limit == MaxOrMinLimit.MinLimit ? StopValDataType.MinError : StopValDataType.MaxError;
+        private StopValDataType SigmaStopVal => Limit == MaxOrMinLimit.MinLimit ? StopValDataType.Minus3Sigma : StopValDataType.Plus3Sigma;
 
         public HighOrLowLimitWrapper(IFacade facade, ColorizerBindable bindable, MaxOrMinLimit limit) : base(facade, bindable, limit) { }
 
@@ -46,7 +46,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 if (Colorizer.AvoidUsingPercentToleranceType(_colorizerBindable.SettingsProviders.First().ToleranceSettingsBindable.Colorizer))
                     return new List<StopValDataType> { MaxMinStopVal, SigmaStopVal, StopValDataType.Custom };
 
-                return new List<StopValDataType> { MaxMinStopVal, SigmaStopVal, StopValDataType.PercentTolerance, StopValDataType.Custom };
+                return new List<StopValDataType> { MaxMinStopVal, SigmaStopVal, StopValDataType.PercentOfToleranceRange, StopValDataType.Custom };
             }
         }
 
@@ -74,7 +74,7 @@ namespace UI.BusinessLogic.Bindables.Components
         /// </summary>
         [Refreshable] public PercentageValue PercentOfTolerance => _percentOfTolerance ?? (_percentOfTolerance = new PercentageValue(() => _facade, () => Strings.Percent_Of_Tolerance_Range, DisplayPropertyTooltip.None, true, true)
         {
-            DataSource = () => StopType == ColorizerStopType.MaxLimitStop ? _colorizerBindable.Colorizer.PercentOfHighTolerance : _colorizerBindable.Colorizer.PercentOfLowTolerance,
+            DataSource = () => StopType == ColorizerStopType.HighLimit ? _colorizerBindable.Colorizer.PercentOfHighTolerance : _colorizerBindable.Colorizer.PercentOfLowTolerance,
             CommandWhenChanged = val =>
             {
                 double high = Limit == MaxOrMinLimit.MaxLimit ? val : Colorizer.PercentOfHighTolerance;
@@ -85,7 +85,7 @@ namespace UI.BusinessLogic.Bindables.Components
             {
                 var stop = Colorizer.GetStopFromStopType(StopType);
                 if (stop == null) return false;
-                return stop.ValType == StopValDataType.PercentTolerance;
+                return stop.ValType == StopValDataType.PercentOfToleranceRange;
             },
             MinValue = 0,
             MaxValue = 1000,
@@ -100,7 +100,7 @@ namespace UI.BusinessLogic.Bindables.Components
     {
         LengthValue _toleranceValue;
 
-        protected override ColorizerStopType StopType => Limit == MaxOrMinLimit.MinLimit ? ColorizerStopType.MinToleranceStop : ColorizerStopType.MaxToleranceStop;
+        protected override ColorizerStopType StopType => Limit == MaxOrMinLimit.MinLimit ? ColorizerStopType.LowTolerance : ColorizerStopType.HighTolerance;
 
         public HighOrLowToleranceWrapper(IFacade facade, ColorizerBindable bindable, MaxOrMinLimit limit) : base(facade, bindable, limit) { }
 
@@ -124,7 +124,7 @@ namespace UI.BusinessLogic.Bindables.Components
         LengthValue _warningIncrement;
         LengthValue _warningOffset;
 
-        protected override ColorizerStopType StopType => Limit == MaxOrMinLimit.MaxLimit ? ColorizerStopType.HighWarningStop : ColorizerStopType.LowWarningStop;
+        protected override ColorizerStopType StopType => Limit == MaxOrMinLimit.MaxLimit ? ColorizerStopType.HighWarning : ColorizerStopType.LowWarning;
 
         string LabelHelper => Limit == MaxOrMinLimit.MaxLimit ? Strings.High_Tol : Strings.Low_Tol;
         /// <summary>

@@ -42,9 +42,9 @@ namespace UI.BusinessLogic.Bindables.Components
                 switch (Limit)
                 {
                     case MaxOrMinLimit.Min:
-                        return ColorizerStopType.Min;
+                        return ColorizerStopType.LowLimit;
                     default:
-                        return ColorizerStopType.Max;
+                        return ColorizerStopType.HighLimit;
                 }
             }
         }

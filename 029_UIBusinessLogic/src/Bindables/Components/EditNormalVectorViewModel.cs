@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Prism.Commands;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.GraphicsPanes;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;

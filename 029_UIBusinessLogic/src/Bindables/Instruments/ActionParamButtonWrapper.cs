@@ -5,7 +5,6 @@ namespace UI.BusinessLogic.Bindables.Instruments
   using UI.Interfaces.Attributes;
   using UI.Interfaces.Commands.Base;
   using UI.Interfaces.Data;
-  using UI.BusinessLogic.Commands.PanelNavigation;
   using UI.BusinessLogic.Helpers;
 
   using GARSALIA.Instruments;

@@ -99,13 +99,13 @@ namespace UI.BusinessLogic.Bindables.Instruments
           case InstrumentActionParameter.UnitType.JOB_LENGTH:
             return $"({_unitsProfile.LengthUnits.GetLocalizationKey().Translate()})";
           case InstrumentActionParameter.UnitType.METERS:
-            return $"({UnitOfLength.UnitType.METERS})";
+            return $"({UnitOfLength.UnitType.Meter})";
           case InstrumentActionParameter.UnitType.TIME_SECONDS:
-            return $"({UnitOfTime.UnitType.SECONDS})";
+            return $"({UnitOfTime.UnitType.Seconds})";
           case InstrumentActionParameter.UnitType.TIME_SECOND:
             return $"({Strings.x_sec})";
           case InstrumentActionParameter.UnitType.TIME_MINUTES:
-            return $"({UnitOfTime.UnitType.MINUTES})";
+            return $"({UnitOfTime.UnitType.Minutes})";
           case InstrumentActionParameter.UnitType.JOB_ANGLE:
             return $"({(_unitsProfile.AngleUnits).GetLocalizationKey().Translate()})";
           case InstrumentActionParameter.UnitType.MRAD:

@@ -111,22 +111,22 @@ namespace UI.BusinessLogic.Bindables.Instruments
             paramUnitsProfile.LengthUnits = instrumentProfile.LengthUnits;
             break;
           case InstrumentActionParameter.UnitType.METERS:
-            paramUnitsProfile.LengthUnits = UnitOfLength.UnitType.METERS;
+            paramUnitsProfile.LengthUnits = UnitOfLength.UnitType.Meter;
             break;
           case InstrumentActionParameter.UnitType.TIME_SECONDS:
-            paramUnitsProfile.TimeUnits = UnitOfTime.UnitType.SECONDS;
+            paramUnitsProfile.TimeUnits = UnitOfTime.UnitType.Seconds;
             break;
           case InstrumentActionParameter.UnitType.TIME_MINUTES:
-            paramUnitsProfile.TimeUnits = UnitOfTime.UnitType.MINUTES;
+            paramUnitsProfile.TimeUnits = UnitOfTime.UnitType.Minutes;
             break;
           case InstrumentActionParameter.UnitType.JOB_ANGLE:
             paramUnitsProfile.AngleUnits = instrumentProfile.AngleUnits;
             break;
           case InstrumentActionParameter.UnitType.MRAD:
-            paramUnitsProfile.AngleUnits = UnitOfAngle.UnitType.MRAD;
+            paramUnitsProfile.AngleUnits = UnitOfAngle.UnitType.MilliRadians;
             break;
           case InstrumentActionParameter.UnitType.ARC_SECONDS:
-            paramUnitsProfile.AngleUnits = UnitOfAngle.UnitType.ARCSEC;
+            paramUnitsProfile.AngleUnits = UnitOfAngle.UnitType.ArcSeconds;
             break;
           default:
             // Unit types not listed here, PERCENT among them, throw, so a ranged double with such

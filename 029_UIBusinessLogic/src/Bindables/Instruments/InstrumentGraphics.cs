@@ -15,7 +15,6 @@ using UI.Interfaces.Commands;
 using UI.Interfaces.Data;
 using UI.Interfaces.InstrumentInterfaces;
 using UI.Settings;
-using UI.Settings.Helpers;
 
 // ReSharper disable InconsistentlySynchronizedField
 

@@ -6,7 +6,6 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Settings;
-using UI.Settings.Helpers;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GARSALIA.Core;
-using GARSALIA.Core.Geometry;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
@@ -8,15 +7,9 @@ using UI.Interfaces.Commands.Base;
 using UI.Localization;
 using System.Collections.Generic;
 using GARSALIA.Core;
-using GARSALIA.Core.FitUtilities;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.Bindables.Instruments.HitReconciliations;
-using UI.BusinessLogic.DisplayProperties.InstrumentModeling;
-using UI.BusinessLogic.Graphoids;
-using UI.BusinessLogic.Selection;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.BusinessLogic.ViewModels.Toys.InstrumentModeling;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
@@ -73,9 +66,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
         /// </summary>
         public static List<RadiusWithUnits> StaticRadiusOptions { get; } = new List<RadiusWithUnits>()
         {
-            new RadiusWithUnits(GARSALIA.Core.UnitOfLength.UnitType.U, 0.25),
-            new RadiusWithUnits(GARSALIA.Core.UnitOfLength.UnitType.U, 0.4375),
-            new RadiusWithUnits(GARSALIA.Core.UnitOfLength.UnitType.U, 0.75)
+            new RadiusWithUnits(GARSALIA.Core.UnitOfLength.UnitType.Inch, 0.25),
+            new RadiusWithUnits(GARSALIA.Core.UnitOfLength.UnitType.Inch, 0.4375),
+            new RadiusWithUnits(GARSALIA.Core.UnitOfLength.UnitType.Inch, 0.75)
         };
 
         /// <summary>

@@ -52,11 +52,11 @@ namespace UI.BusinessLogic.Bindables.Instruments
             // does not switch between mm and inch.
             if (SelectableTarget.name.ToUpper().Contains("MM"))
             {
-                DisplayAs = GARSALIA.Core.UnitOfLength.UnitType.mm;
+                DisplayAs = GARSALIA.Core.UnitOfLength.UnitType.Millimeter;
             }
             else
             {
-                DisplayAs = GARSALIA.Core.UnitOfLength.UnitType.inch;
+                DisplayAs = GARSALIA.Core.UnitOfLength.UnitType.Inch;
             }
         }
 

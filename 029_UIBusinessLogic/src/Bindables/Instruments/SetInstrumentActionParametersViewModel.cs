@@ -8,7 +8,6 @@ using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toasts;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.BusinessLogic.ViewModels.Toys.Parameters;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;

@@ -1,4 +1,3 @@
-using Microsoft.Practices.ServiceLocation;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using Prism.Commands;
@@ -132,9 +131,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 // ForProbeRadius is held in inches, so the tip's offset is brought into inches
                 // first. For example, 1.5875 mm becomes 0.0625 in before the comparison.
                 var radial = liveInstrumentVm.CurrentTip.SelectableTarget.radialOffset;
-                if (liveInstrumentVm.InstUnits.LengthUnits != UnitOfLength.UnitType.inch)
+                if (liveInstrumentVm.InstUnits.LengthUnits != UnitOfLength.UnitType.Inch)
                 {
-                    radial = UnitOfLength.Convert(radial, liveInstrumentVm.InstUnits.LengthUnits, UnitOfLength.UnitType.inch);
+                    radial = UnitOfLength.Convert(radial, liveInstrumentVm.InstUnits.LengthUnits, UnitOfLength.UnitType.Inch);
                 }
                 return CheckRadiusMatch(radial, toolingDefinition.ForProbeRadius);
             }
@@ -340,7 +339,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 if (_usingInches == null)
                 {
                     _usingInches = new BoolValue(() => nameof(UsingInches));
-                    _usingInches.DataSource = () => ToolingDefinition.DisplayAs == UnitOfLength.UnitType.inch;
+                    _usingInches.DataSource = () => ToolingDefinition.DisplayAs == UnitOfLength.UnitType.Inch;
                     // Only the toggle being switched on issues a command. Switching off returns
                     // null, so the paired millimetre toggle's own change sets the units and the
                     // two never send conflicting commands.
@@ -348,7 +347,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     {
                         if (_usingInches.BuildingValue)
                         {
-                            return new SetToolingOffsetsUnitsCommand(_facade, _instrument, ToolingDefinition, UnitOfLength.UnitType.inch, () => _facade.RequestRefresh(this));
+                            return new SetToolingOffsetsUnitsCommand(_facade, _instrument, ToolingDefinition, UnitOfLength.UnitType.Inch, () => _facade.RequestRefresh(this));
                         }
 
                         return null;
@@ -367,14 +366,14 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 if (_usingMillimeters == null)
                 {
                     _usingMillimeters = new BoolValue(() => nameof(UsingMillimeters));
-                    _usingMillimeters.DataSource = () => ToolingDefinition.DisplayAs == UnitOfLength.UnitType.mm;
+                    _usingMillimeters.DataSource = () => ToolingDefinition.DisplayAs == UnitOfLength.UnitType.Millimeter;
                     // This mirrors UsingInches: only turning the toggle on sets the units to
                     // millimetres.
                     _usingMillimeters.OnUserChanged = () =>
                     {
                         if (_usingMillimeters.BuildingValue)
                         {
-                            return new SetToolingOffsetsUnitsCommand(_facade, _instrument, ToolingDefinition, UnitOfLength.UnitType.mm, () => _facade.RequestRefresh(this));
+                            return new SetToolingOffsetsUnitsCommand(_facade, _instrument, ToolingDefinition, UnitOfLength.UnitType.Millimeter, () => _facade.RequestRefresh(this));
                         }
 
                         return null;
@@ -389,7 +388,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
         /// This is null when no static option converts to the stored inch radius, and the selector
         /// then shows no selection.
         /// </summary>
-        public RadiusWithUnits SelectedProbeRadius => RadiusWithUnits.StaticRadiusOptions.FirstOrDefault(rad => UnitOfLength.Convert(rad.Radius, rad.Unit, UnitOfLength.UnitType.inch).IsEqualWithinTolerance(ToolingDefinition.ForProbeRadius, 1e-14));
+        public RadiusWithUnits SelectedProbeRadius => RadiusWithUnits.StaticRadiusOptions.FirstOrDefault(rad => UnitOfLength.Convert(rad.Radius, rad.Unit, UnitOfLength.UnitType.Inch).IsEqualWithinTolerance(ToolingDefinition.ForProbeRadius, 1e-14));
 
         [Property(PreferedTemplate = "SelectableValueLabelLeft", Order = 20)]
         public SelectableValue<RadiusWithUnits> RadiusOptions
@@ -405,9 +404,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
                         // was shown in, so it stays comparable with CheckIfToolingUsable and
                         // SelectedProbeRadius.
                         var radius = _radiusOptions.CurrentSelection.Radius;
-                        if (_radiusOptions.CurrentSelection.Unit != UnitOfLength.UnitType.inch)
+                        if (_radiusOptions.CurrentSelection.Unit != UnitOfLength.UnitType.Inch)
                         {
-                            radius = UnitOfLength.Convert(radius, _radiusOptions.CurrentSelection.Unit, UnitOfLength.UnitType.inch);
+                            radius = UnitOfLength.Convert(radius, _radiusOptions.CurrentSelection.Unit, UnitOfLength.UnitType.Inch);
                         }
                         return new SetToolingProbeRadiusCommand(_facade, _instrument, ToolingDefinition, radius, () => _facade.RequestRefresh(this));
                     };

@@ -7,26 +7,14 @@ using GARSALIA.Data.Framework;
 using UI.BusinessLogic.Commands.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.StateMachines;
 using UI.Localization;
 using UI.Injection;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Instruments.Interface.Device_Interfaces;
 using UI.Interfaces.Prompting;
-using UI.Interfaces.Import_and_Export;
-using UI.BusinessLogic.StateMachines;
 using System.Windows;
-using UI.BusinessLogic.Core.Commands;
-using UI.Interfaces.Events;
-using UI.Interfaces.Events.EventArgs;
-using UI.BusinessLogic.Events;
-using UI.BusinessLogic.References;
 using System.Security.Cryptography;
-using UI.BusinessLogic.CustomControls.Controls.ToyScope.Calibration.Views;
 using UI.BusinessLogic.ViewModels.Toys;
-using GARSALIA.Data.Framework.Props;
 using UI.Settings;
-using UI.Injection.Interfaces;
 using GARSALIA.Instruments.Interface;
 
 namespace UI.BusinessLogic.Commands.Base

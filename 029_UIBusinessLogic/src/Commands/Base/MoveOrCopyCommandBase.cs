@@ -8,7 +8,6 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Events;
 using UI.Interfaces.Prompting;
 
 namespace UI.BusinessLogic.Commands.Base

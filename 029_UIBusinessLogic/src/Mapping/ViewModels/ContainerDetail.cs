@@ -1,6 +1,6 @@
 using System;
 
-namespace UI.BusinessLogic.Mapping.ViewModels
+namespace UI.BusinessLogic.Mapping
 {
 	public class ContainerDetail
 	{

@@ -1,7 +1,7 @@
 using System;
 using UI.BusinessLogic.DisplayProperties;
 
-namespace UI.BusinessLogic.Mapping.ViewModels
+namespace UI.BusinessLogic.Mapping
 {
     public class ContainerDetailWithCheckBox : ContainerDetail
     {

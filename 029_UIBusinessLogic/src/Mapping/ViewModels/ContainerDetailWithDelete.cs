@@ -1,6 +1,6 @@
 using UI.BusinessLogic.DisplayProperties;
 
-namespace UI.BusinessLogic.Mapping.ViewModels
+namespace UI.BusinessLogic.Mapping
 {
 	/// <summary>
 	/// Starts collapsed with the nominal/actual expander style.

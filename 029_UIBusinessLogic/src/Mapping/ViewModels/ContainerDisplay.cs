@@ -11,7 +11,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Localization;
 using GARSALIA.Logging;
 
-namespace UI.BusinessLogic.Mapping.ViewModels
+namespace UI.BusinessLogic.Mapping
 {
 	/// <summary>
 	/// One group in the panel; with several selected items, equal groups are merged through

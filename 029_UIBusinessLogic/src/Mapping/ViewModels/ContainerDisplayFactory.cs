@@ -1,7 +1,7 @@
 using System.Reflection;
 using UI.Interfaces.Attributes;
 
-namespace UI.BusinessLogic.Mapping.ViewModels
+namespace UI.BusinessLogic.Mapping
 {
 	public static class ContainerDisplayFactory
 	{

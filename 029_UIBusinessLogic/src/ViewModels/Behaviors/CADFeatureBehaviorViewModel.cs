@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
 using UI.Interfaces.Data;
 using Type = GARSALIA.Data.Metrology.Criteria.Type;
 

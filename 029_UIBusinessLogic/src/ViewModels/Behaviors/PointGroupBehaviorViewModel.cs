@@ -1,10 +1,8 @@
 using System;
 using UI.Interfaces.Data;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
 using System.Runtime.Serialization;
 using GARSALIA.Core;
-using UI.Interfaces.Extensions;
 
 namespace UI.BusinessLogic.ViewModels.Behaviors
 {

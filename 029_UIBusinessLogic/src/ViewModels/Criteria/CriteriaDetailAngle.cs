@@ -5,7 +5,6 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Operations;
 
 namespace UI.BusinessLogic.ViewModels.Criteria
 {

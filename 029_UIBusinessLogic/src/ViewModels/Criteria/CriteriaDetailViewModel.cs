@@ -15,11 +15,9 @@ using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Data.Attributes;
 using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Settings;
-using UI.Settings.Attributes;
 
 namespace UI.BusinessLogic.ViewModels.Criteria
 {

@@ -11,7 +11,6 @@ using GARSALIA.Logging;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
-using UI.BusinessLogic.Helpers.MouseInteractions;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;

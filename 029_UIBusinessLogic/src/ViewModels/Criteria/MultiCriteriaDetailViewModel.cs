@@ -1,5 +1,4 @@
 using Prism.Commands;
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -15,7 +14,6 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
-using GARSALIA.Data.FileStructure.ProcessorData;
 using GARSALIA.Data.Metrology;
 
 namespace UI.BusinessLogic.ViewModels.Criteria

@@ -6,10 +6,8 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.Injection.Common;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Extensions;
 using UI.Settings;
 
 namespace UI.BusinessLogic.ViewModels.Criteria

@@ -1,5 +1,4 @@
 using System;
-using GARSALIA.Graphics.Toasting;
 using GARSALIA.Instruments;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;

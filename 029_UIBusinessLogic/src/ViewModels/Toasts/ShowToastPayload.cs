@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Timers;
-using GARSALIA.Graphics.Toasting;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 

@@ -18,7 +18,6 @@ using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.DisplayProperties;
 using UI.Localization;
 
 namespace UI.BusinessLogic.ViewModels.Toys
@@ -274,7 +273,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         [Property(UI.BusinessLogic.Mapping.Group.None, true, 15, "BoolEntryLabelLeft")]
         public BoolValue CreateCallout => _createCallout ?? (_createCallout = GetCreateCalloutBoolValue(Facade, Toy));
 
-        [Composite(UI.BusinessLogic.Mapping.CompositeGroup.DimensionInputs, showInSummaryPane: true)]
+        [Composite(UI.BusinessLogic.Mapping.CompositeGroup.DimensionInputs)]
         [Drillable(UI.BusinessLogic.Mapping.Group.DimensionInputs)]
         public DimensionInputsBindable DimensionInputsBindable
         {

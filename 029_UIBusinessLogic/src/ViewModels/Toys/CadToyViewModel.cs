@@ -6,8 +6,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting;
-using GARSALIA.Fitting.Model;
-using GARSALIA.GDT.RelationalFeatures;
 using GARSALIA.Instruments;
 using GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Logging;
@@ -17,8 +15,6 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
-using UI.BusinessLogic.Queries;
-using UI.BusinessLogic.ViewModels.Support;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
@@ -27,7 +23,6 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
-using UI.Settings.Schema.Toys;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

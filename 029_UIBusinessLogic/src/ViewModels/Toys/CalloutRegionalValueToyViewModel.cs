@@ -5,14 +5,12 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting;
-using GARSALIA.Fitting.Model;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
-using UI.BusinessLogic.ViewModels.Support;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
@@ -20,6 +18,7 @@ using UI.Interfaces.Commands;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
+using UI.Interfaces.Commands.Base;
 
 
 namespace UI.BusinessLogic.ViewModels.Toys

@@ -10,7 +10,6 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.ViewModels.Overlays;
 using UI.Data.Data;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;

@@ -7,7 +7,6 @@ using System.Security.Permissions;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;

@@ -10,7 +10,6 @@ using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Prompting;
 using GARSALIA.Core;
-using GARSALIA.Core.Extensions;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
@@ -150,7 +149,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Property(Group.None, true, 20, PropertyDetail.BoolEntryLabelLeft)]
+        [Property(Group.None, true, 20, PropertyTemplate.BoolEntryLabelLeft)]
         public BoolValue IsFrozenDisplayProperty => _isFrozen ?? (_isFrozen = new BoolValue(
                                                              () => Strings.Frozen,
                                                              DisplayPropertyTooltip.None)
@@ -163,7 +162,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                                                          });
 
 
-        [Property(Group.None, true, 25, null, CompositeGroup.None, false, PreferedTemplate = Templates.ToyLengthValueSlider)]
+        [Property(Group.None, true, 25, null, CompositeGroup.None, false, PreferedTemplate = PropertyTemplate.ToyLengthValueSlider)]
         public LengthIterator CloudSizeDisplay
         {
             get
@@ -203,7 +202,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         }
 
-        [Property(Group.None, true, 30, PropertyDetail.TextReadOnlyLabelLeft)]
+        [Property(Group.None, true, 30, PropertyTemplate.TextReadOnlyLabelLeft)]
         public UlongValue PointCount
         {
             get
@@ -216,7 +215,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Composite(CompositeGroup.None, Templates.CloudVisibilityTemplate, 40, true), Drillable(Group.None)]
+        [Composite(CompositeGroup.None, PropertyTemplate.CloudVisibilityTemplate, 40, true), Drillable(Group.None)]
         public CloudVisibilityBindable VisibilityBindable
         {
             get
@@ -236,10 +235,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 
 
-        [Property(Group.ClippingPlanes, true, 0, null, CompositeGroup.None, false, PreferedTemplate = Templates.WrappedPhysicalToyInputsDataTemplateWithoutXYZ)]
+        [Property(Group.ClippingPlanes, true, 0, null, CompositeGroup.None, false, PreferedTemplate = PropertyTemplate.WrappedPhysicalToyInputsDataTemplateWithoutXYZ)]
         public PromptInputsWrapper ClippingPlanes => _clippingPlanes ?? (_clippingPlanes = GetPromptInputsWrapper(new List<Toy> { Toy }));
 
-        [Property(Group.ClippingPlanes, true, 10, PropertyDetail.TextEntryLabelLeft)]
+        [Property(Group.ClippingPlanes, true, 10, PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue ClippingPlaneOffset
         {
             get
@@ -254,7 +253,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Property(Group.VoxelCloud, true, 0, PropertyDetail.BoolEntryLabelLeft)]
+        [Property(Group.VoxelCloud, true, 0, PropertyTemplate.BoolEntryLabelLeft)]
         public BoolValue CreateVoxelCloud
         {
             get
@@ -269,7 +268,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Property(Group.VoxelCloud, true, 10, PropertyDetail.TextEntryLabelLeft)]
+        [Property(Group.VoxelCloud, true, 10, PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue VoxelSize
         {
             // Voxel size can be edited only while creating a voxelized cloud is switched on.
@@ -299,7 +298,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Property(Group.VoxelCloud, true, 20, PropertyDetail.TextReadOnlyLabelLeft)]
+        [Property(Group.VoxelCloud, true, 20, PropertyTemplate.TextReadOnlyLabelLeft)]
         public UlongValue VoxelPointCount
         {
             get

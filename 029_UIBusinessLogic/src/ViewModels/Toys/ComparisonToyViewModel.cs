@@ -108,7 +108,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// Frozen is the inverse of Toy.ActivelyComputed. The display reads the negation, and a
         /// user edit writes the negation back. Ticking Frozen sets ActivelyComputed to false.
         /// </summary>
-        [Property(Group.None, 15, "BoolEntryLabelLeft")]
+        [Property(Group.None, order: 15, template: "BoolEntryLabelLeft")]
         public BoolValue IsFrozenDisplayProperty => _isFrozen ?? (_isFrozen = new BoolValue(() => Strings.Frozen)
         {
             DataSource = () => !Toy.ActivelyComputed,
@@ -118,7 +118,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// Edge length only applies to mesh output, so the field is hidden for vectors and cloud.
         /// </summary>
-        [Property(Group.None, 40, "TextEntryLabelLeft")]
+        [Property(Group.None, order: 40, template: "TextEntryLabelLeft")]
         public LengthValue MeshMaxEdgeLength => _meshMaxEdgeLength ?? (_meshMaxEdgeLength = new LengthValue(() => Facade,
                                                 () => Strings.Color_Mesh_Max_Edge)
         {
@@ -129,7 +129,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             VisibilityCheck = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.Mesh
         });
 
-        [Property(Group.None, 50, "TextEntryLabelLeft")]
+        [Property(Group.None, order: 50, template: "TextEntryLabelLeft")]
         public IntValue MaxPointCount => _maxPointCount ?? (_maxPointCount = new IntValue(() => Facade, () => Strings.Max_Point_Count)
         {
             DataSource = () => Toy.Settings.MaxPointCount,
@@ -139,7 +139,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// Shown only for vector output. MinValue keeps the entered count at zero or above.
         /// </summary>
-        [Property(Group.None, 55, "TextEntryLabelLeft")]
+        [Property(Group.None, order: 55, template: "TextEntryLabelLeft")]
         public IntValue MaxVectorCount => _maxVectorCount ?? (_maxVectorCount = new IntValue(() => Facade, () => Strings.MaxVectorCount)
         {
             DataSource = () => Toy.Settings.MaxVectorCount,
@@ -148,7 +148,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             MinValue = 0
         });
 
-        [Property(Group.None, 60, "BoolEntryLabelLeft")]
+        [Property(Group.None, order: 60, template: "BoolEntryLabelLeft")]
         public BoolValue IgnoreEdgeProjections => _ignoreEdgeProjections ?? (_ignoreEdgeProjections = new BoolValue(() => Strings.Ignore_Edge_Projections)
         {
             DataSource = () => Toy.Settings.IgnoreEdgeProjections,
@@ -157,7 +157,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                                             _ignoreEdgeProjections.BuildingValue, Toy)
         });
 
-        [Property(Group.None, 65, "BoolEntryLabelLeft")]
+        [Property(Group.None, order: 65, template: "BoolEntryLabelLeft")]
         public BoolValue RejectOutliers => _rejectOutliers ?? (_rejectOutliers = new BoolValue(() => Strings.Reject_Outliers)
         {
             DataSource = () => Toy.Settings.RejectOutliers,
@@ -170,7 +170,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// Stays visible but is disabled while RejectOutliers is off. The stored tolerance is kept,
         /// so turning rejection back on restores the earlier threshold.
         /// </summary>
-        [Property(Group.None, 70, "TextEntryLabelLeft")]
+        [Property(Group.None, order: 70, template: "TextEntryLabelLeft")]
         public LengthValue OutlierRejectionThreshold => _outlierRejectionThreshold ?? (_outlierRejectionThreshold = new LengthValue(() => Facade, () => Strings.OutlierThreshold)
         {
             DataSource = () => Toy.Settings.OutlierRejectionTolerance,
@@ -234,14 +234,14 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// Reference picking takes a list of prompt steps, while actual picking below passes a
         /// single step. Both wrap the current bucket contents of Toy.
         /// </summary>
-        [Property(Group.None, 30, intersectable:false, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, order: 30, intersectable: false, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper ReferenceInputs =>
             _referenceInputs ??
             (_referenceInputs =
                 new PromptInputsWrapper(Facade, Toy.GetReferenceBucket().YieldList(), new List<IPromptStep>{new AddComparisonReferenceInputsStep(() => Toy)}, () => Strings.References,
                     () => Strings.Pick_Comparison_References));
 
-        [Property(Group.None, 30, intersectable: false, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, order: 30, intersectable: false, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper ActualInputs =>
             _actualInputs ??
             (_actualInputs = new PromptInputsWrapper(Facade, Toy.GetInputBucket().YieldList(),

@@ -1,7 +1,6 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
 using GARSALIA.Logging;
 using System;
 using System.Collections.Generic;

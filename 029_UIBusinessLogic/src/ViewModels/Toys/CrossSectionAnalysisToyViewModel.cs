@@ -1,6 +1,5 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Interfaces;
 using GARSALIA.Graphics;
 using GARSALIA.GraphicsPanes;
 using System;
@@ -117,7 +116,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         {
             // Cut views use a parallel projection with orbit and probes turned off. A null camera
             // means the first display computes one.
-            return new GraphicSettings(DisplayMode.Shaded, Projection.Parallel)
+            return new GraphicSettings(DisplayMode.Artistic, Projection.Ortho)
             {
                 EnableOrbitOperator = false,
                 ShowProbes = false,
@@ -192,7 +191,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// The Display Property that tells the name of the cutting plane this Cut is using.
         /// </summary>
-        [Property(Group.None, IsRecursive: true, Order = 5, Intersectable = true, PreferedTemplate = "TextEntryLabelLeft")]
+        [Property(Group.None, Order = 5, Intersectable = true, PreferedTemplate = "TextEntryLabelLeft")]
         public TextValue CutPlaneNameDisplay
         {
             get => _cutPlaneNameDisplay ?? (_cutPlaneNameDisplay = new TextValue(() => Facade, () => Strings.Cut_Plane, DisplayPropertyTooltip.None, true)
@@ -212,7 +211,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// Property that controls the ReverseView flag.
         /// </summary>
-        [Property(Group.None, IsRecursive: true, Order = 10, Intersectable = true, PreferedTemplate = "BoolEntryLabelLeft")]
+        [Property(Group.None, Order = 10, Intersectable = true, PreferedTemplate = "BoolEntryLabelLeft")]
         public BoolValue ReverseViewDisplay
         {
             get
@@ -238,7 +237,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// This Display Property causes the cross section graphic to appear in the layout graphics when it is clicked.
         /// </summary>
-        [Property(Group.None, IsRecursive: true, Order = 15, Intersectable = true, PreferedTemplate = "ButtonNoLabel")]
+        [Property(Group.None, Order = 15, Intersectable = true, PreferedTemplate = "ButtonNoLabel")]
         public ButtonValue ShowCutView
         {
             get
@@ -258,7 +257,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// This Displays the phyiscal count of points that comprised this Cross Section Cut.
         /// </summary>
-        [Property(Group.Statistics, IsRecursive: true, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
+        [Property(Group.Statistics, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
         public IntValue CutPointCount
         {
             get
@@ -274,7 +273,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// This Displays the Maximum probe depth hit between all of the points in this Cross Section Cut.
         /// </summary>
-        [Property(Group.Statistics, IsRecursive: true, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
+        [Property(Group.Statistics, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
         public LengthValue MaxError
         {
             get
@@ -287,7 +286,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         private LengthValue _minError;
-        [Property(Group.Statistics, IsRecursive: true, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
+        [Property(Group.Statistics, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
         public LengthValue MinError
         {
             get
@@ -304,7 +303,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// This Displays the Root Mean Squared value of this Cross Section Cut.  
         /// </summary>
-        [Property(Group.Statistics, IsRecursive: true, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
+        [Property(Group.Statistics, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
         public LengthValue CutRms
         {
             get
@@ -320,7 +319,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// This Displays the maximum of all the probe depths and the minimum of all the probe depth reversed into a positive magnitude.  
         /// </summary>
-        [Property(Group.Statistics, IsRecursive: true, Order = 2, Intersectable = true, ExcludeFromAllDataLists = true, Composite = CompositeGroup.CutStatistics)]
+        [Property(Group.Statistics, Order = 2, Intersectable = true, Composite = CompositeGroup.CutStatistics)]
         public LengthValue MaxAbsoluteError
         {
             get

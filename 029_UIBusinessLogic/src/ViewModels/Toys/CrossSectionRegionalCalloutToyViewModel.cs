@@ -1,7 +1,6 @@
 using GARSALIA.Data.Metrology;
 using System.Collections.Generic;
 using UI.BusinessLogic.Commands;
-using UI.BusinessLogic.JsonFormatters;
 using UI.BusinessLogic.Managers;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;

@@ -231,10 +231,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public AxisWrapper PrimaryAxisWrapper => _primaryAxisWrapper ?? (_primaryAxisWrapper = new AxisWrapper(FrameAxis.Primary, () => SettingsCopy, Toy, () => IsAlignmentActive, () => SecondaryAxisWrapper.SelectedAxis));
         AxisWrapper _primaryAxisWrapper;
 
-        [Property(Group.Details, order: 0, preferedTemplate: "FramePrimaryAxisTemplate")]
+        [Property(Group.Details, order: 0, template: "FramePrimaryAxisTemplate")]
         public SelectableValue<AxisComponentAndDirectionWrapper> PrimaryAxisSelection => PrimaryAxisWrapper.AxisSelection;
 
-        [Property(Group.Details, order: 20, preferedTemplate: "FrameProjectToPrimaryTemplate")]
+        [Property(Group.Details, order: 20, template: "FrameProjectToPrimaryTemplate")]
         public BoolValue ProjectToPrimaryDisplay
         {
             get
@@ -257,10 +257,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public AxisWrapper SecondaryAxisWrapper => _secondaryAxisWrapper ?? (_secondaryAxisWrapper = new AxisWrapper(FrameAxis.Secondary, () => SettingsCopy, Toy, () => IsAlignmentActive, () => PrimaryAxisWrapper.SelectedAxis));
         AxisWrapper _secondaryAxisWrapper;
 
-        [Property(Group.Details, order: 0, preferedTemplate: "FrameSecondaryAxisTemplate")]
+        [Property(Group.Details, order: 0, template: "FrameSecondaryAxisTemplate")]
         public SelectableValue<AxisComponentAndDirectionWrapper> SecondaryAxisSelection => SecondaryAxisWrapper.AxisSelection;
 
-        [Property(Group.Details, order: 30, preferedTemplate: "FrameProjectToCornerTemplate")]
+        [Property(Group.Details, order: 30, template: "FrameProjectToCornerTemplate")]
         public BoolValue ProjectToCornerDisplay
         {
             get
@@ -280,7 +280,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         BoolValue _projectToCornerDisplay;
 
-        [Property(Group.TranslationRotation, order: 0, preferedTemplate: "BoolRadioButton")]
+        [Property(Group.TranslationRotation, order: 0, template: "BoolRadioButton")]
         public BoolValue TranslateBeforeRotate
         {
             get
@@ -299,7 +299,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         BoolValue _translateBeforeRotate;
 
-        [Property(Group.TranslationRotation, order: 10, preferedTemplate: "BoolRadioButton")]
+        [Property(Group.TranslationRotation, order: 10, template: "BoolRadioButton")]
         public BoolValue RotateBeforeTranslate
         {
             get
@@ -316,7 +316,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         BoolValue _rotateBeforeTranslate;
         
-        [Property(Group.TranslationRotation, order: 20, preferedTemplate: "ToyTranslateRotateLengthVectorValueTemplate")]
+        [Property(Group.TranslationRotation, order: 20, template: "ToyTranslateRotateLengthVectorValueTemplate")]
         public LengthVectorValue DesiredOriginValues
         {
             get
@@ -333,7 +333,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         LengthVectorValue _desiredOriginValues;
 
-        [Property(Group.TranslationRotation, order: 30, preferedTemplate: "ToyTranslateRotateAngleVectorTemplate")]
+        [Property(Group.TranslationRotation, order: 30, template: "ToyTranslateRotateAngleVectorTemplate")]
         public AngleVectorValue RotationValues
         {
             get

@@ -4,13 +4,8 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using Behaviors.Settings;
     using Bindables;
     using Commands;
-    using Core;
     using DisplayProperties;
-    using Extensions;
-    using GDT;
-    using Geometry;
     using Helpers;
-    using Instruments.Interface;
     using Interfaces;
     using Interfaces.Attributes;
     using Interfaces.Commands.Base;
@@ -18,8 +13,6 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using Localization;
     using Mapping;
     using Models.CalloutInformation;
-    using Data.Metrology;
-    using Data.Metrology.Criteria;
     using GARSALIA.Core;
     using GARSALIA.Data.Framework;
     using GARSALIA.Data.Metrology;
@@ -28,7 +21,6 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using GARSALIA.Geometry;
     using Settings;
     using Settings.Base;
-    using Settings.Data.Metrology;
     using System;
     using System.Collections.Generic;
     using System.Linq;

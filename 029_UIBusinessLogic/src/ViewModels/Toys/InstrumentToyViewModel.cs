@@ -23,20 +23,14 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Input;
 using UI.BusinessLogic.Bindables.Instruments;
-using UI.BusinessLogic.Bindables.Toys;
-using UI.BusinessLogic.Bindables.Toys.Collections;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.Events.Graphics;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Prompting;
-using UI.BusinessLogic.Utilities;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Measurements;
 using UI.BusinessLogic.ViewModels.Toasts;
-using UI.BusinessLogic.ViewModels.Tooltips;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
@@ -48,8 +42,6 @@ using UI.Interfaces.Settings.Instruments;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
-using UI.Settings.GraphicsSettings;
-using UI.Settings.Instruments;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {
@@ -293,7 +285,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private TextValue _hardwareDetails;
         [Property(Group.None, true, 1000,
-            PreferedTemplate = nameof(TemplateName.TextEntryLabelLeft),
+            PreferedTemplate = nameof(PropertyTemplate.TextEntryLabelLeft),
             Intersectable = false,
             Group = Group.None, Order = 30)]
         public  TextValue HardwareDetails => _hardwareDetails ?? (_hardwareDetails = new TextValue(
@@ -306,7 +298,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         private TransformValue _instrumentTransformDisplay;
 
         [Property(Group.None, true, 1000,
-            PreferedTemplate = nameof(TemplateName.ToyTransformTemplate),
+            PreferedTemplate = nameof(PropertyTemplate.ToyTransformTemplate),
             Intersectable = true,
             Group = Group.TransformGroup, Order = 10)]
         public TransformValue InstrumentTransformDisplay

@@ -5,7 +5,6 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using System.Runtime.Serialization;
     using System.Security.Permissions;
     using Commands;
-    using Core;
     using Interfaces;
     using Interfaces.Commands.Base;
     using Interfaces.Data;

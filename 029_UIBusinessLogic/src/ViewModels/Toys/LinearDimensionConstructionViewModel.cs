@@ -7,7 +7,6 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using System.Security.Permissions;
     using Bindables;
     using Commands;
-    using Core;
     using Criteria;
     using Interfaces;
     using Interfaces.Commands.Base;
@@ -17,7 +16,6 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using Models;
     using DisplayProperties;
     using GARSALIA.Core;
-    using GARSALIA.Data.Metrology.Criteria;
     using GARSALIA.Data.Metrology;
     using Type = GARSALIA.Data.Metrology.Criteria.Type;
     using ViewModels.Toys.PhysicalToys;

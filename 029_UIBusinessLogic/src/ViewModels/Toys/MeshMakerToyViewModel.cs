@@ -104,7 +104,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			}
 		}
 
-		[Property(order: 7, preferedTemplate: "BoolEntryLabelLeft")]
+		[Property(order: 7, template: "BoolEntryLabelLeft")]
 		public BoolValue IsFrozenDisplayProperty
 		{
 			get

@@ -5,10 +5,8 @@ using System.Security.Permissions;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.Managers.Criteria;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
 using UI.BusinessLogic.Prompting;
@@ -29,7 +27,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 	{
 		private const string ActiveCriteriaSettingsKey = "ActiveCriteriaSettings";
 		private CriteriaSetViewModel _criteria;
-		private GarsaliaThreadSafeDictionary<Criteria.Type, bool> _activeCriteriaSettings;
+		private GarsaliaThreadSafeDictionary<GARSALIA.Data.Metrology.Criteria.Type, bool> _activeCriteriaSettings;
 
 		[Container(Group.PatternInputs, Group.None, 1000, Order = 30)]
 		public ContainerDetail Patternnputs { get; } = new ContainerDetail {IsExpanded = true};
@@ -57,10 +55,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		public override string IconResource => "PatternIcon";
 
-		public List<Criteria.Type> CriteriaTypesToHide()
+		public List<GARSALIA.Data.Metrology.Criteria.Type> CriteriaTypesToHide()
 		{
 			// No criteria types are hidden for a pattern.
-			return new List<Criteria.Type> { };
+			return new List<GARSALIA.Data.Metrology.Criteria.Type> { };
 		}
 
 		public override HashSet<IToyViewModel> GraphicItemsIAffect(RecursionSafety safety = null)
@@ -87,7 +85,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		/// Falls back to the global default criteria the first time it is read, then keeps that
 		/// dictionary.
 		/// </summary>
-		public GarsaliaThreadSafeDictionary<Criteria.Type, bool> ActiveCriteriaSettings => _activeCriteriaSettings ?? (_activeCriteriaSettings = CriteriaSetViewModel.GlobalDefaultCriteria());
+		public GarsaliaThreadSafeDictionary<GARSALIA.Data.Metrology.Criteria.Type, bool> ActiveCriteriaSettings => _activeCriteriaSettings ?? (_activeCriteriaSettings = CriteriaSetViewModel.GlobalDefaultCriteria());
 
 		public ITolerancedCriteriaSet CriteriaSource => Toy;
 		public bool SupportsGdtChecks => true;

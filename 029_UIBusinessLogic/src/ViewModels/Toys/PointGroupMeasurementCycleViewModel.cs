@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using System.Windows.Input;
-using Flee.PublicTypes;
 using GARSALIA;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;

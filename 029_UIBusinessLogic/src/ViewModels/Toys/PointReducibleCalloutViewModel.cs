@@ -3,8 +3,6 @@ using System.Runtime.Serialization;
 using System.Security.Permissions;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.GraphicPane;
-using UI.BusinessLogic.Icons;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;

@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public override ITextValue Name => base.Name;
 
         private PromptToggleButtonValue _sectionTemplate;
-        [Property(Group.SectionContents, templateName: "CapsuleToggleLabelLeft", order: 20)]
+        [Property(Group.SectionContents, template: "CapsuleToggleLabelLeft", order: 20)]
         public PromptToggleButtonValue SectionTemplate => _sectionTemplate ?? (_sectionTemplate = 
             new PromptToggleButtonValue(() => Facade.PromptingManager, () => Strings.Template, () => Template?.Name ?? Strings.None ,
                 DisplayPropertyTooltip.None, HorizontalAlignment.Left){
@@ -71,7 +71,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 });
         
         private SectionInputsBindable _sectionInputs;
-        [Property(Group.SectionContents, templateName: "ReportItemsTemplate", order: 30)]
+        [Property(Group.SectionContents, template: "ReportItemsTemplate", order: 30)]
         public SectionInputsBindable SectionInputsBindable => _sectionInputs ?? ( _sectionInputs = 
             new SectionInputsBindable(Toy, Facade));
 

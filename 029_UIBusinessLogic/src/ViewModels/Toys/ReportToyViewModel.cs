@@ -8,9 +8,7 @@ using GARSALIA.Core;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.Icons;
 using UI.BusinessLogic.Mapping;
-using UI.Reporting.Reports;
 using UI.Localization;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
@@ -73,7 +71,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         
 
         private ReportSectionsBindable _reportSections;
-        [Property(templateName: "ReportSectionsTemplate", intersectable: false, order: 30)]
+        [Property(template: "ReportSectionsTemplate", intersectable: false, order: 30)]
         public ReportSectionsBindable ReportSectionsBindable =>
             _reportSections ?? (_reportSections = new ReportSectionsBindable(Toy, Facade));
 

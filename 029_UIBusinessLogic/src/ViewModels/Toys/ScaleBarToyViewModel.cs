@@ -5,7 +5,6 @@ using System.Security.Permissions;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Instruments.AddInFramework;
-using GARSALIA.Instruments.AddInFramework.Graphics;
 using GARSALIA.CAD;
 using GARSALIA.Core;
 using GARSALIA.Logging;
@@ -13,13 +12,10 @@ using GARSALIA.Geometry;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
-using UI.Interfaces.Extensions;
-using UI.BusinessLogic.Extensions;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.InstrumentViewModel;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using Strings = UI.Localization.Strings;
@@ -88,7 +84,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #region Nominal Length
 
         private LengthValue _nominalLength;
-        [Property(Group.Details, hide: true, templateName: "TextEntryLabelLeft", order: 0
+        [Property(Group.Details, hide: true, template: "TextEntryLabelLeft", order: 0
             )]
         public LengthValue NominalLength
         {
@@ -113,7 +109,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #region MeasuredLength
         
         private LengthValue _measuredLength;
-        [Property(Group.Details, hide: true, templateName: "TextEntryLabelLeft", order: 10)]
+        [Property(Group.Details, hide: true, template: "TextEntryLabelLeft", order: 10)]
         public LengthValue MeasuredLength
         {
             get
@@ -134,7 +130,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #region RatioMeasuredToNominal
         
         private UnitlessValue _ratioMeasuredToNominal;
-        [Property(Group.Details, hide: true, templateName: "TextEntryLabelLeft", order: 20)]
+        [Property(Group.Details, hide: true, template: "TextEntryLabelLeft", order: 20)]
         public UnitlessValue RatioMeasuredToNominal
         {
             get
@@ -157,7 +153,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #region Apply Scale
         
         private ButtonValue _applyScale;
-        [Property(Group.Details, hide: true, templateName: "ButtonNoLabel", order: 30)]
+        [Property(Group.Details, hide: true, template: "ButtonNoLabel", order: 30)]
         public ButtonValue ApplyScale
         {
             get

@@ -16,7 +16,6 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
-using Property = UI.BusinessLogic.Mapping.Property;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.Helpers;
 
@@ -44,7 +43,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #region private members
         private EventManager<ToyVmEvent> _eventManager;
         private string _adornmentToolTip;
-        protected Data.VisibilityState _visibilityState;
+        protected VisibilityState _visibilityState;
         /// <summary>
         /// Objects start out selectable; every other flag starts cleared.
         /// </summary>
@@ -94,7 +93,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         #region ctor & etc
-        protected ToyViewModel(T toy, IFacade facade, Data.VisibilityState desiredVisibility)
+        protected ToyViewModel(T toy, IFacade facade, VisibilityState desiredVisibility)
         {
             Facade = facade;
             Toy = toy;
@@ -292,7 +291,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             RaisePropertyChanged(nameof(AdornmentIconResource));
         }
 
-        public virtual Data.VisibilityState VisibilityState
+        public virtual VisibilityState VisibilityState
         {
             get
             {
@@ -449,7 +448,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
             // Visibility, show-only and fit actions are offered only when the object is not
             // hidden.
-            if (VisibilityState != Data.VisibilityState.Hidden)
+            if (VisibilityState != VisibilityState.Hidden)
             {
                 result.Add(new SetVisibilityUserAction { Facade = Facade });
                 result.Add(new ShowOnlyUserAction { Facade = Facade });
@@ -521,26 +520,26 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #endregion
 
         #region private methods
-        private void InitializeUiStates(Data.VisibilityState desiredVisibility)
+        private void InitializeUiStates(VisibilityState desiredVisibility)
         {
             // Visibility is left at its default when the parent has no view model.
             var parent = Toy.GetParent()?.GetToy();
             var treeNodeDescriptor = Facade.ViewModelForToy(parent);
             if (treeNodeDescriptor == null) return;
             // A hidden request, or a parent that is the root, takes the requested state as it is.
-            if (desiredVisibility == Data.VisibilityState.Hidden || parent is RootToy)
+            if (desiredVisibility == VisibilityState.Hidden || parent is RootToy)
             {
                 VisibilityState = desiredVisibility;
                 return;
             }
             switch (treeNodeDescriptor.VisibilityState)
             {
-                case Data.VisibilityState.Shown:
-                case Data.VisibilityState.ShownButAncestorsHidden:
-                case Data.VisibilityState.ShownButAncestorsDisabled:
+                case VisibilityState.Shown:
+                case VisibilityState.ShownButAncestorsHidden:
+                case VisibilityState.ShownButAncestorsDisabled:
                     // Under a shown parent, a default request becomes Shown. Any other parent
                     // state passes the request through unchanged.
-                    VisibilityState = desiredVisibility == default(Data.VisibilityState) ? Data.VisibilityState.Shown : desiredVisibility;
+                    VisibilityState = desiredVisibility == default(VisibilityState) ? VisibilityState.Shown : desiredVisibility;
                     break;
                 default:
                     VisibilityState = desiredVisibility;

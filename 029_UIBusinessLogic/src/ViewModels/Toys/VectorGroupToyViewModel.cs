@@ -152,21 +152,21 @@ namespace UI.BusinessLogic.ViewModels.Toys
             return null;
         }
 
-        public static Criteria.Type GetCriteriaTagFromVectorGroup(VectorGroupToy vectorGroupToy)
+        public static GARSALIA.Data.Metrology.Criteria.Type GetCriteriaTagFromVectorGroup(VectorGroupToy vectorGroupToy)
         {
             // The first result of the making construction maps to ideal-position vectors and the
             // second to construction-error vectors; any other group it makes uses the general tag.
             if (vectorGroupToy.GetConstructionWhoMakesMe()?.GetVectorGroupResult1() == vectorGroupToy)
             {
-                return Criteria.Type.IdealPositionVectors;
+                return GARSALIA.Data.Metrology.Criteria.Type.IdealPositionVectors;
             }
             if (vectorGroupToy.GetConstructionWhoMakesMe()?.GetVectorGroupResult2() == vectorGroupToy)
             {
-                return Criteria.Type.ConstructionErrorVectors;
+                return GARSALIA.Data.Metrology.Criteria.Type.ConstructionErrorVectors;
             }
             if (vectorGroupToy.GetConstructionWhoMakesMe() != null)
             {
-                return Criteria.Type.GeneralVectorGroup;
+                return GARSALIA.Data.Metrology.Criteria.Type.GeneralVectorGroup;
             }
             // Throws when no construction makes the group, so callers must check for one first, as
             // GetToleranceForVectorGroup does.
@@ -239,7 +239,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         #region Callout
 
-        [Property(enableCallout: true, order: 15, label: "BoolEntryLabelLeft")]
+        [Property(order: 15, template: "BoolEntryLabelLeft")]
         public UI.BusinessLogic.DisplayProperties.BoolValue CreateCallout => _createCallout ??
                                                                              (_createCallout = GetCreateCalloutBoolValue(Facade, Toy));
 
@@ -247,7 +247,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         #region Rendering Help
         
-        [Property(enableCallout: true, order: 1000, PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
+        [Property(order: 1000, PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
         public IColorizerBindable ColorizerBindable => ToleranceSettingsBindable?.ColorizerBindable;
 
         #endregion

@@ -18,7 +18,6 @@ using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Prompting;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Toys.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;

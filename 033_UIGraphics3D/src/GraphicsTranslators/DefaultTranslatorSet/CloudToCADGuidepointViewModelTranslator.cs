@@ -51,12 +51,12 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     var framex = pt + (NVector)framez * 0.01;
 
                     var gfxText = gPro.AddText();
-                    gfxText.SizeUnits = TextSizeUnits.Fixed;
+                    gfxText.SizeUnits = TextSizeUnits.Points;
                     gfxText.Frame = new NTransform(framex, framez);
                     // Labels are 1-based: the first pick shows "1".
                     gfxText.Text = $"{i + 1}";
                     gfxText.Size = 10;
-                    gfxText.Alignment = TextAlignmentType.MiddleCenter;
+                    gfxText.Alignment = TextAlignmentType.Center;
                     gfxText.Font = "Open Sans Bold";
                     gfxText.HitTestable = false;
                     gfxText.Background = true;
@@ -75,13 +75,13 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     if (!TranslatorSet.Active) return;
 
                     var gfxText = gPro.AddText();
-                    gfxText.SizeUnits = TextSizeUnits.Fixed;
+                    gfxText.SizeUnits = TextSizeUnits.Points;
                     // Only the first world point of each selection is labelled; an empty selection
                     // would make First() throw.
                     gfxText.Frame.SetTranslation(vm.SelectedCloudPoints[i].SelectedPointsInWorld.First().ToNVector());
                     gfxText.Text = $"{i + 1}";
                     gfxText.Size = 10;
-                    gfxText.Alignment = TextAlignmentType.MiddleCenter;
+                    gfxText.Alignment = TextAlignmentType.Center;
                     gfxText.Font = "Open Sans Bold";
                     gfxText.HitTestable = false;
                     gfxText.Background = true;

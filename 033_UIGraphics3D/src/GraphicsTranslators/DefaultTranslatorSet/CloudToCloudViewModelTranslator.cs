@@ -53,13 +53,13 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                 if (!TranslatorSet.Active) return;
 
                 var gfxText = gPro.AddText();
-                gfxText.SizeUnits = TextSizeUnits.Fixed;
+                gfxText.SizeUnits = TextSizeUnits.Points;
                 // Uses the first world point of each pick; First() throws if a pick holds no
                 // points.
                 gfxText.Frame.SetTranslation(picksToDisplay[i].SelectedPointsInWorld.First().ToNVector());
                 gfxText.Text = $"{i + 1}";
                 gfxText.Size = 10;
-                gfxText.Alignment = TextAlignmentType.MiddleCenter;
+                gfxText.Alignment = TextAlignmentType.Center;
                 gfxText.Font = "Open Sans Bold";
                 gfxText.Background = true;
                 gfxText.BackgroundColor = Color.White;

@@ -76,7 +76,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             if (gfxEntity == null)
             {
                 gfxEntity = (IGraphicsPointCloud)gfxSet.GetOrCreateEntity(gPro.AddPointCloud);
-                gfxEntity.PointMarker = CloudPointMarkerType.Point;
+                gfxEntity.PointMarker = CloudPointMarkerType.Dot;
                 gfxEntity.PointSizeUnits = CloudPointSizeUnits.World;
                 gfxEntity.UserData = vm;
                 // A newly created entity has no points yet, so points are forced to load

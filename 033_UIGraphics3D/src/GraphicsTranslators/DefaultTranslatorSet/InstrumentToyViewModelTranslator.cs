@@ -388,7 +388,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                     ptCloud.UserData = vm;
                     ptCloud.DisplayColor = Color.Chartreuse;
-                    ptCloud.PointMarker = CloudPointMarkerType.Marker;
+                    ptCloud.PointMarker = CloudPointMarkerType.Plus;
                     ptCloud.PointSizeUnits = CloudPointSizeUnits.Pixels;
                     ptCloud.HitTestable = false;
                 }
@@ -486,7 +486,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                                 // A cloud that will get no more points is switched to the simple
                                 // performance mode, and only the newest cloud keeps VBO mode while
                                 // it is still growing.
-                                cloud.PerfMode = CloudPerformanceMode.Simple;
+                                cloud.PerfMode = CloudPerformanceMode.Static;
                             }
 
                             cloud = gPro.AddPointCloud();
@@ -495,9 +495,9 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                             cloud.UserData = vm;
                             cloud.DisplayColor = Color.Green;
                             cloud.HitTestable = false;
-                            cloud.PointMarker = CloudPointMarkerType.Square;
+                            cloud.PointMarker = CloudPointMarkerType.Box;
                             cloud.PointSizeUnits = CloudPointSizeUnits.Pixels;
-                            cloud.PerfMode = CloudPerformanceMode.VBO;
+                            cloud.PerfMode = CloudPerformanceMode.Dynamic;
                         }
 
                         cloud.Add(newLine.points);

@@ -75,7 +75,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     {
                         return;
                     }
-                    gfxPoint.PointMarkerType = PointMarkerType.Cross;
+                    gfxPoint.PointMarkerType = PointMarkerType.X_Symbol;
                     gfxPoint.UserData = null;
                     gfxPoint.HitTestable = false;
                     gfxPoint.AlwaysOnTop = true;

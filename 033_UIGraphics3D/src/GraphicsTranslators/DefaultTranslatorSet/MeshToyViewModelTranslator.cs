@@ -86,7 +86,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet {
 
             }
 
-            gfx.Specular = SpecularType.Intermediate; // Meshes are depreciated, SpecularType, turning on one-sided, and back / front coloring will slow them down some
+            gfx.Specular = SpecularType.Low; // Meshes are depreciated, SpecularType, turning on one-sided, and back / front coloring will slow them down some
 
             // A fixed opaque grey replaces the display colour here, and runs before the shared
             // settings below, which may set the colour again.

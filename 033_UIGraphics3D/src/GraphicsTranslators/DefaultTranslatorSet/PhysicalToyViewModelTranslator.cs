@@ -4,7 +4,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
     using System.Drawing;
     using System.Linq;
     using GARSALIA.Core;
-    using GARSALIA.Core.UnitOfLength;
+    using static GARSALIA.Core.UnitOfLength;
     using GARSALIA.Data.Building;
     using GARSALIA.Data.Cad;
     using GARSALIA.Data.Metrology;
@@ -295,7 +295,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                 if (showLabel)
                 {
                     var dimEntLabel = gPro.AddText();
-                    dimEntLabel.SizeUnits = TextSizeUnits.Inches;
+                    dimEntLabel.SizeUnits = TextSizeUnits.World;
                     // Offset is a fraction of the length along the line, e.g. 0.5 on a 40-unit
                     // dimension places the label 20 units from ptA.
                     double offsetPercent = physicalVm.LabelManager.GetOffsetForIdx((int)dimChar.ID);
@@ -303,7 +303,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     dimEntLabel.Frame.SetTranslation(ptA + offDis);
                     dimEntLabel.Text = converter.ToDisplay(length).DisplayValue;
                     dimEntLabel.Size = physicalVm.DimensionLabelSize;
-                    dimEntLabel.Alignment = TextAlignmentType.CenterCenterJustified;
+                    dimEntLabel.Alignment = TextAlignmentType.Center;
                     dimEntLabel.Font = dimEditorStandard;
                     dimEntLabel.Draggable = true;
                     dimEntLabel.UserData = vm;
@@ -364,9 +364,9 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                         converter
                             .ToDisplayAngle(angleDegrees)
                             .DisplayValue + "°";
-                    dimEntLabel.SizeUnits = TextSizeUnits.Inches;
+                    dimEntLabel.SizeUnits = TextSizeUnits.World;
                     dimEntLabel.Size = physicalVm.DimensionLabelSize;
-                    dimEntLabel.Alignment = TextAlignmentType.CenterCenterJustified;
+                    dimEntLabel.Alignment = TextAlignmentType.Center;
                     dimEntLabel.Font = dimEditorStandard;
                     dimEntLabel.Draggable = true;
                     dimEntLabel.UserData = vm;

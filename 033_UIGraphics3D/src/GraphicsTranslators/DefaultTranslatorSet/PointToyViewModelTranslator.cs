@@ -38,7 +38,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet {
             IGraphicsPoint point_gfx = (IGraphicsPoint)gfxSet.GetOrCreateEntity((int)EntityID.Point, gPro.AddPoint);
             point_gfx.Frame = new NTransform(toy.Point);
             // Target points use a cross-and-circle marker; all others use a solid sphere.
-            point_gfx.PointMarkerType = toy is TargetToy ? PointMarkerType.SolidCrossAndCircle : PointMarkerType.SolidSphere;
+            point_gfx.PointMarkerType = toy is TargetToy ? PointMarkerType.SolidCrossAndCircle : PointMarkerType.Point;
 
             GiveEntityNormalPhysicalToySettings(toy, vm, point_gfx);
             GiveEntityNormalToySettings(toy, vm, point_gfx);
@@ -56,8 +56,8 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet {
                     // one-time application of settings
                     // in particular, the alignment of the text to avoid overlap
                     pointLabel_gfx.Font = @"Y14.5M-2009";
-                    pointLabel_gfx.SizeUnits = TextSizeUnits.RelativeToFrame;
-                    pointLabel_gfx.Alignment = TextAlignmentType.LowerLeft;
+                    pointLabel_gfx.SizeUnits = TextSizeUnits.Pixels;
+                    pointLabel_gfx.Alignment = TextAlignmentType.BottomLeft;
                     pointLabel_gfx.Overlay = true;
                     // The label is not hit-testable, so picks fall through to the point marker.
                     pointLabel_gfx.ZDisplacement = -1;

@@ -2,7 +2,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 {
     using System.Collections.Generic;
     using GARSALIA.Core;
-    using GARSALIA.Core.UnitOfLength;
+    using static GARSALIA.Core.UnitOfLength;
     using GARSALIA.Data.Building;
     using GARSALIA.Data.Metrology;
     using GARSALIA.Graphics;

@@ -57,7 +57,7 @@ namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
         direction = pln.GetDirection();
         // The coefficients are taken in FrameOfReference, which ties D to the reporting frame;
         // only d from this call is used.
-        pln.BoundedPlaneGeom.GetCoefficientsInFrame(FrameOfReference, ref ijk, ref d);
+        pln.BoundedPlaneGeom.GetCoefficientsInFrame(FrameOfReference, out ijk, out d);
       }
 
       AddNVector(ref g, SLL.Centroid, position, false);

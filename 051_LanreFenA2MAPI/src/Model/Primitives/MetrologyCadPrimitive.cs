@@ -5,7 +5,7 @@ using FennoVan.Communication.Messaging.Services.Metrology;
 using FennoVan.Core.Data;
 using FennoVan.Core.Data.Parts;
 using FennoVan.Core.Data.Primitives;
-using Lanrefen.A2M.API.Model;
+using LanreFen.A2M.API.Model;
 using LanreFen.A2M.API.Interfaces;
 using LanreFen.A2M.API.Messages;
 using LanreFen.FennoVan.Core.Data;
@@ -72,8 +72,13 @@ namespace LanreFen.A2M.API.Model.Primitives
         /// </summary>
         public event EventHandler RequestCadModelFromMetrology;
 
+        /// <summary>
+        /// Raises the automation's request for this CAD model here, as a MetrologyRequestCadEvent
+        /// from the host does.
+        /// </summary>
         public void RequestCadModelFromAutomation()
         {
+            FireRequestCadModelFromMetrology();
         }
 
         internal void FireRequestCadModelFromMetrology() => RequestCadModelFromMetrology?.Invoke(this, EventArgs.Empty);

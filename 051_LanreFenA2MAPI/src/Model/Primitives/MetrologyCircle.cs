@@ -3,7 +3,7 @@ using FennoVan.Communication.Channel.Interfaces;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Core.Data;
 using FennoVan.Core.Data.Primitives;
-using Lanrefen.A2M.API.Model;
+using LanreFen.A2M.API.Model;
 using LanreFen.A2M.API.Interfaces;
 using Newtonsoft.Json;
 

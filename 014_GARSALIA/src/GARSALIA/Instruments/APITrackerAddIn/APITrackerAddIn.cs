@@ -193,10 +193,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 		{ // addin will work in meters and degrees and just convert...just because...
 			return new UnitsProfile()
 			{
-				AngleUnits = UnitOfAngle.UnitType.DEGREE,
-				LengthUnits = UnitOfLength.UnitType.METER,
-				TemperatureUnits = UnitOfTemperature.UnitType.CELSIUS,
-				PressureUnits = UnitOfPressure.UnitType.MMHG,
+				AngleUnits = UnitOfAngle.UnitType.Degree,
+				LengthUnits = UnitOfLength.UnitType.Meter,
+				TemperatureUnits = UnitOfTemperature.UnitType.Celsius,
+				PressureUnits = UnitOfPressure.UnitType.MillimetersOfMercury,
 			};
 		}
 		/// <summary>

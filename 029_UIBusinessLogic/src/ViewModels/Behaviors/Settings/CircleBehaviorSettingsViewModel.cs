@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using GARSALIA.Core;
-using GARSALIA.Fitting.Geometry.CircleFit;
+using static GARSALIA.Fitting.Geometry.CircleFit;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
@@ -19,7 +19,6 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Settings.Extensions;
 
 namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
 {
@@ -250,11 +249,11 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
         /// Null-propagating, so the composite stays empty until the first vector-group result has a
         /// view model.
         /// </summary>
-        [Composite(CompositeGroup.CenterToAxisVectorGroup, order: 10, multiline: true)]
+        [Composite(CompositeGroup.CenterToAxisVectorGroup, order: 10)]
         [Drillable(Group.CenterToAxisVectors)]
         public IVectorGroupBindable CenterToAxisVectorGroupBindable => VectorGroupResult1ToyVm?.VectorGroupBindable;
 
-        [Composite(CompositeGroup.CenterToCenterVectorGroup, order: 10, multiline: true)]
+        [Composite(CompositeGroup.CenterToCenterVectorGroup, order: 10)]
         [Drillable(Group.CenterToCenterVectors)]
         public IVectorGroupBindable CenterToCenterVectorGroupBindable => VectorGroupResult2ToyVm?.VectorGroupBindable;
 

@@ -7,18 +7,15 @@ using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.Settings.UiFixSettings;
 using UI.BusinessLogic.ViewModels.Toys;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Fitting.Geometry.CircleFit;
+using static GARSALIA.Fitting.Geometry.CircleFit;
 using UI.Injection;
-using UI.Injection.Extensions;
 using UI.Interfaces.Data;
 using Prism.Events;
 using UI.Settings;
-using UI.Settings.Extensions;
 
 namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
 {

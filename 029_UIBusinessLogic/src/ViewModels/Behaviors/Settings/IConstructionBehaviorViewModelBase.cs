@@ -1,6 +1,6 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
+using static GARSALIA.Data.Metrology.Criteria;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 

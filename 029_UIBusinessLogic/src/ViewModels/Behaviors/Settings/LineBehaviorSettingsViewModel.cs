@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.ViewModels.Bases;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Framework;

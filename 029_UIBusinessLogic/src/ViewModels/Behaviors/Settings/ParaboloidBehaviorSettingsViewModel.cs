@@ -8,7 +8,6 @@ using System;
 using System.Runtime.Serialization;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.ViewModels.Bases;
 using UI.Interfaces.Data;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;

@@ -13,7 +13,6 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.ViewModels.Bases;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
@@ -117,7 +116,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
         private SelectableValue<FitType> _fitType;
         private List<FitType> _fitTypes;
 
-        [Property(Mapping.Group.Geomfit_Settings, true, 40, preferredTemplate: "SelectableValueLabelLeft")]
+        [Property(Mapping.Group.Geomfit_Settings, true, 40, template: "SelectableValueLabelLeft")]
         public SelectableValue<FitType> FitType
         {
             get

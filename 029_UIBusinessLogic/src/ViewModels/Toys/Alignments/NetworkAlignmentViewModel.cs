@@ -7,15 +7,12 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Bindables.WrappedDataBindables;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
-using UI.Interfaces.Workspace;
 using UI.Localization;
 using GARSALIA.Fitting;
-using UI.BusinessLogic.Configuration;
 using GARSALIA.Instruments;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments

@@ -8,17 +8,14 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting.Geometry;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Capabilities;
 using UI.BusinessLogic.Commands.AlignmentUserActions;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.ExtensionMethods;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using Group = UI.BusinessLogic.Mapping.Group;
-using QuickAlignWizard = UI.BusinessLogic.Wizards.AlignmentWizardTemplates.QuickAlignWizard;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 {

@@ -1,7 +1,6 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Documentation;
 using GARSALIA.Logging;
 using System;
 using System.Collections.Generic;
@@ -14,15 +13,14 @@ using UI.Interfaces.Commands.Base;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Commands.CreationUserActions;
 using UI.BusinessLogic.Commands.AlignmentUserActions;
 using UI.Localization;
 using UI.BusinessLogic.Helpers;
 using System.Threading.Tasks;
-using GARSALIA.Data.Metrology.Nonmeasured;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces.Prompting;
 using UI.BusinessLogic.Prompting;
+using GARSALIA.Fitting;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 {

@@ -10,6 +10,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Interfaces.UI;
 using UI.Localization;
+using UI.BusinessLogic.Mapping;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Security.Permissions;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.Try.InspectionManager;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;

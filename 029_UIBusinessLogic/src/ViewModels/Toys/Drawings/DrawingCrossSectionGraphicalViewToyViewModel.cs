@@ -4,10 +4,10 @@ using System.Security.Permissions;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Fitting.Calculations;
 using UI.BusinessLogic.Facade;
 using UI.Interfaces;
 using UI.Interfaces.Graphics;
+using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 {

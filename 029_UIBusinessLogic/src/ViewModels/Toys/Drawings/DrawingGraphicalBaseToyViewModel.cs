@@ -40,7 +40,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 			// settings.
 			if (!info.GetValue("GraphicSettings", out _graphicSettings))
 			{
-				_graphicSettings = new GraphicSettings(GARSALIA.Graphics.DisplayMode.Shaded, GARSALIA.Graphics.Projection.Perspective);
+				_graphicSettings = new GraphicSettings(GARSALIA.Graphics.DisplayMode.Artistic, GARSALIA.Graphics.Projection.Perspective);
 			}
 			if (info.GetValue("CameraState", out GARSALIA.Graphics.CameraState state))
 				_graphicSettings.CameraState = state;

@@ -6,7 +6,6 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.Sup;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;

@@ -8,7 +8,6 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;
-using UI.Reporting.Reports;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 {

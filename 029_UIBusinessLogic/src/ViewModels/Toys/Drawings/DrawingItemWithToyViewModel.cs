@@ -1,12 +1,7 @@
 using GARSALIA.Data.Metrology;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using GARSALIA.Data.Metrology.MetrologyBuildingFilters;
-using UI.BusinessLogic.Bindables.Filter;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.SelectionTemplate;
-using UI.BusinessLogic.ViewModels.Toys.MetrologyViewModels;
-using UI.BusinessLogic.ViewModels.Toys.MetrologyViewModels.Measurements;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;

@@ -13,14 +13,12 @@ using UI.BusinessLogic.DisplayProperties;
 using System.Collections.Generic;
 using GARSALIA.Logging;
 using UI.Injection;
-using UI.Interfaces.Render;
 using UI.Interfaces.Reports;
 using UI.Interfaces.UI;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
-using UI.BusinessLogic.Commands.ContentRegion;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 {

@@ -6,7 +6,6 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
-using UI.Graphics;
 using UI.Interfaces;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
@@ -16,8 +15,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
-using Font = GARSALIA.Graphics.Font;
-using Length = GARSALIA.Core.Unit.Length;
 using Point = GARSALIA.Geometry.Point;
 using System.Security.Permissions;
 
@@ -71,7 +68,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// </summary>
         public bool ShowLabel => _showLabel;
 
-        [Property(order: 16, preferedTemplate: "BoolEntryLabelLeft", intersectable: true)]
+        [Property(order: 16, template: "BoolEntryLabelLeft", intersectable: true)]
         public BoolValue ShowLabelValue
         {
             get

@@ -6,7 +6,6 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
-using UI.Graphics;
 using UI.Interfaces;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
@@ -16,8 +15,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
-using Font = GARSALIA.Graphics.Font;
-using Length = GARSALIA.Core.Unit.Length;
 using Point = GARSALIA.Geometry.Point;
 using System.Security.Permissions;
 
@@ -56,7 +53,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 
         public override string IconResource => "ArcIcon";
 
-        [Property(Group.Geometry, order: 0, preferedTemplate: "ToyTransformTemplate")]
+        [Property(Group.Geometry, order: 0, template: "ToyTransformTemplate")]
         public TransformValue Transform => GetTransformDisplayProperty(true);
 
         /// <summary>
@@ -80,10 +77,10 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             }
         }
 
-        [Property(Group.Geometry, order: 5, preferedTemplate: "TextEntryLabelLeft")]
+        [Property(Group.Geometry, order: 5, template: "TextEntryLabelLeft")]
         public LengthValue Radius => GetRadiusDisplayProperty();
 
-        [Property(Group.Geometry, order: 10, preferedTemplate: "TextEntryLabelLeft")]
+        [Property(Group.Geometry, order: 10, template: "TextEntryLabelLeft")]
         public LengthValue Diameter => GetDiameterDisplayProperty();
 
         /// <summary>
@@ -91,7 +88,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// </summary>
         private AngleValue _span;
 
-        [Property(Group.Geometry, order: 20, preferedTemplate: "TextEntryLabelLeft")]
+        [Property(Group.Geometry, order: 20, template: "TextEntryLabelLeft")]
         public AngleValue Span
         {
             get
@@ -107,7 +104,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             }
         }
 
-        [Property(Group.Geometry_ProjectedAngles, order: 5, preferedTemplate: "ToyProjectedAnglesTemplate")]
+        [Property(Group.Geometry_ProjectedAngles, order: 5, template: "ToyProjectedAnglesTemplate")]
         public ProjectedAnglesValue ProjectedAngles => GetProjectedAnglesDisplayProperty();
 
         /// <summary>

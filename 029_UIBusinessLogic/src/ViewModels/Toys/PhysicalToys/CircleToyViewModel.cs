@@ -6,23 +6,15 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
-using UI.Graphics;
 using UI.Interfaces;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Localization.Extensions;
-using GARSALIA.CAD.Interface;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
-using GARSALIA.GraphicsPanes.Widgets;
-using GARSALIA.Metrology.Construction;
-using GARSALIA.OrientedGeometry;
-using Font = GARSALIA.Graphics.Font;
-using Length = GARSALIA.Core.Unit.Length;
 using Point = GARSALIA.Geometry.Point;
 using System.Security.Permissions;
 
@@ -104,7 +96,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
                 return _drawDirectionDisplay;
             }
         }
-        [Property(Group.Geometry, preferedTemplate: "ToyTransformTemplate", order: 5)]
+        [Property(Group.Geometry, template: "ToyTransformTemplate", order: 5)]
         public TransformValue Transform => GetTransformDisplayProperty(true);
 
         /// <summary>
@@ -127,13 +119,13 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             }
         }
 
-        [Property(Group.Geometry, order: 10, preferedTemplate: "TextEntryLabelLeft")]
+        [Property(Group.Geometry, order: 10, template: "TextEntryLabelLeft")]
         public LengthValue Radius => GetRadiusDisplayProperty();
 
-        [Property(Group.Geometry, order: 15, preferedTemplate: "TextEntryLabelLeft")]
+        [Property(Group.Geometry, order: 15, template: "TextEntryLabelLeft")]
         public LengthValue Diameter => GetDiameterDisplayProperty();
 
-        [Property(Group.Geometry_ProjectedAngles, preferedTemplate: "ToyProjectedAnglesTemplate", order: 5)]
+        [Property(Group.Geometry_ProjectedAngles, template: "ToyProjectedAnglesTemplate", order: 5)]
         public ProjectedAnglesValue ProjectedAngles => GetProjectedAnglesDisplayProperty();
 
         public override ICalloutInformation CalloutInfo

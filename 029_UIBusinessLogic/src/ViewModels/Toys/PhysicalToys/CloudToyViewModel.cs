@@ -16,6 +16,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using UI.Interfaces;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

@@ -8,6 +8,7 @@ using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
 using UI.Interfaces.Data;
 using UI.Localization;
+using UI.Interfaces;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

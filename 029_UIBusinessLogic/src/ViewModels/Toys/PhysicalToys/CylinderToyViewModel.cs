@@ -9,7 +9,7 @@ using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
 using UI.Interfaces.Data;
 using UI.Localization;
-using AngleValue = UI.Interfaces.Data.AngleValue;
+using UI.Interfaces;
 using DisplayPropertyTooltip = UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys

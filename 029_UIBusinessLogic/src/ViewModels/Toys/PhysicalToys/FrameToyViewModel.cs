@@ -180,7 +180,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys {
     public ProjectedAnglesValue ProjectedAngles => GetProjectedAnglesDisplayProperty();
 
     private ButtonValue _makeFrameActive;
-    [Property(Group.None, true, 100, preferedTemplate: "ButtonNoLabel")]
+    [Property(Group.None, true, 100, template: "ButtonNoLabel")]
     public ButtonValue MakeFrameActive {
       get {
         if (_makeFrameActive == null) {

@@ -8,12 +8,11 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
     /// Colorable physical view model exposing normal and direction display properties and a
     /// reverse-direction button.
     /// </summary>
-    public interface IPhysicalToyViewModel : IToyViewModel, IColorableToyViewModel
+    public partial interface IPhysicalToyViewModel : IToyViewModel, IColorableToyViewModel
     {
         UnitVectorValue GetNormalDisplayProperty();
         ButtonValue GetReverseDirectionButtonValue();
         UnitVectorValue GetDirectionDisplayProperty();
         LabelManager LabelManager {get;}
-        double DimensionLabelSize { get; }
     }
 }

@@ -6,17 +6,13 @@ using System.Security.Permissions;
 using GARSALIA.Backplane;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
-using GARSALIA.Data.Metrology.GfxObjects;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Statistics;
 using GARSALIA.GraphicsPanes;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
-using UI.BusinessLogic.ViewModels.Gfx.Toys;
-using UI.BusinessLogic.ViewModels.Toys.PadairToys;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
@@ -25,6 +21,7 @@ using UI.Settings;
 using UI.BusinessLogic.Models;
 using System.Runtime.Serialization;
 using UI.BusinessLogic.Commands.Base;
+using UI.Interfaces.Commands.Base;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

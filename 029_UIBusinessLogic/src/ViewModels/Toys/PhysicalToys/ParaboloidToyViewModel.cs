@@ -9,7 +9,6 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Strings;
 using UI.Localization;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys

@@ -1,4 +1,3 @@
-using Flee.PublicTypes;
 
 using GARSALIA.Backplane;
 using GARSALIA.Core;
@@ -21,9 +20,6 @@ using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Models;
-using UI.Interfaces.Strings;
-using UI.Interfaces.Tree;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
@@ -32,7 +28,7 @@ using N = GARSALIA.Core;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {
-	public interface IPhysicalToyViewModel : IToyViewModel
+	public partial interface IPhysicalToyViewModel : IToyViewModel
 	{
 		bool IsValid { get; }
 		bool UsingSpecialColor { get; }
@@ -390,7 +386,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 
 		#region CreateCallout
 
-		[Property(Group.None, true, 15, preferedTemplate: "BoolEntryLabelLeft")]
+		[Property(Group.None, true, 15, template: "BoolEntryLabelLeft")]
 		public BoolValue CreateCallout => _createCallout ?? (_createCallout = GetCreateCalloutBoolValue(Facade, Toy));
 		private BoolValue _createCallout;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Geometry.Plane;
+using static GARSALIA.Geometry.Plane;
 using GARSALIA.Logging;
 
 using UI.BusinessLogic.Bindables;
@@ -17,7 +17,6 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Attributes;
-using UI.Interfaces.WindowManager;
 using UI.Localization;
 
 using UI.Settings;
@@ -160,7 +159,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing whether to draw an arrow on this toy in the graphics window.
         /// </summary>
-        [Property(Group.None, Intersectable = true, Order = 30, PreferedTemplate = PreferredProperyTemplates.BoolEntryLabelLeft)]
+        [Property(Group.None, Intersectable = true, Order = 30, PreferedTemplate = PropertyTemplate.BoolEntryLabelLeft)]
         public BoolValue DrawDirectionDisplay
         {
             get
@@ -183,7 +182,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing transformation information about the toy
         /// </summary>
-        [Property(Group.Geometry, order: 5, templateName: PreferredProperyTemplates.ToyTransformTemplate, dynamic: false)]
+        [Property(Group.Geometry, order: 5, template: PropertyTemplate.ToyTransformTemplate)]
         public TransformValue Transform
         {
             get
@@ -208,7 +207,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing projected angles of the toy in a graphics pane.
         /// </summary>
-        [Property(Group.Geometry_ProjectedAngles, order: 5, templateName: PreferredProperyTemplates.ToyProjectedAnglesTemplate, dynamic: false)]
+        [Property(Group.Geometry_ProjectedAngles, order: 5, template: PropertyTemplate.ToyProjectedAnglesTemplate)]
         public ProjectedAnglesValue ProjectedAngles
         {
             get
@@ -221,7 +220,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the draw scale of the toy in the graphics window.
         /// </summary>
-        [Property(Group.None, order: 50, defGroup: CompositeGroup.GraphicSizeDisplay)]
+        [Property(Group.None, order: 50, compositeGroup: CompositeGroup.GraphicSizeDisplay)]
         public ScaleIterator DisplaySizeValue
         {
             get
@@ -257,7 +256,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing whether to use the default plane size from options based on hardware scale. Drawing purposes only.
         /// </summary>
-        [Property(Group.None, order: 50, defGroup: CompositeGroup.GraphicSizeDisplay)]
+        [Property(Group.None, order: 50, compositeGroup: CompositeGroup.GraphicSizeDisplay)]
         public BoolValue UseDefaultDisplaySizeValue
         {
             get

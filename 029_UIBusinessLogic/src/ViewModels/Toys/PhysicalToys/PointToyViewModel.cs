@@ -8,7 +8,6 @@ using UI.BusinessLogic.Models;
 using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.WindowManager;
 using UI.BusinessLogic.Bindables;
 using UI.Localization;
 
@@ -101,7 +100,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Bindable representing the color to use with this toy in the graphics window.
         /// </summary>
-        [Property(Group.None, Order = 10, Intersectable = true, PreferedTemplate = PreferredProperyTemplates.ToyColorTemplate)]
+        [Property(Group.None, Order = 10, Intersectable = true, PreferedTemplate = PropertyTemplate.ToyColorTemplate)]
         public override ColorBindable ColorBindable
         {
             get
@@ -118,7 +117,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing transformation information about the toy
         /// </summary>
-        [Property(Group.Geometry, order: 5, templateName: PreferredProperyTemplates.ToyTransformTemplate, dynamic: false)]
+        [Property(Group.Geometry, order: 5, template: PropertyTemplate.ToyTransformTemplate)]
         public TransformValue Transform
         {
             get
@@ -144,7 +143,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the toy's offset in the (X, Y) plane.
         /// </summary>
-        [Property(Group.Geometry, order: 10, templateName: PreferredProperyTemplates.TextEntryLabelLeft)]
+        [Property(Group.Geometry, order: 10, template: PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue PlanarOffset
         {
             get
@@ -170,7 +169,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the toy's offset in the Z direction.
         /// </summary>
-        [Property(Group.Geometry, order: 20, templateName: PreferredProperyTemplates.TextEntryLabelLeft)]
+        [Property(Group.Geometry, order: 20, template: PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue RadialOffset
         {
             get

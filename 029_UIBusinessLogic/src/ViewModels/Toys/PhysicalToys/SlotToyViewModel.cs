@@ -5,15 +5,14 @@ using System.Linq;
 using GARSALIA.Core;
 
 using GARSALIA.Data.Metrology;
-using GARSALIA.Geometry.Plane;
-using GARSALIA.Geometry.Slot;
+using static GARSALIA.Geometry.Plane;
+using static GARSALIA.Geometry.Slot;
 
 using GARSALIA.Logging;
 
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.External;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
@@ -21,7 +20,6 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Attributes;
-using UI.Interfaces.WindowManager;
 using UI.Localization;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
@@ -75,7 +73,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             get
             {
                 // Cylindrical slots get the round icon; every other type gets the square one.
-                return Toy.SlotGeom.SlotType == TypeOfSlot.Cylindrical ? "RoundSlotIcon" : "SquareSlotIcon";
+                return Toy.SlotGeom.SlotType == TypeOfSlot.Round ? "RoundSlotIcon" : "SquareSlotIcon";
             }
         }
 
@@ -111,7 +109,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// Display property representing whether to show dimension labels in the graphics window for this toy.
         /// </summary>
         [Property(Group.None, Intersectable = true, Order = 20, 
-            PreferedTemplate = PreferredProperyTemplates.BoolEntryLabelLeft)]
+            PreferedTemplate = PropertyTemplate.BoolEntryLabelLeft)]
         public BoolValue ShowDimensions
         {
             get
@@ -123,7 +121,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the font size for dimension labels in the graphics window for this toy.
         /// </summary>
-        [Property(Group.None, order: 21, defGroup: CompositeGroup.DimensionLabelSize)]
+        [Property(Group.None, order: 21, compositeGroup: CompositeGroup.DimensionLabelSize)]
         public LengthIterator DimensionLabelSizeValue
         {
             get
@@ -135,7 +133,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing whether to use the default font size for dimension labels in the graphics window for this toy.
         /// </summary>
-        [Property(Group.None, order: 21, defGroup: CompositeGroup.DimensionLabelSize)]
+        [Property(Group.None, order: 21, compositeGroup: CompositeGroup.DimensionLabelSize)]
         public BoolValue DimensionLabelSizeDefaultValue
         {
             get
@@ -149,7 +147,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// Display property representing whether to draw an arrow on this toy in the graphics window.
         /// </summary>
         [Property(Group.None, Intersectable = true, Order = 30, 
-            PreferedTemplate = PreferredProperyTemplates.BoolEntryLabelLeft)]
+            PreferedTemplate = PropertyTemplate.BoolEntryLabelLeft)]
         public BoolValue DrawDirectionDisplay
         {
             get
@@ -170,8 +168,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing transformation information about the toy
         /// </summary>
-        [Property(Group.Geometry, order: 5, templateName: PreferredProperyTemplates.ToyTransformTemplate, 
-            dynamic: false)]
+        [Property(Group.Geometry, order: 5, template: PropertyTemplate.ToyTransformTemplate)]
         public TransformValue Transform
         {
             get
@@ -197,7 +194,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Selectable display property representing the slot type.
         /// </summary>
-        [Property(Group.Geometry, order: 0, templateName: PreferredProperyTemplates.SelectableValueLabelLeft)]
+        [Property(Group.Geometry, order: 0, template: PropertyTemplate.SelectableValueLabelLeft)]
         public SelectableValue<TypeOfSlot> SlotType
         {
             get
@@ -223,7 +220,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the length of the slot.
         /// </summary>
-        [Property(Group.Geometry, order: 10, templateName: PreferredProperyTemplates.TextEntryLabelLeft)]
+        [Property(Group.Geometry, order: 10, template: PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue Length
         {
             get
@@ -236,7 +233,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the slot width.
         /// </summary>
-        [Property(Group.Geometry, order: 20, templateName: PreferredProperyTemplates.TextEntryLabelLeft)]
+        [Property(Group.Geometry, order: 20, template: PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue Width
         {
             get
@@ -254,7 +251,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing projected angles of the toy in a graphics pane.
         /// </summary>
-        [Property(Group.Geometry_ProjectedAngles, order: 5, templateName: PreferredProperyTemplates.ToyProjectedAnglesTemplate, dynamic: false)]
+        [Property(Group.Geometry_ProjectedAngles, order: 5, template: PropertyTemplate.ToyProjectedAnglesTemplate)]
         public ProjectedAnglesValue ProjectedAngles
         {
             get

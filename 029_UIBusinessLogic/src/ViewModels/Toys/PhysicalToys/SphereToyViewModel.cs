@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing transformation information about the toy
         /// </summary>
-        [Property(Group.Geometry, order: 5, templateName: PreferredProperyTemplates.ToyTransformTemplate, dynamic: false)]
+        [Property(Group.Geometry, order: 5, template: PropertyTemplate.ToyTransformTemplate)]
         public TransformValue Transform
         {
             get
@@ -66,7 +66,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the sphere's radius.
         /// </summary>
-        [Property(Group.Geometry, order: 5, templateName: PreferredProperyTemplates.TextEntryLabelLeft)]
+        [Property(Group.Geometry, order: 5, template: PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue Radius
         {
             get
@@ -80,7 +80,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the sphere's diameter.
         /// </summary>
-        [Property(Group.Geometry, order: 10, templateName: PreferredProperyTemplates.TextEntryLabelLeft)]
+        [Property(Group.Geometry, order: 10, template: PropertyTemplate.TextEntryLabelLeft)]
         public LengthValue Diameter
         {
             get
@@ -93,7 +93,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// Display property representing whether to show dimension labels in the graphics window for this toy.
         /// </summary>
         [Property(Group.None, Intersectable = true, Order = 20, 
-            PreferedTemplate = PreferredProperyTemplates.BoolEntryLabelLeft)]
+            PreferedTemplate = PropertyTemplate.BoolEntryLabelLeft)]
         public BoolValue ShowDimensions
         {
             get
@@ -105,7 +105,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing the font size for dimension labels in the graphics window for this toy.
         /// </summary>
-        [Property(Group.None, order: 21, defGroup: CompositeGroup.DimensionLabelSize)]
+        [Property(Group.None, order: 21, compositeGroup: CompositeGroup.DimensionLabelSize)]
         public LengthIterator DimensionLabelSizeValue
         {
             get
@@ -118,7 +118,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Display property representing whether to use the default font size for dimension labels in the graphics window for this toy.
         /// </summary>
-        [Property(Group.None, order: 21, defGroup: CompositeGroup.DimensionLabelSize)]
+        [Property(Group.None, order: 21, compositeGroup: CompositeGroup.DimensionLabelSize)]
         public BoolValue DimensionLabelSizeDefaultValue
         {
             get

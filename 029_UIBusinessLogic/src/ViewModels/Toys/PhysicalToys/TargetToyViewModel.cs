@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
-using UI.BusinessLogic.Configuration;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces;

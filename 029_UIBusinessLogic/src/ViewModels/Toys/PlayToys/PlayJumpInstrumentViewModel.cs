@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using static UI.BusinessLogic.DisplayProperties.DisplayPropertyConstants;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;

@@ -1,6 +1,5 @@
 using System;
 using GARSALIA.Data.Metrology;
-using static UI.BusinessLogic.DisplayProperties.DisplayPropertyConstants;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Prompting;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using GARSALIA.Data.Metrology.Play_Toys;
 using GARSALIA.Data.Metrology;
-using static UI.BusinessLogic.DisplayProperties.DisplayPropertyConstants;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;

@@ -13,7 +13,6 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
-using UI.Localization.Extensions;
 using GARSALIA.Data.Metrology;
 using System.Security.Permissions;
 
@@ -123,7 +122,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// <summary>
         /// Intersectable, so several of these steps can be edited together.
         /// </summary>
-        [Property(order: 30, preferedTemplate: "SelectableValueLabelLeft", intersectable: true)]
+        [Property(order: 30, template: "SelectableValueLabelLeft", intersectable: true)]
         public SelectableValue<OpenOrCloseOption> OpenOrCloseDisplay
         {
             get

@@ -9,7 +9,6 @@ namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions
     using UI.BusinessLogic.DisplayProperties;
     using UI.BusinessLogic.Helpers;
     using UI.BusinessLogic.Mapping;
-    using UI.BusinessLogic.ViewModels.Base.WorkspaceComposition;
     using UI.Interfaces.Data;
     using UI.Localization;
 

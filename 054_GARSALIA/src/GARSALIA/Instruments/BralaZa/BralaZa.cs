@@ -224,9 +224,9 @@ namespace GARSALIA.Instruments.BralaZa
         public override UnitsProfile GetInstrumentUnitsProfile()
         {
             UnitsProfile up = new UnitsProfile();
-            up.AngleUnits = UnitOfAngle.UnitType.Degrees;
+            up.AngleUnits = UnitOfAngle.UnitType.Degree;
             up.LengthUnits = UnitOfLength.UnitType.Meter;
-            up.TemperatureUnits = UnitOfTemperature.UnitType.Celcius;
+            up.TemperatureUnits = UnitOfTemperature.UnitType.Celsius;
             up.PressureUnits = UnitOfPressure.UnitType.Pascal;
             
             return up;

@@ -5,7 +5,6 @@ using System.Security.Permissions;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.ContextMenu;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;

@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
             var command1 = new SetDrawingItemPositionAndSizeCommand(_facade, _annotationToy, toyVm.Top, toyVm.Left, toyVm.Width, toyVm.Height, toyVm.Angle, toyVm.OldTop, toyVm.OldLeft, toyVm.OldWidth, toyVm.OldHeight, toyVm.OldAngle);
             var command2 = new SetDrawingLinePointsCommand(_facade, _annotationToy, X1, Y1, X2, Y2, OldX1, OldY1, OldX2, OldY2);
 
-            var combined = new MultiCommand(_facade, new List<Base.CommandBase> { command1, command2 }, command2.Description);
+            var combined = new MultiCommand(_facade, new List<UI.BusinessLogic.Base.CommandBase> { command1, command2 }, command2.Description);
             combined.Run();
         }
 
