@@ -1,0 +1,7 @@
+namespace UI.Interfaces.Commands.Base
+{
+    /// <summary>A user action offered in a menu (the facade's UserActions).</summary>
+    public interface IMenuUserAction : IUserAction
+    {
+    }
+}

@@ -1,0 +1,41 @@
+namespace UI.Interfaces.Managers
+{
+    /// <summary>The application's mouse cursors, as ICursorManager.GetCursor hands them out.</summary>
+    public enum SaCursors
+    {
+        None,
+        Default,
+        Normal,
+        Arrow,
+        ArrowAdd,
+        ArrowCant,
+        ArrowLink,
+        ArrowRemove,
+        ArrowToggle,
+        CrossHair,
+        Dolly,
+        DragWorkstation,
+        DropItems,
+        HandHover,
+        Orbit,
+        Pan,
+        PanFast,
+        Picker,
+        PickerAdd,
+        PickerRemove,
+        PickerToggle,
+        PolygonalLasso,
+        PolygonalLassoAdd,
+        PolygonalLassoAndClose,
+        PolygonalLassoRemove,
+        PolygonalLassoToggle,
+        Precision,
+        PrecisionAdd,
+        PrecisionRemove,
+        PrecisionToggle,
+        Roll,
+        ScriptSelect,
+        WinDrag,
+        Zoom
+    }
+}

@@ -1,0 +1,7 @@
+namespace UI.Interfaces.UI
+{
+    /// <summary>A window of the application (UI.WpfCore.WindowSupport.GarsaliaWindow), handed to dialogs as their owner.</summary>
+    public interface IGarsaliaWindow
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace UI.Interfaces.UI
+{
+    /// <summary>A view model that shows its own view, in a window or a region (UI.BusinessLogic.ViewModels.Base.ViewBoss).</summary>
+    public interface IViewBoss
+    {
+        Task Show();
+        void ShowAndForget();
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using GARSALIA.Core;
+using Prism.Events;
+using UI.Injection;
+using UI.Settings;
+using UI.Settings.Base;
+using Xunit;
+
+namespace UI.Settings.Tests
+{
+    // One class: the profiles, Globals and IoC are process-wide, so these tests must not run side by side.
+    public class SettingsProfileTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "UI.Settings.Tests", Guid.NewGuid().ToString("N"));
+
+        public SettingsProfileTests()
+        {
+            Globals.SettingsFilePath = _folder;
+            // The settings managers read and write nothing while a test framework is loaded.
+            Globals.InUnitTest = false;
+        }
+
+        public void Dispose()
+        {
+            Globals.InUnitTest = true;
+            if (Directory.Exists(_folder))
+                Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ApplicationSettings_SavedOnOk_LoadBackFromTheJsonFile()
+        {
+            var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
+            settings.MaxRowsPerTable = 123;
+            settings.EnableAutoSave = true;
+
+            Assert.True(OverwriteSettingsProfile<ApplicationSettings>.Save());
+
+            var file = JsonSettingsManager.BuildFileName<ApplicationSettings>();
+            Assert.Equal(Path.Combine(_folder, ".ApplicationSettings.settings"), file);
+            Assert.True(File.Exists(file));
+
+            Assert.True(JsonSettingsManager.RetrieveSettings(out ApplicationSettings loaded));
+            Assert.NotSame(settings, loaded);
+            Assert.Equal(123, loaded.MaxRowsPerTable);
+            Assert.True(loaded.EnableAutoSave);
+            Assert.Equal(4ul, loaded.FileSchema);
+        }
+
+        [Fact]
+        public void ProfileSavedOnChange_IsGoneAfterDeleteAllSettings_AndLoadsAsDefaults()
+        {
+            // LicenseState is not IManuallySave: a change writes its file at once.
+            OverwriteSettingsProfile<LicenseState>.Instance.LastNoticeDaysLeft = 9;
+            Assert.True(JsonSettingsManager.RetrieveSettings(out LicenseState saved));
+            Assert.Equal(9, saved.LastNoticeDaysLeft);
+
+            // "Delete all settings" empties the folder the profiles are saved to.
+            foreach (var file in Directory.GetFiles(Globals.SettingsFilePath))
+                File.Delete(file);
+
+            Assert.False(JsonSettingsManager.RetrieveSettings(out LicenseState afterDelete));
+            Assert.Equal(0, afterDelete.LastNoticeDaysLeft);
+        }
+
+        [Fact]
+        public void SettingChange_ReachesSubscriberThroughTheApplicationsAggregator()
+        {
+            DryCannoli.Start();
+            var aggregator = new EventAggregator();
+            DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(aggregator);
+            var received = 0;
+            using (aggregator.GetEvent<AutosaveOptionChanged>().Subscribe(_ => received++))
+            {
+                var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
+                settings.EnableAutoSave = !settings.EnableAutoSave;
+                settings.EnableAutoSave = settings.EnableAutoSave; // no change, no event
+            }
+            Assert.Equal(1, received);
+        }
+    }
+}
