@@ -54,7 +54,7 @@ namespace GARSALIA.GraphicsPanes
 	public class SelectedObMeshInfo : SelectedObInfo
 	{
 		public UInt64 SelectedVertexIndex { get; set; } = 0;
-		public NPoint SelectedVertex { get; set; } = null;
+		public NPoint SelectedVertex { get; set; }
 
 		public SelectedObMeshInfo()
 		{

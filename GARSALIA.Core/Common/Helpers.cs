@@ -76,6 +76,21 @@ namespace GARSALIA.Core
             var method = frame?.GetMethod();
             return method == null ? "unknown" : $"{method.DeclaringType?.Name}.{method.Name}";
         }
+
+        /// <summary>"Namespace.Type.Method(ParamType, ...)" for a log line.</summary>
+        public static string FormatMethod(this System.Reflection.MethodBase method)
+        {
+            var parameters = string.Join(", ", Array.ConvertAll(method.GetParameters(), p => p.ParameterType.Name));
+            return $"{method.DeclaringType?.FullName}.{method.Name}({parameters})";
+        }
+
+        /// <summary>"[a, b, ...]" of a set of objects for a log line.</summary>
+        public static string FormatObSet(this IEnumerable<object> set)
+        {
+            var items = new List<string>();
+            foreach (var o in set) items.Add(o?.ToString() ?? "null");
+            return "[" + string.Join(", ", items) + "]";
+        }
     }
 
     /// <summary>
