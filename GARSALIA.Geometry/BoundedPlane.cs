@@ -66,7 +66,7 @@ namespace GARSALIA.Geometry
         /// Outline from points given in world coordinates (pointsInWorld) or already in the plane
         /// frame; they are flattened onto the plane.
         /// </summary>
-        public void SetBoundingPoints(List<NVector> points, bool pointsInWorld = true)
+        public void SetBoundingPoints(IEnumerable<NVector> points, bool pointsInWorld = true)
         {
             var inv = !Frame;
             BoundingXYPointsInPlaneFrame = (points ?? new List<NVector>()).Where(p => p != null).Select(p =>

@@ -4,9 +4,9 @@ using GARSALIA.Core;
 namespace GARSALIA.Geometry
 {
     /// <summary>
-    /// A paraboloid of revolution with its vertex at the frame origin, opening along +Z:
-    /// z = r^2 / (4 FocalLength); the focus is at (0, 0, FocalLength). The normal points away
-    /// from the focus side.
+    /// A paraboloid of revolution with its focus at the frame origin (as the fits set it), opening
+    /// along +Z: the vertex is at (0, 0, -FocalLength) and z + FocalLength = r^2 / (4 FocalLength).
+    /// The normal points away from the focus side.
     /// </summary>
     [Serializable]
     public class Paraboloid : GeometryBase, IDirection, IRay, ILength, IPointReducible
@@ -46,6 +46,13 @@ namespace GARSALIA.Geometry
             }
         }
 
+        /// <summary>Sets the focus, the opening direction and the focal length.</summary>
+        public void Set(NVector focalPoint, NUnitVector direction, double focalLength)
+        {
+            Frame.SetOriginAndZAxis(focalPoint, direction);
+            FocalLength = focalLength;
+        }
+
         public Ray GetRay()
         {
             return new Ray(GetOrigin(), GetAxis(), Length);
@@ -67,7 +74,7 @@ namespace GARSALIA.Geometry
                 ux = local.x / r;
                 uy = local.y / r;
             }
-            double f = FocalLength, z = local.z;
+            double f = FocalLength, z = local.z + f;
             // stationary points of the distance along the meridian z = s^2/(4f) (s signed radius):
             // s^3 / (8 f^2) + s (1 - z / (2 f)) - r = 0
             double best = double.NaN, bestD = double.MaxValue;
@@ -82,7 +89,7 @@ namespace GARSALIA.Geometry
                 }
             }
             if (double.IsNaN(best)) return null;
-            double pz = best * best / (4 * f);
+            double pz = best * best / (4 * f) - f;
             var pt = Frame * new NVector(ux * best, uy * best, pz);
             // gradient of r^2/(4f) - z: (s / (2f), -1) in (radial, axial)
             double gr = best / (2 * f), gz = -1.0;

@@ -118,10 +118,10 @@ namespace GARSALIA.Geometry.Tests
                 double p = SampledDistance(f, pt, (u, v) =>
                 {
                     double r = 6.0 * u, a = 2 * Math.PI * v;
-                    return new NVector(r * Math.Cos(a), r * Math.Sin(a), r * r / 3.2);
+                    return new NVector(r * Math.Cos(a), r * Math.Sin(a), r * r / 3.2 - 0.8);
                 });
                 Assert.True(Dist(para, pt) <= p + 1e-9, "paraboloid projection is not the nearest point");
-                Assert.Equal(p, Dist(para, pt), 1);
+                Assert.True(Math.Abs(p - Dist(para, pt)) < 0.01);
             }
         }
 
