@@ -6,6 +6,8 @@ using System.Reflection;
 using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Logging;
+using GARSALIA.Optimization;
+using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
 using Prism.Events;
 using UI.Injection;
 
@@ -26,6 +28,7 @@ namespace UI.Shell
 		{
 			logger.Info("Starting; settings in " + Globals.SettingsFilePath);
 			StartContainer();
+			InstallProviders();
 			return true;
 		}
 
@@ -42,6 +45,12 @@ namespace UI.Shell
 			Container.RegisterInstance<IDispatcher>(new ContextDispatcher());
 			foreach (var assembly in LoadProgramAssemblies())
 				RegisterExports(assembly);
+		}
+
+		/// <summary>The engines the parts reach through their provider slots.</summary>
+		private void InstallProviders()
+		{
+			GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
 		}
 
 		/// <summary>
