@@ -9,6 +9,7 @@ using UI.Interfaces.Prompting;
 using UI.Localization;
 using GARSALIA.Core;
 using UI.BusinessLogic.Base;
+using Strings = UI.Localization.Strings;
 using IFacade = UI.Interfaces.Data.IFacade;
 
 namespace UI.BusinessLogic

@@ -17,6 +17,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.GraphicsPanes;
 using GARSALIA.Fitting;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Base
 {

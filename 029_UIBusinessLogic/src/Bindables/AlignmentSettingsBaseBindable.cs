@@ -10,6 +10,7 @@ using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using static UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 
 namespace UI.BusinessLogic.Bindables

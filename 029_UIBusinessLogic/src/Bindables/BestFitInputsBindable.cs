@@ -12,6 +12,7 @@ using UI.Localization;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces.Prompting;
 using UI.BusinessLogic.DisplayProperties;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

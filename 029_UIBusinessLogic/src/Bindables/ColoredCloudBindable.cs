@@ -12,6 +12,7 @@ using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.DisplayProperties;
 using UI.Localization;
 using UI.BusinessLogic.Helpers;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

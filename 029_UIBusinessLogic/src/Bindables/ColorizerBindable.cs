@@ -19,6 +19,7 @@ using UI.Interfaces.Commands;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 // ReSharper restore CheckNamespace

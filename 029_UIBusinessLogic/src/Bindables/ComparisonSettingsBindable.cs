@@ -13,6 +13,7 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -75,9 +75,9 @@ namespace UI.BusinessLogic.Bindables
                     var cons = new[] { _construction }.ToList();
 
                     this._enterManually = new ButtonValue(
-                        visible: null,
-                        displayLabel: () => Strings.Manual_Entry,
-                        displayPropertyTooltip: DisplayPropertyTooltip.None,
+                        null,
+                        () => Strings.Manual_Entry,
+                        DisplayPropertyTooltip.None,
                         horizontalAlignment: HorizontalAlignment.Stretch)
                     {
                         EnabledCheck = () => !(this._construction.GetActualBehavior() is UnknownBehavior) && !(this._construction.Behavior is CADFeatureBehavior),
@@ -180,9 +180,9 @@ namespace UI.BusinessLogic.Bindables
                 if (this._fromActual  == null)
                 {
                     this._fromActual = new ButtonValue(
-                        visible: null,
-                        displayLabel: () => Strings.From_Measured,
-                        displayPropertyTooltip: DisplayPropertyTooltip.None,
+                        null,
+                        () => Strings.From_Measured,
+                        DisplayPropertyTooltip.None,
                         horizontalAlignment: HorizontalAlignment.Stretch)
                     {
                         OnUserClicked = () => new CreateNominalFromActualCommand(this._facade, this._fromActual.Data().OfType<Construction>().ToList()),

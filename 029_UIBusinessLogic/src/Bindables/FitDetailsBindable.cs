@@ -21,6 +21,8 @@ using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using UI.BusinessLogic.Helpers;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {
@@ -64,10 +66,10 @@ namespace UI.BusinessLogic.Bindables
             get {
                 if (_showSettings == null) {
                     _showSettings = new ButtonValue(
-                        getName: () => null,
-                        getInstruction: () => string.Format(Strings.FitDetailsBindable_ShowSettings_Showing_worst__0__magnitudes__Click_to_change__, OverwriteSettingsProfile<ApplicationSettings>.Instance.MaxRowsPerTable),
+                        () => null,
+                        () => string.Format(Strings.FitDetailsBindable_ShowSettings_Showing_worst__0__magnitudes__Click_to_change__, OverwriteSettingsProfile<ApplicationSettings>.Instance.MaxRowsPerTable),
                         DisplayPropertyTooltip.None,
-                        alignment: HorizontalAlignment.Center);
+                        HorizontalAlignment.Center);
                     // Shown only in worst-rows mode and only when more errors exist than the row
                     // limit, for example 1200 errors with a limit of 100.
                     _showSettings.VisibilityCheck = () => FilterWorst && ErrorSet?.ErrorList?.Count > OverwriteSettingsProfile<ApplicationSettings>.Instance.MaxRowsPerTable;

@@ -8,6 +8,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
+using GARSALIA.Core;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -8,6 +8,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {
@@ -45,7 +46,7 @@ namespace UI.BusinessLogic.Bindables
                     _maxTriangleSize = new LengthValue(
                         () =>_facade,
                         () => Strings.Max_Triangle_Size,
-                    isEditable: false)
+                    isReadOnly: true)
                     {
                         DataSource = () => _meshMaker.Settings.GeneralSettings.MaxTriangleSize,
                         CommandWhenChanged = (value) => new SetPropertyOrFieldCommand(_facade, _meshMaker.Settings.GeneralSettings.Yield(), nameof(MeshMakerGeneralSettings.MaxTriangleSize), value, _meshMaker.Yield()),
@@ -66,7 +67,7 @@ namespace UI.BusinessLogic.Bindables
                     _smallestHoleDiameterDisplay = new LengthValue(
                         () => _facade,
                         () => Strings.SmallestHoleDiameter,
-                    isEditable: false)
+                    isReadOnly: true)
                     {
                         DataSource = () => _meshMaker.Settings.GeneralSettings.SmallestHoleDiameter,
                         CommandWhenChanged = (value) => new SetPropertyOrFieldCommand(_facade, _meshMaker.Settings.GeneralSettings.Yield(), nameof(MeshMakerGeneralSettings.SmallestHoleDiameter), value, _meshMaker.Yield()),

@@ -7,6 +7,7 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.DisplayProperties;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

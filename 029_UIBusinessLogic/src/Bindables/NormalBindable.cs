@@ -14,6 +14,7 @@ using UI.Localization;
 
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -13,6 +13,7 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

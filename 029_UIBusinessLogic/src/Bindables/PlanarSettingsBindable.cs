@@ -11,6 +11,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 using static UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 
 namespace UI.BusinessLogic.Bindables

@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.Bindables
                 if (_bestFittedScaleFreeScaleFactor == null)
                 {
                     // Read-only: the scale factor is a fit output and is not edited here.
-                    _bestFittedScaleFreeScaleFactor = new ScaleValue(() => Owner.GetFacade(), () => Strings.Scale_Factor, tooltip: DisplayPropertyTooltip.None, isReadOnly: true);
+                    _bestFittedScaleFreeScaleFactor = new ScaleValue(() => Owner.GetFacade(), () => Strings.Scale_Factor, toolTip: DisplayPropertyTooltip.None, isReadOnly: true);
                     _bestFittedScaleFreeScaleFactor.DataSource = () => Owner.BestFittedScaleFreeScaleFactor;
                 }
                 return _bestFittedScaleFreeScaleFactor;

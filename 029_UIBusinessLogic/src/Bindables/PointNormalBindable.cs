@@ -11,6 +11,7 @@ using UI.Localization;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using System;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -14,6 +14,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using Prism.Commands;
+using Strings = UI.Localization.Strings;
 namespace UI.BusinessLogic.Bindables
 {
     /// <summary>

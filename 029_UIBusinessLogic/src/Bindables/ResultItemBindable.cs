@@ -13,6 +13,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Core;
 using UI.BusinessLogic.Mapping;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -16,6 +16,7 @@ using UI.BusinessLogic.Commands.AlignmentUserActions;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Prompting;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

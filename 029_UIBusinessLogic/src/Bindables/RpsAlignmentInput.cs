@@ -16,6 +16,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.BusinessLogic.Commands;
 using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables
 {

@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.Bindables
                         () => _facade,
                         () => Strings.Min,
                         DisplayPropertyTooltip.None,
-                        readOnly: true)
+                        isReadOnly: true)
                     {
                         DataSource = () => ErrorStatistics.Min,
                     };
@@ -83,7 +83,7 @@ namespace UI.BusinessLogic.Bindables
                         () => _facade,
                         () => Strings.Max,
                         DisplayPropertyTooltip.None,
-                        readOnly: true)
+                        isReadOnly: true)
                     {
                         DataSource = () => ErrorStatistics.Max,
                         DataValueIsOutOfRangeCheck = () => _isOutsideTolerance(ErrorStatistics.Max)
@@ -108,7 +108,7 @@ namespace UI.BusinessLogic.Bindables
                         () => _facade,
                         () => Strings.Maximum__abs_,
                         DisplayPropertyTooltip.None,
-                        readOnly: true)
+                        isReadOnly: true)
                     {
                         DataSource = () => ErrorStatistics?.MaxAbs,
                         DataValueIsOutOfRangeCheck = () => _isOutsideTolerance(ErrorStatistics.MaxAbs)
@@ -135,7 +135,7 @@ namespace UI.BusinessLogic.Bindables
                         () => _facade,
                         () => Strings.Avg,
                         DisplayPropertyTooltip.None,
-                        readOnly: true)
+                        isReadOnly: true)
                     {
                         DataSource = () => ErrorStatistics.Avg,
                     };
@@ -158,7 +158,7 @@ namespace UI.BusinessLogic.Bindables
                         () => _facade,
                         () => Strings.RMS,
                         DisplayPropertyTooltip.None,
-                        readOnly: true)
+                        isReadOnly: true)
                     {
                         DataSource = () => ErrorStatistics.Rms,
                     };
@@ -181,7 +181,7 @@ namespace UI.BusinessLogic.Bindables
                         () => _facade,
                         () => Strings.Count,
                         DisplayPropertyTooltip.None,
-                        readOnly: true)
+                        isReadOnly: true)
                     {
                         DataSource = () => ErrorStatistics.Count,
                     };

@@ -12,6 +12,6 @@ namespace UI.BusinessLogic.Bindables
 
         public override ErrorSet ErrorSet => _toy.LastErrorSet;
 
-        public override bool IsToyValid => _toy.ComputationValid;
+        public override bool IsToyValid => _toy.Valid;
     }
 }

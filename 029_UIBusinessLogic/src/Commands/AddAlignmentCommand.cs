@@ -10,6 +10,7 @@ using UI.Settings.Base;
 using IFacade = UI.Interfaces.Data.IFacade;
 using GARSALIA.Logging;
 using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {
@@ -105,7 +106,7 @@ namespace UI.BusinessLogic.Commands
             // registered for undo alongside the alignment.
             if (AlignmentBehavior is AlignmentFrameToFrame)
             {
-                var childWizard = Building.AddConstruction(alignmentToy.GetActualInputBucket(true), Strings.Frame, new FrameWizardBehavior());
+                var childWizard = Building.AddConstruction(alignmentToy.GetActualInputBucket(true), GARSALIA.Data.Metrology.Strings.Frame, new FrameWizardBehavior());
                 AddToUndo(childWizard);
             }
 

@@ -20,6 +20,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 using static System.Threading.Tasks.Task;
 
 namespace UI.BusinessLogic.Commands

@@ -8,6 +8,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -14,6 +14,7 @@ using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 using ModifierKeys = UI.Interfaces.UI.ModifierKeys;
 
 namespace UI.BusinessLogic.Commands

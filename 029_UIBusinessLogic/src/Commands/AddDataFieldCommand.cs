@@ -6,6 +6,7 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,6 +5,7 @@ using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

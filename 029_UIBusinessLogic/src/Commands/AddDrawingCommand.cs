@@ -9,6 +9,7 @@ using UI.Settings.Base;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 namespace UI.BusinessLogic.Commands
 {
     /// <summary>

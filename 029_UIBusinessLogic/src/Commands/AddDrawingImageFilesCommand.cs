@@ -13,6 +13,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using static UI.Injection.IoC;
 
 namespace UI.BusinessLogic.Commands

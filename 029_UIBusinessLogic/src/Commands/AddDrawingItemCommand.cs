@@ -7,6 +7,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Framework;
 using System;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -13,6 +13,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Settings.Instruments;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

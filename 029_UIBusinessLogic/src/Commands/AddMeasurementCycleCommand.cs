@@ -4,6 +4,7 @@ using UI.Interfaces.Data;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

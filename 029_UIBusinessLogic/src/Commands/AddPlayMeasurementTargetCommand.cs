@@ -1,5 +1,6 @@
 using GARSALIA.Data.Metrology;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

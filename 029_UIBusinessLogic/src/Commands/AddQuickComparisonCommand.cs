@@ -6,6 +6,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

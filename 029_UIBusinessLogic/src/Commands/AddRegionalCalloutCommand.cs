@@ -8,6 +8,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Data.Metrology.MetrologyBuilding_Toys;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -10,6 +10,8 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Localization;
 using UI.Interfaces.Reports;
+using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,6 +6,8 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

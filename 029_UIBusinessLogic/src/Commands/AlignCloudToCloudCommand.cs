@@ -11,6 +11,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toasts;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -10,6 +10,7 @@ using UI.Interfaces.UI;
 using UI.Localization;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

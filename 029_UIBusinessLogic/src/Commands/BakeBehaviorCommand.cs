@@ -4,6 +4,8 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using System.Threading.Tasks;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -8,6 +8,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using System.Linq;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -10,6 +10,8 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -9,6 +9,7 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 #nullable enable
 

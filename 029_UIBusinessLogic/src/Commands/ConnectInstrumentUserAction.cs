@@ -20,6 +20,7 @@ using UI.Interfaces.Settings.Instruments;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

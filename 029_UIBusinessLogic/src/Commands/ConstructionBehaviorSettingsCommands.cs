@@ -8,6 +8,7 @@ namespace UI.BusinessLogic.Commands
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Undoable command that sets the slot radial offset on every given construction to one value

@@ -10,6 +10,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands {
     /// <summary>

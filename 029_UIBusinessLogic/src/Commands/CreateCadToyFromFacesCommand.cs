@@ -10,6 +10,7 @@ using GARSALIA.CAD;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -11,6 +11,7 @@ using UI.Interfaces.Managers;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -9,6 +9,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,6 +5,7 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
+using GARSALIA.Data.Metrology;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -8,6 +8,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings.Base;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

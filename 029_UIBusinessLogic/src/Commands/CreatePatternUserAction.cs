@@ -11,6 +11,7 @@ using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Injection;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

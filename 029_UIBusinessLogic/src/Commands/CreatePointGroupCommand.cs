@@ -8,6 +8,7 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,6 +6,8 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

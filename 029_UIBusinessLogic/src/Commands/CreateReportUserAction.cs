@@ -11,6 +11,7 @@ using UI.Interfaces.UI;
 using UI.Injection;
 using UI.Localization;
 using UI.BusinessLogic.Commands;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -21,6 +21,7 @@ namespace UI.BusinessLogic.Commands
     using Prompting;
     using Injection;
     using UI.BusinessLogic.Base;
+    using Strings = UI.Localization.Strings;
 
 
     /// <summary>

@@ -9,6 +9,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,6 +5,7 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Logging;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -8,6 +8,8 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toasts;
 using UI.Interfaces.Data;
 using UI.Localization;
+using UI.Interfaces;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands

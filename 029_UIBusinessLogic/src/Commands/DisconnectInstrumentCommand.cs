@@ -9,6 +9,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.BusinessLogic.Managers;
 using UI.Interfaces.Managers;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands {

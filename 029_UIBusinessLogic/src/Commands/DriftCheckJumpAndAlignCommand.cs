@@ -7,6 +7,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using System.Threading.Tasks;
 using System.Linq;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

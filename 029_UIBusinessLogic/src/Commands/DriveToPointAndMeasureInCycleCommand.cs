@@ -11,6 +11,7 @@ using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -10,6 +10,7 @@ using UI.Localization;
 using GARSALIA.Data.Framework;
 using UI.Injection.Services.Interfaces;
 using System.Linq;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands

@@ -14,6 +14,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Settings;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands {
     /// <summary>

@@ -8,6 +8,7 @@ using UI.Localization;
 using UI.Settings;
 using GARSALIA.Data.Framework;
 using UI.Injection.Services.Interfaces;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

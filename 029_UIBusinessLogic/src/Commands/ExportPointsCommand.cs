@@ -13,6 +13,7 @@ using UI.BusinessLogic.Helpers;
 using UI.Injection.Services.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

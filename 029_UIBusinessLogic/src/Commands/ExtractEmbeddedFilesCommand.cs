@@ -9,6 +9,7 @@ using GARSALIA.Data.Framework;
 using UI.Injection.Services.Interfaces;
 using System.Linq;
 using System.Diagnostics;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -9,6 +9,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Localization;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

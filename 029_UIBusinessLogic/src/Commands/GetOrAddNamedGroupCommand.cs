@@ -7,6 +7,9 @@ using UI.Interfaces.Data;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.Localization;
+using UI.BusinessLogic.Commands.Base;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands
@@ -52,7 +55,7 @@ namespace UI.BusinessLogic.Commands
                     cubbies = alignments.Select(a => a.GetFirstHolderOfMe()).ToList();
                     break;
                 case GroupNodeName.InstrumentsNode:
-                    groupNodeName = Strings.Instruments;
+                    groupNodeName = GARSALIA.Data.Metrology.Strings.Instruments;
                     var instruments = Facade.Building.Root.GetSpecificDescendentToys<Instrument>();
                     cubbies = instruments.Select(a => a.GetToy().GetFirstHolderOfMe()).ToList();
                     break;

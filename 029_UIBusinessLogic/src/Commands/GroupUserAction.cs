@@ -16,6 +16,8 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Localization;
+using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -13,6 +13,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

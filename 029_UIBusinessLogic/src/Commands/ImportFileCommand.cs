@@ -12,6 +12,7 @@ using UI.Settings;
 using UI.Settings.Base;
 using System.Linq;
 using System.Collections.Generic;
+using Strings = UI.Localization.Strings;
 using FileInfo = UI.Settings.FileInfo;
 
 namespace UI.BusinessLogic.Commands

@@ -12,6 +12,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -11,6 +11,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 using Path = System.IO.Path;
 using FileInfo = UI.Settings.FileInfo;
 
@@ -50,7 +51,7 @@ namespace UI.BusinessLogic.Commands
             if (!File.Exists(FilePath))
                 throw new FileNotFoundException(Strings.File_Not_Found, FilePath);
             string fileName = Path.GetFileName(FilePath);
-            var cmd = new AddInstrumentCommand(Facade, null, Strings.Import_Instrument + ": " + fileName);
+            var cmd = new AddInstrumentCommand(Facade, null, GARSALIA.Data.Metrology.Strings.Import_Instrument + ": " + fileName);
             // The instrument is added as its own nested command, so it exists even if the PSL
             // parse then fails.
             await DoNestedCommand(cmd);

@@ -7,6 +7,7 @@ using UI.Localization;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

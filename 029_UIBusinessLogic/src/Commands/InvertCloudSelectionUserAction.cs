@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.Base;
 using System.Collections;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

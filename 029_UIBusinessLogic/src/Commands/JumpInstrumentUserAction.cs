@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using UI.Localization;
 using UI.Interfaces.Data;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

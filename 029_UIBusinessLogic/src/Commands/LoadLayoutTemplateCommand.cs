@@ -15,6 +15,7 @@ using UI.Localization;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Reports;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -8,6 +8,7 @@ using System;
 using System.Threading.Tasks;
 using UI.Interfaces.Commands.Base;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -8,6 +8,7 @@ using UI.Localization;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

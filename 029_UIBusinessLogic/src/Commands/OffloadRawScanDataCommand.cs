@@ -6,6 +6,7 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Base;
 using UI.Data.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

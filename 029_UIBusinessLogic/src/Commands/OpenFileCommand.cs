@@ -11,6 +11,8 @@ using UI.Injection;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.WorkSpace;
+using UI.Settings.Base;
+using UI.Settings;
 
 namespace UI.BusinessLogic.Commands {
     /// <summary>

@@ -10,6 +10,8 @@ using UI.Interfaces.Data;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Facade;
 using GARSALIA.Core;
+using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands {
     /// <summary>

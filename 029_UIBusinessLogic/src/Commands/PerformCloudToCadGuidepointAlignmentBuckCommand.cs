@@ -12,6 +12,7 @@ namespace UI.BusinessLogic.Commands
     using GARSALIA.Data.Framework;
     using GARSALIA.Data.Metrology;
     using UI.BusinessLogic.Base;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Aligns the instrument to CAD from one selected cloud point: it builds a CAD-surroundings

@@ -12,6 +12,7 @@ using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Interfaces.Data;
 using UI.Interfaces.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands {
     /// <inheritdoc />

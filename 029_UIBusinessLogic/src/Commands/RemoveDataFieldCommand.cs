@@ -9,6 +9,7 @@ using UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels;
 using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,6 +5,7 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

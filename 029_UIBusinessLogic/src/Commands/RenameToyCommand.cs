@@ -7,6 +7,7 @@ using UI.BusinessLogic.Managers;
 using System.Threading.Tasks;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -9,6 +9,7 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.GraphicsPanes;
 using GARSALIA.Logging;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

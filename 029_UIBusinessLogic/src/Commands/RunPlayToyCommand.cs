@@ -10,6 +10,7 @@ using UI.Localization;
 
 
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -9,6 +9,7 @@ using UI.BusinessLogic.ViewModels.Toasts;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,6 +6,7 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using static GARSALIA.Data.Metrology.ComparisonSettings;
 
 namespace UI.BusinessLogic.Commands

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

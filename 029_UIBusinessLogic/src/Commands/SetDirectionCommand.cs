@@ -11,6 +11,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Geometry;
 using GARSALIA.Instruments;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -5,6 +5,7 @@ using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

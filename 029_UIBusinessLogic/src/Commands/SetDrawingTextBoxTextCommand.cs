@@ -6,6 +6,7 @@ using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -6,6 +6,7 @@ using GARSALIA.Logging;
 using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

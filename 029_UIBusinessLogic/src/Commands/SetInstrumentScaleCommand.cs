@@ -7,6 +7,7 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using static UI.Interfaces.Commands.Base.CommandExtensionMethods;
 
 namespace UI.BusinessLogic.Commands

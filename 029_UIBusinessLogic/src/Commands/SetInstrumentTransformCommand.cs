@@ -10,6 +10,7 @@ using UI.BusinessLogic.ViewModels.Toasts;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -10,6 +10,7 @@ namespace UI.BusinessLogic.Commands
     using UI.BusinessLogic.Base;
     using UI.Interfaces.Data;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Toggles the make-vector-group option on fit constructions and alignments, deleting the

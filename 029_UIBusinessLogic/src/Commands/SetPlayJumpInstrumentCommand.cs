@@ -5,6 +5,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -11,6 +11,7 @@ using UI.Settings.SettingsModels;
 using GARSALIA.Core;
 
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

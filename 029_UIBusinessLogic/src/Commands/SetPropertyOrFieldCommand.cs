@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.Commands
         public string FieldOrPropName { get; }
 
         public SetPropertyOrFieldCommand(Interfaces.Data.IFacade facade, IEnumerable<object> instances, string fieldOrPropName, 
-            object newValue, IEnumerable<Thing> thingsToRequestDirtSweep) : base(facade)
+            object newValue, IEnumerable<Thing> thingsToRequestDirtSweep = null) : base(facade)
         {
             var thingsToRequestDirtSweepEnumerable = 
                 thingsToRequestDirtSweep as IList<Thing> ?? thingsToRequestDirtSweep?.ToList() ?? 
@@ -68,7 +68,7 @@ namespace UI.BusinessLogic.Commands
         }
 
         public SetPropertyOrFieldCommand(Interfaces.Data.IFacade facade, object instance, string fieldOrPropName, 
-            object newValue, Thing thingToRequestDirtSweep) : 
+            object newValue, Thing thingToRequestDirtSweep = null) : 
             this(facade, instance.Yield(), fieldOrPropName, newValue, thingToRequestDirtSweep.Yield())
         {
         }

@@ -9,6 +9,7 @@ using UI.BusinessLogic.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -3,6 +3,7 @@ using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

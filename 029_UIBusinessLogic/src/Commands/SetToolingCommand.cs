@@ -10,6 +10,7 @@ using UI.Settings;
 using UI.Settings.Base;
 using UI.Settings.SettingsModels;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -7,6 +7,7 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings.SettingsModels;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

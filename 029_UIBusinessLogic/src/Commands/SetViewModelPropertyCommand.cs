@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Data;
+using GARSALIA.Core;
 
 namespace UI.BusinessLogic.Commands
 {

@@ -11,6 +11,8 @@ using UI.Interfaces.Settings;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands

@@ -12,6 +12,7 @@ using UI.Interfaces.Graphics;
 using UI.Interfaces.Managers;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands
 {

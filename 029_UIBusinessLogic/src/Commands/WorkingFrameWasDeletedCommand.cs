@@ -11,6 +11,8 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Logging;
+using UI.Interfaces;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands

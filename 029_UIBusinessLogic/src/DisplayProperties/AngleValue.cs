@@ -23,7 +23,7 @@ namespace UI.BusinessLogic.DisplayProperties
         /// </summary>
         private double _stepSizeInBuilding = 1.0;
 
-        public AngleValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip toolTip, bool readOnly = false)
+        public AngleValue(Func<IFacade> facade, Func<string> label = null, DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None, bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
         }

@@ -27,7 +27,7 @@ namespace UI.BusinessLogic.DisplayProperties
                                      Func<TOption> currentItemDataSource, 
                                      bool isEnabled, 
                                      string label, 
-                                     DisplayPropertyTooltip tooltip, 
+                                     DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, 
                                      Func<object, string> namer = null,
                                      Predicate<object> optionalFilter = null,
                                      string itemtemplate = null)

@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.DisplayProperties
         protected bool _isPaletteOpen;
 
         /// <param name="showAlpha">Determines if Alpha property should show in control, </param>
-        public ColorValue (bool showAlpha,Func<string> label, DisplayPropertyTooltip tooltip) : base(label, tooltip)
+        public ColorValue (bool showAlpha,Func<string> label, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None) : base(label, tooltip)
         {
             ShowAlpha = showAlpha;
         }

@@ -13,7 +13,7 @@ namespace UI.BusinessLogic.DisplayProperties
 
         #endregion
 
-        public DateTimeValue(Func<string> label, DisplayPropertyTooltip tooltip) : base( label, tooltip)
+        public DateTimeValue(Func<string> label, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None) : base( label, tooltip)
         {
         }
 

@@ -414,7 +414,7 @@ namespace UI.BusinessLogic.DisplayProperties
             Func<IFacade> facade,
             Func<string> label,
             UnitsProfile unitsProfile,
-            DisplayPropertyTooltip toolTip,
+            DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None,
             bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
@@ -439,7 +439,7 @@ namespace UI.BusinessLogic.DisplayProperties
             Func<IFacade> facade,
             Func<string> label,
             UnitsProfile unitsProfile,
-            DisplayPropertyTooltip toolTip,
+            DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None,
             bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
@@ -460,7 +460,7 @@ namespace UI.BusinessLogic.DisplayProperties
             Func<IFacade> facade,
             Func<string> label,
             UnitsProfile unitsProfile,
-            DisplayPropertyTooltip toolTip,
+            DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None,
             bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
@@ -481,7 +481,7 @@ namespace UI.BusinessLogic.DisplayProperties
             Func<IFacade> facade,
             Func<string> label,
             UnitsProfile unitsProfile,
-            DisplayPropertyTooltip toolTip,
+            DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None,
             bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
@@ -502,7 +502,7 @@ namespace UI.BusinessLogic.DisplayProperties
             Func<IFacade> facade,
             Func<string> label,
             UnitsProfile unitsProfile,
-            DisplayPropertyTooltip toolTip,
+            DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None,
             bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
 

@@ -7,6 +7,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Injection;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {
@@ -34,7 +35,7 @@ namespace UI.BusinessLogic.DisplayProperties
         /// <summary>
         /// Creates a new IntValue
         /// </summary>
-        public IntValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip tooltip, bool isReadOnly = false)
+        public IntValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, bool isReadOnly = false)
             : base(facade, label, tooltip, isReadOnly)
         {
             // The bounds default to the full int range, so only set limits or ValidChange can

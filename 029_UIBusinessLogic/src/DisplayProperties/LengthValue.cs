@@ -6,6 +6,7 @@ using System.Linq.Expressions;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {
@@ -37,8 +38,8 @@ namespace UI.BusinessLogic.DisplayProperties
         /// <summary>
         /// Creates a new LengthDisplayProperty.
         /// </summary>
-        public LengthValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip toolTip, bool readOnly = false)
-            : base(facade, label, toolTip, readOnly)
+        public LengthValue(Func<IFacade> facade, Func<string> label = null, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, bool isReadOnly = false)
+            : base(facade, label, tooltip, isReadOnly)
         {
         }
 
@@ -250,7 +251,7 @@ namespace UI.BusinessLogic.DisplayProperties
         /// <param name="facade">The facade.</param>
         /// <param name="label">The string representing the label for this property</param>
         /// <param name="toolTip">The tooltip for this property</param>
-        public DisplayOnlyLengthValue(Func<IFacade> facade, Func<string> label, Func<UnitOfLength.UnitType> lengthUnitFunc, DisplayPropertyTooltip toolTip, bool readOnly = false)
+        public DisplayOnlyLengthValue(Func<IFacade> facade, Func<string> label, Func<UnitOfLength.UnitType> lengthUnitFunc, DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None, bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
             _displayLengthUnit = lengthUnitFunc;

@@ -39,7 +39,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			// BuildItemsSource can read it.
 			var dSource = DataSource;
 
-			NonPublicGetValue = () =>
+			DataSource = () =>
 				{
 					// First() throws when Data yields no values.
 					var firstVal = Values.First().NonGenericCurrentSelection;
@@ -59,7 +59,7 @@ namespace UI.BusinessLogic.DisplayProperties
 					return firstVal;
 				};
 
-			BuildItemsSource = () =>
+			_backingListSource = () =>
 				{
 					// First convert the enumerable options into a list to create
 					// a copy that we can trim.  The actual enumerable for the
@@ -91,11 +91,11 @@ namespace UI.BusinessLogic.DisplayProperties
 
 					// The watermark is offered as an entry only while the current value is null or
 					// the watermark itself, so the control can show it.
-					if (value == null || value.ToString() == WatermarkText)
+					if (value == null || value.ToString() == MultipleWatermark)
 					{
 						// Insert the watermark to the beginning of the list so it can
 						// be selected
-						popularOptions.Insert(0, WatermarkText);
+						popularOptions.Insert(0, MultipleWatermark);
 					}
 					else
 					{
@@ -108,7 +108,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			OnUserChanged = () =>
 				{
 					// Do absolutely nothing if someone tries to use the watermark.
-					if (BuildingValue?.ToString() == WatermarkText)
+					if (BuildingValue?.ToString() == MultipleWatermark)
 					{
 						return null;
 					}
@@ -143,9 +143,9 @@ namespace UI.BusinessLogic.DisplayProperties
 				{
 					// The watermark is shown as itself instead of being passed to the first item's
 					// option naming.
-					if (obj?.ToString() == WatermarkText)
+					if (obj?.ToString() == MultipleWatermark)
 					{
-						return WatermarkText;
+						return MultipleWatermark;
 					}
 
 					return Values.First().OptionName(obj) ?? DefaultOptionName(obj);

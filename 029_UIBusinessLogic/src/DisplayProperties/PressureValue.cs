@@ -4,6 +4,7 @@ using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {
@@ -20,7 +21,7 @@ namespace UI.BusinessLogic.DisplayProperties
 		public PressureValue(
 			Func<IFacade> facade,
 			Func<string> label,
-			DisplayPropertyTooltip toolTip,
+			DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None,
 			bool readOnly = false) : base(facade, label, toolTip, readOnly)
 		{
 		}

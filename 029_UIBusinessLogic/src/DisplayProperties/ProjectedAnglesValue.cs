@@ -3,6 +3,7 @@ using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

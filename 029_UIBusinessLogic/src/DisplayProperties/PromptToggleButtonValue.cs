@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.DisplayProperties
         protected Func<bool> _internalCheck;
         public Func<IPromptWorkflow> Workflow { get; set; }
 
-        public PromptToggleButtonValue(Func<IPromptingManager> manager, Func<string> label, Func<string> buttonLabel, DisplayPropertyTooltip tooltip, HorizontalAlignment horizontalAlignment = HorizontalAlignment.Left)
+        public PromptToggleButtonValue(Func<IPromptingManager> manager, Func<string> label, Func<string> buttonLabel, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, HorizontalAlignment horizontalAlignment = HorizontalAlignment.Left)
             :base(label, buttonLabel, tooltip, horizontalAlignment)
         {
             _manager = manager;

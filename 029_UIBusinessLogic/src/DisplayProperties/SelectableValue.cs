@@ -31,7 +31,7 @@ namespace UI.BusinessLogic.DisplayProperties
             Func<IEnumerable<T>> optionSource,
             Func<T> dataSource,
             Func<string> label,
-            DisplayPropertyTooltip tooltip,
+            DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None,
             Func<bool> enabledFunc = null,
             Func<T, string> namer = null,
             Func<T, T, bool> equality = null)

@@ -15,7 +15,7 @@ namespace UI.BusinessLogic.DisplayProperties
         private bool _inEdit;
         private bool _hasFocus;
         private string _proposedValue;
-        public TextValue(System.Func<IFacade> facade, System.Func<string> label, DisplayPropertyTooltip tooltip, bool isReadOnly = false)
+        public TextValue(System.Func<IFacade> facade, System.Func<string> label, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, bool isReadOnly = false)
             : base(facade, label, tooltip, isReadOnly)
         {
         }

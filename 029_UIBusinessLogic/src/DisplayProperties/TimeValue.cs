@@ -3,6 +3,7 @@ using GARSALIA.Data.Metrology;
 using System;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {
@@ -15,7 +16,7 @@ namespace UI.BusinessLogic.DisplayProperties
     { 
         private bool _hasFocus;
         private string _proposedValue;
-        public TimeValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip toolTip, bool readOnly = false)
+        public TimeValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None, bool readOnly = false)
             : base(facade, label, toolTip, readOnly)
         {
         }

@@ -6,6 +6,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Geometry;
 using GARSALIA.CAD;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {

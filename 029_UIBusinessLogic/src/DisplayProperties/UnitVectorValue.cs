@@ -28,7 +28,7 @@ namespace UI.BusinessLogic.DisplayProperties
 		/// The label delegate is kept so it can be invoked again later; it is called once here, and
 		/// a null delegate leaves Label null.
 		/// </summary>
-		public UnitVectorValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip tooltip, bool readOnly = false)
+		public UnitVectorValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, bool readOnly = false)
 			: base(facade, value: null, tooltip, readOnly)
 		{
 			_label = label;

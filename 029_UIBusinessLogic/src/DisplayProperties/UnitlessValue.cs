@@ -7,6 +7,7 @@ using UI.Localization;
 using GARSALIA.Geometry;
 using GARSALIA.CAD;
 using JetBrains.Annotations;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.DisplayProperties
 {
@@ -37,7 +38,7 @@ namespace UI.BusinessLogic.DisplayProperties
 
         #region constructor
 
-        public UnitlessValue([NotNull]Func<IFacade> facade,  [NotNull]Func<string> label, [NotNull]DisplayPropertyTooltip toolTip, bool readOnly = false, int lengthPrecision = -1)
+        public UnitlessValue([NotNull]Func<IFacade> facade,  [NotNull]Func<string> label = null, [NotNull]DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None, bool readOnly = false, int lengthPrecision = -1)
             : base(facade, label, toolTip, readOnly)
         {
             _precisionOverride = lengthPrecision;

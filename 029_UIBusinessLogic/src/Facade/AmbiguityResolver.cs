@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.Facade
             if (isSelectable(selectedToyVm))
                 toyVmOptions.Add(selectedToyVm);
 
-            if (ambiguityResolutionBehaviors == AmbiguityResolutionBehavior.NoResolution)
+            if (ambiguityResolutionBehaviors == AmbiguityResolutionBehavior.None)
                 return;
 
             if (ambiguityResolutionBehaviors.HasFlag(AmbiguityResolutionBehavior.AssumeConstructions))

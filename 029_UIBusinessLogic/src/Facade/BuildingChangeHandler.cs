@@ -26,6 +26,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Facade
 {

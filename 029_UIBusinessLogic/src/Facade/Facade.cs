@@ -235,7 +235,7 @@ namespace UI.BusinessLogic.Facade
                 Dictionary<Guid, Toy> toySerialDict = null;
                 Dictionary<Guid, Cubby> cubbySerialDict = null;
 
-                using (new Helpers.TimeObserver("Generate serial #'s"))
+                using (new TimeObserver("Generate serial #'s"))
                 {
                     toySerialDict = Building.GenerateSerialNumberDictionaryForAllToys();
                     cubbySerialDict = Building.GenerateSerialNumberDictionaryForAllCubbies();
@@ -304,7 +304,7 @@ namespace UI.BusinessLogic.Facade
         /// </summary>
         private void RestoreViewModels(IDictionary<Toy, IToyViewModel> toyDict, IDictionary<Cubby, ICubbyViewModel> cubbyDict, Thing rootParent = null)
         {
-            using (new Helpers.TimeObserver("Retore() all toy vms"))
+            using (new TimeObserver("Retore() all toy vms"))
             {
                 // Toy viewmodel restore runs in parallel, so each RestoreContext and Restore must
                 // not depend on running on the UI thread or in a set order.
@@ -323,7 +323,7 @@ namespace UI.BusinessLogic.Facade
                                  });
             }
 
-            using (var timer = new Helpers.TimeObserver("Retore() all cubby vms"))
+            using (var timer = new TimeObserver("Retore() all cubby vms"))
             {
                 // The root cubby's viewmodel is taken out so it is not restored again. Its events
                 // are still switched back on at the end.

@@ -31,9 +31,8 @@ public class ThingsChangedNotifier : IDisposable
 
         public override async Task OnProcessData(List<object> data)
         {
-            // The queue is given whole lists, so OfType only keeps items that are
-            // BuildingChangeNotification themselves; if there is no container, the batch is
-            // dropped.
+            // Lists are queued item by item, so every BuildingChangeNotification arrives on its
+            // own and OfType keeps them all; if there is no container, the batch is dropped.
             var onlyToys = data.OfType<BuildingChangeNotification>();
             IoC.Current.Container?.GetInstance<IEventAggregator>()?.GetEvent<ThingsChangedEvent>().Publish(new ThingsChangedPayload(onlyToys));
         }

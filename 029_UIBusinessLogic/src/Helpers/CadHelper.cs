@@ -16,6 +16,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Helpers
 {

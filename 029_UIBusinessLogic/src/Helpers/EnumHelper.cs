@@ -23,6 +23,7 @@ using GARSALIA.CAD;
 using GARSALIA.Data.Metrology.Import;
 using GARSALIA.Geometry;
 using UI.Data;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Helpers
@@ -840,7 +841,7 @@ namespace UI.BusinessLogic.Helpers
                 case ImportField.Z:
                     return Strings.Z;
                 case ImportField.GroupName:
-                    return Strings.Group_Name;
+                    return GARSALIA.Data.Metrology.Strings.Group_Name;
                 case ImportField.Ignored:
                     return Strings.Ignored;
             }
@@ -1028,9 +1029,9 @@ namespace UI.BusinessLogic.Helpers
                 case GARSALIA.Data.Metrology.Criteria.Type.Circularity:
                     return Strings.Circularity;
                 case GARSALIA.Data.Metrology.Criteria.Type.IncludedAngle:
-                    return Strings.Included_Angle;
+                    return GARSALIA.Data.Metrology.Strings.Included_Angle;
                 case GARSALIA.Data.Metrology.Criteria.Type.IncludedHalfAngle:
-                    return Strings.Included_Half_Angle;
+                    return GARSALIA.Data.Metrology.Strings.Included_Half_Angle;
                 case GARSALIA.Data.Metrology.Criteria.Type.Cylindricity:
                     return Strings.Cylindricity;
                 case GARSALIA.Data.Metrology.Criteria.Type.MajorAxis:
@@ -1040,7 +1041,7 @@ namespace UI.BusinessLogic.Helpers
                 case GARSALIA.Data.Metrology.Criteria.Type.Length:
                     return Strings.Length;
                 case GARSALIA.Data.Metrology.Criteria.Type.Flatness:
-                    return Strings.Flatness;
+                    return GARSALIA.Data.Metrology.Strings.Flatness;
                 case GARSALIA.Data.Metrology.Criteria.Type.Width:
                     return Strings.Width;
                 case GARSALIA.Data.Metrology.Criteria.Type.Straightness:
@@ -1065,7 +1066,7 @@ namespace UI.BusinessLogic.Helpers
                     // letter pattern used by the five cases above.
                     return Strings.OriginMag;
                 case GARSALIA.Data.Metrology.Criteria.Type.FocalLength:
-                    return Strings.Focal_Length;
+                    return GARSALIA.Data.Metrology.Strings.Focal_Length;
                 case GARSALIA.Data.Metrology.Criteria.Type.LengthX:
                     return Strings.LengthX;
                 case GARSALIA.Data.Metrology.Criteria.Type.LengthY:
@@ -1272,7 +1273,7 @@ namespace UI.BusinessLogic.Helpers
                 case RibbonModes.CAD:
                     return Strings.CAD;
                 case RibbonModes.Instrument:
-                    return Strings.Instrument;
+                    return GARSALIA.Data.Metrology.Strings.Instrument;
                 case RibbonModes.Alignment:
                     return Strings.Alignment;
                 case RibbonModes.Features:
@@ -1509,7 +1510,7 @@ namespace UI.BusinessLogic.Helpers
                 case AnnotationType.Ellipse:
                     return Strings.Ellipse;
                 case AnnotationType.Image:
-                    return Strings.Image;
+                    return GARSALIA.Data.Metrology.Strings.Image;
                 case AnnotationType.Line:
                     // The Line text is shared with VectorGraphicType.Line.
                     return Strings.Line;

@@ -15,6 +15,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Helpers
 {

@@ -28,6 +28,7 @@ using GARSALIA.Geometry;
 using System.Diagnostics;
 using System.Security.Authentication;
 using GARSALIA.Instruments.HostView;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Managers
 {

@@ -15,6 +15,8 @@ using GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Instruments.HostView;
 using GARSALIA.Logging;
 using GARSALIA.Instruments.Interface;
+using UI.Interfaces.Settings.Instruments;
+using UI.Interfaces.InstrumentInterfaces;
 
 
 namespace UI.BusinessLogic.Managers

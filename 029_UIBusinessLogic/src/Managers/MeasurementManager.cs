@@ -10,6 +10,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Managers
 {

@@ -9,6 +9,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Localization;
+using UI.Interfaces.Prompting;
 
 namespace UI.BusinessLogic.Managers
 {

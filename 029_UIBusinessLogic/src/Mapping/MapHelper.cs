@@ -125,7 +125,7 @@ namespace UI.BusinessLogic.Mapping
 								.Where(a => a.a.value != null)
 								.Select(a => new { Property = a.a.p.Key, Attribute = a.a.p.Value as DrillableAttribute, value = a.a.value, compAttrs = a.compAttrs }))
 					{
-						if (drill.Attribute.Group != ContainerGroup.None)
+						if (drill.Attribute.Group != Group.None)
 						{
 							map.SetCurrentDefaultContainerWithGroup(drill.Attribute.Group);
 						}
@@ -147,7 +147,7 @@ namespace UI.BusinessLogic.Mapping
 						FillMap(new List<object> { drill.value }, ref map, removeNonintersectable, drilledCompositeAttributes);
 						// This closes the default container set at line 116 and must stay paired
 						// with it.
-						if (drill.Attribute.Group != ContainerGroup.None)
+						if (drill.Attribute.Group != Group.None)
 						{
 							map.CurrentDefaultContainerComplete();
 						}

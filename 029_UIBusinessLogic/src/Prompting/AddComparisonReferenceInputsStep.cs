@@ -13,6 +13,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Prompting;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -11,6 +11,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using IRegionalValues = GARSALIA.Core.IRegionalValues;
 
 namespace UI.BusinessLogic.Prompting

@@ -6,6 +6,7 @@ using UI.BusinessLogic.Facade;
 using UI.Interfaces.Prompting;
 using GARSALIA.Data.Metrology;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

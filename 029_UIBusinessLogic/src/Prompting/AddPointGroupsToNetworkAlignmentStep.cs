@@ -10,6 +10,8 @@ using UI.Localization;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

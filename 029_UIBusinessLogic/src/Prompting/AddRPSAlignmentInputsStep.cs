@@ -15,6 +15,7 @@ using UI.Interfaces.Prompting;
 using UI.Interfaces.Graphics;
 using UI.Localization;
 using GARSALIA.Graphics;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -17,6 +17,7 @@ using GARSALIA.Geometry;
 using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -18,6 +18,7 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
 using GARSALIA.Fitting;
 using GARSALIA.Graphics;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

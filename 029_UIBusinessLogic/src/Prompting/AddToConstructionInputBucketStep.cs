@@ -11,6 +11,7 @@ using UI.Localization;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -6,6 +6,7 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -9,6 +9,7 @@ using UI.BusinessLogic.Managers;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

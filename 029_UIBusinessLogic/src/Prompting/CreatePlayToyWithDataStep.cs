@@ -4,6 +4,7 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -8,6 +8,7 @@ using UI.Injection;
 using UI.Interfaces.Prompting;
 using UI.Injection.Services.Interfaces;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -17,6 +17,7 @@ using GARSALIA.Core;
 using GARSALIA.Graphics;
 using UI.Interfaces.Commands.Base;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {
@@ -233,7 +234,7 @@ namespace UI.BusinessLogic.Prompting
         {
             var multiCmd = new MultiCommand(Facade);
 
-            if (_vm.OffsetPointMode == CreateOffsetPointsViewModel.OffsetPointModes.OnePointGroup)
+            if (_vm.OffsetPointMode == CreateOffsetPointsViewModel.OffsetPointModes.Points)
             {
                 // The group is created on the first pick only; the generic command puts the field
                 // back to null on undo so a redo recreates it.
@@ -274,7 +275,7 @@ namespace UI.BusinessLogic.Prompting
 
             switch (_vm.OffsetPointMode)
             {
-                case CreateOffsetPointsViewModel.OffsetPointModes.OnePointGroup:
+                case CreateOffsetPointsViewModel.OffsetPointModes.Points:
                 {
                     //create point
                     var createPointCmd = new CreatePointCommand(Facade)

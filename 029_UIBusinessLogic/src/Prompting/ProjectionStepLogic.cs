@@ -12,6 +12,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

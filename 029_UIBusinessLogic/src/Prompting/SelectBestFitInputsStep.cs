@@ -12,6 +12,8 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using GARSALIA.Geometry;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -13,6 +13,7 @@ using UI.Interfaces.Dialogs;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

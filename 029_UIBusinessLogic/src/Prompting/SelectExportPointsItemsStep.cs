@@ -15,6 +15,7 @@ using UI.Injection.Services.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -14,6 +14,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

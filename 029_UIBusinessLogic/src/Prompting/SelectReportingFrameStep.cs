@@ -11,6 +11,7 @@ using UI.Localization;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

@@ -10,6 +10,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Prompting
 {

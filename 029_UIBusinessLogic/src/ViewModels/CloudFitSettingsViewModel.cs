@@ -9,6 +9,7 @@ using UI.Interfaces.Dialogs;
 using UI.Localization;
 using Prism.Commands;
 using UI.BusinessLogic.DisplayProperties;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -13,6 +13,7 @@ using UI.Localization;
 using UI.BusinessLogic.Facade;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -13,6 +13,7 @@ using System.Threading;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Prompting;
+using UI.BusinessLogic.Facade;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -13,6 +13,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using System.Threading.Tasks;
 using UI.BusinessLogic.DisplayProperties;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

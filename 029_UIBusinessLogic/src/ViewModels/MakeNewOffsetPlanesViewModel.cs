@@ -5,6 +5,7 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Attributes;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -19,6 +19,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using UI.BusinessLogic.Behaviors;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -14,6 +14,7 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

@@ -11,6 +11,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Settings.Instruments;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels
 {

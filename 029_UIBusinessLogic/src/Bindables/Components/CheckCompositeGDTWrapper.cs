@@ -8,6 +8,7 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Components
 {

@@ -12,6 +12,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Components
 {

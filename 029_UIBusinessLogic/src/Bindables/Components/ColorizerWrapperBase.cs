@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 // Any limit other than Min maps to the Max stop.
                 switch (Limit)
                 {
-                    case MaxOrMinLimit.Min:
+                    case MaxOrMinLimit.MinLimit:
                         return ColorizerStopType.LowLimit;
                     default:
                         return ColorizerStopType.HighLimit;

@@ -15,6 +15,7 @@ using GARSALIA.Core;
 using GARSALIA.GDT;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Bindables.Components

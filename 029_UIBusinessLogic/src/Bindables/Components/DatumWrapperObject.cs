@@ -5,6 +5,7 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Bindables.Components

@@ -12,6 +12,7 @@ using GARSALIA.Logging;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Components
 {

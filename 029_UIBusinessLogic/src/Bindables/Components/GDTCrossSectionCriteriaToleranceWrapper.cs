@@ -7,6 +7,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Components
 {

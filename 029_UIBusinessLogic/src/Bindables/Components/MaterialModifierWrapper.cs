@@ -10,6 +10,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Localization;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Components
 {

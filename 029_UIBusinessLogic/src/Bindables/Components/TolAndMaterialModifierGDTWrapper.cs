@@ -12,6 +12,7 @@ using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Commands.Base;
 using GARSALIA.Data.Metrology;
 using GARSALIA.GDT;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Components
 {

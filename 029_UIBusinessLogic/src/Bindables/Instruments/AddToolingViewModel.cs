@@ -17,6 +17,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.SettingsModels;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {

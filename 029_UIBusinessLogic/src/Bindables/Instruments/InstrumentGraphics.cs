@@ -153,6 +153,33 @@ namespace UI.BusinessLogic.Bindables.Instruments
             Dispose();
         }
 
+        /// <summary>
+        /// Imports the model's CAD pieces (stopped if the facade dies meanwhile), keeps them as
+        /// InstModelPieces and queues a redraw, which draws them in the panes.
+        /// </summary>
+        public void CreateInstrumentGraphics(InstrumentModel model, IGraphicsPane pane)
+        {
+            _instModel = model;
+            var pieces = new List<object>();
+            var importer = UI.BusinessLogic.ViewModels.Base.GarsaliaLightVmBase.Injector?.GetInstance<ICADImporter>() ?? GARSALIA.Data.Metrology.ProviderStubHub.CADImporter;
+            using (UI.BusinessLogic.ViewModels.Base.GarsaliaLightVmBase.Notifier?.RegisterAppEvent(UI.Interfaces.AppProjectEvent.FacadeWillDie, OnFacadeWillDieEvent))
+            {
+                foreach (var data in model?.Models ?? new GarsaliaThreadSafeList<InstrumentModelData>())
+                {
+                    _cadImportListener = new CadImportListener { FileName = data.ModelFile, KeepRunning = true };
+                    var piece = importer.ImportCADFile(data.ModelFile, false, 0, _instrument.Facade.Building.Converter.BuildingUnits, false,
+                        _cadImportListener, () => new UnitlessPromptResult { Units = CADSettings.Instance.PreferredImportCADModelUnits }, out _);
+                    if (piece != null)
+                    {
+                        pieces.Add(piece);
+                    }
+                }
+            }
+            _cadImportListener = null;
+            InstModelPieces = pieces;
+            _instrumentGraphicUpdateQueue.Enqueue(new InstPakModelUpdate());
+        }
+
         public void UpdateKinematicModel()
         {
             _instrumentGraphicUpdateQueue.Enqueue(new InstPakModelUpdate());

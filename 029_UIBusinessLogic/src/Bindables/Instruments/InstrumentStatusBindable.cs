@@ -13,6 +13,8 @@ using UI.Interfaces.Data;
 using UI.Interfaces.InstrumentInterfaces;
 using UI.Localization;
 using UI.Interfaces.Attributes;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {

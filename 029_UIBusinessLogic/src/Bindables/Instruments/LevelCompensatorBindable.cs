@@ -8,6 +8,7 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces.Attributes;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {

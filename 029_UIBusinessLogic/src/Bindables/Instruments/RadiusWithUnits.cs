@@ -17,6 +17,7 @@ using UI.Localization;
 using System.Runtime.Serialization;
 using System;
 using System.Security.Permissions;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Bindables.Instruments

@@ -11,6 +11,7 @@ using UI.Settings.SettingsModels;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces.Attributes;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {

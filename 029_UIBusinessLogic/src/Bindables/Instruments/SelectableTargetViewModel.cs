@@ -16,6 +16,8 @@ using UI.Localization;
 using UI.Settings.SettingsModels;
 using System;
 using System.Windows.Input;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 using static UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 
 namespace UI.BusinessLogic.Bindables.Instruments

@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {

@@ -13,6 +13,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Bindables.Instruments

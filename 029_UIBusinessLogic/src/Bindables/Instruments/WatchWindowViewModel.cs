@@ -14,6 +14,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Bindables.Instruments
 {
@@ -236,7 +237,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 // exactly one toy gives its name, and anything else gives the multiple-objects
                 // label.
                 ResultName =
-                    projectToList == null || projectToList.Count == 0 ? InstToyVm?.Name.BindableText ?? Strings.Instrument :
+                    projectToList == null || projectToList.Count == 0 ? InstToyVm?.Name.BindableText ?? GARSALIA.Data.Metrology.Strings.Instrument :
                     projectToList.Count == 1 && projectToList[0] is Toy projectionToy ? projectionToy.Name :
                     Strings.MultipleObjects;
             }

@@ -3,6 +3,7 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Commands.AlignmentUserActions

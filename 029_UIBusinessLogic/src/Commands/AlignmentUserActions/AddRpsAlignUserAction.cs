@@ -7,6 +7,7 @@ using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands.AlignmentUserActions
 {

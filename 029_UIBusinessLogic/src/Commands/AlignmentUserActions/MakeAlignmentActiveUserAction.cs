@@ -3,6 +3,7 @@ using GARSALIA.Data.Metrology;
 using System;
 using System.Threading.Tasks;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands.AlignmentUserActions
 {

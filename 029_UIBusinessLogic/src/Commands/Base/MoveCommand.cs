@@ -16,6 +16,8 @@ using System.Security.Cryptography;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Settings;
 using GARSALIA.Instruments.Interface;
+using GARSALIA.Core;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands.Base
 {

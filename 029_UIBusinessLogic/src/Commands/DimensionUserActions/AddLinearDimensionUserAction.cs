@@ -9,6 +9,7 @@ using UI.Injection;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.Commands.DimensionUserActions
 {

@@ -18,6 +18,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Criteria
 {

@@ -4,6 +4,7 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting;
 using UI.Interfaces;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toasts
 {

@@ -19,6 +19,7 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {
@@ -290,9 +291,9 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 if (_quadrantValue == null)
                 {
                     _quadrantValue = new ButtonValue(
-                        displayName: () => string.Empty,
-                        toolTip: () => String.Format("{0} ({1})", Strings.Quadrant, Quadrant),
-                        displayPropertyTooltip: DisplayPropertyTooltip.None,
+                        () => string.Empty,
+                        () => String.Format("{0} ({1})", Strings.Quadrant, Quadrant),
+                        DisplayPropertyTooltip.None,
                         horizontalAlignment: HorizontalAlignment.Center
                     )
                     {

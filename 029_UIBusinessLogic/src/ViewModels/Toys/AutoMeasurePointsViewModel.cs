@@ -15,6 +15,7 @@ using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

@@ -19,6 +19,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Interfaces.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.ViewModels.Toys

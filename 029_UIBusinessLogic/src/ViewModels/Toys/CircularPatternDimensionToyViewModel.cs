@@ -21,6 +21,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using Type = GARSALIA.Data.Metrology.Criteria.Type;
 
 namespace UI.BusinessLogic.ViewModels.Toys

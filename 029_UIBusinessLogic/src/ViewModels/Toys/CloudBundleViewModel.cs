@@ -15,6 +15,7 @@ using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

@@ -10,6 +10,7 @@ using UI.Interfaces.Data;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Data.Framework;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

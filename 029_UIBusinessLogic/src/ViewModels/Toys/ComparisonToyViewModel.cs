@@ -12,6 +12,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using GARSALIA.Core;
 using Group = UI.BusinessLogic.Mapping.Group;
 using IPromptStep = UI.Interfaces.Prompting.IPromptStep;
 

@@ -23,6 +23,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.InstrumentInterfaces;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {
@@ -278,7 +279,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             var step = new AddToConstructionInputBucketStep(() => new List<Toy>(inputBuckets));
             return new PromptInputsCloudEnabledWrapper(facade, inputBuckets, step.YieldList(),
                 //Construction input bucket name is "Features", not "Input Bucket"
-                () => Strings.PointsFeaturesText, () => Strings.Input,
+                () => Strings.PointsFeaturesText, () => GARSALIA.Data.Metrology.Strings.Input,
                 ()=> CloudInputVisibility(constructions)
             );
         }

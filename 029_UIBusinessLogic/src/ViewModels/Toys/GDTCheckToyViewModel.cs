@@ -9,6 +9,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Commands.Base;
 using UI.BusinessLogic.Commands;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

@@ -25,6 +25,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using System.Collections.Generic;
     using System.Linq;
     using System.Runtime.Serialization;
+    using Strings = UI.Localization.Strings;
 
     [Serializable]
     public class GeometryConstructionToyViewModel : ConstructionToyViewModelBase<GeometryConstruction, IGeometryConstructionBehaviorViewModel, IGeometryBehaviorSettingsViewModel>, ICriteria, IProvideColorizationSettingsViewModel, IHaveLinearToleranceValue, IVectorGroupSettingsProvider

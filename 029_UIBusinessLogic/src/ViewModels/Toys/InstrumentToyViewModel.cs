@@ -42,6 +42,8 @@ using UI.Interfaces.Settings.Instruments;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using UI.Interfaces.Prompting;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

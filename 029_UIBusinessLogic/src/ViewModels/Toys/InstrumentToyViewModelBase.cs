@@ -16,6 +16,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using ViewModels.Toys.PhysicalToys;
     using GARSALIA.Core;
     using GARSALIA.Data.Metrology;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// View model for an instrument toy, with an optional lines-of-sight flag that is serialized

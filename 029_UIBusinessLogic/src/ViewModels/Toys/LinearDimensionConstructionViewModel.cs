@@ -19,6 +19,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
     using GARSALIA.Data.Metrology;
     using Type = GARSALIA.Data.Metrology.Criteria.Type;
     using ViewModels.Toys.PhysicalToys;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// View model for a linear dimension between two input features, with tolerance criteria, a

@@ -16,6 +16,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {
@@ -65,7 +66,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			// The step gets a fresh copy of the bucket list on every call, so callers cannot
 			// change the captured list.
 			var addPromptStep = new AddToMeshMakerInputBucketStep(() => { return new List<Toy>(inputBuckets); });
-			return new PromptInputsWrapper(facade, inputBuckets, addPromptStep.YieldList(), () => Strings.Clouds, () => Strings.Input);
+			return new PromptInputsWrapper(facade, inputBuckets, addPromptStep.YieldList(), () => Strings.Clouds, () => GARSALIA.Data.Metrology.Strings.Input);
 		}
 
 		public PromptInputsWrapper GetPromptInputsWrapper(List<Toy> toys)

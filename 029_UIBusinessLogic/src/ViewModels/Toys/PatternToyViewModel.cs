@@ -15,6 +15,7 @@ using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

@@ -22,6 +22,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {

@@ -20,6 +20,7 @@ using UI.Settings.Base;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
+using Strings = UI.Localization.Strings;
 using ColorValue = UI.BusinessLogic.DisplayProperties.ColorValue;
 
 namespace UI.BusinessLogic.ViewModels.Toys

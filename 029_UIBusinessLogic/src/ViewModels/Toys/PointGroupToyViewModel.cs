@@ -16,6 +16,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Localization;
 using UI.Interfaces.Data;
+using Strings = UI.Localization.Strings;
 using ColorValue = UI.BusinessLogic.DisplayProperties.ColorValue;
 
 namespace UI.BusinessLogic.ViewModels.Toys
@@ -208,7 +209,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 					() => new List<Toy>(pointGroups)
 				),
 				() => Strings.PointsFeaturesText,
-				() => Strings.Input
+				() => GARSALIA.Data.Metrology.Strings.Input
 			);
 
 			return inputsWrapper;

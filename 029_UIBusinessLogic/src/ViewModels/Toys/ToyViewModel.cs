@@ -18,6 +18,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.Helpers;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {
@@ -93,7 +94,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         #region ctor & etc
-        protected ToyViewModel(T toy, IFacade facade, VisibilityState desiredVisibility)
+        protected ToyViewModel(T toy, IFacade facade, VisibilityState desiredVisibility = default)
         {
             Facade = facade;
             Toy = toy;

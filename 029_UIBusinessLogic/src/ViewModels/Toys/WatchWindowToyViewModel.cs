@@ -24,6 +24,7 @@ using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Settings;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys
 {
@@ -229,7 +230,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 if (_projectToWrapper == null)
                 {
                     var addTargetstep = new AddProjectionTargetsToWatchWindow(() => Toy);
-                    _projectToWrapper = new PromptInputsWrapper(Facade, Toy.GetReferenceBucket().YieldList(), addTargetstep.YieldList(), () => Strings.Project_To, () => Strings.Input);
+                    _projectToWrapper = new PromptInputsWrapper(Facade, Toy.GetReferenceBucket().YieldList(), addTargetstep.YieldList(), () => Strings.Project_To, () => GARSALIA.Data.Metrology.Strings.Input);
                 }
                 return _projectToWrapper;
             }

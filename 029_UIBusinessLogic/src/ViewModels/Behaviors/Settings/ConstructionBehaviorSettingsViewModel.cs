@@ -18,6 +18,7 @@ using UI.Localization;
 using Prism.Events;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
 {
@@ -74,6 +75,14 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
             _measurementLimit = setting?.MeasurementLimit ?? 0;
         }
         #endregion
+
+        /// <summary>Gives a deserialized settings view model its facade, construction and behaviour again.</summary>
+        public virtual void RestoreContext(IFacade facade, Construction toy, ConstructionBehavior beh)
+        {
+            _facade = facade;
+            Toy = toy;
+            Behavior = beh as TBehavior;
+        }
 
         #region Properties
         protected TBehavior Behavior { get; private set; }

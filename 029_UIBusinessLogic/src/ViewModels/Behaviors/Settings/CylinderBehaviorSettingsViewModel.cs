@@ -18,6 +18,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 using static GARSALIA.Fitting.Geometry.CylinderFit;
 
 #endregion

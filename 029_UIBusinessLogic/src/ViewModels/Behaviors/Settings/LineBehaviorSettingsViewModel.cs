@@ -14,6 +14,7 @@ using UI.Localization;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.ViewModels.Toys;
+using Strings = UI.Localization.Strings;
 
 #endregion
 
@@ -68,7 +69,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     {
                         DataSource = () => Behavior.TypedSettings.OffsetLineInProjectionPlane,
                         EnabledCheck = () => Toy.GetSingleInputPlane()?.toy is PlaneToy,
-                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineSettings.OffsetLineInProjectionPlane), val, Toy),
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineBehaviorSettings.OffsetLineInProjectionPlane), val, Toy),
                         VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector)
                     };
                 }
@@ -93,7 +94,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                         DataSource = () => ((LineBehavior)Behavior).TypedSettings.ReverseOffsetDirectionOfLineInProjectionPlane,
                         EnabledCheck = () => Toy.GetSingleInputPlane()?.toy is PlaneToy,
                         VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector),
-                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineSettings.ReverseOffsetDirectionOfLineInProjectionPlane), val, Toy)
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineBehaviorSettings.ReverseOffsetDirectionOfLineInProjectionPlane), val, Toy)
                     };
                 }
 
@@ -115,7 +116,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     _reverseDirection = new BoolValue(() => Strings.Reverse_Direction, DisplayPropertyTooltip.None)
                     {
                         DataSource = () => Behavior.TypedSettings.ReverseDirection,
-                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), Behavior.TypedSettings, nameof(LineSettings.ReverseDirection), val, Toy)
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), Behavior.TypedSettings, nameof(LineBehaviorSettings.ReverseDirection), val, Toy)
                     };
                 }
 

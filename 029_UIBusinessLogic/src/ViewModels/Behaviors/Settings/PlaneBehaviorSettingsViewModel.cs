@@ -18,6 +18,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Strings = UI.Localization.Strings;
 using static GARSALIA.Fitting.Geometry.PlaneFit;
 
 #endregion
@@ -81,7 +82,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     _constructedPlaneOffset = new LengthValue(() => _facade, () => Strings.Plane_Offset, DisplayPropertyTooltip.None, false)
                     {
                         DataSource = GetPlaneOffset,
-                        OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, (Toy.GetActualBehavior() as PlaneBehavior).TypedSettings, nameof(PlaneSettings.PlaneOffset), _constructedPlaneOffset.BuildingValue, Toy),
+                        OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, (Toy.GetActualBehavior() as PlaneBehavior).TypedSettings, nameof(PlaneBehaviorSettings.PlaneOffset), _constructedPlaneOffset.BuildingValue, Toy),
                         VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.Geometric_BestFitPlaneFromPoints_Box_Cylinder_Ellipse__ExtractedPlaneOffsetFromCone)
                     };
                 }
@@ -104,7 +105,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     _oppositeBisectorPlane = new BoolValue(() => Strings.Opposite_Bisector_Plane, DisplayPropertyTooltip.None)
                     {
                         DataSource = GetOppositeBisectorPlane,
-                        OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, (Toy.GetActualBehavior() as PlaneBehavior).TypedSettings, nameof(PlaneSettings.OppositeBisectorPlane), _oppositeBisectorPlane.BuildingValue, Toy),
+                        OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, (Toy.GetActualBehavior() as PlaneBehavior).TypedSettings, nameof(PlaneBehaviorSettings.OppositeBisectorPlane), _oppositeBisectorPlane.BuildingValue, Toy),
                         VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.Geometric_BestFitPlaneBetweenIntersectingPlanes)
                     };
                 }
@@ -130,7 +131,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     _fitType = new SelectableValue<FitType>(false, () => _fitTypes,
                         () => Behavior.TypedSettings.DesiredFitAlgorithm, () => Strings.Fit_Type, DisplayPropertyTooltip.None, null, null, null)
                     {
-                        OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, Behavior.TypedSettings, nameof(GeometryPlaneSettings.DesiredFitAlgorithm), _fitType.CurrentSelection, Toy),
+                        OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, Behavior.TypedSettings, nameof(PlaneBehaviorSettings.DesiredFitAlgorithm), _fitType.CurrentSelection, Toy),
                         NamerFunc = type => EnumHelper.GetLocalizationKey(type).Translate(),
                         VisibilityCheck = () => ConstructionHelper.IsFitTypeVisible(Behavior)
                     };

@@ -19,6 +19,7 @@ using UI.Interfaces.Managers;
 using UI.Interfaces.PopupViews;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 {
@@ -197,7 +198,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
                     _guidePoints = new ActionInputsWrapper(
                         Facade, PromptForGuidePoints,
                         HelperInputBucket.Yield(),
-                        () => Strings.Guide_Points,
+                        () => GARSALIA.Data.Metrology.Strings.Guide_Points,
                         ShowGuidepointPrompt
                         );
                 }

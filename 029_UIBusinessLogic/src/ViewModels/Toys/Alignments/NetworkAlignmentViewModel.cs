@@ -14,6 +14,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Fitting;
 using GARSALIA.Instruments;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 {
@@ -158,7 +159,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
                                                                      Facade,
                                                                      AlignmentNetwork.GetInstrumentsBucket().YieldList(),
                                                                      new AddInstrumentsToNetworkAlignmentStep(() => AlignmentNetwork).YieldList(),
-                                                                     () => Strings.Instruments,
+                                                                     () => GARSALIA.Data.Metrology.Strings.Instruments,
                                                                      () => Strings.SelectInstrumentsForNetworkAlignmentPrompt,
                                                                      () => Toy.Active));
 

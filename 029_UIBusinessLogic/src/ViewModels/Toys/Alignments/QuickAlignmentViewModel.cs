@@ -15,6 +15,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using Group = UI.BusinessLogic.Mapping.Group;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments

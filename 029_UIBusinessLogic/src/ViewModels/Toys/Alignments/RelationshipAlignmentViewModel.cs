@@ -21,6 +21,7 @@ using UI.BusinessLogic.Commands;
 using UI.Interfaces.Prompting;
 using UI.BusinessLogic.Prompting;
 using GARSALIA.Fitting;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 {
@@ -111,8 +112,8 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
             {
                 if (_removeAllFeatures == null)
                 {
-                    _removeAllFeatures = new ButtonValue(dataSource: null,
-                        method: () => Strings.Remove_All,
+                    _removeAllFeatures = new ButtonValue(null,
+                        () => Strings.Remove_All,
                         horizontalAlignment: HorizontalAlignment.Stretch)
                     {
                         OnUserClicked = RemoveAllFeaturesClicked,

@@ -15,6 +15,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Graphics;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 {

@@ -17,6 +17,7 @@ using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
 using Point = GARSALIA.Geometry.Point;
 using System.Security.Permissions;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

@@ -17,6 +17,8 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces;
+using GARSALIA.Data.Framework;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

@@ -9,6 +9,7 @@ using UI.BusinessLogic.Models;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {
@@ -77,7 +78,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
                     _apexAngle = new AngleValue(() => Facade, () => Strings.Apex_Angle, DisplayPropertyTooltip.None, Toy.IsComputed)
                     {
                         OnUserChanged =
-                            () => new SetPropertyOrFieldCommand(Facade, Toy.ConeGeom, nameof(ConeGeometry.IncludedAngle),
+                            () => new SetPropertyOrFieldCommand(Facade, Toy.ConeGeom, nameof(GARSALIA.Geometry.Cone.IncludedAngle),
                                 _apexAngle.BuildingValue, Toy),
                         DataSource =
                             () => Toy.Valid ? Toy.ConeGeom.IncludedAngle : (double?)null

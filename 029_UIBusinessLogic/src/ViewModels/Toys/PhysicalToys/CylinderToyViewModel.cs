@@ -10,6 +10,7 @@ using UI.BusinessLogic.Models;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces;
+using Strings = UI.Localization.Strings;
 using DisplayPropertyTooltip = UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys

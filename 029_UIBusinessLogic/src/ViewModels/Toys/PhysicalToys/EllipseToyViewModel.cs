@@ -15,6 +15,7 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {
@@ -104,9 +105,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         if (_minorRadius == null) {
           // Shows null while the toy is invalid, so no stale axis value is displayed; edits write
           // MinorAxis directly as the radius.
-          _minorRadius = new LengthValue(() => Facade, () => Strings.Minor_Radius, isComputed: Toy.IsComputed) {
+          _minorRadius = new LengthValue(() => Facade, () => Strings.Minor_Radius, isReadOnly: Toy.IsComputed) {
             DataSource = () => Toy.Valid == false ? null as double? : Toy.EllipseGeom.MinorAxis
-            , OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(EllipseGeometry.MinorAxis), _minorRadius.BuildingValue, Toy)
+            , OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(GARSALIA.Geometry.Ellipse.MinorAxis), _minorRadius.BuildingValue, Toy)
           }
           ;
         }
@@ -121,12 +122,12 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
       get {
         if (_minorDiameter == null) {
           // Displays twice the stored semi-axis; for example, MinorAxis 2.5 shows as diameter 5.0.
-          _minorDiameter = new LengthValue(() => Facade, () => Strings.Minor_Diameter, isComputed: Toy.IsComputed) { DataSource = () => Toy.Valid == false ? null as double? : Toy.EllipseGeom.MinorAxis * 2 }
+          _minorDiameter = new LengthValue(() => Facade, () => Strings.Minor_Diameter, isReadOnly: Toy.IsComputed) { DataSource = () => Toy.Valid == false ? null as double? : Toy.EllipseGeom.MinorAxis * 2 }
           ;
           // Assigned after construction because the lambda reads _minorDiameter, which is only set
           // once the object exists. The entered diameter is halved before storing, so 5.0 becomes
           // MinorAxis 2.5.
-          _minorDiameter.OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(EllipseGeometry.MinorAxis), _minorDiameter.BuildingValue / 2, Toy);
+          _minorDiameter.OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(GARSALIA.Geometry.Ellipse.MinorAxis), _minorDiameter.BuildingValue / 2, Toy);
         }
 
         return _minorDiameter;
@@ -138,9 +139,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
     public LengthValue MajorRadius {
       get {
         if (_majorRadius == null) {
-          _majorRadius = new LengthValue(() => Facade, () => Strings.Major_Radius, isComputed: Toy.IsComputed) {
+          _majorRadius = new LengthValue(() => Facade, () => Strings.Major_Radius, isReadOnly: Toy.IsComputed) {
             DataSource = () => Toy.Valid == false ? null as double? : Toy.EllipseGeom.MajorAxis
-            , OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(EllipseGeometry.MajorAxis), _majorRadius.BuildingValue, Toy)
+            , OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(GARSALIA.Geometry.Ellipse.MajorAxis), _majorRadius.BuildingValue, Toy)
           }
           ;
         }
@@ -155,11 +156,11 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
       get {
         if (_majorDiameter == null) {
           // Diameter view of MajorAxis; for example, MajorAxis 4 shows as 8.
-          _majorDiameter = new LengthValue(() => Facade, () => Strings.Major_Diameter, isComputed: Toy.IsComputed) { DataSource = () => Toy.Valid == false ? null as double? : Toy.EllipseGeom.MajorAxis * 2 }
+          _majorDiameter = new LengthValue(() => Facade, () => Strings.Major_Diameter, isReadOnly: Toy.IsComputed) { DataSource = () => Toy.Valid == false ? null as double? : Toy.EllipseGeom.MajorAxis * 2 }
           ;
           // Same halving rule as the minor diameter: an entered 8 stores MajorAxis 4. Radius and
           // diameter edits both target the same field.
-          _majorDiameter.OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(EllipseGeometry.MajorAxis), _majorDiameter.BuildingValue / 2, Toy);
+          _majorDiameter.OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.EllipseGeom, nameof(GARSALIA.Geometry.Ellipse.MajorAxis), _majorDiameter.BuildingValue / 2, Toy);
         }
 
         return _majorDiameter;

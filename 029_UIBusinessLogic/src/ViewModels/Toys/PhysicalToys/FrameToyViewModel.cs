@@ -17,6 +17,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys {
   [Serializable]
@@ -75,7 +76,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys {
       get
       {
         if (_directionX == null) {
-          _directionX = new UnitVectorValue(() => Facade, () => Strings.Direction, isComputed: Toy.IsComputed) {
+          _directionX = new UnitVectorValue(() => Facade, () => Strings.Direction, readOnly: Toy.IsComputed) {
             DataSource = () => Toy.Valid == false ? null : Toy.Transform.GetXAxis()
           };
         }
@@ -93,7 +94,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys {
         if (_directionY == null) {
           // Both axis rows use the same Strings.Direction label; they differ only in which
           // transform axis they read. Each shows null while the toy is invalid.
-          _directionY = new UnitVectorValue(() => Facade, () => Strings.Direction, isComputed: Toy.IsComputed) { DataSource = () => Toy.Valid == false ? null : Toy.Transform.GetYAxis() }
+          _directionY = new UnitVectorValue(() => Facade, () => Strings.Direction, readOnly: Toy.IsComputed) { DataSource = () => Toy.Valid == false ? null : Toy.Transform.GetYAxis() }
           ;
         }
 
@@ -129,7 +130,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys {
         if (_displaySizeValue == null) {
           // Editable only when the default size is off. Accepted range is 0.05 to 100.0, and the
           // value shown comes from FrameSize, so it reflects the setting while the default is on.
-          var baseLengthValue = new LengthValue(() => Facade, () => Strings.Size, isComputed: false) {
+          var baseLengthValue = new LengthValue(() => Facade, () => Strings.Size, isReadOnly: false) {
             DataSource = () => FrameSize
             , EnabledCheck = () => !_useDefaultFrameSize
             , MinValue = 0.05

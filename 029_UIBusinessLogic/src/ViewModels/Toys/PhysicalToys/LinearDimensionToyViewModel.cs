@@ -12,6 +12,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

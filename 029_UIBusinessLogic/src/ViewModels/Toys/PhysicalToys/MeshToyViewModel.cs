@@ -22,6 +22,7 @@ using UI.BusinessLogic.Models;
 using System.Runtime.Serialization;
 using UI.BusinessLogic.Commands.Base;
 using UI.Interfaces.Commands.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

@@ -10,6 +10,7 @@ using UI.BusinessLogic.Mapping;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {
@@ -57,7 +58,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 				{
 					// Read-only state is fixed from Toy.IsComputed when this value is first built;
 					// later changes to that flag are not picked up.
-					_focalLength = new LengthValue(() => Facade, () => Strings.Focal_Length, DisplayPropertyTooltip.None, Toy.IsComputed);
+					_focalLength = new LengthValue(() => Facade, () => GARSALIA.Data.Metrology.Strings.Focal_Length, DisplayPropertyTooltip.None, Toy.IsComputed);
 					// Shows no value while the feature is invalid, instead of reading a focal
 					// length from invalid geometry.
 					_focalLength.DataSource = () => Toy.Valid ? Toy.ParaboloidGeom.FocalLength : new double?();

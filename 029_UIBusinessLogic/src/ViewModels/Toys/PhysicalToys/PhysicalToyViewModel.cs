@@ -23,6 +23,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 using N = GARSALIA.Core;
 
@@ -208,7 +209,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 			return new ButtonValue(
 				() => Strings.Reverse_Direction,
 				() => Strings.Reverse,
-				horizontalTextAlignment: HorizontalAlignment.Stretch)
+				horizontalAlignment: HorizontalAlignment.Stretch)
 			{ 
 				VisibilityCheck = () => !Toy.IsComputed,
 				OnUserClicked = () => new ReverseDirectionCommand(Facade, Toy)
@@ -228,13 +229,40 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
                         if (!Toy.Valid) return null;
                         // Point features report their own normal; every other feature type uses
                         // its direction.
-                        return Toy is PointToy ? ((PointToy)Toy).Normal : Toy.GetDirection();
+                        return Toy is PointToy point ? point.Normal : Toy.GetDirection();
                     },
 				};
 			}
 			return _direction;
 		}
 		#endregion Direction
+
+		#region Begin and end
+
+		/// <summary>The start of a line or cylinder axis (read only).</summary>
+		protected CoordinateValue GetBeginCoordinateDisplayProperty() => _beginCoordinate ?? (_beginCoordinate =
+			new CoordinateValue(() => Facade, () => Strings.Begin, DisplayPropertyTooltip.None, true) { DataSource = () => GetEndPoint(true) });
+
+		/// <summary>The end of a line or cylinder axis (read only).</summary>
+		protected CoordinateValue GetEndCoordinateDisplayProperty() => _endCoordinate ?? (_endCoordinate =
+			new CoordinateValue(() => Facade, () => Strings.End, DisplayPropertyTooltip.None, true) { DataSource = () => GetEndPoint(false) });
+
+		private N.NVector GetEndPoint(bool begin)
+		{
+			if (!Toy.Valid)
+			{
+				return null;
+			}
+			N.NVector start = null, end = null;
+			switch (Toy.GetGeometry())
+			{
+				case GARSALIA.Geometry.Line line: line.GetEndPoints(out start, out end); break;
+				case GARSALIA.Geometry.Cylinder cylinder: cylinder.GetEndPoints(out start, out end); break;
+			}
+			return begin ? start : end;
+		}
+
+		#endregion Begin and end
 
 		#region Projected Angles
 

@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 
 using GARSALIA.Logging;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 {

@@ -11,6 +11,7 @@ using UI.Interfaces;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 using static UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 

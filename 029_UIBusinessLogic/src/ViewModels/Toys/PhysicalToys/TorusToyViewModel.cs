@@ -11,6 +11,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using static UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
@@ -81,7 +82,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public LengthValue MinorRadius =>
             _minorRadius ?? (_minorRadius = new LengthValue(() => Facade, () => Strings.Minor_Radius, None, Toy.IsComputed)
             {
-                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(TorusGeom.MinorRadius), _minorRadius.BuildingValue, Toy),
+                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(GARSALIA.Geometry.Torus.MinorRadius), _minorRadius.BuildingValue, Toy),
                 DataSource = () => !Toy.Valid ? (double?)null : Toy.TorusGeom.MinorRadius
             });
 
@@ -94,7 +95,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             _minorDiameter ?? (_minorDiameter = new LengthValue(() => Facade, () => Strings.Minor_Diameter, None, Toy.IsComputed)
             {
                 DataSource = () => !Toy.Valid ? (double?)null : Toy.TorusGeom.MinorRadius * 2,
-                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(TorusGeom.MinorRadius), _minorDiameter.BuildingValue / 2, Toy)
+                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(GARSALIA.Geometry.Torus.MinorRadius), _minorDiameter.BuildingValue / 2, Toy)
             });
 
         /// <summary>
@@ -105,7 +106,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public LengthValue MajorRadius =>
             _majorRadius ?? (_majorRadius = new LengthValue(() => Facade, () => Strings.Major_Radius, None, Toy.IsComputed)
             {
-                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(TorusGeom.MajorRadius), _majorRadius.BuildingValue, Toy),
+                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(GARSALIA.Geometry.Torus.MajorRadius), _majorRadius.BuildingValue, Toy),
                 DataSource = () => !Toy.Valid ? (double?)null : Toy.TorusGeom.MajorRadius
             });
 
@@ -118,7 +119,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             _majorDiameter ?? (_majorDiameter = new LengthValue(() => Facade, () => Strings.Major_Diameter, None, Toy.IsComputed)
             {
                 DataSource = () => !Toy.Valid ? (double?)null : Toy.TorusGeom.MajorRadius * 2,
-                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(TorusGeom.MajorRadius), _majorDiameter.BuildingValue / 2, Toy)
+                OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.TorusGeom, nameof(GARSALIA.Geometry.Torus.MajorRadius), _majorDiameter.BuildingValue / 2, Toy)
             });
 
         [Property(Group.Geometry_ProjectedAngles, true, 5, "ToyProjectedAnglesTemplate")]

@@ -16,6 +16,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
     using UI.Interfaces.Data;
     using UI.Interfaces.Prompting;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Scripted step that sets a chosen alignment active or inactive when played.

@@ -18,6 +18,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
     using UI.Interfaces.Data;
     using UI.Interfaces.Prompting;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Scripted step that freezes or thaws a computable item by setting its ActivelyComputed flag.

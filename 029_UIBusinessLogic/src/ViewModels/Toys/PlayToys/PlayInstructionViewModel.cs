@@ -10,6 +10,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
     using UI.Interfaces.Commands.Base;
     using UI.Interfaces.Data;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Scripted step that only shows a message and does nothing else when played.

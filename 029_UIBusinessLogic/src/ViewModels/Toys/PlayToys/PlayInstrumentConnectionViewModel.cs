@@ -16,6 +16,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
     using UI.Interfaces.Commands.Base;
     using UI.Interfaces.Data;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Scripted step that connects or disconnects the single chosen instrument.

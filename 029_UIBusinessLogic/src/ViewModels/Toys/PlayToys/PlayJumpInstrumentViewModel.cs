@@ -9,6 +9,7 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Prompting;
 using UI.Interfaces.Commands.Base;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 {

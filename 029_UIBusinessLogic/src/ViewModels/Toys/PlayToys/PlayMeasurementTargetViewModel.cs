@@ -11,6 +11,8 @@ using GARSALIA.Data.Framework;
 using UI.BusinessLogic.Mapping;
 using UI.Localization;
 using System.Collections.Generic;
+using UI.Interfaces.Prompting;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 {

@@ -11,6 +11,8 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Interfaces.Commands.Base;
 using GARSALIA.Core;
+using UI.Interfaces.Prompting;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 {

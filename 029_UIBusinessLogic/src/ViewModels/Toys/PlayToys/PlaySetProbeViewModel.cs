@@ -30,6 +30,10 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// </summary>
         private RadiusWithUnits _selectedRadius = RadiusWithUnits.StaticRadiusOptions.FirstOrDefault();
 
+        public targetType SelectedTargetType => _selectedTargetType;
+
+        public RadiusWithUnits SelectedRadius => _selectedRadius;
+
         #endregion
 
         #region Constructors

@@ -15,6 +15,7 @@ using UI.Interfaces.Prompting;
 using UI.Localization;
 using GARSALIA.Data.Metrology;
 using System.Security.Permissions;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 {

@@ -17,6 +17,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.Reports;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 #endregion Using Directives
 
 namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions

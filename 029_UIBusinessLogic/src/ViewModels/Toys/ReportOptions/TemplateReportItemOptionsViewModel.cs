@@ -11,6 +11,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions
     using UI.BusinessLogic.Mapping;
     using UI.Interfaces.Data;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     /// <summary>
     /// Report option whose only property is an Edit button that opens the drawing template editor

@@ -9,6 +9,7 @@ using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Bindables;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
 {

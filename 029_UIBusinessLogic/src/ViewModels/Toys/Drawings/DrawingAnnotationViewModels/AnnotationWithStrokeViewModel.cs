@@ -12,6 +12,7 @@ using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
     using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
     using Color = System.Drawing.Color;
 
     namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels

@@ -10,6 +10,7 @@ using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
 {

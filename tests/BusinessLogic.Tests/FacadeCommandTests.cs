@@ -1,0 +1,54 @@
+using System.Threading.Tasks;
+using DryIoc;
+using GARSALIA.Core;
+using GARSALIA.Data.Metrology;
+using Prism.Events;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Commands;
+using UI.Injection;
+using UI.Interfaces;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    public class FacadeCommandTests
+    {
+        /// <summary>The services the start registers before it makes a facade (see UI.Shell).</summary>
+        private static void StartServices()
+        {
+            if (IoC.Current != null)
+            {
+                return;
+            }
+            DryCannoli.Start();
+            DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
+            DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
+            DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
+        }
+
+        [Fact]
+        public async Task CommandRunThroughFacadeChangesModelAndUndoes()
+        {
+            StartServices();
+
+            // Built as FacadeManager.NewFacade builds it.
+            var facade = new UI.BusinessLogic.Facade.Facade(new MetrologyBuilding(), false);
+            facade.SetRootCubby();
+            facade.Initialize();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            var toy = facade.Building.AddPoint(facade.Building.Root, "P1", new NVector(1, 2, 3)).GetToy();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            var oldName = toy.Name;
+
+            await facade.CommandRunner.Run(new RenameToyCommand(facade, toy, "Renamed by test", true, false));
+            Assert.Equal("Renamed by test", toy.Name);
+            Assert.True(facade.CommandRunner.Undoer.CanUndo);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(oldName, toy.Name);
+
+            facade.Dispose();
+        }
+    }
+}
