@@ -114,7 +114,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             else if (rds.rdsConfiguredForTracker == true)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ErrorMsg,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                         "Failed to connect to RDS. Check RDS install and connection, and reconnect to try again.");
             }
             else
@@ -122,7 +122,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 // When not configured, the connection is dropped before the control panel opens,
                 // so the user reconnects after changing the stage setting.
                 DisconnectFromPhoenix();
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ErrorMsg,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                         "RDS is not configured for Tracker. Set it in RDS Control Panel, close Control Panel, let RDS finish, and then reconnect.");
                 rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.stages);
             }
@@ -445,7 +445,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
         public override InstrumentAction GetGARSALIAFilterParameters()
         {
-            var paramSetter = new InstrumentAction(InstrumentAction.AcType.LineScanSetParameters);
+            var paramSetter = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter);
             paramSetter.name = "Alrinor RDS Scanner Parameters";
             return paramSetter;
         }

@@ -194,12 +194,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 case (int)LMFStatusMessages.SixD_Ok:
                     logger.Debug("6D Status OK");
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.Sleeping,
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady,
                         "TScan 6D Status OK");
                     break;
                 case (int)LMFStatusMessages.SixD_Invalid:
                     logger.Debug("Invalid 6D Status");
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.SoftError,
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,
                         "TScan Invalid 6D Status");
                     break;
                 case (int)LMFStatusMessages.Scan_Started:
@@ -211,20 +211,20 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     logger.Debug(">>>>>>SCAN STOPPED");
                     break;
                 case (int)LMFStatusMessages.PhoenixIsNotRunning:
-                    SendHUDStatusMsg(hudStatusType.Compensating);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.HardError
+                    SendHUDStatusMsg(hudStatusType.notReady);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error
                         , "Could not connect to TScan. Check connection/Collect installation/TwinCAT status, and retry.");
-                    SendHUDStatusMsg(hudStatusType.Disconnected);
+                    SendHUDStatusMsg(hudStatusType.disconnected);
                     break;
                 case (int)LMFStatusMessages.CompensationMissing:
-                    SendHUDStatusMsg(hudStatusType.Compensating);
+                    SendHUDStatusMsg(hudStatusType.notReady);
 
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.HardError
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error
                         , "Scanner has not yet been compensated. Check compensation or import cal. file in TrackePilot, and retry.");
                     DisconnectFromTScan(); // Need this because call to "StartScanner()" keeps scanner on
                     OnScannerSwitchedOff(); // also needed
 
-                    SendHUDStatusMsg(hudStatusType.Disconnected);
+                    SendHUDStatusMsg(hudStatusType.disconnected);
 
                     break;
                 case (int)LMFStatusMessages.LaserLocked:
@@ -238,7 +238,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         if (lastLockedTarget != (int)laserLockedOn.onTScan)
                         {
-                            SendHUDStatusMsg(hudStatusType.Compensating);
+                            SendHUDStatusMsg(hudStatusType.notReady);
                         }
 
                         if (drivenToPosition)
@@ -257,7 +257,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         }
 
                         lastLockedTarget = -1;
-                        SendHUDStatusMsg(hudStatusType.Sleeping);
+                        SendHUDStatusMsg(hudStatusType.notReady);
                         break;
 
                     }
@@ -271,41 +271,41 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         // second time in a row so disconnect
 
                         closing = true;  // Prevents crash if scan is on or spinning down (prevents dbl attempt to disconnect)
-                        SendHUDStatusMsg(hudStatusType.Compensating);
+                        SendHUDStatusMsg(hudStatusType.notReady);
 
 
                         lastLockedTarget = -1;
                         OnScannerSwitchedOff();
                         if (targetType == (int)laserLockedOn.onReflector)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.DisableCart, "Disconnecting TScan. When complete, you may reconnect to the tracker as desired."
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Disconnecting TScan. When complete, you may reconnect to the tracker as desired."
                                 );
                         }
                         else
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.DisableCart, "Disconnecting TScan. When complete, you may reconnect to the tracker. " +
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Disconnecting TScan. When complete, you may reconnect to the tracker. " +
                                 "You may need to break the beam again once connected to get a valid tip change from the probe."
                                 );
                         }
 
-                        parent.SendHUDStatusMsg(hudStatusType.Disconnected);
+                        parent.SendHUDStatusMsg(hudStatusType.disconnected);
 
                         break;
                     }
                     else
                     {
                         lastLockedTarget = targetType;
-                        SendHUDStatusMsg(hudStatusType.SoftError);
+                        SendHUDStatusMsg(hudStatusType.warning);
 
                         parent.justCaughtBeamOffTScan = true;
 
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.UserAction, "Break beam and lock again " + ((laserLockedOn)targetType).ToString() + " to Disconnect from TScan");
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController, "Break beam and lock again " + ((laserLockedOn)targetType).ToString() + " to Disconnect from TScan");
                         break;
                     }
                 case (int)LMFStatusMessages.LaserNotLocked:
                     logger.Debug("LASER NOT LOCKED");
 
-                    SendHUDStatusMsg(hudStatusType.SoftError);
+                    SendHUDStatusMsg(hudStatusType.warning);
                     break;
             }
         }
@@ -315,24 +315,24 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             if (GARSALIALineScanFilter == null)
             {
-                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.Setup) { name = "Alrinor TScan Scanner Parameters" };
+                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter) { name = "Alrinor TScan Scanner Parameters" };
                 ActionParamDoubleWithRange ptpPar = new ActionParamDoubleWithRange("Point to Point",
-                    0.5, 0.0, 10.0, InstrumentActionParameter.UnitType.LengthInMillimeters);
+                    0.5, 0.0, 10.0, InstrumentActionParameter.UnitType.length);
                 ptpPar.SetID(1);
                 ActionParamDoubleWithRange ltlPar = new ActionParamDoubleWithRange("Line to Line",
-                    0.1, 0.0, 10.0, InstrumentActionParameter.UnitType.LengthInMillimeters);
+                    0.1, 0.0, 10.0, InstrumentActionParameter.UnitType.length);
                 ltlPar.SetID(2);
                 ActionParamDoubleWithRange maAngPar = new ActionParamDoubleWithRange("Max Angle",
-                    55.0, 0.0, 90.0, InstrumentActionParameter.UnitType.AngleInDegrees);
+                    55.0, 0.0, 90.0, InstrumentActionParameter.UnitType.angle);
                 maAngPar.SetID(3);
                 ActionParamDoubleWithRange clopenPar = new ActionParamDoubleWithRange("Close Gap Size",
-                   0.0, 0.0, 10.0, InstrumentActionParameter.UnitType.LengthInMillimeters);
+                   0.0, 0.0, 10.0, InstrumentActionParameter.UnitType.length);
                 clopenPar.SetID(7);
                 ActionParamDoubleWithRange expTimeP = new ActionParamDoubleWithRange("Exposure Time",
-                    1, 0.25, 20, InstrumentActionParameter.UnitType.TimeInMilliseconds);
+                    1, 0.25, 20, InstrumentActionParameter.UnitType.time_milliSec);
                 expTimeP.SetID(13);
                 ActionParamDoubleWithRange greySizeP = new ActionParamDoubleWithRange("Line Width",
-                    95.0, 40.0, 100.0, InstrumentActionParameter.UnitType.Percentage);
+                    95.0, 40.0, 100.0, InstrumentActionParameter.UnitType.percent);
                 greySizeP.SetID(16);
                 ActionParamStringList reflectionFilter = new ActionParamStringList("Reflection Filter", "Low");
                 reflectionFilter.AddMode("Standard", false);

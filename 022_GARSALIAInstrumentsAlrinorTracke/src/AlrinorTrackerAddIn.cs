@@ -69,6 +69,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         private static double rotationUpdateTolerance = 0.1;//tenth of a degree
 
+        /// <summary>Status codes the T-Scan interop reports through its scan-status callback (TScanInteractor).</summary>
+        public enum LMFStatusMessages { LaserLocked, LaserNotLocked, SixD_Ok, SixD_Invalid, Scan_Started, Scan_Stopped, PhoenixIsNotRunning, CompensationMissing }
+
+        /// <summary>Links of the tracker model (.lst), base first: the head turns on az, the telescope on el.</summary>
+        public enum FBridgeLink { stand, trunk, az, el }
+
         /// <summary>
         /// The sub-interfaces are created up front so the host can fetch them before Connect.
         /// Connect links them back to this object with SetParent only on a fresh connect, not while
@@ -199,7 +205,15 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         private string lmfdllVersion = "1.6.0.6706";
 
         private const string TPPASSWORD = "";
-        private string pathToTrackerPilot = "";
+        private string pathToTrackerPilot = TrackerPilotFolder();
+
+        /// <summary>TrackerPilot's program folder as its installation registers it (App Paths); empty when it is not installed.</summary>
+        private static string TrackerPilotFolder()
+        {
+            const string key = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\TrackerPilot.exe";
+            return (Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + key, "Path", null)
+                    ?? Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\" + key, "Path", null)) as string ?? "";
+        }
 
         /// <summary>
         /// Default stability window: 0.1 mm held for 0.5 s. Connect raises the space to 0.5 mm on
@@ -507,24 +521,24 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     string sMessage = "Following Exceptions were thrown:\n\n";
                     sMessage += ex.Number + " " + ex.Title + "\n" + ex.Message;
                     logger.Debug(sMessage);
-                    conStatus.hudStat = hudStatusType.CommErrorConnecting;
+                    conStatus.hudStat = hudStatusType.error;
                     // For LMF error 10011 the message is shown for 1.5 s and the host is then told
                     // to go back to tracker selection instead of just reporting a connection
                     // error.
                     if (ex.Number == 10011)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Title + Environment.NewLine + ex.Message + Environment.NewLine + ex.Solution,false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Title + Environment.NewLine + ex.Message + Environment.NewLine + ex.Solution,false);
                         InsertDelay(1500);
-                        conStatus.hudStat = hudStatusType.TrackerSelection;
+                        conStatus.hudStat = hudStatusType.information;
                     }
                     conStatus.generalStatusMsg = ex.Message;
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Connect Exception",false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Connect Exception",false);
                     logger.Debug("LMF Connect Exception");
-                    conStatus.hudStat = hudStatusType.CommErrorConnecting;
+                    conStatus.hudStat = hudStatusType.error;
                     conStatus.generalStatusMsg = "LMF Connect Exception";
                     return false;
                 }
@@ -560,7 +574,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     // On a mismatch the tracker is disconnected and the model actually found is
                     // reported back, so the host can show what was really connected.
                     connectedConnectionAttributes.modelID = "Alrinor " + AlrinorMF.Tkr.ProductName + " Laser Tracker";
-                    conStatus.hudStat = hudStatusType.CommErrorConnecting;
+                    conStatus.hudStat = hudStatusType.error;
                     AlrinorMF.Tkr.Disconnect();
                     return false;
                 }
@@ -577,7 +591,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             else
             {
                 connectedConnectionAttributes.modelID = "Alrinor " + AlrinorMF.Tkr.ProductName + " Laser Tracker";
-                conStatus.hudStat = hudStatusType.CommErrorConnecting;
+                conStatus.hudStat = hudStatusType.error;
                 AlrinorMF.Tkr.Disconnect();
                 return false;
             }
@@ -663,7 +677,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 // to close it before measuring.
                 if(AlrinorMF.Tkr.ProductName.Contains("960") && AlrinorMF.Tkr.QuickRelease?.Value == false)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorSearching, "Quick Release is Open" + Environment.NewLine + "Close the Quick Release", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Quick Release is Open" + Environment.NewLine + "Close the Quick Release", false);
                 }
                 // The handlers are run once by hand so the HUD and the target state match the
                 // tracker's current state without waiting for the first change event.
@@ -708,7 +722,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 if (!isSwitchingBetweenLMFandScanning && !isRunningTPWizard)
                 {
-                    SendHUDStatusMsg(hudStatusType.TrackerConnected);
+                    SendHUDStatusMsg(hudStatusType.connected);
                 }
                 if (AlrinorMF.Tkr.ProductName.Contains("401") || AlrinorMF.Tkr.ProductName.Contains("402") || AlrinorMF.Tkr.ProductName.Contains("403"))
                 {
@@ -721,13 +735,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 {
                     isConnected = true;
                     isInitialized = true;
-                    conStatus.hudStat = hudStatusType.TrackerConnected;
+                    conStatus.hudStat = hudStatusType.connected;
                     UpdateHUDStatusBeamState(false);
                     // On a reconnect after a scanner session the saved attributes are left as they
                     // were, so the stored parameters are not overwritten.
                     if (isSwitchingBetweenLMFandScanning)
                     {
-                        SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                        SendHUDStatusMsg(hudStatusType.information);
                     }
                     else
                     {
@@ -742,22 +756,22 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     // A scanner target that was locked before the connect cannot be used yet. The
                     // user must break the beam and lock again, or in automation mode the TScan is
                     // connected straight away.
-                    if (currentTargetAttributes.targType == targetType.TScan_LAS)
+                    if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                     {
-                        SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on LAS to connect the scanner.", false);
+                        SendHUDStatusMsg(hudStatusType.information);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on LAS to connect the scanner.", false);
                     }
-                    else if (currentTargetAttributes.targType == targetType.TScan)
+                    else if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan)
                     {
                         if (!automationModeOn)
                         {
-                            SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on TScan to connect the scanner.", false);
+                            SendHUDStatusMsg(hudStatusType.information);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on TScan to connect the scanner.", false);
                         }
                         else if (!ConnectToTScan(out errMsg))
                         {
                             failedTScanConnection = true;
-                            conStatus.hudStat = hudStatusType.TrackerSelection;
+                            conStatus.hudStat = hudStatusType.information;
                             conStatus.generalStatusMsg = errMsg;
                             return false;
                         }
@@ -777,7 +791,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         //LOW BATTERY
                         prcnMsg = conStatus.generalStatusMsg = precon.Title + Environment.NewLine + precon.Description + Environment.NewLine + precon.Solution;
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.LMFPreConWarningsLater, prcnMsg,false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.precondition, prcnMsg,false);
                         
                         SavedConnectionAttributes.SetEqualTo(connectedConnectionAttributes);
                         ReadAndSendWeatherInfo();
@@ -788,7 +802,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     else if (precon.Number == 200018)
                     {
                         prcnMsg = conStatus.generalStatusMsg = precon.Title + Environment.NewLine + precon.Description + Environment.NewLine + precon.Solution;
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.StabilizingLaser, prcnMsg, true);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize, prcnMsg, true);
                         isLaserStabilized = false;
                         logger.Debug("LLLLLLLL STABILIZING!! Connect Precons: " + prcnMsg);
                         SavedConnectionAttributes.SetEqualTo(connectedConnectionAttributes);
@@ -821,17 +835,17 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     switch (AlrinorMF.Tkr.Measurement.Status.Value)
                     {
                         case (EMeasurementStatus.ReadyToMeasure):
-                            conStatus.hudStat = hudStatusType.ReadyForMeas;
-                            SendHUDStatusMsg(hudStatusType.ReadyForMeas);
+                            conStatus.hudStat = hudStatusType.ready;
+                            SendHUDStatusMsg(hudStatusType.ready);
                             break;
 
                         case (EMeasurementStatus.NotReady):
-                            conStatus.hudStat = hudStatusType.ConfirmNoTool;
-                            SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
+                            conStatus.hudStat = hudStatusType.information;
+                            SendHUDStatusMsg(hudStatusType.information);
                             break;
 
                         default:
-                            conStatus.hudStat = hudStatusType.ToleranceTrackerSelected;
+                            conStatus.hudStat = hudStatusType.information;
                             break;
                     }
                     conStatus.generalStatusMsg = laserWaitingString;
@@ -841,22 +855,22 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     if (AlrinorMF.Tkr.Measurement.Status.Preconditions.Count <= 0)
                     {
                         string errMsg = "";
-                        if (currentTargetAttributes.targType == targetType.TScan_LAS)
+                        if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                         {
-                            SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on LAS to connect the scanner.", false);
+                            SendHUDStatusMsg(hudStatusType.information);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on LAS to connect the scanner.", false);
                         }
-                        else if (currentTargetAttributes.targType == targetType.TScan)
+                        else if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan)
                         {
                             if (!automationModeOn)
                             {
-                                SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on TScan to connect the scanner.", false);
+                                SendHUDStatusMsg(hudStatusType.information);
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on TScan to connect the scanner.", false);
                             }
                             else if (!ConnectToTScan(out errMsg))
                             {
                                 failedTScanConnection = true;
-                                conStatus.hudStat = hudStatusType.TrackerSelection;
+                                conStatus.hudStat = hudStatusType.information;
                                 conStatus.generalStatusMsg = errMsg;
                                 return false;
                             }
@@ -867,7 +881,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 else
                 {
-                    conStatus.hudStat = hudStatusType.TrackerSelection;
+                    conStatus.hudStat = hudStatusType.information;
                     // The precondition text is preferred over the initialization wait text as the
                     // failure message.
                     conStatus.generalStatusMsg = String.IsNullOrWhiteSpace(prcnMsg) ? laserWaitingString : prcnMsg;
@@ -888,7 +902,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             if (isSwitchingBetweenLMFandScanning || isRunningTPWizard)
             {
-                SendHUDStatusMsg(hudStatusType.TrackerConnected);
+                SendHUDStatusMsg(hudStatusType.connected);
             }
             isConnected = true;
             if (!isInitialized)
@@ -954,7 +968,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             if (AlrinorMF.Tkr.ProductName.Contains("960") || AlrinorMF.Tkr.ProductName.Contains("930"))
             {
-                PowerObject controller = new PowerObject("Controller", PowerType.Unknown, 100);
+                PowerObject controller = new PowerObject("Controller", PowerType.Mains, 100);
                 var value = AlrinorMF.Tkr?.PowerSource?.ControllerPowerStatus?.RunsOn.Value;
                 // A missing controller power status sends no update.
                 if (!value.HasValue) return;
@@ -971,11 +985,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         break;
 
                     case (EPowerSource.AC):
-                        controller.SetType(PowerType.Charging);
+                        controller.SetType(PowerType.Mains);
                         break;
 
                     case EPowerSource.InternalBattery:
-                        controller.SetType(PowerType.InternalBattery);
+                        controller.SetType(PowerType.Battery);
                         // For the internal battery the level is read from the sensor power status,
                         // not from the controller.
                         controller.SetPowerLevel(AlrinorMF.Tkr.PowerSource.SensorPowerStatus.Level.Value);
@@ -988,7 +1002,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
             if (AlrinorMF.Tkr.ProductName.Contains("40"))
             {
-                PowerObject sensor = new PowerObject("Sensor", PowerType.Unknown, 100);
+                PowerObject sensor = new PowerObject("Sensor", PowerType.Mains, 100);
                 EPowerSource sensorPower = AlrinorMF.Tkr.PowerSource.SensorPowerStatus.RunsOn.Value;
                 switch (sensorPower)
                 {
@@ -998,11 +1012,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         break;
 
                     case (EPowerSource.AC):
-                        sensor.SetType(PowerType.Charging);
+                        sensor.SetType(PowerType.Mains);
                         break;
 
                     case (EPowerSource.InternalBattery):
-                        sensor.SetType(PowerType.InternalBattery);
+                        sensor.SetType(PowerType.Battery);
                         sensor.SetPowerLevel(AlrinorMF.Tkr.PowerSource.SensorPowerStatus.Level.Value);
                         break;
 
@@ -1013,7 +1027,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         return;
                 }
 
-                PowerObject controller = new PowerObject("Controller", PowerType.Unknown, 100);
+                PowerObject controller = new PowerObject("Controller", PowerType.Mains, 100);
                 EPowerSource controllerPower = AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.RunsOn.Value;
                 switch (controllerPower)
                 {
@@ -1023,11 +1037,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         break;
 
                     case (EPowerSource.AC):
-                        controller.SetType(PowerType.Charging);
+                        controller.SetType(PowerType.Mains);
                         break;
 
                     case (EPowerSource.InternalBattery):
-                        controller.SetType(PowerType.InternalBattery);
+                        controller.SetType(PowerType.Battery);
                         controller.SetPowerLevel(AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.Level.Value);
                         break;
                 }
@@ -1136,8 +1150,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     // the tracker can be reconnected.
                     if (tscanScanning.DisconnectFromTScan())
                     {
-                        SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "You may now reconnect to the tracker at any time.", false);
+                        SendHUDStatusMsg(hudStatusType.information);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "You may now reconnect to the tracker at any time.", false);
                         isSwitchingBetweenLMFandScanning = false;
                     }
                     AlrinorMF.Tkr.Disconnect();
@@ -1151,7 +1165,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 string sMessage = "Disconnect Exception thrown:\n\n";
                 sMessage += ex.Number + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(sMessage);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message,true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message,true);
                 return false;
             }
             isConnected = false;
@@ -1192,17 +1206,17 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 sEArgs.hudStat = hudStatus;
                 _hostConnectEventHandlers.OnStatusChangedHandler(sEArgs);
                 
-                if(hudStatus == hudStatusType.TrackerConnected)
+                if(hudStatus == hudStatusType.connected)
                 {
                     switch (AlrinorMF.Tkr.Measurement.Status.Value)
                     {
                         case (EMeasurementStatus.ReadyToMeasure):
-                            _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs { hudStat = hudStatusType.ReadyForMeas });
+                            _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs { hudStat = hudStatusType.ready });
                             break;
 
                         case (EMeasurementStatus.NotReady):
-                            sEArgs.hudStat = hudStatusType.ConfirmNoTool;
-                            _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs { hudStat = hudStatusType.ConfirmNoTool });
+                            sEArgs.hudStat = hudStatusType.information;
+                            _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs { hudStat = hudStatusType.information });
                             break;
 
                     }
@@ -1242,22 +1256,22 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             if (AlrinorMF.Tkr?.Measurement.Status.Value == EMeasurementStatus.ReadyToMeasure)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ReadyForMeas, "", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, "", false);
             }
             else if (AlrinorMF.Tkr?.Measurement.Status.Value == EMeasurementStatus.MeasurementInProgress)
             {
                 if (!noMeasUpdate)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.MeasureInProgress, "", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.measuring, "", false);
                 }
             }
             else if (AlrinorMF.Tkr?.Measurement.Status.Value == EMeasurementStatus.NotReady)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ConfirmNoTool, "", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "", false);
             }
             else if (AlrinorMF.Tkr?.Measurement.Status.Value != EMeasurementStatus.Invalid)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ToleranceTrackerSelected, "", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "", false);
             }
         }
 
@@ -1274,16 +1288,16 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (AlrinorMF.Tkr.ProductName.Contains("401") || AlrinorMF.Tkr.ProductName.Contains("402") || AlrinorMF.Tkr.ProductName.Contains("403"))
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.LMFRuntimeError, warning.Title + Environment.NewLine + warning.Description + Environment.NewLine + warning.Solution, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, warning.Title + Environment.NewLine + warning.Description + Environment.NewLine + warning.Solution, false);
                     return;
                 }
             }
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorSearching, warning.Title + Environment.NewLine + warning.Description + Environment.NewLine + warning.Solution, false);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, warning.Title + Environment.NewLine + warning.Description + Environment.NewLine + warning.Solution, false);
         }
         private void LMFTkrOnInformationArrived(LMF.Tracker.Tracker sender, LmfInformation info)
         {
             logger.Info("Information Arrived: " + info.Title);
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, info.Title + Environment.NewLine + info.Description + Environment.NewLine + info.Solution, false);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, info.Title + Environment.NewLine + info.Description + Environment.NewLine + info.Solution, false);
         }
 
         private void LMFTkrOnErrorArrived(LMF.Tracker.Tracker sender, LmfError error)
@@ -1296,29 +1310,29 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (AlrinorMF.Tkr.Targets?.Selected is BProbe)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.LMFRuntimeError, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
                 }
                 else
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
                 }
             }
             else if (measuringLevel)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.LMFRuntimeError, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 measuringLevel = false;
                 UpdateHUDStatusBeamState(false);
             }
 
             else
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
             }
 
             if (wasMeasuring)
             {
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
             }
         }
         #endregion LMF event handlers
@@ -1398,6 +1412,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 settingsNames.Add("Record Position");
 
             }
+            // The TrackerPilot wizards ShowSettings runs, under their wizard type names.
+            settingsNames.Add("- TP Wizard Commands -");
+            settingsNames.AddRange(Enum.GetNames(typeof(ECheckWizardType)));
+            settingsNames.AddRange(Enum.GetNames(typeof(ECompensationWizardType)));
             return settingsNames.Count > 0;
         }
 
@@ -1413,12 +1431,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // into results. Wizard entries are matched against the ECheckWizardType and
             // ECompensationWizardType enum names, so settingsName must be spelled exactly like an
             // enum member.
-            results = new InstrumentAction(InstrumentAction.AcType.CreateFile);
+            results = new InstrumentAction(InstrumentAction.AcType.Custom);
             results.name = settingsName;
 
             if (settingsName == "Generate L-File")
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Generating Log File", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Generating Log File", false);
                 try
                 {
                     string FilePathName = AlrinorMF.Tkr.GenerateLFile();
@@ -1427,16 +1445,16 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message,false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message,false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Toggle Laser Exception",false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Toggle Laser Exception",false);
                     return false;
                 }
                 { 
-                    SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                    SendHUDStatusMsg(hudStatusType.information);
                 }
                 return true;
             }
@@ -1464,7 +1482,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 if (!tscanAttempted)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't Record TScan reflector position unless running TScan.", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't Record TScan reflector position unless running TScan.", false);
                     ActionParamString rvStr = new ActionParamString("Can't Record TScan reflector position unless running TScan.");
                     results.parameters.Add(rvStr);
                     return false;
@@ -1480,7 +1498,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (isRunningScanner)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't change face while running scanner.", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't change face while running scanner.", false);
                     ActionParamString rvRes = new ActionParamString("Can't change face while running scanner.");
                     results.parameters.Add(rvRes);
                     return false;
@@ -1492,7 +1510,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     results.parameters.Add(rvRes);
                     return false;
                 }
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Changing Face", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Changing Face", false);
                 bool result = false;
                 // Change Face is run on the UI thread, where LMF events are dispatched.
                 MainDispatcher.Invoke(() => result = iDrive.ChangeFace());
@@ -1501,14 +1519,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 {
                     ActionParamString rvRes = new ActionParamString("Change Face succeeded");
                     results.parameters.Add(rvRes);
-                    SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                    SendHUDStatusMsg(hudStatusType.information);
                     return true;
                 }
                 else
                 {
                     ActionParamString rvRes = new ActionParamString("Change Face failed");
                     results.parameters.Add(rvRes);
-                    SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                    SendHUDStatusMsg(hudStatusType.information);
                     return false;
                 }
 
@@ -1517,7 +1535,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (isRunningScanner)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't toggle laser while running scanner.", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't toggle laser while running scanner.", false);
                     ActionParamString rvRes = new ActionParamString("Can't toggle laser while running scanner.");
                     results.parameters.Add(rvRes);
                     return false;
@@ -1536,12 +1554,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Toggle Laser Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Toggle Laser Exception", false);
                     return false;
                 }
             }
@@ -1549,13 +1567,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (isRunningScanner)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't sleep tracker while running scanner.", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't sleep tracker while running scanner.", false);
                     ActionParamString rvRes = new ActionParamString("Can't sleep tracker while running scanner.");
                     results.parameters.Add(rvRes);
                     return false;
                 }
 
-                InstrumentAction settingsUI = new InstrumentAction(InstrumentAction.AcType.SetGeneralSettings);
+                InstrumentAction settingsUI = new InstrumentAction(InstrumentAction.AcType.Custom);
                 settingsUI.name = "Alrinor Sleep";
                 ActionParamDateTime dtParam = new ActionParamDateTime("Wake Up Time", System.DateTime.Now.AddHours(16.0));
                 settingsUI.parameters.Add(dtParam);
@@ -1568,7 +1586,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (isRunningScanner)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't shut down tracker while running scanner.", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't shut down tracker while running scanner.", false);
                     ActionParamString rvRes = new ActionParamString("Can't shut down tracker while running scanner.");
                     results.parameters.Add(rvRes);
                     return false;
@@ -1581,12 +1599,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF ShutDown Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF ShutDown Exception", false);
                     return false;
                 }
             }
@@ -1598,7 +1616,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         if (isRunningScanner)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't run TPWizard command while running scanner.", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't run TPWizard command while running scanner.", false);
                             ActionParamString rvRes = new ActionParamString("Can't run TPWizard command while running scanner.");
                             results.parameters.Add(rvRes);
                             return false;
@@ -1622,18 +1640,18 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             string sMsg = "TP Wizard Exception thrown:\\n\\n";
                             sMsg += ex.Number + " " + ex.Title + "\n" + ex.Message;
                             logger.Debug(sMsg);
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, true);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, true);
                             ActionParamString rvRes = new ActionParamString("Wizard Failed - Exception: " + ex.Message);
                             results.parameters.Add(rvRes);
                             return false;
                         }
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "WAIT! Reconnecting to Tracker", false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "WAIT! Reconnecting to Tracker", false);
                         StatusChangedEventArgs connectedParams = null;
                         // Reconnects with the saved attributes and writes the result back into
                         // them, so the stored attributes follow what was actually connected.
                         bool reconnected = this.Connect(SavedConnectionAttributes, out SavedConnectionAttributes, out connectedParams);
                         isRunningTPWizard = false;
-                        SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                        SendHUDStatusMsg(hudStatusType.information);
                         return reconnected;
                     }
                 }
@@ -1643,7 +1661,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         if (isRunningScanner)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Can't run TPWizard command while running scanner.", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Can't run TPWizard command while running scanner.", false);
                             ActionParamString rvRes = new ActionParamString("Can't run TPWizard command while running scanner.");
                             results.parameters.Add(rvRes);
                             return false;
@@ -1663,16 +1681,16 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             string sMsg = "TP Wizard Exception thrown:\n\n";
                             sMsg += ex.Number + " " + ex.Title + "\n" + ex.Message;
                             logger.Debug(sMsg);
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, true);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, true);
                             ActionParamString rvRes = new ActionParamString("Wizard Failed - Exception: " + ex.Message);
                             results.parameters.Add(rvRes);
                             return false;
                         }
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "WAIT! Reconnecting to Tracker", false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "WAIT! Reconnecting to Tracker", false);
                         StatusChangedEventArgs connectedParams = null;
                         bool reconnected = this.Connect(SavedConnectionAttributes, out SavedConnectionAttributes, out connectedParams);
                         isRunningTPWizard = false;
-                        SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                        SendHUDStatusMsg(hudStatusType.information);
                         return reconnected;
                     }
                 }
@@ -1721,16 +1739,16 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             }
                             else
                             {
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF GotoStandBy - Failed to cast AT40x Tracker", false);
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF GotoStandBy - Failed to cast AT40x Tracker", false);
                             }
                         }
                         catch (LmfException ex)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                         }
                         catch (Exception)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF GotoStandBy Exception", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF GotoStandBy Exception", false);
                         }
                     }
                     else if (AlrinorMF.Tkr.ProductName.Contains("402"))
@@ -1744,16 +1762,16 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             }
                             else
                             {
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF GotoStandBy - Failed to cast AT40x Tracker", false);
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF GotoStandBy - Failed to cast AT40x Tracker", false);
                             }
                         }
                         catch (LmfException ex)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                         }
                         catch (Exception)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF GotoStandBy Exception", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF GotoStandBy Exception", false);
                         }
                     }
                     else if (AlrinorMF.Tkr.ProductName.Contains("403"))
@@ -1767,17 +1785,17 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             }
                             else
                             {
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF GotoStandBy - Failed to cast AT40x Tracker", false);
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF GotoStandBy - Failed to cast AT40x Tracker", false);
                             }
 
                         }
                         catch (LmfException ex)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                         }
                         catch (Exception)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF GotoStandBy Exception", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF GotoStandBy Exception", false);
                         }
                     }
                     else
@@ -1788,11 +1806,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         }
                         catch (LmfException ex)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                         }
                         catch (Exception)
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Sleep Exception", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Sleep Exception", false);
                         }
                     }
                 }
@@ -1873,7 +1891,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 bool success;
                 try
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Homing", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Homing", false);
                     AlrinorTrackerProbing iProbe = _probing as AlrinorTrackerProbing;
                     bool ptMeasWasRunning = iProbe.isStablePtMeasuring || wasMeasuring;
                     if (ptMeasWasRunning)
@@ -1885,13 +1903,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         _reMeasTimer = new System.Threading.Timer(new TimerCallback(ReMeasTimerCallback), this, 2000, 1000000);
                     }
-                    SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                    SendHUDStatusMsg(hudStatusType.information);
                     success = true;
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Title + Environment.NewLine + ex.Description + Environment.NewLine + ex.Solution, true);
+                    SendHUDStatusMsg(hudStatusType.information);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Title + Environment.NewLine + ex.Description + Environment.NewLine + ex.Solution, true);
                     logger.Debug(ex.Title + "::" + ex.Description + "::" + ex.Solution);
                     success = false;
                 }
@@ -1909,36 +1927,36 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         public void PopulateTPWizardResults(string wizName, EWizardResult wizRes, out InstrumentAction saResults)
         {
-            saResults = new InstrumentAction(InstrumentAction.AcType.CreateFile);
+            saResults = new InstrumentAction(InstrumentAction.AcType.Custom);
             saResults.name = wizName;
             ActionParamString rvRes = new ActionParamString("Result");
             switch (wizRes)
             {
-                case (EWizardResult.Success):
+                case (EWizardResult.PASS):
                     rvRes.value = "Wizard Passed";
                     break;
-                case (EWizardResult.ExecutablePathError):
+                case (EWizardResult.PATH_TO_TRACKER_PILOT_WRONG):
                     rvRes.value = "Path to Tracker Pilot Wrong. Ensure proper installation, and run once.";
                     break;
-                case (EWizardResult.CommunicationError):
+                case (EWizardResult.PASSING_PARAMETERS_ERROR):
                     rvRes.value = "An error occurred while passing parameters to the TP Wizard dll.";
                     break;
-                case (EWizardResult.UnsupportedWizardTypeError):
+                case (EWizardResult.NOT_SUPPORTED):
                     rvRes.value = "The specified wizard type is not supported.";
                     break;
-                case (EWizardResult.CanNotConnectError):
+                case (EWizardResult.FAIL_TO_CONNECT):
                     rvRes.value = "Could not connect to the specified address.";
                     break;
-                case (EWizardResult.Fault):
+                case (EWizardResult.OUT_OF_TOLERANCE):
                     rvRes.value = "The measurements taken in the process are out of tolerance.";
                     break;
-                case (EWizardResult.UserCanceled):
+                case (EWizardResult.ABORTED_BY_USER):
                     rvRes.value = "The wizard process was canceled by the user.";
                     break;
-                case (EWizardResult.UnExpectedError):
+                case (EWizardResult.EXCEPTION_ERROR):
                     rvRes.value = "An unexpected exception occurred.";
                     break;
-                case (EWizardResult.ImpedimentError):
+                case (EWizardResult.IMPEDIMENT):
                     rvRes.value = "An impediment is blocking the start of the wizard.";
                     break;
                 default:
@@ -1947,9 +1965,9 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
 
             saResults.parameters.Add(rvRes);
-            if (wizRes != EWizardResult.Success)
+            if (wizRes != EWizardResult.PASS)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, wizName + Environment.NewLine + rvRes.value, true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, wizName + Environment.NewLine + rvRes.value, true);
             }
         }
 
@@ -2072,14 +2090,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
                     isLaserStabilized = false;
                     string msg = precon.Title + Environment.NewLine + precon.Description + Environment.NewLine + precon.Solution;
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.StabilizingLaser, msg, true);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize, msg, true);
                     logger.Debug("PreconditionsOnChanged gotStabliizing, sending: " + msg);
                     return;
                 }
             }
             if (!isLaserStabilized)
             {
-                SendHUDStatusMsg(hudStatusType.LaserStabilized);
+                SendHUDStatusMsg(hudStatusType.completedLaserStabilize);
                 logger.Info("PreconditionsOnChanged>>>>LASER STABILIZED");
                 isLaserStabilized = true;
                 _isLaserStabilizedEvent.Set();
@@ -2119,7 +2137,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 //don't send this event if this was about the scanner and just started
                 if (!justCaughtBeamOnTScan || !AlrinorMF.Tkr.ProductName.Contains("901"))
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.LMFPreConWarningsLater, otherStuff, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.precondition, otherStuff, false);
                 }
             }
         }
@@ -2131,12 +2149,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         private void InitializationFinished(LMF.Tracker.Tracker sender, LmfException ex)
         {
-            SendHUDStatusMsg(hudStatusType.InitializeFinished);
+            SendHUDStatusMsg(hudStatusType.completedInitialize);
             isInitializing = false;
             if (ex != null)
             {
                 logger.Error("Tracker Initialization EXCEPTION: " + ex.Title + "::" + ex.Description + "::" + ex.Solution);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Title + Environment.NewLine + ex.Description + Environment.NewLine + ex.Solution + Environment.NewLine + "Please remedy and Re-Initialize", true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Title + Environment.NewLine + ex.Description + Environment.NewLine + ex.Solution + Environment.NewLine + "Please remedy and Re-Initialize", true);
                 isInitialized = false;
             }
             else
@@ -2146,11 +2164,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 switch (AlrinorMF.Tkr.Measurement.Status.Value)
                 {
                     case (EMeasurementStatus.ReadyToMeasure):
-                        SendHUDStatusMsg(hudStatusType.ReadyForMeas);
+                        SendHUDStatusMsg(hudStatusType.ready);
                         break;
 
                     case (EMeasurementStatus.NotReady):
-                        SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
+                        SendHUDStatusMsg(hudStatusType.information);
                         break;
                 }
                 
@@ -2158,22 +2176,22 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 ReadAndSendPowerSourceInfo();
 
                 string errMsg = "";
-                if (currentTargetAttributes.targType == targetType.TScan_LAS)
+                if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                 {
-                    SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on LAS to connect the scanner.", false);
+                    SendHUDStatusMsg(hudStatusType.information);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on LAS to connect the scanner.", false);
                 }
-                else if (currentTargetAttributes.targType == targetType.TScan)
+                else if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan)
                 {
                     if (!automationModeOn)
                     {
-                        SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on TScan to connect the scanner.", false);
+                        SendHUDStatusMsg(hudStatusType.information);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on TScan to connect the scanner.", false);
                     }
                     else if (!ConnectToTScan(out errMsg))
                     {
                         failedTScanConnection = true;
-                        SendHUDStatusMsg(hudStatusType.ConfirmToolStation);
+                        SendHUDStatusMsg(hudStatusType.information);
                     }
 
                 }
@@ -2186,14 +2204,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             if (exception != null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.LMFRuntimeError, "Measurement Exception" + Environment.NewLine + exception.Title + Environment.NewLine + exception.Description + Environment.NewLine + exception.Solution, false);
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
-                SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Measurement Exception" + Environment.NewLine + exception.Title + Environment.NewLine + exception.Description + Environment.NewLine + exception.Solution, false);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
+                SendHUDStatusMsg(hudStatusType.information);
                 // Error 40103, or a title containing "Connection Error", is also reported as a
                 // lost connection.
                 if (exception.Number == 40103 || exception.Title.Contains("Connection Error"))
                 {
-                    SendHUDStatusMsg(hudStatusType.ConfirmToolStation);
+                    SendHUDStatusMsg(hudStatusType.information);
                 }
             }
             else if (measurements.Count > 0)
@@ -2219,7 +2237,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             if (measurements == null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "Null Measurement Received", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Null Measurement Received", false);
                 return;
             }
             LMF.Tracker.MeasurementResults.Measurement lmfMeas = measurements[0];
@@ -2254,7 +2272,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 saMeas.info.Add(lmfMeas.Info.ToString());
                 saMeas.info.Add(currentProbeTipInfo);
                 iProbe.OnMeasurement(saMeas);
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 iProbe.OnProbingStopped();
             }
             else if (lmfMeas is StationaryMeasurement3D)
@@ -2271,14 +2289,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
                 iProbe.OnMeasurement(saMeas);
                 wasMeasuring = false;
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 iProbe.OnProbingStopped();
 
                 // On 40x units during stable point measuring, MeasureStarted is sent again right
                 // away because the stable loop goes on to the next point.
                 if ((AlrinorMF.Tkr.ProductName.Contains("403") || AlrinorMF.Tkr.ProductName.Contains("402") || AlrinorMF.Tkr.ProductName.Contains("401")) && iProbe.isStablePtMeasuring)
                 {
-                    SendHUDStatusMsg(hudStatusType.MeasureStarted);
+                    SendHUDStatusMsg(hudStatusType.measuring);
                 }
 
             }
@@ -2306,12 +2324,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 wasMeasuring = false;
                 iProbe.OnMeasurement(saMeas);
                 logger.Trace("TwoFaceMeasurement Arrived, send measureStopped");
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 iProbe.OnProbingStopped();
 
                 if ((AlrinorMF.Tkr.ProductName.Contains("403") || AlrinorMF.Tkr.ProductName.Contains("402") || AlrinorMF.Tkr.ProductName.Contains("401")) && iProbe.isStablePtMeasuring)
                 {
-                    SendHUDStatusMsg(hudStatusType.MeasureStarted);
+                    SendHUDStatusMsg(hudStatusType.measuring);
                 }
 
             }
@@ -2410,7 +2428,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     InstrumentAction active = iProbe.GetAcquisitionProfiles().GetActionByName(iProbe.GetCurrentAcquisitionProfile());
                     // With pegging enabled on a point profile, the last position becomes the
                     // reference for the minimum-motion check and the auto-stop timer is armed.
-                    if (active.ActionType == InstrumentAction.AcType.MeasurePoint)
+                    if (active.ActionType == InstrumentAction.AcType.SpatialScan)
                     {
                         fixedPosForMotionCheck = esDHV.GetCartesian();
                         ActionParamBool abp = active.GetParameterByName("Stable to Iterate for SMR") as ActionParamBool;
@@ -2449,7 +2467,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             if (measurements == null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "Null Triggered Measurement Received", false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Null Triggered Measurement Received", false);
                 return;
             }
             LMF.Tracker.MeasurementResults.TriggeredMeasurement lmfMeas = measurements[0];
@@ -2621,7 +2639,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         public async void StartWaitForMinMotionTriggerAndThenWaitForStableAndRestartMeas()
         {
-            SendHUDStatusMsg(hudStatusType.MeasureStarted);
+            SendHUDStatusMsg(hudStatusType.measuring);
             _hostConnectEventHandlers.OnNextFeature();
             firstLoopPosSet = false;
             minMotionLoopCheck = true;
@@ -2688,7 +2706,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         {
                             await Task.Delay(50, ct);
                             checkMinMotion = true;
-                            SendHUDStatusMsg(hudStatusType.MeasureStarted);
+                            SendHUDStatusMsg(hudStatusType.measuring);
                             if (!minMotionLoopCheck)
                             {
                                 break;
@@ -2793,7 +2811,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     }
                     else if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.ReadyToMeasure)
                     {
-                        SendHUDStatusMsg(hudStatusType.MeasureStarted);
+                        SendHUDStatusMsg(hudStatusType.measuring);
                         await Task.Delay(50, ct);
                         // isStable is set true here so the inner loop first waits for the target
                         // to become unstable, which means it has been moved. A target that is just
@@ -2828,7 +2846,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         if (AlrinorMF.Tkr.Measurement.Status.Value != EMeasurementStatus.NotReady)
                         {
 
-                            SendHUDStatusMsg(hudStatusType.MeasureDelay);
+                            SendHUDStatusMsg(hudStatusType.waitingForStable);
                             while (isStable == false)
                             {
                                 CheckStableConditionWithoutBlockingTargetPositionChangedHandler();
@@ -2849,8 +2867,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         }
 
                         InstrumentAction active = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe?.GetCurrentAcquisitionProfile());
-                        if ((active != null && active.ActionType == InstrumentAction.AcType.MeasurePoint) ||
-                            (active != null && active.ActionType == InstrumentAction.AcType.Stream))
+                        if ((active != null && active.ActionType == InstrumentAction.AcType.SpatialScan) ||
+                            (active != null && active.ActionType == InstrumentAction.AcType.TemporalScan))
                         {
                             iProbe?.OnPointScanStarted();
                         }
@@ -2937,7 +2955,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             try
             {
 
-                while (procWait == procWaitStatus.waiting && stableLoopCheck)
+                while (procWait == procWaitStatus.pw_waiting && stableLoopCheck)
                 {
                     if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.MeasurementInProgress)
                     {
@@ -2955,36 +2973,36 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         }
                         if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.ReadyToMeasure)
                         {
-                            if (procWait == procWaitStatus.aborted)
+                            if (procWait == procWaitStatus.pw_doneabort)
                             {
                                 break;
                             }
                             if (AlrinorMF.Tkr.Measurement.Status.Value != EMeasurementStatus.NotReady)
                             {
-                                SendHUDStatusMsg(hudStatusType.MeasureStarted);
+                                SendHUDStatusMsg(hudStatusType.measuring);
                                 InsertDelay(50);
                                 isStable = true;
                                 while (isStable == true)
                                 {
                                     CheckStableConditionWithoutBlockingTargetPositionChangedHandler();
                                     InsertDelay(10);
-                                    if (procWait != procWaitStatus.waiting || !stableLoopCheck || AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady)
+                                    if (procWait != procWaitStatus.pw_waiting || !stableLoopCheck || AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady)
                                     {
                                         break;
                                     }
                                 }
-                                if (procWait == procWaitStatus.aborted)
+                                if (procWait == procWaitStatus.pw_doneabort)
                                 {
                                     break;
                                 }
                                 if (AlrinorMF.Tkr.Measurement.Status.Value != EMeasurementStatus.NotReady)
                                 {
-                                    SendHUDStatusMsg(hudStatusType.MeasureDelay);
+                                    SendHUDStatusMsg(hudStatusType.waitingForStable);
                                     while (isStable == false)
                                     {
                                         CheckStableConditionWithoutBlockingTargetPositionChangedHandler();
                                         InsertDelay(10);
-                                        if (procWait == procWaitStatus.aborted || !stableLoopCheck || AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady)
+                                        if (procWait == procWaitStatus.pw_doneabort || !stableLoopCheck || AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady)
                                         {
                                             break;
                                         }
@@ -3004,7 +3022,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 logger.Debug("WaitForStableWhileNotAborted Exception..." + ex.Message);
             }
-            SendHUDStatusMsg(hudStatusType.MeasureStopped);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
         }
 
         /// <summary>
@@ -3198,13 +3216,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             currentProbeTipInfo = "";
             if (target.IsSelectable)
             {
-                if (currentTargetAttributes.targType == targetType.TScan || currentTargetAttributes.targType == targetType.TScan_LAS)
+                if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan || currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                 {
-                    SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                    SendHUDStatusMsg(hudStatusType.information);
                 }
                 // Every selectable target starts as the default reflector type. Names that do not
                 // match any of the substrings below keep it.
-                currentTargetAttributes.targType = targetType.SCampbellReflector;
+                currentTargetAttributes.targType = targetType.tt_reflector_rrr;
                 if (AlrinorMF.Tkr.Targets.Selected == null)
                 {
                     return;
@@ -3222,27 +3240,27 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     surfaceOfsDist = curTarget.SurfaceOffset.Value;
                     if (longName.Contains("RRR"))
                     {
-                        currentTargetAttributes.targType = targetType.Campbell15;
+                        currentTargetAttributes.targType = targetType.tt_reflector_rrr;
                     }
                     else if (longName.Contains("TBR"))
                     {
-                        currentTargetAttributes.targType = targetType.Home05;
+                        currentTargetAttributes.targType = targetType.tt_reflector_tbr;
                     }
                     else if (longName.Contains("Break"))
                     {
-                        currentTargetAttributes.targType = targetType.BreakBeam;
+                        currentTargetAttributes.targType = targetType.tt_none;
                     }
                     else if (longName.Contains("Mirror"))
                     {
-                        currentTargetAttributes.targType = targetType.Mirror;
+                        currentTargetAttributes.targType = targetType.tt_reflector_mirror;
                     }
                     else if (longName.Contains("Cateye"))
                     {
-                        currentTargetAttributes.targType = targetType.CatsEye;
+                        currentTargetAttributes.targType = targetType.tt_reflector_cateye;
                     }
                     else if(longName.Contains("SCE"))
                     {
-                        currentTargetAttributes.targType = targetType.SmallCatsEye;
+                        currentTargetAttributes.targType = targetType.tt_reflector_sce;
                     }
                     lmfLockOnToken = curTarget.GetLockOnToken();
                 }
@@ -3259,7 +3277,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         // compensation.
                         surfaceOfsDist = .25 * 25.4 * 2.0; // diameter of probe...
                     }
-                    currentTargetAttributes.targType = targetType.PassiveProbe; //not used
+                    currentTargetAttributes.targType = targetType.tt_6D_bprobe; //not used
                     longName = target.ProductName + target.Name;
                     lmfLockOnToken = curProbe.GetLockOnToken();
                     if (iProbe != null)
@@ -3283,41 +3301,41 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 LMF.Tracker.Targets.Probes.ActiveProbes.ActiveProbe curProbe = target as LMF.Tracker.Targets.Probes.ActiveProbes.ActiveProbe;
                 if (curProbe == null)
                 {
-                    currentTargetAttributes.targType = targetType.SCampbellReflector;
+                    currentTargetAttributes.targType = targetType.tt_reflector_rrr;
                     return;
                 }
-                if (currentTargetAttributes.targType == targetType.TScan || currentTargetAttributes.targType == targetType.TScan_LAS)
+                if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan || currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                 {
                     if (!(curProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.TScan) && !(curProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.LAS))
                     {
-                        SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                        SendHUDStatusMsg(hudStatusType.information);
                     }
                 }
 
                 lmfLockOnToken = curProbe.GetLockOnToken();
                 if (curProbe is TProbe)
                 {
-                    currentTargetAttributes.targType = targetType.TProbe;
+                    currentTargetAttributes.targType = targetType.tt_6D_tprobe;
                 }
                 else if (curProbe is TMacBasic)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroBasic;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_basic;
                 }
                 else if (curProbe is TMacExtended)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroExtend;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_extended;
                 }
                 else if (curProbe is TMacFrame)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroFrame;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_frame;
                 }
                 else if (curProbe is TMacInspect)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroInspect;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_inspect;
                 }
                 else if (curProbe is TMacMultiface)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroMultiface;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_multiface;
                 }
                 else if (curProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.LAS)
                 {
@@ -3325,7 +3343,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     // The LAS connects only if the previous target was already the LAS, which
                     // means the user broke the beam and locked again. On a 901 it is never
                     // connected from here.
-                    if (currentTargetAttributes.targType == targetType.TScan_LAS)
+                    if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                     {
                         if (!AlrinorMF.Tkr.ProductName.Contains("901"))
                         {
@@ -3334,25 +3352,25 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             if (!ConnectToPhoenix(out errMsg))
                             {
                                 failedLASConnection = true;
-                                SendHUDStatusMsg(hudStatusType.ConfirmToolStation);
+                                SendHUDStatusMsg(hudStatusType.information);
                             }
                             else
                             {
-                                SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                                SendHUDStatusMsg(hudStatusType.information);
                             }
                         }
                     }
                     else
                     {
-                        currentTargetAttributes.targType = targetType.TScan_LAS;
-                        SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
+                        currentTargetAttributes.targType = targetType.tt_linescanner_LAS;
+                        SendHUDStatusMsg(hudStatusType.information);
                         if (AlrinorMF.Tkr.ProductName.Contains("901"))
                         {
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "RDS does not support the LAS when running a 901.", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "RDS does not support the LAS when running a 901.", false);
                         }
                         else
                         { 
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on LAS to connect the scanner.", false);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on LAS to connect the scanner.", false);
                         }
                     }
                     return;
@@ -3360,32 +3378,32 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 else if (curProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.TScan)
                 {
                     logger.Debug("TScan locked!!");
-                    if (currentTargetAttributes.targType == targetType.TScan || automationModeOn)
+                    if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan || automationModeOn)
                     {
-                        currentTargetAttributes.targType = targetType.TScan;
+                        currentTargetAttributes.targType = targetType.tt_linescanner_tscan;
                         ((AlrinorTrackerProbing)_probing)?.OnTipChange(0.0, curProbe.Name, false, currentTargetAttributes);
                         string errMsg;
                         if (!ConnectToTScan(out errMsg))
                         {
                             failedTScanConnection = true;
-                            SendHUDStatusMsg(hudStatusType.ConfirmToolStation);
+                            SendHUDStatusMsg(hudStatusType.information);
                         }
                         else
                         {
-                            SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                            SendHUDStatusMsg(hudStatusType.information);
                         }
                     }
                     else
                     {
-                        currentTargetAttributes.targType = targetType.TScan;
-                        SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
+                        currentTargetAttributes.targType = targetType.tt_linescanner_tscan;
+                        SendHUDStatusMsg(hudStatusType.information);
                         justCaughtBeamOnTScan = true;
                         if (AlrinorMF.Tkr.ProductName.Contains("901"))
                         {
                             // Short pause on the 901 before prompting, so the laser can stabilize.
                             InsertDelay(250); //to allow laser to be stabilized
                         }
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget, "Break beam and lock again on TScan to connect the scanner.", false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "Break beam and lock again on TScan to connect the scanner.", false);
                     }
                     return;
                 }
@@ -3408,7 +3426,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 return;
             }
             logger.Debug("PRESELECTED TARGET CHANGE! " + target.Name);
-            currentTargetAttributes.targType = targetType.SCampbellReflector;
+            currentTargetAttributes.targType = targetType.tt_reflector_rrr;
             currentTargetAttributes.canAccommodateTooling = true;
             if (target.IsSelectable)
             {
@@ -3429,27 +3447,27 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     double _ = curTarget.SurfaceOffset.Value;
                     if (longName.Contains("RRR"))
                     {
-                        currentTargetAttributes.targType = targetType.Campbell15;
+                        currentTargetAttributes.targType = targetType.tt_reflector_rrr;
                     }
                     else if (longName.Contains("TBR"))
                     {
-                        currentTargetAttributes.targType = targetType.Home05;
+                        currentTargetAttributes.targType = targetType.tt_reflector_tbr;
                     }
                     else if (longName.Contains("Break"))
                     {
-                        currentTargetAttributes.targType = targetType.BreakBeam;
+                        currentTargetAttributes.targType = targetType.tt_none;
                     }
                     else if (longName.Contains("Mirror"))
                     {
-                        currentTargetAttributes.targType = targetType.Mirror;
+                        currentTargetAttributes.targType = targetType.tt_reflector_mirror;
                     }
                     else if (longName.Contains("Cateye"))
                     {
-                        currentTargetAttributes.targType = targetType.CatsEye;
+                        currentTargetAttributes.targType = targetType.tt_reflector_cateye;
                     }
                     else if (longName.Contains("SCE"))
                     {
-                        currentTargetAttributes.targType = targetType.SmallCatsEye;
+                        currentTargetAttributes.targType = targetType.tt_reflector_sce;
                     }
                     lmfLockOnToken = curTarget.GetLockOnToken();
                 }
@@ -3460,7 +3478,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         double _ = curProbe.TipCompensation.BallRadius.Value;
                     }
-                    currentTargetAttributes.targType = targetType.PassiveProbe;
+                    currentTargetAttributes.targType = targetType.tt_6D_bprobe;
                     lmfLockOnToken = curProbe.GetLockOnToken();
                 }
             }
@@ -3474,36 +3492,36 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 lmfLockOnToken = curProbe.GetLockOnToken();
                 if (curProbe is TProbe)
                 {
-                    currentTargetAttributes.targType = targetType.TProbe;
+                    currentTargetAttributes.targType = targetType.tt_6D_tprobe;
                 }
                 else if (curProbe is TMacBasic)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroBasic;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_basic;
                 }
                 else if (curProbe is TMacExtended)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroExtend;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_extended;
                 }
                 else if (curProbe is TMacFrame)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroFrame;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_frame;
                 }
                 else if (curProbe is TMacInspect)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroInspect;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_inspect;
                 }
                 else if (curProbe is TMacMultiface)
                 {
-                    currentTargetAttributes.targType = targetType.TMacroMultiface;
+                    currentTargetAttributes.targType = targetType.tt_6D_tmac_multiface;
                 }
                 else if (curProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.LAS)
                 {
-                    currentTargetAttributes.targType = targetType.TScan_LAS;
+                    currentTargetAttributes.targType = targetType.tt_linescanner_LAS;
                     currentTargetAttributes.canAccommodateTooling = false;
                 }
                 else if (curProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.TScan)
                 {
-                    currentTargetAttributes.targType = targetType.TScan;
+                    currentTargetAttributes.targType = targetType.tt_linescanner_tscan;
                     currentTargetAttributes.canAccommodateTooling = false;
                 }
             }
@@ -3542,13 +3560,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     if (ex.Number == 1840707 || ex.Number == 840707 || ex.Number == 380011 || ex.Number == 705) //time out
                     {
                         logger.Trace("<<<<<<<<<set waitfortarget status");
-                        SendHUDStatusMsg(hudStatusType.LockOnRequested);
-                        CheckDriveWaitingAndSet(procWaitStatus.foundTarget);
+                        SendHUDStatusMsg(hudStatusType.searching);
+                        CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
                         return;
                     }
                 }
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorSearching, ex.Title + "::" + ex.Description + "::" + ex.Solution, false);
-                CheckDriveWaitingAndSet(procWaitStatus.failed);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Title + "::" + ex.Description + "::" + ex.Solution, false);
+                CheckDriveWaitingAndSet(procWaitStatus.pw_donefail);
             }
             else
             {
@@ -3559,19 +3577,19 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         if (_statusReadyReceived)
                         {
-                            CheckDriveWaitingAndSet(procWaitStatus.foundTarget);
+                            CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
                             return;
                         }
                     }
                     else
                     {
-                        CheckDriveWaitingAndSet(procWaitStatus.foundTarget);
+                        CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
                         return;
                     }
                 }
                 else
                 {
-                    CheckDriveWaitingAndSet(procWaitStatus.foundTarget);
+                    CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
                 }
             }
         }
@@ -3582,10 +3600,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         private void CheckPosDoneReadyCondition()
         {
             AlrinorTrackerDriving iDrive = _driving as AlrinorTrackerDriving;
-            if (iDrive.eWaitingForTarget == procWaitStatus.waiting)
+            if (iDrive.eWaitingForTarget == procWaitStatus.pw_waiting)
             {
-                iDrive.eWaitingForTarget = procWaitStatus.foundTarget;
-                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                iDrive.eWaitingForTarget = procWaitStatus.pw_donesuccess;
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 _statusReadyResetEvent.Set();
             }
             if (AlrinorMF.Tkr.ProductName.Contains("40")||AlrinorMF.Tkr.ProductName.Contains("90"))
@@ -3594,14 +3612,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 {
                     if (_posDoneReceived)
                     {
-                        CheckDriveWaitingAndSet(procWaitStatus.foundTarget);
+                        CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
                         return;
                     }
                 }
             }
             else
             { 
-                CheckDriveWaitingAndSet(procWaitStatus.foundTarget);
+                CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
             }
         }
         
@@ -3615,7 +3633,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         private void CheckDriveWaitingAndSet(procWaitStatus status)
         {
             AlrinorTrackerDriving iDrive = _driving as AlrinorTrackerDriving;
-            if (iDrive.eDriveToWaiting == procWaitStatus.waiting)
+            if (iDrive.eDriveToWaiting == procWaitStatus.pw_waiting)
             {
                 iDrive.eDriveToWaiting = status;
                 _posDoneResetEvent.Set();
@@ -3632,7 +3650,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             if (ex != null)
             {
                 LmfException myLastException = new LmfException(ex);
-                iDrive.eSearchWaiting = procWaitStatus.failed;
+                iDrive.eSearchWaiting = procWaitStatus.pw_donefail;
                 logger.Debug("targetsearch done fail " + myLastException.Title + "::" + myLastException.Description + "::" + myLastException.Solution);
                 
                 iDrive.FinishedTargetSearch(false);
@@ -3640,7 +3658,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             else
             {
                 logger.Debug("targetsearch completed");
-                iDrive.eSearchWaiting = procWaitStatus.foundTarget;
+                iDrive.eSearchWaiting = procWaitStatus.pw_donesuccess;
                 iDrive.FinishedTargetSearch(true);
             }
             UpdateHUDStatusBeamState(false);
@@ -3672,14 +3690,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     logger.Trace("StatusOnChanged ReadyToMeasure");
                     if (iProbe != null && !iProbe.isStablePtMeasuring)
                     {
-                        SendHUDStatusMsg(hudStatusType.ReadyForMeas);
+                        SendHUDStatusMsg(hudStatusType.ready);
                         if (AlrinorMF.Tkr.ProductName.Contains("901"))
                         {
                             if (wasMeasuring && AlrinorMF.Tkr.Measurement.Profiles.Selected.Name.Contains("Stationary"))
                             {
                                 wasMeasuring = false;
                                 iProbe.OnProbingStopped();
-                                SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                                SendHUDStatusMsg(hudStatusType.measureStopped);
                                 logger.Debug("901 WasMeasuring stationary pt. when ready status received.  Sent measureStopped");
                             }
                         }
@@ -3693,10 +3711,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     wasMeasuring = true; //this is the only place wasMeasuring gets set to true
                     iProbe.OnProbingStarted();
                     logger.Trace("status changed: EMeasurementStatus.MeasurementInProgress. send measuring state to ui");
-                    SendHUDStatusMsg(hudStatusType.MeasureInProgress);
+                    SendHUDStatusMsg(hudStatusType.measuring);
                     break;
                 case EMeasurementStatus.Invalid:
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorSearching, "Invalid Measurment Status Received", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Invalid Measurment Status Received", false);
                     break;
 
                 case EMeasurementStatus.NotReady:
@@ -3710,21 +3728,21 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         {
                             LMF.Tracker.Face face = AlrinorMF.Tkr.Face;
                             logger.Info("CHANGING FACE. Tracker in Face: " + face.Value.ToString());
-                            SendHUDStatusMsg(hudStatusType.BraveFaceChangeWait);
+                            SendHUDStatusMsg(hudStatusType.changingFace);
                             return;
                         }
                         else
                         { 
                             wasMeasuring = false;
                             iProbe.OnProbingStopped();
-                            SendHUDStatusMsg(hudStatusType.MeasureStopped);
+                            SendHUDStatusMsg(hudStatusType.measureStopped);
                             logger.Debug("WasMeasuring stationary pt. when beam was broken.  Sent measureStopped");
                         }
                     }
 
-                    if (!measuringLevel && iDrive.eDriveToWaiting != procWaitStatus.waiting)
+                    if (!measuringLevel && iDrive.eDriveToWaiting != procWaitStatus.pw_waiting)
                     {
-                        SendHUDStatusMsg(hudStatusType.ConfirmNoTool);
+                        SendHUDStatusMsg(hudStatusType.information);
                     }
                     measuringPoint = false;
                     // A beam break during a continuous or triggered scan does not end the scan
@@ -3738,7 +3756,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             ptScanPacketSentAfterBeamBreak = false;
                             wasMeasuring = false;
                             InstrumentAction activeStream = _probing.GetAcquisitionProfiles().GetActionByName(_probing.GetCurrentAcquisitionProfile());
-                            if (activeStream.ActionType == InstrumentAction.AcType.MeasurePoint)
+                            if (activeStream.ActionType == InstrumentAction.AcType.SpatialScan)
                             {
                                 ActionParamDoubleWithRange separation = activeStream.GetParameterByName("Separation") as ActionParamDoubleWithRange;
                                 if (separation != null)
@@ -3747,7 +3765,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                                 }
                             }
 
-                            if (activeStream.ActionType == InstrumentAction.AcType.MeasurePoint || activeStream.ActionType == InstrumentAction.AcType.Stream)
+                            if (activeStream.ActionType == InstrumentAction.AcType.SpatialScan || activeStream.ActionType == InstrumentAction.AcType.TemporalScan)
                             {
                                 iProbe?.OnPointScanStopped();
                             }
@@ -3772,7 +3790,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             weather.sourceName = AlrinorMF.Tkr.MeteoStation.Source.Value.ToString();
             if (AlrinorMF.Tkr.MeteoStation.Source.Value == LMF.Tracker.Enums.EMeteoSource.Hardware)
             {
-                weather.sourceType = WeatherStationData.weatherSourceType.trackerAutomatic;
+                weather.sourceType = WeatherStationData.weatherSourceType.st_internal;
                 weather.temperature.Value = AlrinorMF.Tkr.MeteoStation.HardwareTemperature.Value;
                 weather.pressure.Value = AlrinorMF.Tkr.MeteoStation.HardwarePressure.Value;
                 weather.humidity.Value = AlrinorMF.Tkr.MeteoStation.HardwareHumidity.Value;
@@ -3788,7 +3806,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             else if (AlrinorMF.Tkr.MeteoStation.Source.Value == LMF.Tracker.Enums.EMeteoSource.Manual)
             {
-                weather.sourceType = WeatherStationData.weatherSourceType.userManual;
+                weather.sourceType = WeatherStationData.weatherSourceType.st_manual;
                 weather.temperature.Value = AlrinorMF.Tkr.MeteoStation.ManualTemperature.Value;
                 weather.pressure.Value = AlrinorMF.Tkr.MeteoStation.ManualPressure.Value;
                 weather.humidity.Value = AlrinorMF.Tkr.MeteoStation.ManualHumidity.Value;
@@ -3807,7 +3825,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         public bool SetWeather(WeatherStationData weather)
         {
 
-            if (weather.sourceType == WeatherStationData.weatherSourceType.trackerAutomatic)
+            if (weather.sourceType == WeatherStationData.weatherSourceType.st_internal)
             {
                 try
                 {
@@ -3815,12 +3833,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather Source Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather Source Exception", false);
                     return false;
                 }
                 if (ReadWeather(out weather))
@@ -3830,37 +3848,37 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 return false;
             }
-            else if (weather.sourceType == WeatherStationData.weatherSourceType.userManual)
+            else if (weather.sourceType == WeatherStationData.weatherSourceType.st_manual)
             {
                 bool okSoFar = true;
                 if (weather.temperature.Value > AlrinorMF.Tkr.MeteoStation.ManualTemperature.MaxValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather - Temperature Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualTemperature.MaxValue.ToString(), false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather - Temperature Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualTemperature.MaxValue.ToString(), false);
                     okSoFar = false;
                 }
                 else if (weather.temperature.Value < AlrinorMF.Tkr.MeteoStation.ManualTemperature.MinValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather - Temperature Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualTemperature.MinValue.ToString(), false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather - Temperature Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualTemperature.MinValue.ToString(), false);
                     okSoFar = false;
                 }
                 if (weather.pressure.Value > AlrinorMF.Tkr.MeteoStation.ManualPressure.MaxValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather - Pressure Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MaxValue.ToString(), false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather - Pressure Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MaxValue.ToString(), false);
                     okSoFar = false;
                 }
                 else if (weather.pressure.Value < AlrinorMF.Tkr.MeteoStation.ManualPressure.MinValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather - Pressure Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MinValue.ToString(), false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather - Pressure Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MinValue.ToString(), false);
                     okSoFar = false;
                 }
                 if (weather.humidity.Value > AlrinorMF.Tkr.MeteoStation.ManualHumidity.MaxValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather - Humidity Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MaxValue.ToString(), false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather - Humidity Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MaxValue.ToString(), false);
                     okSoFar = false;
                 }
                 else if (weather.humidity.Value < AlrinorMF.Tkr.MeteoStation.ManualHumidity.MinValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather - Humidity Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MinValue.ToString(), false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather - Humidity Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MinValue.ToString(), false);
                     okSoFar = false;
                 }
                 if (!okSoFar)
@@ -3874,12 +3892,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Weather Source Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Weather Source Exception", false);
                     return false;
                 }
 
@@ -3889,12 +3907,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Manual Temperature Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Manual Temperature Exception", false);
                     return false;
                 }
 
@@ -3904,12 +3922,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Manual Pressure Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Manual Pressure Exception", false);
                     return false;
                 }
 
@@ -3919,12 +3937,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 }
                 catch (LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, ex.Message, false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, ex.Message, false);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "LMF Set Manual Humidity Exception", false);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "LMF Set Manual Humidity Exception", false);
                     return false;
                 }
 
@@ -3948,7 +3966,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 if (iWeather != null)
                 {
                     WeatherStationData weather = new WeatherStationData();
-                    weather.sourceType = WeatherStationData.weatherSourceType.trackerAutomatic;
+                    weather.sourceType = WeatherStationData.weatherSourceType.st_internal;
                     weather.sourceName = sender.Source.Label;
                     weather.temperature.Value = temperature;
                     weather.pressure.Value = pressure;
@@ -4025,7 +4043,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             logger.Debug("QuickRelease closed = " + newValue.ToString());
             if(newValue)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CatchAndLockProperTarget,"",false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget,"",false);
             }
 
         }
@@ -4044,11 +4062,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             if (ex != null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ConfirmToolStation, ex.Message, true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, ex.Message, true);
             }
             else
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ConfirmToolStation, "Tracker DISCONNECTED!", true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Tracker DISCONNECTED!", true);
             }
         }
 
@@ -4075,7 +4093,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 logger.Debug("Need to call Initialize, but have to wait for laser stable...");
                 _isLaserStabilizedEvent.WaitOne();
             }
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.Initializing, "WAIT! Tracker Initializing...", true);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForInitialize, "WAIT! Tracker Initializing...", true);
 
             logger.Debug("WAIT! Tracker Initializing...");            
 
@@ -4102,9 +4120,9 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             AlrinorTrackerDriving iDrive = _driving as AlrinorTrackerDriving;
 
-            iDrive.eDriveToWaiting = procWaitStatus.aborted;
-            iDrive.eWaitingForTarget = procWaitStatus.aborted;
-            iDrive.eSearchWaiting = procWaitStatus.aborted;
+            iDrive.eDriveToWaiting = procWaitStatus.pw_doneabort;
+            iDrive.eWaitingForTarget = procWaitStatus.pw_doneabort;
+            iDrive.eSearchWaiting = procWaitStatus.pw_doneabort;
             this.StopWaitForMinMotion();
             this.StopAutoStopTimer();
             AlrinorTrackerProbing iProbe = _probing as AlrinorTrackerProbing;
@@ -4113,10 +4131,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 wasMeasuring = false;
                 iProbe.OnProbingStopped();
             }
-            SendHUDStatusMsg(hudStatusType.MeasureStopped);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
             InstrumentAction active = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe?.GetCurrentAcquisitionProfile());
-            if ((active != null && active.ActionType == InstrumentAction.AcType.MeasurePoint) ||
-                (active != null && active.ActionType == InstrumentAction.AcType.Stream))
+            if ((active != null && active.ActionType == InstrumentAction.AcType.SpatialScan) ||
+                (active != null && active.ActionType == InstrumentAction.AcType.TemporalScan))
             {
                 iProbe?.OnPointScanStopped();
             }
@@ -4183,7 +4201,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             AlrinorTrackerProbing iProbe = _probing as AlrinorTrackerProbing;
             iProbe.OnMeasurement(saMeas);
-            SendHUDStatusMsg(hudStatusType.MeasureStopped);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
             iProbe.OnProbingStopped();
         }
 
@@ -4195,7 +4213,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         private bool ConnectToPhoenix(out string errMsg)
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Connecting to LAS",true);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Connecting to LAS",true);
             errMsg = "";
             isSwitchingBetweenLMFandScanning = true;
             MeasProfilesBeforeScanning = _probing?.GetAcquisitionProfiles();
@@ -4214,7 +4232,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     AlrinorTScanScanning tscanScanning = _scanning as AlrinorTScanScanning;
                     if (tscanScanning == null)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "Error Connecting to TScan", false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Error Connecting to TScan", false);
                         isSwitchingBetweenLMFandScanning = false;
                         return false;
                     }
@@ -4242,7 +4260,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 _scanning = rdsScanning;
                 rdsScanning.OnScannerSwitchedOn();
                 isRunningScanner = true;
-                SendHUDStatusMsg(hudStatusType.ReadyForMeas);
+                SendHUDStatusMsg(hudStatusType.ready);
             }
             return success;
         }
@@ -4253,7 +4271,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         public bool DisconnectFromPhoenix()
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Disconnecting from LAS",false);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Disconnecting from LAS",false);
             AlrinorRDSScanning rdsScanning = _scanning as AlrinorRDSScanning;
             if (rdsScanning == null)
             {
@@ -4265,8 +4283,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 // Pause before reconnecting LMF after the scanner lets go of the tracker.
                 InsertDelay(2000);
 
-                SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Reconnecting to LMF", false);
+                SendHUDStatusMsg(hudStatusType.information);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Reconnecting to LMF", false);
                 StatusChangedEventArgs connectedParams = new StatusChangedEventArgs();
                 bool reconnected = this.Connect(SavedConnectionAttributes, out SavedConnectionAttributes, out connectedParams);
                 isSwitchingBetweenLMFandScanning = false;
@@ -4286,7 +4304,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     double surfaceOffsetDist = 0.0;
                     string targetName = "";
                     bool onToolingBall = true;
-                    TargetAttributes tAttrib = new TargetAttributes { targType = targetType.SCampbellReflector };
+                    TargetAttributes tAttrib = new TargetAttributes { targType = targetType.tt_reflector_rrr };
                     if (iProbe?.GetCurrentTarget(out surfaceOffsetDist, out targetName, out onToolingBall, out tAttrib) ?? false)
                     {
                         iProbe?.OnTipChange(surfaceOffsetDist, targetName, onToolingBall, tAttrib);
@@ -4294,13 +4312,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     iProbe.SetAcquisitionProfiles(MeasProfilesBeforeScanning);
                     isRunningScanner = false;
                 }
-                SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                SendHUDStatusMsg(hudStatusType.information);
                 UpdateHUDStatusBeamState(false);
                 return reconnected;
             }
             else
             {
-                SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                SendHUDStatusMsg(hudStatusType.information);
                 return false;
             }
             
@@ -4315,7 +4333,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             if (iWeather != null)
             {
                 WeatherStationData weather = new WeatherStationData();
-                weather.sourceType = WeatherStationData.weatherSourceType.trackerAutomatic;
+                weather.sourceType = WeatherStationData.weatherSourceType.st_internal;
                 weather.sourceName = sourceOrStatus;
                 weather.temperature.Value = temperature;
                 weather.pressure = null;
@@ -4331,7 +4349,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         private bool ConnectToTScan(out string errMsg)
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Connecting to TScan", true);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Connecting to TScan", true);
             errMsg = "";
             isSwitchingBetweenLMFandScanning = true;
             MeasProfilesBeforeScanning = _probing?.GetAcquisitionProfiles();
@@ -4350,7 +4368,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     AlrinorRDSScanning rdsScanning = _scanning as AlrinorRDSScanning;
                     if (rdsScanning == null)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.CommErrorConnecting, "Error Connecting to TScan", false);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Error Connecting to TScan", false);
                         isSwitchingBetweenLMFandScanning = false;
                         return false;
                     }
@@ -4378,7 +4396,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 _scanning = tscanScanning;
                 tscanScanning.OnScannerSwitchedOn();
                 isRunningScanner = true;
-                SendHUDStatusMsg(hudStatusType.ReadyForMeas);
+                SendHUDStatusMsg(hudStatusType.ready);
             }
             return success;
         }
@@ -4400,9 +4418,9 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 InsertDelay(2000);
                 tscanScanning.OnScannerSwitchedOff();
-                SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                SendHUDStatusMsg(hudStatusType.information);
                 InsertDelay(500);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ShowGeneralStatus, "Reconnecting to LMF" , false);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Reconnecting to LMF" , false);
                 StatusChangedEventArgs connectedParams = new StatusChangedEventArgs();
                 bool reconnected = this.Connect(SavedConnectionAttributes, out SavedConnectionAttributes, out connectedParams);
                 if (reconnected)
@@ -4422,7 +4440,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     double surfaceOffsetDist = 0.0;
                     string targetName = "";
                     bool onToolingBall = true;
-                    TargetAttributes tAttrib = new TargetAttributes { targType = targetType.SCampbellReflector };
+                    TargetAttributes tAttrib = new TargetAttributes { targType = targetType.tt_reflector_rrr };
                     if (iProbe?.GetCurrentTarget(out surfaceOffsetDist, out targetName, out onToolingBall, out tAttrib) ?? false)
                     {
                         iProbe?.OnTipChange(surfaceOffsetDist, targetName, onToolingBall, tAttrib);
@@ -4430,7 +4448,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     iProbe.SetAcquisitionProfiles(MeasProfilesBeforeScanning);
                     isRunningScanner = false;
                 }
-                SendHUDStatusMsg(hudStatusType.NudgeScannerAfterBeamOn);
+                SendHUDStatusMsg(hudStatusType.information);
                 return reconnected;
             }
             isSwitchingBetweenLMFandScanning = false;

@@ -89,7 +89,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 				strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 				logger.Debug(strgErrorDesc);
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.NoBeam, strgErrorDesc, false);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, strgErrorDesc, false);
 				return false;
 			}
 			catch(Exception e)
@@ -106,7 +106,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			// may depend on connecting to the instrument
 			if(driveToPoint == null)
 			{
-				driveToPoint = new InstrumentAction(InstrumentAction.AcType.PositionTo);
+				driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
 				driveToPoint.name = "Alrinor PositionTo";
 				ActionParamBool lockOnParam = new ActionParamBool("Find Target", true);
 				driveToPoint.parameters.Add(lockOnParam);
@@ -129,7 +129,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 		{
 			CreateDriveParameters ();
 
-			driveToPointParams = new InstrumentAction(InstrumentAction.AcType.PositionTo);
+			driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
 			driveToPointParams.name = driveToPoint.name;
 			foreach (InstrumentActionParameter iap in driveToPoint.parameters)
 			{
@@ -166,7 +166,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			if(parent.scannerOn)
 			{
 				parent.SendHUDStatusMsgwGenStatStrg( 
-					hudStatusType.GenStatStrg,
+					hudStatusType.information,
 					"Cannot Auto-Meas While Scanner is Active",
 					true
 					);
@@ -200,7 +200,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				else
 				{
 					parent.SendHUDStatusMsgwGenStatStrg(
-						hudStatusType.GenStatStrg,
+						hudStatusType.information,
 						"Cannot Drive While scanner is Active",
 						true
 						);
@@ -342,11 +342,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				{
 					AlrinorMF.Tkr.PositionToAsync(parent.lockAfterDriveToPoint, isRelative, position.theta, position.phi, position.r);
 				}
-				parent.SendHUDStatusMsg(hudStatusType.BeamRelocating);
+				parent.SendHUDStatusMsg(hudStatusType.searching);
 
 				// With power lock on, the locking status is not shown here.
 				if (parent.lockAfterDriveToPoint && !IsPowerLockEnabled()) {
-					parent.SendHUDStatusMsg(hudStatusType.BeamLocking);
+					parent.SendHUDStatusMsg(hudStatusType.searching);
 				}                
 
 				// Blocks until the position-done handler or AbortDriveTo sets this event. Nothing
@@ -362,7 +362,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 				strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 				logger.Debug("DriveToPoint Exception: " + strgErrorDesc);
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				eDriveToWaiting = procWaitStatus.pw_donefail;
 				eWaitingForTarget = procWaitStatus.pw_donefail;
 				logger.Trace("<<<<<<<<<<<<calling OnDriveToPointCompleted 7");
@@ -372,9 +372,9 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			catch (OperationCanceledException e)
 			{
 				logger.Debug("DriveToPoint Cancelled... " + e.Message);
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
-				eDriveToWaiting = procWaitStatus.pw_stop;
-				eWaitingForTarget = procWaitStatus.pw_stop;
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
+				eDriveToWaiting = procWaitStatus.pw_doneabort;
+				eWaitingForTarget = procWaitStatus.pw_doneabort;
 				logger.Trace("<<<<<<<<<<<<calling OnDriveToPointCompleted 8");
 				_hostEventHandler.OnDriveToPointCompleted(false);
 				return false;
@@ -397,7 +397,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				// beam-state refresh.
 				if (AlrinorMF.Tkr.ProductName.Contains("40") || AlrinorMF.Tkr.ProductName.Contains("90"))
 				{
-					parent.SendHUDStatusMsg(hudStatusType.BeamAreaLocked);
+					parent.SendHUDStatusMsg(hudStatusType.ready);
 				}
 				else
 				{
@@ -415,7 +415,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			{
 				if (AlrinorMF.Tkr.ProductName.Contains("40") || AlrinorMF.Tkr.ProductName.Contains("90"))
 				{
-					parent.SendHUDStatusMsg(hudStatusType.BeamAreaLocked);
+					parent.SendHUDStatusMsg(hudStatusType.ready);
 				}
 				else
 				{
@@ -430,7 +430,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				{
 					logger.Trace(">>>>>>>>>>>Got FinishedDriveToPoint event, WaitOne on statusReadyResetEvent...");
 					eWaitingForTarget = procWaitStatus.pw_waiting;
-					parent.SendHUDStatusMsg(hudStatusType.WaitingForTarget);
+					parent.SendHUDStatusMsg(hudStatusType.waitingForTarget);
 					parent._statusReadyResetEvent.Reset();
 					// Blocks until the status-ready handler or an Abort method sets this event.
 					// After an abort, _statusReadyReceived stays false and the host gets false.
@@ -473,11 +473,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			// arrived.
 			if (parent._statusReadyReceived)
 			{
-				parent.SendHUDStatusMsg(hudStatusType.BeamLocked); // need this msg to get around beam relocating not turning off if no lock was requested, also this is useful for FRFT control/display
+				parent.SendHUDStatusMsg(hudStatusType.ready); // need this msg to get around beam relocating not turning off if no lock was requested, also this is useful for FRFT control/display
 			}
 			else
 			{
-				parent.SendHUDStatusMsg(hudStatusType.BeamAreaLocked);
+				parent.SendHUDStatusMsg(hudStatusType.ready);
 			}
 			logger.Trace(">>>>>>>>>>>Got FinishedDriveToPoint event, status sent, was drive complete sent?? ");
 		}
@@ -494,26 +494,26 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 				strgErrorDesc += ( e.Number.ToString() + " "+  e.Title + "\n" + e.Message);
 				logger.Debug(strgErrorDesc);
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				bReturn = false;
 			}
 			catch (Exception)
 			{
 				bReturn = false;
 			}
-			parent.SendHUDStatusMsg( hudStatusType.GenStatusStop );
+			parent.SendHUDStatusMsg( hudStatusType.measureStopped );
 			// Waiters are released only if they are still waiting. The state is changed before Set
 			// so that the released thread reads pw_stop.
 			if(eDriveToWaiting == procWaitStatus.pw_waiting)
 			{
-				eDriveToWaiting = procWaitStatus.pw_stop;
+				eDriveToWaiting = procWaitStatus.pw_doneabort;
 				parent._posDoneResetEvent.Set();
 			}
 
 			if(eWaitingForTarget == procWaitStatus.pw_waiting)
 			{
 				parent.StopWaitForStable();
-				eWaitingForTarget = procWaitStatus.pw_stop;
+				eWaitingForTarget = procWaitStatus.pw_doneabort;
 				parent._statusReadyResetEvent.Set();
 			}
 
@@ -528,18 +528,18 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			// may depend on connecting to the instrument
 			if(targetSearch == null)
 			{
-				targetSearch = new InstrumentAction(InstrumentAction.AcType.SearchTarget);
+				targetSearch = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
 				targetSearch.name = "Find Target";
 				ActionParamDoubleWithRange approxDist = new ActionParamDoubleWithRange("approxDist",
 					AlrinorMF.Tkr.TargetSearch.ApproximateDistance.Value ,
 					AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MinValue,
-					AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MaxValue, InstrumentActionParameter.UnitType.Distance );
+					AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MaxValue, InstrumentActionParameter.UnitType.length );
 				ActionParamDoubleWithRange searchRad = new ActionParamDoubleWithRange("searchRad",
 					AlrinorMF.Tkr.TargetSearch.Radius.Value , AlrinorMF.Tkr.TargetSearch.Radius.MinValue,
-					AlrinorMF.Tkr.TargetSearch.Radius.MaxValue, InstrumentActionParameter.UnitType.Distance );
+					AlrinorMF.Tkr.TargetSearch.Radius.MaxValue, InstrumentActionParameter.UnitType.length );
 				ActionParamDoubleWithRange timeOut = new ActionParamDoubleWithRange("timeOut",
 					AlrinorMF.Tkr.TargetSearch.Timeout.Value , AlrinorMF.Tkr.TargetSearch.Timeout.MinValue,
-					AlrinorMF.Tkr.TargetSearch.Timeout.MaxValue, InstrumentActionParameter.UnitType.Time );
+					AlrinorMF.Tkr.TargetSearch.Timeout.MaxValue, InstrumentActionParameter.UnitType.time_sec );
 				targetSearch.parameters.Add(approxDist);
 				targetSearch.parameters.Add(searchRad);
 				targetSearch.parameters.Add(timeOut);
@@ -551,7 +551,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 		{
 			CreateTargetSearchParameters ();
 
-			targetSearchParams = new InstrumentAction(InstrumentAction.AcType.SearchTarget);
+			targetSearchParams = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
 			targetSearchParams.name = targetSearch.name;
 			foreach (InstrumentActionParameter iap in targetSearch.parameters)
 			{
@@ -584,7 +584,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 					string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 					strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 					logger.Debug(strgErrorDesc);
-					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				}
 			}
 			ActionParamDoubleWithRange searchRad = targetSearchParams.GetParameterByName("searchRad") as ActionParamDoubleWithRange;
@@ -599,7 +599,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 					string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 					strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 					logger.Debug(strgErrorDesc);
-					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				}
 			}
 			ActionParamDoubleWithRange timeOut = targetSearchParams.GetParameterByName("timeOut") as ActionParamDoubleWithRange;
@@ -614,7 +614,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 					string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 					strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 					logger.Debug(strgErrorDesc);
-					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				}
 			}
 
@@ -635,7 +635,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			if(parent.scannerOn)
 			{
 				parent.SendHUDStatusMsgwGenStatStrg( 
-					hudStatusType.GenStatStrg,
+					hudStatusType.information,
 					"Cannot Search While scanner is Active",
 					true
 					);
@@ -644,7 +644,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			}
 
 			SetTargetSearchParameters(targetSearchParams);
-			parent.SendHUDStatusMsg(hudStatusType.BeamLocking);
+			parent.SendHUDStatusMsg(hudStatusType.searching);
 
 			logger.Debug("Getting ready to start a spiral search for " + AlrinorMF.Tkr.TargetSearch.Timeout.Value +
 				" milliseconds");
@@ -691,7 +691,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 		bool FindTarget()
 		{
 			eSearchWaiting = procWaitStatus.pw_waiting;
-			parent.SendHUDStatusMsg( hudStatusType.BeamLocking );
+			parent.SendHUDStatusMsg( hudStatusType.searching );
 			try
 			{
 				AlrinorMF.Tkr.TargetSearch.StartAsync();
@@ -701,13 +701,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 				strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 				logger.Debug(strgErrorDesc);
-				parent.SendHUDStatusMsg( hudStatusType.BeamAreaLocked );
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+				parent.SendHUDStatusMsg( hudStatusType.ready );
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				return false;
 			}
 			catch (Exception)
 			{
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, "LMF Target Search Exception", true);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "LMF Target Search Exception", true);
 				return false;
 			}
 			return true;
@@ -722,7 +722,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				{
 					// The state is set before Stop, so the polling loop in DoTargetSearch ends
 					// even if Stop throws.
-					eSearchWaiting = procWaitStatus.pw_stop;
+					eSearchWaiting = procWaitStatus.pw_doneabort;
 					AlrinorMF.Tkr.TargetSearch.Stop();
 				}
 			}
@@ -731,25 +731,25 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 				strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 				logger.Debug( strgErrorDesc );
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				bReturn = false;
 			}
 			catch (Exception)
 			{
 				bReturn = false;
 			}
-			parent.SendHUDStatusMsg(hudStatusType.GenStatusStop);
+			parent.SendHUDStatusMsg(hudStatusType.measureStopped);
 
 			// A target search abort also releases any drive or lock wait that is still pending.
 			if(eDriveToWaiting == procWaitStatus.pw_waiting)
 			{
-				eDriveToWaiting = procWaitStatus.pw_stop;
+				eDriveToWaiting = procWaitStatus.pw_doneabort;
 				parent._posDoneResetEvent.Set();
 			}
 			if(eWaitingForTarget == procWaitStatus.pw_waiting)
 			{
 				parent.StopWaitForStable();
-				eWaitingForTarget = procWaitStatus.pw_stop;
+				eWaitingForTarget = procWaitStatus.pw_doneabort;
 				parent._statusReadyResetEvent.Set();
 			}
 			return bReturn;
@@ -778,7 +778,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 
 		// Change face command
 		public override bool ChangeFace() {
-			parent.SendHUDStatusMsg(hudStatusType.TrackerInPositionRelocation);
+			parent.SendHUDStatusMsg(hudStatusType.driving);
 			bool bReturn = true;
 			try {
 				// Alrinor Change Face
@@ -788,7 +788,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 				string strgErrorDesc = "Following Exceptions were thrown:\n\n";
 				strgErrorDesc += (e.Number.ToString() + " " + e.Title + "\n" + e.Message);
 				logger.Debug( strgErrorDesc );
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.GenStatStrg, e.Message, true);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Message, true);
 				bReturn = false;
 			}
 			catch (Exception) {

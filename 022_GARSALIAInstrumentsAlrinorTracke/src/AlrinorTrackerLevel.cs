@@ -41,7 +41,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             if (measureLevel == null)
             {
                 // Create instruction
-                measureLevel = new InstrumentAction(InstrumentAction.AcType.Process);
+                measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
                 // fill in instruction.name
                 measureLevel.name = "No Parameters Required";
             }
@@ -55,7 +55,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // The copy holds the same parameter objects as the cache, so editing a parameter on
             // the copy also changes the cached one.
             CreateLevelMeasureParameters();
-            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.Process);
+            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMeasureParams.name = measureLevel.name;
             foreach (InstrumentActionParameter param in measureLevel.parameters)
             {
@@ -93,7 +93,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             InclinationToGravity inclToGrav = new InclinationToGravity();
             string msg = "";
 
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudMeasuringLevel, "Measuring Level", false);
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.measuring, "Measuring Level", false);
 
             // Models whose product name contains "40" never read the sensor here. They report an
             // identity transform only while level compensation is on, and fail when it is off.
@@ -102,8 +102,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             {
                 if (!IsLevelCompOn())
                 {
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudErrorMessage, "Level Compensator is Off" + Environment.NewLine + "Cannot Create Level Frame", false);
-                    parent.SendHUDStatusMsg(hudStatusType.hudResettingHUDStatus);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Level Compensator is Off" + Environment.NewLine + "Cannot Create Level Frame", false);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                     parent.measuringLevel = false;
                     parent.UpdateHUDStatusBeamState(false);
                     return (false);
@@ -114,7 +114,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     // A new NTransform with no rotation set is passed as the level frame, because
                     // the compensator already levels the readings.
                     _hostLevelEventHandlers.OnLevelMeasurement(leveledHeightWorldTransform);
-                    parent.SendHUDStatusMsg(hudStatusType.hudResettingHUDStatus);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                     parent.measuringLevel = false;
                     parent.UpdateHUDStatusBeamState(false);
                     return (true);
@@ -129,9 +129,9 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             }
             catch (LMF.Tracker.ErrorHandling.LmfException e)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInstrumentTimeout, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
 
-                parent.SendHUDStatusMsg(hudStatusType.hudResettingHUDStatus);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
@@ -140,7 +140,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // A null reading fails without any status message, unlike the exception path above.
             if (inclToGrav == null)
             {
-                parent.SendHUDStatusMsg(hudStatusType.hudResettingHUDStatus);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
@@ -160,8 +160,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
 
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudLevelCompensatorError, e.Message, true);
-                parent.SendHUDStatusMsg(hudStatusType.hudResettingHUDStatus);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
@@ -180,7 +180,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // The host gets the transform before the status is reset and the flag is cleared.
             _hostLevelEventHandlers.OnLevelMeasurement(leveledHeightWorldTransform);
             logger.Debug("Resulting gravity transform: " + leveledHeightWorldTransform.ToString());
-            parent.SendHUDStatusMsg(hudStatusType.hudResettingHUDStatus);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             parent.measuringLevel = false;
             parent.UpdateHUDStatusBeamState(false);
 
@@ -200,7 +200,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             if (monitorLevel == null)
             {
                 // Create instruction
-                monitorLevel = new InstrumentAction(InstrumentAction.AcType.External);
+                monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
                 // fill in instruction.name
                 if ((AlrinorMF.Tkr.InclinationSensor.Monitoring == null))
                 {
@@ -211,10 +211,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 {
                     monitorLevel.name = "Alrinor Inclination Monitor Parameters";
                     // Create instruction.parameters
-                    ActionParamDoubleWithRange inclIntervalParam = new ActionParamDoubleWithRange("IntervalMS", AlrinorMF.Tkr.InclinationSensor.Monitoring.Interval.Value, 1, 600000, InstrumentActionParameter.UnitType.Time);
+                    ActionParamDoubleWithRange inclIntervalParam = new ActionParamDoubleWithRange("IntervalMS", AlrinorMF.Tkr.InclinationSensor.Monitoring.Interval.Value, 1, 600000, InstrumentActionParameter.UnitType.time_sec);
                     monitorLevel.parameters.Add(inclIntervalParam);
                     // The threshold range is 0.00001 to 45 degrees.
-                    ActionParamDoubleWithRange inclThresholdParam = new ActionParamDoubleWithRange("ThresholdDeg", AlrinorMF.Tkr.InclinationSensor.Monitoring.Threshold.Value, 0.00001, 45, InstrumentActionParameter.UnitType.Angle);
+                    ActionParamDoubleWithRange inclThresholdParam = new ActionParamDoubleWithRange("ThresholdDeg", AlrinorMF.Tkr.InclinationSensor.Monitoring.Threshold.Value, 0.00001, 45, InstrumentActionParameter.UnitType.angle);
                     monitorLevel.parameters.Add(inclThresholdParam);
                 }
             }
@@ -227,7 +227,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             CreateLevelMonitorParameters();
             // The copy is typed Process, while the cached monitor action is External.
-            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.Process);
+            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMonitorParams.name = monitorLevel.name;
             foreach (InstrumentActionParameter param in monitorLevel.parameters)
             {
@@ -282,7 +282,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
 
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudLevelCompensatorError, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return false;
             }
             try
@@ -297,7 +297,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
 
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudLevelCompensatorError, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return false;
             }
             return true;
@@ -324,7 +324,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
 
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudLevelCompensatorError, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return false;
             }
             return true;
@@ -361,7 +361,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
 
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudLevelCompensatorError, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return false;
             }
             return true;

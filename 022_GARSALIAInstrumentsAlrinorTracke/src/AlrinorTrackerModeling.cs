@@ -3,11 +3,6 @@ using GARSALIA.Core;
 using GARSALIA.Instruments;
 using GARSALIA.Instruments.AddInView;
 using LMF.Tracker;
-using LMF.Tracker.Pointing;
-using LMF.Tracker.Measuring;
-using LMF.Tracker.RedefineStation;
-using LMF.Tracker.StationList;
-using LMF.Tracker.StationList.AdderParameters;
 
 namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 {

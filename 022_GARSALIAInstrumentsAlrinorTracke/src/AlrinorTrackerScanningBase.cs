@@ -59,7 +59,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
         public override InstrumentAction GetGARSALIAFilterParameters()
         {
-            return new InstrumentAction(InstrumentAction.AcType.Setup) { name = "Alrinor Tracker BASE Scanner Parameters" };
+            return new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter) { name = "Alrinor Tracker BASE Scanner Parameters" };
         }
 
         public override bool SetGARSALIAFilterParameters(InstrumentAction lineScanFilter)

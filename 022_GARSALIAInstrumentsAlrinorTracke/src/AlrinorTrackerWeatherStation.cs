@@ -1,6 +1,4 @@
-using GARSALIA.Utility;
 using GARSALIA.Logging;
-using RDSAPIWrapper;
 using GARSALIA.Core;
 using GARSALIA.Instruments;
 using GARSALIA.Instruments.AddInView;

@@ -309,7 +309,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
       {
         logger.Debug(">>>>>>>Deployment issue - could not find TScanInterop//TScan5DLL.dll<<<<<<<");
 
-        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_OFFLINE, "Deployment issue - could not find TScanInterop//TScan5DLL.dll");
+        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Deployment issue - could not find TScanInterop//TScan5DLL.dll");
       }
       // Success means only that a native instance handle exists; after a missing DLL the handle
       // keeps its previous value.

@@ -78,7 +78,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
       catch (Exception e)
       {
         logger.Debug(string.Format("exception stopping rds... {0}", e.Message));
-        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_OFFLINE, string.Format("exception stopping rds... {0}", e.Message));
+        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, string.Format("exception stopping rds... {0}", e.Message));
       }
 
       // Flags are reset even when RemoveFromServer throws, so the next SetParent or arm message
@@ -288,7 +288,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
           }
           else if (lastLockedTarget == (int)probe.ProbeType)
           {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_SCANNING_NO_PROBE, "");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "");
 
             lastLockedTarget = -1;
 
@@ -298,13 +298,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
           {
             lastLockedTarget = (int)probe.ProbeType;
 
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_SCANNING_NOT_READY, "");
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_SCANNING_LOCKED_ON_SOMETHING, string.Format("Break beam and lock again on {0} to Disconnect from LAS", probe.ProbeType.ToString()));
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady, "");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, string.Format("Break beam and lock again on {0} to Disconnect from LAS", probe.ProbeType.ToString()));
           }
         }
         else if (probe.ProbeType == eProbeType.eProbeType_SMRProbe)
         {
-          SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_SCANNING_NOT_READY, "");
+          SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady, "");
         }
         else if (probe.ProbeType == eProbeType.eProbeType_TProbe)
         {
@@ -312,13 +312,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
           // before the ready status.
           if (lastLockedTarget != (int)eProbeType.eProbeType_TProbe)
           {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_SCANNING_NO_PROBE, "");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "");
           }
 
           // Any probe lock clears the pending disconnect gesture.
           lastLockedTarget = -1;
 
-          SendHUDStatusMsgwGenStatStrg(hudStatusType.HUD_RDS_STATUS_TPROBE_LOCKED_READY, "");
+          SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, "");
         }
       }
       catch (Exception ex)

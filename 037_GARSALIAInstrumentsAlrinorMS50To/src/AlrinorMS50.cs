@@ -1406,8 +1406,8 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 foreach (var rdef in reflectors)
                 {
                     var target = new SelectableTarget(
-                        rdef.Name.Contains("Reflectorless") ? targetType.alrinor :
-                        rdef.Name.Contains("Tape") ? targetType.tape : targetType.prism_default,
+                        rdef.Name.Contains("Reflectorless") ? targetType.tt_reflectorless :
+                        rdef.Name.Contains("Tape") ? targetType.tt_tape : targetType.tt_reflector_default,
                         true);
                     target.name = rdef.Name;
                     target.lastSelected = false;
@@ -1866,7 +1866,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     _LastGeoComResult = _GeoCom.SCN_StartScan();
                     bRet = _LastGeoComResult == 0;
                 }
-                else if (_LastGeoComResult == 2 && memType == SCN_MEMORY_TYPE.SD_CARD_MEMORY)
+                else if (_LastGeoComResult == 2 && memType == SCN_MEMORY_TYPE.SCN_SDCARD)
                 {
                     var hasSDcard = "Could not create scan, SD card installed?";
                     logger.Debug(hasSDcard);

@@ -177,7 +177,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             }
             else
             {
-                conStatus.hudStat = hudStatusType.instrumentHalted;
+                conStatus.hudStat = hudStatusType.error;
             }
 
             return connect_ok;
@@ -290,7 +290,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         /// </summary>
         public override Boolean ShowSettings( String settingsName, out InstrumentAction results )
         {
-            results = new InstrumentAction( InstrumentAction.AcType.onDemand );
+            results = new InstrumentAction( InstrumentAction.AcType.Custom );
             results.name = settingsName;
 
             if (settingsName == "Change Face")
@@ -484,7 +484,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 logger.Error("Unable to Disconnect from TotalStation");
             }
 
-            SendHUDStatusMsg( hudStatusType.disconnecting );
+            SendHUDStatusMsg( hudStatusType.disconnected );
 
             return retVal;
         }
@@ -552,7 +552,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         private void ErrorCallback( string msg )
         {
-            SendHUDStatusMsgwGenStatStrg( hudStatusType.instrumentHalted, msg );
+            SendHUDStatusMsgwGenStatStrg( hudStatusType.error, msg );
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             {
                 if (powerPath==CSV_POWER_PATH.CSV_POWER_BAT)
                 {
-                    PowerSource pwrSource = new PowerSource(new PowerObject("Internal Battery", PowerType.battery, percent));
+                    PowerSource pwrSource = new PowerSource(new PowerObject("Internal Battery", PowerType.Battery, percent));
                     // Called from the timer thread, and it assumes a host handler is registered.
                     this._hostConnectEventHandlers.OnPowerSourceInfo(pwrSource);
                 }
@@ -698,7 +698,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 if (!AlrinorVideo.IsVLCInstalled(out retValue))
                 {
                     logger.Debug( "PopVlcGui: 64-bit VLC unavailable." );
-                    SendHUDStatusMsgwGenStatStrg( hudStatusType.instrumentHalted, "VLC 64-bit Not Installed!" );
+                    SendHUDStatusMsgwGenStatStrg( hudStatusType.error, "VLC 64-bit Not Installed!" );
                     return;
                 }
                 // Creating a new thread in STA

@@ -63,7 +63,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                                 Double.TryParse( nextVals[2], out nextPoint.z );
 
                                 var transformedPoint = new NPoint();
-                                tform.Multiply( nextPoint, ref transformedPoint );
+                                tform.Multiply( nextPoint, transformedPoint );
 
                                 scanLine.points.Add( transformedPoint );
                             }

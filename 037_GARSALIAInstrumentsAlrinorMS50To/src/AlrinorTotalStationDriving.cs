@@ -15,7 +15,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
     {
         DriveHostEventHandlers _hostEventHandler;
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("AlrinorTotalStationDriving");
-        public procWaitStatus eSearchWaiting=procWaitStatus.Success;
+        public procWaitStatus eSearchWaiting=procWaitStatus.pw_donesuccess;
         AlrinorMS50TotalStationAddIn parent;
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // whether the device had ATR on the first call.
             if (this.driveToPoint == null)
             {
-                driveToPoint = new InstrumentAction(InstrumentAction.AcType.DrivenControl);
+                driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
                 driveToPoint.name = "Alrinor PositionTo";
 
                 if (parent.Device.HasAtr())
@@ -89,7 +89,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
             // Returns a new action holding the same parameter objects, so changes to those
             // parameters also change the stored drive settings.
-            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DrivenControl);
+            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPointParams.name = driveToPoint.name;
             foreach (InstrumentActionParameter ad in driveToPoint.parameters)
             {
@@ -147,12 +147,12 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             NVectorSpheric targetDHV;
             if (!SetDriveDHVfromXYZ(driveToPoint, out targetDHV))
             {
-                parent.SendHUDStatusMsg(hudStatusType.hstFailDrivingToPoint);
+                parent.SendHUDStatusMsg(hudStatusType.error);
                 this._hostEventHandler.OnDriveToPointCompleted(false);
                 return false;
             }
 
-            parent.SendHUDStatusMsg(hudStatusType.hstStartDrivingToPoint); // server app will change to measuring
+            parent.SendHUDStatusMsg(hudStatusType.driving); // server app will change to measuring
 
             parent.Device.SetOutAngles(targetDHV.theta, targetDHV.phi);
 
@@ -168,7 +168,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
             this.parent.ModelUpdate(targetDHV);
 
-            parent.SendHUDStatusMsg(hudStatusType.hstDoneDrivingToPoint);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             this._hostEventHandler.OnDriveToPointCompleted(true);
             return true;
         }
@@ -208,7 +208,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         public override bool AbortDriveTo()
         {
             var ret = this.parent.Device.PerformFullAbort();
-            parent.SendHUDStatusMsg(hudStatusType.hstAbortedInstrument);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             return ret;
         }
 
@@ -225,8 +225,8 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 hzWindow = UnitOfAngle.Convert(hzWindow, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
                 vtWindow = UnitOfAngle.Convert(vtWindow, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
 
-                var ad = new ActionParamDoubleWithRange("ATR Hz Search", hzWindow, 5, 60, InstrumentActionParameter.UnitType.Angle);
-                var ad0 = new ActionParamDoubleWithRange("ATR Vert Search", vtWindow, 5, 60, InstrumentActionParameter.UnitType.Angle);
+                var ad = new ActionParamDoubleWithRange("ATR Hz Search", hzWindow, 5, 60, InstrumentActionParameter.UnitType.angle);
+                var ad0 = new ActionParamDoubleWithRange("ATR Vert Search", vtWindow, 5, 60, InstrumentActionParameter.UnitType.angle);
 
                 targetSearch.parameters.Add(ad);
                 targetSearch.parameters.Add(ad0);
@@ -299,23 +299,23 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             if (this.parent.Device.IsReflectorlessActive() || !this.parent.Device.IsAtrActive())
                 return true;
 
-            parent.SendHUDStatusMsg(hudStatusType.hstStartTargetSearch);  // server app will change to measuring
-            this.eSearchWaiting = procWaitStatus.InProgress;
+            parent.SendHUDStatusMsg(hudStatusType.searching);  // server app will change to measuring
+            this.eSearchWaiting = procWaitStatus.pw_waiting;
             RunTargetSearchAsync();
             // The status is polled every 100 ms; it is left InProgress only while
             // RunTargetSearchAsync is still running, and every path in that task sets a final
             // value.
-            while (this.eSearchWaiting == procWaitStatus.InProgress)
+            while (this.eSearchWaiting == procWaitStatus.pw_waiting)
                 InsertDelay(100);
 
-            return this.eSearchWaiting == procWaitStatus.Success;
+            return this.eSearchWaiting == procWaitStatus.pw_donesuccess;
         }
 
         public override bool AbortTargetSearch()
         {
             var ret = this.parent.Device.PerformFullAbort();
-            parent.SendHUDStatusMsg(hudStatusType.hstAbortedInstrument); 
-            this.eSearchWaiting = procWaitStatus.UserAborted;
+            parent.SendHUDStatusMsg(hudStatusType.ready); 
+            this.eSearchWaiting = procWaitStatus.pw_doneabort;
             return ret;
         }
 
@@ -333,13 +333,13 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     // The call blocks this worker thread until the device finishes the search; the
                     // status field is only updated after that.
                     bGood = this.parent.Device.RequestATRSearch(true /* wait for finish */);
-                    parent.SendHUDStatusMsg(bGood ? hudStatusType.hstDoneDrivingToPoint : hudStatusType.hstFailDrivingToPoint);
-                    this.eSearchWaiting = bGood ? procWaitStatus.Success : procWaitStatus.Fail;
+                    parent.SendHUDStatusMsg(bGood ? hudStatusType.ready : hudStatusType.error);
+                    this.eSearchWaiting = bGood ? procWaitStatus.pw_donesuccess : procWaitStatus.pw_donefail;
                 }
                 catch (Exception)
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.hstFailDrivingToPoint);
-                    this.eSearchWaiting = procWaitStatus.Fail;
+                    parent.SendHUDStatusMsg(hudStatusType.error);
+                    this.eSearchWaiting = procWaitStatus.pw_donefail;
                 }
             });
         }
@@ -362,7 +362,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // refused with a HUD message.
             if (this.parent.Device.IsReflectorlessActive())
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hstTPSModuleDataChanged, "ATR ignored during Reflectorless targeting.");
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "ATR ignored during Reflectorless targeting.");
                 return false;
             }
             return this.parent.Device.SetAtrState(powerLockOn);
@@ -380,13 +380,13 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         public override bool ChangeFace()
         {
-            parent.SendHUDStatusMsg(hudStatusType.hstStartingChangeFace);
+            parent.SendHUDStatusMsg(hudStatusType.changingFace);
 
             bool bRet = this.parent.Device.ReverseFace();
 
             // The done message is sent whether or not the face change succeeded; the result is
             // only given by the return value.
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hstDoneDrivingToPoint, "");
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, "");
 
             return bRet;
         }
@@ -395,14 +395,14 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         #region Power search window action
         public bool DefinePowerSearchWindowAction(out InstrumentAction region)
         {
-            region = new InstrumentAction(InstrumentAction.AcType.SetPowerSearchWindow);
+            region = new InstrumentAction(InstrumentAction.AcType.SearchWindow);
             region.parameters.Add(new ActionParamBool("Enable", false));
 
-            region.parameters.Add(new ActionParamDoubleWithRange("HzLeft", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.Angle));
-            region.parameters.Add(new ActionParamDoubleWithRange("VUpper", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.Angle));
+            region.parameters.Add(new ActionParamDoubleWithRange("HzLeft", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.angle));
+            region.parameters.Add(new ActionParamDoubleWithRange("VUpper", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.angle));
             region.parameters.Add(new ActionParamButton("ReadAndSetLeft"));
-            region.parameters.Add(new ActionParamDoubleWithRange("HzRight", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.Angle));
-            region.parameters.Add(new ActionParamDoubleWithRange("VLower", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.Angle));
+            region.parameters.Add(new ActionParamDoubleWithRange("HzRight", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.angle));
+            region.parameters.Add(new ActionParamDoubleWithRange("VLower", 0.0, 0.0, 360.0, InstrumentActionParameter.UnitType.angle));
             region.parameters.Add(new ActionParamButton("ReadAndSetRight"));
 
             // The new parameters are filled with the current device window when it can be read;

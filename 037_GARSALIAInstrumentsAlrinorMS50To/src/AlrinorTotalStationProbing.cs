@@ -29,7 +29,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         private double _stableTiming; // Time in seconds a given alrinor point has to be different from all previous points in order for us to call it stable. (Positional precision is Alrinor Stable tol).
 
         // For Software Lock Tracking
-        procWaitStatus eTrackWaiting = procWaitStatus.kNotRequired;
+        procWaitStatus eTrackWaiting = procWaitStatus.pw_donesuccess;
 
         public AlrinorTotalStationProbing()
         {
@@ -250,7 +250,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             }
             if (!acProfiles.HasActionByName("Single Point"))
             {
-                InstrumentAction.AcType type = InstrumentAction.AcType.kSinglePoint;
+                InstrumentAction.AcType type = InstrumentAction.AcType.SinglePt;
                 InstrumentAction profile = new InstrumentAction(type);
                 profile.name = "Single Point";
                 ActionParamStringList param = new ActionParamStringList("Accuracy", "Standard");
@@ -268,7 +268,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             }
             if (!acProfiles.HasActionByName("SpatialTracking"))
             {
-                InstrumentAction.AcType type = InstrumentAction.AcType.kSpatialTracking;
+                InstrumentAction.AcType type = InstrumentAction.AcType.SpatialScan;
                 InstrumentAction profile = new InstrumentAction(type);
                 profile.name = "SpatialTracking";
                 ActionParamStringList param = new ActionParamStringList("Tracking", "Measure");
@@ -277,7 +277,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 profile.parameters.Add(param);
                 // The arguments are name, default, minimum, maximum. Here that is 0.005 m, within
                 // the range 0.0001 to 0.025 m.
-                ActionParamDoubleWithRange param2 = new ActionParamDoubleWithRange("Separation", 0.005, 0.0001, 0.025, InstrumentActionParameter.UnitType.kLength);
+                ActionParamDoubleWithRange param2 = new ActionParamDoubleWithRange("Separation", 0.005, 0.0001, 0.025, InstrumentActionParameter.UnitType.length);
                 ActionParamInt param3 = new ActionParamInt("Points Per Packet", 10);
                 profile.parameters.Add(param2);
                 profile.parameters.Add(param3);
@@ -285,10 +285,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             }
             if (!acProfiles.HasActionByName("Stable Points"))
             {
-                InstrumentAction.AcType type = InstrumentAction.AcType.kStablePoints;
+                InstrumentAction.AcType type = InstrumentAction.AcType.StablePt;
                 InstrumentAction profile = new InstrumentAction(type) { name = "Stable Points" };
-                ActionParamDoubleWithRange param = new ActionParamDoubleWithRange("Stable Space", 0.005, 0.001, 1.0, InstrumentActionParameter.UnitType.kLength);
-                ActionParamDoubleWithRange param2 = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.kTime);
+                ActionParamDoubleWithRange param = new ActionParamDoubleWithRange("Stable Space", 0.005, 0.001, 1.0, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange param2 = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
                 profile.parameters.Add(param);
                 profile.parameters.Add(param2);
                 acProfiles.acs.Add(profile);
@@ -298,7 +298,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // after DefineScanRegion, and only when a Alrinor scanning interface exists.
             if (parent.Device.IsNovaSeries() && !acProfiles.HasActionByName("AutoScan"))
             {
-                InstrumentAction.AcType type = InstrumentAction.AcType.kScanRegion;
+                InstrumentAction.AcType type = InstrumentAction.AcType.ScanWindow;
                 InstrumentAction profile = new InstrumentAction(type)
                 {
                     name = "AutoScan"
@@ -313,13 +313,13 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 param2.AddMode("Low", false);
                 param2.AddMode("Adaptive", false);
                 profile.parameters.Add(param2);
-                ActionParamDoubleWithRange param3 = new ActionParamDoubleWithRange("HzResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.kLength);
+                ActionParamDoubleWithRange param3 = new ActionParamDoubleWithRange("HzResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.length);
                 profile.parameters.Add(param3);
-                ActionParamDoubleWithRange param4 = new ActionParamDoubleWithRange("VResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.kLength);
+                ActionParamDoubleWithRange param4 = new ActionParamDoubleWithRange("VResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.length);
                 profile.parameters.Add(param4);
-                ActionParamDoubleWithRange param5 = new ActionParamDoubleWithRange("MinDistance", 0, 0, 500, InstrumentActionParameter.UnitType.kLength);
+                ActionParamDoubleWithRange param5 = new ActionParamDoubleWithRange("MinDistance", 0, 0, 500, InstrumentActionParameter.UnitType.length);
                 profile.parameters.Add(param5);
-                ActionParamDoubleWithRange param6 = new ActionParamDoubleWithRange("MaxDistance", 0, 0, 500, InstrumentActionParameter.UnitType.kLength);
+                ActionParamDoubleWithRange param6 = new ActionParamDoubleWithRange("MaxDistance", 0, 0, 500, InstrumentActionParameter.UnitType.length);
                 profile.parameters.Add(param6);
 
                 if (parent.GetScanningInterface() is AlrinorTotalStationScanning scanInterface)
@@ -369,7 +369,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 }
                 // Special case: We have a child property that has a scanningDefinition for region definition and scanning.
                 //
-                if (profile.ActionType == InstrumentAction.AcType.kScanRegion)
+                if (profile.ActionType == InstrumentAction.AcType.ScanWindow)
                 {
                     return (parent.GetScanningInterface() as AlrinorTotalStationScanning).ProcessScanRegion(profile);
                 }
@@ -429,7 +429,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 {
                     if (QueryPosition(out InstrumentAction posParameters))
                     {
-                        if ((updatedProfile.ActionType == InstrumentAction.AcType.kScanRegion) || (updatedProfile.ActionType == InstrumentAction.AcType.kInstrumentRegion))
+                        if ((updatedProfile.ActionType == InstrumentAction.AcType.ScanWindow) || (updatedProfile.ActionType == InstrumentAction.AcType.SearchWindow))
                         {
                             // The left button stores the current angles in HzLeft/VUpper and the
                             // right button stores them in HzRight/VLower. Together they give the
@@ -483,7 +483,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         {
 
             InstrumentAction profile = acProfiles.GetActionByName(acquisitionName);
-            if (profile.ActionType == InstrumentAction.AcType.kSinglePoint)
+            if (profile.ActionType == InstrumentAction.AcType.SinglePt)
             {
                 ActionParamStringList param = profile.GetParameterByName("Accuracy") as ActionParamStringList;
                 ActionParamString param2 = param?.GetSelected();
@@ -525,7 +525,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     if (success)
                     {
                         OnProbingStarted();
-                        parent.SendHUDStatusMsg(hudStatusType.kMeasuring);
+                        parent.SendHUDStatusMsg(hudStatusType.measuring);
                         success = parent.Device.RequestMeasurement();
                         if (success && doFrontBack)
                         {
@@ -542,11 +542,11 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 if (!success)
                 {
                     OnProbingStopped();
-                    parent.SendHUDStatusMsg(hudStatusType.kSuccess);
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                 }
                 return success;
             }
-            else if (profile.ActionType == InstrumentAction.AcType.kSpatialTracking)
+            else if (profile.ActionType == InstrumentAction.AcType.SpatialScan)
             {
                 ActionParamStringList param = profile.GetParameterByName("Tracking") as ActionParamStringList;
                 // thinking ahead: if TrackOnly, then also need a callback to send exactly how many points... not needed for now.
@@ -563,7 +563,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     else if (param2.value == "Measure")
                         trackingMode = 2;
 
-                    parent.SendHUDStatusMsg(hudStatusType.kMeasuring);
+                    parent.SendHUDStatusMsg(hudStatusType.measuring);
                     bool success = parent.Device.SetAutoTrackingMode(true, trackingMode);
                     ActionParamDoubleWithRange param3 = profile.GetParameterByName("Separation") as ActionParamDoubleWithRange;
                     ActionParamInt param4 = profile.GetParameterByName("Points Per Packet") as ActionParamInt;
@@ -579,7 +579,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                         // This polls the state that RunTrackingAcquisition and StopMeasure change.
                         // It only leaves kWaiting through kNotRequired, kFailed or
                         // kAbortedRequired.
-                        while (eTrackWaiting == procWaitStatus.kWaiting)
+                        while (eTrackWaiting == procWaitStatus.pw_waiting)
                         {
                             InsertDelay(100);
                         }
@@ -587,14 +587,14 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                         OnPointScanStopped();
 
                     }
-                    parent.SendHUDStatusMsg(hudStatusType.kReady);
-                    parent.SendHUDStatusMsg(hudStatusType.kSuccess);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                     return success;
 
                 }
                 return false;
             }
-            else if (profile.ActionType == InstrumentAction.AcType.kStablePoints)
+            else if (profile.ActionType == InstrumentAction.AcType.StablePt)
             {
                 // Start up hardware tracking and wait for stable points within parameters
                 ActionParamDoubleWithRange param = profile.GetParameterByName("Stable Space") as ActionParamDoubleWithRange;
@@ -608,12 +608,12 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 // refused and false is returned.
                 if (parent.Device.IsReflectorlessActive())
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.kSuccess);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.kFailure, "Reflectorless Stable Points not supported.");
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Reflectorless Stable Points not supported.");
                 }
                 else
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.kMeasuring);
+                    parent.SendHUDStatusMsg(hudStatusType.measuring);
 
                     success = parent.Device.SetAutoTrackingMode(true, 3); //3 == Alrinor_TMC_Stable_Point
                     if (success)
@@ -621,19 +621,19 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                         OnProbingStarted();
                         // Launch a thread that will spin while requesting packets from parent.Device
                         RunTrackingAcquisition();
-                        while (eTrackWaiting == procWaitStatus.kWaiting)
+                        while (eTrackWaiting == procWaitStatus.pw_waiting)
                         {
                             InsertDelay(100);
                         }
                         OnProbingStopped();
 
                     }
-                    parent.SendHUDStatusMsg(hudStatusType.kReady);
-                    parent.SendHUDStatusMsg(hudStatusType.kSuccess);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                 }
                 return success;
             }
-            else if (profile.ActionType == InstrumentAction.AcType.kScanRegion)
+            else if (profile.ActionType == InstrumentAction.AcType.ScanWindow)
             {
                 SCN_MEMORY_TYPE scanMemType = SCN_MEMORY_TYPE.SCN_SDCARD;
                 ActionParamStringList param = profile.GetParameterByName("MemoryType") as ActionParamStringList;
@@ -681,7 +681,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
                 // Determine region to scan and command scan
                 // We need to call back for this - and perhaps opening a UI is the best way - to allow the user to set the corners precisely.
-                parent.SendHUDStatusMsg(hudStatusType.kMeasuring);
+                parent.SendHUDStatusMsg(hudStatusType.measuring);
 
                 OnPointScanStarted();
 
@@ -690,10 +690,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 if (success != true)
                     InsertDelay(2000);
 
-                OnPointScanStarted();
+                OnPointScanStopped();
 
-                parent.SendHUDStatusMsg(hudStatusType.kReady);
-                parent.SendHUDStatusMsg(hudStatusType.kSuccess);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
+                parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                 return success;
             }
             return false;
@@ -707,12 +707,12 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         /// <returns></returns>
         public override bool StopMeasure(string acquisition)
         {
-            parent.SendHUDStatusMsg(hudStatusType.kReady);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             // This only raises the abort flag. The spin loop and Measure's wait loop notice it on
             // their next check.
             if (acquisition == "SpatialTracking")
             {
-                eTrackWaiting = procWaitStatus.kAbortedRequired;
+                eTrackWaiting = procWaitStatus.pw_doneabort;
             }
             if (acquisition == "AutoScan")
             {
@@ -736,11 +736,11 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             if (parent.Device.GetValues(true))
             {
                 parent.Device.GetCurrentValuesInDegrees(out double Hz, out double V);
-                pos = new InstrumentAction(InstrumentAction.AcType.kQueryPosition);
+                pos = new InstrumentAction(InstrumentAction.AcType.CurrentPosition);
 
                 // The angles are in degrees, with a declared range of 0 to 90.
-                pos.parameters.Add(new ActionParamDoubleWithRange("Hz", Hz, 0, 90, InstrumentActionParameter.UnitType.kAngle));
-                pos.parameters.Add(new ActionParamDoubleWithRange("V", V, 0, 90, InstrumentActionParameter.UnitType.kAngle));
+                pos.parameters.Add(new ActionParamDoubleWithRange("Hz", Hz, 0, 90, InstrumentActionParameter.UnitType.angle));
+                pos.parameters.Add(new ActionParamDoubleWithRange("V", V, 0, 90, InstrumentActionParameter.UnitType.angle));
                 success = true;
             }
 
@@ -849,11 +849,11 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 // the wait loop ends. Outside one, for example a single point, this measurement
                 // marks the end of probing. That is why the Measure success path sends no stop
                 // itself.
-                if (eTrackWaiting != procWaitStatus.kWaiting) // not inside a tracking acquisition
+                if (eTrackWaiting != procWaitStatus.pw_waiting) // not inside a tracking acquisition
                 {
                     OnProbingStopped();
-                    parent.SendHUDStatusMsg(hudStatusType.kReady);
-                    parent.SendHUDStatusMsg(hudStatusType.kSuccess);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                 }
             }
         }
@@ -863,7 +863,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         /// </summary>
         private void _WillSendStablePointCallback()
         {
-            parent.SendHUDStatusMsg(hudStatusType.kMeasuring);
+            parent.SendHUDStatusMsg(hudStatusType.measuring);
         }
 
         /// <summary>
@@ -876,16 +876,16 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // Measure's polling loop therefore sees kWaiting as soon as this method returns. If
             // this line were moved into the lambda, that loop could read the old state and finish
             // at once.
-            eTrackWaiting = procWaitStatus.kWaiting;
+            eTrackWaiting = procWaitStatus.pw_waiting;
             // don't waist the main UI thread in processing this.
             Action spinMeasurements = () =>
             {
-                var VStatus = hudStatusType.kMeasuring;
+                var VStatus = hudStatusType.measuring;
                 try
                 {
                     bool reflectorlessMode = parent.Device.IsReflectorlessActive();
                     // Reflectorless always runs despite eTrackWaiting state - need abort
-                    while (((reflectorlessMode) || parent.Device.IsLockActive()) && (eTrackWaiting == procWaitStatus.kWaiting))
+                    while (((reflectorlessMode) || parent.Device.IsLockActive()) && (eTrackWaiting == procWaitStatus.pw_waiting))
                     {
                         // Start a stable point here - it'll execute in background on other call.
                         if (parent.Device.RequestSimpleMeasure())
@@ -897,7 +897,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                             if (parent.Device.IsTrackingWithStablePoint())
                             {
                                 parent.Device.CheckAndSendStableMeasurement(_WillSendStablePointCallback);
-                                var VNext = parent.Device.AwaitingStablePointMove ? hudStatusType.kSearching : hudStatusType.kSeeking;
+                                var VNext = parent.Device.AwaitingStablePointMove ? hudStatusType.waitingForMove : hudStatusType.waitingForStable;
                                 if (VNext != VStatus)
                                 {
                                     VStatus = VNext;
@@ -923,18 +923,18 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     // lost rather than because of StopMeasure. The device is aborted and the state
                     // is reset, which releases the wait loop in Measure. After a StopMeasure abort
                     // the state stays kAbortedRequired.
-                    if (eTrackWaiting == procWaitStatus.kWaiting) // We've been aborted (unforced)
+                    if (eTrackWaiting == procWaitStatus.pw_waiting) // We've been aborted (unforced)
                     {
                         parent.Device.PerformFullAbort(); // Stops software lock (aka spatial tracking)
-                        eTrackWaiting = procWaitStatus.kNotRequired;
+                        eTrackWaiting = procWaitStatus.pw_donesuccess;
                     }
 
-                    parent.SendHUDStatusMsg(hudStatusType.kReady);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                 }
                 catch (Exception)
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.kError);
-                    eTrackWaiting = procWaitStatus.kFailed;
+                    parent.SendHUDStatusMsg(hudStatusType.error);
+                    eTrackWaiting = procWaitStatus.pw_donefail;
                 }
             };
             // The spin runs on the thread pool. The method returns to Measure at this await, and

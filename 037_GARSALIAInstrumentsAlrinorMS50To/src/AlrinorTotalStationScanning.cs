@@ -15,7 +15,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         AlrinorMS50TotalStationAddIn parent;
 
         InstrumentAction ScanRegion;
-        GeoComClient.GeoComTypes.SCN_MEMORY_TYPE ScanMemoryType = GeoComClient.GeoComTypes.SCN_MEMORY_TYPE.INTERNAL;
+        GeoComClient.GeoComTypes.SCN_MEMORY_TYPE ScanMemoryType = GeoComClient.GeoComTypes.SCN_MEMORY_TYPE.SCN_INTMEMORY;
         GeoComClient.GeoComTypes.SCN_SCAN_RATE_TYPE ScanFreqType;
         double ScanMinDistance;
         double ScanMaxDistance;
@@ -23,7 +23,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         double ScanVertResolution = 0.5;
         string ScanDeviceFileName = null;
 
-        procWaitStatus eScanWaiting = procWaitStatus.eSUCCEEDED;
+        procWaitStatus eScanWaiting = procWaitStatus.pw_donesuccess;
         static readonly ILogIt logger = LogItFactory.Instance.GetLogger("AlrinorTotalStationScanning");
 
         public AlrinorTotalStationScanning() { }
@@ -62,7 +62,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // The filter action is created once and then reused for every call.
             if (GARSALIALineScanFilter == null)
             {
-                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.AC_LINESCANNER);
+                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter);
                 GARSALIALineScanFilter.name = "Hexagon RDS Scanner Parameters";
             }
 
@@ -136,16 +136,16 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // may change it directly.
             if (ScanRegion == null)
             {
-                ScanRegion = new InstrumentAction(InstrumentAction.AcType.AC_DEFINE_REGION);
+                ScanRegion = new InstrumentAction(InstrumentAction.AcType.ScanWindow);
                 // Distance has a default of 50 m and a range of 0 to 2500 m. Angles are in
                 // degrees, from 0 to 360.
-                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("Distance", 50, 0, 2500, InstrumentActionParameter.UnitType.UT_METER));
+                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("Distance", 50, 0, 2500, InstrumentActionParameter.UnitType.length_meter));
                 ScanRegion.parameters.Add(new ActionParamButton("ReadDistance"));
-                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("HzLeft", 0, 0, 360, InstrumentActionParameter.UnitType.UT_ANGLE_DEG));
-                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("VUpper", 0, 0, 360, InstrumentActionParameter.UnitType.UT_ANGLE_DEG));
+                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("HzLeft", 0, 0, 360, InstrumentActionParameter.UnitType.angle));
+                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("VUpper", 0, 0, 360, InstrumentActionParameter.UnitType.angle));
                 ScanRegion.parameters.Add(new ActionParamButton("ReadAndSetLeft"));
-                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("HzRight", 0, 0, 360, InstrumentActionParameter.UnitType.UT_ANGLE_DEG));
-                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("VLower", 0, 0, 360, InstrumentActionParameter.UnitType.UT_ANGLE_DEG));
+                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("HzRight", 0, 0, 360, InstrumentActionParameter.UnitType.angle));
+                ScanRegion.parameters.Add(new ActionParamDoubleWithRange("VLower", 0, 0, 360, InstrumentActionParameter.UnitType.angle));
                 ScanRegion.parameters.Add(new ActionParamButton("ReadAndSetRight"));
             }
             region = ScanRegion;
@@ -210,10 +210,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         bool _TransferProgress(uint blockNumber, uint numOfBlocks)
         {
             string msg = String.Format("Transferring Block: {0} of {1}", blockNumber, numOfBlocks);
-            parent.SendHUDStatusMsgwGenStatStrg(HostCallback.hudStatusType.HUD_USER_TEXT_1, msg);
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, msg);
             // Returning false tells the transfer to stop. This happens only after an abort or
             // failure has been signalled through eScanWaiting.
-            if (eScanWaiting == procWaitStatus.eABORTED || eScanWaiting == procWaitStatus.eFAILED)
+            if (eScanWaiting == procWaitStatus.pw_doneabort || eScanWaiting == procWaitStatus.pw_donefail)
                 return false;
             else
                 return true;
@@ -261,7 +261,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                         // its loop and replaces it with eSUCCEEDED or eFAILED once it has asked
                         // for the file name. This depends on RunAutoScanWaiter having set eSTARTED
                         // before this check, which it does synchronously before its first await.
-                        while(eScanWaiting == procWaitStatus.eSTARTED || eScanWaiting == procWaitStatus.eABORTED)
+                        while(eScanWaiting == procWaitStatus.pw_waiting || eScanWaiting == procWaitStatus.pw_doneabort)
                         {
                             InsertDelay(100);
                         }
@@ -282,7 +282,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                             GeoComClient.GeoComTypes.FTR_DEVICETYPE dTarget;
                             // Any memory type other than INTERNAL is treated as a memory card for
                             // the transfer.
-                            if ( ScanMemoryType == GeoComClient.GeoComTypes.SCN_MEMORY_TYPE.INTERNAL)
+                            if ( ScanMemoryType == GeoComClient.GeoComTypes.SCN_MEMORY_TYPE.SCN_INTMEMORY)
                                 dTarget = GeoComClient.GeoComTypes.FTR_DEVICETYPE.INTERNAL;
                             else
                                 dTarget = GeoComClient.GeoComTypes.FTR_DEVICETYPE.MEMCARD;
@@ -315,7 +315,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                                             OnData(measurement);
                                         }
                                         else
-                                            parent.SendHUDStatusMsgwGenStatStrg(HostCallback.hudStatusType.HUD_USER_TEXT_1, "Cloud without data.  Check distance filter settings.");
+                                            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Cloud without data.  Check distance filter settings.");
                                     } // loaded debug file
                                     // Clean our temporary scan file and debug .pts
                                     File.Delete(filePath);
@@ -356,7 +356,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             bool retVal = parent.Device.AbortScan();
             
             // Signal to blocking start thread that we have adjusted and the command is complete.
-            eScanWaiting = procWaitStatus.eABORTED;
+            eScanWaiting = procWaitStatus.pw_doneabort;
 
             return retVal;
         }
@@ -384,7 +384,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             // This must be set before the await. BeginScan's wait loop starts right after this
             // call returns, and it would fall straight through if the status were still eSUCCEEDED
             // from an earlier run.
-            eScanWaiting = procWaitStatus.eSTARTED;
+            eScanWaiting = procWaitStatus.pw_waiting;
 
             await Task.Run(() =>
             {
@@ -396,7 +396,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     // The loop stops when the scan reaches 100 percent, after three failed
                     // progress reads in a row, on a TPS_CALC_STARTED error, or when EndScan moves
                     // the status off eSTARTED.
-                    while (bScannCompleted == false && eScanWaiting == procWaitStatus.eSTARTED)
+                    while (bScannCompleted == false && eScanWaiting == procWaitStatus.pw_waiting)
                     {
                         double currPerc;
                         if (parent.Device.GetScanProgress(out currPerc))
@@ -405,7 +405,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                             // For example, 42.5 becomes 0.425, which is shown as "42.5 %" (the
                             // exact form depends on culture).
                             string csDisplayMessage = string.Format("{0}: {1:P1}", "Scan Progress", currPerc / 100.00);
-                            parent.SendHUDStatusMsgwGenStatStrg(HostCallback.hudStatusType.HUD_USER_TEXT_1, csDisplayMessage);
+                            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, csDisplayMessage);
 
                             if (currPerc >= 100.0)
                             {
@@ -441,19 +441,19 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     ScanDeviceFileName = null;
                     if (!parent.Device.GetScanDataFileName(out ScanDeviceFileName))
                     {
-                        eScanWaiting = procWaitStatus.eFAILED;
+                        eScanWaiting = procWaitStatus.pw_donefail;
                     }
                     else
                     {
                         // Allows quantum to resume as expected
-                        eScanWaiting = procWaitStatus.eSUCCEEDED;
+                        eScanWaiting = procWaitStatus.pw_donesuccess;
                     }
                 }
                 catch (Exception ex)
                 {
                     logger.Debug("RunAutoScanWaiter: ", ex);
-                    parent.SendHUDStatusMsg(HostCallback.hudStatusType.HUD_STATUS_SCANNING_STOP);
-                    eScanWaiting = procWaitStatus.eFAILED;
+                    parent.SendHUDStatusMsg(hudStatusType.measureStopped);
+                    eScanWaiting = procWaitStatus.pw_donefail;
                 }
             });
         }

@@ -79,7 +79,15 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         const string TPPASSWORD = ""; 
         private bool tkrSelectedOK = false;
         private string selectedTracker;
-        private string pathToTrackerPilot = "";
+        private string pathToTrackerPilot = TrackerPilotFolder();
+
+        /// <summary>TrackerPilot's program folder as its installation registers it (App Paths); empty when it is not installed.</summary>
+        private static string TrackerPilotFolder()
+        {
+            const string key = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\TrackerPilot.exe";
+            return (Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + key, "Path", null)
+                    ?? Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\" + key, "Path", null)) as string ?? "";
+        }
         private bool isConnected = false;
         private bool isSwitchingBetweenLMFandScanning = false;
         public bool justCaughtBeamOnTScan = false;
@@ -270,12 +278,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     string strg = "Following Exceptions were thrown:\n\n";
                     strg += lmfexpt.Number.ToString() + " " + lmfexpt.Title + "\n" + lmfexpt.Message;
                     logger.Debug(strg);
-                    conStatus.hudStat = hudStatusType.hudAlert;
+                    conStatus.hudStat = hudStatusType.warning;
                     if (lmfexpt.Number == 10011)  // already initialized due to other software connection
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert,
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,
                             lmfexpt.Title + Environment.NewLine + lmfexpt.Message + Environment.NewLine + lmfexpt.Solution);
-                        conStatus.hudStat = hudStatusType.hudNotInitialized;
+                        conStatus.hudStat = hudStatusType.waitingForInitialize;
                     }
                     conStatus.generalStatusMsg = lmfexpt.Message;
 
@@ -283,9 +291,9 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Connect Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Connect Exception");
                     logger.Debug("LMF Connect Exception");
-                    conStatus.hudStat = hudStatusType.hudAlert;
+                    conStatus.hudStat = hudStatusType.warning;
                     conStatus.generalStatusMsg = "LMF Connect Exception";
 
                     return false;
@@ -319,7 +327,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     // The model ID is rewritten to the real product so the caller can see which
                     // tracker answered before the connect fails.
                     connectedConnectionAttributes.modelID = "Alrinor " + AlrinorMF.Tkr.ProductName + " Laser Tracker";
-                    conStatus.hudStat = hudStatusType.hudAlert;
+                    conStatus.hudStat = hudStatusType.warning;
 
                     AlrinorMF.Tkr.Disconnect();
 
@@ -333,7 +341,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             else
             {
                 connectedConnectionAttributes.modelID = "Alrinor " + AlrinorMF.Tkr.ProductName + " Laser Tracker";
-                conStatus.hudStat = hudStatusType.hudAlert;
+                conStatus.hudStat = hudStatusType.warning;
 
                 AlrinorMF.Tkr.Disconnect();
 
@@ -435,7 +443,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 AlrinorMF.Tkr.Disconnected += OnDisconnected;
 
                 if (AlrinorMF.Tkr.QuickRelease?.Value == false)
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudWarning, "Quick Release is Open" + Environment.NewLine + "Close the Quick Release");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Quick Release is Open" + Environment.NewLine + "Close the Quick Release");
 
                 // The current status and target are pushed through the normal handlers once, so
                 // the HUD and target attributes match the tracker before any change event arrives.
@@ -457,15 +465,15 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 ((AlrinorATScannerProbing)(_probing)).RegisterAlrinorProbeEventHandler();
 
                 // set default units so that they are as expected even if the client didn't call setinstrumentunits
-                AlrinorMF.Tkr.Settings.Units.TemperatureUnit = ETemperatureUnit.Celcius;
+                AlrinorMF.Tkr.Settings.Units.TemperatureUnit = ETemperatureUnit.Celsius;
                 AlrinorMF.Tkr.Settings.Units.PressureUnit = EPressureUnit.Pa;
-                AlrinorMF.Tkr.Settings.Units.AngleUnit = EAngleUnit.Degree;
+                AlrinorMF.Tkr.Settings.Units.AngleUnit = EAngleUnit.Degrees;
                 AlrinorMF.Tkr.Settings.Units.LengthUnit = ELengthUnit.Millimeter;
-                AlrinorMF.Tkr.Settings.Units.HumidityUnit = EHumidityUnit.RelativeHumidity;
+                AlrinorMF.Tkr.Settings.Units.HumidityUnit = EHumidityUnit.Percent;
                 AlrinorMF.Tkr.Settings.Units.TimeUnit = ETimeUnit.Ticks;
                 AlrinorMF.Tkr.Settings.Units.PercentUnit = EPercentUnit.Percent;
-                AlrinorMF.Tkr.Settings.CoordinateType = ECoordinateType.Spheric;
-                AlrinorMF.Tkr.Settings.RotationType = ERotationType.ZYX;
+                AlrinorMF.Tkr.Settings.CoordinateType = ECoordinateType.Spherical;
+                AlrinorMF.Tkr.Settings.RotationType = ERotationType.EulerZYX;
 
                 // A failed scanner sub-connection makes Connect return false even though LMF is
                 // connected.
@@ -488,7 +496,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
                 // FINALLY, call up HUD and report status
                 if ((!isSwitchingBetweenLMFandScanning) && (!isRunningTPWizard))
-                    SendHUDStatusMsg(hudStatusType.hudConnected);
+                    SendHUDStatusMsg(hudStatusType.connected);
 
                 // The connection counts as immediately ready only when there are no preconditions
                 // and the laser is not reported as still warming up. A null warm-up value counts
@@ -498,10 +506,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     isConnected = true;
                     isInitialized = true;
 
-                    conStatus.hudStat = hudStatusType.hudConnected;
+                    conStatus.hudStat = hudStatusType.connected;
                     SavedConnectionAttributes.SetEqualTo(connectedConnectionAttributes);
                     UpdateHUDStatusBeamState(false);
-                    if (isSwitchingBetweenLMFandScanning) SendHUDStatusMsg(hudStatusType.hudReady);
+                    if (isSwitchingBetweenLMFandScanning) SendHUDStatusMsg(hudStatusType.ready);
 
                     logger.Info("No Preconditions, returning from Connect");
                     // read initial weather once
@@ -510,15 +518,15 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     ReadAndSendPowerSourceInfo();
                     // An LAS or TScan that is already locked must be re-locked before the scanner
                     // connects, so the user is told to break the beam.
-                    if (currentTargetAttributes.targType == targetType.tkrLAS)
+                    if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                     {
-                        SendHUDStatusMsg(hudStatusType.hudBreakBeam);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Break beam and lock again on LAS to connect the scanner.");
+                        SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Break beam and lock again on LAS to connect the scanner.");
                     }
-                    else if (currentTargetAttributes.targType == targetType.tkrTScan)
+                    else if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan)
                     {
-                        SendHUDStatusMsg(hudStatusType.hudBreakBeam);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Break beam and lock again on TScan to connect the scanner.");
+                        SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Break beam and lock again on TScan to connect the scanner.");
                     }
                     return (true);
                 }
@@ -534,7 +542,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             statStrg = precon.Title + Environment.NewLine + precon.Description + Environment.NewLine + precon.Solution;
                             conStatus.generalStatusMsg = statStrg;  // this isn't displayed
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.hudQuickReleaseIsOpen, statStrg);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.precondition, statStrg);
                             SavedConnectionAttributes.SetEqualTo(connectedConnectionAttributes);  // save connection attributes
                             ReadAndSendWeatherInfo();
                             ReadAndSendPowerSourceInfo();
@@ -548,7 +556,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             statStrg = precon.Title + Environment.NewLine + precon.Description + Environment.NewLine + precon.Solution;
                             conStatus.generalStatusMsg = statStrg;  // this isn't displayed
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.hudStabilizing,statStrg,true);
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize,statStrg,true);
                             isLaserStabilized = false;
                             logger.Debug("LLLLLLLL STABILIZING!! Connect Precons: " + statStrg);
 
@@ -584,19 +592,19 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             case EMeasurementStatus.ReadyToMeasure:
                                 {
-                                    conStatus.hudStat = hudStatusType.hudWaiting;
-                                    SendHUDStatusMsg(hudStatusType.hudWaiting);
+                                    conStatus.hudStat = hudStatusType.waitingForController;
+                                    SendHUDStatusMsg(hudStatusType.waitingForController);
                                     break;
                                 }
                             case EMeasurementStatus.NotReady:
                                 {
-                                    conStatus.hudStat = hudStatusType.hudBreakBeam;
-                                    SendHUDStatusMsg(hudStatusType.hudBreakBeam);
+                                    conStatus.hudStat = hudStatusType.waitingForTarget;
+                                    SendHUDStatusMsg(hudStatusType.waitingForTarget);
                                     break;
                                 }
                             default:
                                 {
-                                    conStatus.hudStat = hudStatusType.hudIdle;
+                                    conStatus.hudStat = hudStatusType.ready;
                                     break;
                                 }
                         }
@@ -608,22 +616,22 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
                         if (AlrinorMF.Tkr.Measurement.Status.Preconditions.Count <= 0)
                         {
-                            if (currentTargetAttributes.targType == targetType.tkrLAS)
+                            if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                             {
-                                SendHUDStatusMsg(hudStatusType.hudBreakBeam);
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Break beam and lock again on LAS to connect the scanner.");
+                                SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Break beam and lock again on LAS to connect the scanner.");
                             }
-                            else if (currentTargetAttributes.targType == targetType.tkrTScan)
+                            else if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan)
                             {
-                                SendHUDStatusMsg(hudStatusType.hudBreakBeam);
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Break beam and lock again on TScan to connect the scanner.");
+                                SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Break beam and lock again on TScan to connect the scanner.");
                             }
                         }
                         return (true);
                     }
                     else
                     {
-                        conStatus.hudStat = hudStatusType.hudNotInitialized;
+                        conStatus.hudStat = hudStatusType.waitingForInitialize;
                         // The precondition text is preferred. The init message is used only when
                         // no precondition produced any text.
                         conStatus.generalStatusMsg = (string.IsNullOrWhiteSpace(statStrg) == true) ? statStrg2 : statStrg;
@@ -639,7 +647,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // Reconnects after a scanner switch or a wizard send the connected state here, because
             // Connect skips that message for them.
             if (isSwitchingBetweenLMFandScanning || isRunningTPWizard)
-                SendHUDStatusMsg(hudStatusType.hudConnected);
+                SendHUDStatusMsg(hudStatusType.connected);
 
             isConnected = true;
 
@@ -697,7 +705,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             if (AlrinorMF.Tkr.ProductName.Contains("S600"))
             {
-                PowerObject controller = new PowerObject("Controller", PowerType.Unknown, 100);
+                PowerObject controller = new PowerObject("Controller", PowerType.Mains, 100);
 
                 var controllerPowerSource = AlrinorMF.Tkr?.PowerSource?.ControllerPowerStatus?.RunsOn.Value;
                 // If the controller source cannot be read, nothing is sent.
@@ -716,10 +724,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         controller.SetPowerLevel(AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.Level.Value);
                         break;
                     case EPowerSource.Outlet:
-                        controller.SetType(PowerType.Outlet);
+                        controller.SetType(PowerType.Mains);
                         break;
                     case EPowerSource.BoardPower:
-                        controller.SetType(PowerType.BoardPower);
+                        controller.SetType(PowerType.Mains);
                         controller.SetPowerLevel(AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.Level.Value);
                         break;
                 }
@@ -729,7 +737,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             }
             if (AlrinorMF.Tkr.ProductName.Contains("40"))
             {
-                PowerObject sensor = new PowerObject("Sensor", PowerType.Unknown, 100);
+                PowerObject sensor = new PowerObject("Sensor", PowerType.Mains, 100);
                 switch (AlrinorMF.Tkr.PowerSource.SensorPowerStatus.RunsOn.Value)
                 {
                     case EPowerSource.Battery:
@@ -737,12 +745,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         sensor.SetPowerLevel(AlrinorMF.Tkr.PowerSource.SensorPowerStatus.Level.Value);
                         break;
                     case EPowerSource.Outlet:
-                        sensor.SetType(PowerType.Outlet);
+                        sensor.SetType(PowerType.Mains);
                         break;
                     case EPowerSource.BoardPower:
                         //  BoardPower will appear if the sensor is connected to the tracker
                         // without using the external power cable.
-                        sensor.SetType(PowerType.BoardPower);
+                        sensor.SetType(PowerType.Mains);
                         sensor.SetPowerLevel(AlrinorMF.Tkr.PowerSource.SensorPowerStatus.Level.Value);
                         break;
                     // With no sensor attached, one entry named for both sensor and controller is
@@ -755,7 +763,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         return;
                 }
 
-                PowerObject controller = new PowerObject("Controller", PowerType.Unknown, 100);
+                PowerObject controller = new PowerObject("Controller", PowerType.Mains, 100);
 
                 switch (AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.RunsOn.Value)
                 {
@@ -764,10 +772,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         controller.SetPowerLevel(AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.Level.Value);
                         break;
                     case EPowerSource.Outlet:
-                        controller.SetType(PowerType.Outlet);
+                        controller.SetType(PowerType.Mains);
                         break;
                     case EPowerSource.BoardPower:
-                        controller.SetType(PowerType.BoardPower);
+                        controller.SetType(PowerType.Mains);
                         controller.SetPowerLevel(AlrinorMF.Tkr.PowerSource.ControllerPowerStatus.Level.Value);
                         break;
                 }
@@ -886,7 +894,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string strg = "Disconnect Exception thrown:\n\n";
                 strg += ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(strg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message, true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
 
                 return (false);
             }
@@ -924,19 +932,19 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                
                 _hostConnectEventHandlers.OnStatusChangedHandler(statusInfo);
 
-                if (hudStatus == hudStatusType.hudConnected)
+                if (hudStatus == hudStatusType.connected)
                 {
                     switch (AlrinorMF.Tkr.Measurement.Status.Value)
                     {
                         case EMeasurementStatus.ReadyToMeasure:
                             {
-                                _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs() { hudStat = hudStatusType.hudWaiting });
+                                _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs() { hudStat = hudStatusType.waitingForController });
                                 break;
                             }
                         case EMeasurementStatus.NotReady:
                             {
-                                statusInfo.hudStat = hudStatusType.hudBreakBeam;
-                                _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs() { hudStat = hudStatusType.hudBreakBeam });
+                                statusInfo.hudStat = hudStatusType.waitingForTarget;
+                                _hostConnectEventHandlers.OnStatusChangedHandler(new StatusChangedEventArgs() { hudStat = hudStatusType.waitingForTarget });
                                 break;
                             }
                     }
@@ -979,22 +987,22 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 case EMeasurementStatus.MeasurementInProgress:
                     {
                         if (!noMeasUpdate)
-                            SendHUDStatusMsgwGenStatStrg(hudStatusType.hudMeasuring, "");
+                            SendHUDStatusMsgwGenStatStrg(hudStatusType.measuring, "");
                         break;
                     }
                 case EMeasurementStatus.ReadyToMeasure:
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudWaiting, "");
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController, "");
                         break;
                     }
                 case EMeasurementStatus.NotReady:
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudBreakBeam, "");
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForTarget, "");
                         break;
                     }
                 default:
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudIdle, "");
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, "");
                         break;
                     }
             }
@@ -1003,14 +1011,14 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         private void LMFTkrOnWarningArrived(LMF.Tracker.Tracker sender, LMF.Tracker.ErrorHandling.LmfWarning warning)
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.hudWarning,
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,
                 warning.Title + Environment.NewLine + warning.Description + Environment.NewLine + warning.Solution);
         }
 
         private void LMFTkrOnInformationArrived(LMF.Tracker.Tracker sender, LMF.Tracker.ErrorHandling.LmfInformation info)
         {
             logger.Info("Information Arrived: " + info.Title);
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation,
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.information,
                     info.Title + Environment.NewLine + info.Description + Environment.NewLine + info.Solution);
         }
         private void LMFTkrOnErrorArrived(LMF.Tracker.Tracker sender, LMF.Tracker.ErrorHandling.LmfError error)
@@ -1024,26 +1032,26 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             if (AlrinorMF.Tkr.Targets.Selected is LMF.Tracker.Targets.Probes.PassiveProbes.PassiveProbe)
             {
                 if ((AlrinorMF.Tkr.Targets?.Selected as LMF.Tracker.Targets.Probes.PassiveProbes.BProbes.BProbe) != null)
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudMeasXceptn,
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                         error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
                 else
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert,
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,
                         error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
             }
             else if (measuringLevel)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudMeasXceptn,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                     error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
-                SendHUDStatusMsg(hudStatusType.hudStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 measuringLevel = false;
                 UpdateHUDStatusBeamState();
             }
             else
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,
                     error.Title + Environment.NewLine + error.Description + Environment.NewLine + error.Solution, true);
             logger.Debug("Error Arrived... " + error.Title + " - " + error.Description + " - " + error.Solution);
             if (wasMeasuring)
-                SendHUDStatusMsg(hudStatusType.hudStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
         }
         #endregion
 
@@ -1098,18 +1106,22 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             settingsNames.Add("Toggle Laser On/Off");
             settingsNames.Add("Sleep");
             settingsNames.Add("Shut Down");
+            // The TrackerPilot wizards ShowSettings runs, under their wizard type names.
+            settingsNames.Add("- TP Wizard Commands -");
+            settingsNames.AddRange(Enum.GetNames(typeof(TrackerPilot.WizardRemoteControl.ECheckWizardType)));
+            settingsNames.AddRange(Enum.GetNames(typeof(TrackerPilot.WizardRemoteControl.ECompensationWizardType)));
             
-            // This is always true because five names are added.
+            // This is always true because names are added.
             return (settingsNames.Count > 0);
         }
 
         public override bool ShowSettings(string settingsName, out InstrumentAction results)
         {
-            results = new InstrumentAction(InstrumentAction.AcType.Settings);
+            results = new InstrumentAction(InstrumentAction.AcType.Custom);
             results.name = settingsName;
             if (settingsName == "Generate L-File")
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudSettings, "Generating Log File");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Generating Log File");
                 try
                 {
                     string l_filePath = AlrinorMF.Tkr.GenerateLFile();
@@ -1117,16 +1129,16 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Toggle Laser Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Toggle Laser Exception");
                     return false;
                 }
 
-                SendHUDStatusMsg(hudStatusType.hudReady);
+                SendHUDStatusMsg(hudStatusType.ready);
                 return (true);
             }
             else if (settingsName == "- TP Wizard Commands -")
@@ -1143,7 +1155,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     return (false);
                 }
 
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudSettings, "Changing Face");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Changing Face");
 
                 bool result = false;
                 MainDispatcher.Invoke(() =>
@@ -1155,13 +1167,13 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 if (result)
                 {
                     results.parameters.Add(new ActionParamString("Change Face succeeded", false));
-                    SendHUDStatusMsg(hudStatusType.hudReady);
+                    SendHUDStatusMsg(hudStatusType.ready);
                     return (true);
                 }
                 else
                 {
                     results.parameters.Add(new ActionParamString("Change Face failed", false));
-                    SendHUDStatusMsg(hudStatusType.hudReady);
+                    SendHUDStatusMsg(hudStatusType.ready);
                     return (false);
                 }
             }
@@ -1178,18 +1190,18 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Toggle Laser Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Toggle Laser Exception");
                     return false;
                 }
             }
             else if (settingsName == "Sleep")
             {
-                InstrumentAction sleepSettings = new InstrumentAction(InstrumentAction.AcType.Popup);
+                InstrumentAction sleepSettings = new InstrumentAction(InstrumentAction.AcType.PopUIwithOkButton);
                 sleepSettings.name = "Alrinor Sleep";
                 // The default wake time offered is 16 hours from now.
                 ActionParamDateTime wakeUpTime = new ActionParamDateTime("Wake Up Time", DateTime.Now.Add(new TimeSpan(16, 0, 0)));
@@ -1206,12 +1218,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF ShutDown Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF ShutDown Exception");
                     return false;
                 }
 
@@ -1244,19 +1256,19 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         string strg = @"TP Wizard Exception thrown:\n\n";
                         strg += lmfexpt.Number.ToString() + " " + lmfexpt.Title + "\n" + lmfexpt.Message;
                         logger.Debug(strg);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, lmfexpt.Message, true);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, lmfexpt.Message, true);
                         results.parameters.Add(new ActionParamString("Wizard Failed - Exception: " + lmfexpt.Message, false));
                         return (false);
                     }
 
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudSettings, "WAIT! Reconnecting to Tracker");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "WAIT! Reconnecting to Tracker");
 
                     StatusChangedEventArgs conStatus = null;
                     // The saved attributes are passed in and overwritten by the connected copy, so
                     // any model ID correction is kept.
                     bool ok = Connect(this.SavedConnectionAttributes, out this.SavedConnectionAttributes, out conStatus);
                     isRunningTPWizard = false;
-                    SendHUDStatusMsg(hudStatusType.hudReady);
+                    SendHUDStatusMsg(hudStatusType.ready);
 
                     return (ok);
                 }
@@ -1281,17 +1293,17 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         string strg = "TP Wizard Exception thrown:\n\n";
                         strg += lmfexpt.Number.ToString() + " " + lmfexpt.Title + "\n" + lmfexpt.Message;
                         logger.Debug(strg);  // happens when user cancels wizard
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert,lmfexpt.Message, true);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,lmfexpt.Message, true);
                         results.parameters.Add(new ActionParamString("Wizard Failed - Exception: " + lmfexpt.Message, false));
                         return (false);
                     }
 
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudSettings, "WAIT! Reconnecting to Tracker");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "WAIT! Reconnecting to Tracker");
 
                     StatusChangedEventArgs conStatus = null;
                     bool ok = Connect(this.SavedConnectionAttributes, out this.SavedConnectionAttributes, out conStatus);
                     isRunningTPWizard = false;
-                    SendHUDStatusMsg(hudStatusType.hudReady);
+                    SendHUDStatusMsg(hudStatusType.ready);
 
                     return (ok);
                 }
@@ -1326,11 +1338,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     }
                     catch (LMF.Tracker.ErrorHandling.LmfException ex)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     }
                     catch (Exception)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Sleep Exception");
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Sleep Exception");
                     }
                 }
             }
@@ -1394,7 +1406,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         public void PopulateTPWizardResults(string wizName, TrackerPilot.WizardRemoteControl.EWizardResult wizRes, out InstrumentAction saResults)
         {
-            saResults = new InstrumentAction(InstrumentAction.AcType.Settings);
+            saResults = new InstrumentAction(InstrumentAction.AcType.Custom);
             saResults.name = wizName;
             ActionParamString param = new ActionParamString("Result", false);
             switch (wizRes)
@@ -1433,7 +1445,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             saResults.parameters.Add(param);
             if (wizRes != TrackerPilot.WizardRemoteControl.EWizardResult.PASS)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information,
                     wizName + Environment.NewLine + param.value, true);
             }
         }
@@ -1506,7 +1518,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     isLaserStabilized = false;
                     string stabilizingStrg = measurePrecon.Title + Environment.NewLine + measurePrecon.Description + Environment.NewLine + measurePrecon.Solution;
 
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudStabilizing,stabilizingStrg,true);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize,stabilizingStrg,true);
 
                     logger.Debug("PreconditionsOnChanged gotStabliizing, sending: " + stabilizingStrg);
                     return;
@@ -1517,7 +1529,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // has ended. Setting the event releases any waiting InitializeTracker.
             if (!isLaserStabilized)  // stopped having preconditions
             {
-                SendHUDStatusMsg(hudStatusType.hudStabilized);
+                SendHUDStatusMsg(hudStatusType.completedLaserStabilize);
                 logger.Info("PreconditionsOnChanged>>>>LASER STABILIZED");
                 isLaserStabilized = true;
 
@@ -1556,7 +1568,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     logger.Debug("PreconditionsOnChanged isInitialized, sending: " + statStrg);
                     if (!justCaughtBeamOnTScan)
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudQuickReleaseIsOpen, statStrg);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.precondition, statStrg);
 
                 }
             }
@@ -1567,12 +1579,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         /// </summary>
         private void InitializationFinished(LMF.Tracker.Tracker tkr, LmfException ex)
         {
-            SendHUDStatusMsg(hudStatusType.hudInitialized);
+            SendHUDStatusMsg(hudStatusType.completedInitialize);
             isInitializing = false;
             if (ex != null)
             {
                 logger.Error("Tracker Initialization EXCEPTION: " + ex.Title + "::" + ex.Description + "::" + ex.Solution);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Title + Environment.NewLine + ex.Description
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Title + Environment.NewLine + ex.Description
                 + Environment.NewLine + ex.Solution + Environment.NewLine + "Please remedy and Re-Initialize",
                     preserveStatusState: true);
                 isInitialized = false;
@@ -1585,26 +1597,26 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     case EMeasurementStatus.ReadyToMeasure:
                         {
-                            SendHUDStatusMsg(hudStatusType.hudWaiting);
+                            SendHUDStatusMsg(hudStatusType.waitingForController);
                             break;
                         }
                     case EMeasurementStatus.NotReady:
                         {
-                            SendHUDStatusMsg(hudStatusType.hudBreakBeam);
+                            SendHUDStatusMsg(hudStatusType.waitingForTarget);
                             break;
                         }
                 }
                 ReadAndSendWeatherInfo();
                 ReadAndSendPowerSourceInfo();
-                if (currentTargetAttributes.targType == targetType.tkrLAS)
+                if (currentTargetAttributes.targType == targetType.tt_linescanner_LAS)
                 {
-                    SendHUDStatusMsg(hudStatusType.hudBreakBeam);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Break beam and lock again on LAS to connect the scanner.");
+                    SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Break beam and lock again on LAS to connect the scanner.");
                 }
-                else if (currentTargetAttributes.targType == targetType.tkrTScan)
+                else if (currentTargetAttributes.targType == targetType.tt_linescanner_tscan)
                 {
-                    SendHUDStatusMsg(hudStatusType.hudBreakBeam);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Break beam and lock again on TScan to connect the scanner.");
+                    SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Break beam and lock again on TScan to connect the scanner.");
                 }
             }
 
@@ -1652,7 +1664,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 AlrinorATScannerProbing iProbe = _probing as AlrinorATScannerProbing;
                 InstrumentAction probingActionProfile = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe.ourActiveProfileName);
 
-                if ((probingActionProfile != null) && (probingActionProfile.ActionType == InstrumentAction.AcType.Scanning))
+                if ((probingActionProfile != null) && (probingActionProfile.ActionType == InstrumentAction.AcType.SurfaceScan))
                 {
                     if (((ActionParamBool)probingActionProfile.GetParameterByName("Send as Cloud")).value)
                     {
@@ -1669,7 +1681,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     ActionParamTimeSpan duration = probingActionProfile.GetParameterByName("Estimated Scan Time") as ActionParamTimeSpan;
                     if (duration != null)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "Estimated Scan Time " + duration.value.ToString());
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Estimated Scan Time " + duration.value.ToString());
                     }
                 }
             }
@@ -1677,7 +1689,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             {
                 AlrinorATScannerProbing iProbe = _probing as AlrinorATScannerProbing;
                 InstrumentAction probingActionProfile = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe.ourActiveProfileName);
-                if ((probingActionProfile != null) && (probingActionProfile.ActionType == InstrumentAction.AcType.Scanning))
+                if ((probingActionProfile != null) && (probingActionProfile.ActionType == InstrumentAction.AcType.SurfaceScan))
                 {
                     // At scan end, every remaining line gets a frame and is sent before the
                     // scanner is reported off.
@@ -1695,7 +1707,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         iScan.OnScanStopped();
                         iScan.OnScannerSwitchedOff();
                         sendProbingStoppedAtEndOfNextPacket = false;
-                        SendHUDStatusMsg(hudStatusType.hudStopped);
+                        SendHUDStatusMsg(hudStatusType.measureStopped);
                         iProbe?.OnProbingStopped();
                         areaScanPacketSentAfterAlrinorMeasuringStatusChanged = true;
                     }
@@ -1720,10 +1732,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             if (exception != null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudMeasXceptn, "Measurement Exception"+ Environment.NewLine+
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Measurement Exception"+ Environment.NewLine+
                     exception.Title + Environment.NewLine + exception.Description + Environment.NewLine + exception.Solution);
-                SendHUDStatusMsg(hudStatusType.hudStopped);
-                SendHUDStatusMsg(hudStatusType.hudBreakBeam);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
+                SendHUDStatusMsg(hudStatusType.waitingForTarget);
                 UpdateHUDStatusBeamState();
             }
             else if (measurements.Count > 0)
@@ -1743,7 +1755,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             }
             if (measurements == null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "Null Measurement Received");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Null Measurement Received");
                 return;
             }
             Measurement ourMeasurement;
@@ -1783,7 +1795,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 ourMeasurement.info.Add(theMeasurement.Info.ToString());
 
                 iProbe.OnMeasurement(ourMeasurement);
-                SendHUDStatusMsg(hudStatusType.hudStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 iProbe.OnProbingStopped();
             }
             else if (theMeasurement is LMF.Tracker.MeasurementResults.StationaryMeasurement3D)
@@ -1803,12 +1815,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
                 iProbe.OnMeasurement(ourMeasurement);
                 wasMeasuring = false;
-                SendHUDStatusMsg(hudStatusType.hudStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 iProbe.OnProbingStopped();
 
                 if (iProbe.isStablePtMeasuring)// means we were doing a stable measurement with iterations
                 {
-                    SendHUDStatusMsg(hudStatusType.hudStableWaiting);
+                    SendHUDStatusMsg(hudStatusType.waitingForStable);
                 }
             }
             else if (theMeasurement is LMF.Tracker.MeasurementResults.TwoFaceMeasurement)
@@ -1834,11 +1846,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 ourMeasurement.info.Add("Face2: " + twoFaceMeas.Face2Measurement.Info.ToString());
                 wasMeasuring = false;
                 iProbe.OnMeasurement(ourMeasurement);
-                SendHUDStatusMsg(hudStatusType.hudStopped);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 iProbe.OnProbingStopped();
                 if (iProbe.isStablePtMeasuring)// means we were doing a stable measurement with iterations
                 {
-                    SendHUDStatusMsg(hudStatusType.hudStableWaiting);
+                    SendHUDStatusMsg(hudStatusType.waitingForStable);
                 }
 
             }
@@ -1884,7 +1896,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             else if (theMeasurement is LMF.Tracker.MeasurementResults.SingleShotMeasurement3D)
             {
                 InstrumentAction actionProfile = iProbe.GetAcquisitionProfiles().GetActionByName(iProbe.ourActiveProfileName);
-                if (actionProfile.ActionType == InstrumentAction.AcType.Scanning)
+                if (actionProfile.ActionType == InstrumentAction.AcType.SurfaceScan)
                 {
                     // apply distance broadening and intensity filters
                     double filter = ((ActionParamDoubleWithRange)actionProfile.GetParameterByName("Intensity, Reject Below")).value;// % reject filter
@@ -2022,7 +2034,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             logger.Info(">>>>sendProbingStoppedAtEndOfNextPacket=true  SENDING PROBING STOPPED");
                             sendProbingStoppedAtEndOfNextPacket = false;
-                            SendHUDStatusMsg(hudStatusType.hudStopped);
+                            SendHUDStatusMsg(hudStatusType.measureStopped);
                             iProbe?.OnProbingStopped();
                             areaScanPacketSentAfterAlrinorMeasuringStatusChanged = true;
                         }
@@ -2081,7 +2093,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (measurements.Count > 0)
                     {
                         iProbe.OnMeasurement(ourMeasurement);                        
-                        if (actionProfile.ActionType == InstrumentAction.AcType.Golden) // start a timer to test for nonmovement for spherically mounted retros
+                        if (actionProfile.ActionType == InstrumentAction.AcType.SpatialScan) // start a timer to test for nonmovement for spherically mounted retros
                         {
                             // The last point of the packet becomes the reference for the
                             // minimum-motion check.
@@ -2171,7 +2183,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             }
             if (measurements == null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "Null Triggered Measurement Received");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Null Triggered Measurement Received");
                 return;
             }
             // Only the first entry's info text is attached, even though every entry becomes a
@@ -2276,7 +2288,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     {
                         sendProbingStoppedAtEndOfNextPacket = false;
                         iProbe.OnProbingStopped();         //.. so send stopped alerts
-                        SendHUDStatusMsg(hudStatusType.hudStopped);
+                        SendHUDStatusMsg(hudStatusType.measureStopped);
                         ptScanPacketSentAfterBeamBreak = true;
                         areaScanPacketSentAfterAlrinorMeasuringStatusChanged = true;
                         logger.Info("...from waiter, NO packet sent from pt processor after beam break");
@@ -2294,7 +2306,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     {
                         sendProbingStoppedAtEndOfNextPacket = false;
                         iProbe.OnProbingStopped();         //.. so send stopped alerts
-                        SendHUDStatusMsg(hudStatusType.hudStopped);
+                        SendHUDStatusMsg(hudStatusType.measureStopped);
                         logger.Info("...from waiter, scan packet was sent after beam break");
                         measPacketSendLoopCheck = false;
                         break;
@@ -2345,7 +2357,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         /// </summary>
         public async void StartWaitForMinMotionTriggerAndThenWaitForStableAndRestartMeas()
         {
-            SendHUDStatusMsg(hudStatusType.hudStableWaiting);// we are actively searching for a stable condition
+            SendHUDStatusMsg(hudStatusType.waitingForStable);// we are actively searching for a stable condition
             _hostConnectEventHandlers.OnNextFeature();// go to next feature in feature table
 
             firstLoopPosSet = false;
@@ -2404,7 +2416,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             await Task.Delay(50, ct);
                             checkMinMotion = true;
-                            this.SendHUDStatusMsg(hudStatusType.hudStableWaiting);
+                            this.SendHUDStatusMsg(hudStatusType.waitingForStable);
                             if (!minMotionLoopCheck)
                                 break;
                             await Task.Delay(50, ct);
@@ -2480,7 +2492,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady)
                             continue;
 
-                        this.SendHUDStatusMsg(hudStatusType.hudStableWaiting);
+                        this.SendHUDStatusMsg(hudStatusType.waitingForStable);
                         await Task.Delay(50, ct);
                         isStable = true;
                         while (isStable)
@@ -2494,7 +2506,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady)
                             continue;
 
-                        this.SendHUDStatusMsg(hudStatusType.hudStablePointMeasure);
+                        this.SendHUDStatusMsg(hudStatusType.measuring);
                         while (!isStable)
                         {
                             if (!stableLoopCheck || (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady))
@@ -2507,7 +2519,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             continue;
 
                         var actionProfile = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe?.GetCurrentAcquisitionProfile());
-                        if ((actionProfile != null) && (actionProfile.ActionType == InstrumentAction.AcType.Golden || (actionProfile.ActionType == InstrumentAction.AcType.Tilt)))
+                        if ((actionProfile != null) && (actionProfile.ActionType == InstrumentAction.AcType.SpatialScan || (actionProfile.ActionType == InstrumentAction.AcType.TemporalScan)))
                             iProbe?.OnPointScanStarted();
                         if (iProbe.isStablePtMeasuring)
                         {
@@ -2582,7 +2594,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             {
                 // procWait is a by-value copy, so changes the caller makes after this call do not
                 // end the loop. Only stableLoopCheck and the tracker status do.
-                while ((procWait == procWaitStatus.Waiting) && (stableLoopCheck))
+                while ((procWait == procWaitStatus.pw_waiting) && (stableLoopCheck))
                 {
                     if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.MeasurementInProgress)
                     {
@@ -2599,31 +2611,31 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             break;
                         if (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.ReadyToMeasure)
                         {
-                            if (procWait == procWaitStatus.Killed)
+                            if (procWait == procWaitStatus.pw_doneabort)
                                 break;
                             if (AlrinorMF.Tkr.Measurement.Status.Value != EMeasurementStatus.NotReady)
                             {
-                                this.SendHUDStatusMsg(hudStatusType.hudStableWaiting);
+                                this.SendHUDStatusMsg(hudStatusType.waitingForStable);
                                 InsertDelay(50);
                                 isStable = true;
                                 while (isStable)
                                 {
                                     CheckStableConditionWithoutBlockingTargetPositionChangedHandler();
                                     InsertDelay(10);
-                                    if ((procWait != procWaitStatus.Waiting) || (!stableLoopCheck) 
+                                    if ((procWait != procWaitStatus.pw_waiting) || (!stableLoopCheck) 
                                         ||(AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady))
                                         break;
                                 }
-                                if (procWait == procWaitStatus.Killed)
+                                if (procWait == procWaitStatus.pw_doneabort)
                                     break;
                                 if (AlrinorMF.Tkr.Measurement.Status.Value != EMeasurementStatus.NotReady)
                                 {
-                                    this.SendHUDStatusMsg(hudStatusType.hudStablePointMeasure);
+                                    this.SendHUDStatusMsg(hudStatusType.measuring);
                                     while (!isStable)
                                     {
                                         CheckStableConditionWithoutBlockingTargetPositionChangedHandler();
                                         InsertDelay(10);
-                                        if ((procWait == procWaitStatus.Killed) || (!stableLoopCheck)
+                                        if ((procWait == procWaitStatus.pw_doneabort) || (!stableLoopCheck)
                                             || (AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.NotReady))
                                             break;
                                     }
@@ -2645,7 +2657,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 logger.Debug("WaitForStableWhileNotAborted Exception..." + ex.Message);
             }
             // Stopped is always sent when this wait ends, whatever the reason.
-            SendHUDStatusMsg(hudStatusType.hudStopped);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
         }
         private bool CheckStableConditionWithoutBlockingTargetPositionChangedHandler()
         {
@@ -2692,11 +2704,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             double fake = 0.0; string strg = ""; bool bo = true;
 
             TargetAttributes xattrb = new TargetAttributes();
-            xattrb.targType = targetType.pointOnTarget;
+            xattrb.targType = targetType.tt_reflector_default;
 
             // no position updates while a sphere target is current
             if ((iProbe != null) && iProbe.GetCurrentTarget(out fake, out strg, out bo, out xattrb)
-                && (xattrb != null) && (xattrb.targType == targetType.tkrSphere))
+                && (xattrb != null) && (xattrb.targType == targetType.tt_scantarget))
                 return;
 
             // The two GetTipRad calls return values that are not used.
@@ -2804,9 +2816,9 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             if (target.IsSelectable)
             {
                 // Leaving an LAS or TScan sends ready so the host leaves scanner mode.
-                if ((currentTargetAttributes.targType == targetType.tkrLAS) || (currentTargetAttributes.targType == targetType.tkrTScan))
-                    SendHUDStatusMsg(hudStatusType.hudReady);
-                currentTargetAttributes.targType = targetType.pointOnTarget;  // default for onTarget change
+                if ((currentTargetAttributes.targType == targetType.tt_linescanner_LAS) || (currentTargetAttributes.targType == targetType.tt_linescanner_tscan))
+                    SendHUDStatusMsg(hudStatusType.ready);
+                currentTargetAttributes.targType = targetType.tt_reflector_default;  // default for onTarget change
 
                 if (AlrinorMF.Tkr.Targets.Selected == null)
                     return;
@@ -2819,12 +2831,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     LMF.Tracker.Targets.Reflectors.Reflector iRef = AlrinorMF.Tkr.Targets.Selected as LMF.Tracker.Targets.Reflectors.Reflector;
                     tipRad = iRef.SurfaceOffset.Value;
 
-                    if (strg.Contains("RRR")) currentTargetAttributes.targType = targetType.tkrRRR;
-                    else if (strg.Contains("TBR")) currentTargetAttributes.targType = targetType.tkrTBR;
-                    else if (strg.Contains("Break")) currentTargetAttributes.targType = targetType.tkrBeamBreak;
-                    else if (strg.Contains("Mirror")) currentTargetAttributes.targType = targetType.tkrMirror;
-                    else if (strg.Contains("Cateye")) currentTargetAttributes.targType = targetType.tkrCateye;
-                    else if (strg.Contains("SCE")) currentTargetAttributes.targType = targetType.tkrSCE;
+                    if (strg.Contains("RRR")) currentTargetAttributes.targType = targetType.tt_reflector_rrr;
+                    else if (strg.Contains("TBR")) currentTargetAttributes.targType = targetType.tt_reflector_tbr;
+                    else if (strg.Contains("Break")) currentTargetAttributes.targType = targetType.tt_none;
+                    else if (strg.Contains("Mirror")) currentTargetAttributes.targType = targetType.tt_reflector_mirror;
+                    else if (strg.Contains("Cateye")) currentTargetAttributes.targType = targetType.tt_reflector_cateye;
+                    else if (strg.Contains("SCE")) currentTargetAttributes.targType = targetType.tt_reflector_sce;
 
                     lmfLockOnToken = iRef.GetLockOnToken();
                 }
@@ -2832,7 +2844,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     LMF.Tracker.Targets.ScanTargets.Surface iSurface = target as LMF.Tracker.Targets.ScanTargets.Surface;
                     tipRad = 0.0;
-                    currentTargetAttributes.targType = targetType.tkrSurface;
+                    currentTargetAttributes.targType = targetType.tt_scantarget;
                     strg = iSurface.Name;
                 }
                 else if (AlrinorMF.Tkr.Targets.Selected is LMF.Tracker.Targets.ScanTargets.Sphere)
@@ -2841,7 +2853,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (iSphere != null)
                     {
                         tipRad = iSphere.Diameter.Value / 2.0;
-                        currentTargetAttributes.targType = targetType.tkrSphere;
+                        currentTargetAttributes.targType = targetType.tt_scantarget;
                         strg = iSphere.Name;
                     }
                 }
@@ -2852,7 +2864,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         tipRad = iProbe.TipCompensation.BallRadius.Value;
                     else
                         tipRad = 12.7; // ie .5 inches
-                    currentTargetAttributes.targType = targetType.tkrBProbe;
+                    currentTargetAttributes.targType = targetType.tt_6D_bprobe;
                     strg = target.ProductName + target.Name;
                     lmfLockOnToken = iProbe.GetLockOnToken();
                     // A B-probe forces the "Stationary" acquisition profile, and the host is told
@@ -2876,28 +2888,28 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     LMF.Tracker.Targets.Probes.ActiveProbes.ActiveProbe iProbe = target as LMF.Tracker.Targets.Probes.ActiveProbes.ActiveProbe;
                     if (iProbe == null)
                     {
-                        currentTargetAttributes.targType = targetType.pointOnTarget;
+                        currentTargetAttributes.targType = targetType.tt_reflector_default;
                         return;
                     }
-                    if ((currentTargetAttributes.targType == targetType.tkrLAS) || (currentTargetAttributes.targType == targetType.tkrTScan))
+                    if ((currentTargetAttributes.targType == targetType.tt_linescanner_LAS) || (currentTargetAttributes.targType == targetType.tt_linescanner_tscan))
                     {   // send back to home only if we are not changing to one of these devices
                         if (!((iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.TScan) || (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.LAS)))          
-                            SendHUDStatusMsg(hudStatusType.hudReady);
+                            SendHUDStatusMsg(hudStatusType.ready);
                     }
 
                     lmfLockOnToken = iProbe.GetLockOnToken();
                     if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TProbes.TProbe)
-                        currentTargetAttributes.targType = targetType.tkrTProbe;
+                        currentTargetAttributes.targType = targetType.tt_6D_tprobe;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacBasic)
-                        currentTargetAttributes.targType = targetType.tkrTMacBasic;
+                        currentTargetAttributes.targType = targetType.tt_6D_tmac_basic;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacExtended)
-                        currentTargetAttributes.targType = targetType.tkrTMacExt;
+                        currentTargetAttributes.targType = targetType.tt_6D_tmac_extended;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacFrame)
-                        currentTargetAttributes.targType = targetType.tkrTMacFrame;
+                        currentTargetAttributes.targType = targetType.tt_6D_tmac_frame;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacInspect)
-                        currentTargetAttributes.targType = targetType.tkrTMacInspect;
+                        currentTargetAttributes.targType = targetType.tt_6D_tmac_inspect;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacMultiface)
-                        currentTargetAttributes.targType = targetType.tkrTMacMultiface;
+                        currentTargetAttributes.targType = targetType.tt_6D_tmac_multiface;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.LAS)
                     {
                         logger.Debug("LAS locked!!");
@@ -2924,7 +2936,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
             // Every preselect change resets the target to a point target with tooling allowed, and
             // the branches below narrow it.
-            currentTargetAttributes.targType = targetType.pointOnTarget;  // default for preSelect change
+            currentTargetAttributes.targType = targetType.tt_reflector_default;  // default for preSelect change
             currentTargetAttributes.canAccommodateTooling = true;
 
             if (target.IsSelectable)
@@ -2939,12 +2951,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     LMF.Tracker.Targets.Reflectors.Reflector iRef = AlrinorMF.Tkr.Targets.PreSelected as LMF.Tracker.Targets.Reflectors.Reflector;
                     tipRad = iRef.SurfaceOffset.Value;
 
-                    if (strg.Contains("RRR")) currentTargetAttributes.targType = targetType.tkrRRR;
-                    else if (strg.Contains("TBR")) currentTargetAttributes.targType = targetType.tkrTBR;
-                    else if (strg.Contains("Break")) currentTargetAttributes.targType = targetType.tkrBeamBreak;
-                    else if (strg.Contains("Mirror")) currentTargetAttributes.targType = targetType.tkrMirror;
-                    else if (strg.Contains("Cateye")) currentTargetAttributes.targType = targetType.tkrCateye;
-                    else if (strg.Contains("SCE")) currentTargetAttributes.targType = targetType.tkrSCE;
+                    if (strg.Contains("RRR")) currentTargetAttributes.targType = targetType.tt_reflector_rrr;
+                    else if (strg.Contains("TBR")) currentTargetAttributes.targType = targetType.tt_reflector_tbr;
+                    else if (strg.Contains("Break")) currentTargetAttributes.targType = targetType.tt_none;
+                    else if (strg.Contains("Mirror")) currentTargetAttributes.targType = targetType.tt_reflector_mirror;
+                    else if (strg.Contains("Cateye")) currentTargetAttributes.targType = targetType.tt_reflector_cateye;
+                    else if (strg.Contains("SCE")) currentTargetAttributes.targType = targetType.tt_reflector_sce;
 
                     lmfLockOnToken = iRef.GetLockOnToken();
                     return;
@@ -2952,7 +2964,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 else if (AlrinorMF.Tkr.Targets.PreSelected is LMF.Tracker.Targets.ScanTargets.Surface)
                 {
                     LMF.Tracker.Targets.ScanTargets.Surface iSurface = target as LMF.Tracker.Targets.ScanTargets.Surface;
-                    currentTargetAttributes.targType = targetType.tkrSurface;
+                    currentTargetAttributes.targType = targetType.tt_scantarget;
                     lmfLockOnToken = iSurface.GetLockOnToken();
                 }
                 else if (AlrinorMF.Tkr.Targets.PreSelected is LMF.Tracker.Targets.ScanTargets.Sphere)
@@ -2960,7 +2972,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     LMF.Tracker.Targets.ScanTargets.Sphere iSphere = target as LMF.Tracker.Targets.ScanTargets.Sphere;
 
                     double tipRadPreSel = iSphere.Diameter.Value / 2.0;
-                    currentTargetAttributes.targType = targetType.tkrSphere;
+                    currentTargetAttributes.targType = targetType.tt_scantarget;
                     lmfLockOnToken = iSphere.GetLockOnToken();
                 }
 
@@ -2971,7 +2983,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (iProbe?.TipCompensation != null)
                         tipRadLMF = iProbe.TipCompensation.BallRadius.Value;
 
-                    currentTargetAttributes.targType = targetType.tkrBProbe;
+                    currentTargetAttributes.targType = targetType.tt_6D_bprobe;
                     lmfLockOnToken = iProbe.GetLockOnToken();
                     return;
                 }
@@ -2987,23 +2999,23 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     }
 
                     lmfLockOnToken = iProbe.GetLockOnToken();
-                    if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TProbes.TProbe) currentTargetAttributes.targType = targetType.tkrTProbe;
-                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacBasic) currentTargetAttributes.targType = targetType.tkrTMacBasic;
-                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacExtended) currentTargetAttributes.targType = targetType.tkrTMacExt;
-                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacFrame) currentTargetAttributes.targType = targetType.tkrTMacFrame;
-                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacInspect) currentTargetAttributes.targType = targetType.tkrTMacInspect;
-                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacMultiface) currentTargetAttributes.targType = targetType.tkrTMacMultiface;
+                    if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TProbes.TProbe) currentTargetAttributes.targType = targetType.tt_6D_tprobe;
+                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacBasic) currentTargetAttributes.targType = targetType.tt_6D_tmac_basic;
+                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacExtended) currentTargetAttributes.targType = targetType.tt_6D_tmac_extended;
+                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacFrame) currentTargetAttributes.targType = targetType.tt_6D_tmac_frame;
+                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacInspect) currentTargetAttributes.targType = targetType.tt_6D_tmac_inspect;
+                    else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TMacs.TMacMultiface) currentTargetAttributes.targType = targetType.tt_6D_tmac_multiface;
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.LAS)
                     {
                         // LAS and TScan are marked as unable to take tooling. Connect and
                         // InitializationFinished use this type to ask for a beam break.
-                        currentTargetAttributes.targType = targetType.tkrLAS;
+                        currentTargetAttributes.targType = targetType.tt_linescanner_LAS;
                         currentTargetAttributes.canAccommodateTooling = false;
                         return;
                     }
                     else if (iProbe is LMF.Tracker.Targets.Probes.ActiveProbes.TScans.TScan)
                     {
-                        currentTargetAttributes.targType = targetType.tkrTScan;
+                        currentTargetAttributes.targType = targetType.tt_linescanner_tscan;
                         currentTargetAttributes.canAccommodateTooling = false;
                     }
                 }
@@ -3050,25 +3062,25 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     {
                         waitingForTarget = true;
                         logger.Trace("<<<<<<<<<set waitfortarget status");
-                        SendHUDStatusMsg(hudStatusType.hudWaitingForTarget);
-                        CheckDriveWaitingAndSet(procWaitStatus.Completed);
+                        SendHUDStatusMsg(hudStatusType.waitingForTarget);
+                        CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
                     }
                     else
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.hudWarning, ex.Title + "::" + ex.Description + "::" + ex.Solution);
-                        CheckDriveWaitingAndSet(procWaitStatus.Failed);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Title + "::" + ex.Description + "::" + ex.Solution);
+                        CheckDriveWaitingAndSet(procWaitStatus.pw_donefail);
                     }
                 }
                 else
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudWarning, ex.Title + "::" + ex.Description + "::" + ex.Solution);
-                    CheckDriveWaitingAndSet(procWaitStatus.Failed);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Title + "::" + ex.Description + "::" + ex.Solution);
+                    CheckDriveWaitingAndSet(procWaitStatus.pw_donefail);
                 }
             }
             else
             {
                 _posDoneReceived = true;
-                CheckDriveWaitingAndSet(procWaitStatus.Completed);
+                CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
             }
         }
         private void CheckPosDoneReadyCondition()
@@ -3078,13 +3090,13 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // Surface targets are skipped here.
             if (!(AlrinorMF.Tkr.Targets.Selected is LMF.Tracker.Targets.ScanTargets.Surface))
             {
-                if (iDrive.eWaitingForTarget == procWaitStatus.Waiting)
+                if (iDrive.eWaitingForTarget == procWaitStatus.pw_waiting)
                 {
-                    iDrive.eWaitingForTarget = procWaitStatus.Completed;
-                    SendHUDStatusMsg(hudStatusType.hudStopped);
+                    iDrive.eWaitingForTarget = procWaitStatus.pw_donesuccess;
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
                     _statusReadyResetEvent.Set();
                 }
-                CheckDriveWaitingAndSet(procWaitStatus.Completed);
+                CheckDriveWaitingAndSet(procWaitStatus.pw_donesuccess);
             }
         }   
 
@@ -3094,7 +3106,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         private void CheckDriveWaitingAndSet(procWaitStatus status)
         {
             AlrinorATScannerDriving iDrive = _driving as AlrinorATScannerDriving;
-            if (iDrive.eDriveToWaiting == procWaitStatus.Waiting)
+            if (iDrive.eDriveToWaiting == procWaitStatus.pw_waiting)
             {
                 iDrive.eDriveToWaiting = status;
                 _posDoneResetEvent.Set();
@@ -3111,7 +3123,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             if (ex != null)
             {
                 LmfException smallEx = new LmfException(ex);
-                iDrive.eSearchWaiting = procWaitStatus.Failed;
+                iDrive.eSearchWaiting = procWaitStatus.pw_donefail;
                 logger.Debug("targetsearch done fail " + smallEx.Title + "::" + smallEx.Description + "::" + smallEx.Solution);
 
                 iDrive.FinishedTargetSearch(false);
@@ -3119,7 +3131,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             else
             {
                 logger.Debug("targetsearch completed");
-                iDrive.eSearchWaiting = procWaitStatus.Completed;
+                iDrive.eSearchWaiting = procWaitStatus.pw_donesuccess;
                 iDrive.FinishedTargetSearch(true);
            }
             UpdateHUDStatusBeamState();
@@ -3159,7 +3171,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     }
                     //only send hudWaiting status if we're doing a normal measure
                     if(!iProbe.isStablePtMeasuring)
-                        SendHUDStatusMsg(hudStatusType.hudWaiting);
+                        SendHUDStatusMsg(hudStatusType.waitingForController);
                     measuringPoint = false;
                     _statusReadyReceived = true;
                     this.CheckPosDoneReadyCondition();
@@ -3172,10 +3184,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     wasMeasuring = true;
                     iProbe.OnProbingStarted();
                     logger.Trace("status changed: EMeasurementStatus.MeasurementInProgress. send measuring state to ui");
-                    SendHUDStatusMsg(hudStatusType.hudMeasuring);
+                    SendHUDStatusMsg(hudStatusType.measuring);
                     break;
                 case EMeasurementStatus.Measuring:
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudWarning, "Invalid Measurment Status Received");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Invalid Measurment Status Received");
                     break;
                 case EMeasurementStatus.NotReady:
                     if (waitingForTarget)
@@ -3192,22 +3204,22 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             LMF.Tracker.Face iFace = AlrinorMF.Tkr.Face;  // indicates which face we are measuring
                             logger.Info("CHANGING FACE. Tracker in Face: " + iFace.Value.ToString());
-                            SendHUDStatusMsg(hudStatusType.hudFchgWaiting);
+                            SendHUDStatusMsg(hudStatusType.changingFace);
                             break;
                         }
                         else
                         {
                             wasMeasuring = false;
                             iProbe.OnProbingStopped();
-                            SendHUDStatusMsg(hudStatusType.hudStopped);
+                            SendHUDStatusMsg(hudStatusType.measureStopped);
                             logger.Debug("WasMeasuring stationary pt. when beam was broken.  Sent measureStopped");
                         }
                     }
                     // Break-beam is not shown during a level measurement or while a drive is
                     // waiting.
-                    if ((measuringLevel == false) && (iDrive.eDriveToWaiting != procWaitStatus.Waiting))
+                    if ((measuringLevel == false) && (iDrive.eDriveToWaiting != procWaitStatus.pw_waiting))
                     {
-                        SendHUDStatusMsg(hudStatusType.hudBreakBeam);
+                        SendHUDStatusMsg(hudStatusType.waitingForTarget);
                     }
                     measuringPoint = false;
 
@@ -3222,7 +3234,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             ptScanPacketSentAfterBeamBreak = false;
                             wasMeasuring = false;
                             var probingActionProfile = iProbe.GetAcquisitionProfiles().GetActionByName(iProbe.GetCurrentAcquisitionProfile());
-                            if (probingActionProfile.ActionType == InstrumentAction.AcType.Golden)
+                            if (probingActionProfile.ActionType == InstrumentAction.AcType.SpatialScan)
                             {
                                 ActionParamDoubleWithRange spatIncFilt = probingActionProfile.GetParameterByName("Separation") as ActionParamDoubleWithRange;
                                 if (spatIncFilt != null)
@@ -3230,8 +3242,8 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                                     logger.Debug(string.Format("Spat Scan Inc: value = {0}, min = {1}, max = {2}", spatIncFilt.value, spatIncFilt.min, spatIncFilt.max));
                                 }
                             }
-                            if (probingActionProfile.ActionType == InstrumentAction.AcType.Golden ||
-                                (probingActionProfile.ActionType == InstrumentAction.AcType.Tilt))
+                            if (probingActionProfile.ActionType == InstrumentAction.AcType.SpatialScan ||
+                                (probingActionProfile.ActionType == InstrumentAction.AcType.TemporalScan))
                             {
                                     iProbe?.OnProbingStopped();
                                     iProbe?.OnPointScanStopped();
@@ -3253,7 +3265,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             weather.sourceName = AlrinorMF.Tkr.MeteoStation.Source.Value.ToString();  // hardware or manual
             if (AlrinorMF.Tkr.MeteoStation.Source.Value == EMeteoSource.Hardware)
             {
-                weather.sourceType = WeatherStationData.weatherSourceType.hardware;
+                weather.sourceType = WeatherStationData.weatherSourceType.st_internal;
                 weather.temperature.Value = AlrinorMF.Tkr.MeteoStation.HardwareTemperature.Value;
                 weather.pressure.Value = AlrinorMF.Tkr.MeteoStation.HardwarePressure.Value;
                 weather.humidity.Value = AlrinorMF.Tkr.MeteoStation.HardwareHumidity.Value;
@@ -3270,7 +3282,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             }
             else if (AlrinorMF.Tkr.MeteoStation.Source.Value == EMeteoSource.Manual)
             {
-                weather.sourceType = WeatherStationData.weatherSourceType.manual;
+                weather.sourceType = WeatherStationData.weatherSourceType.st_manual;
                 weather.temperature.Value = AlrinorMF.Tkr.MeteoStation.ManualTemperature.Value;
                 weather.pressure.Value = AlrinorMF.Tkr.MeteoStation.ManualPressure.Value;
                 weather.humidity.Value = AlrinorMF.Tkr.MeteoStation.ManualHumidity.Value;
@@ -3283,7 +3295,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         public bool SetWeather(WeatherStationData weather)
         {
-            if (weather.sourceType == WeatherStationData.weatherSourceType.hardware)
+            if (weather.sourceType == WeatherStationData.weatherSourceType.st_internal)
             {
                 try
                 {
@@ -3292,12 +3304,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
 
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather Source Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather Source Exception");
                     return false;
                 }
                 if (ReadWeather(out weather))
@@ -3308,7 +3320,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 else
                     return false;
             }
-            else if (weather.sourceType == WeatherStationData.weatherSourceType.manual)
+            else if (weather.sourceType == WeatherStationData.weatherSourceType.st_manual)
             {
                 // check that the values are within acceptable range
                 bool inRange = true;
@@ -3316,32 +3328,32 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 // out-of-range input changes nothing on the tracker.
                 if (weather.temperature.Value > AlrinorMF.Tkr.MeteoStation.ManualTemperature.MaxValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather - Temperature Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualTemperature.MaxValue.ToString());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather - Temperature Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualTemperature.MaxValue.ToString());
                     inRange = false;
                 }
                 else if (weather.temperature.Value < AlrinorMF.Tkr.MeteoStation.ManualTemperature.MinValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather - Temperature Value Below Min Value " +  AlrinorMF.Tkr.MeteoStation.ManualTemperature.MinValue.ToString());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather - Temperature Value Below Min Value " +  AlrinorMF.Tkr.MeteoStation.ManualTemperature.MinValue.ToString());
                     inRange = false;
                 }
                 if (weather.pressure.Value > AlrinorMF.Tkr.MeteoStation.ManualPressure.MaxValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather - Pressure Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MaxValue.ToString());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather - Pressure Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MaxValue.ToString());
                     inRange = false;
                 }
                 else if (weather.pressure.Value < AlrinorMF.Tkr.MeteoStation.ManualPressure.MinValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather - Pressure Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MinValue.ToString());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather - Pressure Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualPressure.MinValue.ToString());
                     inRange = false;
                 }
                 if (weather.humidity.Value > AlrinorMF.Tkr.MeteoStation.ManualHumidity.MaxValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather - Humidity Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MaxValue.ToString());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather - Humidity Value Exceeds Max Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MaxValue.ToString());
                     inRange = false;
                 }
                 else if (weather.humidity.Value < AlrinorMF.Tkr.MeteoStation.ManualHumidity.MinValue)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather - Humidity Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MinValue.ToString());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather - Humidity Value Below Min Value " + AlrinorMF.Tkr.MeteoStation.ManualHumidity.MinValue.ToString());
                     inRange = false;
                 }
                 if (!inRange)
@@ -3357,12 +3369,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
 
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Weather Source Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Weather Source Exception");
                     return false;
                 }
                 try
@@ -3371,12 +3383,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Manual Temperature Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Manual Temperature Exception");
                     return false;
                 }
                 try
@@ -3385,12 +3397,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Manual Pressure Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Manual Pressure Exception");
                     return false;
                 }
                 try
@@ -3399,12 +3411,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 }
                 catch (LMF.Tracker.ErrorHandling.LmfException ex)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, ex.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message);
                     return false;
                 }
                 catch (Exception)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.hudAlert, "LMF Set Manual Humidity Exception");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Set Manual Humidity Exception");
                     return false;
                 }
 
@@ -3430,7 +3442,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 if (iWS != null)
                 {
                     WeatherStationData weather = new WeatherStationData();
-                    weather.sourceType = WeatherStationData.weatherSourceType.hardware;
+                    weather.sourceType = WeatherStationData.weatherSourceType.st_internal;
                     weather.sourceName = sender.Source.Label; // "hardware" in this ex
                     weather.temperature.Value = temperature;
                     weather.pressure.Value = pressure;
@@ -3497,7 +3509,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             logger.Debug("QuickRelease closed = " + newValue.ToString());
             if (newValue)
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInformation, "");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "");
         }
         private void OnDisconnected(LMF.Tracker.Tracker sender, LMF.Tracker.ErrorHandling.LmfException ex)
         {
@@ -3512,11 +3524,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
             if (ex != null)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudDisconnected, ex.Message, true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, ex.Message, true);
             }
             else
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.hudDisconnected, "Tracker DISCONNECTED!", true);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Tracker DISCONNECTED!", true);
             }
         }
 
@@ -3544,7 +3556,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             }
             // The message preserves the status state, so the HUD keeps its beam state during
             // initialization.
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.hudInitializing, "WAIT! Tracker Initializing...", preserveStatusState: true);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForInitialize, "WAIT! Tracker Initializing...", preserveStatusState: true);
             logger.Debug("WAIT! Tracker Initializing...");
             AlrinorMF.Tkr.InitializeAsync();
         }
@@ -3569,9 +3581,9 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 StopWaitForStable();
 
             AlrinorATScannerDriving iDrive = _driving as AlrinorATScannerDriving;
-            iDrive.eDriveToWaiting = procWaitStatus.Killed;
-            iDrive.eWaitingForTarget = procWaitStatus.Killed;
-            iDrive.eSearchWaiting = procWaitStatus.Killed;
+            iDrive.eDriveToWaiting = procWaitStatus.pw_doneabort;
+            iDrive.eWaitingForTarget = procWaitStatus.pw_doneabort;
+            iDrive.eSearchWaiting = procWaitStatus.pw_doneabort;
 
             StopWaitForMinMotion();
 
@@ -3584,10 +3596,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 wasMeasuring = false;
                 iProbe.OnProbingStopped();
             }
-            SendHUDStatusMsg(hudStatusType.hudStopped);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
             var probingActionProfile = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe?.GetCurrentAcquisitionProfile());
-            if ((probingActionProfile?.ActionType == InstrumentAction.AcType.Golden) ||
-                (probingActionProfile?.ActionType == InstrumentAction.AcType.Tilt))
+            if ((probingActionProfile?.ActionType == InstrumentAction.AcType.SpatialScan) ||
+                (probingActionProfile?.ActionType == InstrumentAction.AcType.TemporalScan))
                 iProbe?.OnPointScanStopped();
 
             // Passing true keeps the HUD from showing measuring again after the stop.

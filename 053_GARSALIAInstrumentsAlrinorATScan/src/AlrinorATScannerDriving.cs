@@ -6,7 +6,6 @@ using GARSALIA.Logging;
 using System.Threading;
 using System.ComponentModel;
 using LMF.Tracker.BasicTypes.DoubleValue;
-using WizardRemoteControl;
 using Timer = System.Timers.Timer;
 
 namespace GARSALIA.Instruments.AlrinorATScannerAddIn
@@ -79,7 +78,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string message = "Following Exceptions were thrown:\n\n";
                 message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_error, message, false);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, message, false);
                 return false;
             }
             catch (Exception ex)
@@ -93,7 +92,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             if (driveToPoint == null)
             {
-                driveToPoint = new InstrumentAction(InstrumentAction.AcType.DRIVE_TO_POINT);
+                driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
                 driveToPoint.name = "Alrinor PositionTo";
                 ActionParamBool findTargetParam = new ActionParamBool("Find Target", true);
                 driveToPoint.parameters.Add(findTargetParam);
@@ -107,7 +106,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             CreateDriveParameters();
             // The new action shares the same parameter objects as driveToPoint. Changing them
             // through the returned action changes the stored drive settings.
-            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DRIVE_TO_POINT);
+            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPointParams.name = driveToPoint.name;
             foreach (InstrumentActionParameter p in driveToPoint.parameters)
             {
@@ -140,7 +139,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // each drive and search entry point.
             if (parent.scannerOn)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, "Cannot Auto-Meas While Scanner is Active", true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Cannot Auto-Meas While Scanner is Active", true);
                 return false;
             }
             else
@@ -161,7 +160,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             logger.Trace(">>>>>>>>>>>In DriveToPoint");
             if (parent.scannerOn)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, "Cannot Drive While scanner is Active", true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Cannot Drive While scanner is Active", true);
                 logger.Trace("<<<<<<<<<<<<calling OnDriveToPointCompleted 6");
                 _hostEventHandler.OnDriveToPointCompleted(false);
                 return false;
@@ -239,7 +238,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             logger.Debug(">>>>>>>>>>>In DriveToPoint");
             if (parent.scannerOn)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, "Cannot Drive While scanner is Active", true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Cannot Drive While scanner is Active", true);
                 return false;
             }
 
@@ -395,12 +394,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     AlrinorMF.Tkr.PositionToAsync(parent.lockAfterDriveToPoint, isRelative, position.theta, position.phi, position.r);
                 }
-                parent.SendHUDStatusMsg(hudStatusType.htmt_Driving);
+                parent.SendHUDStatusMsg(hudStatusType.driving);
                 // The Locking status is shown only when power lock is off. With power lock on, no
                 // separate locking step is reported.
                 if (parent.lockAfterDriveToPoint && !IsPowerLockEnabled())
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.htmt_Locking);
+                    parent.SendHUDStatusMsg(hudStatusType.searching);
                 }
 
                 // Blocks until the position-done event is set by the tracker's completion handling
@@ -418,7 +417,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string message = "Following Exceptions were thrown:\n\n";
                 message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug("DriveToPoint Exception: " + message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 // Both wait states are marked failed so that an abort arriving later finds nothing
                 // in pw_waiting and sets no event. The host is notified here and the caller then
                 // returns false without notifying it again.
@@ -432,11 +431,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             catch (OperationCanceledException ex)
             {
                 logger.Debug("DriveToPoint Cancelled... " + ex.Message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 // A cancelled move is reported to the host as unsuccessful, the same as a tracker
                 // error.
-                eDriveToWaiting = procWaitStatus.pw_cancelled;
-                eWaitingForTarget = procWaitStatus.pw_cancelled;
+                eDriveToWaiting = procWaitStatus.pw_doneabort;
+                eWaitingForTarget = procWaitStatus.pw_doneabort;
                 logger.Trace("<<<<<<<<<<<<calling OnDriveToPointCompleted 8");
                 _hostEventHandler.OnDriveToPointCompleted(false);
                 return false;
@@ -476,7 +475,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     logger.Trace(">>>>>>>>>>>Got FinishedDriveToPoint event, WaitOne on statusReadyResetEvent...");
                     eWaitingForTarget = procWaitStatus.pw_waiting;
-                    parent.SendHUDStatusMsg(hudStatusType.htmt_WaitingForTarget);
+                    parent.SendHUDStatusMsg(hudStatusType.waitingForTarget);
 
                     parent._statusReadyResetEvent.Reset();
                     // Blocks until status ready arrives or an abort sets this event. The event is
@@ -516,7 +515,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 // early. This skips the ready-based status below.
                 if (success && AlrinorMF.Tkr.Targets.Selected is LMF.Tracker.Targets.ScanTargets.Surface)
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.htmt_DriveComplete);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                     return;
                 }
             }
@@ -524,11 +523,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // by whether status ready arrived, not by success.
             if (parent._statusReadyReceived)
             {
-                parent.SendHUDStatusMsg(hudStatusType.htmt_DriveComplete);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
             }
             else
             {
-                parent.SendHUDStatusMsg(hudStatusType.htmt_DriveFailed);
+                parent.SendHUDStatusMsg(hudStatusType.error);
             }
             logger.Trace(">>>>>>>>>>>Got FinishedDriveToPoint event, status sent, was drive complete sent?? ");
         }
@@ -548,19 +547,19 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string message = "Following Exceptions were thrown:\n\n";
                 message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 success = false;
             }
             catch (Exception )
             {
                 success = false;
             }
-            parent.SendHUDStatusMsg(hudStatusType.htmt_CommandCancelled);
+            parent.SendHUDStatusMsg(hudStatusType.information);
             // Wake only the waits that are actually pending. The state is changed before the event
             // is set, so the released thread sees pw_cancelled.
             if (eDriveToWaiting == procWaitStatus.pw_waiting)
             {
-                eDriveToWaiting = procWaitStatus.pw_cancelled;
+                eDriveToWaiting = procWaitStatus.pw_doneabort;
                 parent._posDoneResetEvent.Set();
             }
             if (eWaitingForTarget == procWaitStatus.pw_waiting)
@@ -568,7 +567,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 // Stop the stable-target wait before releasing the status-ready wait, so it does
                 // not keep running after the drive has been cancelled.
                 parent.StopWaitForStable();
-                eWaitingForTarget = procWaitStatus.pw_cancelled;
+                eWaitingForTarget = procWaitStatus.pw_doneabort;
                 parent._statusReadyResetEvent.Set();
             }
             return success;
@@ -578,14 +577,14 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             if (targetSearch == null)
             {
-                targetSearch = new InstrumentAction(InstrumentAction.AcType.FIND_TARGET);
+                targetSearch = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
                 targetSearch.name = "Find Target";
                 // Defaults and allowed ranges are taken from the tracker's current search
                 // settings. The tracker must therefore be connected when this first runs, at
                 // SetParent.
-                ActionParamDoubleWithRange approxParam = new ActionParamDoubleWithRange("approxDist", AlrinorMF.Tkr.TargetSearch.ApproximateDistance.Value, AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MinValue, AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MaxValue, InstrumentActionParameter.UnitType.unit_length);
-                ActionParamDoubleWithRange srchRadParam = new ActionParamDoubleWithRange("searchRad", AlrinorMF.Tkr.TargetSearch.Radius.Value, AlrinorMF.Tkr.TargetSearch.Radius.MinValue, AlrinorMF.Tkr.TargetSearch.Radius.MaxValue, InstrumentActionParameter.UnitType.unit_length);
-                ActionParamDoubleWithRange tOutParam = new ActionParamDoubleWithRange("timeOut", AlrinorMF.Tkr.TargetSearch.Timeout.Value, AlrinorMF.Tkr.TargetSearch.Timeout.MinValue, AlrinorMF.Tkr.TargetSearch.Timeout.MaxValue, InstrumentActionParameter.UnitType.unit_time);
+                ActionParamDoubleWithRange approxParam = new ActionParamDoubleWithRange("approxDist", AlrinorMF.Tkr.TargetSearch.ApproximateDistance.Value, AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MinValue, AlrinorMF.Tkr.TargetSearch.ApproximateDistance.MaxValue, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange srchRadParam = new ActionParamDoubleWithRange("searchRad", AlrinorMF.Tkr.TargetSearch.Radius.Value, AlrinorMF.Tkr.TargetSearch.Radius.MinValue, AlrinorMF.Tkr.TargetSearch.Radius.MaxValue, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange tOutParam = new ActionParamDoubleWithRange("timeOut", AlrinorMF.Tkr.TargetSearch.Timeout.Value, AlrinorMF.Tkr.TargetSearch.Timeout.MinValue, AlrinorMF.Tkr.TargetSearch.Timeout.MaxValue, InstrumentActionParameter.UnitType.time_sec);
                 targetSearch.parameters.Add(approxParam);
                 targetSearch.parameters.Add(srchRadParam);
                 targetSearch.parameters.Add(tOutParam);
@@ -595,7 +594,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         public override bool CanDoTargetSearch(out InstrumentAction targetSearchParams)
         {
             CreateTargetSearchParameters();
-            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.FIND_TARGET);
+            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
             targetSearchParams.name = targetSearch.name;
             // As with the drive parameters, the parameter objects are shared, not copied.
             foreach (InstrumentActionParameter p in targetSearch.parameters)
@@ -628,7 +627,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     string message = "Following Exceptions were thrown:\n\n";
                     message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                     logger.Debug(message);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 }
             }
             ActionParamDoubleWithRange srchRadParam = targetSearchParams.GetParameterByName("searchRad") as ActionParamDoubleWithRange;
@@ -643,7 +642,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     string message = "Following Exceptions were thrown:\n\n";
                     message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                     logger.Debug(message);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 }
             }
             ActionParamDoubleWithRange tOutParam = targetSearchParams.GetParameterByName("timeOut") as ActionParamDoubleWithRange;
@@ -658,7 +657,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     string message = "Following Exceptions were thrown:\n\n";
                     message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                     logger.Debug(message);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 }
             }
             return true;
@@ -674,12 +673,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             if (parent.scannerOn)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, "Cannot Search While scanner is Active", true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Cannot Search While scanner is Active", true);
                 _hostEventHandler.OnTargetSearchCompleted(false);
                 return false;
             }
             SetTargetSearchParameters(targetSearchParams);
-            parent.SendHUDStatusMsg(hudStatusType.htmt_Locking);
+            parent.SendHUDStatusMsg(hudStatusType.searching);
 
             logger.Debug("Getting ready to start a spiral search for " + AlrinorMF.Tkr.TargetSearch.Timeout.Value.ToString() + " milliseconds");
 
@@ -728,7 +727,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         private bool FindTarget()
         {
             eSearchWaiting = procWaitStatus.pw_waiting;
-            parent.SendHUDStatusMsg(hudStatusType.htmt_Locking);
+            parent.SendHUDStatusMsg(hudStatusType.searching);
 
             try
             {
@@ -739,13 +738,13 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string message = "Following Exceptions were thrown:\n\n";
                 message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(message);
-                parent.SendHUDStatusMsg(hudStatusType.htmt_DriveFailed);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                parent.SendHUDStatusMsg(hudStatusType.error);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 return false;
             }
             catch (Exception)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, "LMF Target Search Exception", true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "LMF Target Search Exception", true);
                 return false;
             }
 
@@ -762,7 +761,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     // The state is set to cancelled before Stop so that the DoTargetSearch polling
                     // loop ends even if Stop throws.
-                    eSearchWaiting = procWaitStatus.pw_cancelled;
+                    eSearchWaiting = procWaitStatus.pw_doneabort;
                     AlrinorMF.Tkr.TargetSearch.Stop();
                 }
             }
@@ -771,7 +770,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string message = "Following Exceptions were thrown:\n\n";
                 message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 success = false;
             }
             catch (Exception)
@@ -779,17 +778,17 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 success = false;
             }
 
-            parent.SendHUDStatusMsg(hudStatusType.htmt_CommandCancelled);
+            parent.SendHUDStatusMsg(hudStatusType.information);
             // Also releases any pending drive or target wait, the same way AbortDriveTo does.
             if (eDriveToWaiting == procWaitStatus.pw_waiting)
             {
-                eDriveToWaiting = procWaitStatus.pw_cancelled;
+                eDriveToWaiting = procWaitStatus.pw_doneabort;
                 parent._posDoneResetEvent.Set();
             }
             if (eWaitingForTarget == procWaitStatus.pw_waiting)
             {
                 parent.StopWaitForStable();
-                eWaitingForTarget = procWaitStatus.pw_cancelled;
+                eWaitingForTarget = procWaitStatus.pw_doneabort;
                 parent._statusReadyResetEvent.Set();
             }
             return success;
@@ -818,7 +817,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         public override bool ChangeFace()
         {
-            parent.SendHUDStatusMsg(hudStatusType.htmt_ChangingFace);
+            parent.SendHUDStatusMsg(hudStatusType.changingFace);
             bool success = true;
             try
             {
@@ -829,7 +828,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string message = "Following Exceptions were thrown:\n\n";
                 message = message + ex.Number.ToString() + " " + ex.Title + "\n" + ex.Message;
                 logger.Debug(message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.htmt_WarningMessage, ex.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, ex.Message, true);
                 success = false;
             }
             catch (Exception)

@@ -43,7 +43,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             if (measureLevel == null)
             {
                     // The measure action carries no parameters, so hosts see only this name.
-                    measureLevel = new InstrumentAction(InstrumentAction.AcType.MeasureLevel);
+                    measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
                     measureLevel.name = "No Parameters Required";
             }
         }
@@ -52,7 +52,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             CreateLevelMeasureParameters();
             // Hands out a fresh action holding the same parameter objects, so a host editing them
             // edits the cached ones too.
-            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.MeasureLevel);
+            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMeasureParams.name = measureLevel.name;
             foreach (InstrumentActionParameter p in measureLevel.parameters)
             {
@@ -90,23 +90,23 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             parent.measuringLevel = true;
             NTransform measuredLevel = null;
             LMF.Tracker.Inclination.InclinationToGravity levelData = new LMF.Tracker.Inclination.InclinationToGravity();
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdBusy, "Measuring Level", false);
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady, "Measuring Level", false);
             try
             {
                 levelData = AlrinorMF.Tkr.InclinationSensor.GetInclinationToGravity();
             }
             catch (LMF.Tracker.ErrorHandling.LmfException e)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
-                parent.SendHUDStatusMsg(hudStatusType.hudCmdIdle);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
             }
             catch (Exception e)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
-                parent.SendHUDStatusMsg(hudStatusType.hudCmdIdle);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
@@ -115,7 +115,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // failed message.
             if (levelData == null)
             {
-                parent.SendHUDStatusMsg(hudStatusType.hudCmdIdle);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
@@ -135,8 +135,8 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string msg = "Measure Level Exception thrown:\n\n";
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
-                parent.SendHUDStatusMsg(hudStatusType.hudCmdIdle);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.measuringLevel = false;
                 parent.UpdateHUDStatusBeamState(false);
                 return (false);
@@ -156,7 +156,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // OnLevelConditionsChanged there is no null check here.
             _hostLevelEventHandlers.OnLevelMeasurement(transform);
             logger.Debug("Resulting gravity transform: " + transform.ToString());
-            parent.SendHUDStatusMsg(hudStatusType.hudCmdIdle);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             parent.measuringLevel = false;
             parent.UpdateHUDStatusBeamState(false);
             return (true);
@@ -175,7 +175,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         {
             if (monitorLevel == null)
             {
-                monitorLevel = new InstrumentAction(InstrumentAction.AcType.ReadLevel);
+                monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
                 // A system without monitoring gets a named action with no parameters, so
                 // StartLevelMonitor cannot find IntervalMS or ThresholdDeg on it.
                 if (AlrinorMF.Tkr.InclinationSensor.Monitoring == null)
@@ -185,11 +185,11 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     monitorLevel.name = "Alrinor Inclination Monitor Parameters";
                     // Interval defaults to the sensor's current value and is limited to 1 ms up to
                     // 600000 ms, i.e. ten minutes.
-                    ActionParamDoubleWithRange ActionParamIntervalMS = new ActionParamDoubleWithRange("IntervalMS", AlrinorMF.Tkr.InclinationSensor.Monitoring.Interval.Value, 1.0, 600000.0, InstrumentActionParameter.UnitType.nyTimeMS);
+                    ActionParamDoubleWithRange ActionParamIntervalMS = new ActionParamDoubleWithRange("IntervalMS", AlrinorMF.Tkr.InclinationSensor.Monitoring.Interval.Value, 1.0, 600000.0, InstrumentActionParameter.UnitType.time_milliSec);
                     monitorLevel.parameters.Add(ActionParamIntervalMS);
                     // Threshold defaults to the sensor's current value, within 0.00001 to 45
                     // degrees.
-                    ActionParamDoubleWithRange ActionParamThresholdDeg = new ActionParamDoubleWithRange("ThresholdDeg", AlrinorMF.Tkr.InclinationSensor.Monitoring.Threshold.Value, 0.00001, 45.0, InstrumentActionParameter.UnitType.nyPlaneAngleDeg);
+                    ActionParamDoubleWithRange ActionParamThresholdDeg = new ActionParamDoubleWithRange("ThresholdDeg", AlrinorMF.Tkr.InclinationSensor.Monitoring.Threshold.Value, 0.00001, 45.0, InstrumentActionParameter.UnitType.angle);
                     monitorLevel.parameters.Add(ActionParamThresholdDeg);
                 }
             }
@@ -197,7 +197,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         public override bool CanMonitorLevel(out InstrumentAction LevelMonitorParams)
         {
             CreateLevelMonitorParameters();
-            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.ReadLevel);
+            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
             LevelMonitorParams.name = monitorLevel.name;
             foreach (InstrumentActionParameter p in monitorLevel.parameters)
             {
@@ -246,7 +246,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string msg = "Set Level Monitor Parameters Exception thrown:\n\n";
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 // If writing the settings fails, monitoring stays off even if it was running
                 // before.
                 return (false);
@@ -260,7 +260,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string msg = "Set Level Monitor Active Exception thrown:\n\n";
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return (false);
             }
             return (true);
@@ -281,7 +281,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string msg = "Set Level Monitor Inactive Exception thrown:\n\n";
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return (false);
             }
             return true;
@@ -320,7 +320,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 string msg = "Toggle Level Compensation Exception thrown:\n\n";
                 msg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                 logger.Debug(msg);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hudCmdFailed, e.Message, true);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Message, true);
                 return (false);
             }
             return (true);

@@ -3,7 +3,6 @@ using GARSALIA.Instruments.AddInFramework;
 using System.AddIn.Pipeline;
 using GARSALIA.Core;
 using LMF.Tracker;
-using LMF.Tracker.Config;
 using GARSALIA.Logging;
 
 namespace GARSALIA.Instruments.AlrinorATScannerAddIn

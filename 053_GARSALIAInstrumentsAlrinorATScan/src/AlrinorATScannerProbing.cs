@@ -126,7 +126,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             isTargetSelectable = true;
 
             targAtt = new TargetAttributes();
-            targAtt.targType = targetType.targets; //default
+            targAtt.targType = targetType.tt_reflector_default; //default
 
             // A selected target takes priority. The preselected one is reported only when nothing
             // is selected, and then active probes give false.
@@ -149,27 +149,27 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         // keep the generic type.
                         if (name.Contains("RRR"))
                         {
-                            targAtt.targType = targetType.RRR;
+                            targAtt.targType = targetType.tt_reflector_rrr;
                         }
                         else if (name.Contains("TBR"))
                         {
-                            targAtt.targType = targetType.TBR;
+                            targAtt.targType = targetType.tt_reflector_tbr;
                         }
                         else if (name.Contains("Break"))
                         {
-                            targAtt.targType = targetType.breakAwayReflector;
+                            targAtt.targType = targetType.tt_reflector_brr;
                         }
                         else if (name.Contains("Mirror"))
                         {
-                            targAtt.targType = targetType.mirror;
+                            targAtt.targType = targetType.tt_reflector_mirror;
                         }
                         else if (name.Contains("Cateye"))
                         {
-                            targAtt.targType = targetType.cateyeReflector;
+                            targAtt.targType = targetType.tt_reflector_cateye;
                         }
                         else if (name.Contains("SCE"))
                         {
-                            targAtt.targType = targetType.SCE;
+                            targAtt.targType = targetType.tt_reflector_sce;
                         }
                         return true;
                     }
@@ -184,7 +184,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         {
                             radiusMM = 12.7;
                         }
-                        targAtt.targType = targetType.BProbe;
+                        targAtt.targType = targetType.tt_6D_bprobe;
                         isTargetSelectable = bProbe?.IsSelectable ?? true;
                         return true;
                     }
@@ -192,7 +192,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     {
                         Surface surface = AlrinorMF.Tkr.Targets?.PreSelected as Surface;
                         radiusMM = 0;
-                        targAtt.targType = targetType.surface;
+                        targAtt.targType = targetType.tt_scantarget;
                         isTargetSelectable = true;
                         name = surface?.Name;
                         return true;
@@ -203,7 +203,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         if (null != sphere)
                         {
                             radiusMM = sphere.Diameter.Value / 2.0;
-                            targAtt.targType = targetType.sphere;
+                            targAtt.targType = targetType.tt_scantarget;
                             isTargetSelectable = true;
                             name = sphere.Name;
                             return true;
@@ -225,27 +225,27 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     isTargetSelectable = reflector.IsSelectable;
                     if (name.Contains("RRR"))
                     {
-                        targAtt.targType = targetType.RRR;
+                        targAtt.targType = targetType.tt_reflector_rrr;
                     }
                     else if (name.Contains("TBR"))
                     {
-                        targAtt.targType = targetType.TBR;
+                        targAtt.targType = targetType.tt_reflector_tbr;
                     }
                     else if (name.Contains("Break"))
                     {
-                        targAtt.targType = targetType.breakAwayReflector;
+                        targAtt.targType = targetType.tt_reflector_brr;
                     }
                     else if (name.Contains("Mirror"))
                     {
-                        targAtt.targType = targetType.mirror;
+                        targAtt.targType = targetType.tt_reflector_mirror;
                     }
                     else if (name.Contains("Cateye"))
                     {
-                        targAtt.targType = targetType.cateyeReflector;
+                        targAtt.targType = targetType.tt_reflector_cateye;
                     }
                     else if (name.Contains("SCE"))
                     {
-                        targAtt.targType = targetType.SCE;
+                        targAtt.targType = targetType.tt_reflector_sce;
                     }
                     return true;
                 }
@@ -273,37 +273,37 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
                     if (activeProbe is LAS)
                     {
-                        targAtt.targType = targetType.LAS;
+                        targAtt.targType = targetType.tt_linescanner_LAS;
                         targAtt.canAccommodateTooling = false;
                     }
                     else if (activeProbe is TScan)
                     {
-                        targAtt.targType = targetType.TScan;
+                        targAtt.targType = targetType.tt_linescanner_tscan;
                         targAtt.canAccommodateTooling = false;
                     }
                     else if (activeProbe is TProbe)
                     {
-                        targAtt.targType = targetType.TProbe;
+                        targAtt.targType = targetType.tt_6D_tprobe;
                     }
                     else if (activeProbe is TMacBasic)
                     {
-                        targAtt.targType = targetType.TMacBasic;
+                        targAtt.targType = targetType.tt_6D_tmac_basic;
                     }
                     else if (activeProbe is TMacExtended)
                     {
-                        targAtt.targType = targetType.TMacExtended;
+                        targAtt.targType = targetType.tt_6D_tmac_extended;
                     }
                     else if (activeProbe is TMacFrame)
                     {
-                        targAtt.targType = targetType.TMacFrame;
+                        targAtt.targType = targetType.tt_6D_tmac_frame;
                     }
                     else if (activeProbe is TMacInspect)
                     {
-                        targAtt.targType = targetType.TMacInspect;
+                        targAtt.targType = targetType.tt_6D_tmac_inspect;
                     }
                     else if (activeProbe is TMacMultiface)
                     {
-                        targAtt.targType = targetType.TMacMultiface;
+                        targAtt.targType = targetType.tt_6D_tmac_multiface;
                     }
 
                     isTargetSelectable = activeProbe.IsSelectable;
@@ -320,7 +320,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     {
                         radiusMM = 12.7;
                     }
-                    targAtt.targType = targetType.BProbe;
+                    targAtt.targType = targetType.tt_6D_bprobe;
                     isTargetSelectable = bProbe?.IsSelectable ?? true;
                     // A passive probe's name is ProductName followed by Name. SelectTarget and
                     // GetSelectableTargets match on the same joined string.
@@ -331,7 +331,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     Surface surface = AlrinorMF.Tkr.Targets?.Selected as Surface;
                     radiusMM = 0;
-                    targAtt.targType = targetType.surface;
+                    targAtt.targType = targetType.tt_scantarget;
                     isTargetSelectable = true;
                     name = surface?.Name;
                     return true;
@@ -342,7 +342,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (null != sphere)
                     {
                         radiusMM = sphere.Diameter.Value / 2.0;
-                        targAtt.targType = targetType.sphere;
+                        targAtt.targType = targetType.tt_scantarget;
                         isTargetSelectable = true;
                         name = sphere.Name;
                         return true;
@@ -359,7 +359,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             radiusMM = 19.05;
             name = "None Set";
             targAtt = new TargetAttributes();
-            targAtt.targType = targetType.targets; //default
+            targAtt.targType = targetType.tt_reflector_default; //default
 
             // A selected reflector or active probe is not returned here. The code falls through to
             // the preselected target, which is the last selectable one.
@@ -370,7 +370,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     BProbe bProbe = AlrinorMF.Tkr.Targets?.Selected as BProbe;
                     if (null != bProbe)
                     {
-                        SelectableTarget bEmulSelectableTarget = new SelectableTarget(targetType.BProbe, true);
+                        SelectableTarget bEmulSelectableTarget = new SelectableTarget(targetType.tt_6D_bprobe, true);
                         if (null != bProbe?.TipCompensation)
                         {
                             radiusMM = bProbe.TipCompensation.BallRadius.Value;
@@ -381,7 +381,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         }
                         name = bProbe?.ProductName + bProbe?.Name;
 
-                        targAtt.targType = targetType.BProbe;
+                        targAtt.targType = targetType.tt_6D_bprobe;
                         return true;
                     }
                     else
@@ -391,7 +391,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     Surface surface = AlrinorMF.Tkr.Targets?.Selected as Surface;
                     radiusMM = 0;
-                    targAtt.targType = targetType.surface;
+                    targAtt.targType = targetType.tt_scantarget;
                     name = surface?.Name;
                     return true;
                 }
@@ -401,7 +401,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (null != sphere)
                     {
                         radiusMM = sphere.Diameter.Value / 2.0;
-                        targAtt.targType = targetType.sphere;
+                        targAtt.targType = targetType.tt_scantarget;
                         name = sphere.Name;
                         return true;
                     }
@@ -423,27 +423,27 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     name = reflector?.Name ?? "None Set";
                     if (name.Contains("RRR"))
                     {
-                        targAtt.targType = targetType.RRR;
+                        targAtt.targType = targetType.tt_reflector_rrr;
                     }
                     else if (name.Contains("TBR"))
                     {
-                        targAtt.targType = targetType.TBR;
+                        targAtt.targType = targetType.tt_reflector_tbr;
                     }
                     else if (name.Contains("Break"))
                     {
-                        targAtt.targType = targetType.breakAwayReflector;
+                        targAtt.targType = targetType.tt_reflector_brr;
                     }
                     else if (name.Contains("Mirror"))
                     {
-                        targAtt.targType = targetType.mirror;
+                        targAtt.targType = targetType.tt_reflector_mirror;
                     }
                     else if (name.Contains("Cateye"))
                     {
-                        targAtt.targType = targetType.cateyeReflector;
+                        targAtt.targType = targetType.tt_reflector_cateye;
                     }
                     else if (name.Contains("SCE"))
                     {
-                        targAtt.targType = targetType.SCE;
+                        targAtt.targType = targetType.tt_reflector_sce;
                     }
                     return true;
                 }
@@ -451,7 +451,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     Surface surface = AlrinorMF.Tkr.Targets?.PreSelected as Surface;
                     radiusMM = 0;
-                    targAtt.targType = targetType.surface;
+                    targAtt.targType = targetType.tt_scantarget;
                     name = surface?.Name;
                     return true;
                 }
@@ -461,7 +461,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (null != sphere)
                     {
                         radiusMM = sphere.Diameter.Value / 2.0;
-                        targAtt.targType = targetType.sphere;
+                        targAtt.targType = targetType.tt_scantarget;
                         name = sphere.Name;
                         return true;
                     }
@@ -485,34 +485,34 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (target is Reflector)
                     {
                         Reflector refl = target as Reflector;
-                        SelectableTarget sTarg = new SelectableTarget(targetType.targets, true);
+                        SelectableTarget sTarg = new SelectableTarget(targetType.tt_reflector_default, true);
                         sTarg.name = refl.ToString();
                         sTarg.radialOffset = refl.SurfaceOffset.Value;
                         sTarg.planarOffset = refl.SurfaceOffset.Value;
                         sTarg.lastSelected = false;
                         if (sTarg.name.Contains("RRR"))
                         {
-                            sTarg.targAtt.targType = targetType.RRR;
+                            sTarg.targAtt.targType = targetType.tt_reflector_rrr;
                         }
                         else if (sTarg.name.Contains("TBR"))
                         {
-                            sTarg.targAtt.targType = targetType.TBR;
+                            sTarg.targAtt.targType = targetType.tt_reflector_tbr;
                         }
                         else if (sTarg.name.Contains("Break"))
                         {
-                            sTarg.targAtt.targType = targetType.breakAwayReflector;
+                            sTarg.targAtt.targType = targetType.tt_reflector_brr;
                         }
                         else if (sTarg.name.Contains("Mirror"))
                         {
-                            sTarg.targAtt.targType = targetType.mirror;
+                            sTarg.targAtt.targType = targetType.tt_reflector_mirror;
                         }
                         else if (sTarg.name.Contains("Cateye"))
                         {
-                            sTarg.targAtt.targType = targetType.cateyeReflector;
+                            sTarg.targAtt.targType = targetType.tt_reflector_cateye;
                         }
                         else if (sTarg.name.Contains("SCE"))
                         {
-                            sTarg.targAtt.targType = targetType.SCE;
+                            sTarg.targAtt.targType = targetType.tt_reflector_sce;
                         }
                         // Reflectors, surfaces and spheres are matched against PreSelected.
                         // Passive probes below are matched against Selected.
@@ -526,7 +526,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (target is Surface)
                     {
                         Surface surface = target as Surface;
-                        SelectableTarget sTarg = new SelectableTarget(targetType.surface, true);
+                        SelectableTarget sTarg = new SelectableTarget(targetType.tt_scantarget, true);
                         sTarg.name = surface.Name;
                         sTarg.radialOffset = 0;
                         sTarg.planarOffset = 0;
@@ -541,7 +541,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (target is Sphere)
                     {
                         Sphere sp = target as Sphere;
-                        SelectableTarget sTarg = new SelectableTarget(targetType.sphere, true);
+                        SelectableTarget sTarg = new SelectableTarget(targetType.tt_scantarget, true);
                         sTarg.name = sp.Name;
                         sTarg.radialOffset = 0;
                         sTarg.planarOffset = 0;
@@ -558,7 +558,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         BProbe bp = target as BProbe;
                         if (null != bp)
                         {
-                            SelectableTarget sTarg = new SelectableTarget(targetType.BProbe, true);
+                            SelectableTarget sTarg = new SelectableTarget(targetType.tt_6D_bprobe, true);
                             sTarg.name = target.ProductName + target.Name;
                             if (null != bp?.TipCompensation)
                             {
@@ -618,7 +618,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                                 // return value is false.
                                 string exceptnErrMsg = e.Number.ToString() + " " + e.Title + " " + e.Message;
                                 logger.Debug("LLLLLLLL exception selecting surface: " + exceptnErrMsg);
-                                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                                 return false;
                             }
                         }
@@ -636,7 +636,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                                 {
                                     string exceptnErrMsg = e.Number.ToString() + " " + e.Title + " " + e.Message;
                                     logger.Debug("LLLLLLLL exception selecting surface: " + exceptnErrMsg);
-                                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                                     return false;
                                 }
                             }
@@ -738,7 +738,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             string name;
             bool isTargetSelectable;
             TargetAttributes targAtt = new TargetAttributes();
-            targAtt.targType = targetType.targets;
+            targAtt.targType = targetType.tt_reflector_default;
             // Programmable buttons count as active only when the current target resolves to a
             // TProbe.
             if (GetCurrentTarget(out radiusMM, out name, out isTargetSelectable, out targAtt))
@@ -746,7 +746,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 if (null == targAtt)
                     return false;
 
-                if (targAtt.targType != targetType.TProbe)
+                if (targAtt.targType != targetType.tt_6D_tprobe)
                     return false;
                 else
                     return true;
@@ -781,7 +781,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 // against repeat calls. This method is called again whenever the state changes.
                 if (lfmProfiles[i].Name == "Stationary" && !acProfiles.HasActionByName("Stationary"))
                 {
-                    InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.StationaryMeasurement);
+                    InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                     action.name = "Stationary";
                     ActionParamStringList lme = new ActionParamStringList("Accuracy", "Fast");
                     lme.AddMode("Fast", true);
@@ -799,12 +799,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // SetCurrentAcquisitionProfile runs it on Stationary.
             if (!acProfiles.HasActionByName("Stable Points"))
             {
-                InstrumentAction actionStable = new InstrumentAction(InstrumentAction.AcType.StableMeasurement);
+                InstrumentAction actionStable = new InstrumentAction(InstrumentAction.AcType.StablePt);
                 actionStable.name = "Stable Points";
                 // Stable Space defaults to 0.1 within 0.01..1000 length units. Stable Time
                 // defaults to 1.0 within 0.01..100 time units.
                 ActionParamDoubleWithRange lmeSS = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
-                ActionParamDoubleWithRange lmeST = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time);
+                ActionParamDoubleWithRange lmeST = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
                 actionStable.parameters.Add(lmeSS);
                 actionStable.parameters.Add(lmeST);
                 acProfiles.acs.Add(actionStable);
@@ -815,7 +815,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     if (!acProfiles.HasActionByName("Continuous Distance"))
                     {
-                        InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.ContinuousDistanceMeasure);
+                        InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SpatialScan);
                         action.name = "Continuous Distance";
                         ContinuousDistanceProfile profile = lfmProfiles[i] as ContinuousDistanceProfile;
                         // Value and limits are copied from the tracker profile as it is at this
@@ -841,13 +841,13 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
                     if (!acProfiles.HasActionByName("Continuous Time"))
                     {
-                        InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.ContinuousTimeMeasure);
+                        InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.TemporalScan);
                         action.name = "Continuous Time";
                         ContinuousTimeProfile profile = lfmProfiles[i] as ContinuousTimeProfile;
                         ActionParamDoubleWithRange lme = new ActionParamDoubleWithRange("Time Separation",
                             profile.TimeSeparation.Value,
                             profile.TimeSeparation.MinValue, profile.TimeSeparation.MaxValue,
-                            InstrumentActionParameter.UnitType.timeMs);
+                            InstrumentActionParameter.UnitType.time_milliSec);
                         ActionParamBool lme2 = new ActionParamBool("Stable Start for SMR", true);
                         action.parameters.Add(lme);
                         action.parameters.Add(lme2);
@@ -858,7 +858,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     if (!acProfiles.HasActionByName("Area Scan"))
                     {
-                        InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.AreaScanMeasure);
+                        InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SurfaceScan);
                         action.name = "Area Scan";
                         AreaScanProfile profile = lfmProfiles[i] as AreaScanProfile;
                         ActionParamStringList lme = new ActionParamStringList("Accuracy", "Fast");
@@ -1107,7 +1107,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             string exceptnErrMsg = "Following Exceptions were thrown:";
                             exceptnErrMsg += e.Number.ToString() + " " + e.Title + " " + e.Message;
                             logger.Debug("LLLLLLLL exception starting measurement: " + exceptnErrMsg);
-                            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                             return false;
                         }
                     }
@@ -1132,7 +1132,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                                 string exceptnErrMsg = "Following Exceptions were thrown:";
                                 exceptnErrMsg += e.Number.ToString() + " " + e.Title + " " + e.Message;
                                 logger.Debug("LLLLLLLL exception starting measurement: " + exceptnErrMsg);
-                                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                                 return false;
                             }
                         }
@@ -1175,7 +1175,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             string exceptnErrMsg = "Following Exceptions were thrown:";
                             exceptnErrMsg += e.Number.ToString() + " " + e.Title + " " + e.Message;
                             logger.Debug("LLLLLLLL exception starting measurement: " + exceptnErrMsg);
-                            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                             return false;
                         }
                     }
@@ -1192,7 +1192,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         private bool SetOurAreaScanFromLeicas(InstrumentAction profile)
         {
-            if (null == profile || profile.ActionType != InstrumentAction.AcType.AreaScanMeasure) //only area scan has the params
+            if (null == profile || profile.ActionType != InstrumentAction.AcType.SurfaceScan) //only area scan has the params
                 return false;
 
             // SingleOrDefault gives null when there is no area scan profile and throws when there
@@ -1240,7 +1240,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         private bool SetAlrinorAreaScanFromOurs(InstrumentAction profile)
         {
-            if (null == profile || profile.ActionType != InstrumentAction.AcType.AreaScanMeasure) //only area scan has the params
+            if (null == profile || profile.ActionType != InstrumentAction.AcType.SurfaceScan) //only area scan has the params
                 return false;
 
             AreaScanProfile aProfile = AlrinorMF.Tkr.Measurement.Profiles.OfType<AreaScanProfile>().SingleOrDefault();
@@ -1312,7 +1312,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                                 logger.Debug("LLLLLLLL exception adding pt to Alrinor scan perimeter: " + exceptnErrMsg);
                                 // A point the tracker rejects is reported on the scan status line
                                 // and skipped. The remaining points and polygons are still added.
-                                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Scan3dStatus, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                                 ok = false;
                             }
                         }
@@ -1325,7 +1325,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
         bool MeasurePerimPtDistances(InstrumentAction profile)
         {
-            if (null == profile || profile.ActionType != InstrumentAction.AcType.AreaScanMeasure) //only area scan has the params
+            if (null == profile || profile.ActionType != InstrumentAction.AcType.SurfaceScan) //only area scan has the params
                 return false;
 
             ActionParamRegions regions = profile.GetParameterByName("Scan Regions") as ActionParamRegions;
@@ -1391,7 +1391,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 // Buttons are acted on only when pressed and only inside an Area Scan action. A
                 // pressed button in any other action type is ignored and the method still returns
                 // true.
-                if (null != button && button.bIsPressed && updatedProfile.ActionType == InstrumentAction.AcType.AreaScanMeasure)
+                if (null != button && button.bIsPressed && updatedProfile.ActionType == InstrumentAction.AcType.SurfaceScan)
                 {
                     if (button.displayName == "Define Regions")
                     {
@@ -1463,16 +1463,16 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 // An active probe that is still starting a measurement makes the request report
                 // not-started and only refresh the HUD. Stable Points is exempt.
                 if ((AlrinorMF.Tkr.Measurement.Status.Value == EMeasurementStatus.StartingMeasurement &&
-                    profile.ActionType != InstrumentAction.AcType.StableMeasurement))
+                    profile.ActionType != InstrumentAction.AcType.StablePt))
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.GoodToGo);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                     return false;
                 }
             }
             else
             {
                 parent.loopCheckOn = false;
-                if (profile.ActionType == InstrumentAction.AcType.ContinuousDistanceMeasure)
+                if (profile.ActionType == InstrumentAction.AcType.SpatialScan)
                 {
                     // Default loop distance 6.0. When looping is on, the Separation value is used
                     // instead, doubled when below 2.0. For example, 1.5 becomes 3.0 and 2.5 stays
@@ -1493,8 +1493,8 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         }
                     }
                 }
-                if (profile.ActionType == InstrumentAction.AcType.ContinuousDistanceMeasure ||
-                    profile.ActionType == InstrumentAction.AcType.ContinuousTimeMeasure)
+                if (profile.ActionType == InstrumentAction.AcType.SpatialScan ||
+                    profile.ActionType == InstrumentAction.AcType.TemporalScan)
                 {
                     ActionParamBool stableCont = profile.GetParameterByName("Stable Start for SMR") as ActionParamBool;
                     if (null != stableCont)
@@ -1546,7 +1546,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 try
                 {
                     logger.Debug(">>>>>>>>>>>calling Startmeasurement");
-                    if ((profile.ActionType == InstrumentAction.AcType.StationaryMeasurement))
+                    if ((profile.ActionType == InstrumentAction.AcType.SinglePt))
                     {
                         // Set only for stationary actions. Reset below when the start fails.
                         parent.measuringPoint = true;
@@ -1561,12 +1561,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     string exceptnErrMsg = "Following Exceptions were thrown:\n\n";
                     exceptnErrMsg += e.Number.ToString() + " " + e.Title + "\n" + e.Message;
                     logger.Debug("LLLLLLLL exception starting measurement: " + exceptnErrMsg);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, e.Title + Environment.NewLine + e.Description + Environment.NewLine + e.Solution);
                 }
 
                 // Reached only when StartMeasurement threw. The HUD goes back to ready.
                 parent.measuringPoint = false;
-                parent.SendHUDStatusMsg(hudStatusType.GoodToGo);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 return false;
             }
         }
@@ -1578,7 +1578,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             InstrumentAction profile = acProfiles.GetActionByName(acquisitionName);
             // A stationary stop never stops the tracker. It only cancels a pending stable wait and
             // returns false. Every other action type stops the measurement and returns true.
-            if (null != profile && profile.ActionType == InstrumentAction.AcType.StationaryMeasurement)
+            if (null != profile && profile.ActionType == InstrumentAction.AcType.SinglePt)
             {
                 if (parent.isWaitingForStable)
                 {

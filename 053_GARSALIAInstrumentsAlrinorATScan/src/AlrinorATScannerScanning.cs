@@ -49,7 +49,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         /// </summary>
         public override InstrumentAction GetGARSALIAFilterParameters()
         {
-            InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SCANNER_PARAMETERS);
+            InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter);
             action.name = "Alrinor ATScanner Scanner Parameters";
 
             return action;

@@ -1,0 +1,99 @@
+using System.Linq;
+using GARSALIA.Core;
+using GARSALIA.Instruments.HostView;
+using Xunit;
+
+namespace GARSALIA.Instruments.Tests
+{
+    /// <summary>
+    /// The MS50/60 total station add-in (037) through the pipeline, on the GeoCOM stand-in: the station stands before
+    /// a wall 10 m to the north, so every distance it gives is the slope distance to that wall.
+    /// </summary>
+    public class TotalStationTests
+    {
+        private static ConnectionAttributes ThisMachine(InstrumentConnectHostView view)
+        {
+            var attributes = view.GetConnectionParameters("MS50");
+            attributes.parameters.Clear();
+            attributes.parameters.Add(new SelectableConnectionParameter<IPAddressConnectionParameter>(new IPAddressConnectionParameter("127.0.0.1")) { selected = true });
+            return attributes;
+        }
+
+        private static InstrumentConnectHostView Connected(out Statuses statuses)
+        {
+            var view = Pipeline.Load("Alrinor MS50/60");
+            statuses = new Statuses();
+            view.RegisterConnectionEventHandler(statuses);
+            Assert.True(view.Connect(ThisMachine(view), out var connected, out var status));
+            Assert.Equal(hudStatusType.connected, status.hudStat);
+            // The station's details are read 100 ms after the link opens; "connected" follows them.
+            Assert.True(Pipeline.WaitFor(statuses.Received, s => s.hudStat == hudStatusType.connected));
+            return view;
+        }
+
+        [Fact]
+        public void Is_found_and_loaded_through_the_pipeline()
+        {
+            var info = Pipeline.Find("Alrinor MS50/60");
+            Assert.Equal("GARSALIA.Instruments.AlrinorMS50TotalStationAddIn.AlrinorMS50TotalStationAddIn", info.FullName);
+            Assert.NotNull(Pipeline.Load("Alrinor MS50/60").GetProbingInterface());
+        }
+
+        [Fact]
+        public void Connects_and_offers_the_settings_of_the_connected_station()
+        {
+            var view = Connected(out _);
+            Assert.True(view.HasSettingsToShow(out var settings));
+            Assert.Contains("Change Face", settings);
+            Assert.Contains("Show Camera Video", settings);
+            Assert.True(view.Disconnect());
+        }
+
+        [Fact]
+        public void Measures_a_point_on_the_wall()
+        {
+            var view = Connected(out _);
+            var probe = view.GetProbingInterface();
+            var events = new ProbeEvents();
+            probe.RegisterProbeEventHandler(events);
+            Assert.Contains(probe.GetAcquisitionProfiles().acs, a => a.name == "Single Point");
+
+            Assert.True(probe.Measure("Single Point"));
+
+            Assert.True(Pipeline.WaitFor(events.Measurements, m => m.pointData?.Count > 0));
+            var point = events.Measurements.First(m => m.pointData?.Count > 0).pointData[0].point3d;
+            Assert.Equal(10.0, System.Math.Sqrt(point.x * point.x + point.y * point.y + point.z * point.z), 3);
+            view.Disconnect();
+        }
+
+        [Fact]
+        public void Scans_a_region_of_the_wall_into_a_cloud()
+        {
+            var view = Connected(out _);
+            var probe = view.GetProbingInterface();
+            var scanner = view.GetScanningInterface();
+            var scans = new ScanEvents();
+            scanner.RegisterScannerEventHandler(scans);
+            var probeEvents = new ProbeEvents();
+            probe.RegisterProbeEventHandler(probeEvents);
+
+            // The host edits a copy, as across the add-in boundary.
+            var autoScan = probe.GetAcquisitionProfiles().acs.Single(a => a.name == "AutoScan").MakeCopy();
+            void Set(string name, double value) => ((ActionParamDoubleWithRange)autoScan.GetParameterByName(name)).value = value;
+            Set("Distance", 10); Set("HzResolution", 0.5); Set("VResolution", 0.5);
+            Set("HzLeft", 0); Set("HzRight", 10); Set("VUpper", 85); Set("VLower", 95);
+            var profiles = new ActionProfiles();
+            profiles.acs.Add(autoScan);
+            Assert.True(probe.SetAcquisitionProfiles(profiles));
+
+            Assert.True(probe.Measure("AutoScan"));
+
+            Assert.Equal(new[] { "started", "stopped" }, scans.Events.ToArray());
+            Assert.Equal(new[] { "scan started", "scan stopped" }, probeEvents.Events.ToArray());
+            var cloud = Assert.Single(scans.Measurements).cloudData;
+            var points = cloud.Lines.SelectMany(l => l.points).ToList();
+            Assert.Equal(16, points.Count);
+            view.Disconnect();
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using Romer.RDS_API;
+using Xunit;
+
+namespace GARSALIA.Instruments.Tests
+{
+    /// <summary>
+    /// The AT930/960 tracker add-in (022) through the pipeline, on the LMF stand-in (beam locked on a 1.5in reflector
+    /// 3 m ahead) and, for line scans, the RDS stand-in's LAS scanner.
+    /// </summary>
+    public class TrackerTests
+    {
+        private const string AddIn = "Alrinor AT930-960";
+
+        [Fact]
+        public void Is_found_through_the_pipeline()
+        {
+            Assert.Equal("GARSALIA.Instruments.AlrinorTrackerAddIn.AlrinorTrackerAddIn", Pipeline.Find(AddIn).FullName);
+        }
+
+        [Fact]
+        public void Connects_to_the_simulator()
+        {
+            var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out var statuses);
+            Assert.Contains(statuses.Received, s => s.hudStat == hudStatusType.connected);
+            Assert.Contains("Stationary", view.GetProbingInterface().GetAcquisitionProfiles().acs.Select(a => a.name));
+            Assert.True(view.Disconnect());
+        }
+
+        [Fact]
+        public void Measures_the_reflector_the_beam_is_locked_on()
+        {
+            var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
+            var probe = view.GetProbingInterface();
+            var events = new ProbeEvents();
+            probe.RegisterProbeEventHandler(events);
+            probe.GetAcquisitionProfiles();
+
+            Assert.True(probe.Measure("Stationary"));
+
+            Assert.True(Pipeline.WaitFor(events.Measurements, m => m.pointData?.Count > 0));
+            Assert.Equal(3000.0, events.Measurements.First(m => m.pointData?.Count > 0).pointData[0].point3d.Length(), 6);
+            view.Disconnect();
+        }
+
+        [Fact]
+        public void Locking_twice_on_the_LAS_switches_to_line_scanning_and_a_sweep_arrives_as_a_cloud()
+        {
+            var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
+            var scans = new ScanEvents();
+            view.GetScanningInterface().RegisterScannerEventHandler(scans);
+            var tracker = LMF.Tracker.Connection.Open.Last();
+
+            // The operator locks on the LAS, breaks the beam and locks again: the add-in hands over to the RDS server.
+            tracker.HoldInBeam("LAS");
+            tracker.BreakBeamByHand();
+            tracker.HoldInBeam("LAS");
+
+            RdsServer.Instance.PullTrigger(3, 20, 100, 5);
+
+            Assert.True(Pipeline.WaitFor(scans.Events, e => e == "stopped"));
+            Assert.Equal(60, scans.PointsPerMeasurement.Sum());
+        }
+
+        [Fact]
+        public void The_TrackerPilot_wizards_are_offered_in_the_settings_menu()
+        {
+            var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
+            Assert.True(view.HasSettingsToShow(out var settings));
+            foreach (var wizard in Enum.GetNames(typeof(TrackerPilot.WizardRemoteControl.ECheckWizardType))
+                         .Concat(Enum.GetNames(typeof(TrackerPilot.WizardRemoteControl.ECompensationWizardType))))
+                Assert.Contains(wizard, settings);
+            view.Disconnect();
+        }
+    }
+}
