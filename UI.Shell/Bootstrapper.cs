@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using DryIoc;
 using GARSALIA.Core;
+using GARSALIA.Fitting.Geometry;
+using GARSALIA.Fitting.Geometry.PrizMetrik;
 using GARSALIA.Logging;
 using GARSALIA.Optimization;
 using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
@@ -51,6 +53,7 @@ namespace UI.Shell
 		private void InstallProviders()
 		{
 			GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
+			GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
 		}
 
 		/// <summary>

@@ -6,6 +6,7 @@ namespace GARSALIA.GDT
     public enum GDTOrientationZoneType
     {        
         Planar,
-        Cylindrical,        
+        Cylindrical,
+        ControlFrame,
     }
 }

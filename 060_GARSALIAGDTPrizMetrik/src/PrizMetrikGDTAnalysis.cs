@@ -207,7 +207,7 @@ namespace GARSALIA.GDT.PrizMetrik
                         {
                             datumFeatList.Add(datumFeat.Nominal);
                             datumFeatOrderList.Add(datumUse.DatumOrder);
-                            if (datumUse.DatumOrder == GDTDatumOrder.First)
+                            if (datumUse.DatumOrder == GDTDatumOrder.Primary)
                             {
                                 primDatumFeat = datumFeat.Nominal;
                             }
@@ -272,7 +272,7 @@ namespace GARSALIA.GDT.PrizMetrik
 
                         datumFeatList.Add(datumFeat.Nominal);
                         datumFeatOrderList.Add(datumUse.DatumOrder);
-                        if (datumUse.DatumOrder == GDTDatumOrder.First)
+                        if (datumUse.DatumOrder == GDTDatumOrder.Primary)
                         {
                             primDatumFeat = datumFeat.Nominal;
                         }
@@ -357,7 +357,7 @@ namespace GARSALIA.GDT.PrizMetrik
                     // Orientation and location are aligned only against the primary datum;
                     // secondary and tertiary datums do not influence the nominal frame.
                     GeometryBase checkNominal = primDatumFeat;
-                    GDTDatumOrder checkNominalDatOrd = GDTDatumOrder.First;
+                    GDTDatumOrder checkNominalDatOrd = GDTDatumOrder.Primary;
 
                     if ((check is GDTCheckPerpendicularity) || (check is GDTCheckParallelism))
                     {
@@ -663,7 +663,7 @@ namespace GARSALIA.GDT.PrizMetrik
                     primaryEvalUpdater(result);
                 }
 
-                if (result.OverallStatus == GDTResults.Status.Failed)
+                if (result.OverallStatus == GDTResults.Status.Fail)
                 {
                     if (result.AllowedTolerance != null)
                     {
@@ -816,19 +816,19 @@ namespace GARSALIA.GDT.PrizMetrik
             {
                 // Each datum order is resolved separately; a null from any of them means an error
                 // was already written to res.
-                var pzPriDatsAssigned = PrizMetrikGDTMarshaller.GetDatums(gdtCheck.Datums, GDTDatumOrder.First, reuseMgr, prizPart, prizLog, res);
+                var pzPriDatsAssigned = PrizMetrikGDTMarshaller.GetDatums(gdtCheck.Datums, GDTDatumOrder.Primary, reuseMgr, prizPart, prizLog, res);
                 if (pzPriDatsAssigned == null)
                 {
                     return null;
                 }
 
-                var pzSecDatsAssigned = PrizMetrikGDTMarshaller.GetDatums(gdtCheck.Datums, GDTDatumOrder.Second, reuseMgr, prizPart, prizLog, res);
+                var pzSecDatsAssigned = PrizMetrikGDTMarshaller.GetDatums(gdtCheck.Datums, GDTDatumOrder.Secondary, reuseMgr, prizPart, prizLog, res);
                 if (pzSecDatsAssigned == null)
                 {
                     return null;
                 }
 
-                var pzTerDatsAssigned = PrizMetrikGDTMarshaller.GetDatums(gdtCheck.Datums, GDTDatumOrder.Third, reuseMgr, prizPart, prizLog, res);
+                var pzTerDatsAssigned = PrizMetrikGDTMarshaller.GetDatums(gdtCheck.Datums, GDTDatumOrder.Tertiary, reuseMgr, prizPart, prizLog, res);
                 if (pzTerDatsAssigned == null)
                 {
                     return null;

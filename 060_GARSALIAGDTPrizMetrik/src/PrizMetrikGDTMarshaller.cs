@@ -73,15 +73,15 @@ namespace GARSALIA.GDT.PrizMetrik
 			GDTResults.Status res;
 			switch (pzStatus) {
 				case Gat.GdtAnnotation.GdtEvaluationStatus.DOES_NOT_COMPLY:
-					res = GDTResults.Status.DOES_NOT_COMPLY;
+					res = GDTResults.Status.Fail;
 					break;
 				case Gat.GdtAnnotation.GdtEvaluationStatus.COMPLIES:
-					res = GDTResults.Status.COMPLIES;
+					res = GDTResults.Status.Pass;
 					break;
 				case Gat.GdtAnnotation.GdtEvaluationStatus.NOT_EVALUATED:
 				case Gat.GdtAnnotation.GdtEvaluationStatus.INVALID:
 				default:
-					res = GDTResults.Status.NOT_EVALUATED;
+					res = GDTResults.Status.Unknown;
 					break;
 			}
 			return res;
@@ -174,13 +174,13 @@ namespace GARSALIA.GDT.PrizMetrik
 			Gat.GdtMCM res;
 			switch (mod) {
 				case GDTMatMod.None:
-				case GDTMatMod.at_LMC:
+				case GDTMatMod.LMC:
 					res = Gat.GdtMCM.at_LMC;
 					break;
-				case GDTMatMod.at_MMC:
+				case GDTMatMod.MMC:
 					res = Gat.GdtMCM.at_MMC;
 					break;
-				case GDTMatMod.at_RFS:
+				case GDTMatMod.RFS:
 					res = Gat.GdtMCM.at_RFS;
 					break;
 				default:
@@ -210,7 +210,7 @@ namespace GARSALIA.GDT.PrizMetrik
 			if (flCheck != null) {
 				Gat.GdtFlatness flAnnot = new Gat.GdtFlatness();
 				flAnnot.Tolerance = flCheck.Tolerance;
-				if (flCheck.PerUnitAreaType == GDTFlatnessPerUnitAreaType.Dimensional) {
+				if (flCheck.PerUnitAreaType == GDTFlatnessPerUnitAreaType.Rectangular) {
 					// A per-unit area is enabled only when both dimensions are present and
 					// positive. Otherwise the flatness is evaluated over the whole surface.
 					if (flCheck.PerUnitAreaLength.HasValue && flCheck.PerUnitAreaWidth.HasValue && flCheck.PerUnitAreaLength > 0 && flCheck.PerUnitAreaWidth > 0) {
@@ -220,7 +220,7 @@ namespace GARSALIA.GDT.PrizMetrik
 						flAnnot.PerUnitAreaWidth = flCheck.PerUnitAreaWidth.GetValueOrDefault();
 					}
 				}
-				else if (flCheck.PerUnitAreaType == GDTFlatnessPerUnitAreaType.Diameter) {
+				else if (flCheck.PerUnitAreaType == GDTFlatnessPerUnitAreaType.Circular) {
 					if (flCheck.PerUnitAreaDiameter.HasValue && flCheck.PerUnitAreaDiameter > 0) {
 						flAnnot.PerUnitArea = true;
 						flAnnot.PerUnitAreaType = Gat.GdtFlatness.GdtPerUnitAreaType.pAREA_DIAMETER;
@@ -696,7 +696,7 @@ namespace GARSALIA.GDT.PrizMetrik
 
 		public static Gat.GdtStraightness.GdtStraightnessZoneType GetZoneType(this GDTCheckStraightness check)
 		{
-			return (check.ZoneType == GDTStraightnessZoneType.OneDimensional ?
+			return (check.ZoneType == GDTStraightnessZoneType.Surface ?
 				Gat.GdtStraightness.GdtStraightnessZoneType.pLANAR_STR : Gat.GdtStraightness.GdtStraightnessZoneType.CYLINDRICAL_STR);
 		}
 
@@ -707,7 +707,7 @@ namespace GARSALIA.GDT.PrizMetrik
 				case GDTTruePositionZoneType.Cylindrical:
 					res = Gat.GdtPosition.GdtPositionZoneType.cYLINDRICAL_POS;
 					break;
-				case GDTTruePositionZoneType.SpanOfFeatures:
+				case GDTTruePositionZoneType.Planar:
 					res = Gat.GdtPosition.GdtPositionZoneType.sPAN_POS;
 					break;
 				case GDTTruePositionZoneType.Spherical:
@@ -726,7 +726,7 @@ namespace GARSALIA.GDT.PrizMetrik
 				case GDTTruePositionZoneType.Cylindrical:
 					res = Gat.GdtPosition.GdtPositionZoneType.cYLINDRICAL_POS;
 					break;
-				case GDTTruePositionZoneType.SpanOfFeatures:
+				case GDTTruePositionZoneType.Planar:
 					res = Gat.GdtPosition.GdtPositionZoneType.sPAN_POS;
 					break;
 				case GDTTruePositionZoneType.Spherical:
