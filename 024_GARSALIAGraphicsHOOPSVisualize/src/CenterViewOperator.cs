@@ -1,6 +1,5 @@
 using HPS;
 using GARSALIA.CAD;
-using GARSALIA.CAD.View;
 using System.Windows.Input;
 
 namespace GARSALIA.Graphics.HOOPSVisualize

@@ -98,8 +98,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 		{
 			if (in_state.GetButtons() == GetMouseTrigger())
 			{
-				// A box select is triggered by the mouse trigger with any key held, or with Alt.
-				if (_graphicsProvider.IsKeyPressed() || in_state.GetModifierKeys() == ModifierKeys.KeyAlt())
+				// A box select is triggered by the mouse trigger with no key held, or with Alt.
+				if (_graphicsProvider.IsKeyPressed(System.Windows.Input.Key.None, true) || in_state.GetModifierKeys() == ModifierKeys.KeyAlt())
 				{
 					return true;
 				}
@@ -113,7 +113,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			if (in_state.GetButtons() == GetMouseTrigger() && in_state.GetModifierKeys() == GetModifierTrigger())
 			{
 				// Operators without a key trigger fire on the mouse and modifier match alone.
-				if (_keyTrigger == null || _graphicsProvider.IsKeyPressed(_keyTrigger.Value))
+				if (_keyTrigger == null || _graphicsProvider.IsKeyPressed(_keyTrigger.Value, true))
 				{
 					return true;
 				}

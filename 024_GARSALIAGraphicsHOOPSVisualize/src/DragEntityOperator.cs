@@ -1,6 +1,5 @@
 using HPS;
 using GARSALIA.Core;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 using GARSALIA.Geometry;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
@@ -13,7 +12,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
     {
         static readonly GARSALIA.Logging.ILogIt logger = GARSALIA.Logging.LogItFactory.Instance.GetLogger("DragEntityOperator");
         // Holds the point where dragging starts.
-        private Point _dragStartPoint;
+        private HPS.Point _dragStartPoint;
 
         public bool IsDraggingEntity => EntityBeingDragged != null;
 
@@ -83,7 +82,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     EntityBeingDragged = info.Entity;
 
                     // Set where the dragging started for calculations.
-                    _dragStartPoint = new Point((Point)loc);
+                    _dragStartPoint = new HPS.Point((HPS.Point)loc);
                 }
                 else
                 {
@@ -119,7 +118,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             return base.OnMouseUp(in_state);
         }
 
-        protected override bool DoDrag(KeyPath keyPath, Point startPoint, Point endPoint)
+        protected override bool DoDrag(KeyPath keyPath, HPS.Point startPoint, HPS.Point endPoint)
         {
             // Movements within the move tolerance of the press point are ignored, so a plain click
             // never reports a drag.
@@ -132,8 +131,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             // through the entity parallel to the screen.
             keyPath.ConvertCoordinate(Coordinate.Space.World, EntityBeingDragged.Frame.GetTranslation().GetHPSPoint(), Coordinate.Space.Window, out HPS.Point entityPosition);
 
-            keyPath.ConvertCoordinate(Coordinate.Space.Window, new Point(_dragStartPoint.x, _dragStartPoint.y, entityPosition.z), Coordinate.Space.World, out HPS.Point pointStart);
-            keyPath.ConvertCoordinate(Coordinate.Space.Window, new Point(endPoint.x, endPoint.y, entityPosition.z), Coordinate.Space.World, out HPS.Point pointEnd);
+            keyPath.ConvertCoordinate(Coordinate.Space.Window, new HPS.Point(_dragStartPoint.x, _dragStartPoint.y, entityPosition.z), Coordinate.Space.World, out HPS.Point pointStart);
+            keyPath.ConvertCoordinate(Coordinate.Space.Window, new HPS.Point(endPoint.x, endPoint.y, entityPosition.z), Coordinate.Space.World, out HPS.Point pointEnd);
 
             NVector intentStartPoint = pointStart.GetNVector();
             NVector intentEndPoint = pointEnd.GetNVector();

@@ -1,5 +1,4 @@
 using HPS;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
 {

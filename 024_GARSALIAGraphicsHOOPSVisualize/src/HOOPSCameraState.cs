@@ -36,9 +36,9 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             _fieldHeight = fieldHeight;
             cam.ShowNearLimit(out float nearLimit);
             _nearLimit  = nearLimit;
-            cam.ShowPosition(out Point p);
+            cam.ShowPosition(out HPS.Point p);
             _position = p.GetNVector();
-            cam.ShowTarget(out Point t);
+            cam.ShowTarget(out HPS.Point t);
             _target = t.GetNVector();
             cam.ShowUpVector(out Vector v);
             _upVector = v.GetNUnitVector();

@@ -93,7 +93,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       if (!IsGeometryValid(out string msg))
       {
         logger.Warn("geom validation failed: " + msg);
-        InnerRemove();  // push will cause re-add
+        InnerRemove(true);  // push will cause re-add
         return;
       }
 
@@ -116,7 +116,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       }
       else
       {
-        Point[] points = new Point[] { startPt.GetHPSPoint(), endPt.GetHPSPoint() };
+        HPS.Point[] points = new HPS.Point[] { startPt.GetHPSPoint(), endPt.GetHPSPoint() };
         float[] radii = new float[] { (float)Radius };
         cylinder.Show(out CylinderKit cylKit);
         cylKit.SetPoints(points);

@@ -83,14 +83,14 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       if (!IsGeometryValid(out string msg))
       {
         logger.Warn("geom validation failed: " + msg);
-        InnerRemove();  // push will cause re-add
+        InnerRemove(true);  // push will cause re-add
         return;
       }
 
       ShellKey shell = GeomKey as ShellKey;
       if (shell != null)
       {
-        InnerRemove();  // push will cause re-add
+        InnerRemove(true);  // push will cause re-add
         shell = null;
         GeomKey = null;
       }
@@ -98,7 +98,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       _graphicsProvider.SegMgr.GetSegment(this, out SegmentKey segment);
 
       Generate();
-      Point[] toArray = new Point[_points.Count()];
+      HPS.Point[] toArray = new HPS.Point[_points.Count()];
       for (int i = 0; i < _points.Count(); i++)
       {
         toArray[i] = _points[i].GetHPSPoint();

@@ -48,7 +48,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
         public override BoundingKit ComputeBoundingKit()
         {
-            Point ptLoc = Frame.GetTranslation().GetHPSPoint();
+            HPS.Point ptLoc = Frame.GetTranslation().GetHPSPoint();
             // A point has no size, so the bounds are a degenerate box with both corners at the
             // point.
             SimpleCuboid boundingVolume = new SimpleCuboid(ptLoc, ptLoc);
@@ -63,7 +63,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         /// </summary>
         public override Rectangle ComputeExtent()
         {
-            Point ptWorld;
+            HPS.Point ptWorld;
             _graphicsProvider.GetBaseKeyPath().
                 ConvertCoordinate(
                     Coordinate.Space.World,

@@ -493,7 +493,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
                 if (sk == null)
                 {
-                    Point[] pta = new Point[0];
+                    HPS.Point[] pta = new HPS.Point[0];
                     int[] ia = new int[0];
                     sk = SegKey.InsertShell(pta, ia).CheckHPSObject();
 
@@ -519,7 +519,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
                 ulong ptCntThisChunk = System.Math.Min(ptCntLeft, spaceLeft);
 
-                Point[] ptaThisChunk = new Point[ptCntThisChunk];
+                HPS.Point[] ptaThisChunk = new HPS.Point[ptCntThisChunk];
 
                 for (ulong ptThisChunk = 0; ptThisChunk < ptCntThisChunk; ptThisChunk++)
                 {

@@ -72,7 +72,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 // Appends at the end, so the new index is the old point count; with 3 points it
                 // gets index 3.
                 _ptIdx = shellKey.GetPointCount();
-                Point[] pts = new Point[] { pt.GetHPSPoint() };
+                HPS.Point[] pts = new HPS.Point[] { pt.GetHPSPoint() };
                 _shellKey.EditPointsByInsertion(_ptIdx, pts).
                           CheckHPSObject();
                 //
@@ -117,7 +117,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 return;
             }
 
-            Point[] pts = new Point[] { pt.GetHPSPoint() };
+            HPS.Point[] pts = new HPS.Point[] { pt.GetHPSPoint() };
             _shellKey.EditPointsByReplacement(_ptIdx, pts).
                         CheckHPSObject();
         }

@@ -130,7 +130,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       if (!IsGeometryValid(out string msg))
       {
         logger.Warn("geom validation failed: " + msg);
-        InnerRemove();  // push will cause re-add
+        InnerRemove(true);  // push will cause re-add
         return;
       }
 

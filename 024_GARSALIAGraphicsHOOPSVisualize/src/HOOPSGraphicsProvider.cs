@@ -1476,7 +1476,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 				_providerInstanceID = Interlocked.Increment(ref _nextProviderInstanceID);
 				var numProvs = Interlocked.Increment(ref _numActiveProviders);
 				logger.Info(
-					$"{ID}, init provider, visual effects = {_visualEffectsEnabled}, numActiveProviders={numProvs}");
+					$"{ID}, init provider, visual effects = {visualEffectsEnabled}, numActiveProviders={numProvs}");
 
 				IsWin7 = Environment.OSVersion.Platform == PlatformID.Win32NT &&
 				         Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 1;
@@ -1801,7 +1801,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			edgeAck.SetWeight((float) edgeLineThicknessPixels, Edge.SizeUnits.Pixels);
 
 			var lineAck = ckKit.GetLineAttributeControl();
-			lineAck.SetWeight((float) edgeLineThicknessPixels, Line.SizeUnits.Pixels);
+			lineAck.SetWeight((float) edgeLineThicknessPixels, HPS.Line.SizeUnits.Pixels);
 
 			// this is crucial for when the highlights are displayed with on silhouette mode (reduces how much z-fighting there would otherwise be...)
 			ckKit.GetDrawingAttributeControl().SetOverlay(Drawing.Overlay.WithZValues).SetGeneralDisplacement(-300);

@@ -115,6 +115,17 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         }
 
         /// <summary>
+        /// Deletes the segment as DeleteSegment does once nothing (geometry, subsegment or include)
+        /// is left in it; a null or deleted segment is left alone.
+        /// </summary>
+        public void DeleteSegmentIfEmpty(SegmentKey seg)
+        {
+            if (seg == null || seg.Type() == HPS.Type.None) { return; }
+            if (seg.Find(Search.Type.Everything, Search.Space.SegmentOnly, out SearchResults contents) == 0)
+            { DeleteSegment(seg); }
+        }
+
+        /// <summary>
         /// Created on first request as a root segment, outside the model key, so items placed in it
         /// are not drawn with the model.
         /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using HPS;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
 {
@@ -243,7 +242,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     pNewCameraKit.SetTarget(newTarget);
 
                     // apply new camera settings
-                    this._graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(pNewCameraKit), animationTime: 0, updateBuffers: true);
+                    this._graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(pNewCameraKit), transitionTimeSecs: 0, stopInProgressAnimation: true);
                     return true;
                 }
 

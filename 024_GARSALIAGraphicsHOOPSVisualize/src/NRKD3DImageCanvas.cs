@@ -238,7 +238,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
 				///This is to ensure the hidden surface gets an update to refresh the backbuffer.
 				System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(1000));
-				base.Update(Window.UpdateType.Force);
+				base.Update(HPS.Window.UpdateType.Force);
 			}
 		}
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HPS;
 using GARSALIA.Core;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
 {
@@ -286,7 +285,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     lastCamera.Dolly(-_dolly_delta.Value.x, -_dolly_delta.Value.y, -_dolly_delta.Value.z);
                 }
 
-                _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), animationTime: 0, updateBuffers: true);
+                _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), transitionTimeSecs: 0, stopInProgressAnimation: true);
             }
             // Always true, so the event is marked as handled.
             return true;

@@ -1,5 +1,4 @@
 using HPS;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
 {
@@ -54,7 +53,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 lastCamera.ShowTarget(out Point target);
                 lastCamera.SetTarget(target - offset);
 
-                _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), animationTime: 0, updateBuffers: true);
+                _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), transitionTimeSecs: 0, stopInProgressAnimation: true);
             }
 
             return false;

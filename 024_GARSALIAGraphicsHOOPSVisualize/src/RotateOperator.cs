@@ -1,6 +1,5 @@
 using HPS;
 using GARSALIA.Core;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
 {
@@ -50,7 +49,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
             lastCamera.Roll((float)-angle);
 
-            _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), animationTime: 0, updateBuffers: true);
+            _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), transitionTimeSecs: 0, stopInProgressAnimation: true);
             return true;
         }
     }

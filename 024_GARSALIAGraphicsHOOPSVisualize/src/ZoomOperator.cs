@@ -1,6 +1,5 @@
 using System;
 using HPS;
-using GARSALIA.CAD.Visualize.HOOPSVisualize;
 
 namespace GARSALIA.Graphics.HOOPSVisualize
 {
@@ -113,7 +112,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                             (target - newCameraPosition).GetNUnitVector(),
                             lastUp.GetNUnitVector(),
                             zoomCurrentFieldHeight),
-                            animationTime: 0, updateBuffers: true);
+                            transitionTimeSecs: 0, stopInProgressAnimation: true);
                         returnValue = true;
                     }
                     if (currentProjection == HPS.Camera.Projection.Perspective)
@@ -123,7 +122,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                         zoomCurrentFieldHeight = this._zoomStartFieldWidth * (1 - dot);
                         zoomCurrentFieldWidth = this._zoomStartFieldHeight * (1 - dot);
                         lastCamera.SetField(zoomCurrentFieldHeight, zoomCurrentFieldWidth);
-                        _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), animationTime: 0, updateBuffers: true);
+                        _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(new HOOPSCameraState(lastCamera), transitionTimeSecs: 0, stopInProgressAnimation: true);
                         returnValue = true;
                     }
                 }
