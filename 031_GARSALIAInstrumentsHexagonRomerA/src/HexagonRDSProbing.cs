@@ -50,11 +50,11 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             // SVP as its own type, anything else as contact. The type checks still dereference
             // parent, so a null parent fails here despite the fallbacks above.
             if (name.Contains("RS") || parent.currentProbeType==Romer.RDS_API.cRDS_API.eProbeType.SG1|| parent.currentProbeType == Romer.RDS_API.cRDS_API.eProbeType.SG2 || parent.currentProbeType == Romer.RDS_API.cRDS_API.eProbeType.SG3)
-                targAtt.targType = targetType.LaserPoint;
+                targAtt.targType = targetType.tt_lineScanner_hexarmscanner;
             else if(parent.currentProbeType == Romer.RDS_API.cRDS_API.eProbeType.SVP)
-                targAtt.targType = targetType.SVP;
+                targAtt.targType = targetType.tt_probe_default;
             else
-                targAtt.targType = targetType.Contact;
+                targAtt.targType = targetType.tt_probe_default;
             return true;
         }
 
@@ -173,10 +173,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             // unchanged.
             if (!acProfiles.HasActionByName("Spatial Scan"))
             {
-                InstrumentAction ac = new InstrumentAction(InstrumentAction.AcType.BeginEndScanTraverse);
+                InstrumentAction ac = new InstrumentAction(InstrumentAction.AcType.AutoScan);
                 ac.name = "Spatial Scan";
                 // Increment defaults to 3 within a range of 0.1 to 200, as a distance.
-                ActionParamDoubleWithRange param1 = new ActionParamDoubleWithRange("Increment", (double)3, (double)0.1, (double)200, InstrumentActionParameter.UnitType.Distance);
+                ActionParamDoubleWithRange param1 = new ActionParamDoubleWithRange("Increment", (double)3, (double)0.1, (double)200, InstrumentActionParameter.UnitType.length);
                 ac.parameters.Add(param1);
                 acProfiles.acs.Add(ac);
             }
@@ -242,7 +242,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
         {
             if (parent.scannerOn) return false;
             parent.probeMeasureCommandActive = false;
-            parent.SendHUDStatusMsg(hudStatusType.MeasurementStopped);
+            parent.SendHUDStatusMsg(hudStatusType.measureStopped);
             return true;
         }
 

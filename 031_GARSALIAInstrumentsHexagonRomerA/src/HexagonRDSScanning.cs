@@ -31,7 +31,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
         {
             if (GARSALIALineScanFilter == null)
             {
-                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.LineScanFiltering);
+                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter);
                 GARSALIALineScanFilter.name = "Hexagon RDS Scanner Parameters";
             }
             return GARSALIALineScanFilter;

@@ -225,8 +225,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 connectedConnectionAttributes = new ConnectionAttributes(inputConnectionAttributes);
                 armModel = inputConnectionAttributes.modelID;
                 // So far we accepted what was passed in
-                SendHUDStatusMsg(hudStatusType.STATUS_CONNECTED);
-                conStatus.hudStat = hudStatusType.STATUS_CONNECTED;
+                SendHUDStatusMsg(hudStatusType.connected);
+                conStatus.hudStat = hudStatusType.connected;
                 // Position, scan and model updates are dropped until this is set, so no data goes
                 // to the host before it has been told the instrument is connected.
                 canSendData = true;
@@ -234,7 +234,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 // returns true, but an error is shown and the tracker settings are opened.
                 if (rds.rdsConfiguredForTracker)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR,
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                         "RDS is configured for Tracker. Set it to Arm in RDS Control Panel, close Control Panel, let RDS finish, and then reconnect.");
                     rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.RDS_CONTROL_PANEL_TRACKER_CONFIG);
                 }
@@ -249,13 +249,13 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             logger.Info(String.Format("RDS Connection Failed  after {0} sec", secFromStart));
             if (rds.rdsConfiguredForTracker)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                     "RDS is configured for Tracker. Set it to Arm in RDS Control Panel, close Control Panel, let RDS finish, and then reconnect.");
                 rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.RDS_CONTROL_PANEL_TRACKER_CONFIG);
             }
             else
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR, "RDS connection failed. Is the arm on and connected to the pc?");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "RDS connection failed. Is the arm on and connected to the pc?");
                 conStatus.generalStatusMsg = "RDS connection failed. Is the arm on and connected to the pc?";
             }
             return false;
@@ -427,7 +427,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             if (_hostConnectEventHandlers != null)
             {
                 StatusChangedEventArgs args = new StatusChangedEventArgs();
-                args.hudStat = hudStatusType.AC_CHANGED;
+                args.hudStat = hudStatusType.acquisitionProfileChanged;
                 args.measStatusMsg = acquisition.ToString();
                 logger.Debug("Sending MEASURE status msg: " + args.measStatusMsg);
                 _hostConnectEventHandlers.OnStatusChangedHandler(args);
@@ -455,7 +455,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
         public void SetPowerSourceInfo(byte batteryLevel)
         {
             int charge = (int)batteryLevel;
-            PowerObject o = new PowerObject("Power", PowerType.CHARGE, 100);
+            PowerObject o = new PowerObject("Power", PowerType.Battery, 100);
             // 0xF1 and 0xF0 are special codes from the arm, checked before the 0 to 100 percent
             // range. A value outside all of these keeps the default charge object at 100.
             if (charge == 0xf1)
@@ -471,7 +471,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             }
             else if (charge >= 0 && charge <= 100) // 0 to 100 percent indicates normal battery operation
             {
-                o.SetType(PowerType.PERCENT);
+                o.SetType(PowerType.Battery);
                 o.SetPowerLevel(charge);
             }
             PowerSource s = new PowerSource(o);
@@ -583,14 +583,14 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             currentProbeType = type;
 
             TargetAttributes ta = new TargetAttributes();
-            ta.targType = targetType.MANUAL;
+            ta.targType = targetType.tt_probe_default;
 
             switch (type)
             {
                 case cRDS_API.eProbeType.RDS_PROBE_TYPE_RS2:
                     // scanner is on
                     scannerOn = true;
-                    ta.targType = targetType.SCANNING;
+                    ta.targType = targetType.tt_lineScanner_hexarmscanner;
                     if (iScan != null && newType)
                     {
                         iScan.OnScannerSwitchedOn();
@@ -601,7 +601,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 case cRDS_API.eProbeType.RDS_PROBE_TYPE_RS3:
                     // scanner is on
                     scannerOn = true;
-                    ta.targType = targetType.SCANNING;
+                    ta.targType = targetType.tt_lineScanner_hexarmscanner;
                     if (iScan != null && newType)
                     {
                         iScan.OnScannerSwitchedOn();
@@ -611,7 +611,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     break;
                 case cRDS_API.eProbeType.RDS_PROBE_TYPE_RS4:
                     scannerOn = true;
-                    ta.targType = targetType.SCANNING;
+                    ta.targType = targetType.tt_lineScanner_hexarmscanner;
                     if (iScan != null && newType)
                     {
                         iScan.OnScannerSwitchedOn();
@@ -623,7 +623,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     scannerOn = true;
                     // The RSS probe is reported to the host as a laser tracker target, not as a
                     // scanning target.
-                    ta.targType = targetType.LASER_TRACKER;
+                    ta.targType = targetType.tt_reflector_default;
                     if (iScan != null && newType)
                     {
                         iScan.OnScannerSwitchedOn();
@@ -676,7 +676,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             // probe scan was started and there is nothing to end.
             if (!lastPressWasLong || scannerOn) return;
             (_probing as HexagonRDSProbing)?.OnPointScanStopped();
-            SendHUDStatusMsg(hudStatusType.PROCESSING);
+            SendHUDStatusMsg(hudStatusType.waitingForController);
             lastSentSec = 0;
         }
 
@@ -715,12 +715,12 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 if (longPress)
                 {
                     iProb.OnPointScanStarted();
-                    SendAcChangedStatusMsg(InstrumentAction.AcType.scanning);
+                    SendAcChangedStatusMsg(InstrumentAction.AcType.SpatialScan);
                 }
                 else
-                    SendAcChangedStatusMsg(InstrumentAction.AcType.discrete);
+                    SendAcChangedStatusMsg(InstrumentAction.AcType.SinglePt);
             }
-            SendHUDStatusMsg(hudStatusType.MEASURING);
+            SendHUDStatusMsg(hudStatusType.measuring);
 
             Measurement m = new Measurement();
             NTransform pos = new NTransform();
@@ -741,7 +741,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 double inc = 3;
                 var actionProfiles = iProb.GetAcquisitionProfiles();
                 var scanAction = actionProfiles.GetActionByName("Spatial Scan");
-                if (scanAction != null && scanAction.ActionType == InstrumentAction.AcType.scanning)
+                if (scanAction != null && scanAction.ActionType == InstrumentAction.AcType.SpatialScan)
                 {
                     var incParam = scanAction.GetParameterByName("Increment") as ActionParamDoubleWithRange;
                     // This cast expects the Increment parameter to be an
@@ -828,7 +828,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 if (playArmSounds)
                     rds.RDS_PlaySound(1200, 15, 100, cRDS_API.eRDSPlaySoundPriority.RDS_PLAYSOUND_NOT_QUEUED);
 
-                SendHUDStatusMsg(hudStatusType.PROCESSING);
+                SendHUDStatusMsg(hudStatusType.waitingForController);
             }
         }
 
@@ -1246,7 +1246,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     return;
                 }
                 WeatherStationData data = new WeatherStationData();
-                data.sourceType = WeatherStationData.weatherSourceType.Arm;
+                data.sourceType = WeatherStationData.weatherSourceType.st_internal;
                 data.sourceName = sourceOrStatus;
                 data.temperature = temperature;
                 data.pressure = null;

@@ -339,7 +339,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 else if (connectedToArm && arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.STATUS_NONE)
                 {
                     String status = ByteArrayToString(arm.ArmStatusText);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.claError, "Arm DISCONNECTED! " + status);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Arm DISCONNECTED! " + status);
                 }
                 else
                 {
@@ -459,7 +459,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     if (!encoderOverLimit || !firstPositionReceived)
                     {
                         firstPositionReceived = true;
-                        SendHUDStatusMsg(hudStatusType.claEncodersOverLimit, "Encoder Over Limit");
+                        SendHUDStatusMsg(hudStatusType.warning, "Encoder Over Limit");
                         logger.Debug("ENCODER OVER LIMIT");
                     }
                     encoderOverLimit = true;
@@ -469,7 +469,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     if (encoderOverLimit || !firstPositionReceived)
                     {
                         firstPositionReceived = true;
-                        SendHUDStatusMsg(hudStatusType.claEncodersOk, "");
+                        SendHUDStatusMsg(hudStatusType.ready, "");
                         logger.Debug("Encoders OK");
                     }
                     encoderOverLimit = false;
@@ -543,7 +543,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         if (probeType == Romer.RDS_API.cRDS_API.eProbeType.eRDSPT_TRIGGER)
                         {
-                            SendHUDStatusMsg(hudStatusType.claTriggerProbeAttached, "Trigger Probe Attached");
+                            SendHUDStatusMsg(hudStatusType.information, "Trigger Probe Attached");
                         }
                         else
                         {
@@ -570,7 +570,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         if (probeType == Romer.RDS_API.cRDS_API.eProbeType.eRDSPT_TRIGGER)
                         {
-                            SendHUDStatusMsg(hudStatusType.claTriggerProbeAttached, "Trigger Probe Attached");
+                            SendHUDStatusMsg(hudStatusType.information, "Trigger Probe Attached");
                         }
                         else
                         {
@@ -594,7 +594,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         if (probeType == Romer.RDS_API.cRDS_API.eProbeType.eRDSPT_TRIGGER)
                         {
-                            SendHUDStatusMsg(hudStatusType.claTriggerProbeAttached, "Trigger Probe Attached");
+                            SendHUDStatusMsg(hudStatusType.information, "Trigger Probe Attached");
                         }
                         else
                         {

@@ -38,7 +38,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         public bool loopCheckOn = false;
         private bool checkMinMotion = false;
         private bool minMotionAchieved = false;
-        public procWaitStatus eProcWaiting = procWaitStatus.WAIT_SUCCESS;
+        public procWaitStatus eProcWaiting = procWaitStatus.pw_donesuccess;
         public bool isStable { get; private set; }
         double defaultStableSpace = .0001;
         double defaultStableTime = 1.0;
@@ -112,20 +112,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + " Please check that the JRE folder and the jar files\nare installed, and restart the application.";
                 logger.Debug(errMsg); 
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return false;
             }
             return true;
@@ -233,8 +233,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 string errMsg = "Please check that the JRE folder and the jar files are in\n" 
                     + rootPath + "\nand try again.";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = errMsg;
                 return false;
             }
@@ -246,8 +246,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = trex.getText();
                 return false;
             }
@@ -256,16 +256,16 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 string errMsg = e.Message + " Please check that the JRE folder and the jar files are in\n"
                     + rootPath + "\nand try again.";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = errMsg;
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = except.Message;
                 return false;
             }
@@ -292,8 +292,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             IPAddress iP = new IPAddress(200);
             if (par1 == null || par1.ipAddress == null || !IPAddress.TryParse(par1.ipAddress, out iP))
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, par1?.ipAddress + " is not a valid IP address");
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, par1?.ipAddress + " is not a valid IP address");
+                conStatus.hudStat = hudStatusType.error;
                 return false;
             }
 
@@ -304,8 +304,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = trex.getText();
                 return false;
             }
@@ -314,16 +314,16 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 string errMsg = e.Message + " Please check that the JRE folder and the jar files are in\n"
                     + rootPath + "\nand try again.";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = errMsg;
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = except.Message;
                 return false;
             }
@@ -337,8 +337,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = trex.getText();
                 return false;
             }
@@ -346,16 +346,16 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 string errMsg = e.Message;
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = errMsg;
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = except.Message;
                 return false;
             }
@@ -364,7 +364,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // measurement, so that busy and data events from those steps are caught.
             if (AddListeners() == false)
             {
-                conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = "Could not Add Listeners";
                 return false;
             }
@@ -377,11 +377,11 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 					// sees the default status.
 					if(!tkr.readyToInitialize(false))
 					{
-						SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_ALERT, "Tracker is Not Ready to Initialize. Leave the tracker on for a few minutes, and then try again.", true);
+						SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Tracker is Not Ready to Initialize. Leave the tracker on for a few minutes, and then try again.", true);
 						return false; 
 					}
 					
-					SendHUDStatusMsgwGenStatStrg(hudStatusType.BUSY_ALERT, "WAIT! Tracker Initializing...", true);
+					SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForInitialize, "WAIT! Tracker Initializing...", true);
 					tkr.setBlocking(true);
 					tkr.initializeSmart(false);
 					tkr.setBlocking(false);
@@ -389,14 +389,14 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 				catch (TrackerException trex)
 				{
 					logger.Debug(trex.Message);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.Message);
-                    conStatus.hudStat = hudStatusType.ERROR_SERIOUS;
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.Message);
+                    conStatus.hudStat = hudStatusType.error;
                     conStatus.generalStatusMsg = trex.Message;
                     return false;
 				}
 				// A tracker that was already initialized skips startup and only has its motors
 				// turned on.
-				SendHUDStatusMsg(hudStatusType.READY_INIT);
+				SendHUDStatusMsg(hudStatusType.completedInitialize);
 			}
 			else
 			{
@@ -423,7 +423,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             if (_hostConnectEventHandlers != null)
             {
                 SendInstrumentName("Faro|Tracker|" + DateTime.Today.Date.ToString());
-                SendHUDStatusMsg(hudStatusType.READY_CLICK_HERE);
+                SendHUDStatusMsg(hudStatusType.connected);
             }
 
             // The input attributes are only saved after a successful connection, so a failed IP is
@@ -437,7 +437,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
             UpdateHUDStatusBeamState();
 
-            conStatus.hudStat = hudStatusType.READY_CLICK_HERE;
+            conStatus.hudStat = hudStatusType.connected;
             conStatus.generalStatusMsg = "Connected";
 
             // isConnected is set last. The capability queries and the background listener wait for
@@ -463,7 +463,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                      if(smrTarg != null)
                     {
                         
-                        SelectableTarget selTarg = new SelectableTarget(targetType.TARGET_SMR_SPHEREMOUNTED_REFLECTOR, true);
+                        SelectableTarget selTarg = new SelectableTarget(targetType.tt_reflector_default, true);
                         double diameter = smrTarg.getDiameter(); //in meters
                         // Diameter is in meters and the name is in inches. Example: 0.0381 m gives
                         // 1.5 in. SetActiveTarget and the change listener match the name exactly.
@@ -483,7 +483,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     }
                     else if (avTargetTypes.getElement(i) is MirrorTargetType )
                     {
-                        SelectableTarget selTarg = new SelectableTarget(targetType.TARGET_SMM_1_5_INCH,false);
+                        SelectableTarget selTarg = new SelectableTarget(targetType.tt_reflector_mirror,false);
                         selTarg.name = "SMM" ;
                         selTarg.radialOffset = 0.0;
                         selTarg.planarOffset = 0.0;
@@ -500,7 +500,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         WindowedSMRTargetType windSmrTarg = avTargetTypes.getElement(i) as WindowedSMRTargetType;
                        if (windSmrTarg != null)
                         {
-                            SelectableTarget selTarg = new SelectableTarget(targetType.TARGET_WINDOW, true);
+                            SelectableTarget selTarg = new SelectableTarget(targetType.tt_reflector_windowed, true);
                             double diameter = windSmrTarg.getDiameter(); //in meters
                             selTarg.name = "Windowed SMR " + ((diameter * 1000 / 25.4).ToString()) + " in";
                             selTarg.radialOffset = diameter / 2;
@@ -517,7 +517,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         }
                        else if (avTargetTypes.getElement(i) is SixDofTargetType)
                         {
-                            SelectableTarget selTarg = new SelectableTarget(targetType.TARGET_SIXDOF_REFLECTOR, true);
+                            SelectableTarget selTarg = new SelectableTarget(targetType.tt_6D_Faro6Probe, true);
                             selTarg.name = "6Probe";
                             // The 6Probe starts with a 3 mm offset. The probe's own diameter
                             // replaces it once the probe has been read.
@@ -659,17 +659,17 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
              if(measDataStatusCode == 0)
 			{
-				SendHUDStatusMsg(hudStatusType.READY_GREEN_BEAM);
+				SendHUDStatusMsg(hudStatusType.ready);
 			}
 			else if(measDataStatusCode == 1 || measDataStatusCode == 2)
 			{
-                SendHUDStatusMsg(hudStatusType.READY_RED_BEAM); 
+                SendHUDStatusMsg(hudStatusType.waitingForTarget); 
 			}
         }
 
         public void UpdateProbeBatteryStatus(bool checkTimeSinceLastUpdate)
         {
-            PowerObject takedU = new PowerObject("6Probe", PowerType.BATT, 0.0);
+            PowerObject takedU = new PowerObject("6Probe", PowerType.Battery, 0.0);
             double battLevel = 0.0;
             if (GetProbeBatteryLevel(checkTimeSinceLastUpdate, out battLevel))
             {
@@ -697,7 +697,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             if (!isConnected)
                 return false;
 
-            if (defBest.targAtt.targType != targetType.TARGET_SIXDOF_REFLECTOR)
+            if (defBest.targAtt.targType != targetType.tt_6D_Faro6Probe)
                 return false;
 
 
@@ -828,20 +828,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                  return false;
             }
               catch (JException e)
             {
                 string errMsg = e.Message + " Could not query sixDofCapable. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                  return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                  return false;
             }
         }
@@ -872,20 +872,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + " Could not query gestureRecognitionOn. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return false;
             }
 
@@ -916,19 +916,19 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + " Could not query levelCapable. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return false;
             }
 
@@ -953,27 +953,27 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             SelectableTarget selTarg = selectableTargs.GetSelected();
             try
             {
-                if (selTarg.targAtt.targType == targetType.TARGET_SMR_SPHEREMOUNTED_REFLECTOR)
+                if (selTarg.targAtt.targType == targetType.tt_reflector_default)
                 {
                     //Note: Faro Open Platform API wants the ***DIAMETER *** of the smr in Meters, not it's radius
                     SMRTargetType smr = new SMRTargetType(selTarg.planarOffset * 2);
                     tkr.changeTargetType(smr);
                     lastSet3DReflector = name;
                 }
-                else if (selTarg.targAtt.targType == targetType.TARGET_SMM_1_5_INCH)
+                else if (selTarg.targAtt.targType == targetType.tt_reflector_mirror)
                 {
                     MirrorTargetType smm = new MirrorTargetType();
                     tkr.changeTargetType(smm);
                     lastSet3DReflector = name;
                 }
-                else if (selTarg.targAtt.targType == targetType.TARGET_WINDOW)
+                else if (selTarg.targAtt.targType == targetType.tt_reflector_windowed)
                 {
                     //Note: Faro Open Platform API wants the ***DIAMETER *** of the smr in Meters, not it's radius
                     WindowedSMRTargetType window = new WindowedSMRTargetType(selTarg.planarOffset * 2);
                     tkr.changeTargetType(window);
                     lastSet3DReflector = name;
                 }
-                else if (selTarg.targAtt.targType == targetType.TARGET_SIXDOF_REFLECTOR)
+                else if (selTarg.targAtt.targType == targetType.tt_6D_Faro6Probe)
                 {
                     // The probe manager opens from a 500 ms timer so that it runs off the caller's
                     // thread. The target index and tip are not updated on this path.
@@ -999,20 +999,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + "Could not set Active Target. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return false;
             }
             this.selectedTargetIdx = idx;
@@ -1044,20 +1044,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + "Could not set Active Target. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return false;
             }
 
@@ -1073,22 +1073,22 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         private void OnRunProbeMgrTimer(object sender, EventArgs e)
         {
             runProbeMgrTimer.Stop();
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_ALERT, "Wait! Popping Faro Probe Management UI.");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Wait! Popping Faro Probe Management UI.");
             String appName = "TrackerPad";
             String appParams = "-a probe_management";
             RunFaroApplication(appName, appParams, true);
            
             FaroTrackerProbing iProbe = _probing as FaroTrackerProbing;
             
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.PASSIVE_ALERT, "Wait. Getting Info From 6Probe");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Wait. Getting Info From 6Probe");
 
             double probeRad = tkr.probe().getDiameter() / 2;
-            SendHUDStatusMsg(hudStatusType.READY_SHOW_STABLIZE);
+            SendHUDStatusMsg(hudStatusType.waitingForStable);
             logger.Info("PROBE RADIUS = " + probeRad.ToString());
             
             for (int i = 0; i < selectableTargs.targets.Count; i++)
             {
-                if (selectableTargs.targets[i].targAtt.targType == targetType.TARGET_SIXDOF_REFLECTOR)
+                if (selectableTargs.targets[i].targAtt.targType == targetType.tt_6D_Faro6Probe)
                 {
                     selectableTargs.targets[i].planarOffset = probeRad;
                     selectableTargs.targets[i].radialOffset = probeRad;
@@ -1162,7 +1162,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
         public async void StartWaitForMinMotionTriggerAndThenWaitForStableAndRestartMeas()
         {
-            SendHUDStatusMsg(hudStatusType.READY_WAIT_MOTION);
+            SendHUDStatusMsg(hudStatusType.waitingForMove);
             _hostConnectEventHandlers.OnNextFeature();
             // Clears the first loop position so that the next iteration scan records a fresh start
             // point for loop closure.
@@ -1244,7 +1244,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         {
                             await Task.Delay(50, ct);
                             checkMinMotion = true;
-                            SendHUDStatusMsg(hudStatusType.READY_WAIT_MOTION);
+                            SendHUDStatusMsg(hudStatusType.waitingForMove);
  
                             if (minMotionLoopCheck == false)
                                 break;
@@ -1337,7 +1337,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     //if data is good, wait for lock onto stable point then wait for move & stable - count time when stable again.
                     if (measDataStatusCode == 0)
                     {
-                        SendHUDStatusMsg(hudStatusType.READY_WAIT_MOTION);
+                        SendHUDStatusMsg(hudStatusType.waitingForMove);
                         // Waits 1.5 s after a good beam before setting isStable, so the background
                         // listener's IsStable result can replace this value before the motion wait
                         // tests it.
@@ -1360,7 +1360,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
                         if ((measDataStatusCode != 2) && (measDataStatusCode != 1))
                         {
-                            SendHUDStatusMsg(hudStatusType.READY_WAIT_STABLE);
+                            SendHUDStatusMsg(hudStatusType.waitingForStable);
 
                             // Waits until the target settles again. The measurement below starts
                             // only after this second stable reading.
@@ -1384,7 +1384,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                                 logger.Debug(">>>>>>>>>>>>>>>>>starting meas WaitForStable");
 
                                 InstrumentAction currAction = iProbe?.GetAcquisitionProfiles()?.GetActionByName(iProbe?.GetCurrentAcquisitionProfile());
-                                if (currAction?.ActionType == InstrumentAction.AcType.ITERATION || currAction?.ActionType == InstrumentAction.AcType.STABLE_POINT_AVERAGING)
+                                if (currAction?.ActionType == InstrumentAction.AcType.SpatialScan || currAction?.ActionType == InstrumentAction.AcType.TemporalScan)
                                 {
                                     iProbe?.OnPointScanStarted();
                                 }
@@ -1494,7 +1494,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                             continue;
                         else
                         {
-                            SendHUDStatusMsg(hudStatusType.READY_WAIT_MOTION);
+                            SendHUDStatusMsg(hudStatusType.waitingForMove);
                             InsertDelay(50);
 
                             isStable = true;
@@ -1514,7 +1514,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
                             if (measDataStatusCode != 2 && measDataStatusCode != 1)
                             {
-                                SendHUDStatusMsg(hudStatusType.READY_WAIT_STABLE);
+                                SendHUDStatusMsg(hudStatusType.waitingForStable);
 
                                 while (isStable == false)
                                 {
@@ -1551,13 +1551,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // second one.
             if (isMeasuring)
             {
-                SendHUDStatusMsg(hudStatusType.MEAS_POINT);
+                SendHUDStatusMsg(hudStatusType.measuring);
                 return true;
             }
 
             MeasureCfg cfg = null;
 
-            if (profile.ActionType == InstrumentAction.AcType.JUST_ONE_POINT)
+            if (profile.ActionType == InstrumentAction.AcType.SinglePt)
             {
                 ActionParamInt samplesParam = profile.GetParameterByName("Samples") as ActionParamInt;
                 ActionParamDoubleWithRange frequency = profile.GetParameterByName("Frequency") as ActionParamDoubleWithRange;
@@ -1570,13 +1570,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 if (samplesParam != null)
                     cfg = new MeasureCfg(samplesParam.value, stdFilter, nullStart, intervalcont);
             }
-            if (profile.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT)
+            if (profile.ActionType == InstrumentAction.AcType.StablePt)
             {
                 InstrumentAction stable = (_probing as FaroTrackerProbing)?.GetAcquisitionProfiles()?.
-                                                GetActionByType(InstrumentAction.AcType.JUST_ONE_POINT);
+                                                GetActionByType(InstrumentAction.AcType.SinglePt);
                 // One stable point borrows the Samples and Frequency settings of the
                 // JUST_ONE_POINT profile, and returns false when that profile is missing.
-                if (stable?.ActionType != InstrumentAction.AcType.JUST_ONE_POINT)
+                if (stable?.ActionType != InstrumentAction.AcType.SinglePt)
                     return false;
                 
                 ActionParamInt samplesParam = stable?.GetParameterByName("Samples") as ActionParamInt;
@@ -1590,7 +1590,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
 
             int rate = 1;
-            if (profile.ActionType == InstrumentAction.AcType.ITERATION)
+            if (profile.ActionType == InstrumentAction.AcType.SpatialScan)
             {
                 ActionParamDoubleWithRange incParam = profile.GetParameterByName("Increment") as ActionParamDoubleWithRange;
 
@@ -1629,7 +1629,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         rate = 1;
                 }
             }
-            if (profile.ActionType == InstrumentAction.AcType.STABLE_POINT_AVERAGING)
+            if (profile.ActionType == InstrumentAction.AcType.TemporalScan)
             {
                 ActionParamDoubleWithRange frequency = profile.GetParameterByName("Frequency") as ActionParamDoubleWithRange;
  
@@ -1665,13 +1665,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 string errMsg = e.Message + " Could not set measure event rate to 1. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                  return false;
             }
 
@@ -1682,23 +1682,23 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + " Could not start measurement. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                  return false;
             }
              catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                  return false;
             }
-            SendHUDStatusMsg(hudStatusType.MEAS_POINT);
+            SendHUDStatusMsg(hudStatusType.measuring);
 
             return true;
             
@@ -1715,20 +1715,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 catch (TrackerException trex)
                 {
                     logger.Debug(trex.getText());
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                      return false;
                 }
                 catch (JException e)
                 {
                     string errMsg = e.Message + " Could not stop measurement. FARO.DeviceInterface.JException thrown";
                     logger.Debug(errMsg);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                     return false;
                 }
                 catch (Exception except)
                 {
                     logger.Debug(except.Message);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                      return false;
                 }
             }
@@ -1750,20 +1750,20 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + " Could not abort tracker action. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                  return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                  return false;
             }
             return true;
@@ -1835,10 +1835,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             if (settingsName == "Set Active Seek Radius")
             {
                 // Simply hijack the action infrastructure to create the user interface and return it to the host
-                InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.CONNECT);
+                InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.Custom);
                 action.name = "Active Seek";
                 double radiusVal = tkr.getFollowMeSearchRadius();
-                ActionParamDoubleWithRange radius = new ActionParamDoubleWithRange("Radius", radiusVal, 0, 10, InstrumentActionParameter.UnitType.LENGTH);
+                ActionParamDoubleWithRange radius = new ActionParamDoubleWithRange("Radius", radiusVal, 0, 10, InstrumentActionParameter.UnitType.length);
                 action.parameters.Add(radius);
 
                 _hostConnectEventHandlers.OnPopUIwithOkButton(action, "Set Active Seek Radius");
@@ -1880,18 +1880,18 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     catch (TrackerException trex)
                     {
                         logger.Debug(trex.getText());
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                     }
                     catch (JException e)
                     {
                         string errMsg = e.Message + "Could not set Active Seek Radius. FARO.DeviceInterface.JException thrown";
                         logger.Debug(errMsg);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                     }
                     catch (Exception except)
                     {
                         logger.Debug(except.Message);
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, "Could not set Active Seek Radius. " + except.Message);
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Could not set Active Seek Radius. " + except.Message);
                     }
                 }
             }
@@ -1933,7 +1933,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
         public override bool Home()
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.PASSIVE_ALERT,"Homing");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.warning,"Homing");
             if (!tkr.motorsOn())
             {
                 tkr.setBlocking(true);
@@ -1962,27 +1962,27 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 			catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsg(hudStatusType.READY_SHOW_STABLIZE);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsg(hudStatusType.waitingForStable);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 return false;
             }
             catch (JException e)
             {
                 string errMsg = e.Message + "Could not Home tracker. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsg(hudStatusType.READY_SHOW_STABLIZE);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsg(hudStatusType.waitingForStable);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsg(hudStatusType.READY_SHOW_STABLIZE);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsg(hudStatusType.waitingForStable);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return false;
             }
 
-            SendHUDStatusMsg(hudStatusType.READY_SHOW_STABLIZE);
+            SendHUDStatusMsg(hudStatusType.waitingForStable);
             return true;
         }
 
@@ -1996,7 +1996,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             catch (TrackerException trex)
             {
                 logger.Debug(trex.getText());
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 // Disconnect reports success even when listener removal or disconnect throws.
                 return true;
             }
@@ -2004,13 +2004,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 string errMsg = e.Message + "RemoveListeners, FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return true;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message);
                 return true;
             }
 
@@ -2113,13 +2113,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 string errMsg = e.Message + " Could not read weather information. FARO.DeviceInterface.JException thrown";
                 logger.Debug(errMsg);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, errMsg);
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, errMsg);
                 return false;
             }
             catch (Exception except)
             {
                 logger.Debug(except.Message);
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, except.Message + " Could not read weather information.");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, except.Message + " Could not read weather information.");
                  return false;
             }
         }
@@ -2171,11 +2171,11 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 if (cEvent.isConnected())
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.READY_CLICK_HERE);
+                    parent.SendHUDStatusMsg(hudStatusType.connected);
                 }
                 else
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.BUSY_CONNECTING);
+                    parent.SendHUDStatusMsg(hudStatusType.notReady);
                 }
             }
         }
@@ -2212,18 +2212,18 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     {
                         FaroTrackerAddIn.logger.Trace("commandComplete - aborted");
                         text = trackerEx.getText();  
-                        if (parent.eProcWaiting == procWaitStatus.WAIT_IN_PROGRESS)
+                        if (parent.eProcWaiting == procWaitStatus.pw_waiting)
                         {
-                            parent.eProcWaiting = procWaitStatus.WAIT_ABORT;
+                            parent.eProcWaiting = procWaitStatus.pw_doneabort;
                         }
                     }
                     catch (TrackerException )
                     {
                         FaroTrackerAddIn.logger.Trace("commandComplete - failed");
                         text = trackerEx.getText();
-                        if (parent.eProcWaiting == procWaitStatus.WAIT_IN_PROGRESS)
+                        if (parent.eProcWaiting == procWaitStatus.pw_waiting)
                         {
-                            parent.eProcWaiting = procWaitStatus.WAIT_FAILED;
+                            parent.eProcWaiting = procWaitStatus.pw_donefail;
                         }
                         else
                         {
@@ -2233,7 +2233,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                             {
                                 if (!text.Contains("223 Video port closed"))
                                 {
-                                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, text);
+                                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, text);
                                 }
                             }
                         }
@@ -2242,10 +2242,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
                 // Any completion with no wait failure recorded ends an in-progress wait as a
                 // success.
-                if (parent.eProcWaiting == procWaitStatus.WAIT_IN_PROGRESS)
+                if (parent.eProcWaiting == procWaitStatus.pw_waiting)
                 {
                     FaroTrackerAddIn.logger.Trace("commandComplete - succeeded");
-                    parent.eProcWaiting = procWaitStatus.WAIT_SUCCESS;
+                    parent.eProcWaiting = procWaitStatus.pw_donesuccess;
                 }
             }
         }
@@ -2269,7 +2269,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 {
                     bool onOrOff = tkrStatus.getState();
                     if (onOrOff == true)
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, "Motors Off"); 
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Motors Off"); 
                 }
             }
         }
@@ -2304,7 +2304,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                             double diameter = smrTarg.getDiameter();
                             for(int i = 0; i < parent.selectableTargs.targets.Count; i++)
                             {
-                                if(parent.selectableTargs.targets[i].targAtt.targType == targetType.TARGET_SMR_SPHEREMOUNTED_REFLECTOR)
+                                if(parent.selectableTargs.targets[i].targAtt.targType == targetType.tt_reflector_default)
                                 {
                                     // A reflector is matched by exact equality of the diameter in
                                     // meters, so a target whose offset was rounded or computed
@@ -2328,7 +2328,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         {
                             for(int i = 0; i < parent.selectableTargs.targets.Count; i++)
                             {
-                                 if(parent.selectableTargs.targets[i].targAtt.targType == targetType.TARGET_SMM_1_5_INCH)
+                                 if(parent.selectableTargs.targets[i].targAtt.targType == targetType.tt_reflector_mirror)
                                 {
                                     parent.selectedTargetIdx = i;
                                     parent.selectableTargs.SetSelected(parent.selectableTargs.targets[i].name);
@@ -2346,7 +2346,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                              double diameter = windTarg.getDiameter();
                             for(int i = 0; i < parent.selectableTargs.targets.Count; i++)
                             {
-                                if(parent.selectableTargs.targets[i].targAtt.targType == targetType.TARGET_WINDOW)
+                                if(parent.selectableTargs.targets[i].targAtt.targType == targetType.tt_reflector_windowed)
                                 {
                                     if(parent.selectableTargs.targets[i].planarOffset * 2 == diameter)
                                     {
@@ -2387,12 +2387,12 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     catch (AbortedException e)
                     {
                        text = e.getText();
-                       parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, text);
+                       parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, text);
                     }
                     catch (TrackerException e)
                     {
                         text = e.getText();
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, text);
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, text);
                     }
                
             }
@@ -2430,7 +2430,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                TrackerException trackerEx = cmdCompleteEvent.getRelatedException();
                if (trackerEx != null)
                {
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trackerEx.getText());
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trackerEx.getText());
                }
                 else
                 {
@@ -2511,7 +2511,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
                                     double? posTol = null;
                                     
-                                    if (currAction?.ActionType == InstrumentAction.AcType.JUST_ONE_POINT || currAction?.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT)
+                                    if (currAction?.ActionType == InstrumentAction.AcType.SinglePt || currAction?.ActionType == InstrumentAction.AcType.StablePt)
                                     {
                                         MeasurePointStdDev statistics = (MeasurePointStdDev)cmdData.statistics();
                                         double distStdDev = statistics.distanceStdDev();
@@ -2535,7 +2535,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                                     }
                                     else
                                     {
-                                        if (currAction?.ActionType == InstrumentAction.AcType.ITERATION)
+                                        if (currAction?.ActionType == InstrumentAction.AcType.SpatialScan)
                                         {
                                             // Each iteration data event stops the auto-stop timer,
                                             // and it is started again below when "Stable to
@@ -2582,33 +2582,33 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
                                     iProbe.OnMeasurement(meas);
 
-                                    if (currAction?.ActionType == InstrumentAction.AcType.JUST_ONE_POINT)
+                                    if (currAction?.ActionType == InstrumentAction.AcType.SinglePt)
                                     {
                                         parent.notifySinglePtDone = true;
                                     }
 
-                                    if ((currAction?.ActionType == InstrumentAction.AcType.JUST_ONE_POINT) ||
-                                        (currAction?.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT))
+                                    if ((currAction?.ActionType == InstrumentAction.AcType.SinglePt) ||
+                                        (currAction?.ActionType == InstrumentAction.AcType.StablePt))
                                     {
                                         parent.StopMeasuring();
                                     }
                                 }
                                 else
                                 {
-                                    if (currAction?.ActionType == InstrumentAction.AcType.JUST_ONE_POINT)
+                                    if (currAction?.ActionType == InstrumentAction.AcType.SinglePt)
                                     {
                                         parent.notifySinglePtDone = true;
                                     }
 
-                                    if ((currAction?.ActionType == InstrumentAction.AcType.JUST_ONE_POINT) ||
-                                        (currAction?.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT))
+                                    if ((currAction?.ActionType == InstrumentAction.AcType.SinglePt) ||
+                                        (currAction?.ActionType == InstrumentAction.AcType.StablePt))
                                     {
                                         parent.StopMeasuring();
                                     }
                                 }
                             }
                         }
-                        if (currAction?.ActionType == InstrumentAction.AcType.ITERATION)
+                        if (currAction?.ActionType == InstrumentAction.AcType.SpatialScan)
                         {
                             parent.fixedPosForMotionCheck = pos.GetCartesian();
                             ActionParamBool stablePtParameter = currAction?.GetParameterByName("Stable to Iterate for SMR") as ActionParamBool;
@@ -2625,7 +2625,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 }
                 catch (TrackerException trex)
                 {
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                 }
             }
         }
@@ -2710,23 +2710,23 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                                         if (parent.wasMeasuring == true)
                                         {
                                             InstrumentAction currAction = parent._probing.GetAcquisitionProfiles().GetActionByName(parent._probing.GetCurrentAcquisitionProfile());
-                                            if ((currAction.ActionType == InstrumentAction.AcType.ITERATION) || (currAction.ActionType == InstrumentAction.AcType.STABLE_POINT_AVERAGING))
+                                            if ((currAction.ActionType == InstrumentAction.AcType.SpatialScan) || (currAction.ActionType == InstrumentAction.AcType.TemporalScan))
                                             {
                                                 parent.BeginWaitForStableAndRestartMeas();
                                             }
-                                            else if (currAction.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT)
+                                            else if (currAction.ActionType == InstrumentAction.AcType.StablePt)
                                             {
-                                                parent.SendHUDStatusMsg(hudStatusType.READY_WAIT_MOTION); 
+                                                parent.SendHUDStatusMsg(hudStatusType.waitingForMove); 
                                             }
                                             else
                                             {
-                                                parent.SendHUDStatusMsg(hudStatusType.READY_GREEN_BEAM);
+                                                parent.SendHUDStatusMsg(hudStatusType.ready);
                                             }
                                             parent.wasMeasuring = false;
                                         }
                                         else
                                         {
-                                            parent.SendHUDStatusMsg(hudStatusType.READY_GREEN_BEAM);
+                                            parent.SendHUDStatusMsg(hudStatusType.ready);
                                         }
                                     }
                                     
@@ -2763,22 +2763,22 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                                     {
                                         parent.measDataStatusCode = cmdData.status();
                                         FaroTrackerAddIn.logger.Info("BkndMeasureDataEvent setting NOTREADY status= " + parent.measDataStatusCode.ToString());
-                                        if(parent.eProcWaiting != procWaitStatus.WAIT_IN_PROGRESS)
+                                        if(parent.eProcWaiting != procWaitStatus.pw_waiting)
                                         {
-                                            parent.SendHUDStatusMsg(hudStatusType.READY_RED_BEAM);
+                                            parent.SendHUDStatusMsg(hudStatusType.waitingForTarget);
                                         }
 
                                         if(parent.isMeasuring == true)
                                         {
                                             InstrumentAction currAction = parent._probing.GetAcquisitionProfiles().GetActionByName(parent._probing.GetCurrentAcquisitionProfile());
-                                            if ((currAction.ActionType == InstrumentAction.AcType.ITERATION) || (currAction.ActionType == InstrumentAction.AcType.STABLE_POINT_AVERAGING))
+                                            if ((currAction.ActionType == InstrumentAction.AcType.SpatialScan) || (currAction.ActionType == InstrumentAction.AcType.TemporalScan))
                                             {
                                                 parent.StopMeasuring();
                                                 (parent._probing as FaroTrackerProbing)?.OnPointScanStopped();
                                                 parent.wasMeasuring = true;
                                             }
 
-                                            if (currAction.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT)
+                                            if (currAction.ActionType == InstrumentAction.AcType.StablePt)
                                             {
                                                 parent.wasMeasuring = true;
                                             }
@@ -2804,22 +2804,22 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         FaroTrackerAddIn.logger.Info("beam broken!");
                         parent.measDataStatusCode = cmdData.status();
                         FaroTrackerAddIn.logger.Info("BkndMeasureDataEvent setting NOTREADY status= " + parent.measDataStatusCode.ToString());
-                        if (parent.eProcWaiting != procWaitStatus.WAIT_IN_PROGRESS)
+                        if (parent.eProcWaiting != procWaitStatus.pw_waiting)
                         {
-                            parent.SendHUDStatusMsg(hudStatusType.READY_RED_BEAM);
+                            parent.SendHUDStatusMsg(hudStatusType.waitingForTarget);
                         }
 
                         if (parent.isMeasuring == true)
                         {
                             InstrumentAction currAction = parent._probing.GetAcquisitionProfiles().GetActionByName(parent._probing.GetCurrentAcquisitionProfile());
-                            if ((currAction.ActionType == InstrumentAction.AcType.ITERATION) || (currAction.ActionType == InstrumentAction.AcType.STABLE_POINT_AVERAGING))
+                            if ((currAction.ActionType == InstrumentAction.AcType.SpatialScan) || (currAction.ActionType == InstrumentAction.AcType.TemporalScan))
                             {
                                 parent.StopMeasuring();
                                 (parent._probing as FaroTrackerProbing)?.OnPointScanStopped();
                                 parent.wasMeasuring = true;
                             }
 
-                            if (currAction.ActionType == InstrumentAction.AcType.ONE_STABLE_POINT)
+                            if (currAction.ActionType == InstrumentAction.AcType.StablePt)
                             {
                                 parent.wasMeasuring = true;
                             }
@@ -2827,7 +2827,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     }
                     else
                     {
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ERROR_SERIOUS, trex.getText());
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, trex.getText());
                     }
                 }
             }
@@ -2886,7 +2886,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         FaroTrackerAddIn.logger.Info("Probe Connected");
                         for (int i = 0; i < parent.selectableTargs.targets.Count; i++)
                         {
-                            if (parent.selectableTargs.targets[i].targAtt.targType == targetType.TARGET_SIXDOF_REFLECTOR)
+                            if (parent.selectableTargs.targets[i].targAtt.targType == targetType.tt_6D_Faro6Probe)
                             {
                                 parent.SetActiveTarget(parent.selectableTargs.targets[i].name, false);
                                 parent.runProbeMgrTimer.Interval = 500;
@@ -2911,7 +2911,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         FaroTrackerAddIn.logger.Info("PROBE RADIUS = " + radius.ToString());
                         for (int i = 0; i < parent.selectableTargs.targets.Count; i++)
                         {
-                            if (parent.selectableTargs.targets[i].targAtt.targType == targetType.TARGET_SIXDOF_REFLECTOR)
+                            if (parent.selectableTargs.targets[i].targAtt.targType == targetType.tt_6D_Faro6Probe)
                             {
                                 parent.selectableTargs.targets[i].planarOffset = radius;
                                 parent.selectableTargs.targets[i].radialOffset = radius;
@@ -3009,14 +3009,14 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     {
                         parent.notifySinglePtDone = false;
                         FaroTrackerAddIn.logger.Trace("sending meas stopped notification...");
-                        parent.SendHUDStatusMsg(hudStatusType.READY_STOP);
+                        parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                         parent.UpdateHUDStatusBeamState();
                     }
 
                     if (iProbe?.isStablePtMeasuring == true)
                     {
                         if (parent.measDataStatusCode == 0)
-                            parent.SendHUDStatusMsg(hudStatusType.READY_WAIT_MOTION);
+                            parent.SendHUDStatusMsg(hudStatusType.waitingForMove);
                     }
                 }
             }

@@ -70,7 +70,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
             if (driveToPoint == null)
             {
-                driveToPoint = new InstrumentAction(InstrumentAction.AcType.DRIVE);
+                driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
                 driveToPoint.name = "Faro Drive";
 
                 // Defaults to true: if the beam is broken after the move, DriveToPoint runs a
@@ -93,7 +93,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
             CreateDriveParameters();
 
-            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DRIVE);
+            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPointParams.name = driveToPoint.name;
             foreach (InstrumentActionParameter actionParam in driveToPoint.parameters)
             {
@@ -154,7 +154,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         /// </summary>
         public override bool DriveToPoint(InstrumentAction driveToPointParams, NVector driveToPoint)
         {
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_DRIVING);
+            parent.SendHUDStatusMsg(hudStatusType.driving);
             // The previous target is saved before being overwritten, so GetLastDrivenPoint returns
             // the point driven before the current one.
             lastDrivenPoint = currentDrivePoint;
@@ -167,13 +167,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 // tracker is sent any command.
                 if (SetDriveDHVfromXYZ(driveToPoint, out drivePoint) == false)
                 {
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR, "Could not set Drive Position");
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Could not set Drive Position");
                     _hostEventHandler.OnDriveToPointCompleted(false);
                     return false;
                 }
                 else
                 {
-                    parent.eProcWaiting = procWaitStatus.NO_STATUS;
+                    parent.eProcWaiting = procWaitStatus.pw_waiting;
                     // Blocking is on only for the move call itself. It is switched off again so
                     // that later search and abort calls return at once.
                     FaroTrackerAddIn.tkr.setBlocking(true);
@@ -186,15 +186,15 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             catch (FARO.DeviceInterface.TrackerException exc)
             {
-                parent.eProcWaiting = procWaitStatus.FAILED;
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR, exc.getText());
+                parent.eProcWaiting = procWaitStatus.pw_donefail;
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, exc.getText());
                 _hostEventHandler.OnDriveToPointCompleted(false);
                 return false;
             }
 
             // Wait for drive outcome...
             int msFeedbackFrequency = 3000, nLoops = 0;
-            while (parent.eProcWaiting == procWaitStatus.NO_STATUS)
+            while (parent.eProcWaiting == procWaitStatus.pw_waiting)
             {
                 InsertDelay(10);           // millisecs
                 if (nLoops++ > msFeedbackFrequency)
@@ -212,11 +212,11 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 // measDataStatusCode 0 means the beam is on a target. If the beam is already on
                 // target, the method returns at once.
-                bool WaitForTargetOutcome = (parent.eProcWaiting == procWaitStatus.SUCCEEDED);
+                bool WaitForTargetOutcome = (parent.eProcWaiting == procWaitStatus.pw_donesuccess);
 
                 // this if is not necessary as done in DAIOPoint, but would be if this is an external call.
                 if (parent.measDataStatusCode != 0)
-                    parent.SendHUDStatusMsg(hudStatusType.STATUS_WAITING_FOR_TARGET);
+                    parent.SendHUDStatusMsg(hudStatusType.waitingForTarget);
                 else
                 {
                     parent.UpdateHUDStatusBeamState();
@@ -233,10 +233,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 {
                     InsertDelay(10);           // millisecs
 
-                    if ((waitingForTarget == false) | (parent.eProcWaiting == procWaitStatus.CANCELLED))
+                    if ((waitingForTarget == false) | (parent.eProcWaiting == procWaitStatus.pw_doneabort))
                     {
                         _hostEventHandler.OnDriveToPointCompleted(false);
-                        parent.SendHUDStatusMsg(hudStatusType.STATUS_NONE);
+                        parent.SendHUDStatusMsg(hudStatusType.ready);
                         return false;
                     }
                 }
@@ -245,7 +245,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 // stability wait.
                 bool targIsStable = parent.WaitForStableWhileWaitVal(ref waitingForTarget);
                 waitingForTarget = false;
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_NONE);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 _hostEventHandler.OnDriveToPointCompleted(targIsStable);
 
                 return targIsStable;
@@ -265,7 +265,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     // This overwrites the search result. Success is judged only by the final
                     // eProcWaiting status, which remains whatever the move set if no search was
                     // needed.
-                    driveSucceeded = (parent.eProcWaiting == procWaitStatus.SUCCEEDED);
+                    driveSucceeded = (parent.eProcWaiting == procWaitStatus.pw_donesuccess);
                 }
                 else
                 {
@@ -292,8 +292,8 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         }
 
         /// <summary>
-        /// Converts the Cartesian target into spherical form and turns both angles from radians to
-        /// degrees. The distance is passed through unchanged. Returns false for a zero-length
+        /// Converts the Cartesian target into spherical form, angles in degrees as SetCartesian gives
+        /// them. The distance is passed through unchanged. Returns false for a zero-length
         /// input.
         /// </summary>
         private bool SetDriveDHVfromXYZ(NVector xyz, out NVectorSpheric dhv)
@@ -304,9 +304,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             if (xyz.Length() <= 0)
                 return false;
 
-            // Tracker drive positions given in polar(deg)/azimuth(deg)/dist(mm).
-            dhv.theta = UnitOfAngle.Convert(dhv.theta, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
-            dhv.phi = UnitOfAngle.Convert(dhv.phi, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
+            // Tracker drive positions given in polar(deg)/azimuth(deg)/dist(m), as SetCartesian gives them.
 
             logger.Debug("Faro SetDriveDHVfromXYZ: xyzin " + xyz + " dhv out " + dhv);
 
@@ -325,18 +323,18 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             {
                 // Built once. The three distance and time values below are range-checked by their
                 // parameter type.
-                targetSearch = new InstrumentAction(InstrumentAction.AcType.TARGETSEARCH);
+                targetSearch = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
                 targetSearch.name = "Target Search";
 
                 // The default approximate distance is 3.048 (10 ft expressed in m). Allowed range
                 // is 0.1 to 80.
-                var p1 = new ActionParamDoubleWithRange("approxDist", 3.048, 0.1, 80.0, InstrumentActionParameter.UnitType.DIST_JUST_D);
+                var p1 = new ActionParamDoubleWithRange("approxDist", 3.048, 0.1, 80.0, InstrumentActionParameter.UnitType.length);
                 // The default search radius is 0.1 × 0.508 = 0.0508 (2 in expressed in m). Allowed
                 // range is 0.001 to 0.5.
-                var p2 = new ActionParamDoubleWithRange("searchRad", 0.1 * 0.508, 0.001, 0.5, InstrumentActionParameter.UnitType.DIST_JUST_D);
+                var p2 = new ActionParamDoubleWithRange("searchRad", 0.1 * 0.508, 0.001, 0.5, InstrumentActionParameter.UnitType.length);
                 // The timeout is in seconds, from 0 to 600. DoTargetSearch turns it into 10 ms
                 // polling passes.
-                var p3 = new ActionParamDoubleWithRange("timeOut", 30.0, 0, 600.0, InstrumentActionParameter.UnitType.TIME_JUST_T);
+                var p3 = new ActionParamDoubleWithRange("timeOut", 30.0, 0, 600.0, InstrumentActionParameter.UnitType.time_sec);
                 var p4 = new ActionParamBool("UseCamera", true);
 
                 targetSearch.parameters.Add(p1);
@@ -350,7 +348,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
             CreateTargetSearchParameters();
 
-            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.TARGETSEARCH);
+            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
             targetSearchParams.name = targetSearch.name;
             foreach (InstrumentActionParameter actionParam in targetSearch.parameters)
             {
@@ -391,7 +389,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
             logger.Info("Faro Tkr Begin TargetSearch - beam state = " + parent.measDataStatusCode);
 
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_SEARCHING);
+            parent.SendHUDStatusMsg(hudStatusType.searching);
             // The timeout is read outside the try block, but it is only used after the search has
             // started.
             ActionParamDoubleWithRange Timeout = targetSearchParams.GetParameterByName("timeOut") as ActionParamDoubleWithRange;
@@ -402,7 +400,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                 ActionParamDoubleWithRange approxDist = targetSearchParams.GetParameterByName("approxDist") as ActionParamDoubleWithRange;
                 ActionParamBool useCam = targetSearchParams.GetParameterByName("UseCamera") as ActionParamBool;
 
-                parent.eProcWaiting = procWaitStatus.NO_STATUS;
+                parent.eProcWaiting = procWaitStatus.pw_waiting;
 
                 // The camera is used only when both requested and supported. Otherwise the radius
                 // search runs, with a distance hint only when approxDist is positive.
@@ -422,10 +420,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             catch (FARO.DeviceInterface.TrackerException exc)
             {
-                parent.eProcWaiting = procWaitStatus.FAILED;
+                parent.eProcWaiting = procWaitStatus.pw_donefail;
                 logger.Debug("Exception tkr search: " + exc.getText());
                 _hostEventHandler.OnTargetSearchCompleted(false);
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_NONE);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 return false;
             }
 
@@ -435,7 +433,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // aborted after the second pass.
             int nLoops = (int)(Timeout.value * 1000.0 / (double)msFeedbackFrequency);
             int nCount = 0;
-            while (parent.eProcWaiting == procWaitStatus.NO_STATUS)
+            while (parent.eProcWaiting == procWaitStatus.pw_waiting)
             {
                 InsertDelay(msFeedbackFrequency);           // millisecs
                 if (nCount++ > nLoops)
@@ -449,10 +447,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
             logger.Info("FaroTkr Done TargetSearch - beam state = " + parent.measDataStatusCode 
                 + ", procWaiting = " + parent.eProcWaiting.ToString());
-            _hostEventHandler.OnTargetSearchCompleted(parent.eProcWaiting == procWaitStatus.SUCCEEDED);
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_NONE);
+            _hostEventHandler.OnTargetSearchCompleted(parent.eProcWaiting == procWaitStatus.pw_donesuccess);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             parent.UpdateHUDStatusBeamState();
-            return (parent.eProcWaiting == procWaitStatus.SUCCEEDED);
+            return (parent.eProcWaiting == procWaitStatus.pw_donesuccess);
         }
 
         public override bool AbortTargetSearch()
@@ -522,7 +520,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         public override bool ChangeFace()
         {
             // The HUD status is sent first, because the face change blocks for a few seconds.
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_CHANGE_SIDE);  // AT5XX FaroTkr change face takes about 2 secs.
+            parent.SendHUDStatusMsg(hudStatusType.changingFace);  // AT5XX FaroTkr change face takes about 2 secs.
             try
             {
                 FaroTrackerAddIn.tkr.toggleSightOrientation();
@@ -531,7 +529,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             catch (FARO.DeviceInterface.TrackerException exc)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR, exc.getText());
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, exc.getText());
                 return false;
             }
         }

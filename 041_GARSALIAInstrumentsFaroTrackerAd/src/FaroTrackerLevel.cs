@@ -41,7 +41,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
             if (measureLevel == null)
             {
-                measureLevel = new InstrumentAction(InstrumentAction.AcType.LEVEL);
+                measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
                 measureLevel.name = "No Parameters Required";
             }
         }
@@ -53,7 +53,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             CreateLevelMeasureParameters();
 
             // Copy the internal parameter list so the caller will have it.
-            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.LEVEL);
+            LevelMeasureParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMeasureParams.name = measureLevel.name;
             foreach (InstrumentActionParameter actionParam in measureLevel.parameters)
                 LevelMeasureParams.parameters.Add(actionParam);
@@ -88,7 +88,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // Exit if the tracker is not capable
             if (FaroTrackerAddIn.tkr.levelCapable() == false)
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR, "This tracker is not level capable.");
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "This tracker is not level capable.");
                 return false;
             }
 
@@ -97,11 +97,11 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             NTransform resultTransform = null;
 
             // Emit the hudMsg - trying to get the mirror to fold back in
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_LEVELING);
+            parent.SendHUDStatusMsg(hudStatusType.waitingForController);
 
             // Pause the code for a bit in the attempt to get the mirror to fold back in
             parent.InsertDelay(250);
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_USER_MSG, "Measuring Level");
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Measuring Level");
 
             // Make tkr measureLevel synchronous
             FARO.DeviceInterface.LevelData mirrorOut;
@@ -115,9 +115,9 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             catch (FARO.DeviceInterface.TrackerException exc)
             {
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_NONE);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 parent.UpdateHUDStatusBeamState();
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_ERROR, "Error measuring level. Message from tracker: " + exc.getText());
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Error measuring level. Message from tracker: " + exc.getText());
                 return false;
             }
 
@@ -140,10 +140,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             logger.Debug("Resulting gravity transform: " + resultTransform);
 
             // we're done, show so.
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_NONE);
+            parent.SendHUDStatusMsg(hudStatusType.ready);
             // STATUS_NONE is sent first to clear the "Measuring Level" user message, then the
             // completion status is shown.
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_LEVEL_MEAS_COMPLETE);
+            parent.SendHUDStatusMsg(hudStatusType.completedController);
             parent.UpdateHUDStatusBeamState();
 
             return true;
@@ -167,7 +167,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
         {
             if (monitorLevel == null)
             {
-                monitorLevel = new InstrumentAction(InstrumentAction.AcType.LEVEL_MONITOR);
+                monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
                 monitorLevel.name = "No Parameters Required";
             }
         }

@@ -63,7 +63,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             targAtt = tg.targAtt;
 
             //if the ball targ is not 6D we can do clean up and save reopen things by remembering this last one as one that worked in a sixD test.
-            if (targAtt.targType != targetType.T_6D_PROBE) parent.lastSet3DReflector = tg.name;
+            if (targAtt.targType != targetType.tt_6D_Faro6Probe) parent.lastSet3DReflector = tg.name;
 
             return true;
         }
@@ -91,12 +91,12 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // the change by locking the beam on the target.
             if (selTarg != null && selTarg.name == "6Probe" && name != "6Probe")
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.userHelp, "Just lock on to the reflector to set the last selected one active.");
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Just lock on to the reflector to set the last selected one active.");
                 return false;
             }
             if (selTarg != null && selTarg.name != "6Probe" && name == "6Probe")
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.userHelp, "Make sure the 6Probe is attached to the tracker (press a probe button while beam locked if 6Probe was off)." 
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Make sure the 6Probe is attached to the tracker (press a probe button while beam locked if 6Probe was off)." 
                     + Environment.NewLine + "If probe lights flash red, try again." 
                     + Environment.NewLine + "Then, until probe is turned off again, just lock on to it to set it active.");
                 return false;
@@ -224,11 +224,11 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // activeProfile gets its default only when Stationary is first created.
             if (!acProfiles.HasActionByName("Stationary"))
             {
-                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.stationary);
+                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                 profile.name = "Stationary";
 
                 ActionParamInt sampls = new ActionParamInt("Samples", 100);
-                ActionParamDoubleWithRange freq = new ActionParamDoubleWithRange("Frequency",  300.0, 50.0, 350.0, InstrumentActionParameter.UnitType.freq);  //not used but keep it in case we change from Full Burst Mode
+                ActionParamDoubleWithRange freq = new ActionParamDoubleWithRange("Frequency",  300.0, 50.0, 350.0, InstrumentActionParameter.UnitType.frequency);  //not used but keep it in case we change from Full Burst Mode
 
                 profile.parameters.Add(sampls);
                 profile.parameters.Add(freq);
@@ -237,13 +237,13 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             if (!acProfiles.HasActionByName("Stable Points"))
             {
-                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.stable_attempts);
+                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.StablePt);
                 profile.name = "Stable Points";
 
                 // Default 0.0001, range 0.00001 to 1, in length units. Stable Time defaults to 1
                 // with range 0.01 to 100.
-                ActionParamDoubleWithRange stableSpace = new ActionParamDoubleWithRange("Stable Space", 0.0001, 0.00001, 1, InstrumentActionParameter.UnitType.len);
-                ActionParamDoubleWithRange stableTime = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.time);
+                ActionParamDoubleWithRange stableSpace = new ActionParamDoubleWithRange("Stable Space", 0.0001, 0.00001, 1, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange stableTime = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
 
                 profile.parameters.Add(stableSpace);
                 profile.parameters.Add(stableTime);
@@ -251,10 +251,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             if (!acProfiles.HasActionByName("Continuous Distance"))
             {
-                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.cont_dist);
+                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.SpatialScan);
                 profile.name = "Continuous Distance";
 
-                ActionParamDoubleWithRange incrementDist = new ActionParamDoubleWithRange("Increment", 0.005, 0.0005, 2, InstrumentActionParameter.UnitType.len);  
+                ActionParamDoubleWithRange incrementDist = new ActionParamDoubleWithRange("Increment", 0.005, 0.0005, 2, InstrumentActionParameter.UnitType.length);  
                 ActionParamBool stableStart = new ActionParamBool("Stable Start for SMR", true);
                 ActionParamBool loopToIterate = new ActionParamBool("Loop to Iterate for SMR", false);
                 ActionParamBool stableToIterate = new ActionParamBool("Stable to Iterate for SMR", false);
@@ -267,10 +267,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             if (!acProfiles.HasActionByName("Continuous Time"))
             {
-                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.cont_time);
+                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.TemporalScan);
                 profile.name = "Continuous Time";
 
-                ActionParamDoubleWithRange freq = new ActionParamDoubleWithRange("Frequency", 50.0, 10.0, 350.0, InstrumentActionParameter.UnitType.freq);
+                ActionParamDoubleWithRange freq = new ActionParamDoubleWithRange("Frequency", 50.0, 10.0, 350.0, InstrumentActionParameter.UnitType.frequency);
                 ActionParamBool stableStart = new ActionParamBool("Stable Start for SMR", true);
 
                 profile.parameters.Add(freq);
@@ -279,10 +279,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             if (!acProfiles.HasActionByName("External Trigger"))
             {
-                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.external_trig);
+                InstrumentAction profile = new InstrumentAction(InstrumentAction.AcType.ExternalTrigger);
                 profile.name = "External Trigger";
 
-                ActionParamDoubleWithRange freq = new ActionParamDoubleWithRange("Frequency", 300.0, 50.0, 350.0, InstrumentActionParameter.UnitType.freq);   //not used but keep it in case we change from Full Burst Mode
+                ActionParamDoubleWithRange freq = new ActionParamDoubleWithRange("Frequency", 300.0, 50.0, 350.0, InstrumentActionParameter.UnitType.frequency);   //not used but keep it in case we change from Full Burst Mode
 
                 profile.parameters.Add(freq);
                 acProfiles.acs.Add(profile);
@@ -361,21 +361,21 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             if (profile == null) return false;
 
             //temporarily add below check. avoid errors being thrown from the device when a station is remeasure without driving to it.
-            if (profile.ActionType == InstrumentAction.AcType.stationary && !parent.lastCommandWasDrive && parent.measDataStatusCode != 0) 
+            if (profile.ActionType == InstrumentAction.AcType.SinglePt && !parent.lastCommandWasDrive && parent.measDataStatusCode != 0) 
             {
-                parent.SendHUDStatusMsg(hudStatusType.restoreStat);
-                parent.SendHUDStatusMsg(hudStatusType.needToDrive);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
+                parent.SendHUDStatusMsg(hudStatusType.waitingForMove);
                 return false;
             }
             // This is cleared on every measure attempt that passes the check above, so a second
             // stationary retry needs a new drive.
             parent.lastCommandWasDrive = false;   //as soon as we measure, last command was not drive and we go ahead with another try or drive will set it back when commanded
-            if (profile.ActionType == InstrumentAction.AcType.cont_dist || profile.ActionType == InstrumentAction.AcType.cont_time)
+            if (profile.ActionType == InstrumentAction.AcType.SpatialScan || profile.ActionType == InstrumentAction.AcType.TemporalScan)
             {
                 GetCurrentTarget(out double radiusMM, out _, out _, out TargetAttributes targAtt);
                 // Only non-6D targets (SMRs) honour "Stable Start for SMR". A 6D probe always goes
                 // straight to parent.Measure.
-                if (targAtt.targType != targetType.T_6D_PROBE)
+                if (targAtt.targType != targetType.tt_6D_Faro6Probe)
                 {
                     if (profile.GetParameterByName("Stable Start for SMR") is ActionParamBool sSrt)
                         if (sSrt?.value == true)
@@ -389,7 +389,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             }
             // Stable Points works as a toggle. The first call starts waiting for stability, and a
             // second call while the flag is set stops measuring.
-            if (profile.ActionType == InstrumentAction.AcType.stable_attempts)
+            if (profile.ActionType == InstrumentAction.AcType.StablePt)
             {
                 if (!isStablePtMeasuring)
                 {
@@ -434,16 +434,16 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // GetAcquisitionProfiles also creates the default profiles if they are missing, so
             // this lookup never runs on a null list.
             InstrumentAction currentAcq = GetAcquisitionProfiles()?.GetActionByName(GetCurrentAcquisitionProfile());
-            if (currentAcq?.ActionType == InstrumentAction.AcType.cont_dist || currentAcq?.ActionType == InstrumentAction.AcType.cont_time)
+            if (currentAcq?.ActionType == InstrumentAction.AcType.SpatialScan || currentAcq?.ActionType == InstrumentAction.AcType.TemporalScan)
             {
-                parent.SendHUDStatusMsg(hudStatusType.restoreStat);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 OnPointScanStopped();
                 // The 50 ms pause follows the scan-stopped event, as described in the summary
                 // above.
                 parent.InsertDelay(50);
             }
             logger.Trace("FaroTkrProbing StopMeasuring returned " + stopWentOK.ToString());
-            parent.SendHUDStatusMsg( hudStatusType.restoreStat );
+            parent.SendHUDStatusMsg( hudStatusType.ready );
             parent.UpdateHUDStatusBeamState();
             return stopWentOK;
         }

@@ -112,7 +112,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
 
             connectedConnectionAttributes = null;
             conStatus = new StatusChangedEventArgs();
-            conStatus.hudStat = hudStatusType.Disconnected;
+            conStatus.hudStat = hudStatusType.disconnected;
             arm.SetParent(this);
             (_probing as FaroArmProbing)?.SetParent(this);
             (_scanning as FaroArmScanning)?.SetParent(this);
@@ -125,8 +125,8 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 return false;
             if (armSerials == null || armSerials.Length == 0)
             {
-                conStatus.hudStat = hudStatusType.Disconnected;
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, "Connection Failed. No arms were detected. Is an arm connected and on?");
+                conStatus.hudStat = hudStatusType.disconnected;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Connection Failed. No arms were detected. Is an arm connected and on?");
                 return false;
             }
 
@@ -139,20 +139,20 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 // string is accepted.
                 if (!modelID.Contains(foundModel))
                 {
-                    conStatus.hudStat = hudStatusType.Disconnected;
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, "Found arm is a " + foundModel + ". You added a " + modelID + ". Add correct arm model.");
+                    conStatus.hudStat = hudStatusType.disconnected;
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Found arm is a " + foundModel + ". You added a " + modelID + ". Add correct arm model.");
                     return false;
                 }
                 if (!arm.Connect(armSerials[0], modelID, out connectedConnectionAttributes))
                 {
-                    conStatus.hudStat = hudStatusType.Disconnected;
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, "Connection Failed. Is the arm on and connected? If so, is the Faro USB driver" +
+                    conStatus.hudStat = hudStatusType.disconnected;
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Connection Failed. Is the arm on and connected? If so, is the Faro USB driver" +
                         " installed and does it acknowledge the arm?");
                     return false;
                 }
                 armModel = modelID;
                 armSerial = armSerials[0];
-                conStatus.hudStat = hudStatusType.Connected;
+                conStatus.hudStat = hudStatusType.connected;
                 return FinishArmConnection();
             }
 
@@ -169,13 +169,13 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                         {
                             if (! arm.Connect(armSerials[i], modelID, out connectedConnectionAttributes))
                             {
-                                conStatus.hudStat = hudStatusType.Disconnected;
-                                SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, "Connection Failed. Could not connect to arm s/n " + armSerials[i]);
+                                conStatus.hudStat = hudStatusType.disconnected;
+                                SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Connection Failed. Could not connect to arm s/n " + armSerials[i]);
                                 return false;
                             }
                             armModel = modelID;
                             armSerial = armSerials[i];
-                             conStatus.hudStat = hudStatusType.Connected;
+                             conStatus.hudStat = hudStatusType.connected;
                             return FinishArmConnection();
                         }
                     }
@@ -206,18 +206,18 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 { // no arms found at all
                     return false;
                 }
-                conStatus.hudStat = hudStatusType.Disconnected;
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, "Your selected arm is a " + modelID + ". Arms found connected to pc: "
+                conStatus.hudStat = hudStatusType.disconnected;
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Your selected arm is a " + modelID + ". Arms found connected to pc: "
                     + Environment.NewLine + badArmsFound + "Add correct arm model and try again.");
                 return false;
             }
             if (badArmsFound != null)
             { // some arms found but are not of the selected model
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.Warning, "Following arms connected to pc, but do not match your selected model:" +
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Following arms connected to pc, but do not match your selected model:" +
                     Environment.NewLine + badArmsFound);
             }
             // Build a selection list of the matching arms and let the user pick one
-            InstrumentAction selectArm = new InstrumentAction(InstrumentAction.AcType.select);
+            InstrumentAction selectArm = new InstrumentAction(InstrumentAction.AcType.Custom);
             selectArm.name = "Select Faro Arm";
             // The list starts from the first serial found, but only matching serials are added,
             // and the first match is marked as selected.
@@ -240,11 +240,11 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 // The attributes come from the arm connect done inside ApplyUIwithOkButton, not
                 // from the inputs to this call.
                 connectedConnectionAttributes = new ConnectionAttributes(connParamsForConnectedModel);
-                conStatus.hudStat = hudStatusType.Connected;
+                conStatus.hudStat = hudStatusType.connected;
                 return FinishArmConnection();
             }
             connectedConnectionAttributes = null;
-            conStatus.hudStat = hudStatusType.ConnectionFailed;
+            conStatus.hudStat = hudStatusType.error;
             return false;
         }
 
@@ -255,7 +255,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // used by every probe and scan transform after connection.
             NAngleVector armToSARot00 = new NAngleVector(90, 0, 0);
             NativeArmToSA.SetRotation(armToSARot00);
-            SendHUDStatusMsg(hudStatusType.Connected);
+            SendHUDStatusMsg(hudStatusType.connected);
             double currProbeRad = 6.0;
             string desse = "";
             bool vCal = true;
@@ -274,7 +274,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 p.OnTipChange(currProbeRad, desse, vCal, fat);
             }
 
-            SendHUDStatusMsg(hudStatusType.EnabledProbing);
+            SendHUDStatusMsg(hudStatusType.ready);
             // The data timer starts last, once the tip and the scanner state have been set up.
             arm.StartArmDataTimer();
             return true;
@@ -317,7 +317,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
         {
             String desse = "iProbe";
             TargetAttributes ta = new TargetAttributes();
-            ta.targType = targetType.Iprobe;
+            ta.targType = targetType.tt_6D_iprobe;
             FaroArmProbing p = _probing as FaroArmProbing;
             if (statusOK == false)
             {
@@ -328,7 +328,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 desse = "Probe";
                 if (ta.IsScanner() == true)
                 {
-                    ta.targType = targetType.Scanner;
+                    ta.targType = targetType.tt_linescanner_faroarmscanner;
                     SwitchScannerOn();
                     return;  // SwitchScannerOn already updated the tip
                 }
@@ -351,11 +351,11 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 if (longPress)
                 {
                     p.OnPointScanStarted();
-                    SendAcChangedStatusMsg(InstrumentAction.AcType.contScan);
+                    SendAcChangedStatusMsg(InstrumentAction.AcType.SpatialScan);
                 }
                 else
                 {
-                    SendAcChangedStatusMsg(InstrumentAction.AcType.discrete);
+                    SendAcChangedStatusMsg(InstrumentAction.AcType.SinglePt);
                 }
             }
 
@@ -376,12 +376,12 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             var approachDir = MeasurementUtilities.GetApproachVector(pos);
             if (longPress)
             {
-                SendHUDStatusMsg(hudStatusType.StartOneShot);
+                SendHUDStatusMsg(hudStatusType.measuring);
                 // Default spacing in mm, used when the "Spatial Scan" profile is absent or is not
                 // a continuous scan; otherwise its "Increment" value replaces it.
                 double scanInc = 3;
                 var action = p.GetAcquisitionProfiles().GetActionByName("Spatial Scan");
-                if (action != null && action.ActionType == InstrumentAction.AcType.contScan)
+                if (action != null && action.ActionType == InstrumentAction.AcType.SpatialScan)
                 {
                     scanInc = (action.GetParameterByName("Increment") as ActionParamDoubleWithRange).value;
                 }
@@ -443,12 +443,12 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             {
                 if (arm.endStopHit == false)
                 {
-                    SendHUDStatusMsg(hudStatusType.StartOneShot);
+                    SendHUDStatusMsg(hudStatusType.measuring);
                     DateTime now = DateTime.Now;
                     meas.Add6dProbeMeas(saT, approachDir, now);
                     meas.info.Add("Faro Arm Discrete Measurement");
                     p.OnMeasurement(meas);
-                    SendHUDStatusMsg(hudStatusType.StopOneShot);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
                 }
             }
         }
@@ -467,7 +467,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             {
                 p.OnPointScanStopped();
             }
-            SendHUDStatusMsg(hudStatusType.StopOneShot);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
             // Resetting this lets the next scan start its timing from zero.
             lastSentSec = 0;
         }
@@ -498,27 +498,27 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             arm.StopArmDataTimer();
             if (arm.GetScannerEnabled() == false)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.KeepText, "Enabling Scanner");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Enabling Scanner");
                 if (arm.SetScannerEnabled(true) == false)
                 {
                     // A failed enable call counts as failure only when the scanner still reads
                     // disabled afterwards; if the scanner came on anyway the switch goes ahead.
                     if (arm.GetScannerEnabled() == false)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, 
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, 
                             "Scanner is not enabled. Check scanner connection and operation. And click on Probe icon to use Faro UI for probe selection.");
                         arm.StartArmDataTimer();
                         togglingScanner = false;
                         return false;
                     }
                 }
-                SendHUDStatusMsg(hudStatusType.Ready);
+                SendHUDStatusMsg(hudStatusType.ready);
             }
             scannerOn = true;
             (_scanning as FaroArmScanning).OnScannerSwitchedOn();
             FaroArmProbing p = _probing as FaroArmProbing;
             TargetAttributes ta = new TargetAttributes();
-            ta.targType = targetType.Scanner;
+            ta.targType = targetType.tt_linescanner_faroarmscanner;
             // A zero radius with the Scanner target type marks the scanner as the active tip for
             // the probing interface.
             p.OnTipChange(0, "Probe", true, ta);
@@ -538,16 +538,16 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             arm.StopArmDataTimer();
             if (arm.GetScannerEnabled() == true)
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.KeepText, "Disabling Scanner");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Disabling Scanner");
                 if (arm.SetScannerEnabled(false) == false)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected,
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected,
                         "Could not disable scanner. Click on Scanner icon to use Faro UI for probe selection.");
                     arm.StartArmDataTimer();
                     togglingScanner = false;
                     return false;
                 }
-                SendHUDStatusMsg(hudStatusType.Ready);
+                SendHUDStatusMsg(hudStatusType.ready);
             }
 
             (_scanning as FaroArmScanning).OnScannerSwitchedOff();
@@ -735,7 +735,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             results = null;
             if (settingsName == "Show Button Functions")
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.KeepText,
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information,
                     "BUTTON FUNCTIONS" + Environment.NewLine + "-Front or Trigger or Green-"
                     + Environment.NewLine + "   Probing:"
                     + Environment.NewLine + "     Short click - Measure Single Pt."
@@ -806,7 +806,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                     }
                     catch (Exception)
                     {
-                        SendHUDStatusMsgwGenStatStrg(hudStatusType.Disconnected, "Select Faro Arm Exception");
+                        SendHUDStatusMsgwGenStatStrg(hudStatusType.disconnected, "Select Faro Arm Exception");
                         connectedOK = false;
                         _selectArmWaiter.Set();
                     }
@@ -871,7 +871,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             {
                 WeatherStationData wsData = new WeatherStationData()
                 {
-                    sourceType = WeatherStationData.weatherSourceType.Standalone,
+                    sourceType = WeatherStationData.weatherSourceType.st_external,
                     sourceName = "Faro Arm Internal Temperature",
                     temperature = { Value = temperature },
                     pressure = null,
@@ -909,7 +909,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             if (_hostConnectEventHandlers != null)
             {
                 StatusChangedEventArgs eventArgs = new StatusChangedEventArgs();
-                eventArgs.hudStat = hudStatusType.MeasurementCommand;
+                eventArgs.hudStat = hudStatusType.measuring;
                 eventArgs.measStatusMsg = acquisition.ToString();
                 logger.Debug("Sending MEASURE status msg: " + eventArgs.measStatusMsg);
                 _hostConnectEventHandlers.OnStatusChangedHandler(eventArgs);

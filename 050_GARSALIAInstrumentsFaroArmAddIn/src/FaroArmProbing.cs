@@ -69,7 +69,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // they were, and the caller gets false with a TOUCH type.
             if (radiusMM < 0)
             {
-                targAtt.targType = targetType.TOUCH;
+                targAtt.targType = targetType.tt_probe_default;
                 return false;
             }
 
@@ -79,9 +79,9 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // Probe number 2 is reported as the scanning probe, and every other number as a plain
             // touch tip.
             if (curProbeNum == 2)
-                targAtt.targType = targetType.TOUCH_SCAN_PROBE;
+                targAtt.targType = targetType.tt_linescanner_faroarmscanner;
             else
-                targAtt.targType = targetType.TOUCH;
+                targAtt.targType = targetType.tt_probe_default;
 
             curTargAtts = targAtt;
 
@@ -105,7 +105,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
         {
             SelectableTargets selTargs = new SelectableTargets();
 
-            SelectableTarget ptrStylus = new SelectableTarget(targetType.TOUCH, false);
+            SelectableTarget ptrStylus = new SelectableTarget(targetType.tt_probe_default, false);
             ptrStylus.name = "Probe";
             // The stylus offsets take the last cached radius, so they are stale until
             // GetCurrentTarget or SelectTarget has run.
@@ -117,7 +117,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // before the host asks for targets.
             if (parent.IsIProbeCapable())
             {
-                SelectableTarget ptrIProb = new SelectableTarget(targetType.TOUCH, false);
+                SelectableTarget ptrIProb = new SelectableTarget(targetType.tt_probe_default, false);
                 ptrIProb.name = "iProbe";
                 // The iProbe entry has zero offsets. Its real radius is read from the arm only
                 // when it is selected.
@@ -176,10 +176,10 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                     return false;
 
                 if (!measureWithoutCalibration)
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.MT_GENERAL_STATUS,
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.information,
                        @"This probe should be calibrated before using it! Data will NOT be accurate.", false);
                 else
-                    parent.SendHUDStatusMsg(hudStatusType.MT_PROBE_SELECTED);
+                    parent.SendHUDStatusMsg(hudStatusType.information);
 
                 curRad = tipRadius;
 
@@ -205,7 +205,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
 
             // The host is always told TOUCH here, even for the iProbe path.
             TargetAttributes targAtt = new TargetAttributes();
-            targAtt.targType = targetType.TOUCH;
+            targAtt.targType = targetType.tt_probe_default;
             OnTipChange(curRad, name, true, targAtt);
 
             return true;
@@ -319,11 +319,11 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // are not overwritten by the defaults.
             if (!acProfiles.HasActionByName("Spatial Scan"))
             {
-                InstrumentAction scanAction = new InstrumentAction(InstrumentAction.AcType.AC_TYPE_REQ_SURFACE_SAMPLING);
+                InstrumentAction scanAction = new InstrumentAction(InstrumentAction.AcType.SurfacePoints);
                 scanAction.name = "Spatial Scan";
                 // The point spacing defaults to 3, limited to the range 0.1 to 200 distance units.
                 InstrumentActionParameter param = new ActionParamDoubleWithRange
-                    ("Increment", (double)3, (double)0.1, (double)200, InstrumentActionParameter.UnitType.UT_DISTANCE);
+                    ("Increment", (double)3, (double)0.1, (double)200, InstrumentActionParameter.UnitType.length);
                 scanAction.parameters.Add(param);
                 acProfiles.acs.Add(scanAction);
             }
@@ -394,7 +394,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 return false;
 
             parent.probeMeasureCommandActive = false;  // stops getendstop..
-            parent.SendHUDStatusMsg(hudStatusType.MT_MEASURE_STOPPED);
+            parent.SendHUDStatusMsg(hudStatusType.measureStopped);
             return true;
         }
 

@@ -38,7 +38,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // name.
             if (GARSALIALineScanFilter == null)
             {
-                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.AC_TYPE_BAKING_FILTER);
+                GARSALIALineScanFilter = new InstrumentAction(InstrumentAction.AcType.GARSALIALineScanFilter);
                 GARSALIALineScanFilter.name = "Faro Arm Scanner Parameters";
             }
             return GARSALIALineScanFilter;

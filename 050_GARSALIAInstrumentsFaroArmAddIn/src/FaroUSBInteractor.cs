@@ -101,7 +101,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 catch (Exception e)
                 {
                     logger.Debug("ERROR in FaroArm Connect: " + e.Message);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "ERROR in FaroArm Connect: " + Environment.NewLine +
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "ERROR in FaroArm Connect: " + Environment.NewLine +
                         "Is the FaroArm Driver Installed?");
                     return false;
                 }
@@ -115,7 +115,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 catch (Exception e)
                 {
                     logger.Debug("ERROR in FaroArm Connect: " + e.Message);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "ERROR in FaroArm Connect: " + Environment.NewLine +
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "ERROR in FaroArm Connect: " + Environment.NewLine +
                         "Is the FaroArm Driver Installed?");
                     return false;
                 }
@@ -129,7 +129,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 catch (Exception e)
                 {
                     logger.Debug("ERROR in FaroArm Connect: " + e.Message);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "ERROR in FaroArm Connect: " + Environment.NewLine +
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "ERROR in FaroArm Connect: " + Environment.NewLine +
                         "Is the FaroArm Driver Installed?");
                     return false;
                 }
@@ -142,7 +142,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             }
             else
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "Connection Failed. No arms were detected. " +
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Connection Failed. No arms were detected. " +
                     "Is an arm connected and on?", false);
                 return false;
             }
@@ -153,7 +153,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 return true;
             }
             
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "Connection Failed. No arms were detected. " +
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Connection Failed. No arms were detected. " +
                 "Is an arm connected and on?", false);
             return false;
         }
@@ -316,7 +316,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             catch (Exception e)
             {
                 logger.Debug("ERROR in FaroArm Connect: " + e.Message);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "ERROR in FaroArm Connect: " + Environment.NewLine +
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "ERROR in FaroArm Connect: " + Environment.NewLine +
                     "Is the FaroArm Driver Installed?");
                 return false;
             }
@@ -459,7 +459,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             // Disconnect clears the device handle, so the following calls in this class no longer
             // reach that arm.
             Disconnect();
-            parent.SendHUDStatusMsg(hudStatusType.ClosingFile);
+            parent.SendHUDStatusMsg(hudStatusType.information);
         }
 
         /// <summary>
@@ -620,25 +620,25 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                         probeChanged = true;
                         break;
                     case 2:
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe Not Calibrated!");
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe Not Calibrated!");
                         break;
                     case 3:
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe attached, but not valid.");
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe attached, but not valid.");
                         break;
                     case 4:
                         probeChanged = true;
                         break;
                     case 5:
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe attached, Sensor with error.");
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe attached, Sensor with error.");
                         break;
                     default:
-                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe with Unknown status.");
+                        parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe with Unknown status.");
                         break;
                 }
             }
             else
             {
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe with Unknown status.");
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe with Unknown status.");
             }
             if (probeChanged)
             {
@@ -717,25 +717,25 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             switch (nStatus)
             {
                 case 0:
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Warning, "iProbe Not attached.");
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "iProbe Not attached.");
                     break;
 
                 case 2:
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Warning, "iProbe Not Calibrated!");
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "iProbe Not Calibrated!");
                     break;
                 case 3:
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe attached, but not valid.");
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe attached, but not valid.");
                     break;
 
                 case 5:
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe attached, Sensor with error.");
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe attached, Sensor with error.");
                     break;
                 case 1:
                     break;
                 case 4:
                     break;
                 default:
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.Error, "iProbe with Unknown status.");
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "iProbe with Unknown status.");
                     break;
             }
             return true;
@@ -983,7 +983,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
             var result = false;
             // The COM calls are marshalled onto the main dispatcher thread, because this method
             // can be reached from timer threads.
-            parent.MainDispatcher.Invoke<bool>(() => result = faroArm.GetLineScannerEnabled(deviceHandle, ref enabled) > 0);
+            OnArmThread(() => result = faroArm.GetLineScannerEnabled(deviceHandle, ref enabled) > 0);
             return result && enabled >= 1;
         }
 
@@ -991,7 +991,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
         {
             var setEnabled = (int)(enabled ? 1 : 0);
             var result = false;
-            parent.MainDispatcher.Invoke<bool>(() => result = faroArm.SetLineScannerEnabled(deviceHandle, setEnabled) > 0);
+            OnArmThread(() => result = faroArm.SetLineScannerEnabled(deviceHandle, setEnabled) > 0);
             // The 1.5 s wait gives the scanner time to change state before it is read back. It
             // blocks the calling thread.
             InsertDelay(1500);
@@ -1232,7 +1232,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 {
                     logger.Info("  NOT READY ");
                     endStopHit = true;
-                    parent.SendHUDStatusMsg(hudStatusType.ArmNotReady);
+                    parent.SendHUDStatusMsg(hudStatusType.notReady);
                 }
             }
             else
@@ -1241,7 +1241,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 {
                     logger.Info("  READY ");
                     endStopHit = false;
-                    parent.SendHUDStatusMsg(hudStatusType.ArmReady);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                 }
             }
 

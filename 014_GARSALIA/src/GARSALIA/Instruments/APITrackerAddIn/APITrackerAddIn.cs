@@ -10,7 +10,7 @@ using GARSALIA.Core;
 using GARSALIA.Instruments.AddInView;
 using GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Logging;
-using GARSALIA.Instruments.APIWrapper;
+using APIWrapper;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
@@ -24,6 +24,15 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 	[AddIn("API Tracker", Version = "1.0.0.0", Publisher = "Sample Metrology Works", Description = "API Tracker Instrument Interface ")]
 	public class APITrackerAddIn : InstrumentConnectAddInView
 	{
+		/// <summary>
+		/// Runs a device call on the main dispatcher thread. Mono's WindowsBase cannot dispatch across threads
+		/// (Invoke never returns there), so under Mono the call runs on the calling thread.
+		/// </summary>
+		private int OnMainThread(Func<int> call) => Type.GetType("Mono.Runtime") != null ? call() : OnMainDispatcher(call);
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private int OnMainDispatcher(Func<int> call) => MainDispatcher.Invoke(call);
+
 		public InterfaceAPIDevice dev = null;
 		private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("APITrackerAddIn");
 		public static APIDEVICE_TASK taskEID;
@@ -246,20 +255,20 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			// Device calls are marshalled to the main dispatcher; Connect then blocks in
 			// WaitForAPITaskID, so it must not itself run on that dispatcher thread or the wait
 			// could block the callback path there.
-			MainDispatcher.Invoke(() =>
+			OnMainThread(() =>
 			{
                 return result = dev.PassIP(bytes[0], bytes[1], bytes[2], bytes[3]);
 			});
 
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.NETWORKACTIVITY, "Connecting and Performing Accessory Search...");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Connecting and Performing Accessory Search...");
             int ret = -1;
-            MainDispatcher.Invoke(() =>
+            OnMainThread(() =>
             {
                 return ret = dev.ConnectFunc(delObj);
             });
             if (ret == 0)
 			{
-				SendHUDStatusMsg(hudStatusType.LASERWARMUP);
+				SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
 				WaitForAPITaskID(ret, APIDEVICE_TASK.APIDEVICE_CONNECT);
 
 				// Verify we connected to the correct model
@@ -269,7 +278,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				connectedConnectionAttributes = new ConnectionAttributes(inputConnectionAttributes);
 
 				StringBuilder tkrTypeStr = new StringBuilder();
-				MainDispatcher.Invoke(() => //==============================
+				OnMainThread(() => //==============================
 				{                                                       ///
 					return ret = dev.getTrackerType(tkrTypeStr, ref tkrType);  //
 				});                                                     ///
@@ -277,16 +286,16 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
                 if (tkrType != TRACKER_TYPE.TRACKER_T3 && tkrType != TRACKER_TYPE.TRACKER_T3_PLUS && tkrType != TRACKER_TYPE.TRACKER_RADIAN)
 				{
-					SendHUDStatusMsgwGenStatStrg(hudStatusType.FAILEDCONNECT, "Discovered tracker, " + tkrTypeStr.ToString() + ", does not match." + Environment.NewLine + "You must add a " + tkrTypeStr.ToString() + " and reconnect to it in order to run it.");
+					SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Discovered tracker, " + tkrTypeStr.ToString() + ", does not match." + Environment.NewLine + "You must add a " + tkrTypeStr.ToString() + " and reconnect to it in order to run it.");
 					connectedConnectionAttributes.modelID = tkrTypeStr.ToString();
-					conStatus.hudStat = hudStatusType.FAILEDCONNECT_WRONGMODEL;
+					conStatus.hudStat = hudStatusType.error;
 					conStatus.generalStatusMsg = "API Connect - Wrong Model Chosen";
 					return false;
 				}
 				else
 				{
-					conStatus.hudStat = hudStatusType.CONNECTED;
-					SendHUDStatusMsg(hudStatusType.CONNECTED);
+					conStatus.hudStat = hudStatusType.connected;
+					SendHUDStatusMsg(hudStatusType.connected);
                 }
 				// should be ready to go here.
 
@@ -296,7 +305,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 				UpdateLaserStatus();
 				weatherStationObj.ReadAndUpdateWeather();
-				SendHUDStatusMsg(hudStatusType.UITRACKERSTATUS);
+				SendHUDStatusMsg(hudStatusType.information);
 
 				connectedConnectionAttributes.Serialize();
 
@@ -304,10 +313,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			}
 			else
 			{
-				SendHUDStatusMsg(hudStatusType.UITRACKERSTATUS);
-				conStatus.hudStat = hudStatusType.FAILEDCONNECT;
+				SendHUDStatusMsg(hudStatusType.information);
+				conStatus.hudStat = hudStatusType.error;
 				conStatus.generalStatusMsg = "Failed to Connect";
-				SendHUDStatusMsgwGenStatStrg(hudStatusType.FAILEDCONNECT, "Failed to Connect");
+				SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Failed to Connect");
 				DisplayAPIErrorMessageIfWarranted();
 				return false;
 			}
@@ -363,7 +372,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			{
 				if (returnVal == 0x0333)  // (err = 819)
 				{
-					SendHUDStatusMsgwGenStatStrg(hudStatusType.FAILEDCONNECT, "The Tracker Must Be Homed");
+					SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "The Tracker Must Be Homed");
 				}
 				return false;
 			}
@@ -439,11 +448,11 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			if (rtInfo.Laser_Dist_Error || rtInfo.Laser_Path_Error)
 			{
 				laserReady = false;
-				SendHUDStatusMsg(hudStatusType.LASERWARMUP);
+				SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
 				return;
 			}
 			laserReady = true;
-			SendHUDStatusMsg(hudStatusType.LASERREADY);
+			SendHUDStatusMsg(hudStatusType.completedLaserStabilize);
 		}
 
 		void OnRTDTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
@@ -463,8 +472,8 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 					// instance would need a new timer.
 					rtdTimer.Dispose();
 					missedConsecutiveRTInfoIterations = 0;
-					SendHUDStatusMsgwGenStatStrg(hudStatusType.FAILEDCONNECT, "Tracker Connection Lost!");
-					SendHUDStatusMsg(hudStatusType.DISCONNECTED);
+					SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Tracker Connection Lost!");
+					SendHUDStatusMsg(hudStatusType.disconnected);
 				}
 			} else
 			{
@@ -475,10 +484,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			if (rtInfo.Warm_Up_Time && !laserWarmUpMsgPosted)
 			{
 				laserWarmUpMsgPosted = true;
-				SendHUDStatusMsgwGenStatStrg(hudStatusType.INFORMATION, "WAIT! Laser is Warming Up");
+				SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "WAIT! Laser is Warming Up");
 			} else if (!rtInfo.Warm_Up_Time && laserWarmUpMsgPosted)
 			{
-				SendHUDStatusMsg(hudStatusType.Default);
+				SendHUDStatusMsg(hudStatusType.unknown);
 				laserWarmUpMsgPosted = false;
 			}
 			if (rtInfo.Laser_Dist_Error || rtInfo.Laser_Path_Error)
@@ -489,7 +498,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				if (laserReady)
 				{
 					laserReady = false;
-                    SendHUDStatusMsg(hudStatusType.LASERWARMUP);
+                    SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
 					
                     if (isPointScanning)
                     {
@@ -506,7 +515,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				if (!laserReady)
 				{
 					laserReady = true;
-					SendHUDStatusMsg(hudStatusType.LASERREADY);
+					SendHUDStatusMsg(hudStatusType.completedLaserStabilize);
 					if (wasPointScanning)
 					{
 						wasPointScanning = false;
@@ -589,32 +598,32 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 		{
 			bool needToGetTargetinfo = true;
 			name = "SMR";
-			ttype = targetType.SMR1p5;
+			ttype = targetType.tt_reflector_default;
 			mountType = 0;
 			switch (accessoryAttached)
 			{
 				case APIDEVICE_MODEL.APIDEVICE_TRACKER: // TRACKER as probe
 					name = "SMR";
-					ttype = targetType.SMR1p5;
+					ttype = targetType.tt_reflector_default;
 					break;
 				case APIDEVICE_MODEL.APIDEVICE_VPROBE: // videoProbe
 					name = "vProbe";
-					ttype = targetType.vProbe;
+					ttype = targetType.tt_6D_vprobe;
 					break;
 				case APIDEVICE_MODEL.APIDEVICE_IPROBE: // iProbe
 				case APIDEVICE_MODEL.APIDEVICE_IPROBE3: // iProbe3
 					name = "iProbe";
-					ttype = targetType.iProbe;
+					ttype = targetType.tt_6D_iprobe;
 					break;
 				case APIDEVICE_MODEL.APIDEVICE_STS: // SurfaceTrackingScanner	
 					name = "STS";
-					ttype = targetType.STS;
+					ttype = targetType.tt_activetarget_minime;
 					needToGetTargetinfo = false;
 					tipRadMM = 0.0;
 					break;
 				case APIDEVICE_MODEL.APIDEVICE_ISCANNER: // iScanner
 					name = "iScan";
-					ttype = targetType.iScanner;
+					ttype = targetType.tt_linescanner_iscan;
 					needToGetTargetinfo = false;
 					tipRadMM = 0.0;
 					break;
@@ -731,7 +740,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			selectedTargetIdx = selectIndex;
 			APITrackerProbing thisProbingObj = _probing as APITrackerProbing;
 			TargetAttributes targStats = new TargetAttributes();
-			targStats.targType = GARSALIA.Instruments.AddInView.targetType.SMR1p5;
+			targStats.targType = GARSALIA.Instruments.targetType.tt_reflector_default;
 			if (null != thisProbingObj)
 			{
 				// The diameter in metres is turned into a radius in millimetres: 0.0381 * 1000 / 2
@@ -805,7 +814,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 						continue;
 					}
 
-					SendHUDStatusMsg(hudStatusType.WAITINGFORMOVEMENT);  // "Waiting for movement"
+					SendHUDStatusMsg(hudStatusType.waitingForMove);  // "Waiting for movement"
 					logger.Debug(">>>>>>>>>>>>>>>>>waiting for move WaitForStable");
 					// The 1.5 s pause gives the user time to start moving before motion is looked
 					// for. isStable is then forced true, so the loop below exits only after the
@@ -829,7 +838,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 						continue;
 					}
 
-					SendHUDStatusMsg(hudStatusType.WAITINGFORSTABLE); // "Waiting for stable"
+					SendHUDStatusMsg(hudStatusType.waitingForStable); // "Waiting for stable"
 					logger.Debug(">>>>>>>>>>>>>>>>>waiting for stable WaitForStable");
 					while (!isStable)
 					{
@@ -847,7 +856,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 					logger.Debug(">>>>>>>>>>>>>>>>>starting meas WaitForStable");
 					InstrumentAction ac = thisProbingObj?.GetAcquisitionProfiles()?.GetActionByName(thisProbingObj?.GetCurrentAcquisitionProfile());
-					if (ac?.ActionType == InstrumentAction.AcType.eSCAN || ac?.ActionType == InstrumentAction.AcType.eCMMSCAN)
+					if (ac?.ActionType == InstrumentAction.AcType.SpatialScan || ac?.ActionType == InstrumentAction.AcType.SpatialScan)
 					{
 						thisProbingObj?.OnPointScanStarted();
 					}
@@ -938,7 +947,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 						}
 						if (!rtInfo.Laser_Dist_Error && !rtInfo.Laser_Path_Error)
 						{
-							SendHUDStatusMsg(hudStatusType.WAITINGFORMOVEMENT);
+							SendHUDStatusMsg(hudStatusType.waitingForMove);
 							logger.Debug(">>>>>>>>>>>>>>>>>waiting for move WaitForStableWhileWaitVal");
 							InsertDelay(50);
 							isStable = true;
@@ -956,7 +965,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 							}
 							if (!rtInfo.Laser_Dist_Error && !rtInfo.Laser_Path_Error)
 							{
-								SendHUDStatusMsg(hudStatusType.WAITINGFORSTABLE);
+								SendHUDStatusMsg(hudStatusType.waitingForStable);
 								logger.Debug(">>>>>>>>>>>>>>>>>waiting for stable WaitForStableWhileWaitVal");
 								while (!isStable)
 								{
@@ -1013,7 +1022,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 		public async void StartWaitForMinMotionTriggerAndThenWaitForStableAndRestartMeas()
 		{
-			SendHUDStatusMsg(hudStatusType.WAITINGFORMOVEMENT);
+			SendHUDStatusMsg(hudStatusType.waitingForMove);
 			// No null check is made here, so a handler must be registered before a scan can reach
 			// this path.
 			_hostConnectEventHandlers.OnNextFeature();
@@ -1081,7 +1090,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 							// fixedPosForMotionCheck; 50 mm of travel from that position sets
 							// minMotionAchieved.
 							checkMinMotion = true;
-							SendHUDStatusMsg(hudStatusType.WAITINGFORMOVEMENT);
+							SendHUDStatusMsg(hudStatusType.waitingForMove);
 							if (!minMotionLoopCheck)
 							{
 								break;
@@ -1169,13 +1178,13 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			bool vlevel_result = false;
 			if (settingsName == "Virtual Level")
 			{
-				SendHUDStatusMsgwGenStatStrg(hudStatusType.INFORMATION, "Performing Virtual Level");
-				SendHUDStatusMsgwGenStatStrg(hudStatusType.WARNING, "Performing Virtual Level" + Environment.NewLine + "NOTE: THIS TRANSFORMS ALL SUBSEQUENT TRACKER DATA." +
+				SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Performing Virtual Level");
+				SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Performing Virtual Level" + Environment.NewLine + "NOTE: THIS TRANSFORMS ALL SUBSEQUENT TRACKER DATA." +
 				Environment.NewLine + "If you have taken any measurements at this location, you should add a new tracker AND THEN perform the Virtual Level measurement from that instrument location.");
 				int ret = -1;
 				ResetAPITaskID();
 				vlevel_result = WaitForAPITaskID(ret = dev.VirtualLevel(), APIDEVICE_TASK.APIDEVICE_VIRTUAL_LEVEL);
-				SendHUDStatusMsg(hudStatusType.Default);
+				SendHUDStatusMsg(hudStatusType.unknown);
 				if (ret != 0)
 				{
 					dev.DisplayAPIErrorMessage(ret);
@@ -1229,7 +1238,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         //Home
 		public override bool Home()
 		{
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.INFORMATION, "Homing" );
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Homing" );
 
             //From API guide:
             //Note:
@@ -1246,12 +1255,12 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			ResetAPITaskID();
 			int retVal = -1;
 			bool result = false;
-            MainDispatcher.Invoke(() =>
+            OnMainThread(() =>
             {
                 return retVal = dev.HomeFunc(selectedTargetIdx);
             });
             result = WaitForAPITaskID(retVal, APIDEVICE_TASK.APIDEVICE_HOME);
-            SendHUDStatusMsg(hudStatusType.Default);
+            SendHUDStatusMsg(hudStatusType.unknown);
 			if (waitForStableToDoNextMeasurement)
 			{
 				_reMeasTimer = new System.Threading.Timer(ReMeasTimerCallback, this, 2000, 1000000);  // --> triggers outbound measure request
@@ -1272,18 +1281,18 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 			//=================================================================================
 			// ONE TIME SNAPSHOT
-			if (ac.ActionType == InstrumentAction.AcType.eMEAS || ac.ActionType == InstrumentAction.AcType.eHIDEAL)
+			if (ac.ActionType == InstrumentAction.AcType.SinglePt || ac.ActionType == InstrumentAction.AcType.GARSALIALineScanFilter)
 			{
 				double measTime = 0.5; // 0.5 seconds
 				int sigmaToOp = 2;
-				if (ac.ActionType == InstrumentAction.AcType.eMEAS)
+				if (ac.ActionType == InstrumentAction.AcType.SinglePt)
 				{
                     ActionParamDoubleWithRange mt = ac.GetParameterByName("MeasTime Sec") as ActionParamDoubleWithRange;
                     ActionParamInt DesSigRes = ac.GetParameterByName("Sigma") as ActionParamInt;
                     measTime = mt.value;
                     sigmaToOp = DesSigRes.value;
 				}
-				else if (ac.ActionType == InstrumentAction.AcType.eHIDEAL)
+				else if (ac.ActionType == InstrumentAction.AcType.GARSALIALineScanFilter)
 				{ // no parameters so use defaults from single point on the scan page
 					InstrumentAction hiAc = thisProbingObj?.GetAcquisitionProfiles()?.GetActionByName("Single Point");
 					ActionParamDoubleWithRange mt = hiAc?.GetParameterByName("MeasTime Sec") as ActionParamDoubleWithRange;
@@ -1295,14 +1304,14 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				int retVal = dev.startSigmaMeasure((UInt64)(measTime * 1000), ref ptr, sigmaToOp); // ptr isused to allow only ONE measurement, assign ptr = this to listen
 				if (retVal != 0)
 				{
-                    SendHUDStatusMsg(hudStatusType.MEASURINGSTOPPED);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
 					dev.DisplayAPIErrorMessage(retVal);
 					return false;
 				}
 				retVal = dev.TrackerCommandTrigger();
 				if (retVal != 0)
 				{
-                    SendHUDStatusMsg(hudStatusType.MEASURINGSTOPPED);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
 					dev.DisplayAPIErrorMessage(retVal);
 					return false;
 				}
@@ -1323,7 +1332,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 					timeOutCount = 25;
 				}
 
-				SendHUDStatusMsg(hudStatusType.MEASURING);
+				SendHUDStatusMsg(hudStatusType.measuring);
 				thisProbingObj.OnProbingStarted();
 				while (!measDone)
 				{
@@ -1334,7 +1343,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 					{
 						Abort();
 						thisProbingObj.OnProbingStopped();
-                        SendHUDStatusMsg(hudStatusType.MEASURINGSTOPPED);
+                        SendHUDStatusMsg(hudStatusType.measureStopped);
                         UpdateLaserStatus();
 						measDone = true;
 						return false;
@@ -1345,7 +1354,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				if (retVal != 0)
 				{
 					thisProbingObj.OnProbingStopped();
-                    SendHUDStatusMsg(hudStatusType.MEASURINGSTOPPED);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
                     UpdateLaserStatus();
 
                     return false;
@@ -1364,7 +1373,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				logger.Debug("approach vec: " + singleMeas.pointData[singleMeas.pointData.Count - 1].approachVector.ToString());
 				singleMeas.info.Add("Average Error = " + avgErr + ", RMS Error = " + rmsErr + ", Max Error = " + maxErr);
 				thisProbingObj?.OnMeasurement(singleMeas);
-                SendHUDStatusMsg(hudStatusType.MEASURINGSTOPPED);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 UpdateLaserStatus();
                 thisProbingObj.OnProbingStopped();
 				return true;
@@ -1373,7 +1382,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 			// =================================================================================
 			// POINT STREAMING
-			if (ac.ActionType == InstrumentAction.AcType.eSCAN)
+			if (ac.ActionType == InstrumentAction.AcType.SpatialScan)
 			{
 				double periodMS = 3;
                 periodMS = (ac.GetParameterByName("Increment") as ActionParamDoubleWithRange).value;
@@ -1413,7 +1422,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 					isPointScanning = false;
 					return false;
 				}
-				SendHUDStatusMsg(hudStatusType.MEASURING);
+				SendHUDStatusMsg(hudStatusType.measuring);
 
 				Measurement latestMeas = new Measurement();
 
@@ -1515,7 +1524,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 			// =================================================================================
 			// CONTINUOUS STREAMING BUT IN LIKELY UNUSED ACTYPE = eCMMSCAN
-			if (ac.ActionType == InstrumentAction.AcType.eCMMSCAN)
+			if (ac.ActionType == InstrumentAction.AcType.SpatialScan)
 			{
 				double contFreq = 30;
                 contFreq = (ac.GetParameterByName("Frequency") as ActionParamDoubleWithRange)?.value ?? 30;
@@ -1558,7 +1567,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 					return false;
 				}
 
-				SendHUDStatusMsg(hudStatusType.MEASURING);
+				SendHUDStatusMsg(hudStatusType.measuring);
 
 				Measurement latestMeas = new Measurement();
 				bool scanDone = false;
@@ -1626,7 +1635,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			
 			// =================================================================================
 			// DEMO "CONTINUOUS STREAMING"
-			if (ac.ActionType == InstrumentAction.AcType.eDEMOSTREAM)
+			if (ac.ActionType == InstrumentAction.AcType.TemporalScan)
 			{
 				double contFreq = 30;
 				contFreq = (ac.GetParameterByName("Freq") as ActionParamDoubleWithRange).value;
@@ -1753,14 +1762,14 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			// StopMeasurement to keep a scan restart armed.
 			wasPointScanning = false;
             if (updateUI)
-                SendHUDStatusMsg(hudStatusType.MEASURINGSTOPPED);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
             UpdateLaserStatus();
 		}
 
 		public bool TargetSearch(double approxDist, double timeOutMS)
 		{
 			ResetAPITaskID();
-			SendHUDStatusMsg(hudStatusType.TARGETSEARCH);
+			SendHUDStatusMsg(hudStatusType.searching);
             // The task id is reset first so that an earlier search result is not mistaken for this
             // one. A timeout calls Abort, so taskTimedOut is checked before taskAborted to report
             // the right reason.
@@ -1780,7 +1789,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				target_search_fail_reason = "Target Search Aborted";
 			}
             logger.Debug(target_search_fail_reason);
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.LASERWARMUP, target_search_fail_reason);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize, target_search_fail_reason);
             return false;
 		}
 
@@ -1798,7 +1807,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			}
 			else if (tkrType == TRACKER_TYPE.TRACKER_T3 || tkrType == TRACKER_TYPE.TRACKER_T3_PLUS)
 			{
-				SendHUDStatusMsgwGenStatStrg(hudStatusType.FAILEDCONNECT, "Overview camera not supported for T3, T3+");
+				SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Overview camera not supported for T3, T3+");
 				return false;
 			}
 			return false;
@@ -1806,7 +1815,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
         public override bool Disconnect()
 		{
-			SendHUDStatusMsgwGenStatStrg(hudStatusType.LASERWARMUP, "Disconnecting from API Tracker");
+			SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize, "Disconnecting from API Tracker");
 			rtdTimer.Stop();
 			int ret = -1;
 			try
@@ -1818,7 +1827,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				logger.Debug("API Disconnect Exception..." + e.Message);
 			}
 			logger.Info(string.Format("API Disconnect returned {0}", ret));
-			SendHUDStatusMsg(hudStatusType.DISCONNECTED);
+			SendHUDStatusMsg(hudStatusType.disconnected);
 
 			return ret == 0;
 		}
@@ -1838,7 +1847,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
 		public bool SetActiveAcProfile(string acProfileName)
 		{
-			AcquisitionProfiles thisTempAcPros = ((APITrackerProbing)_probing).GetAcquisitionProfiles();
+			ActionProfiles thisTempAcPros = ((APITrackerProbing)_probing).GetAcquisitionProfiles();
 			if (!thisTempAcPros.HasActionByName(acProfileName))
 			{
 				return false;

@@ -59,7 +59,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         private void CreateDriveParameters() {
             if (driveToPoint != null)
                 return;
-            driveToPoint = new InstrumentAction(InstrumentAction.AcType.DRIVE);
+            driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPoint.name = "API Drive";
             ActionParamBool ap0 = new ActionParamBool("Find Target",true);
             driveToPoint.parameters.Add(ap0);
@@ -69,7 +69,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             CreateDriveParameters();
             // Builds a new action but adds the same parameter objects, so edits the host makes to
             // them reach the stored drive parameters directly.
-            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DRIVE);
+            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPointParams.name = driveToPoint.name;
             foreach (InstrumentActionParameter p in driveToPoint.parameters)
             {
@@ -154,7 +154,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 // as pending.
                 drivePending = true;
 
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_DRIVING);
+                parent.SendHUDStatusMsg(hudStatusType.driving);
 
                 // Absolute move in compensated angles without offset; InPosition is set so the jog
                 // is awaited until the head arrives.
@@ -203,9 +203,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 }
 
                 if (APITrackerAddIn.laserReady)
-                    parent.SendHUDStatusMsg(hudStatusType.STATUS_READY);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                 else
-                    parent.SendHUDStatusMsg(hudStatusType.STATUS_IDLE);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                 
                 // Cleared before the host callback so an abort raised while the host handles it
                 // does not report completion a second time.
@@ -243,12 +243,12 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             if (targetSearch != null)
                 return;
 
-            targetSearch = new InstrumentAction(InstrumentAction.AcType.SEARCH);
+            targetSearch = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
             targetSearch.name = "Target Search";
             // Default 2000 len units, range 1 to 50000; the timeout defaults to 15000 ms, range
             // 100 to 120000.
-            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("approxDist", 2000, 1, 50000, InstrumentActionParameter.UnitType.len);
-            ActionParamDoubleWithRange ap1 = new ActionParamDoubleWithRange("timeOut", 15000, 100, 120000, InstrumentActionParameter.UnitType.ms);
+            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("approxDist", 2000, 1, 50000, InstrumentActionParameter.UnitType.length);
+            ActionParamDoubleWithRange ap1 = new ActionParamDoubleWithRange("timeOut", 15000, 100, 120000, InstrumentActionParameter.UnitType.time_milliSec);
             targetSearch.parameters.Add(ap0);
             targetSearch.parameters.Add(ap1);
         }
@@ -256,7 +256,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         {
             CreateTargetSearchParameters();
 
-            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.SEARCH);
+            targetSearchParams = new InstrumentAction(InstrumentAction.AcType.TargetSearch);
             targetSearchParams.name = targetSearch.name;
             foreach (InstrumentActionParameter p in targetSearch.parameters)
             {
@@ -304,11 +304,11 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 _hostEventHandler.OnDriveToPointCompleted(false);
             }
 
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_TRVERSE_COLLECT_DONE);
+            parent.SendHUDStatusMsg(hudStatusType.completedController);
             if (APITrackerAddIn.laserReady)
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_READY);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
             else
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_IDLE);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
             return abortRetVal;
         }
 
@@ -340,7 +340,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         {
             try
             {
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_REVERSING);
+                parent.SendHUDStatusMsg(hudStatusType.driving);
                 parent.ResetAPITaskID();
                 bool rslt = parent.WaitForAPITaskID(
                     parent.dev.BKSightOperation(),
@@ -352,10 +352,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                     if (parent.taskAborted)
                         errorString = "BackSight Aborted";
                     logger.Debug(errorString);
-                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_IDLE, errorString);
+                    parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, errorString);
                 }
                 else
-                    parent.SendHUDStatusMsg(hudStatusType.STATUS_READY);
+                    parent.SendHUDStatusMsg(hudStatusType.ready);
                 return rslt;
             }
             catch (Exception ex)

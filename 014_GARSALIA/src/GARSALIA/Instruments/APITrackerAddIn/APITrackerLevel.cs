@@ -41,11 +41,11 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         {
             if (measureLevel != null)
                 return;
-            measureLevel = new InstrumentAction(InstrumentAction.AcType.LEVELMEASURE);
+            measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             measureLevel.name = "API Level Measurement Parameters";
             // Dwell 5 s by default (1 to 60) before sampling; Samples defaults to 50 readings
             // taken 100 ms apart.
-            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("DwellTime", 5, 1, 60, InstrumentActionParameter.UnitType.sec);
+            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("DwellTime", 5, 1, 60, InstrumentActionParameter.UnitType.time_sec);
             measureLevel.parameters.Add(ap0);
             ActionParamInt ap1 = new ActionParamInt("Samples", 50);
             measureLevel.parameters.Add(ap1);
@@ -108,9 +108,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             bool accurate = true;
             bool outOfRange = false;
 
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_DRIVING, "Dwell before quad " + quad.ToString() + ", " + dwell.ToString() + " sec");
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.driving, "Dwell before quad " + quad.ToString() + ", " + dwell.ToString() + " sec");
             Thread.Sleep(dwellms);
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_TRVERSE_COLLECT_LEVEL, "Measuring Level, Quadrant " + quad.ToString());
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController, "Measuring Level, Quadrant " + quad.ToString());
 
             for (int i = 0; i < numsamples; ++i)
             {
@@ -145,7 +145,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
             measurement = levelTilts.Avg();
 
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_TRVERSE_COLLECT_DONE, "Quadrant " + quad.ToString() + " measured.");
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.completedController, "Quadrant " + quad.ToString() + " measured.");
 
             return true;
         }
@@ -158,7 +158,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             NVector pos1 = new NVector(0.179, 0, -45.0);
 
 
-            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_DRIVING, "Moving to Position 1");
+            parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.driving, "Moving to Position 1");
 
 
             APIWrapper.TARGET_EXTENDED Target = default(APIWrapper.TARGET_EXTENDED);
@@ -184,7 +184,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 if (parent.taskAborted)
                     errorString = "JogTo Aborted";
                 logger.Debug(errorString);
-                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.STATUS_IDLE, errorString);
+                parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.ready, errorString);
                 return false;
             }
 
@@ -197,7 +197,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             NTransform TInstrRel = new NTransform();
             // Throws if the host has not registered a level handler first.
             _hostLevelEventHandlers.OnLevelMeasurement(TInstrRel);
-            parent.SendHUDStatusMsg(hudStatusType.STATUS_TRVERSE_COLLECT_DONE);
+            parent.SendHUDStatusMsg(hudStatusType.completedController);
             return true;
         }
 
@@ -209,11 +209,11 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         {
             if (monitorLevel != null)
                 return;
-            monitorLevel = new InstrumentAction(InstrumentAction.AcType.LEVELMONITOR);
+            monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
             monitorLevel.name = "API Level Monitor Monitor Parameters";
-            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("IntervalMS", 120000, 1, 600000, InstrumentActionParameter.UnitType.ms);
+            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("IntervalMS", 120000, 1, 600000, InstrumentActionParameter.UnitType.time_milliSec);
             monitorLevel.parameters.Add(ap0);
-            ActionParamDoubleWithRange ap1 = new ActionParamDoubleWithRange("ThresholdDeg", 0.01, 0.00001, 45, InstrumentActionParameter.UnitType.deg);
+            ActionParamDoubleWithRange ap1 = new ActionParamDoubleWithRange("ThresholdDeg", 0.01, 0.00001, 45, InstrumentActionParameter.UnitType.angle);
             monitorLevel.parameters.Add(ap1);
         }
         public override bool CanMonitorLevel(out InstrumentAction LevelMonitorParams)
@@ -222,7 +222,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             // already.
             CreateLevelMeasureParameters();
 
-            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LEVELMEASURE);
+            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
             LevelMonitorParams.name = measureLevel.name;
             foreach (InstrumentActionParameter p in monitorLevel.parameters)
             {

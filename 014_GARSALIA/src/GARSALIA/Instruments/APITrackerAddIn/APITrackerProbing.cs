@@ -42,22 +42,20 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 int targIdx = 0;
                 radiusMM = 0;
                 targAtt = new TargetAttributes();
-                targAtt.targType = targetType.TargetType_TrackerTargetUnknown;
+                targAtt.targType = targetType.tt_none;
                 isTargetSelectable = false;
                 if (!parent.GetActiveProbeStylus(ref radiusMM, out name, out targIdx, out targAtt.targType))
                     return false;
 
                 switch (targAtt.targType)
                 {
-                    case targetType.TargetType_TrackerSMR:
+                    case targetType.tt_reflector_default:
                         targAtt.canAccommodateTooling = true;
                         break;
-                    case targetType.TargetType_TrackerTargetUnknown:
+                    case targetType.tt_none:
                         targAtt.canAccommodateTooling = false;
                         break;
-                    case targetType.TargetType_IgndMirror_1p5:
-                    case targetType.TargetType_IgndMirror_1p0:
-                    case targetType.TargetType_IgndMirror_0p5:
+                    case targetType.tt_reflector_mirror:
                         targAtt.canAccommodateTooling = false;
                         break;
                     default:
@@ -70,7 +68,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 name = parent.targetTypes[parent.selectedTargetIdx];
                 isTargetSelectable = true;
                 targAtt = new TargetAttributes();
-                targAtt.targType = targetType.TargetType_TrackerSMR;
+                targAtt.targType = targetType.tt_reflector_default;
                 targAtt.canAccommodateTooling = true;
             }
             return true;
@@ -80,7 +78,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             radiusMM = parent.targetDiameters[parent.selectedTargetIdx] * 1000.0 / 2;
             name = parent.targetTypes[parent.selectedTargetIdx];
             targAtt = new TargetAttributes();
-            targAtt.targType = targetType.TargetType_TrackerSMR;
+            targAtt.targType = targetType.tt_reflector_default;
             return true;
         }
         public override SelectableTargets GetSelectableTargets()
@@ -89,7 +87,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             bool bFoundSelected = false;
             for (int i = 0; i < parent.targetTypes.Length; i++)
             {
-                SelectableTarget dsTarget = new SelectableTarget(targetType.TargetType_TrackerSMR, true);
+                SelectableTarget dsTarget = new SelectableTarget(targetType.tt_reflector_default, true);
                 dsTarget.name = parent.targetTypes[i];
                 dsTarget.radialOffset = (parent.targetDiameters[i] * 1000.0 / 2);
                 // Planar and radial offsets both use the target radius.
@@ -170,9 +168,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             //Single Point Profile
             if (!acProfiles.HasActionByName("Single Point"))
             {
-                InstrumentAction ip = new InstrumentAction(InstrumentAction.AcType.POINT);
+                InstrumentAction ip = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                 ip.name = "Single Point";
-                ActionParamDoubleWithRange p0 = new ActionParamDoubleWithRange("MeasTime Sec", 1, 0.1, 60, InstrumentActionParameter.UnitType.sec);
+                ActionParamDoubleWithRange p0 = new ActionParamDoubleWithRange("MeasTime Sec", 1, 0.1, 60, InstrumentActionParameter.UnitType.time_sec);
                 ActionParamInt p1 = new ActionParamInt("Sigma", 2);
                 ip.parameters.Add(p0);
                 ip.parameters.Add(p1);
@@ -183,10 +181,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             //Stable Point Profile
             if (!acProfiles.HasActionByName("Stable Points"))
             {
-                InstrumentAction isp = new InstrumentAction(InstrumentAction.AcType.STABLE_POINT);
+                InstrumentAction isp = new InstrumentAction(InstrumentAction.AcType.StablePt);
                 isp.name = "Stable Points";
-                ActionParamDoubleWithRange psp0 = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.len);
-                ActionParamDoubleWithRange psp1 = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.sec);
+                ActionParamDoubleWithRange psp0 = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange psp1 = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
                 isp.parameters.Add(psp0);
                 isp.parameters.Add(psp1);
                 acProfiles.acs.Add(isp);
@@ -194,9 +192,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             //Continuous Distance Profile
             if (!acProfiles.HasActionByName("Continuous Distance"))
             {
-                InstrumentAction ipcd = new InstrumentAction(InstrumentAction.AcType.CONT_DIST);
+                InstrumentAction ipcd = new InstrumentAction(InstrumentAction.AcType.SpatialScan);
                 ipcd.name = "Continuous Distance";
-                ActionParamDoubleWithRange pcd0 = new ActionParamDoubleWithRange("Increment", 5, 0.1, 200, InstrumentActionParameter.UnitType.len);
+                ActionParamDoubleWithRange pcd0 = new ActionParamDoubleWithRange("Increment", 5, 0.1, 200, InstrumentActionParameter.UnitType.length);
                 ActionParamBool bValOne = new ActionParamBool("Stable Start for SMR", true);
                 ActionParamBool bValTwo = new ActionParamBool("Loop to Iterate for SMR", false);
                 ActionParamBool bValThree = new ActionParamBool("Stable to Iterate for SMR", false);
@@ -209,11 +207,11 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             //Continuous Time Profile
             if(!acProfiles.HasActionByName("Continuous Time"))
             {
-                InstrumentAction ipct = new InstrumentAction(InstrumentAction.AcType.CONT_TIME);
+                InstrumentAction ipct = new InstrumentAction(InstrumentAction.AcType.TemporalScan);
                 ipct.name = "Continuous Time";
                 // Default 300 Hz, range 0.5 to 350; External Trigger uses the same default but a
                 // floor of 50.
-                ActionParamDoubleWithRange pct = new ActionParamDoubleWithRange("Frequency", 300, 0.5, 350, InstrumentActionParameter.UnitType.freq);
+                ActionParamDoubleWithRange pct = new ActionParamDoubleWithRange("Frequency", 300, 0.5, 350, InstrumentActionParameter.UnitType.frequency);
                 ActionParamBool bVal0 = new ActionParamBool("Stable Start for SMR", true);
                 ipct.parameters.Add(pct);
                 ipct.parameters.Add(bVal0);
@@ -223,9 +221,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             //External Trigger
             if(!acProfiles.HasActionByName("External Trigger"))
             {
-                InstrumentAction ipet = new InstrumentAction(InstrumentAction.AcType.EXTERNAL);
+                InstrumentAction ipet = new InstrumentAction(InstrumentAction.AcType.ExternalTrigger);
                 ipet.name = "External Trigger";
-                ActionParamDoubleWithRange p_val = new ActionParamDoubleWithRange("Frequency", 300, 50.0, 350, InstrumentActionParameter.UnitType.freq);
+                ActionParamDoubleWithRange p_val = new ActionParamDoubleWithRange("Frequency", 300, 50.0, 350, InstrumentActionParameter.UnitType.frequency);
                 ipet.parameters.Add(p_val);
                 acProfiles.acs.Add(ipet);
             }
@@ -296,14 +294,14 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 return false;
             // Point measurements are refused until the laser is ready, and the HUD is reset to
             // idle.
-            if (acProf.ActionType == InstrumentAction.AcType.POINT && !APITrackerAddIn.laserReady)
+            if (acProf.ActionType == InstrumentAction.AcType.SinglePt && !APITrackerAddIn.laserReady)
             {
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_TRVERSE_COLLECT_DONE);
-                parent.SendHUDStatusMsg(hudStatusType.STATUS_IDLE);
+                parent.SendHUDStatusMsg(hudStatusType.completedController);
+                parent.SendHUDStatusMsg(hudStatusType.ready);
                 return false;
             }
-            if (acProf.ActionType == InstrumentAction.AcType.CONT_DIST
-                || acProf.ActionType == InstrumentAction.AcType.CONT_TIME)
+            if (acProf.ActionType == InstrumentAction.AcType.SpatialScan
+                || acProf.ActionType == InstrumentAction.AcType.TemporalScan)
             {
                 // With Stable Start on, continuous modes wait for the target to stop moving and
                 // let the parent restart the measurement.
@@ -319,7 +317,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             }
             // Stable Points works as a toggle: the first call starts waiting for stillness and the
             // next call aborts it.
-            if (acProf.ActionType == InstrumentAction.AcType.STABLE_POINT)
+            if (acProf.ActionType == InstrumentAction.AcType.StablePt)
             {
                 if (!isStablePtMeasuring)
                 {

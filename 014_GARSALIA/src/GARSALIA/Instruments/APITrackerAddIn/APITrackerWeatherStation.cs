@@ -34,7 +34,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             {
                 // Sensor values are copied only when the source is the tracker itself; other
                 // sources keep whatever values they already hold.
-                if (currentWeatherAndSettings.sourceType == WeatherStationData.weatherSourceType.weather_source_local)
+                if (currentWeatherAndSettings.sourceType == WeatherStationData.weatherSourceType.st_internal)
                 {
                     currentWeatherAndSettings.sourceName = "API Weather Station";
                     // These come from the parent's last realtime snapshot, so they are only as
@@ -61,7 +61,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         {
             // The local source tells the device to use its own sensor readings instead of the
             // passed values.
-            bool bUseSensorReading = (weather.sourceType == WeatherStationData.weatherSourceType.weather_source_local) ? true : false;
+            bool bUseSensorReading = (weather.sourceType == WeatherStationData.weatherSourceType.st_internal) ? true : false;
             // Values are narrowed from double to float for the device call; parent must already be
             // set here, since this method does not check it.
             int result = parent.dev.setEnvironment((float)weather.pressure.Value,

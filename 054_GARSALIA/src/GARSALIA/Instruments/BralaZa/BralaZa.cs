@@ -32,6 +32,15 @@ namespace GARSALIA.Instruments.BralaZa
     [AddIn("API OTII Tracker", Version = "1.0.0.0", Publisher = "Northwind Metrology", Description = "API Tracker OTII Instrument Interface ")]
     public class BralaZa : InstrumentConnectAddInView
     {
+        /// <summary>
+        /// Runs a device call on the main dispatcher thread. Mono's WindowsBase cannot dispatch across threads
+        /// (Invoke never returns there), so under Mono the call runs on the calling thread.
+        /// </summary>
+        private int OnMainThread(Func<int> call) => Type.GetType("Mono.Runtime") != null ? call() : OnMainDispatcher(call);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private int OnMainDispatcher(Func<int> call) => MainDispatcher.Invoke(call);
+
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("MELLENEXAddIn");
 
         public BrivoRio.InterfaceAPIDevice dev = null;
@@ -272,7 +281,7 @@ namespace GARSALIA.Instruments.BralaZa
 
             dev.PassIP(addressBytes[0], addressBytes[1], addressBytes[2], addressBytes[3]);
 
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.CONNECT_BEGIN, "Connecting and Performing Accessory Search...");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady, "Connecting and Performing Accessory Search...");
 
             int retVal = -1;
 
@@ -282,7 +291,7 @@ namespace GARSALIA.Instruments.BralaZa
 
             if (retVal == 0)
             {
-                SendHUDStatusMsg(hudStatusType.NOT_READY);
+                SendHUDStatusMsg(hudStatusType.notReady);
                 // Possibly wait to get connection task ID.
                 if (connectTaskIdReceived == false)
                 {
@@ -306,19 +315,19 @@ namespace GARSALIA.Instruments.BralaZa
 
                 if (tkrType != BrivoRio.TRACKER_TYPE.TRACKER_OT_TWO)
                 {
-                    SendHUDStatusMsg(hudStatusType.CONNECT_READY);
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CONNECT_FAILED, "Discovered tracker, " + tkrStr.ToString() + ", does not match." + Environment.NewLine + "You must add a " + tkrStr.ToString() + " and reconnect to it in order to run it.");
+                    SendHUDStatusMsg(hudStatusType.ready);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Discovered tracker, " + tkrStr.ToString() + ", does not match." + Environment.NewLine + "You must add a " + tkrStr.ToString() + " and reconnect to it in order to run it.");
 
                     // The discovered type string is returned as modelID so the host can tell which
                     // model to add.
                     connectedConnectionAttributes.modelID = tkrStr.ToString();
-                    conStatus.hudStat = hudStatusType.WRONG_TRACKER;
+                    conStatus.hudStat = hudStatusType.error;
                     conStatus.generalStatusMsg = "API Connect - Wrong Model Chosen";
                     return false;
                 }
 
-                conStatus.hudStat = hudStatusType.CONNECT_DONE;
-                SendHUDStatusMsg(hudStatusType.CONNECT_DONE);
+                conStatus.hudStat = hudStatusType.connected;
+                SendHUDStatusMsg(hudStatusType.connected);
 
                 // The 100 ms poll begins only after a successful connect. It runs on a thread-pool
                 // thread, not the UI thread.
@@ -332,16 +341,16 @@ namespace GARSALIA.Instruments.BralaZa
 
                 wStation.ReadAndUpdateWeather();
 
-                SendHUDStatusMsg(hudStatusType.CONNECT_READY);
+                SendHUDStatusMsg(hudStatusType.ready);
 
                 return true;
             }
             else
             {
-                SendHUDStatusMsg(hudStatusType.CONNECT_READY);
-                conStatus.hudStat = hudStatusType.CONNECT_FAILED;
+                SendHUDStatusMsg(hudStatusType.ready);
+                conStatus.hudStat = hudStatusType.error;
                 conStatus.generalStatusMsg = "Failed to Connect";
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CONNECT_FAILED, "Failed to Connect");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Failed to Connect");
                 DisplayAPIErrorMessageIfWarranted();
             }
 
@@ -432,7 +441,7 @@ namespace GARSALIA.Instruments.BralaZa
                 // as a tracker that must be homed.
                 if (returnVal == 819)
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CONNECT_FAILED, "The Tracker Must Be Homed");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "The Tracker Must Be Homed");
                 }
                 return false;
             }
@@ -481,12 +490,12 @@ namespace GARSALIA.Instruments.BralaZa
             if (rtInfo.Laser_Dist_Error || rtInfo.Laser_Path_Error)
             {
                 laserReady = false;
-                SendHUDStatusMsg(hudStatusType.NOT_READY);
+                SendHUDStatusMsg(hudStatusType.notReady);
                 return;
             }
 
             laserReady = true;
-            SendHUDStatusMsg(hudStatusType.READY);
+            SendHUDStatusMsg(hudStatusType.ready);
         }
 
         /// <summary>
@@ -510,8 +519,8 @@ namespace GARSALIA.Instruments.BralaZa
                     rtdTimer.Stop();
                     rtdTimer.Dispose();
                     missedConsecutiveRTInfoIterations = 0;
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CONNECT_FAILED, "Tracker Connection Lost!");
-                    SendHUDStatusMsg(hudStatusType.DISCONNECT);
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Tracker Connection Lost!");
+                    SendHUDStatusMsg(hudStatusType.disconnected);
                 }
             }
             else
@@ -526,11 +535,11 @@ namespace GARSALIA.Instruments.BralaZa
             if (rtInfo.Warm_Up_Time && laserWarmUpMsgPosted == false)
             {
                 laserWarmUpMsgPosted = true;
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.DOING_IR_EDM, "WAIT! Laser is Warming Up");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController, "WAIT! Laser is Warming Up");
             }
             else if (rtInfo.Warm_Up_Time == false && laserWarmUpMsgPosted == true)
             {
-                SendHUDStatusMsg(hudStatusType.IDLE);
+                SendHUDStatusMsg(hudStatusType.ready);
                 laserWarmUpMsgPosted = false;
             }
 
@@ -553,7 +562,7 @@ namespace GARSALIA.Instruments.BralaZa
                 if (laserReady == true)
                 {
                     laserReady = false;
-                    SendHUDStatusMsg(hudStatusType.NOT_READY);
+                    SendHUDStatusMsg(hudStatusType.notReady);
 
                     // A streaming scan that loses the beam is stopped and flagged, so it can be
                     // restarted once the beam is back.
@@ -576,7 +585,7 @@ namespace GARSALIA.Instruments.BralaZa
                     string stype = "";
                     bool sphere = true;
                     TargetAttributes tAtt = new TargetAttributes();
-                    tAtt.targType = targetType.ttSmr;
+                    tAtt.targType = targetType.tt_reflector_default;
                     if (apiProbing != null && apiProbing.GetCurrentTarget(out dTipRadMM, out stype, out sphere, out tAtt) == true)
                     {
                         apiProbing?.OnTipChange(dTipRadMM, stype, sphere, tAtt);
@@ -607,12 +616,12 @@ namespace GARSALIA.Instruments.BralaZa
                     laserReady = true;
                     if (lastLockedOnSMR == false && performingVProbePtMeas == true)
                     {
-                        SendHUDStatusMsg(hudStatusType.MEASURING);
+                        SendHUDStatusMsg(hudStatusType.measuring);
 
                     }
                     else
                     {
-                        SendHUDStatusMsg(hudStatusType.READY);
+                        SendHUDStatusMsg(hudStatusType.ready);
                     }
 
                     // Restarts the scan that the beam loss interrupted, but only when back on an
@@ -679,7 +688,7 @@ namespace GARSALIA.Instruments.BralaZa
         /// </summary>
         public void UpdatePowerSourceInfo(ushort batteryStatusValue, bool isCharging)
         {
-            PowerObject po = new PowerObject("Power", PowerType.BATTERY, batteryStatusValue);  //This Should Be CHARGE%
+            PowerObject po = new PowerObject("Power", PowerType.Battery, batteryStatusValue);  //This Should Be CHARGE%
 
             // Placeholder until better battery status is available
             if (batteryStatusValue >= 100)
@@ -724,38 +733,38 @@ namespace GARSALIA.Instruments.BralaZa
         {
             bool getRadData = true;
             name = "SMR";
-            ttype = targetType.ttSmr;
+            ttype = targetType.tt_reflector_default;
             mountType = 0;
 
             switch (accessoryAttached)
             {
                 case BrivoRio.APIDEVICE_MODEL.APIDEVICE_TRACKER:
                     name = "SMR";
-                    ttype = targetType.ttSmr;
+                    ttype = targetType.tt_reflector_default;
                     break;
                 case BrivoRio.APIDEVICE_MODEL.APIDEVICE_IPROBE:
                     name = "iProbe";
-                    ttype = targetType.ttIProbe;
+                    ttype = targetType.tt_6D_iprobe;
                     break;
                 case BrivoRio.APIDEVICE_MODEL.APIDEVICE_IPROBE3:
                     name = "iProbe";
-                    ttype = targetType.ttIProbe;
+                    ttype = targetType.tt_6D_iprobe;
                     break;
                 case BrivoRio.APIDEVICE_MODEL.APIDEVICE_STS:
                     name = "STS";
-                    ttype = targetType.ttStsOrEscale;
+                    ttype = targetType.tt_activetarget_minime;
                     getRadData = false;
                     tipRadMM = 0;
                     break;
                 case BrivoRio.APIDEVICE_MODEL.APIDEVICE_ISCANNER:
                     name = "iScan";
-                    ttype = targetType.ttIscanProbe;
+                    ttype = targetType.tt_linescanner_iscan;
                     getRadData = false;
                     tipRadMM = 0;
                     break;
                 case BrivoRio.APIDEVICE_MODEL.APIDEVICE_VPROBE:
                     name = "vProbe";
-                    ttype = targetType.ttVectorProbe;
+                    ttype = targetType.tt_6D_vprobe;
                     break;
             }
             if (getRadData == true)
@@ -861,7 +870,7 @@ namespace GARSALIA.Instruments.BralaZa
             selectedTargetIdx = selectIndex;
             MELLENEXProbing apiProbing = _probing as MELLENEXProbing;
             TargetAttributes tAtt = new TargetAttributes();
-            tAtt.targType = targetType.ttSmr;
+            tAtt.targType = targetType.tt_reflector_default;
 
             if (apiProbing != null)
             {
@@ -934,7 +943,7 @@ namespace GARSALIA.Instruments.BralaZa
                         //wait till not stable
                         if (!rtInfo.Laser_Dist_Error && !rtInfo.Laser_Path_Error)
                         {
-                            SendHUDStatusMsg(hudStatusType.LOCKED);
+                            SendHUDStatusMsg(hudStatusType.ready);
                             //Wait a second for movement to really stop
                             logger.Debug(">>>>>>>>>>>>>>>>>waiting for move WaitForStable");
                             // The 1.5 second pause comes before the first stability check, so a
@@ -953,7 +962,7 @@ namespace GARSALIA.Instruments.BralaZa
                             //wait till stable (then start)
                             if (!rtInfo.Laser_Dist_Error && !rtInfo.Laser_Path_Error)
                             {
-                            SendHUDStatusMsg(hudStatusType.STATIONARY);
+                            SendHUDStatusMsg(hudStatusType.waitingForStable);
                                 logger.Debug(">>>>>>>>>>>>>>>>>waiting for stable WaitForStable");
                                 while (!isStable)
                                 {
@@ -971,7 +980,7 @@ namespace GARSALIA.Instruments.BralaZa
 
                                 // Stream profiles report a scan start to the probing module before
                                 // the restart.
-                                if (acAction?.ActionType == InstrumentAction.AcType.ACTYPE_DYNAMIC_DIST_POINT_STREAM || acAction?.ActionType == InstrumentAction.AcType.ACTYPE_DYNAMIC_RATE_FILTERED_POINT_STREAM)
+                                if (acAction?.ActionType == InstrumentAction.AcType.SpatialScan || acAction?.ActionType == InstrumentAction.AcType.TemporalScan)
                                 {
                                     apiProbing?.OnPointScanStarted();
                                 }
@@ -1072,7 +1081,7 @@ namespace GARSALIA.Instruments.BralaZa
 
                         if (!rtInfo.Laser_Dist_Error && !rtInfo.Laser_Path_Error)
                         {
-                            SendHUDStatusMsg(hudStatusType.LOCKED);
+                            SendHUDStatusMsg(hudStatusType.ready);
                             logger.Debug(">>>>>>>>>>>>>>>>>waiting for move WaitForStableWhileWaitVal");
                             InsertDelay(50);
                             isStable = true;
@@ -1085,7 +1094,7 @@ namespace GARSALIA.Instruments.BralaZa
                             if (stableLoopCheck == false) { break; }  //Cancellation occured
                             if (!rtInfo.Laser_Dist_Error && !rtInfo.Laser_Path_Error)
                             {
-                                SendHUDStatusMsg(hudStatusType.STATIONARY);
+                                SendHUDStatusMsg(hudStatusType.waitingForStable);
                                 logger.Debug(">>>>>>>>>>>>>>>>>waiting for stable WaitForStableWhileWaitVal");
                                 while (!isStable)
                                 {
@@ -1158,7 +1167,7 @@ namespace GARSALIA.Instruments.BralaZa
         /// </summary>
         public async void StartWaitForMinMotionTriggerAndThenWaitForStableAndRestartMeas()
         {
-            SendHUDStatusMsg(hudStatusType.LOCKED);
+            SendHUDStatusMsg(hudStatusType.ready);
             _hostConnectEventHandlers.OnNextFeature();
             firstLoopPosSet = false;
             minMotionLoopCheck = true;
@@ -1224,7 +1233,7 @@ namespace GARSALIA.Instruments.BralaZa
                         {
                             await Task.Delay(50, ct);
                             checkMinMotion = true;
-                            SendHUDStatusMsg(hudStatusType.LOCKED);
+                            SendHUDStatusMsg(hudStatusType.ready);
                             if (minMotionLoopCheck == false) { break; }  //Cancellation occured
 
                             await Task.Delay(50, ct); //Wait for minMotionAchieved
@@ -1313,8 +1322,8 @@ namespace GARSALIA.Instruments.BralaZa
 
             if (settingsName == "Virtual Level")
             {
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.DOING_IR_EDM, "Performing Virtual Level");
-                SendHUDStatusMsgwGenStatStrg(hudStatusType.CONFIRM_TO_PERFORM, "Performing Virtual Level" + Environment.NewLine + "NOTE: THIS TRANSFORMS ALL SUBSEQUENT TRACKER DATA." 
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController, "Performing Virtual Level");
+                SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Performing Virtual Level" + Environment.NewLine + "NOTE: THIS TRANSFORMS ALL SUBSEQUENT TRACKER DATA." 
                     + Environment.NewLine + "If you have taken any measurements at this location, you should add a new tracker AND THEN perform the Virtual Level measurement from that instrument location.");
                 int retVal = -1;
                 ResetAPITaskID();
@@ -1322,7 +1331,7 @@ namespace GARSALIA.Instruments.BralaZa
                 // checked separately below.
                 diagResult = WaitForAPITaskID(retVal = dev.VirtualLevel(),
                     BrivoRio.APIDEVICE_TASK.APIDEVICE_VIRTUAL_LEVEL);
-                SendHUDStatusMsg(hudStatusType.IDLE);
+                SendHUDStatusMsg(hudStatusType.ready);
                 if (retVal != 0)
                 {
                    dev.DisplayAPIErrorMessage(retVal);
@@ -1382,7 +1391,7 @@ namespace GARSALIA.Instruments.BralaZa
         /// </summary>
         public override bool Home()
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.DOING_IR_EDM, "Homing");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController, "Homing");
 
             bool cancelledMeas = (_probing as MELLENEXProbing).isStablePtMeasuring ||
                                     isMeasuring;
@@ -1395,9 +1404,9 @@ namespace GARSALIA.Instruments.BralaZa
             int retVal = -1;
             ResetAPITaskID();
             // Possibly get and pick last target.  ie if Scan Wizard was used
-            bool success = WaitForAPITaskID(MainDispatcher.Invoke(() => retVal = dev.HomeFunc(selectedTargetIdx)),
+            bool success = WaitForAPITaskID(OnMainThread(() => retVal = dev.HomeFunc(selectedTargetIdx)),
                 BrivoRio.APIDEVICE_TASK.APIDEVICE_HOME);
-            SendHUDStatusMsg(hudStatusType.IDLE);
+            SendHUDStatusMsg(hudStatusType.ready);
 
             if (cancelledMeas == true)
             {
@@ -1422,13 +1431,13 @@ namespace GARSALIA.Instruments.BralaZa
 
             if (rtInfo.bIsLaserLockonIP == true)
             {
-                if (ac.ActionType == InstrumentAction.AcType.ACTYPE_CONVENTIONAL_SINGLE_POINT)
+                if (ac.ActionType == InstrumentAction.AcType.SinglePt)
                 {
                     return DoSingleVProbeMeasurement();
                 }
                 else
                 {
-                    SendHUDStatusMsgwGenStatStrg(hudStatusType.CONNECT_FAILED, "Only Single Point is Supported While Using the Probe");
+                    SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Only Single Point is Supported While Using the Probe");
                     return false;
                 }
             }
@@ -1436,20 +1445,20 @@ namespace GARSALIA.Instruments.BralaZa
             MELLENEXProbing apiProbing = _probing as MELLENEXProbing;
             
             //*********MEAS TYPE: SIGMA********
-            if (ac.ActionType == InstrumentAction.AcType.ACTYPE_CONVENTIONAL_SINGLE_POINT ||
-                ac.ActionType == InstrumentAction.AcType.ACTYPE_CONVENTIONAL_MULTI_POINT)
+            if (ac.ActionType == InstrumentAction.AcType.SinglePt ||
+                ac.ActionType == InstrumentAction.AcType.StablePt)
             {
                 //defaults
                 double paramdTimeS = 0.5;
                 int sigma = 2;
 
-                if (ac.ActionType == InstrumentAction.AcType.ACTYPE_CONVENTIONAL_SINGLE_POINT)
+                if (ac.ActionType == InstrumentAction.AcType.SinglePt)
                 {
                     paramdTimeS = (ac.GetParameterByName("MeasTime Sec") as ActionParamDoubleWithRange).value;
                     ActionParamInt psigma = ac.GetParameterByName("Sigma") as ActionParamInt;
                     sigma = psigma.value;
                 }
-                else if (ac.ActionType == InstrumentAction.AcType.ACTYPE_CONVENTIONAL_MULTI_POINT)
+                else if (ac.ActionType == InstrumentAction.AcType.StablePt)
                 {
                     var acSingleAction = apiProbing?.GetAcquisitionProfiles()?.GetActionByName("Single Point");
                     var paramdTimeAc = acSingleAction?.GetParameterByName("MeasTime Sec") as ActionParamDoubleWithRange;
@@ -1462,7 +1471,7 @@ namespace GARSALIA.Instruments.BralaZa
                 int retVal = dev.startSigmaMeasure((ulong)(paramdTimeS * 1000.0), ref ptr, sigma, false);
                 if (retVal != 0)
                 {
-                    SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
                     dev.DisplayAPIErrorMessage(retVal);
                     return false;
                 }
@@ -1470,7 +1479,7 @@ namespace GARSALIA.Instruments.BralaZa
                 retVal = dev.TrackerCommandTrigger();
                 if (retVal != 0)
                 {
-                    SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
                     dev.DisplayAPIErrorMessage(retVal);
                     return false;
                 }
@@ -1490,7 +1499,7 @@ namespace GARSALIA.Instruments.BralaZa
                 if (iterations < 25) { iterations = 25; }
 
 
-                SendHUDStatusMsg(hudStatusType.MEASURING); 
+                SendHUDStatusMsg(hudStatusType.measuring); 
                 apiProbing.OnProbingStarted();
                 while (!bMeasComplete)
                 {
@@ -1508,7 +1517,7 @@ namespace GARSALIA.Instruments.BralaZa
                     {
                         Abort();
                         apiProbing.OnProbingStopped();
-                        SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                        SendHUDStatusMsg(hudStatusType.measureStopped);
                         UpdateLaserStatus();
                         bMeasComplete = true;
                         return false;
@@ -1517,7 +1526,7 @@ namespace GARSALIA.Instruments.BralaZa
                 if (retVal != 0)
                 {
                     apiProbing.OnProbingStopped();
-                    SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                    SendHUDStatusMsg(hudStatusType.measureStopped);
                     UpdateLaserStatus();
                     return false;
                 }
@@ -1540,14 +1549,14 @@ namespace GARSALIA.Instruments.BralaZa
                 meas.info.Add("Average Error = " + dAvgError.ToString() + ", RMS Error = " + dRMSError.ToString() + ", Max Error = " + dMaxError.ToString());
 
                 apiProbing?.OnMeasurement(meas);
-                SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
                 UpdateLaserStatus();
                 apiProbing.OnProbingStopped();
                 return true;
             }
             
             //*********MEAS TYPE: DYNA DIST POINTS STREAM******** increment
-            if (ac.ActionType == InstrumentAction.AcType.ACTYPE_DYNAMIC_DIST_POINT_STREAM)
+            if (ac.ActionType == InstrumentAction.AcType.SpatialScan)
             {
                 double incSpace = 3.0;
                 incSpace = (ac.GetParameterByName("Increment") as ActionParamDoubleWithRange).value;
@@ -1587,7 +1596,7 @@ namespace GARSALIA.Instruments.BralaZa
                     return false;
                 }
 
-                SendHUDStatusMsg(hudStatusType.MEASURING);
+                SendHUDStatusMsg(hudStatusType.measuring);
 
                 Measurement meas = new Measurement();
                 bool isMeasCompleted = false;
@@ -1702,7 +1711,7 @@ namespace GARSALIA.Instruments.BralaZa
             }
 
             //*********MEAS TYPE: DYNA RATE POINTS STREAM********
-            if (ac.ActionType == InstrumentAction.AcType.ACTYPE_DYNAMIC_RATE_FILTERED_POINT_STREAM)
+            if (ac.ActionType == InstrumentAction.AcType.TemporalScan)
             {
                 double hertz = 30;
                 hertz = (ac.GetParameterByName("Frequency") as ActionParamDoubleWithRange)?.value ?? 30.0;
@@ -1744,7 +1753,7 @@ namespace GARSALIA.Instruments.BralaZa
                     return false;
                 }
 
-                SendHUDStatusMsg(hudStatusType.MEASURING);
+                SendHUDStatusMsg(hudStatusType.measuring);
 
                 Measurement meas = new Measurement();
 
@@ -1819,7 +1828,7 @@ namespace GARSALIA.Instruments.BralaZa
             }
 
             //*********MEAS TYPE: STATIC MEAS STREAM********
-            if (ac.ActionType == InstrumentAction.AcType.ACTYPE_CONVENTIONAL_STREAM_POINTS)
+            if (ac.ActionType == InstrumentAction.AcType.TemporalScan)
             {
                 double hertz = 30;
                 hertz = (ac.GetParameterByName("Freq") as ActionParamDoubleWithRange).value;
@@ -1944,7 +1953,7 @@ namespace GARSALIA.Instruments.BralaZa
         /// </summary>
         private bool DoSingleVProbeMeasurement()
         {
-            SendHUDStatusMsg(hudStatusType.MEASURING);
+            SendHUDStatusMsg(hudStatusType.measuring);
             performingVProbePtMeas = true;
             MELLENEXProbing apiProbing = _probing as MELLENEXProbing;
             apiProbing.OnProbingStarted();
@@ -1961,7 +1970,7 @@ namespace GARSALIA.Instruments.BralaZa
                     {
                         dev.DisplayAPIErrorMessage(retVal);
                         performingVProbePtMeas = false;
-                        SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                        SendHUDStatusMsg(hudStatusType.measureStopped);
                         UpdateLaserStatus();
                         apiProbing.OnProbingStopped();
                         return result;
@@ -1972,7 +1981,7 @@ namespace GARSALIA.Instruments.BralaZa
                     result = ProcessAccMeas();
                 }
             }
-            SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
             UpdateLaserStatus();
             performingVProbePtMeas = false;
             apiProbing.OnProbingStopped();
@@ -2029,13 +2038,13 @@ namespace GARSALIA.Instruments.BralaZa
             wasPointScanning = false;
             if (updateUI)
             {
-                SendHUDStatusMsg(hudStatusType.NOW_SCANNING_OFF);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
             }
             UpdateLaserStatus();
         }
         public bool TargetSearch(double approxDist, double timeOutMS)
         {
-            SendHUDStatusMsg(hudStatusType.STARTING);
+            SendHUDStatusMsg(hudStatusType.waitingForInitialize);
             ResetAPITaskID();
             // The timeout is passed on, so a failure reports timed out, aborted, or plain failure.
             if (WaitForAPITaskID(dev.TargetSearch((float)approxDist), BrivoRio.APIDEVICE_TASK.APIDEVICE_TARGET_SEARCH, timeOutMS))
@@ -2052,7 +2061,7 @@ namespace GARSALIA.Instruments.BralaZa
                 msg = "Target Search Aborted"; 
             }
             logger.Debug(msg);
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.NOT_READY, msg);
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady, msg);
             return false;
         }
         public bool PopVideoDrive()
@@ -2067,7 +2076,7 @@ namespace GARSALIA.Instruments.BralaZa
         }
         public override bool Disconnect()
         {
-            SendHUDStatusMsgwGenStatStrg(hudStatusType.NOT_READY, "Disconnecting from API Tracker");
+            SendHUDStatusMsgwGenStatStrg(hudStatusType.notReady, "Disconnecting from API Tracker");
             rtdTimer.Stop();
 
             int retVal = -1;
@@ -2081,7 +2090,7 @@ namespace GARSALIA.Instruments.BralaZa
             }
 
             logger.Info(String.Format("API Disconnect returned {0}", retVal));
-            SendHUDStatusMsg(hudStatusType.DISCONNECT); 
+            SendHUDStatusMsg(hudStatusType.disconnected); 
             return (retVal == 0);
         }
 

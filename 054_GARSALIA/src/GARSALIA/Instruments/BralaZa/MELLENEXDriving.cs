@@ -76,7 +76,7 @@ namespace GARSALIA.Instruments.BralaZa
 			// across calls.
 			if (driveToPoint == default(InstrumentAction))
 			{
-				driveToPoint = new InstrumentAction(InstrumentAction.AcType.Drive);
+				driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
 				driveToPoint.name = "API Drive";
 				ActionParamBool driveToTargetSearch = new ActionParamBool("Find Target", true);
 
@@ -89,7 +89,7 @@ namespace GARSALIA.Instruments.BralaZa
             CreateDriveParameters();
             // The returned action is a new object, but its parameters are the same instances as in
             // driveToPoint, so editing them edits the stored ones.
-            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.Drive);
+            driveToPointParams = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPointParams.name = driveToPoint.name;
             foreach (InstrumentActionParameter param in driveToPoint.parameters)
             {
@@ -175,7 +175,7 @@ namespace GARSALIA.Instruments.BralaZa
                 // While this is set, AbortTargetSearch also reports the drive as failed to the
                 // host.
                 drivePending = true;
-                parent.SendHUDStatusMsg(hudStatusType.hsDriving);
+                parent.SendHUDStatusMsg(hudStatusType.driving);
 
 				TARGET_EXTENDED target = new TARGET_EXTENDED()
 				{
@@ -215,9 +215,9 @@ namespace GARSALIA.Instruments.BralaZa
 
 				// The HUD is restored to ready or initialize-laser whatever the outcome.
 				if (BralaZa.laserReady)
-					parent.SendHUDStatusMsg(hudStatusType.hsReady);
+					parent.SendHUDStatusMsg(hudStatusType.ready);
 				else
-					parent.SendHUDStatusMsg(hudStatusType.hsInitializeLaser);
+					parent.SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
 
                 drivePending = false;
 
@@ -265,8 +265,8 @@ namespace GARSALIA.Instruments.BralaZa
 				targetSearch.name = "Target Search";
 				// The defaults are a 2000 distance-unit search range and a 15 s timeout; the same
 				// values are used in DoTargetSearch when a parameter is missing.
-				ActionParamDoubleWithRange approxDist = new ActionParamDoubleWithRange("approxDist", 2000, 1, 50000, InstrumentActionParameter.UnitType.Distance);
-				ActionParamDoubleWithRange timeOut = new ActionParamDoubleWithRange("timeOut", 15000, 100, 120000, InstrumentActionParameter.UnitType.Millisecond);
+				ActionParamDoubleWithRange approxDist = new ActionParamDoubleWithRange("approxDist", 2000, 1, 50000, InstrumentActionParameter.UnitType.length);
+				ActionParamDoubleWithRange timeOut = new ActionParamDoubleWithRange("timeOut", 15000, 100, 120000, InstrumentActionParameter.UnitType.time_milliSec);
 				targetSearch.parameters.Add(approxDist);
 				targetSearch.parameters.Add(timeOut);
 			}
@@ -326,11 +326,11 @@ namespace GARSALIA.Instruments.BralaZa
 				_hostEventHandler.OnDriveToPointCompleted(false);
 
 			// refresh hud message
-			parent.SendHUDStatusMsg(hudStatusType.hsLEVELDONE);
+			parent.SendHUDStatusMsg(hudStatusType.completedController);
 			if (BralaZa.laserReady)
-				parent.SendHUDStatusMsg(hudStatusType.hsReady);
+				parent.SendHUDStatusMsg(hudStatusType.ready);
 			else
-				parent.SendHUDStatusMsg(hudStatusType.hsInitializeLaser);
+				parent.SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
 			return success;
 		}
 		#endregion
@@ -370,7 +370,7 @@ namespace GARSALIA.Instruments.BralaZa
 		{
 			try
 			{
-				parent.SendHUDStatusMsg(hudStatusType.hsChangeFace);
+				parent.SendHUDStatusMsg(hudStatusType.changingFace);
 
 				parent.ResetAPITaskID();
 				bool isSuccessfull = parent.WaitForAPITaskID(parent.dev.BKSightOperation(), APIDEVICE_TASK.APIDEVICE_BKSIGHT_OPERATION);
@@ -380,12 +380,12 @@ namespace GARSALIA.Instruments.BralaZa
 					if (parent.taskAborted)
 						logMsg = "BackSight Aborted";
 					logger.Debug(logMsg);
-					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsInitializeLaser, logMsg);
+					parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize, logMsg);
 				}
 
 				else
 				{
-					parent.SendHUDStatusMsg(hudStatusType.hsReady);
+					parent.SendHUDStatusMsg(hudStatusType.ready);
 				}
 				return isSuccessfull;
 			}

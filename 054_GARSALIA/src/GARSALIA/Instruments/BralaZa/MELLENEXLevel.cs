@@ -55,9 +55,9 @@ namespace GARSALIA.Instruments.BralaZa
 		{
 			if (measureLevel == default(InstrumentAction))
 			{
-				measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeasure);
+				measureLevel = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
 				measureLevel.name = "API Level Measurement Parameters";
-				ActionParamDoubleWithRange DwellTime = new ActionParamDoubleWithRange("DwellTime", 5, 1, 60, InstrumentActionParameter.UnitType.Seconds);
+				ActionParamDoubleWithRange DwellTime = new ActionParamDoubleWithRange("DwellTime", 5, 1, 60, InstrumentActionParameter.UnitType.time_sec);
 				measureLevel.parameters.Add(DwellTime);
 				ActionParamInt Samples = new ActionParamInt("Samples", 50);
 				measureLevel.parameters.Add(Samples);
@@ -127,11 +127,11 @@ namespace GARSALIA.Instruments.BralaZa
 			bool isAccurate = true;
 			bool isOutOfRange = false;
 
-			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsDriving,
+			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.driving,
 				"Dwell before quad " + quad.ToString() + ", " + dwellTime.ToString() + " sec");
 
 			InsertDelay(pause);
-			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsLEVELBUSY,
+			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForController,
 				"Measuring Level, Quadrant " + quad.ToString());
 
 			for (int i = 0; i < n; i++)
@@ -164,7 +164,7 @@ namespace GARSALIA.Instruments.BralaZa
 			}
 
 			measurement = readings.Avg();
-			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsLEVELDONE, "Quadrant " + quad.ToString() + " measured.");
+			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.completedController, "Quadrant " + quad.ToString() + " measured.");
 			return true;
 		}
 
@@ -176,7 +176,7 @@ namespace GARSALIA.Instruments.BralaZa
 			// Fixed pose for position 1: y is the azimuth and z is the elevation, -45.
 			NVector tgt1 = new NVector(.179, 0, -45);
 
-			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsDriving, "Moving to Position 1");
+			parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.driving, "Moving to Position 1");
 
 			var target = new TARGET_EXTENDED()
 			{
@@ -196,7 +196,7 @@ namespace GARSALIA.Instruments.BralaZa
 				if (parent.taskAborted)
 					logMsg = "JogTo Aborted";
 				logger.Debug(logMsg);
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsInitializeLaser, logMsg);
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.waitingForLaserStabilize, logMsg);
 				return isSuccessfull;
 			}
 
@@ -209,7 +209,7 @@ namespace GARSALIA.Instruments.BralaZa
 
 			NTransform meas = new NTransform();
 			_hostLevelEventHandlers.OnLevelMeasurement(meas);
-			parent.SendHUDStatusMsg(hudStatusType.hsLEVELDONE);
+			parent.SendHUDStatusMsg(hudStatusType.completedController);
 			return true;
 		}
 
@@ -231,9 +231,9 @@ namespace GARSALIA.Instruments.BralaZa
 			{
 				monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
 				monitorLevel.name = "API Level Monitor Monitor Parameters";
-				ActionParamDoubleWithRange IntervalMS = new ActionParamDoubleWithRange("IntervalMS", 120000, 1, 600000, InstrumentActionParameter.UnitType.Millisecond);
+				ActionParamDoubleWithRange IntervalMS = new ActionParamDoubleWithRange("IntervalMS", 120000, 1, 600000, InstrumentActionParameter.UnitType.time_milliSec);
 				monitorLevel.parameters.Add(IntervalMS);
-				ActionParamDoubleWithRange ThresholdDeg = new ActionParamDoubleWithRange("ThresholdDeg", 0.01, .00001, 45, InstrumentActionParameter.UnitType.Arcmin);
+				ActionParamDoubleWithRange ThresholdDeg = new ActionParamDoubleWithRange("ThresholdDeg", 0.01, .00001, 45, InstrumentActionParameter.UnitType.angle);
 				monitorLevel.parameters.Add(ThresholdDeg);
 			}
 		}
@@ -241,7 +241,7 @@ namespace GARSALIA.Instruments.BralaZa
 		public override bool CanMonitorLevel(out InstrumentAction LevelMonitorParams)
 		{
 			CreateLevelMeasureParameters();
-			LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMeasure);
+			LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
 			LevelMonitorParams.name = measureLevel.name;
 
 			foreach (InstrumentActionParameter param in monitorLevel.parameters)

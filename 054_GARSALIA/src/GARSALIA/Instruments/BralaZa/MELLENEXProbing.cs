@@ -56,7 +56,7 @@ namespace GARSALIA.Instruments.BralaZa
 				radiusMM = 0d;
 				targAtt = new TargetAttributes()
 				{
-					targType = targetType.XTSA_PROBE
+					targType = targetType.tt_probe_default
 				};
 
 				// A failed stylus query returns false with the radius and name left as the query
@@ -68,19 +68,10 @@ namespace GARSALIA.Instruments.BralaZa
 				
 				switch (targAtt.targType)
 				{
-					case targetType.ARMATURE_11_INCH:
+					case targetType.tt_reflector_default:
 						targAtt.canAccommodateTooling = true;
 						break;
-					case targetType.GAGER_STYLUS_PROBE:
-						targAtt.canAccommodateTooling = true;
-						break;
-					case targetType.RF5700_PROBE:
-						targAtt.canAccommodateTooling = false;
-						break;
-					case targetType.RF9000_PROBE:
-						targAtt.canAccommodateTooling = false;
-						break;
-					case targetType.XTSA_PROBE:
+					case targetType.tt_probe_default:
 						targAtt.canAccommodateTooling = true;
 						break;
 					default:
@@ -95,7 +86,7 @@ namespace GARSALIA.Instruments.BralaZa
 				isTargetSelectable = true;
 				targAtt = new TargetAttributes()
 				{
-					targType = targetType.ARMATURE_11_INCH,
+					targType = targetType.tt_reflector_default,
 					canAccommodateTooling = true
 				};
 			}
@@ -112,7 +103,7 @@ namespace GARSALIA.Instruments.BralaZa
 			name = parent.targetTypes[parent.selectedTargetIdx];
 			targAtt = new TargetAttributes()
 			{
-				targType = targetType.ARMATURE_11_INCH
+				targType = targetType.tt_reflector_default
 			};
 
 			return true;
@@ -130,7 +121,7 @@ namespace GARSALIA.Instruments.BralaZa
 			{
 				// Every reflector is listed as the same target type, with both offsets set to its
 				// radius.
-				SelectableTarget t = new SelectableTarget(targetType.ARMATURE_11_INCH, true)
+				SelectableTarget t = new SelectableTarget(targetType.tt_reflector_default, true)
 				{
 					name = parent.targetTypes[i],
 					radialOffset = (parent.targetDiameters[i] * 1000) / 2,
@@ -243,10 +234,10 @@ namespace GARSALIA.Instruments.BralaZa
 			// default single point profile
 			if (!acProfiles.HasActionByName("Single Point"))
 			{
-				InstrumentAction spProfile = new InstrumentAction(InstrumentAction.AcType.ProbeSinglePoint);
+				InstrumentAction spProfile = new InstrumentAction(InstrumentAction.AcType.SinglePt);
 				spProfile.name = "Single Point";
 
-				ActionParamDoubleWithRange spMeasTime = new ActionParamDoubleWithRange("MeasTime Sec", 1, .1, 60, InstrumentActionParameter.UnitType.Seconds);
+				ActionParamDoubleWithRange spMeasTime = new ActionParamDoubleWithRange("MeasTime Sec", 1, .1, 60, InstrumentActionParameter.UnitType.time_sec);
 				ActionParamInt spSigma = new ActionParamInt("Sigma", 2);
 
 				spProfile.parameters.Add(spMeasTime);
@@ -259,11 +250,11 @@ namespace GARSALIA.Instruments.BralaZa
 			// stable points profile
 			if (!acProfiles.HasActionByName("Stable Points"))
 			{
-				InstrumentAction stableProfile = new InstrumentAction(InstrumentAction.AcType.ProbeStableSinglePoint);
+				InstrumentAction stableProfile = new InstrumentAction(InstrumentAction.AcType.StablePt);
 				stableProfile.name = "Stable Points";
 
-				ActionParamDoubleWithRange stableSpace = new ActionParamDoubleWithRange("Stable Space", .1, .01, 1000, InstrumentActionParameter.UnitType.Distance);
-				ActionParamDoubleWithRange stableTime = new ActionParamDoubleWithRange("Stable Time", 1, .01, 100, InstrumentActionParameter.UnitType.Seconds);
+				ActionParamDoubleWithRange stableSpace = new ActionParamDoubleWithRange("Stable Space", .1, .01, 1000, InstrumentActionParameter.UnitType.length);
+				ActionParamDoubleWithRange stableTime = new ActionParamDoubleWithRange("Stable Time", 1, .01, 100, InstrumentActionParameter.UnitType.time_sec);
 
 				stableProfile.parameters.Add(stableSpace);
 				stableProfile.parameters.Add(stableTime);
@@ -274,10 +265,10 @@ namespace GARSALIA.Instruments.BralaZa
 			// continuous distance profile
 			if (!acProfiles.HasActionByName("Continuous Distance"))
 			{
-				InstrumentAction contProfile = new InstrumentAction(InstrumentAction.AcType.ProbeTriggered);
+				InstrumentAction contProfile = new InstrumentAction(InstrumentAction.AcType.ExternalTrigger);
 				contProfile.name = "Continuous Distance";
 
-				ActionParamDoubleWithRange contInc = new ActionParamDoubleWithRange("Increment", 5, .1, 200, InstrumentActionParameter.UnitType.Distance);
+				ActionParamDoubleWithRange contInc = new ActionParamDoubleWithRange("Increment", 5, .1, 200, InstrumentActionParameter.UnitType.length);
 				ActionParamBool stableStart = new ActionParamBool("Stable Start for SMR", true);
 				ActionParamBool loopToIterate = new ActionParamBool("Loop to Iterate for SMR", false);
 				ActionParamBool stableToIterate = new ActionParamBool("Stable to Iterate for SMR", false);
@@ -293,10 +284,10 @@ namespace GARSALIA.Instruments.BralaZa
 			// continuous time profile
 			if (!acProfiles.HasActionByName("Continuous Time"))
 			{
-				InstrumentAction contProfile = new InstrumentAction(InstrumentAction.AcType.ProbeTimer);
+				InstrumentAction contProfile = new InstrumentAction(InstrumentAction.AcType.TemporalScan);
 				contProfile.name = "Continuous Time";
 
-				ActionParamDoubleWithRange contFrequency = new ActionParamDoubleWithRange("Frequency", 300, .5, 350, InstrumentActionParameter.UnitType.Frequency);
+				ActionParamDoubleWithRange contFrequency = new ActionParamDoubleWithRange("Frequency", 300, .5, 350, InstrumentActionParameter.UnitType.frequency);
 				ActionParamBool stableStart = new ActionParamBool("Stable Start for SMR", true);
 
 				contProfile.parameters.Add(contFrequency);
@@ -308,14 +299,14 @@ namespace GARSALIA.Instruments.BralaZa
 			// external trigger profile
 			if (!acProfiles.HasActionByName("External Trigger"))
 			{
-				InstrumentAction extProfile = new InstrumentAction(InstrumentAction.AcType.ProbeHostTriggered);
+				InstrumentAction extProfile = new InstrumentAction(InstrumentAction.AcType.ExternalTrigger);
 				extProfile.name = "External Trigger";
 
 				// need a profile for the probing module
 				// nothing can be supported here except for the
 				// frequency at which the data are acquired
 				// which depends only on the instrument hardware
-				ActionParamDoubleWithRange contFrequency = new ActionParamDoubleWithRange("Frequency", 300, 50, 350, InstrumentActionParameter.UnitType.Frequency);
+				ActionParamDoubleWithRange contFrequency = new ActionParamDoubleWithRange("Frequency", 300, 50, 350, InstrumentActionParameter.UnitType.frequency);
 
 				extProfile.parameters.Add(contFrequency);
 
@@ -407,14 +398,14 @@ namespace GARSALIA.Instruments.BralaZa
             if (ia == default(InstrumentAction)) //didn't find acquisition profile for this name
                 return false;
 
-            if (ia.ActionType == InstrumentAction.AcType.ProbeSinglePoint)
+            if (ia.ActionType == InstrumentAction.AcType.SinglePt)
             {
                 // Single point needs the laser to be ready; otherwise the operator is told to
                 // initialize it.
                 if (BralaZa.laserReady == false)
                 {
-                    parent.SendHUDStatusMsg(hudStatusType.hsLEVELDONE);
-                    parent.SendHUDStatusMsg(hudStatusType.hsInitializeLaser);
+                    parent.SendHUDStatusMsg(hudStatusType.completedController);
+                    parent.SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
                     return false;
                 }
             }
@@ -426,13 +417,13 @@ namespace GARSALIA.Instruments.BralaZa
 			 * MeasInProgress Alert is too late a trigger to find Stable Measurement's start time.
 			 */ 
 
-			if (parent.rtInfo.bIsLaserLockonIP && ia.ActionType != InstrumentAction.AcType.ProbeSinglePoint)
+			if (parent.rtInfo.bIsLaserLockonIP && ia.ActionType != InstrumentAction.AcType.SinglePt)
 			{
-				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.hsError, "Only Single Point is Supported While Using the Probe");
+				parent.SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Only Single Point is Supported While Using the Probe");
 				return false;
 			}
 
-			if (ia.ActionType == InstrumentAction.AcType.ProbeTriggered || ia.ActionType == InstrumentAction.AcType.ProbeTimer)
+			if (ia.ActionType == InstrumentAction.AcType.ExternalTrigger || ia.ActionType == InstrumentAction.AcType.TemporalScan)
 			{
 				// Continuous modes with a stable start wait for the target to be stable, and the
 				// parent restarts the measurement.
@@ -447,7 +438,7 @@ namespace GARSALIA.Instruments.BralaZa
 				}
 			}
 			
-			if (ia.ActionType == InstrumentAction.AcType.ProbeStableSinglePoint)
+			if (ia.ActionType == InstrumentAction.AcType.StablePt)
 			{
 				// A second Measure while the stable-point wait is still in progress cancels it, so
 				// the same button both starts and stops it.

@@ -32,7 +32,7 @@ namespace GARSALIA.Instruments.BralaZa
             logger.Info("otii read and update called ");
             // Only an internal source takes readings from the tracker; any other source keeps the
             // values the host last set.
-            if (currentWeatherAndSettings.sourceType == WeatherStationData.weatherSourceType.WEATHERSTATIONSOURCE_INTERNAL)
+            if (currentWeatherAndSettings.sourceType == WeatherStationData.weatherSourceType.st_internal)
             {
                 logger.Info("internal source");
 
@@ -56,7 +56,7 @@ namespace GARSALIA.Instruments.BralaZa
         {
             logger.Info("otii setweather called");
 
-            bool useInternalConditions = weather.sourceType == WeatherStationData.weatherSourceType.WEATHERSTATIONSOURCE_INTERNAL;
+            bool useInternalConditions = weather.sourceType == WeatherStationData.weatherSourceType.st_internal;
             // The device call runs before any local state changes, so a rejected setting leaves
             // currentWeatherAndSettings as it was. The values are narrowed from double to float,
             // and the call is given 5000u as its final argument.
