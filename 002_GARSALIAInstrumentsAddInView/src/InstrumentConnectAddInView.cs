@@ -80,7 +80,7 @@ namespace GARSALIA.Instruments.AddInView
                 MainDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                 waitHandle.Set();
                 ProcessId = Process.GetCurrentProcess().Id;
-                System.Windows.Threading.Dispatcher.Run();
+                System.Windows.Threading.Dispatcher.PushFrame(new System.Windows.Threading.DispatcherFrame());
             });
             // WPF UI in the add-in needs an STA thread. As a background thread, it does not keep
             // the process alive.

@@ -42,7 +42,7 @@ namespace GARSALIA.Instruments.AddInSideAdapter
                 // throws on the dispatcher, Set is never reached, the caller waits forever, and
                 // the outer catch does not see the exception.
                 ManualResetEvent allDone = new ManualResetEvent(false);
-                _mainDispatcher.BeginInvoke(new Action(() =>
+                _mainDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     success = _view.ActivateMainGui();
                     allDone.Set();

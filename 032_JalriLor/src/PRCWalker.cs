@@ -1,4 +1,4 @@
-using App.NativeLayouts;
+using System.Collections.Generic;
 using System;
 using System.Runtime.InteropServices;
 
@@ -12,34 +12,16 @@ partial class PRCWalker : IDisposable
     protected GARSALIA.Logging.ILogIt Logger;
 
     /// <summary>
-    /// Frees the three native stacks and nulls each field, so a second call finds null and does
-    /// nothing. Each block is handed to its own teardown before delete, with the size it was
-    /// allocated at.
+    /// Clears the three stacks and nulls each field, so a second call finds null and does
+    /// nothing.
     /// </summary>
     unsafe private void ReleaseNativeState()
     {
-        var pEntityStack = this.entityStack;
-        if (pEntityStack != null)
-        {
-            Module1.hsy(pEntityStack);
-            Module1.delete(pEntityStack, 24ul);
-        }
+        this.entityStack?.Clear();
         this.entityStack = null;
-        var pTransformStack = this.transformStack;
-        if (pTransformStack != null)
-        {
-            Module1.jic(pTransformStack);
-            Module1.delete(pTransformStack, 24ul);
-        }
+        this.transformStack?.Clear();
         this.transformStack = null;
-        var pActualParents = this.actualParents;
-        if (pActualParents != null)
-        {
-            // The same pointer is passed twice, as the record block and as the cursor, so the
-            // teardown sees one object under both views.
-            Module1.hva((Record16Bytes60*)pActualParents, (ParentCursor*)pActualParents);
-            Module1.delete(pActualParents, 16ul);
-        }
+        this.actualParents?.Clear();
         this.actualParents = null;
     }
 
@@ -55,11 +37,11 @@ partial class PRCWalker : IDisposable
     /// </summary>
     PRCEntityType depthLimit = PRCEntityType.Invalid;
 
-    unsafe private Block24_124 *entityStack = null;
+    private List<IntPtr> entityStack = new List<IntPtr>();
 
-    unsafe private Block24_108 *transformStack = null;
+    private List<A3DMatrix4x4> transformStack = new List<A3DMatrix4x4>();
 
-    unsafe private Block16_64 *actualParents = null;
+    private List<IntPtr> actualParents = new List<IntPtr>();
 
     /// <summary>
     /// Count of entities reached by the walk, read through GetNumEntitiesVisited.
@@ -82,10 +64,10 @@ partial class PRCWalker : IDisposable
     }
 
     /// <summary>
-    /// Returns the live native stack, not a copy; it changes as the walk moves on and is freed by
+    /// Returns the live stack, not a copy; it changes as the walk moves on and is cleared by
     /// Dispose.
     /// </summary>
-    unsafe public Block24_124* GetEntityStack()
+    public List<IntPtr> GetEntityStack()
     {
         return this.entityStack;
     }
@@ -228,7 +210,7 @@ partial class PRCWalker : IDisposable
     }
 
     /// <summary>
-    /// Native stacks are freed only on an explicit Dispose; a call with disposing false releases
+    /// The stacks are released only on an explicit Dispose; a call with disposing false releases
     /// nothing.
     /// </summary>
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

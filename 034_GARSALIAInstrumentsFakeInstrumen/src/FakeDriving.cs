@@ -109,7 +109,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
             InsertDelay(1500);
 
-            parent.lastDrivenPoint = driveToPoint;
+            parent.lastDrivenPoint = driveToPoint.MakeCopy();
             parent.hasDrivenPoint = true;
             currentDrivePoint = driveToPoint;
             lastDrivenPoint = driveToPoint;
@@ -124,7 +124,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             Random rand = new Random();
             // Random values: the int in [65, 72) and a spread of 0.001 to 0.005 from rand.Next(1,
             // 6)/1000.
-            meas.Add3dProbeMeas(parent.lastDrivenPoint,approachVector, DateTime.Now, rand.Next(65, 72), null, null, ((double)rand.Next(1, 6)) / 1000.0); 
+            meas.Add3dProbeMeas(parent.lastDrivenPoint.MakeCopy(),approachVector, DateTime.Now, rand.Next(65, 72), null, null, ((double)rand.Next(1, 6)) / 1000.0); 
             parent.SendProbeUpdate(meas);
             parent.SendHUDStatusMsg(hudStatusType.waitingForController);
 

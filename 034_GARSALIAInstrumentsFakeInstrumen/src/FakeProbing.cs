@@ -514,7 +514,8 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                 }
                 approach = MeasurementUtilities.GetApproachVector(coord, 4.0);
                 var r2 = new Random();
-                meas3d.Add3dProbeMeas(coord, approach, DateTime.Now, r2.Next(65, 72), null, null, r2.Next(1, 6) / 1000.0);
+                // A copy goes out: the simulated position drifts on after the measurement.
+                meas3d.Add3dProbeMeas(coord.MakeCopy(), approach, DateTime.Now, r2.Next(65, 72), null, null, r2.Next(1, 6) / 1000.0);
                 OnProbingStarted();
                 meas3d.info.Add("Fake Probe Measurement");
                 _hostProbingEventHandlers.OnMeasurement(meas3d);
