@@ -190,7 +190,7 @@ namespace GARSALIA.Data.Metrology
 				// guess stays on.
 				if( initialComparisons.Count == nominalCADCloudsToTest.Count )
 				{
-					double rms = initialComparisons.GetSignedErrorList().RMS();
+					double rms = ProbeOffsetHelper.GetSignedErrorList(initialComparisons).RMS();
 					needsInertialGuess = rms > inertiaPointToleranceMM;
 					logger.Info( $" initial projection of {nominalCADCloudsToTest.Count}, took {stopwatch.Elapsed}, rms = {rms}, intertial guess = {needsInertialGuess}" );
 				}

@@ -487,7 +487,7 @@ namespace GARSALIA.Data.Metrology {
 					// These GDT points are built without a probing direction, unlike the fitted
 					// points above.
 					var gdtMeasurements = extractor.extractionPointsInWorldForGDT.Select(fitPt =>
-						(new GDTMeasurement(fitPt.ToNVector(), null)));
+						(new GDTMeasurement(fitPt.ToNVector(), null, 0)));
 
 					var fitResults = 0.0;
 					var resultStr = "";

@@ -48,6 +48,17 @@ namespace GARSALIA.Data.Metrology
         {
             return pts.Select(nPoint => trans * nPoint).ToList();
         }
+
+        /// <summary>The items in order, in consecutive chunks of chunkSize (the last one may be shorter).</summary>
+        private static List<List<T>> Split<T>(this List<T> items, int chunkSize)
+        {
+            var chunks = new List<List<T>>();
+            for (int i = 0; i < items.Count; i += chunkSize)
+            {
+                chunks.Add(items.GetRange(i, Math.Min(chunkSize, items.Count - i)));
+            }
+            return chunks;
+        }
     
         /// <summary>
         /// Each chunk of linesInChunk lines is voxelized into a private grid of the same voxel

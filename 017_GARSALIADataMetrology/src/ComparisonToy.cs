@@ -258,7 +258,7 @@ namespace GARSALIA.Data.Metrology
             // drift from positions.
             PerformComparisonProjection(positions, hasPoints, ptList, projectionTargets, out probeBundle, cancelToken, Settings.IgnoreEdgeProjections, Settings.RejectOutliers ? Settings.OutlierRejectionTolerance : 0);
 
-            this.SignedErrorList = ProbeOffsetHelper.GetSignedErrorList(probeBundle);
+            this.SignedErrorList = ProbeOffsetHelper.GetSignedErrorList(probeBundle).ToArray();
 
             // The projection checks for cancellation only inside its loop, so a second check here
             // stops the work before any output is built.

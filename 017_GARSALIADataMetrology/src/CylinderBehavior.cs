@@ -288,7 +288,7 @@ namespace GARSALIA.Data.Metrology
 				localExtractionPoints.AddPoints(extractor.extractionPointsInWorld);
 
 				/* Cylindricity Check - using world results from fit*/
-				var points = extractor.extractionPointsInWorld.Select(fitPt => new GDTMeasurement(fitPt.ToNVector())); // in world space
+				var points = extractor.extractionPointsInWorld.Select(fitPt => new GDTMeasurement(fitPt.ToNVector(), null, 0)); // in world space
 				var measurand = 0.0;
 				var errorMsg = "";
 				if (ProviderStubHub.GDTAnalysis.EvaluateSimpleFormCheck(GDTSimpleFormCheckType.Cylindricity, points, compGeom, units, constructor.SettingsBucket.GDTEvaluationMethod, ref measurand, ref errorMsg))

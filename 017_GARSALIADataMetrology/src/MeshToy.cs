@@ -76,7 +76,7 @@ namespace GARSALIA.Data.Metrology
                 this.MeshData = newMesh;
         }
 
-        public void SwapColors(IList<Color> color)
+        public void SwapColors(List<Color> color)
         {
             lock (this)
             {

@@ -695,12 +695,12 @@ namespace GARSALIA.Reshaper.Common
         // The first point sets the reference direction, so it joins the current line.
         if (packIndex == 0)
         {
-          iPack.GetScanningDirection(ref gDir);
+          iPack.GetScanningDirection(out gDir);
           lastGdir = gDir;
         }
         MGPointT<double> ptOnStripe = iPack.PointCoord();
 
-        if (!iPack.GetScanningDirection(ref gDir))
+        if (!iPack.GetScanningDirection(out gDir))
         {
           return null; // Data incomplete
         }
@@ -831,7 +831,7 @@ namespace GARSALIA.Reshaper.Common
         }
       }
 
-      nValueMesh.Values = new double[nValueMesh.Vertices.Count];
+      nValueMesh.Values = new double[nValueMesh.Vertices.Count].ToList();
       for (int i = 0; i < nValueMesh.Vertices.Count; i++)
       {
         if (sumDeviation[i] == null || sumOpNum[i] == null || sumOpNum[i] == 0)

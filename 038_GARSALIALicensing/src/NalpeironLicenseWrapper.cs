@@ -756,8 +756,8 @@ namespace GARSALIA.Licensing
         if (GetCurrentLicenseType(out licenseType))
         {
           DateTime expirationDate = new DateTime();
-          GetLicenseExpirationDate(licenseType, ref expirationDate);
-          return expirationDate;
+          if (GetLicenseExpirationDate(licenseType, ref expirationDate))
+            return expirationDate;
         }
         return null;
       }

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using GARSALIA.Core;
 using GARSALIA.Meshing;
 
-using RshDllNetInterface;
 using GARSALIA.CAD;
 using Poly = ZalviRio.Mesh.IMGPolyhedron;
 using GARSALIA.Reshaper.Common;

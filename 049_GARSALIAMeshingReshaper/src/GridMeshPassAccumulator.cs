@@ -14,8 +14,6 @@ using GARSALIA.Reshaper.Common;
 using ZalviRio;
 using ZalviRio.Math;
 using ZalviRio.Cloud;
-using ZalviRio.Config;
-using ZalviRio.Exchange;
 using ZalviRio.Mesh;
 using ZalviRio.Scanner;
 using ZalviRio.Feature;

@@ -6,9 +6,6 @@ using GARSALIA.Geometry;
 using GARSALIA.Logging;
 using GARSALIA.Meshing;
 using GARSALIA.Reshaper.Common;
-using GarsaliaDllNetExtension;
-using RshDllNetCallback;
-using RshDllNetInterface;
 using ZalviRio;
 using ZalviRio.Cloud;
 using ZalviRio.Feature;
@@ -522,7 +519,7 @@ namespace GARSALIA.Meshing.Reshaper
                 this.ResetProgressExtract();
                 // A returned null means the fit threw. An unqualified fit still returns a result,
                 // with Successful set to false.
-                LocalOutputCloud.BestCircle(circleAlgorithm, out circleCenterRef, out circleNormalRef, out radiusRef, (uint)0, false, out maxErrorRef, out stdDevRef, (IMGMultiLine)null, (IMGCloud)null, (IMGCloud)null, ExtractProgressCallback);
+                LocalOutputCloud.BestCircle(circleAlgorithm, ref circleCenterRef, ref circleNormalRef, ref radiusRef, (uint)0, false, ref maxErrorRef, ref stdDevRef, (IMGMultiLine)null, (IMGCloud)null, (IMGCloud)null, ExtractProgressCallback);
             }
             catch (Exception ex)
             {
@@ -661,7 +658,7 @@ namespace GARSALIA.Meshing.Reshaper
                         try
                         {
                             this.ResetProgressExtract();
-                            LocalOutputCloud.BestRoundSlot(circleAlgorithm, forceSlot, out RectangleCenterRef, out LengthDirRef, out WidthDirRef, out LengthRef, out WidthRef, out maxErrorRef, out stdDevRef);
+                            LocalOutputCloud.BestRoundSlot(circleAlgorithm, forceSlot, ref RectangleCenterRef, ref LengthDirRef, ref WidthDirRef, ref LengthRef, ref WidthRef, ref maxErrorRef, ref stdDevRef);
                         }
                         catch (Exception ex)
                         {
@@ -675,7 +672,7 @@ namespace GARSALIA.Meshing.Reshaper
                         try
                         {
                             this.ResetProgressExtract();
-                            LocalOutputCloud.BestRectangle(circleAlgorithm, forceRectangle, out RectangleCenterRef, out LengthDirRef, out WidthDirRef, out LengthRef, out WidthRef, out maxErrorRef, out stdDevRef, (IMGCloud)null, (IMGCloud)null, (ProgressDelegate)null);
+                            LocalOutputCloud.BestRectangle(circleAlgorithm, forceRectangle, ref RectangleCenterRef, ref LengthDirRef, ref WidthDirRef, ref LengthRef, ref WidthRef, ref maxErrorRef, ref stdDevRef, (IMGCloud)null, (IMGCloud)null, (ProgressDelegate)null);
                         }
                         catch (Exception ex)
                         {
@@ -839,7 +836,7 @@ namespace GARSALIA.Meshing.Reshaper
 
             // MaxError and StdDev are reported as 0 because this path does not read fit error
             // figures from the output information.
-            modifiedCircle.Set(rNominalPlanePoint, theNormal, circleResult.GetRadius());
+            modifiedCircle.Frame.SetOriginAndZAxis(rNominalPlanePoint, theNormal); modifiedCircle.Radius = circleResult.GetRadius();
 
 
             return new GeometryExtractionResult

@@ -38,16 +38,12 @@ namespace GARSALIA.Meshing.Reshaper
         /// <returns>Async boolean status</returns>
         public Task<bool> Init()
         {
-            // Once set, later calls report success without activating again, even if the first
-            // activation failed.
+            // Once an activation has succeeded, later calls report success without activating
+            // again; until then each call activates and reports that result.
             if (_initialized)
             {
                 return Task.Run(() => { return true; });
             }
-
-            // The flag is set before the activation task runs, so a concurrent or later call never
-            // waits for or sees the real result.
-            _initialized = true;
 
             return Task.Run(() =>
             {
@@ -57,7 +53,8 @@ namespace GARSALIA.Meshing.Reshaper
                 new MGPolyhedron();
                 // Success only on the activation-OK return value; any other return value yields
                 // false.
-                return result == MEActiveLicenseReturn.enumActiveLicenseReturnActivationOK;
+                _initialized = result == MEActiveLicenseReturn.enumActiveLicenseReturnActivationOK;
+                return _initialized;
             });
         }
 
@@ -333,14 +330,15 @@ namespace GARSALIA.Meshing.Reshaper
 
         ~ReshaperMeshingOperations()
         {
-            // The finalizer releases the kernel licence whether or not Dispose ran before.
+            // The finalizer releases the kernel licence when Dispose did not run before.
             MLicense mLicense = new MLicense();
             mLicense.ReleaseLicense();
             Dispose(false);
         }
 
         /// <summary>
-        /// Only an explicit Dispose marks the object disposed and suppresses the finalizer.
+        /// Only an explicit Dispose marks the object disposed and suppresses the finalizer, so it
+        /// releases the kernel licence itself.
         /// </summary>
         protected void Dispose(bool disposing)
         {
@@ -348,6 +346,7 @@ namespace GARSALIA.Meshing.Reshaper
             {
                 if (disposing)
                 {
+                    new MLicense().ReleaseLicense();
                     _disposed = true;
                     GC.SuppressFinalize(this);
                 }

@@ -281,7 +281,7 @@ namespace SA
             result.Notify = false;
             result.LicenseType = _licenseService.CurrentLicenseType;
 
-            if (_licenseService.ExpirationDate.HasValue && (_licenseService.CurrentLicenseType != NalpeironLicenseWrapper.LicenseType.iNet))
+            if (_licenseService.ExpirationDate.HasValue && (_licenseService.CurrentLicenseType != NalpeironLicenseWrapper.LicenseType.UnknownLicense))
             {
                 DateTime licenseExpirationDate = _licenseService.ExpirationDate.Value;
                 TimeSpan timeSpanOfLastDayOfLicense;
@@ -299,7 +299,7 @@ namespace SA
                     if (result.DaysLeftBeforeExpiration < 1)
                     {
                         //Already expired, barf
-                        if (_licenseService.CurrentLicenseType == NalpeironLicenseWrapper.LicenseType.iSubscription)
+                        if (_licenseService.CurrentLicenseType == NalpeironLicenseWrapper.LicenseType.SubscriptionLicense)
                         {
                             // Expired subscriptions warn only on multiples of 15 days, for example
                             // 0, -15 or -30. Days in between stay silent.

@@ -92,7 +92,7 @@ namespace UI.Licensing.ViewModels
 
         public async void FireAppCloseEvent()
         {
-            await Task.Run(() => Notifier.FireAppEvent(AppProjectEvent.ApplicationClose, true));
+            await Task.Run(() => Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, true));
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace UI.Licensing.ViewModels
 
         public async void FireAppCloseEvent()
         {
-            await Notifier.FireAppEvent(AppProjectEvent.ApplicationClose, true);
+            await Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, true);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace UI.Licensing.ViewModels
 
         void Close()
         {
-            Notifier.FireAppEvent(UI.Interfaces.AppProjectEvent.ApplicationClose, true);
+            Notifier.FireAppEvent(UI.Interfaces.AppProjectEvent.RequestApplicationClose, true);
         }
 
         public ICommand OnShutdown
