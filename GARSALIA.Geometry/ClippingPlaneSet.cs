@@ -38,6 +38,15 @@ namespace GARSALIA.Geometry
             _inverses = null;
         }
 
+        /// <summary>True when both sets hold as many planes, pairwise equal within tolerance.</summary>
+        public bool IsEqualWithinTolerance(ClippingPlaneSet other)
+        {
+            if (other == null || other._planes.Count != _planes.Count) return false;
+            for (int i = 0; i < _planes.Count; i++)
+                if (!_planes[i].IsEqualWithinTolerance(other._planes[i])) return false;
+            return true;
+        }
+
         public bool IsPointClipped(NVector point)
         {
             var inverses = _inverses ??= _planes.Select(p => !p.Frame).ToList();

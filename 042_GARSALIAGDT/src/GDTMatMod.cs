@@ -11,5 +11,9 @@ namespace GARSALIA.GDT
         RFS,
         MMC,
         LMC,
+        // Values older files may hold; reset on load.
+        MMB,
+        Max,
+        Maximum,
     }  
 }
