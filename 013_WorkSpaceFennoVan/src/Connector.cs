@@ -121,7 +121,7 @@ namespace WorkSpace.FennoVan
 
 				// handle facadeless switches
 				var appProjNotify = IoC.Current.Container.GetInstance<IAppProjectNotify>();
-				_facadeDiesToken = appProjNotify.RegisterAppEvent(AppProjectEvent.Dies, OnFacadeWillDieEvent);
+				_facadeDiesToken = appProjNotify.RegisterAppEvent(AppProjectEvent.FacadeWillDie, OnFacadeWillDieEvent);
 
 				AddFennoVanInstrument();
 			}
