@@ -30,5 +30,10 @@ public enum ToastSeverity
 	Notification,
 	Status,
 	Warning,
-	Error
+	Error,
+	Alert,
+	FatalError,
+	Important,
+	InProgress,
+	Info
 }

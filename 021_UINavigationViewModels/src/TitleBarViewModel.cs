@@ -111,7 +111,7 @@ namespace UI.Navigation.ViewModels
             // Each subscription token kept here is disposed in OnDispose; a new subscription needs
             // a matching Dispose there, or its handler keeps this view model reachable from the
             // aggregator.
-            _facadeWillDieToken = Notifier.RegisterAppEvent(AppProjectEvent.ProjectWillDie, OnFacadeWillDieEvent);
+            _facadeWillDieToken = Notifier.RegisterAppEvent(AppProjectEvent.FacadeWillDie, OnFacadeWillDieEvent);
 
             // Saving changes state that bindings read through Facade, so the whole Facade property
             // is re-raised rather than one derived value.

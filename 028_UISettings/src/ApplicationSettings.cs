@@ -367,7 +367,7 @@ namespace UI.Settings
 
                 bool extractSurfacePointsFromCad = false;
                 info.GetValue("_extractSurfacePointsFromCad", ref extractSurfacePointsFromCad);
-                _cadExtractionMode = extractSurfacePointsFromCad ? CadExtractionMode.CADToleranceMode : CadExtractionMode.Disabled;
+                _cadExtractionMode = extractSurfacePointsFromCad ? CadExtractionMode.CadSurfacePoints : CadExtractionMode.Disabled;
             }
             else
             {

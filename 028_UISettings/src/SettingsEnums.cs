@@ -37,6 +37,7 @@ namespace UI.Settings
         TextImport = 50,
         CadImport = 51,
         TestProject = 99,
+        MetrologyProject = 100
     }
     public enum DateFormat
     {

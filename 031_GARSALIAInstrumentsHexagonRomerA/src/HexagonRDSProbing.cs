@@ -92,12 +92,12 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 // Keys are the button number, with an "L" suffix for the long press of that
                 // button; the lookups below depend on these exact keys.
                 Dictionary<string, ProgrammableButton> buttonDictionary = new Dictionary<string, ProgrammableButton>() {
-                    { "1",new ProgrammableButton(){buttonNum = 1, hitType = GARSALIA.Instruments.ProgrammableButton.HitType.ShortHit } },
-                    { "1L",new ProgrammableButton(){buttonNum = 1, hitType = GARSALIA.Instruments.ProgrammableButton.HitType.LongHit } },
-                    { "2",new ProgrammableButton(){buttonNum = 2, hitType = GARSALIA.Instruments.ProgrammableButton.HitType.ShortHit } },
-                    { "2L",new ProgrammableButton(){buttonNum = 2, hitType = GARSALIA.Instruments.ProgrammableButton.HitType.LongHit } },
-                    { "3",new ProgrammableButton(){buttonNum = 3, hitType = GARSALIA.Instruments.ProgrammableButton.HitType.ShortHit } },
-                    { "3L",new ProgrammableButton(){buttonNum = 3, hitType = GARSALIA.Instruments.ProgrammableButton.HitType.LongHit } },
+                    { "1",new ProgrammableButton(){buttonNum = 1, hitType = (int)GARSALIA.Instruments.ProgrammableButton.eButtonHitType.shortClick } },
+                    { "1L",new ProgrammableButton(){buttonNum = 1, hitType = (int)GARSALIA.Instruments.ProgrammableButton.eButtonHitType.longHold } },
+                    { "2",new ProgrammableButton(){buttonNum = 2, hitType = (int)GARSALIA.Instruments.ProgrammableButton.eButtonHitType.shortClick } },
+                    { "2L",new ProgrammableButton(){buttonNum = 2, hitType = (int)GARSALIA.Instruments.ProgrammableButton.eButtonHitType.longHold } },
+                    { "3",new ProgrammableButton(){buttonNum = 3, hitType = (int)GARSALIA.Instruments.ProgrammableButton.eButtonHitType.shortClick } },
+                    { "3L",new ProgrammableButton(){buttonNum = 3, hitType = (int)GARSALIA.Instruments.ProgrammableButton.eButtonHitType.longHold } },
                 };
                 programmableButtons = new ProgrammableButtons("Arm Buttons", buttonDictionary);
                 // Functions must be registered before SetButtonFunction can bind a button to them

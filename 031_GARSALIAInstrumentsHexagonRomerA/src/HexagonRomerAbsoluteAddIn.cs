@@ -176,8 +176,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
         }
 
         /// <summary>
-        /// This cancels both token sources and never replaces them, and because they are static, a
-        /// later connect in the same process finds them already cancelled and does not wait.
+        /// This cancels both token sources; Connect makes fresh ones before each connection.
         /// </summary>
         internal static void ConnectionEventReceived(rdsAPI caller)
         {
@@ -199,6 +198,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
         {
             conStatus = new StatusChangedEventArgs();
             connectedConnectionAttributes = null;
+            connectionReceivedTokenSource = new CancellationTokenSource();
+            connectionWaitTokenSource = new CancellationTokenSource();
             (_modeling as HexagonRDSModeling).SetParent(this);
             ScanDataHandler += OnScannerData;
             ProbeUpdateHandler += OnProbeUpdate;
@@ -236,7 +237,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 {
                     SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                         "RDS is configured for Tracker. Set it to Arm in RDS Control Panel, close Control Panel, let RDS finish, and then reconnect.");
-                    rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.RDS_CONTROL_PANEL_TRACKER_CONFIG);
+                    rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.stages);
                 }
                 else
                 {
@@ -251,7 +252,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             {
                 SendHUDStatusMsgwGenStatStrg(hudStatusType.error,
                     "RDS is configured for Tracker. Set it to Arm in RDS Control Panel, close Control Panel, let RDS finish, and then reconnect.");
-                rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.RDS_CONTROL_PANEL_TRACKER_CONFIG);
+                rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.stages);
             }
             else
             {
@@ -362,7 +363,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
 
         public bool SetGARSALIAFilterParameters()
         {
-            rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.RDS_CONTROL_PANEL_SCAN_FILTERING);
+            rds.DisplaySettings(cRDS_API.eRDSControlPanelSection.setup);
             return true;
         }
 
@@ -494,7 +495,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
 
         public override ImageTransferWrapper GetBitmap()
         {
-            return new ImageTransferWrapper((System.Drawing.Image)Resources.romer_absolute_arm);
+            return new ImageTransferWrapper(Resources.romer_absolute_arm);
         }
 
         public ProgrammableButton GetMeasureButton()
@@ -787,7 +788,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 // joints. The fixed indexes below need at least five joints, so fewer angles
                 // throw.
                 for (int ja = 0; ja < armPos.Angles.Length - 1; ja++)
-                    hexJointAngles.Add(armPos.Angles[ja] / MathRange.D2R);
+                    hexJointAngles.Add(armPos.Angles[ja] / NumConst.DtoR);
                 // adjust the joints to conform to Hex expectations
                 hexJointAngles[0] += 180;
                 hexJointAngles[1] = hexJointAngles[1] + 90;
@@ -892,7 +893,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
 
             var hexJointAngles = new List<double>();
             for (int ja = 0; ja < armPos.Angles.Length - 1; ja++)
-                hexJointAngles.Add(armPos.Angles[ja] / MathRange.D2R);
+                hexJointAngles.Add(armPos.Angles[ja] / NumConst.DtoR);
             // adjust the joints to conform to Hex expectations
             hexJointAngles[0] += 180;
             hexJointAngles[1] = hexJointAngles[1] + 90;
@@ -1115,10 +1116,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         // should not be adding points with Z == 10000
                         // these are holes to rays like a hole in a piece of cheese
                         // was causing exceptions in the appfx measurement plotting
-                        if (tilePoints[x * tileHeader.Width + y].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + y].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + y].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + y].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[2]));
                     }
                     scannerMeas.cloudData.AddScanLine(scan);
                 }
@@ -1173,10 +1174,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         for (int y = 0; y < tileHeader.Height; y++)
                         {
-                            if (tilePoints[x * tileHeader.Width + y].SystemXYZ[2] < 10000)
-                                scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + y].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[2]));
+                            if (tilePoints[x * tileHeader.Height + y].SystemXYZ[2] < 10000)
+                                scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + y].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[2]));
                         }
                         if (scan.points.Count > 0)
                             scanMeas.cloudData.AddScanLine(scan);
@@ -1185,28 +1186,28 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         // Middle columns keep only their first two and last two rows, so the
                         // preview carries the outline of the tile rather than its interior points.
-                        if (tilePoints[x * tileHeader.Width].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height].SystemXYZ[2]));
 
-                        if (tilePoints[x * tileHeader.Width + 1].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + 1].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + 1].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + 1].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + 1].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + 1].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + 1].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + 1].SystemXYZ[2]));
 
                         // For a middle column only two points from each end are kept, so this
                         // branch reaches into the interior at Height - 2 and Height - 1 and
                         // expects Height to be at least 2.
-                        if (tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[2]));
 
-                        if (tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[2]));
 
                         // A middle column needs at least two valid points to be kept, while an
                         // edge column above needs only one.

@@ -269,14 +269,14 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 // messages were not READY.
                 if (!firstMessageReceieved)
                 {
-                    if (arm.ArmType == Romer.RDS_API.cRDS_API.eRDSArmType.eRDSAT_RA_05_RD_TRACKER)
+                    if (arm.ArmType == Romer.RDS_API.cRDS_API.eRDSArmType.ePhoenixWrist)
                     {
                         rdsConfiguredForTracker = true;
                     }
                     lastTemperature = arm.ExternalTemperature;
                 }
 
-                if (arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.STATUS_READY || arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.STATUS_BUSY)
+                if (arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.eArmStatus_Connected || arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.eArmStatus_Found)
                 {
                     if (!firstMessageReceieved)
                     {
@@ -336,7 +336,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         }
                     }
                 }
-                else if (connectedToArm && arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.STATUS_NONE)
+                else if (connectedToArm && arm.ArmStatus == Romer.RDS_API.cRDS_API.eArmStatus.eArmStatus_Powered)
                 {
                     String status = ByteArrayToString(arm.ArmStatusText);
                     SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Arm DISCONNECTED! " + status);
@@ -430,8 +430,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 processingPosition = true;
 
                 // The scan-line stopwatch is stopped while the scanner streams, so forced probe
-                // updates are suppressed. It is started again on EVENT_SCANNING_STOP.
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_SCANNING_START) != 0)
+                // updates are suppressed. It is started again on ScanFinished.
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.ScanStarting) != 0)
                 {
                     scanLineUpdateSW.Stop();
                     forceProbeUpdateWhileScanning = false;
@@ -441,7 +441,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     logger.Info("EVENT_SCANNING_START");
                 }
 
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_SCANNING_STOP) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.ScanFinished) != 0)
                 {
                     if (probeType != eProbeType.eRDSPT_RD_TRACKER)
                         parent.SendScanStopped();
@@ -453,7 +453,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 // The HUD message goes out only when the limit state changes, plus once for the
                 // very first packet. firstPositionReceived forces that initial report in either
                 // direction.
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_ENCODERS_LIMIT) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_ENCODERS_LIMIT) != 0)
                 {
                     syncedScanData = false;
                     if (!encoderOverLimit || !firstPositionReceived)
@@ -477,8 +477,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
 
                 // This step runs after the encoder-limit branch. It overwrites syncedScanData on
                 // every packet, so the scan-start value only survives if the same packet also
-                // carries EVENT_ENCODERS_SYNCHRONIZED.
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_ENCODERS_SYNCHRONIZED) != 0)
+                // carries ScanTriggered.
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.ScanTriggered) != 0)
                 {
                     syncedScanData = bReliablePos;
                 }
@@ -504,7 +504,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 }
                 if (probeType == Romer.RDS_API.cRDS_API.eProbeType.eRDSPT_TRIGGER)
                 {
-                    if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_TRIGGER) != 0)
+                    if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_TRIGGER) != 0)
                     {
                         if (!encoderOverLimit && !parent.scannerOn)
                         {
@@ -518,26 +518,26 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 // measure button, and only while the scanner is off. The hardware button index
                 // maps to a host button number as follows: BUTTON1 becomes 2, BUTTON2 becomes 1,
                 // and BUTTON3 stays 3.
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON1_PUSH) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON1_PUSH) != 0)
                 {
                     if (!parent.scannerOn && measButtonNum != 2)
-                        OnButtonEvent(2, (int)ProgrammableButton.hitTypesEnum.HIT_TYPE_HARD_KEY_PRESSED);
+                        OnButtonEvent(2, (int)ProgrammableButton.eButtonHitType.shortClick);
                 }
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON2_PUSH) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON2_PUSH) != 0)
                 {
                     if (!parent.scannerOn && measButtonNum != 1)
-                        OnButtonEvent(1, (int)ProgrammableButton.hitTypesEnum.HIT_TYPE_HARD_KEY_PRESSED);
+                        OnButtonEvent(1, (int)ProgrammableButton.eButtonHitType.shortClick);
                 }
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON3_PUSH) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON3_PUSH) != 0)
                 {
                     if (!parent.scannerOn && measButtonNum != 3)
-                        OnButtonEvent(3, (int)ProgrammableButton.hitTypesEnum.HIT_TYPE_HARD_KEY_PRESSED);
+                        OnButtonEvent(3, (int)ProgrammableButton.eButtonHitType.shortClick);
                 }
                 // On the measure button, a down event takes an immediate point if the position is
                 // reliable. It also restarts the hold timer used for the long-press check further
                 // down. With a trigger probe attached, only a HUD notice is shown, because trigger
                 // probes measure through EVENT_TRIGGER.
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON1_DOWN) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON1_DOWN) != 0)
                 {
                     if (measButtonNum == 2)
                     {
@@ -560,10 +560,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         }
                     }
                     else
-                        OnButtonEvent(2, (int)ProgrammableButton.hitTypesEnum.HIT_TYPE_HARD_KEY_DOWN);
+                        OnButtonEvent(2, (int)ProgrammableButton.eButtonHitType.shortClick);
                 }
 
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON2_DOWN) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON2_DOWN) != 0)
                 {
                     logger.Trace("button 1 pressed");
                     if (measButtonNum == 1)
@@ -585,9 +585,9 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         }
                     }
                     else
-                        OnButtonEvent(1, (int)ProgrammableButton.hitTypesEnum.HIT_TYPE_HARD_KEY_DOWN);
+                        OnButtonEvent(1, (int)ProgrammableButton.eButtonHitType.shortClick);
                 }
-                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON3_DOWN) != 0)
+                if ((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON3_DOWN) != 0)
                 {
                     logger.Trace("button 3 pressed");
                     if (measButtonNum == 3)
@@ -609,14 +609,14 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         }
                     }
                     else
-                        OnButtonEvent(3, (int)ProgrammableButton.hitTypesEnum.HIT_TYPE_HARD_KEY_DOWN);
+                        OnButtonEvent(3, (int)ProgrammableButton.eButtonHitType.shortClick);
                 }
 
 
 
                 // Releasing the measure button ends probing and the point scan, and stops the hold
                 // timer. This prevents a late long press from firing after release.
-                if (((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON1_UP) != 0))
+                if (((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON1_UP) != 0))
                 {
                     if (measButtonNum == 2)
                     {
@@ -630,7 +630,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     }
                 }
 
-                if (((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON2_UP) != 0))
+                if (((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON2_UP) != 0))
                 {
                     logger.Trace("button 1 released");
                     if (measButtonNum == 1)
@@ -644,7 +644,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         measButtonDownSW.Stop();
                     }
                 }
-                if (((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEvents.EVENT_BUTTON3_UP) != 0))
+                if (((pos.EventType & (uint)Romer.RDS_API.cRDS_API.eRDSEventType.EVENT_BUTTON3_UP) != 0))
                 {
                     logger.Trace("button 3 released");
                     if (measButtonNum == 3)

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 namespace UI.Interfaces.Data
 {
     /// <summary>The facade's property panel (UI.Navigation.ViewModels.PropertyMapViewModel).</summary>
-    public interface IPropertyMap : IRefreshable, IDisposable
+    public interface IPropertyMap : IMultiPanel, IDisposable
     {
         void LoadItems(IEnumerable<object> toLoad);
         void UpdateForToySwap(IToyViewModel oldVm, IToyViewModel newVm);
-        void RemoveItemFromPanel(IToyViewModel toyVmToRemove);
     }
 }

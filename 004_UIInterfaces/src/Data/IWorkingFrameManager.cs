@@ -43,6 +43,9 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Fires when the working frame has finished computing its toy.
         /// </summary>
-        Computed
+        Computed,
+        Initialized,
+        WorkingFrameSet,
+        WorkingFrameUpdated
     }
 }

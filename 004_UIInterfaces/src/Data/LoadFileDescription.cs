@@ -29,6 +29,11 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Unable to create Building from file.
         /// </summary>
-        UnableToWrapBuilding
+        UnableToWrapBuilding,
+        CorruptedContents,
+        CouldNotLoad,
+        InvalidFormat,
+        ParseFailure,
+        Reconstructed
     }
 }

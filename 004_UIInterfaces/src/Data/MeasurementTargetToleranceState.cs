@@ -39,6 +39,9 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Target has measurements but no tolerance.
         /// </summary>
-        MeasurementsNoTol
+        MeasurementsNoTol,
+        NoTolerancesSetWithMeasurementsNoData,
+        TolerancesSetMeasurementsHasDataBadComputation,
+        Valid
     }
 }

@@ -29,6 +29,13 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// At that more than one zone is selected, but the zones are of different UI types.
         /// </summary>
-        Surface
+        Surface,
+        Above,
+        Flat,
+        ISO,
+        MZLeftUnbound,
+        MZdiameter,
+        MZspherical,
+        MZtangentplane
     }
 }

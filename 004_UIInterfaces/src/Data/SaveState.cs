@@ -27,5 +27,9 @@ namespace UI.Interfaces.Data
         /// The file is read only
         /// </summary>
         FileIsReadOnly = 4,
+        /// <summary>
+        /// Both building and facade saved: a save starts from this and loses the bit of any part that fails.
+        /// </summary>
+        Success = BuildingSaved | FacadeSaved
     }
 }

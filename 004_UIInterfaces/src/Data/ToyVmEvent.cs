@@ -28,6 +28,17 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Toy has become connected
         /// </summary>
-        Connected
+        Connected,
+        ConnectionChanged,
+        Deleted,
+        Destroyed,
+        ProbingProbeChanged,
+        Processor,
+        Refreshed,
+        Removed,
+        ToyChangedEvent,
+        ToyDeleted,
+        VisibilityChanged,
+        VisibilityStateChanged
     }
 }

@@ -14,6 +14,10 @@ namespace UI.Interfaces.Data
         /// The Class in which this instance resides is being 
         /// teared down.
         /// </summary>
-        Disposed
+        Disposed,
+        ClearUnitFormatterCache,
+        PropertyChanged,
+        Renumber,
+        Last
     }
 }

@@ -28,6 +28,40 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// The item is not applicable.
         /// </summary>
-        NotApplicable
+        NotApplicable,
+        AlwaysHidden,
+        AlwaysShow,
+        Browser,
+        CollectionItem,
+        Complete,
+        Everything,
+        Excluded,
+        Grayed,
+        HUD,
+        HiddenAbsolute,
+        HiddenEverywhere,
+        HiddenWithChildren,
+        HideByDefault,
+        ImplicitlyHidden,
+        ImplicitlyShown,
+        InStageAutoAddToStageUserCanToggle,
+        Invalid,
+        Locked,
+        MetrologyStationEditor,
+        Mixed,
+        None,
+        Off,
+        On,
+        PartiallyHidden,
+        PartiallyVisible,
+        ShowByDefault,
+        ShowText,
+        ShownButAncestorsDisabled,
+        ShownButAncestorsHidden,
+        Translucent,
+        VMV_OnInitialDataTablePopulate,
+        VisibleBW,
+        VisibleButLocked,
+        VisibleOnly
     }
 }

@@ -38,6 +38,11 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// Extract from the topological descriptions of CAD
         /// </summary>
-        CadGeneralSurface = 4
+        CadGeneralSurface = 4,
+
+        /// <summary>
+        /// No nominal is extracted from CAD.
+        /// </summary>
+        Disabled
     }
 }

@@ -18,6 +18,8 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// Create a new CAD model
         /// </summary>
-        CopyToNewCad
+        CopyToNewCad,
+        Copy,
+        Extract
     }
 }

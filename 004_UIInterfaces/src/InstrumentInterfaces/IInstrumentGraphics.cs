@@ -4,7 +4,6 @@ using UI.Interfaces.Managers;
 
 using GARSALIA.Core;
 using GARSALIA.GraphicsPanes;
-using GARSALIA.GraphicsPanes.HelperCollections;
 using GARSALIA.Instruments;
 
 namespace UI.Interfaces.InstrumentInterfaces

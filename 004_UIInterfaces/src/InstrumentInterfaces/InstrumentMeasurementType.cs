@@ -28,6 +28,9 @@ namespace UI.Interfaces.InstrumentInterfaces
         /// <summary>
         /// Bundling points together.
         /// </summary>
-        Bundle
+        Bundle,
+        Dimension,
+        NativeProbingMode,
+        Probe
     }
 }

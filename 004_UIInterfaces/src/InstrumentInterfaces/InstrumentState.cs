@@ -64,6 +64,13 @@ namespace UI.Interfaces.InstrumentInterfaces
         /// <summary>
         /// Instrument is moving on its own volition.
         /// </summary>
-        Driving = 30
+        Driving = 30,
+        Complete = 31,
+        Computing,
+        FollowModeActive,
+        Idle,
+        ScanningInProcess,
+        StartCheck,
+        UserActionRequired
     }
 }

@@ -18,6 +18,7 @@ namespace UI.Interfaces.InstrumentInterfaces
         /// <summary>
         /// Scanning is operating presently.
         /// </summary>
-        Active = 2
+        Active = 2,
+        ScanModeInactive
     }
 }

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using GARSALIA.Data.Metrology;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Interfaces.InstrumentInterfaces
 {

@@ -91,7 +91,7 @@ namespace UI.WpfCore
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(lightTheme);
                     break;
                 //1990
-                case ColorTheme.NineteenNinety:
+                case ColorTheme.NineteenNinetyTheme:
                     System.Windows.Application.Current.Resources.MergedDictionaries.Remove(darkTheme);
                     System.Windows.Application.Current.Resources.MergedDictionaries.Remove(lightTheme);
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(nineteenNinety);

@@ -36,7 +36,7 @@ namespace UI.Graphics3D.Views
         public CalloutOverlayView()
         {
             InitializeComponent();
-            _appReadyToken = IoC.Current.Container.GetInstance<IAppProjectNotify>()?.RegisterAppEvent(AppProjectEvent.AppReady, OnAppReadyEvent);
+            _appReadyToken = IoC.Current.Container.GetInstance<IAppProjectNotify>()?.RegisterAppEvent(AppProjectEvent.ApplicationReady, OnAppReadyEvent);
             DataContextChanged += CalloutOverlayView_DataContextChanged;
             Loaded += OnLoaded;
             MouseEnter += OnMouseEnter;

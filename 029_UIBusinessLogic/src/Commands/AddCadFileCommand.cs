@@ -212,7 +212,7 @@ namespace UI.BusinessLogic.Commands
                     // Add the file to the recent files list
                     var recentFileToAdd = new UI.Settings.FileInfo(CadFilePath)
                     {
-                        FileType = FileTypes.CAD | FileTypes.DesignImport | FileTypes.GoldImport
+                        FileType = FileTypes.CadImport
                     };
                     await RecentFilesSettings.Instance.AddToListOfRecentImportFiles(recentFileToAdd);
                 }

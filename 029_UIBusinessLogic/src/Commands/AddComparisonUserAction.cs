@@ -45,7 +45,7 @@ namespace UI.BusinessLogic.Commands
             });
             // Point clouds and cloud bundles under the input bucket are set to
             // VisibilityState.none.
-            var setVisibility = new SetVisibilityStep(getToys, VisibilityState.none);
+            var setVisibility = new SetVisibilityStep(getToys, VisibilityState.None);
 
             var steps = new List<IPromptStep>()
             {

@@ -79,7 +79,7 @@ namespace UI.BusinessLogic.Commands
 
         private async Task SetSourceBundleVisibility(bool show)
         {
-            var visibility = show ? VisibilityState.Shown : VisibilityState.Hidden;
+            var visibility = show ? VisibilityState.Visible : VisibilityState.Hidden;
             // Acts on the bundles now inside the new bucket, not on the originals, so after a copy
             // the originals stay visible.
             var toysToModify = (FirstNewCubbyCreated.GetToy() as CloudBundle)?.GetScanBucket().Children

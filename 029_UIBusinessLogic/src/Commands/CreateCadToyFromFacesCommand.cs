@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.Commands
 
             // Shows each source CAD model once, as a nested command that is undone together with
             // this one.
-            var setVisCmd = new SetVisibilityCommand(Facade, FacesToCopy.Select(f => (f.Ob as IExposeToy)?.GetToy() as CADToy).Distinct(), VisibilityState.Shown);
+            var setVisCmd = new SetVisibilityCommand(Facade, FacesToCopy.Select(f => (f.Ob as IExposeToy)?.GetToy() as CADToy).Distinct(), VisibilityState.Visible);
             await DoNestedCommand(setVisCmd);
 
             RequestDirtSweep();

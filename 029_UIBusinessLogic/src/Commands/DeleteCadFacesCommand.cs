@@ -281,7 +281,7 @@ namespace UI.BusinessLogic.Commands
                 SaveCADStateForModelsWithEditedFaces();
 
                 var sw = Stopwatch.StartNew();
-                CadHelper.ModifyFaces(_facesToEdit, CadFaceOperation.Delete);
+                CadHelper.ModifyFaces(_facesToEdit, CadFaceOperation.Remove);
                 logger.Trace($"deleted {_facesToEdit.Count} faces in {sw.Elapsed.TotalMilliseconds} ms");
             }
             catch (Exception ex)

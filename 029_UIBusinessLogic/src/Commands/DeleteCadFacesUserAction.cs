@@ -22,7 +22,7 @@ namespace UI.BusinessLogic.Commands
         /// </summary>
         protected override async Task OnExecute()
         {
-            var prompt = new PromptWorkflow(Facade, new FaceOperationStep(CadFaceOperation.Delete),
+            var prompt = new PromptWorkflow(Facade, new FaceOperationStep(CadFaceOperation.Remove),
                 () => Strings.DeleteCadFacesMenuDescription);
 
             Facade.PromptingManager.BeginPrompt(prompt);

@@ -104,7 +104,7 @@ namespace UI.BusinessLogic.Commands
                     }
                     AddToUndo(blocksCreated);
 
-                    var fileInfo = new FileInfo(FilePath) { FileType = FileTypes.MetrologyData };
+                    var fileInfo = new FileInfo(FilePath) { FileType = FileTypes.TextImport };
                     await OverwriteSettingsProfile<RecentFilesSettings>.Instance.AddToListOfRecentImportFiles(fileInfo);
                     RequestDirtSweep();
                 }

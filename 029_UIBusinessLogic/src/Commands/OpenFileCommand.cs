@@ -33,7 +33,7 @@ namespace UI.BusinessLogic.Commands {
         public override async Task Do() {
             // A missing file is reported through Result without showing the status dialog.
             if (!File.Exists(FilePath)) {
-                Result = new LoadFileResult { Result = LoadFileDescription.FileNotFound };
+                Result = new LoadFileResult { Result = LoadFileDescription.FileDoesNotExist };
                 return;
             }
             using (new StatusDialogViewModel(
@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands {
                 statusUpdate: new StatusUpdater(Strings.Please_Wait___, string.Format(Strings._0__in_progress___, Description))))
             {
                 Result = await IoC.Current.Container.GetInstance<IFacadeManager>().OpenFile(FilePath, Rebuild);
-                if (Result.Result == LoadFileDescription.Success) {
+                if (Result.Result == LoadFileDescription.NoError) {
                     // The instrument is connected, the recent list updated and the workspace
                     // pushed only after a successful load.
                     await new ConnectInstrumentFileOpenCommand(Result.LoadedFacade).Do();

@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Commands {
         public static async Task Finish(LoadFileResult result, string filePath, bool mainFacade = true) {
             ShowToastPayload toastSpec = null;
             switch (result.Result) {
-                case LoadFileDescription.FileNotFound:
+                case LoadFileDescription.FileDoesNotExist:
                     toastSpec = new ShowToastPayload(
                         header: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.File___0___does_not_exist__561_0__, filePath),
@@ -90,7 +90,7 @@ namespace UI.BusinessLogic.Commands {
                     toastSpec = new ShowToastPayload(
                         header: Strings.Unable_to_Load_File,
                         message: Strings.Viewing_information_in_file_reconstructed__visibility__tree_expansion__etc____All_physical_data_preserved___561_2_,
-                        toastSeverity: Interfaces.ToastSeverity.Warn);
+                        toastSeverity: Interfaces.ToastSeverity.Warning);
                     break;
 
                 case LoadFileDescription.ParseFailure:

@@ -56,7 +56,7 @@ namespace UI.BusinessLogic.Commands {
             var result = cmd.SaveState;
             // Retry and Save As re-enter OnExecute and then return, so the outer call never
             // reaches the failure or success handling for the read-only attempt.
-            if (result.HasFlag(SaveState.ReadOnly)) {
+            if (result.HasFlag(SaveState.FileIsReadOnly)) {
                 var resp = Injector.GetInstance<IGarsaliaMessageBoxService>().ShowCustom(new Interfaces.GarsaliaMessageBox {
                     Title = Strings.Unable_to_Save_Project,
                     Header = string.Format(Strings.Unable_to_Save___0__, _filePath),

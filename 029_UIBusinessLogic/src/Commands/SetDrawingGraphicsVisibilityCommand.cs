@@ -97,7 +97,7 @@ namespace UI.BusinessLogic.Commands
                 switch (vis)
                 {
                     case VisibilityState.Hidden:
-                        if (toyVm.VisibilityState == VisibilityState.Shown ||
+                        if (toyVm.VisibilityState == VisibilityState.Visible ||
                             toyVm.VisibilityState == VisibilityState.ImplicitlyHidden)
                         {
                             desired = VisibilityState.Hidden;
@@ -107,10 +107,10 @@ namespace UI.BusinessLogic.Commands
                             return;
                         }
                         break;
-                    case VisibilityState.Shown:
+                    case VisibilityState.Visible:
                         if (toyVm.VisibilityState == VisibilityState.Hidden)
                         {
-                            desired = VisibilityState.Shown;
+                            desired = VisibilityState.Visible;
                         }
                         else
                         {
@@ -121,7 +121,7 @@ namespace UI.BusinessLogic.Commands
                         if (toyVm.VisibilityState == VisibilityState.Hidden
                             || toyVm.VisibilityState == VisibilityState.ImplicitlyHidden)
                         {
-                            desired = VisibilityState.Shown;
+                            desired = VisibilityState.Visible;
                         }
                         else
                         {
@@ -131,7 +131,7 @@ namespace UI.BusinessLogic.Commands
                     case VisibilityState.ImplicitlyHidden:
                         if (toyVm.VisibilityState == VisibilityState.Hidden)
                         {
-                            desired = VisibilityState.Shown;
+                            desired = VisibilityState.Visible;
                         }
                         else
                         {
@@ -162,9 +162,9 @@ namespace UI.BusinessLogic.Commands
                     }
 
                     var parentVis = _drawingGraphicalBaseToyViewModel.VisibilityStateForToyVm(parentVm, out var explicitVis);
-                    if (parentVis == VisibilityState.ImplicitlyHidden || parentVis == VisibilityState.Shown || parentVis == VisibilityState.ImplicitlyShown)
+                    if (parentVis == VisibilityState.ImplicitlyHidden || parentVis == VisibilityState.Visible || parentVis == VisibilityState.ImplicitlyShown)
                     {
-                        desired = VisibilityState.Shown;
+                        desired = VisibilityState.Visible;
                     }
                 }
             }
@@ -229,7 +229,7 @@ namespace UI.BusinessLogic.Commands
             if (desiredState == VisibilityState.ImplicitlyShown)
             {
                 var currVis = _drawingGraphicalBaseToyViewModel.VisibilityStateForToyVm(vmToSet, out _);
-                if (currVis == VisibilityState.Hidden || currVis == VisibilityState.Shown)
+                if (currVis == VisibilityState.Hidden || currVis == VisibilityState.Visible)
                 {
                     var cmd = new CopyCommand(Facade, vmToSet.GetToy().GetFirstHolderOfMe().Yield(), 
                         _drawingGraphicalBaseToyViewModel.HiddenInputBucket, false, -1);
@@ -238,7 +238,7 @@ namespace UI.BusinessLogic.Commands
                 }
             }
 
-            if (desiredState == VisibilityState.Shown)
+            if (desiredState == VisibilityState.Visible)
             {
                 // Assumes a matching hidden-bucket entry exists; FirstOrDefault yields null when
                 // it does not.

@@ -118,14 +118,14 @@ namespace UI.BusinessLogic.Commands
 				switch (vis)
 				{
 					case VisibilityState.Visible:
-						if (tvm.VisibilityState == VisibilityState.HiddenWithAncestor)
+						if (tvm.VisibilityState == VisibilityState.AncestorHidden)
 							newState = VisibilityState.Visible;
 						else
 							return;
 						break;
-					case VisibilityState.HiddenWithAncestor:
+					case VisibilityState.AncestorHidden:
 						if (tvm.VisibilityState == VisibilityState.Visible)
-							newState = VisibilityState.HiddenWithAncestor;
+							newState = VisibilityState.AncestorHidden;
 						else
 							return;
 						break;
@@ -134,13 +134,13 @@ namespace UI.BusinessLogic.Commands
 					// them.
 					case VisibilityState.Hidden:
 						if (tvm.VisibilityState == VisibilityState.Visible || tvm.VisibilityState == VisibilityState.HiddenWithChildren)
-							newState = VisibilityState.HiddenWithAncestor;
+							newState = VisibilityState.AncestorHidden;
 						else
 							return;
 						break;
 					case VisibilityState.HiddenWithChildren:
 						if (tvm.VisibilityState == VisibilityState.Visible)
-							newState = VisibilityState.HiddenWithAncestor;
+							newState = VisibilityState.AncestorHidden;
 						else
 							return;
 						break;
@@ -164,7 +164,7 @@ namespace UI.BusinessLogic.Commands
 						var parentTvm = Facade.WaitForToyToBeWrapped(parent);
 						if (parentTvm != null && parentTvm.VisibilityState != VisibilityState.HiddenAbsolute && parentTvm.VisibilityState != VisibilityState.Visible)
 						{
-							newState = VisibilityState.HiddenWithAncestor;
+							newState = VisibilityState.AncestorHidden;
 						}
 					}
 				}
@@ -269,7 +269,7 @@ namespace UI.BusinessLogic.Commands
 		{
 			return ContextToyViewModels.All(tvm =>
 				tvm.VisibilityState == VisibilityState.Visible ||
-				tvm.VisibilityState == VisibilityState.HiddenWithAncestor);
+				tvm.VisibilityState == VisibilityState.AncestorHidden);
 		}
 	}
 }

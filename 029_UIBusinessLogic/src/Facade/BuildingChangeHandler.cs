@@ -150,7 +150,7 @@ namespace UI.BusinessLogic.Facade
                             // warning follows: TimeSpan.Zero duration, keyed by the frame.
                             if (frameToy != null && _facade.Building.Converter.WorkingFrameToy == frameToy)
                             {
-                                await _facade.WorkingFrameManager.Notifier.Fire(WorkingFrameEvents.BeingDeleted,frameToy);
+                                await _facade.WorkingFrameManager.Notifier.Fire(WorkingFrameEvents.Disposing,frameToy);
 
                                 var payload = new ShowToastPayload(
                                     Strings.Invalid_Active_Frame,

@@ -858,7 +858,7 @@ namespace UI.BusinessLogic.Facade
             if (!Globals.InUnitTest)
             {
                 _unitsChangedToken = Settings.UnitsProfile.EventManager.Register(UnitsEvents.ClearUnitFormatterCache, RefreshAllToyVms);
-                _workingFrameChangedToken = WorkingFrameManager.Notifier.Register(WorkingFrameEvents.WorkingFrameChanged,
+                _workingFrameChangedToken = WorkingFrameManager.Notifier.Register(WorkingFrameEvents.Changed,
                     async toy =>
                     {
                         RefreshAllToyVms();

@@ -312,7 +312,7 @@ namespace UI.BusinessLogic.Helpers
                 // after the building change queue catches up.
                 this._facade.GraphicsPaneMgr?.GetPanes().ToList().ForEach(p => p.EnableOperators = false);
                 this._facade.GraphicsPaneMgr?.WaitForQueueToCatchUp();
-                if(optype == CadFaceOperation.DeleteFaces)
+                if(optype == CadFaceOperation.Remove)
                 {
                     pack.theModel.DeleteFacesFromModel(packs[pack].ToList(), new CancellationTokenSource());
 

@@ -164,11 +164,11 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.None;
                 // Zone labels use adjective keys such as Cylindrical and Planar, while Surface
                 // uses the noun key.
-                case MergedZoneTypeForUi.Cylinder:
+                case MergedZoneTypeForUi.Cylindrical:
                     return Strings.Cylindrical;
-                case MergedZoneTypeForUi.Plane:
+                case MergedZoneTypeForUi.Planar:
                     return Strings.Planar;
-                case MergedZoneTypeForUi.Sphere:
+                case MergedZoneTypeForUi.Spherical:
                     return Strings.Spherical;
                 case MergedZoneTypeForUi.Surface:
                     return Strings.Surface;
@@ -1321,9 +1321,9 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (settingType)
             {
-                case SettingType.ApplicationSettings:
+                case SettingType.Application:
                     return Strings.Application_Settings;
-                case SettingType.InstrumentSettings:
+                case SettingType.Instrument:
                     return Strings.Instrument_Settings;
             }
 
@@ -1422,11 +1422,11 @@ namespace UI.BusinessLogic.Helpers
                 // word, and the other members their specific text.
                 case DateFormat.Default:
                     return Strings.Default;
-                case DateFormat.AmericanFormat:
+                case DateFormat.American:
                     return Strings.American_Date_Format;
-                case DateFormat.InternationalFormat:
+                case DateFormat.International:
                     return Strings.Intl_Date_Format;
-                case DateFormat.JapaneseFormat:
+                case DateFormat.Japanese:
                     return Strings.Japanese_Date_Format;
             }
 
@@ -1439,7 +1439,7 @@ namespace UI.BusinessLogic.Helpers
             {
                 case DecimalSeparators.Default:
                     return Strings.Default;
-                case DecimalSeparators.Dot:
+                case DecimalSeparators.Period:
                     // Except for Default, each separator is shown as the character itself. The
                     // character reads the same in every language, so no Strings entry is needed.
                     // This text is for display only, not a parsing setting.
@@ -1463,7 +1463,7 @@ namespace UI.BusinessLogic.Helpers
             {
                 case ListSeparators.Default:
                     return Strings.Default;
-                case ListSeparators.Semicolon:
+                case ListSeparators.SemiColon:
                     return ";";
                 case ListSeparators.Comma:
                     return ",";
@@ -1488,7 +1488,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Space;
                 case DigitGroupingSeparators.Comma:
                     return ",";
-                case DigitGroupingSeparators.Dot:
+                case DigitGroupingSeparators.Period:
                     return ".";
                 case DigitGroupingSeparators.Apostrophe:
                     return "'";

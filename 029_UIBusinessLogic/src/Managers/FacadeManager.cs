@@ -117,7 +117,7 @@ namespace UI.BusinessLogic.Managers
                 // InvalidFormat still carries a usable facade built around the recovered building,
                 // so it is activated just like a full success; every other status returns without
                 // touching the active document.
-                if (result.Result != LoadFileDescription.Success && result.Result != LoadFileDescription.InvalidFormat)
+                if (result.Result != LoadFileDescription.NoError && result.Result != LoadFileDescription.InvalidFormat)
                 {
                     return result;
                 }
@@ -134,11 +134,11 @@ namespace UI.BusinessLogic.Managers
         {
             async Task<LoadFileResult> Act()
             {
-                LoadFileResult result = new LoadFileResult { Result = LoadFileDescription.Success };
+                LoadFileResult result = new LoadFileResult { Result = LoadFileDescription.NoError };
 
                 if (!File.Exists(filePath))
                 {
-                    result.Result = LoadFileDescription.FileNotFound;
+                    result.Result = LoadFileDescription.FileDoesNotExist;
                     return result;
                 }
 
@@ -197,7 +197,7 @@ namespace UI.BusinessLogic.Managers
                     if ((exception is UnauthorizedAccessException) || (exception is System.Security.SecurityException))
                     {
                         logger.Error(@"Unable to open file " + filePath + @". It is unreadable.", exception);
-                        result.Result = LoadFileDescription.FileUnreadable;
+                        result.Result = LoadFileDescription.FileNotReadable;
                         return result;
                     }
 
@@ -206,7 +206,7 @@ namespace UI.BusinessLogic.Managers
                     // A status already set by an earlier step, such as InvalidFormat after
                     // ReattachBuilding threw, is kept; only a load that still claimed success is
                     // turned into CorruptedContents.
-                    if (result.Result == LoadFileDescription.Success)
+                    if (result.Result == LoadFileDescription.NoError)
                     {
                         result.Result = LoadFileDescription.CorruptedContents;
                     }
@@ -330,7 +330,7 @@ namespace UI.BusinessLogic.Managers
                 LoadFileResult result = await LoadFile(filePath);
                 // Unlike OpenFile, a merge accepts only a full success, so a file recovered as
                 // InvalidFormat is never merged.
-                if (result.Result != LoadFileDescription.Success)
+                if (result.Result != LoadFileDescription.NoError)
                 {
                     return (null, result);
                 }
@@ -401,7 +401,7 @@ namespace UI.BusinessLogic.Managers
                         // IsFileSave.
                         if (!sf.Save(sw))
                         {
-                            ans &= ~SaveState.IsFacadeSave;
+                            ans &= ~SaveState.FacadeSaved;
                             // Index 1 is the FacadeKey segment added just above; the
                             // MetrologyBuilding segment stays at index 0.
                             sf.Segments.RemoveAt(1);
@@ -426,13 +426,13 @@ namespace UI.BusinessLogic.Managers
                 {
                     logger.Error(@"Could not save the facade (nor the building)! " + inFileName + @" is read-only",
                         readOnlyException);
-                    ans |= SaveState.ReadOnly;
-                    ans &= ~SaveState.IsFileSave;
+                    ans |= SaveState.FileIsReadOnly;
+                    ans &= ~SaveState.BuildingSaved;
                 }
                 catch (Exception exception)
                 {
                     logger.Error(@"Could not save the facade (nor the building)!", exception);
-                    ans &= ~SaveState.IsFileSave;
+                    ans &= ~SaveState.BuildingSaved;
                 }
 
                 return ans;
@@ -595,7 +595,7 @@ namespace UI.BusinessLogic.Managers
             if (status.StartFromFile)
             {
                 // Check to see if there is an instrument definition
-                if ((status.LoadResult != null) && (status.LoadResult.Result == LoadFileDescription.Success))
+                if ((status.LoadResult != null) && (status.LoadResult.Result == LoadFileDescription.NoError))
                 {
                     ConnectInstrumentFileOpenCommand command = new ConnectInstrumentFileOpenCommand(status.LoadResult.LoadedFacade);
                     await command.Run();

@@ -123,10 +123,10 @@ namespace UI.BusinessLogic.Managers
             }
             if (_watchedInstrumentVm?.VisibilityState == VisibilityState.VisibleButLocked)
             {
-                _watchedInstrumentVm.VisibilityState = VisibilityState.Invisible;
+                _watchedInstrumentVm.VisibilityState = VisibilityState.Hidden;
             }
             // Reinstate instruments while the camera system has control over them
-            if (instVm != null && instVm.VisibilityState == VisibilityState.Invisible && instVm.Type != InstType.Opt)
+            if (instVm != null && instVm.VisibilityState == VisibilityState.Hidden && instVm.Type != InstType.Opt)
             {
                 instVm.VisibilityState = VisibilityState.VisibleButLocked;
             }
@@ -263,7 +263,7 @@ namespace UI.BusinessLogic.Managers
             NUnitVector desiredCameraViewDirection = null;
 
             // Instrument is scanning and the call isn't forced
-            if (activeInstrument.MeasureMode == InstrumentMeasurementType.Scanning && !isForcedUpdate)
+            if (activeInstrument.MeasureMode == InstrumentMeasurementType.Scan && !isForcedUpdate)
             {
                 desiredCameraViewDirection = activeInstrument.ScanningCameraTransform.MultiplyRot(instrumentMovementTransform.GetZAxis()).ToUnitVector();
                 var line = _activeInstrument.LastScanLine?.points;

@@ -59,7 +59,7 @@ namespace UI.BusinessLogic.Managers
             // Runs for every project's BeforeCloseProject event, so the facade check keeps one
             // manager from disconnecting another project's instruments. Disconnects run in
             // parallel, and WaitAll blocks this handler until all have finished or one has thrown.
-            _facadeWillDieToken = Notifier.RegisterAppEvent(AppProjectEvent.BeforeCloseProject, async (dyingFacade) =>
+            _facadeWillDieToken = Notifier.RegisterAppEvent(AppProjectEvent.FacadeWillDie, async (dyingFacade) =>
             {
                 if (dyingFacade!=Facade) return;
                 var disconnectTasks = new List<Task>();

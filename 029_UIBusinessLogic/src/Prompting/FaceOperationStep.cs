@@ -85,7 +85,7 @@ namespace UI.BusinessLogic.Prompting
 					// batch.
 					cmd = new ReverseCadFaces( Facade, selections );
 					break;
-				case CadFaceOperation.Delete:
+				case CadFaceOperation.Remove:
 					cmd = new DeleteCadFacesCommand( Facade, selections );
 					break;
 				case CadFaceOperation.Copy:
@@ -103,7 +103,7 @@ namespace UI.BusinessLogic.Prompting
 			switch ( operation )
 			{
 				case CadFaceOperation.Copy: return Strings.CopyCadFacesPrompt;
-				case CadFaceOperation.Delete: return Strings.SelectCadFacesToDeletePrompt;
+				case CadFaceOperation.Remove: return Strings.SelectCadFacesToDeletePrompt;
 				case CadFaceOperation.Reverse: return Strings.SelectCadFacesToReversePrompt;
 				// Unlisted operations get an empty prompt.
 				default: return "";

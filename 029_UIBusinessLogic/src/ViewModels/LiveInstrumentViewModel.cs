@@ -315,9 +315,9 @@ namespace UI.BusinessLogic.ViewModels
                 Facade.InstManager.InstrumentCamera.SetIdle();
             }
 
-            if (ScannerStatus == ScanMode.Scanning)
+            if (ScannerStatus == ScanMode.Active)
             {
-                ScannerStatus = ScanMode.ScanModeActive;
+                ScannerStatus = ScanMode.Active;
             }
         }
 
@@ -329,7 +329,7 @@ namespace UI.BusinessLogic.ViewModels
             {
                 //reset the isComputing field in the treeview before overwriting scannerstatus, in other words if we go from scanning to not scanning
                 //make sure the treeview knows there is no longer any computing going on, otherwise it will just keep getting value packets
-                if (_scannerStatus == ScanMode.Scanning && value != ScanMode.Scanning)
+                if (_scannerStatus == ScanMode.Active && value != ScanMode.Active)
                 {
                     InstToyVM.IsComputing = false;
                 }
@@ -343,7 +343,7 @@ namespace UI.BusinessLogic.ViewModels
 
                 var forceRefresh = false;
 
-                if (value == ScanMode.Scanning)
+                if (value == ScanMode.Active)
                 {
                     //hook up to the tree view and cause a computing message to appear
                     InstToyVM.IsComputing = true;
@@ -505,7 +505,7 @@ namespace UI.BusinessLogic.ViewModels
                                               || (HasScanning && MeasureMode == InstrumentMeasurementType.Scan && ScannerStatus != ScanMode.ScanModeInactive && CanAcceptBeginEndScanCommands)
                                               ;
 
-        public bool ScanningIsActive => ScannerStatus == ScanMode.Scanning;
+        public bool ScanningIsActive => ScannerStatus == ScanMode.Active;
 
         /// <summary>
         /// Scanning also counts as not inactive while an automatic measurement target is enabled.
@@ -924,7 +924,7 @@ namespace UI.BusinessLogic.ViewModels
             SetupScanFilterProfile();
             // Scanner status is reset from whether a scan filter profile exists. A Scanning state
             // is dropped whenever actions are rewrapped.
-            ScannerStatus = HasScanning ? ScanMode.ScanModeActive : ScanMode.ScanModeInactive;
+            ScannerStatus = HasScanning ? ScanMode.Active : ScanMode.ScanModeInactive;
         }
 
         private void SetupProbingProfiles(InstrumentAction instrumentAction = null)
@@ -1393,13 +1393,13 @@ namespace UI.BusinessLogic.ViewModels
             switch (signal)
             {
                 case InstPakScanSignal.Signal.Started:
-                    ScannerStatus = ScanMode.Scanning;
+                    ScannerStatus = ScanMode.Active;
                     break;
                 case InstPakScanSignal.Signal.Ended:
-                    ScannerStatus = ScanMode.ScanModeActive;
+                    ScannerStatus = ScanMode.Active;
                     break;
                 case InstPakScanSignal.Signal.Enabled:
-                    ScannerStatus = ScanMode.ScanModeActive;
+                    ScannerStatus = ScanMode.Active;
                     MeasureMode = InstrumentMeasurementType.Scan;
                     // The bindables are rebuilt because the set of usable profiles depends on
                     // whether the scanner is enabled.

@@ -104,7 +104,7 @@ namespace UI.Reporting.Wpf.Reports
       ReplaceGraphicsWithImages();
 
       //Save the document (Xps or pdf)
-      if (ApplicationSettings.Instance.ReportFormat == ReportFormats.Pdf) {
+      if (ApplicationSettings.Instance.ReportFormat == ReportFormats.PDF) {
         ExportToPdf(theReport);
       }
       else {

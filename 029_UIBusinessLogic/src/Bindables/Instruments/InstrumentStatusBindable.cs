@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     return;
                 _currentState = value;
                 // A state not listed below keeps the previous message.
-                if ( value == InstrumentState.Ready )
+                if ( value == InstrumentState.Normal )
                 {
                     CurrentStatusMsg = Strings.Ready;
                 }
@@ -81,7 +81,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 {
                     CurrentStatusMsg = Strings.Driving___;
                 }
-                else if ( value == InstrumentState.Not_Ready )
+                else if ( value == InstrumentState.NotReady )
                 {
                     CurrentStatusMsg = Strings.Not_Ready;
                 }
@@ -89,11 +89,11 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 {
                     CurrentStatusMsg = Strings.Searching___;
                 }
-                else if ( value == InstrumentState.Waiting_For_Move )
+                else if ( value == InstrumentState.WaitingForMove )
                 {
                     CurrentStatusMsg = Strings.Waiting_For_Move___;
                 }
-                else if ( value == InstrumentState.Waiting_For_Stable )
+                else if ( value == InstrumentState.WaitingForStable )
                 {
                     CurrentStatusMsg = Strings.Waiting_For_Stable___;
                 }
@@ -101,7 +101,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 {
                     CurrentStatusMsg = Strings.Changing_Face___;
                 }
-                else if ( value == InstrumentState.Waiting_For_Target )
+                else if ( value == InstrumentState.WaitingForTarget )
                 {
                     CurrentStatusMsg = Strings.Waiting_For_Target___;
                 }
@@ -170,7 +170,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                                                                              };
                     // Visible only when not ready and a search profile is set; a missing live
                     // instrument hides it.
-                    _startSearchForTargetDisplayProperty.VisibilityCheck = () => CurrentState == InstrumentState.Not_Ready && LiveInstrument?.TargetSearchProfile!= null;
+                    _startSearchForTargetDisplayProperty.VisibilityCheck = () => CurrentState == InstrumentState.NotReady && LiveInstrument?.TargetSearchProfile!= null;
                 }
                 return _startSearchForTargetDisplayProperty;
             }
@@ -225,7 +225,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                                                                 };
                     // Shown only while waiting for a target on an instrument that can drive to a
                     // point.
-                    _cancelWaitingForTarget.VisibilityCheck = () => CurrentState == InstrumentState.Waiting_For_Target && LiveInstrument.CanDriveToPoint;
+                    _cancelWaitingForTarget.VisibilityCheck = () => CurrentState == InstrumentState.WaitingForTarget && LiveInstrument.CanDriveToPoint;
                 }
                 return _cancelWaitingForTarget;
             }

@@ -57,11 +57,11 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 {
                    switch (ApplicationSettings.Instance.CurrentSamplingRMSMode)
                    {
-                       case ApplicationSettings.SamplingRMSMode.None:
+                       case ApplicationSettings.SamplingRMSMode.Always:
                            return true;
-                       case ApplicationSettings.SamplingRMSMode.Warning:
+                       case ApplicationSettings.SamplingRMSMode.ExceedsWarning:
                            return ExceedsWarning;
-                       case ApplicationSettings.SamplingRMSMode.Rejection:
+                       case ApplicationSettings.SamplingRMSMode.ExceedsTolerance:
                            return ExceedsTolerance;
                        default:
                            // A new mode must be added here, otherwise reading this property

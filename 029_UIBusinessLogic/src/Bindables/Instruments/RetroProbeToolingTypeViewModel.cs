@@ -52,11 +52,11 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 if ( _usePoint == null )
                 {
                     _usePoint = new BoolValue(() => Strings.Point_Retro_Probe_End_Type, DisplayPropertyTooltip.None);
-                    _usePoint.DataSource = () => RetroProbeToolingType.RetroProbe == RetroProbe.PointProbe;
+                    _usePoint.DataSource = () => RetroProbeToolingType.RetroProbe == RetroProbe.Point;
                     // Only turning a toggle on issues a command; turning it off does nothing,
                     // because the other toggle makes the change.
                     _usePoint.OnUserChanged = () => _usePoint.BuildingValue ?
-                                                    new SetRetroProbeTypeCommand(_facade, _instrument, RetroProbeToolingType, RetroProbe.PointProbe, () => _facade.RequestRefresh(_toolingDefinitionBindable)) :
+                                                    new SetRetroProbeTypeCommand(_facade, _instrument, RetroProbeToolingType, RetroProbe.Point, () => _facade.RequestRefresh(_toolingDefinitionBindable)) :
                                                     null;
                 }
                 return _usePoint;
@@ -71,9 +71,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 if ( _useBall == null )
                 {
                     _useBall = new BoolValue(() => Strings.Ball_Retro_Probe_End_Type, DisplayPropertyTooltip.None);
-                    _useBall.DataSource = () => RetroProbeToolingType.RetroProbe == RetroProbe.BallProbe;
+                    _useBall.DataSource = () => RetroProbeToolingType.RetroProbe == RetroProbe.Ball;
                     _useBall.OnUserChanged = () => _useBall.BuildingValue ?
-                                                  new SetRetroProbeTypeCommand(_facade, _instrument, RetroProbeToolingType, RetroProbe.BallProbe, () => _facade.RequestRefresh(_toolingDefinitionBindable)) :
+                                                  new SetRetroProbeTypeCommand(_facade, _instrument, RetroProbeToolingType, RetroProbe.Ball, () => _facade.RequestRefresh(_toolingDefinitionBindable)) :
                                                   null;
                 }
                 return _useBall;

@@ -91,7 +91,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 			// when their facade dies.
 			if (winParams?.ForceCloseOnNewFacade == true)
             {
-				_facadeWillDieToken = Notifier.RegisterAppEvent(AppProjectEvent.FacadeNowDead, OnFacadeWillDieEvent);
+				_facadeWillDieToken = Notifier.RegisterAppEvent(AppProjectEvent.FacadeWillDie, OnFacadeWillDieEvent);
 			}
 		}
 

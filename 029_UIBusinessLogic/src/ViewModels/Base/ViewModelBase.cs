@@ -83,7 +83,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 			if (manageFacade)
 			{
 				_didGenerateFacadeEventToken = 
-                    Notifier.RegisterAppEvent(AppProjectEvent.FacadeCreatedByAppProject, OnFacadeSwappedOut);
+                    Notifier.RegisterAppEvent(AppProjectEvent.DidGenerateFacade, OnFacadeSwappedOut);
 			}
 			_manageFacade = manageFacade;
 
@@ -112,7 +112,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 			// Tests Facade, so this covers both an explicit facade and ActiveFacade.
 			if (_reactToWorkingFrameChangeEvent && Facade != null)
 			{
-				_workingFrameToken = Facade.WorkingFrameManager.Notifier.Register(WorkingFrameEvents.WorkingFrameChanged, 
+				_workingFrameToken = Facade.WorkingFrameManager.Notifier.Register(WorkingFrameEvents.Changed, 
 					async _ => Facade?.RequestRefresh(this));
             }
 
@@ -147,7 +147,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 				}
 				if (_reactToWorkingFrameChangeEvent)
 				{
-					_workingFrameToken = Facade.WorkingFrameManager.Notifier.Register(WorkingFrameEvents.WorkingFrameChanged,
+					_workingFrameToken = Facade.WorkingFrameManager.Notifier.Register(WorkingFrameEvents.Changed,
 						async _ => Facade?.RequestRefresh(this));
 				}
 				// We only need to watch unit changed events

@@ -144,7 +144,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
                 // in-tolerance check as out.
                 if (deviation.Value.IsZeroWithinTolerance())
                 {
-                    return CriteriaDeviationState.WithinTolerance;
+                    return CriteriaDeviationState.InTolerance;
                 }
 
                 return CriteriaDeviationState.OutOfTolerance;

@@ -453,12 +453,12 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 
 				// Without a measured delta there is nothing to judge, so the state is None and
 				// IsDeviationVisible is false.
-				if (!delta.HasValue) return CriteriaDeviationState.None;
+				if (!delta.HasValue) return CriteriaDeviationState.NoValue;
 
 				var tol = Criteria?.Tolerance;
 
 				// Tolerance is null or inactive: the result is NoTol, not Failed.
-				if (tol?.IsActive() != true) return CriteriaDeviationState.NoTol;
+				if (tol?.IsActive() != true) return CriteriaDeviationState.NoTolerance;
 
                 // Passed means the amount outside the tolerance is zero within floating-point
                 // tolerance. Any nonzero amount out is Failed.
@@ -468,7 +468,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 			}
 		}
 
-		public bool IsDeviationVisible => CriteriaDeviationState != CriteriaDeviationState.None;
+		public bool IsDeviationVisible => CriteriaDeviationState != CriteriaDeviationState.NoValue;
 
 		protected virtual bool IsEqual(ICriteriaDetail obj)
 		{

@@ -289,7 +289,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
                 if (states.Any(s => s == CriteriaDeviationState.InToleranceWarning))
                     return CriteriaDeviationState.InToleranceWarning;
 
-                return CriteriaDeviationState.None;
+                return CriteriaDeviationState.NoValue;
             }
         }
 

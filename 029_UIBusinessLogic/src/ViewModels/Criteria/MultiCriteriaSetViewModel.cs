@@ -193,7 +193,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 			}
 
 			critSourceVms.Distinct().ForEach(toyVm =>
-				_refreshTokens.Add(toyVm?.EventManager.Register(ToyVmEvent.RefreshRequested, () => _facade.RequestRefresh(this))));
+				_refreshTokens.Add(toyVm?.EventManager.Register(ToyVmEvent.Refresh, () => _facade.RequestRefresh(this))));
 		}
 
 		/// <summary>

@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			// events refresh this callout; the token is released in OnDispose.
 			Facade.OnToyWrapped(RegionalToy.GetData(), toyVm =>
 			{
-				_refreshToken = toyVm.EventManager.Register(ToyVmEvent.RefreshRequested, ProcessorRefresh);
+				_refreshToken = toyVm.EventManager.Register(ToyVmEvent.Refresh, ProcessorRefresh);
 			});
 		}
 

@@ -83,21 +83,21 @@ namespace UI.BusinessLogic.ViewModels.Toys
             {
                 if (!hasMeasurements)
                 {
-                    return MeasurementTargetToleranceState.Undetermined;
+                    return MeasurementTargetToleranceState.Unknown;
                 }
                 else if (insufficientMeasurements)
                 {
-                    return MeasurementTargetToleranceState.InsufficientMeasurements;
+                    return MeasurementTargetToleranceState.TolInsufficientMeasurements;
                 }
                 else
                 {
                     if (inTol)
                     {
-                        return MeasurementTargetToleranceState.InTol;
+                        return MeasurementTargetToleranceState.InTolerance;
                     }
                     else
                     {
-                        return MeasurementTargetToleranceState.OutTol;
+                        return MeasurementTargetToleranceState.OutOfTolerance;
                     }
                 }
             }

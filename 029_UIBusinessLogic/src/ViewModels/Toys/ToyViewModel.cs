@@ -535,12 +535,12 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
             switch (treeNodeDescriptor.VisibilityState)
             {
-                case VisibilityState.Shown:
+                case VisibilityState.Visible:
                 case VisibilityState.ShownButAncestorsHidden:
                 case VisibilityState.ShownButAncestorsDisabled:
                     // Under a shown parent, a default request becomes Shown. Any other parent
                     // state passes the request through unchanged.
-                    VisibilityState = desiredVisibility == default(VisibilityState) ? VisibilityState.Shown : desiredVisibility;
+                    VisibilityState = desiredVisibility == default(VisibilityState) ? VisibilityState.Visible : desiredVisibility;
                     break;
                 default:
                     VisibilityState = desiredVisibility;

@@ -145,12 +145,12 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         public MeasurementTargetToleranceState ToleranceState =>
             DoubleExtensionMethods.IsZeroWithinTolerance(Toy.Behavior.Settings.Tolerance.HighTol, 1e-14)
                 ? Toy.GetMeasurementCount() <= 0 ? MeasurementTargetToleranceState.NoTolerancesSetWithMeasurementsNoData
-                                                                        : MeasurementTargetToleranceState.NoTolerancesSetWithMeasurementsHasData
-                : Toy.GetMeasurementCount() <= 0 ? MeasurementTargetToleranceState.TolerancesSetNoMeasurementsNoData
+                                                                        : MeasurementTargetToleranceState.MeasurementsNoTol
+                : Toy.GetMeasurementCount() <= 0 ? MeasurementTargetToleranceState.TolNoMeasurements
                 : !Toy.ComputationValid ? MeasurementTargetToleranceState.TolerancesSetMeasurementsHasDataBadComputation
                 : Toy.LastFitResults != null && Toy.Behavior.Settings.Tolerance.IsOutsideTolerance(Toy.LastFitResults.Max)
-                    ? MeasurementTargetToleranceState.TolerancesSetMeasurementsHasDataOutsideTolerance
-                    : MeasurementTargetToleranceState.TolerancesSetMeasurementsHasDataWithinTolerance;
+                    ? MeasurementTargetToleranceState.OutOfTolerance
+                    : MeasurementTargetToleranceState.InTolerance;
         #endregion
 
         #region vector groups

@@ -227,7 +227,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 				{
 					//if it's hidden at leaf node, we will do nothing. (visible state debatable. Invisible, mixed or hidden).  mixed does not apply at the leaf node.
 					if (i == toyPath.Count - 1)
-						return VisibilityState.Invisible;
+						return VisibilityState.Hidden;
 					return VisibilityState.Mixed;
 				}
 			}

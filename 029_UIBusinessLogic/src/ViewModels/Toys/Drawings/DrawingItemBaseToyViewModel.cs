@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
             // A partially visible item is hidden on click, the same as a fully visible one.
             var visibility = VisibilityState == VisibilityState.Visible
                              || VisibilityState == VisibilityState.PartiallyVisible
-                ? VisibilityState.Invisible
+                ? VisibilityState.Hidden
                 : VisibilityState.Visible;
 
             // When this item is selected, the click applies to every selected item in the drawing.
