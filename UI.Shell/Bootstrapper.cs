@@ -4,7 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DryIoc;
+using GARSALIA.CAD;
 using GARSALIA.Core;
+using GARSALIA.Data.Metrology;
+using GARSALIA.CADAlignment.Reshaper;
+using GARSALIA.GDT;
+using GARSALIA.Meshing.Reshaper;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Fitting.Geometry.PrizMetrik;
 using GARSALIA.Logging;
@@ -54,6 +59,16 @@ namespace UI.Shell
 		{
 			GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
 			GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
+			ProviderStubHub.CADImporter = Container.Resolve<ICADImporter>();
+			ProviderStubHub.CADAnalysis = Container.Resolve<ICADAnalysis>();
+			ProviderStubHub.GDTAnalysis = Container.Resolve<IGDTAnalysis>();
+			ProviderStubHub.MeshingOperations = MeshingOperationsFactoryReshaper.GetInstance();
+			ProviderStubHub.FeatureExtractionProvider = FeatureExtractionProviderFactoryReshaper.GetInstance();
+			ProviderStubHub.CADAlignment = CADAlignmentFactoryReshaper.GetInstance();
+			// The point-cloud kernel's licence is activated here; a refusal leaves meshing,
+			// extraction and CAD alignment refusing.
+			if (!ProviderStubHub.MeshingOperations.Init().Result)
+				logger.Warn("Point-cloud kernel licence not active: meshing, feature extraction and CAD alignment are refused");
 		}
 
 		/// <summary>
@@ -62,7 +77,7 @@ namespace UI.Shell
 		/// </summary>
 		private static IEnumerable<Assembly> LoadProgramAssemblies()
 		{
-			var folder = Path.GetDirectoryName(typeof(Bootstrapper).Assembly.Location);
+			var folder = AppDomain.CurrentDomain.BaseDirectory;
 			foreach (var file in Directory.GetFiles(folder, "*.dll"))
 			{
 				var name = Path.GetFileNameWithoutExtension(file);
