@@ -12,6 +12,7 @@ public enum CriteriaLabel
 	Actual,
 	Delta,
 	LowTol,
-	HighTol
+	HighTol,
+	AmountOut
 }
 }

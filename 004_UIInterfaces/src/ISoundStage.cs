@@ -18,5 +18,5 @@ public interface ISoundStage
 	void EmptyBuffer();
 	void PauseBuffer();
 	void ResumeBuffer();
-	void PlaySoundFile(string soundFile, double volume);
+	void PlaySoundFile(string soundFile, double volume = 1.0);
 }

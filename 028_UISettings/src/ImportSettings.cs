@@ -12,13 +12,13 @@ namespace UI.Settings
     {
         public ImportSettings()
         {
-            ImportType = ImportType.CSV_DEFAULT;
+            ImportType = ImportType.Points;
             LinesToSkip = 0;
             CommentCharacters = "#/\\$'<>?*[]&";
             DelimeterType = DelimeterType.Comma;
             DefaultImportFormats();
             FileUnits = new UnitsProfile();
-            DecimalMark = DecimalMark.Period;
+            DecimalMark = DecimalMark.Point;
             ThousandsSeparator = ThousandsSeparator.Comma;
             ImportAsMeasurements = false;
         }
@@ -111,6 +111,10 @@ namespace UI.Settings
         }
         #endregion
 
+        private const int _codeSchema = 0;
+        public override ulong FileSchema { get; protected set; } = _codeSchema;
+        protected override ulong CodeSchema => _codeSchema;
+
         /// <summary>
         /// Calls the FileParseDetails constructor and returns
         /// </summary>
@@ -138,7 +142,7 @@ namespace UI.Settings
         /// </summary>
         public void DefaultImportFormats()
         {
-            List<ImportField> primaryImportFormat = new List<ImportField>() { ImportField.Label, ImportField.X, ImportField.Y, ImportField.Z };
+            List<ImportField> primaryImportFormat = new List<ImportField>() { ImportField.Name, ImportField.X, ImportField.Y, ImportField.Z };
             List<ImportField> secondaryImportFormat = new List<ImportField>() { ImportField.X, ImportField.Y, ImportField.Z };
             ImportFormats = new List<List<ImportField>>() { primaryImportFormat, secondaryImportFormat };
             SelectedImportFormat = primaryImportFormat;

@@ -302,7 +302,7 @@ namespace UI.Settings
                 LastAppliedPresets.Add(modelID, preset.YieldList());
             }
             // Always saves, unlike the preset add and remove methods, where saving is optional.
-            this.Save();
+            Save();
         }
         #region Settings Profile
         /// <summary>

@@ -258,11 +258,21 @@ namespace Romer.RDS_API
             ExternalTemperature = TemperatureC.HasValue ? (byte)Math.Round(TemperatureC.Value * 2) : (byte)255
         };
 
+        /// <summary>A tick that finds a packet group still going is dropped, so no pool thread waits on it.</summary>
         private void Stream()
         {
-            foreach (var client in Clients())
-                if (client.Started)
-                    SendPose(client, cRDS_API.eRDSEventType.None);
+            if (!Monitor.TryEnter(_send))
+                return;
+            try
+            {
+                foreach (var client in Clients())
+                    if (client.Started)
+                        SendPose(client, cRDS_API.eRDSEventType.None);
+            }
+            finally
+            {
+                Monitor.Exit(_send);
+            }
         }
 
         internal void SendPose(cRDS_API client, cRDS_API.eRDSEventType events)

@@ -13,6 +13,8 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// The selection is being disposed.
         /// </summary>
-        Dispose
+        Dispose,
+        SelectionPrimaryChanged,
+        LastEvent
     }
 }

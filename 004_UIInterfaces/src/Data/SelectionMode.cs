@@ -18,6 +18,8 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Multiple mixed items.
         /// </summary>
-        Extended
+        Extended,
+        Free,
+        None
     }
 }

@@ -10,7 +10,7 @@ public class StartupFacadeStatus
 	/// Captures, at startup, whether the facade was expected from a file, plus any load result. The
 	/// result may be null.
 	/// </summary>
-	public StartupFacadeStatus(bool startFromFile, LoadFileResult loadResult)
+	public StartupFacadeStatus(bool startFromFile, LoadFileResult loadResult = null)
 	{
 		StartFromFile = startFromFile;
 		LoadResult = loadResult;

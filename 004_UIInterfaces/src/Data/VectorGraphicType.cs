@@ -13,6 +13,8 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// A line from flyaway to touchpoints and a hat on the flyaway end
         /// </summary>
-        Spike = 2
+        Spike = 2,
+        None = 0,
+        Arrow = 3
     }
 }

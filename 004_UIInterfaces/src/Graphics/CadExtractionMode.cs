@@ -43,6 +43,26 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// No nominal is extracted from CAD.
         /// </summary>
-        Disabled
+        Disabled,
+        Center,
+        Closest,
+        CurveQuadraticClosestFlattenedSegment,
+        Edge,
+        Face,
+        FaceNormalSelectPointUseExistingFace,
+        FacePatternSlotSearch,
+        Feature,
+        Features,
+        Geometry,
+        Intersection,
+        IntersectionOrClosestPoint,
+        Mesh,
+        Multipoint,
+        Multipoint_by_Plane,
+        Point,
+        SelectedPointAndNormalOnCADModelUseExactGeometry,
+        Surface,
+        Surroundings,
+        Vertex
     }
 }

@@ -23,6 +23,10 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// Marker should be a splat
         /// </summary>
-        Splat
+        Splat,
+        FeatureMarker,
+        Point,
+        HoverPosition,
+        ExactPosition
     }
 }

@@ -29,6 +29,7 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// Graphics pane should dispose all its resources
         /// </summary>
-        Dispose
+        Dispose,
+        Mouse
     }
 }

@@ -13,5 +13,6 @@ namespace UI.Interfaces.PopupViews
         CrossSectionCutToy CrossSectionCutToy { get; }
         IFacade Facade { get; }
         void SetToy(CrossSectionCutToy newToy);
+        void UpdateCamera();
     }
 }

@@ -20,7 +20,7 @@ namespace UI.Interfaces.Prompting
         Drawing,
         DeselectAll,
         Commanded,
-        Cad,
+        Cad3D,
         Backplane,
         ActiveSelection
     }

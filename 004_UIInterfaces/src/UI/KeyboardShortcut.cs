@@ -10,10 +10,10 @@ public class KeyboardShortcut
 	public bool TriggerOnKeyUp { get; }
 
 	/// <summary>
-	/// Only the action, key and modifiers are needed. By default the shortcut fires on the normal
+	/// Only the action and key are needed (no modifiers by default). By default the shortcut fires on the normal
 	/// key-down route: no preview, no key-up.
 	/// </summary>
-	public KeyboardShortcut(Action action, Key primaryKey, ModifierKeys modifierKeys, bool triggerOnPreview = false, bool triggerOnKeyUp = false)
+	public KeyboardShortcut(Action action, Key primaryKey, ModifierKeys modifierKeys = ModifierKeys.None, bool triggerOnPreview = false, bool triggerOnKeyUp = false)
 	{
 		Action = action;
 		PrimaryKey = primaryKey;

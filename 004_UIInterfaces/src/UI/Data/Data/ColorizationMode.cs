@@ -10,6 +10,8 @@ public enum ColorizationMode
 	/// </summary>
 	Uncolored  = 0,
 	Subdued    = 1,
-	Colored    = 2
+	Colored    = 2,
+	Continuous = 3,
+	PointError = 4
 }
 }
