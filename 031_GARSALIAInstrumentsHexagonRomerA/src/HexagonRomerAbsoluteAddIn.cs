@@ -198,6 +198,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
         {
             conStatus = new StatusChangedEventArgs();
             connectedConnectionAttributes = null;
+            connectionReceivedTokenSource = new CancellationTokenSource();
+            connectionWaitTokenSource = new CancellationTokenSource();
             (_modeling as HexagonRDSModeling).SetParent(this);
             ScanDataHandler += OnScannerData;
             ProbeUpdateHandler += OnProbeUpdate;
@@ -1114,10 +1116,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                         // should not be adding points with Z == 10000
                         // these are holes to rays like a hole in a piece of cheese
                         // was causing exceptions in the appfx measurement plotting
-                        if (tilePoints[x * tileHeader.Width + y].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + y].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + y].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + y].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[2]));
                     }
                     scannerMeas.cloudData.AddScanLine(scan);
                 }
@@ -1172,10 +1174,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         for (int y = 0; y < tileHeader.Height; y++)
                         {
-                            if (tilePoints[x * tileHeader.Width + y].SystemXYZ[2] < 10000)
-                                scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + y].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + y].SystemXYZ[2]));
+                            if (tilePoints[x * tileHeader.Height + y].SystemXYZ[2] < 10000)
+                                scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + y].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + y].SystemXYZ[2]));
                         }
                         if (scan.points.Count > 0)
                             scanMeas.cloudData.AddScanLine(scan);
@@ -1184,28 +1186,28 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     {
                         // Middle columns keep only their first two and last two rows, so the
                         // preview carries the outline of the tile rather than its interior points.
-                        if (tilePoints[x * tileHeader.Width].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height].SystemXYZ[2]));
 
-                        if (tilePoints[x * tileHeader.Width + 1].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + 1].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + 1].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + 1].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + 1].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + 1].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + 1].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + 1].SystemXYZ[2]));
 
                         // For a middle column only two points from each end are kept, so this
                         // branch reaches into the interior at Height - 2 and Height - 1 and
                         // expects Height to be at least 2.
-                        if (tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 2].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 2].SystemXYZ[2]));
 
-                        if (tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[2] < 10000)
-                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[0],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[1],
-                                                        tilePoints[x * tileHeader.Width + tileHeader.Height - 1].SystemXYZ[2]));
+                        if (tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[2] < 10000)
+                            scan.points.Add(new NPoint(tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[0],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[1],
+                                                        tilePoints[x * tileHeader.Height + tileHeader.Height - 1].SystemXYZ[2]));
 
                         // A middle column needs at least two valid points to be kept, while an
                         // edge column above needs only one.

@@ -1,6 +1,5 @@
 using GARSALIA.Instruments.Interface;
 using GARSALIA.Instruments.HostView;
-using GARSALIA.Instruments.AddInFramework.Data;
 using GARSALIA.Logging;
 using GARSALIA.Backplane;
 using GARSALIA.Data.Metrology;

@@ -1,6 +1,5 @@
 using GARSALIA.Backplane;
 using GARSALIA.Core;
-using GARSALIA.Instruments.AddInFramework.Data;
 using GARSALIA.Instruments.HostView;
 
 namespace GARSALIA.Instruments.Interface

@@ -1,5 +1,4 @@
 using GARSALIA.Instruments.HostView;
-using GARSALIA.Instruments.AddInFramework.Data;
 using GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Logging;
 using System;

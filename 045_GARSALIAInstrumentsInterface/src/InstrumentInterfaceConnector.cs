@@ -2,7 +2,6 @@ using GARSALIA.Core;
 using System;
 using System.Collections.Generic;
 using GARSALIA.Data.Framework;
-using GARSALIA.Instruments.AddInFramework.Data;
 
 namespace GARSALIA.Instruments.Interface
 {

@@ -6,11 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using GARSALIA.Backplane;
-using GARSALIA.Backplane.Utility;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Instruments.AddInFramework.V1;
-using GARSALIA.Instruments.UIServicesShared;
 using GARSALIA.Logging;
 
 namespace GARSALIA.Instruments.Interface

@@ -675,67 +675,67 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (targetType)
             {
-                case targetType.Targetless:
+                case targetType.tt_none:
                     return Strings.Targetless;
-                case targetType.DefaultProbe:
+                case targetType.tt_probe_default:
                     return Strings.DefaultProbe;
-                case targetType.DefaultReflector:
+                case targetType.tt_reflector_default:
                     return Strings.DefaultReflector;
-                case targetType.AlrinorRedRingRefletor:
+                case targetType.tt_reflector_rrr:
                     return Strings.AlrinorRedRingRefletor;
-                case targetType.AlrinorBreakResistantReflector:
+                case targetType.tt_reflector_brr:
                     return Strings.AlrinorBreakResistantReflector;
-                case targetType.AlrinorToolingBallReflector:
+                case targetType.tt_reflector_tbr:
                     return Strings.AlrinorToolingBallReflector;
-                case targetType.Mirror:
+                case targetType.tt_reflector_mirror:
                     return Strings.Mirror;
-                case targetType.CatEyeRetroreflector:
+                case targetType.tt_reflector_cateye:
                     return Strings.CatEyeRetroreflector;
-                case targetType.AlrinorSuperCatEyeReflector:
+                case targetType.tt_reflector_sce:
                     return Strings.AlrinorSuperCatEyeReflector;
-                case targetType.ScanTarget:
+                case targetType.tt_scantarget:
                     return Strings.ScanTarget;
-                case targetType.TProbe_6D:
+                case targetType.tt_6D_tprobe:
                     return Strings.TProbe_6D;
-                case targetType.BProbe_6D:
+                case targetType.tt_6D_bprobe:
                     return Strings.BProbe_6D;
-                case targetType.Tmac_Basic:
+                case targetType.tt_6D_tmac_basic:
                     return Strings.Tmac_Basic;
-                case targetType.Tmac_Extended:
+                case targetType.tt_6D_tmac_extended:
                     return Strings.Tmac_Extended;
-                case targetType.Tmac_Frame:
+                case targetType.tt_6D_tmac_frame:
                     return Strings.Tmac_Frame;
-                case targetType.Tmac_Inspect:
+                case targetType.tt_6D_tmac_inspect:
                     return Strings.Tmac_Inspect;
-                case targetType.Tmac_Multiface:
+                case targetType.tt_6D_tmac_multiface:
                     return Strings.Tmac_Multiface;
-                case targetType.TScan:
+                case targetType.tt_linescanner_tscan:
                     return Strings.TScan;
-                case targetType.LasScanner:
+                case targetType.tt_linescanner_LAS:
                     return Strings.LasScanner;
-                case targetType.iProbe_6D:
+                case targetType.tt_6D_iprobe:
                     return Strings.iProbe_6D;
-                case targetType.vProbe_6D:
+                case targetType.tt_6D_vprobe:
                     return Strings.vProbe_6D;
-                case targetType.iScan:
+                case targetType.tt_linescanner_iscan:
                     return Strings.iScan;
-                case targetType.ApiActiveTarget:
+                case targetType.tt_activetarget_minime:
                     return Strings.ApiActiveTarget;
-                case targetType.HexagonArmScanner:
+                case targetType.tt_lineScanner_hexarmscanner:
                     return Strings.HexagonArmScanner;
-                case targetType.HexagonAreaScanner_Zeus:
+                case targetType.tt_areascanner_zeus:
                     return Strings.HexagonAreaScanner_Zeus;
-                case targetType.FaroArmScanner:
+                case targetType.tt_linescanner_faroarmscanner:
                     return Strings.FaroArmScanner;
-                case targetType.ArmProbeTip:
+                case targetType.tt_probe_dynamicprobetip:
                     return Strings.ArmProbeTip;
-                case targetType.Reflectorless:
+                case targetType.tt_reflectorless:
                     return Strings.Reflectorless;
-                case targetType.TapeReflector:
+                case targetType.tt_tape:
                     return Strings.TapeReflector;
-                case targetType.FaroWindowedSmr:
+                case targetType.tt_reflector_windowed:
                     return Strings.FaroWindowedSmr;
-                case targetType.Faro6Probe:
+                case targetType.tt_6D_Faro6Probe:
                     return Strings.Faro6Probe;
                 default:
                     // This is the only method whose fallback is not empty text. Any value without
@@ -1163,59 +1163,59 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (hStatusType)
             {
-                case hudStatusType.HUD_UNKNOWN:
+                case hudStatusType.unknown:
                     return Strings.Unknown;
-                case hudStatusType.HUD_CONNECTED:
+                case hudStatusType.connected:
                     return Strings.Connected;
-                case hudStatusType.HUD_DISCONNECTED:
+                case hudStatusType.disconnected:
                     return Strings.Disconnected;
-                case hudStatusType.HUD_ERROR:
+                case hudStatusType.error:
                     return Strings.Error;
-                case hudStatusType.HUD_SEARCHING:
+                case hudStatusType.searching:
                     // Keys ending in three underscores hold texts that end in an ellipsis, so
                     // these states read as in progress.
                     return Strings.Searching___;
-                case hudStatusType.HUD_DRIVING:
+                case hudStatusType.driving:
                     return Strings.Driving___;
-                case hudStatusType.HUD_WAITING_TARGET:
+                case hudStatusType.waitingForTarget:
                     return Strings.Waiting_for_Target;
-                case hudStatusType.HUD_NOT_READY:
+                case hudStatusType.notReady:
                     return Strings.Not_Ready;
-                case hudStatusType.HUD_READY:
+                case hudStatusType.ready:
                     return Strings.Ready;
-                case hudStatusType.HUD_WAITING_MOVE:
+                case hudStatusType.waitingForMove:
                     return Strings.Waiting_for_Move;
-                case hudStatusType.HUD_WAITING_STABLE:
+                case hudStatusType.waitingForStable:
                     return Strings.Waiting_for_Stable;
-                case hudStatusType.HUD_CHANGING_FACE:
+                case hudStatusType.changingFace:
                     return Strings.Changing_Face;
-                case hudStatusType.HUD_MEASURING:
+                case hudStatusType.measuring:
                     return Strings.Measuring___;
-                case hudStatusType.HUD_STOPPED:
+                case hudStatusType.measureStopped:
                     return Strings.Measurement_Stopped;
-                case hudStatusType.HUD_ACQUISITION_PROFILE_CHANGED:
+                case hudStatusType.acquisitionProfileChanged:
                     return Strings.Acquisition_Profile_Changed;
-                case hudStatusType.HUD_WAITING_LASER_START:
+                case hudStatusType.waitingForLaserStabilize:
                     return Strings.Waiting_for_the_Laser_to_Stabilize;
-                case hudStatusType.HUD_WAITING_INIT:
+                case hudStatusType.waitingForInitialize:
                     return Strings.Waiting_for_Initialization;
-                case hudStatusType.HUD_WAITING_CTRL:
+                case hudStatusType.waitingForController:
                     return Strings.Waiting_for_Controller;
-                case hudStatusType.HUD_COMPLETED_LASER_STARTUP:
+                case hudStatusType.completedLaserStabilize:
                     return Strings.Completed_Laser_Stabilization;
-                case hudStatusType.HUD_COMPLETED_INIT:
+                case hudStatusType.completedInitialize:
                     return Strings.Completed_Initialization;
-                case hudStatusType.HUD_COMPLETED_CONTROLLER:
+                case hudStatusType.completedController:
                     return Strings.Completed_Controller;
-                case hudStatusType.HUD_CONDITION:
+                case hudStatusType.precondition:
                     return Strings.Pre_Condition;
                 // Both warning prefixes, minimum and maximum, show the same Warning text. The
                 // label does not say which bound was hit.
-                case hudStatusType.HUD_WARNING_MINIMUM_PREFIX:
+                case hudStatusType.warning:
                     return Strings.Warning;
-                case hudStatusType.HUD_INFORMATION:
+                case hudStatusType.information:
                     return Strings.Information;
-                case hudStatusType.HUD_WARNING_MAXIMUM_PREFIX:
+                case hudStatusType.warningDontUnpopOnReady:
                     return Strings.Warning;
             }
 

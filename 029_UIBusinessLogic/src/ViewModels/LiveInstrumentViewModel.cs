@@ -1162,18 +1162,18 @@ namespace UI.BusinessLogic.ViewModels
             // phase.
             switch (args.hudStat)
             {
-                case hudStatusType.HudStatusError:
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusWarning);
+                case hudStatusType.error:
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
+                    InstToyVM.RemoveToast(hudStatusType.warning);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusDriftDetected);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUserNoInput);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUser);
-                    var message = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Error_Message__ + InstrumentToy.Name, args.generalStatusMsg.Translate(), hudStatusType.HudStatusError,
+                    var message = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Error_Message__ + InstrumentToy.Name, args.generalStatusMsg.Translate(), hudStatusType.error,
                         ToastSeverity.Error);
                     InstToyVM.ShowToast(message);
                     break;
-                case hudStatusType.HudStatusConnected:
+                case hudStatusType.connected:
                     OnDidConnect();
                     break;
                 case hudStatusType.HudStatusAddInProcessWasMurdered:
@@ -1182,8 +1182,8 @@ namespace UI.BusinessLogic.ViewModels
                 case hudStatusType.HudStatusWaitingForEUserNoInput:
                 case hudStatusType.HudStatusWaitingForEUser:
                 case hudStatusType.HudStatusApplyingPreset:
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusWarning);
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
+                    InstToyVM.RemoveToast(hudStatusType.warning);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusDriftDetected);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.UserActionRequired);
@@ -1200,16 +1200,16 @@ namespace UI.BusinessLogic.ViewModels
                 case hudStatusType.HudStatusApplyingPresetDone:
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     break;
-                case hudStatusType.HudStatusNotReady:
+                case hudStatusType.notReady:
                     SetInstrumentToNotReadyState();
                     break;
                 case hudStatusType.HudStatusStartingCheck:
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.StartCheck);
                     ReadyToMeasure = true;
                     WatchWindowManager.SetValid(InstrumentToy, true, false);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusWarning);
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
+                    InstToyVM.RemoveToast(hudStatusType.error);
+                    InstToyVM.RemoveToast(hudStatusType.warning);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusDriftDetected);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUserNoInput);
@@ -1228,7 +1228,7 @@ namespace UI.BusinessLogic.ViewModels
                     PerformingMeasurement = true;
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.ScanningInProcess);
                     break;
-                case hudStatusType.HudStatusMeasuring:
+                case hudStatusType.measuring:
                     PerformingMeasurement = true;
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.Measuring);
                     break;
@@ -1236,15 +1236,15 @@ namespace UI.BusinessLogic.ViewModels
                     PerformingMeasurement = true;
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.Computing);
                     break;
-                case hudStatusType.HudStatusDriving:
+                case hudStatusType.driving:
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.Driving);
                     break;
                 case hudStatusType.HudStatusDone:
                     PerformingMeasurement = true;
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.Complete);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusWarning);
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
+                    InstToyVM.RemoveToast(hudStatusType.error);
+                    InstToyVM.RemoveToast(hudStatusType.warning);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusFatalError);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusDriftDetected);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
@@ -1256,31 +1256,31 @@ namespace UI.BusinessLogic.ViewModels
                     //but if we set this to false during scanning, it may get tapped many times during old points being melted or what not.
                     PerformingMeasurement = false;
                     break;
-                case hudStatusType.HudStatusPreconditionError:
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusWarning);
+                case hudStatusType.precondition:
+                    InstToyVM.RemoveToast(hudStatusType.warning);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     var currentStatusMessage = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Precondition__ + InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(),
                         args.hudStat,
                         ToastSeverity.InProgress);
                     InstToyVM.ShowToast(currentStatusMessage);
                     break;
-                case hudStatusType.HudStatusWarning:
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
+                case hudStatusType.warning:
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     var tipMessage = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Warning__ + InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(), args.hudStat,
                         ToastSeverity.Warning);
                     InstToyVM.ShowToast(tipMessage);
                     break;
                 case hudStatusType.HudStatusFatalError:
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     var fatalToast = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Warning__ + InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(),
                         hudStatusType.HudStatusFatalError, ToastSeverity.Warning);
                     InstToyVM.ShowToast(fatalToast);
                     break;
                 case hudStatusType.HudStatusDriftDetected:
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusPreconditionError);
-                    InstToyVM.RemoveToast(hudStatusType.HudStatusWarning);
+                    InstToyVM.RemoveToast(hudStatusType.precondition);
+                    InstToyVM.RemoveToast(hudStatusType.warning);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     // Drift is shown only when the instrument sends a non-empty message. Otherwise
                     // its earlier toasts are just cleared.

@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
         // UNITLESS and TIME_SECOND, fall through to the base unitless display.
         switch (ActionParameter.unitType)
         {
-          case InstrumentActionParameter.UnitType.JOB_LENGTH:
+          case InstrumentActionParameter.UnitType.length:
             return _lengthValue ?? (_lengthValue = new InstrumentLengthValue(() => _facade, () => Label, ParameterUnitsProfile, DisplayPropertyTooltip.None, ActionParameter.isReadOnly)
               {
                 MinValue = ActionParameter.min,
@@ -91,9 +91,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
                   return null;
                 }
               });
-          case InstrumentActionParameter.UnitType.JOB_ANGLE:
-          case InstrumentActionParameter.UnitType.MRAD:
-          case InstrumentActionParameter.UnitType.ARC_SECONDS:
+          case InstrumentActionParameter.UnitType.angle:
+          case InstrumentActionParameter.UnitType.angle_milliRad:
+          case InstrumentActionParameter.UnitType.angle_arcsecond:
             return _angleValue ?? (_angleValue = new InstrumentAngleValue(() => _facade, () => Label, ParameterUnitsProfile, DisplayPropertyTooltip.None, ActionParameter.isReadOnly)
               {
                 MinValue = ActionParameter.min,
@@ -107,7 +107,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 }
               });
           case InstrumentActionParameter.UnitType.TIME_MINUTES:
-          case InstrumentActionParameter.UnitType.TIME_SECONDS:
+          case InstrumentActionParameter.UnitType.time_sec:
             return _timeValue ?? (_timeValue = new InstrumentTimeValue(() => _facade, () => Label, ParameterUnitsProfile, DisplayPropertyTooltip.None, ActionParameter.isReadOnly)
               {
                 MinValue = ActionParameter.min,
@@ -120,7 +120,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                   return null;
                 }
               });
-          case InstrumentActionParameter.UnitType.PERCENT:
+          case InstrumentActionParameter.UnitType.percent:
             if (_unitlessSlider == null)
             {
               // The same handler serves both the value's own change command and the iterator, so
@@ -165,7 +165,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
       {
         return $"({_facade.Settings.UnitsProfile.TimeUnits.GetLocalizationKey().Translate()})";
       }
-      else if (ActionParameter.unitType == InstrumentActionParameter.UnitType.PERCENT)
+      else if (ActionParameter.unitType == InstrumentActionParameter.UnitType.percent)
       {
         return $"({Localization.Strings.Percent})";
       }

@@ -96,21 +96,21 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 : "";
             }
             break;
-          case InstrumentActionParameter.UnitType.JOB_LENGTH:
+          case InstrumentActionParameter.UnitType.length:
             return $"({_unitsProfile.LengthUnits.GetLocalizationKey().Translate()})";
-          case InstrumentActionParameter.UnitType.METERS:
+          case InstrumentActionParameter.UnitType.length_meter:
             return $"({UnitOfLength.UnitType.Meter})";
-          case InstrumentActionParameter.UnitType.TIME_SECONDS:
+          case InstrumentActionParameter.UnitType.time_sec:
             return $"({UnitOfTime.UnitType.Seconds})";
           case InstrumentActionParameter.UnitType.TIME_SECOND:
             return $"({Strings.x_sec})";
           case InstrumentActionParameter.UnitType.TIME_MINUTES:
             return $"({UnitOfTime.UnitType.Minutes})";
-          case InstrumentActionParameter.UnitType.JOB_ANGLE:
+          case InstrumentActionParameter.UnitType.angle:
             return $"({(_unitsProfile.AngleUnits).GetLocalizationKey().Translate()})";
-          case InstrumentActionParameter.UnitType.MRAD:
+          case InstrumentActionParameter.UnitType.angle_milliRad:
             return $"({Strings.mrad})";
-          case InstrumentActionParameter.UnitType.ARC_SECONDS:
+          case InstrumentActionParameter.UnitType.angle_arcsecond:
             return $"({Strings.arcsec})";
         }
       }

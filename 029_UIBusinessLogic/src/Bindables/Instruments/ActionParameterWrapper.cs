@@ -103,29 +103,29 @@ namespace UI.BusinessLogic.Bindables.Instruments
       {
         switch (actionParam.unitType)
         {
-          case InstrumentActionParameter.UnitType.UNITLESS:
+          case InstrumentActionParameter.UnitType.unitless:
           case InstrumentActionParameter.UnitType.TIME_SECOND:
             // An empty profile leaves the units at whatever the UnitsProfile defaults to.
             break; // No profile requirements
-          case InstrumentActionParameter.UnitType.JOB_LENGTH:
+          case InstrumentActionParameter.UnitType.length:
             paramUnitsProfile.LengthUnits = instrumentProfile.LengthUnits;
             break;
-          case InstrumentActionParameter.UnitType.METERS:
+          case InstrumentActionParameter.UnitType.length_meter:
             paramUnitsProfile.LengthUnits = UnitOfLength.UnitType.Meter;
             break;
-          case InstrumentActionParameter.UnitType.TIME_SECONDS:
+          case InstrumentActionParameter.UnitType.time_sec:
             paramUnitsProfile.TimeUnits = UnitOfTime.UnitType.Seconds;
             break;
           case InstrumentActionParameter.UnitType.TIME_MINUTES:
             paramUnitsProfile.TimeUnits = UnitOfTime.UnitType.Minutes;
             break;
-          case InstrumentActionParameter.UnitType.JOB_ANGLE:
+          case InstrumentActionParameter.UnitType.angle:
             paramUnitsProfile.AngleUnits = instrumentProfile.AngleUnits;
             break;
-          case InstrumentActionParameter.UnitType.MRAD:
+          case InstrumentActionParameter.UnitType.angle_milliRad:
             paramUnitsProfile.AngleUnits = UnitOfAngle.UnitType.MilliRadians;
             break;
-          case InstrumentActionParameter.UnitType.ARC_SECONDS:
+          case InstrumentActionParameter.UnitType.angle_arcsecond:
             paramUnitsProfile.AngleUnits = UnitOfAngle.UnitType.ArcSeconds;
             break;
           default:

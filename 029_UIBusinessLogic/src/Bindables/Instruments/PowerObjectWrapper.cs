@@ -30,7 +30,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 
         public bool IsCharging => PowerObject.IsCharging;
 
-        public bool HasBatteryProblem => PowerObject.PowerType == PowerType.ErrorBattery;
+        public bool HasBatteryProblem => PowerObject.PowerType == PowerType.BatteryProblem;
 
         /// <summary>
         /// Two lines: the translated name, then a power description that depends on the power type.
@@ -48,14 +48,14 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     case PowerType.Battery:
                         ret += string.Format(Strings._0__, string.Format(Strings.BatteryPower___0_, PowerObject.PowerLevel));
                         break;
-                    case PowerType.ErrorBattery:
+                    case PowerType.BatteryProblem:
                         // An error battery shows the error text where the level would be.
                         ret += string.Format(Strings.BatteryPower___0_, Strings.Error);
                         break;
-                    case PowerType.MacBook_POE:
+                    case PowerType.PowerOverEthernet:
                         ret += Strings.Power_Over_Ethernet;
                         break;
-                    case PowerType.Wall:
+                    case PowerType.Mains:
                         ret += Strings.Mains_Power;
                         break;
                 }

@@ -84,8 +84,8 @@ namespace UI.BusinessLogic.Bindables.Instruments
                         // says whether it is a manual entry. The edit is only enabled while
                         // ManuallySetWeatherData is true, so this is normally MANUAL.
                         WeatherData.sourceType = ManuallySetWeatherData
-                            ? WeatherStationData.weatherSourceType.MANUAL
-                            : WeatherStationData.weatherSourceType.INSTRUMENT;
+                            ? WeatherStationData.weatherSourceType.st_manual
+                            : WeatherStationData.weatherSourceType.st_internal;
                         WeatherData.temperature.Value = value;
                         // Sends the whole weather record back to the instrument; the return value
                         // is not checked here.
@@ -113,8 +113,8 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     CommandWhenChanged = (value) =>
                     {
                         WeatherData.sourceType = ManuallySetWeatherData
-                            ? WeatherStationData.weatherSourceType.MANUAL
-                            : WeatherStationData.weatherSourceType.INSTRUMENT;
+                            ? WeatherStationData.weatherSourceType.st_manual
+                            : WeatherStationData.weatherSourceType.st_internal;
                         WeatherData.partTemperature.Value = value;
                         LiveInstrumentInterface.SetWeatherData(WeatherData);
                         return null;
@@ -138,8 +138,8 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     CommandWhenChanged = (value) =>
                     {
                         WeatherData.sourceType = ManuallySetWeatherData
-                            ? WeatherStationData.weatherSourceType.MANUAL
-                            : WeatherStationData.weatherSourceType.INSTRUMENT;
+                            ? WeatherStationData.weatherSourceType.st_manual
+                            : WeatherStationData.weatherSourceType.st_internal;
                         WeatherData.pressure.Value = value;
                         LiveInstrumentInterface.SetWeatherData(WeatherData);
                         return null;
@@ -166,8 +166,8 @@ namespace UI.BusinessLogic.Bindables.Instruments
                             CommandWhenChanged = (value) =>
                             {
                                 WeatherData.sourceType = ManuallySetWeatherData
-                                    ? WeatherStationData.weatherSourceType.MANUAL
-                                    : WeatherStationData.weatherSourceType.INSTRUMENT;
+                                    ? WeatherStationData.weatherSourceType.st_manual
+                                    : WeatherStationData.weatherSourceType.st_internal;
                                 WeatherData.humidity.Value = value;
                                 LiveInstrumentInterface.SetWeatherData(WeatherData);
                                 return null;
@@ -200,7 +200,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 }
                 else
                 {
-                    return weatherData.sourceType == WeatherStationData.weatherSourceType.MANUAL;
+                    return weatherData.sourceType == WeatherStationData.weatherSourceType.st_manual;
 
                 }
             }
@@ -209,18 +209,18 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 var weatherData = WeatherData;
                 if (value) // they're trying to set it back manually so
                 {
-                    weatherData.sourceType = WeatherStationData.weatherSourceType.MANUAL;
+                    weatherData.sourceType = WeatherStationData.weatherSourceType.st_manual;
                     LiveInstrumentInterface.SetWeatherData(weatherData);
                 }
                 else
                 {
-                    weatherData.sourceType = WeatherStationData.weatherSourceType.INSTRUMENT;
+                    weatherData.sourceType = WeatherStationData.weatherSourceType.st_internal;
                     // When the switch back to instrument readings is refused, manual mode is
                     // restored so the UI and the instrument stay in step.
                     var success = LiveInstrumentInterface.SetWeatherData(weatherData);
                     if (!success)
                     {
-                        weatherData.sourceType = WeatherStationData.weatherSourceType.MANUAL;
+                        weatherData.sourceType = WeatherStationData.weatherSourceType.st_manual;
                         var reset = LiveInstrumentInterface.SetWeatherData(weatherData);
                         if (!reset)
                         {

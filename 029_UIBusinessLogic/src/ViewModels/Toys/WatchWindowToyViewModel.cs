@@ -180,7 +180,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public double? PositionLeft;
         public double? Width;
         public double? Height;
-        public WindowState WindowState;
+        public GarsaliaWindowState WindowState;
 
         private ButtonValue _showWindow;
         [Property(Group.None, true, PreferedTemplate = "ButtonNoLabel", Order = 15)]
