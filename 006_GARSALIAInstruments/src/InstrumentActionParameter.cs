@@ -75,6 +75,8 @@ namespace GARSALIA.Instruments
             angle_milliRad,
             angle_arcsecond,
             percent,
+            TIME_SECOND,
+            TIME_MINUTES,
         }
 
         public InstrumentActionParameter()

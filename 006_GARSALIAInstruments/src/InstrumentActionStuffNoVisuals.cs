@@ -43,7 +43,8 @@ namespace GARSALIA.Instruments
             AutoScan = 16,  //Can be used to wake a scanner up from an alarm state or really just start a limit switch guarded scan
             PopUIwithOkButton = 17,  //Used as a way to send a message to the GUI that requires an OK confirmation by the user before returning
             SurfaceScan = 18,   // Used to list surface scan points
-            SurfacePoints = 19  // Used to list local surface areas
+            SurfacePoints = 19,  // Used to list local surface areas
+            autoUpdateCheckConfig = 20
         }
 
         /// <summary>

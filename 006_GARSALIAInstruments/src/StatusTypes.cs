@@ -13,7 +13,12 @@ namespace GARSALIA.Instruments
         waitingForMove, waitingForStable, changingFace, measuring, measureStopped, acquisitionProfileChanged,
         waitingForLaserStabilize, waitingForInitialize, waitingForController, completedLaserStabilize,
         completedInitialize, completedController, precondition, warning, information, dontShowConnectionDialog,
-        warningDontUnpopOnReady
+        warningDontUnpopOnReady,
+        HudStatusApplyingPreset, HudStatusApplyingPresetDone, HudStatusDriftDetected, HudStatusWaitingForEUser,
+        HudStatusWaitingForEUserNoInput, HudStatusWaitingForEUserCanceled, HudStatusWaitingForEUserAcknowledged,
+        HudStatusFatalError, HudStatusAddInProcessWasMurdered, HudStatusStartingCheck, HudStatusConnectedIdle,
+        HudStatusFollowMode, HudStatusScanning, HudStatusComputing, HudStatusDone, HudStatusMeasurementDone,
+        HudStatusNone, RespOK, nonoperable, Disbanded, STA_ERR_TIMEOUT_, STA_ERR_COMM_ERROR_
     };
     [Serializable]
     public enum procWaitStatus { pw_waiting, pw_donesuccess, pw_donefail, pw_doneabort };
@@ -59,6 +64,7 @@ namespace GARSALIA.Instruments
         /// Add new target types at the end, since the enum is serialized and its integer values
         /// must stay the same.
         /// </summary>
-        tt_6D_Faro6Probe
+        tt_6D_Faro6Probe,
+        kugelaufsatz, kugelaufsatz_red, toolTracker3hrSafe, toolTracker6hrSafe, SixDofLeapfrog, SixDofGravity
     };
 }
