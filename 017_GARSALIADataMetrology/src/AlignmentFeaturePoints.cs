@@ -28,7 +28,8 @@ namespace GARSALIA.Data.Metrology
 		public enum ConstraintSituation
 		{
 			Unknown,
-			UnderConstrained, ExactlyConstrained, OverConstrained, RedundancyDetected, SolverFailed
+			UnderConstrained, ExactlyConstrained, OverConstrained, RedundancyDetected, SolverFailed,
+			WeaklyConstrained, Third
 		};
 
 		public ConstraintSituation LastConstraintSituation

@@ -342,6 +342,18 @@ namespace GARSALIA.Data.Metrology
             Behavior?.MakeInputContainers(this);
         }
 
+        /// <summary>
+        /// The tolerance the behaviour keeps for the tag; an unset one is added when missing, so
+        /// every caller shares the stored instance.
+        /// </summary>
+        public ToleranceDouble GetOrCreateTolerance(Criteria.Type tag)
+        {
+            var set = GetActualBehavior()?.CriteriaTolerances;
+            if (set == null) return null;
+            if (set.Find(tag)?.Tolerance == null) set.SetOrAdd(new ToleranceItem(tag, new ToleranceDouble()));
+            return set.Find(tag)?.Tolerance;
+        }
+
         public ConstructionBehavior GetActualBehavior()
         {
             // An auto behavior delegates to whichever concrete behavior it picked, so nominals are

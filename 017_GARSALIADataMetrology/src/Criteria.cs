@@ -382,7 +382,8 @@ namespace GARSALIA.Data.Metrology
             RyFromZ,
             RzFromX,
             OriginR,
-            OriginTheta
+            OriginTheta,
+            Angle, CircleForm, CircularityLocAll, Cloud, Concentricity, ConeAngle, ConstructionErrorVectors, CylV2, FitError, GeneralVectorGroup, IdealPositionVectors, PlusMinus, Position, RmmCyl, RotationalSymmetry, SquareError, Tolerance
         }
     }
 }

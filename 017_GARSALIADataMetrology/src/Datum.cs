@@ -20,6 +20,7 @@ namespace GARSALIA.Data.Metrology
         IncludedAngle,
         MinorAxis,
         MajorAxis,
+        DetailStringA, ImportID
     }
 
     /// <summary>
@@ -58,5 +59,6 @@ namespace GARSALIA.Data.Metrology
         CopyPoints,
         ProjectPoints,
         ConeCylinderIntersection,
+        MeasuredSinglePoint, Nominal, AlgoCircle, Target, FitToExtractedEdgePoints, FitToCloudVertices, FitWithDeviationPoints, Manual, Align, ExtremisContact, FromWillManager, ScanLine, SinglePointWithAxis, MultiplePointWithAxis, ProjectedLineAlongProbingVector, Geometric_BestFitPlaneBetweenIntersectingPlanes, Geometric_BestFitPlaneFromPoints_Box_Cylinder_Ellipse__ExtractedPlaneOffsetFromCone
     }
 }

@@ -43,6 +43,9 @@ namespace GARSALIA.Data.Metrology
                 AddChild(new Cubby(toyForItem, 13), true);
         }
 
+        /// <summary>The toy in slot 13, read and set through GetItemsToy and SetItemsToy.</summary>
+        public MetrologyBuildingToy ItemsToy { get => GetItemsToy(); set => SetItemsToy(value); }
+
         /// <summary>
         /// Only a flag: setting it raises no change notice and nothing here reads it.
         /// </summary>

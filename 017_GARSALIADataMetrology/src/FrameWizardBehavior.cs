@@ -513,7 +513,8 @@ namespace GARSALIA.Data.Metrology
     [Serializable]
     public class FrameWizardBehaviorSettings : ConstructionBehaviorSettings
     {
-        public enum FrameWizardMethod { FromAxes, FromObject }
+        public enum FrameWizardMethod { FromAxes, FromObject,
+        AutoLevel, BestFitAlignment, DatumObjectAndOrigin, FeaturesMethod, ModelMethod }
 
         public NVector DesiredOriginValues;
         public bool ProjectOriginToPrimaryPlane;

@@ -16,7 +16,8 @@ namespace GARSALIA.Data.Metrology
             /// </summary>
             Auto,
             ReverseOffset,
-            Ignore
+            Ignore,
+            None
         }
 
         public Mode PlanarOffsetMode = Mode.Auto;

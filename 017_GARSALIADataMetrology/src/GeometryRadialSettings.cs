@@ -16,7 +16,8 @@ namespace GARSALIA.Data.Metrology
             /// <summary>
             /// Ignore turns off offset compensation entirely, whatever the surface direction.
             /// </summary>
-            Ignore
+            Ignore,
+            None
         }
 
         public enum SurfaceDirection

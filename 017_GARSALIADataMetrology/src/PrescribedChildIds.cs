@@ -97,6 +97,12 @@ namespace GARSALIA.Data.Metrology
         public const int referenceBucket = 30;
     }
 
+    /// <summary>Slot of a Node holding its replicas.</summary>
+    public static class NodeNames
+    {
+        public const int Replicas = 1;
+    }
+
     /// <summary>Tag of the measurement cycles held in a PointGroupMeasurement's check bucket.</summary>
     public static class CycleBucket
     {

@@ -377,6 +377,7 @@ namespace GARSALIA.Data.Metrology
             VectorGroup,
             Cloud,
             Mesh,
+            Actual, Nominal, UseName, Point
         }
 
         public ToleranceDouble Tolerance;

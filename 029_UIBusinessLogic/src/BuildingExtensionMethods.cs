@@ -756,17 +756,17 @@ namespace UI.BusinessLogic
 
         public static InputBucket GetPrimaryBucket(this Construction construction)
         {
-            return construction.GetInputBucket()?.GetPrescribedChild(PrescribedChild.PrimaryBucketOrCoordinateSystemContainer)?.GetToy() as InputBucket;
+            return construction.GetInputBucket()?.GetPrescribedChild((int)PrescribedChild.PrimaryBucketOrCoordinateSystemContainer)?.GetToy() as InputBucket;
         }
 
         public static InputBucket GetSecondaryBucket(this Construction construction)
         {
-            return construction.GetInputBucket()?.GetPrescribedChild(PrescribedChild.SecondaryBucketInComposite)?.GetToy() as InputBucket;
+            return construction.GetInputBucket()?.GetPrescribedChild((int)PrescribedChild.SecondaryBucketInComposite)?.GetToy() as InputBucket;
         }
 
         public static InputBucket GetOriginBucket(this Construction construction)
         {
-            return construction.GetInputBucket()?.GetPrescribedChild(PrescribedChild.OriginBucketInComposite)?.GetToy() as InputBucket;
+            return construction.GetInputBucket()?.GetPrescribedChild((int)PrescribedChild.OriginBucketInComposite)?.GetToy() as InputBucket;
         }
     }
 }

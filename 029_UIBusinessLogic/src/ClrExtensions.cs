@@ -42,7 +42,7 @@ namespace UI.BusinessLogic
             var targetList = target.Cast<object>().Distinct().ToList();
             // Items no longer in the target are removed before the lock is taken, so only the
             // reorder and insert pass runs under the lock.
-            current.Cast<object>().Except(targetList).ToList().ForEach(current.Remove);
+            current.Cast<object>().Except(targetList).ToList().ForEach(item => current.Remove((T)item));
 
             lock (current.GetLockObject())
             {
@@ -499,6 +499,25 @@ namespace UI.BusinessLogic
             {
                 action(item);
             }
+        }
+
+        /// <summary>The item that takes the place of current once it is removed: the next one, else the previous one.</summary>
+        public static T GetNextElementInListIfCurrentRemoved<T>(this IList<T> list, T current)
+        {
+            var index = list.IndexOf(current);
+            if (index < 0) return default(T);
+            if (index + 1 < list.Count) return list[index + 1];
+            return index > 0 ? list[index - 1] : default(T);
+        }
+
+        /// <summary>True when both hold the same items in the same order.</summary>
+        public static bool AreValuesEqual<T>(this IEnumerable<T> list, IEnumerable<T> other) => other != null && list.SequenceEqual(other);
+
+        /// <summary>Adds or replaces each pair of the source in the dictionary.</summary>
+        public static void AddRange<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<KeyValuePair<TKey, TValue>> toAdd)
+        {
+            if (dictionary == null || toAdd == null) return;
+            foreach (var pair in toAdd) dictionary[pair.Key] = pair.Value;
         }
 
         public static void AddRange<TType>(this IList<TType> list, IEnumerable<TType> toAdd)

@@ -72,7 +72,7 @@ namespace UI.BusinessLogic
         public static string GetToleranceString(bool useHigh, bool useLow,
             string highTolString, string lowTolString,
             double? highTol, double? lowTol,
-            bool allowLowTolerance, bool representsMultipleValues)
+            bool allowLowTolerance, bool representsMultipleValues = false)
         {
             if (representsMultipleValues)
             {

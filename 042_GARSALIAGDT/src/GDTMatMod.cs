@@ -15,5 +15,6 @@ namespace GARSALIA.GDT
         MMB,
         Max,
         Maximum,
+        NoChange
     }  
 }

@@ -8,5 +8,6 @@ namespace GARSALIA.GDT
         Planar,
         Cylindrical,
         ControlFrame,
+        None, Diameter, ZoneAbove, ConstantTwoLineZone, ConstantTwoLineZoneDiametralOrOrthogonal
     }
 }

@@ -10,5 +10,6 @@ namespace GARSALIA.GDT
         Circularity,
         Cylindricity,
         Straightness,
+        Profile
     }
 }

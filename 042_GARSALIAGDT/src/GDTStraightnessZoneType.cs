@@ -7,5 +7,6 @@ namespace GARSALIA.GDT
     {        
         Cylindrical, 
         Surface,         
+        None, Diameter, Flat, ConstantMaxTotalIndicatorReading, ConstantMaxTotalIndicatorReadingDiametralOrOrthogonal
     }
 }

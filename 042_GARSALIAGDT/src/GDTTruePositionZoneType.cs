@@ -8,5 +8,6 @@ namespace GARSALIA.GDT
         Cylindrical,        
         Spherical,
         Planar,        
+        None, Diameter, ParallelPlanes, TwoDimensionalCircularOrLine, TwoDimensionalRectangular
     }   
 }

@@ -4,7 +4,8 @@ public enum MeasurementRejectionReason
 {
     RmsExceeded,
     TargetInvalid,
-    OutsideOfGuideTolerance
+    OutsideOfGuideTolerance,
+    DoesNotCollar, IncorrectTargetType
 }
 
 /// <summary>

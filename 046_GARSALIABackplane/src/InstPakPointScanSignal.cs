@@ -8,7 +8,8 @@ public class InstPakPointScanSignal : InstPak
     public enum Signal
     {
         ScanStarted,
-        ScanStopped
+        ScanStopped,
+        Dots
     }
 
     public Signal signal;

@@ -64,8 +64,8 @@ namespace GARSALIA.Core
             }
         }
 
-        /// <summary>Adds or replaces the value of the key.</summary>
-        public void SafeAdd(TKey key, TValue value) { lock (_lock) _dict[key] = value; }
+        /// <summary>Adds the key when absent; false (and the first value kept) when it is there.</summary>
+        public bool SafeAdd(TKey key, TValue value) { lock (_lock) { if (_dict.ContainsKey(key)) return false; _dict[key] = value; return true; } }
 
         /// <summary>Removes the key if present; true when it was.</summary>
         public bool SafeRemove(TKey key) { lock (_lock) return _dict.Remove(key); }

@@ -46,7 +46,7 @@ namespace UI.BusinessLogic.Bindables
                 {
                     var steps = new List<IPromptStep>
                     {
-                        new SelectBestFitInputsStep(() => Alignment, isFixedNominals: true)
+                        new SelectBestFitInputsStep(() => Alignment, nominalBucket: true)
                     };
 
 
@@ -73,7 +73,7 @@ namespace UI.BusinessLogic.Bindables
                 {
                     var steps = new List<IPromptStep>
                     {
-                        new SelectBestFitInputsStep(() => Alignment, isFixedNominals: false)
+                        new SelectBestFitInputsStep(() => Alignment, nominalBucket: false)
                     };
 
                     _actualInputs = new PromptInputsWrapper(

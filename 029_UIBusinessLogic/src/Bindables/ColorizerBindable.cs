@@ -344,7 +344,7 @@ namespace UI.BusinessLogic.Bindables
             // Meshes are judged by the toy of their own nested settings provider, not by the toy
             // returned from providerVm.
             if (providerVm is MeshToyViewModel mesh)            return mesh.GetColorizationSettingsProvider().GetToy().GetMakeVectorGroupOption();
-            if (toy is ComparisonToy comparison)                return comparison.Settings.DesiredOutput != ComparisonOutput.Point;
+            if (toy is ComparisonToy comparison)                return comparison.Settings.DesiredOutput != ComparisonSettings.OutputMode.Point;
             return true;
         }
 

@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Bindables
                                                           () => OutputModes,
                                                           () => OutputModes.FirstOrDefault(mode => mode == Settings.Define(s => s.DesiredOutput)),
                                                           () => Strings.Output, DisplayPropertyTooltip.None,
-                                                          isVisible: null, valueLabel: mode => EnumHelper.GetLocalizationKey(mode).Translate())
+                                                          namer: mode => EnumHelper.GetLocalizationKey(mode).Translate())
         {
             // Returns a command rather than applying the change, so the change runs through the
             // command mechanism for all toys at once.

@@ -45,7 +45,7 @@ namespace UI.BusinessLogic.Bindables
             () => Construction.GetActualBehavior().DesiredConstructionMethod,
             () => Strings.Construction_Method,
             DisplayPropertyTooltip.None,
-            valueLabel: method => EnumHelper.GetLocalizationKey(method).Translate())
+            namer: method => EnumHelper.GetLocalizationKey(method).Translate())
         {
             OnUserChanged = () => new SetConstructionMethodCommand(_facade, Construction.Yield(), _constructionMethods.CurrentSelection),
             VisibilityCheck = () => Construction.GetActualBehavior().SelectableConstructionMethods.Any()
@@ -58,10 +58,10 @@ namespace UI.BusinessLogic.Bindables
         public TextValue ActualConstructionMethod => _actualConstructionMethod ?? (_actualConstructionMethod = new TextValue(() => _facade,
             () => Strings.SelectedMethod,
             DisplayPropertyTooltip.None,
-            visible: true)
+            true)
         {
             DataSource = () => EnumHelper.GetLocalizationKey(this.Construction.GetActualBehavior().LastConstructionMethod).Translate(),
-            VisibilityCheck = () => Construction.GetActualBehavior().DesiredConstructionMethod == ConstructionMethod.Fit
+            VisibilityCheck = () => Construction.GetActualBehavior().DesiredConstructionMethod == ConstructionMethod.FitToPoints
         });
     }
 }

@@ -1,9 +1,11 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Bindables.Components;
+using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.ViewModels.Base;
+using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 
@@ -18,9 +20,31 @@ namespace UI.BusinessLogic.Bindables
     public class DirectionBindable : RefreshableVmBase
     {
         /// <summary>
-        /// Get-only with no initializer here, so the value stays null unless it is set from
-        /// elsewhere.
+        /// Direction of the view model's physical toy: edited in place or in the normal-vector
+        /// dialog, or reversed.
         /// </summary>
+        public DirectionBindable(IFacade facade, IToyViewModel viewModel, System.Func<IMultiPanel> panel)
+        {
+            var toy = viewModel.GetToy() as PhysicalToy;
+            Direction = new UnitVectorValue(() => facade, () => Strings.Direction)
+            {
+                DataSource = () => toy?.GetDirection(),
+                CommandWhenChanged = direction => new SetDirectionCommand(facade, new System.Collections.Generic.List<PhysicalToy> { toy }, direction)
+            };
+            EditDirectionButtonValue = new ButtonValue(() => Strings.Direction, () => Strings.Edit, DisplayPropertyTooltip.None, HorizontalAlignment.Left)
+            {
+                OnUserClicked = () =>
+                {
+                    new EditNormalVectorViewModel(facade, System.Linq.Enumerable.OfType<IPhysicalToyViewModel>(new[] { viewModel }), panel, () => Strings.Edit_Direction).ShowAndForget();
+                    return null;
+                }
+            };
+            ReverseDirectionButtonValue = new ButtonValue(() => Strings.Direction, () => Strings.Reverse, DisplayPropertyTooltip.None, HorizontalAlignment.Left)
+            {
+                OnUserClicked = () => new ReverseDirectionCommand(facade, toy)
+            };
+        }
+
         [Property(Group.None, true, 1000, null, CompositeGroup.Direction)]
         public UnitVectorValue Direction { get; }
 

@@ -99,7 +99,7 @@ namespace UI.BusinessLogic.Bindables
             {
                 if (_extractionTolerance == null)
                 {
-                    _extractionTolerance = new LengthValue(() => _facade, () => Strings.Tolerance, DisplayProperties.DisplayPropertyTooltip.None, rangeCushion: false)
+                    _extractionTolerance = new LengthValue(() => _facade, () => Strings.Tolerance, DisplayProperties.DisplayPropertyTooltip.None, false)
                     {
                         DataSource = () => BuildingExtensionMethods.GetConstructionBehaviorSettingsViewModel(Construction, _facade)?.CloudExtractionSettings?.Tolerance,
                         OnUserChanged = () => new SetCloudExtractionToleranceCommand(_facade, Construction.Yield(), _extractionTolerance.BuildingValue),
@@ -290,9 +290,9 @@ namespace UI.BusinessLogic.Bindables
                 {
                     _useSectionCutAlgorithm = new BoolValue(() => Strings.Cross_Section, DisplayProperties.DisplayPropertyTooltip.None);
 
-                    _useSectionCutAlgorithm.DataSource = () => Settings?.DesiredExtractionMethod == CircleExtractionMethod.CrossSection;
+                    _useSectionCutAlgorithm.DataSource = () => Settings?.DesiredExtractionMethod == CircleExtractionMethod.SectionCut;
 
-                    _useSectionCutAlgorithm.OnUserChanged = () => new SetCircleCloudExtractionAlgorithmCommand(_facade, Construction.Yield(), CircleExtractionMethod.CrossSection);
+                    _useSectionCutAlgorithm.OnUserChanged = () => new SetCircleCloudExtractionAlgorithmCommand(_facade, Construction.Yield(), CircleExtractionMethod.SectionCut);
                 }
                 return _useSectionCutAlgorithm;
             }
@@ -305,7 +305,7 @@ namespace UI.BusinessLogic.Bindables
             {
                 if (_radialOffset == null)
                 {
-                    _radialOffset = new LengthValue(() => _facade, () => Strings.Radial_Offset, DisplayProperties.DisplayPropertyTooltip.None, rangeCushion: false);
+                    _radialOffset = new LengthValue(() => _facade, () => Strings.Radial_Offset, DisplayProperties.DisplayPropertyTooltip.None, false);
                     _radialOffset.DataSource = () => Settings?.RadialOffset;
                     _radialOffset.OnUserChanged = () => new SetRadialOffsetCloudSettingCommand(_facade, (Construction.Yield()), _radialOffset.BuildingValue);
                     // Radial offset is hidden while cross-section is selected, read through that
@@ -323,7 +323,7 @@ namespace UI.BusinessLogic.Bindables
             {
                 if (_radialBandwidth == null)
                 {
-                    _radialBandwidth = new LengthValue(() => _facade, () => Strings.Radial_Bandwidth, DisplayProperties.DisplayPropertyTooltip.None, rangeCushion: false);
+                    _radialBandwidth = new LengthValue(() => _facade, () => Strings.Radial_Bandwidth, DisplayProperties.DisplayPropertyTooltip.None, false);
                     _radialBandwidth.DataSource = () => Settings?.RadialBandwith;
                     _radialBandwidth.OnUserChanged = () => new SetRadialBandwidthCloudSettingCommand(_facade, (Construction.Yield()), _radialBandwidth.BuildingValue);
                 }
@@ -338,7 +338,7 @@ namespace UI.BusinessLogic.Bindables
             {
                 if (_depthOffset == null)
                 {
-                    _depthOffset = new LengthValue(() => _facade, () => Strings.Depth_Offset, DisplayProperties.DisplayPropertyTooltip.None, rangeCushion: false);
+                    _depthOffset = new LengthValue(() => _facade, () => Strings.Depth_Offset, DisplayProperties.DisplayPropertyTooltip.None, false);
                     _depthOffset.DataSource = () => Settings?.DepthOffset;
                     _depthOffset.OnUserChanged = () => new SetDepthOffsetCloudSettingsCommand(_facade, (Construction.Yield()), _depthOffset.BuildingValue);
                     // Depth offset is hidden only for the thin method; missing settings compare
@@ -356,7 +356,7 @@ namespace UI.BusinessLogic.Bindables
             {
                 if (_depthBandwidth == null)
                 {
-                    _depthBandwidth = new LengthValue(() => _facade, () => Strings.Depth_Bandwidth, DisplayProperties.DisplayPropertyTooltip.None, rangeCushion: false);
+                    _depthBandwidth = new LengthValue(() => _facade, () => Strings.Depth_Bandwidth, DisplayProperties.DisplayPropertyTooltip.None, false);
                     _depthBandwidth.DataSource = () => Settings?.DepthBandwith;
                     _depthBandwidth.OnUserChanged = () => new SetDepthBandwidthCloudSettingsCommand(_facade, (Construction.Yield()), _depthBandwidth.BuildingValue);
                 }

@@ -40,7 +40,7 @@ namespace UI.BusinessLogic.Bindables
                     OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, ((_construction.Behavior.Settings as GeometryConstructionBehaviorSettings).FitToCloudSettings).Yield<object>(), nameof(GeometryConstructionFitToCloudSettings.MaxPointsToFit), _maxPointsToFit.BuildingValue, _construction.Yield()),
                     MinValue = 1,
                     MaxValue = 10000,
-                    VisibilityCheck = () => _construction.GetActualBehavior().EvaluatesToMethod(ConstructionMethod.Cloud)
+                    VisibilityCheck = () => _construction.GetActualBehavior().EvaluatesToMethod(ConstructionMethod.FitToCloud)
                 });
             }
         }

@@ -88,7 +88,7 @@ namespace UI.BusinessLogic.Bindables
                 {
                     // Cycles are matched by their underlying toy, so wrappers for the same cycle
                     // count as equal when selection is restored.
-                    _measurementCycles = new SelectableValue<PointGroupMeasurementCycle>(true, () => _toy?.GetMeasurementCycles(), () => SelectedCycle, () => "MeasurementCycles", comparer: (cycle1, cycle2) => cycle1?.GetToy() == cycle2?.GetToy())
+                    _measurementCycles = new SelectableValue<PointGroupMeasurementCycle>(true, () => _toy?.GetMeasurementCycles(), () => SelectedCycle, () => "MeasurementCycles", equality: (cycle1, cycle2) => cycle1?.GetToy() == cycle2?.GetToy())
                     {
                         OnUserChanged = () =>
                         {

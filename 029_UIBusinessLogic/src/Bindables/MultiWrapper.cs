@@ -76,7 +76,7 @@ namespace UI.BusinessLogic.Bindables
       // here. An empty Values list means the selection shares nothing, and the result is null.
       if (propType.Name.Contains("SelectableValue"))
       {
-        var mulSelValue = new MultiSelectableValue(prop, data, panel);
+        var mulSelValue = new MultiSelectableValue(facade, data, prop, panel);
         if (mulSelValue.Values.Any())
           return (mulSelValue);
         else return null;

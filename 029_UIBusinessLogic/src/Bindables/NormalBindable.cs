@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Bindables
             _vm = vm;
             // The normal display is built from this one view model's display property, so it shows
             // a single feature's vector.
-            Normal = new MultiUnitVectorValue(vm.Facade, vm.GetNormalDisplayProperty().Yield(), panel: panel);
+            Normal = new MultiUnitVectorValue(vm.Facade, vm.GetNormalDisplayProperty().Yield(), new object[] { vm }, panel);
             ReverseNormalButtonValue = new ButtonValue(() => Strings.Reverse_Normal, () => Strings.Reverse)
                                        {
                                            VisibilityCheck = () => ShowEditButtons,
@@ -131,7 +131,7 @@ namespace UI.BusinessLogic.Bindables
         /// shows them, and a null toy gives false.
         /// </summary>
         public bool ShowEditButtons => !(_vm.GetToy() as PhysicalToy)?.IsComputed == true ? _vm.GetToy() is PointToy ptToy ?
-                                                                                               UsingPointNormalControlMode.BuildingValue ? PointNormalBindable.DeleteNormal.IsVisible : ptToy.Normal.NotNull()
+                                                                                               UsingPointNormalControlMode.BuildingValue ? PointNormalBindable.DeleteNormal.IsVisible : ptToy.Normal != null
                                                                                                : true : false;
     }
 }

@@ -57,28 +57,28 @@ namespace UI.BusinessLogic.Bindables
                     // Captured once when the property is first read, so every enum member is
                     // offered, in declaration order.
                     var availableModes = Enum.GetValues(typeof(GeometryPlanarSettings.Mode)).OfType<GeometryPlanarSettings.Mode>().ToList();
-                    _modes = new SelectableValue<GeometryPlanarSettings.Mode>(canNull: false,
-                                                                              ListDataSource: () => availableModes,
-                                                                              DataSource: () => {
+                    _modes = new SelectableValue<GeometryPlanarSettings.Mode>(false,
+                                                                              () => availableModes,
+                                                                              () => {
                                                                                   var currentMode = PlanarSettings?.PlanarOffsetMode;
                                                                                   // With no settings, currentMode is null, nothing
                                                                                   // matches, and the first enum member is shown by
                                                                                   // default.
                                                                                   return availableModes.FirstOrDefault(mode => (GeometryPlanarSettings.Mode)mode == currentMode);
                                                                               },
-                                                                              localizationKeyOrText: () => Strings.Planar_Offset,
-                                                                              displayFormat: (GeometryPlanarSettings.Mode v) => EnumHelper.GetLocalizationKey(v).Translate())
+                                                                              () => Strings.Planar_Offset,
+                                                                              namer: (GeometryPlanarSettings.Mode v) => EnumHelper.GetLocalizationKey(v).Translate())
                     {
                         // Returning null when there are no settings means the user's choice is
                         // discarded, not applied.
                         OnUserChanged = () => PlanarSettings != null
                                                   ? new SetPropertyOrFieldCommand(_facade,
-                                                                                  obj: PlanarSettings,
-                                                                                  propertyOrFieldName: nameof(PlanarSettings.PlanarOffsetMode),
+                                                                                  instance: PlanarSettings,
+                                                                                  fieldOrPropName: nameof(PlanarSettings.PlanarOffsetMode),
                                                                                   newValue: _modes.CurrentSelection,
-                                                                                  toy: Toy)
+                                                                                  thingToRequestDirtSweep: Toy)
                                                   : null, 
-                        VisibilityCheck = () => Toy.GetActualBehavior().EvaluatesToMethod(ConstructionMethod.Fit)
+                        VisibilityCheck = () => Toy.GetActualBehavior().EvaluatesToMethod(ConstructionMethod.FitToPoints)
                     };
                 }
 
@@ -108,10 +108,10 @@ namespace UI.BusinessLogic.Bindables
                         DataSource = () => PlanarSettings?.ReverseDirection,
                         OnUserChanged = () => PlanarSettings != null
                                                   ? new SetPropertyOrFieldCommand(_facade,
-                                                                                  obj: PlanarSettings,
-                                                                                  propertyOrFieldName: nameof(PlanarSettings.ReverseDirection),
+                                                                                  instance: PlanarSettings,
+                                                                                  fieldOrPropName: nameof(PlanarSettings.ReverseDirection),
                                                                                   newValue: _reverseDirection.BuildingValue,
-                                                                                  toy: Toy)
+                                                                                  thingToRequestDirtSweep: Toy)
                                                   : null
                     };
                 }

@@ -22,7 +22,7 @@ namespace UI.BusinessLogic.Bindables
         /// <summary>
         /// False when Settings is null, so the length field stays disabled until settings exist.
         /// </summary>
-        private bool UsingCylindricalExtraction => Settings?.ExtractionMode == PointCloudExtractionSettings.ExtractionMethods.Cylindrical;
+        private bool UsingCylindricalExtraction => Settings?.ExtractionMode == PointCloudExtractionSettings.ExtractionMethods.Cylindric;
 
         public PointGeometryConstructionCloudExtractionSettingsBindable(IFacade facade, GeometryConstruction constructions) : base(facade, constructions) { }
 
@@ -50,8 +50,8 @@ namespace UI.BusinessLogic.Bindables
                 // at most one shows as checked.
                 return _cylindricalMode ?? (_cylindricalMode = new BoolValue(() => Localization.Strings.Cylindrical)
                 {
-                    DataSource = () => Settings?.ExtractionMode == PointCloudExtractionSettings.ExtractionMethods.Cylindrical,
-                    OnUserChanged = () => new SetExtractionModeCommand(_facade, Construction.Yield(), PointCloudExtractionSettings.ExtractionMethods.Cylindrical)
+                    DataSource = () => Settings?.ExtractionMode == PointCloudExtractionSettings.ExtractionMethods.Cylindric,
+                    OnUserChanged = () => new SetExtractionModeCommand(_facade, Construction.Yield(), PointCloudExtractionSettings.ExtractionMethods.Cylindric)
                 });
             }
         }

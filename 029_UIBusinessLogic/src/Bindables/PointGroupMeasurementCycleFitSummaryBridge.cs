@@ -4,6 +4,7 @@ using UI.Interfaces.Attributes;
 using UI.BusinessLogic.DisplayProperties;
 using GARSALIA.Fitting;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using UI.Interfaces.Data;
 
 namespace UI.BusinessLogic.Bindables
@@ -61,7 +62,7 @@ namespace UI.BusinessLogic.Bindables
                 if (_bestFittedScaleFreeScaleFactor == null)
                 {
                     // Read-only: the scale factor is a fit output and is not edited here.
-                    _bestFittedScaleFreeScaleFactor = new ScaleValue(() => Owner.GetFacade(), () => Strings.Scale_Factor, toolTip: DisplayPropertyTooltip.None, isReadOnly: true);
+                    _bestFittedScaleFreeScaleFactor = new ScaleValue(() => Owner.GetFacade(), () => Strings.Scale_Factor, toolTip: DisplayPropertyTooltip.None, readOnly: true);
                     _bestFittedScaleFreeScaleFactor.DataSource = () => Owner.BestFittedScaleFreeScaleFactor;
                 }
                 return _bestFittedScaleFreeScaleFactor;

@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Bindables
             // The default normal is the Z axis of the building's current working frame.
             await new SetPointNormalCommand(_facade,
                                             ptToys,
-                                            normal: _facade.Building.Converter.WorkingFrame.GetZAxis()).Run();
+                                            newNormal: _facade.Building.Converter.WorkingFrame.GetZAxis()).Run();
         }
         #endregion
 

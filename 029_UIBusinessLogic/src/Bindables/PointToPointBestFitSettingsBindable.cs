@@ -9,6 +9,7 @@ using UI.BusinessLogic.Mapping;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 
 namespace UI.BusinessLogic.Bindables

@@ -66,7 +66,7 @@ namespace UI.BusinessLogic.Bindables
                         // Removes the cubby that links this row's toy in every bucket, so a
                         // feature shared by several buckets goes from all of them together.
                         var toysToBeDeleted = Buckets
-                            .SelectMany(t => t.GetSpecificChildToysAndDrillContainersForCubbyToyPairs())
+                            .SelectMany(t => t.GetSpecificChildToysAndDrillContainersForCubbyToyPairs<Toy>())
                             .Where(t => t.toy == CubbyVm.GetToy())
                             .Select(t => t.cubby);
 

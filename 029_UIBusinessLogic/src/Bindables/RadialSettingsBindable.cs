@@ -10,6 +10,7 @@ using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 using GARSALIA.Data.Metrology;
 using static UI.BusinessLogic.DisplayProperties.DisplayPropertyTooltip;
@@ -30,7 +31,7 @@ namespace UI.BusinessLogic.Bindables
         /// Evaluated on every visibility check, so it follows behaviour changes without rebuilding
         /// the selectors.
         /// </summary>
-        public bool IsVisible => Toy.GetActualBehavior().EvaluatesToMethod(ConstructionMethod.Fit);
+        public bool IsVisible => Toy.GetActualBehavior().EvaluatesToMethod(ConstructionMethod.FitToPoints);
         /// <summary>
         /// Unlike the planar version, the supplier is not null-guarded here; a null supplier throws
         /// on first read.
@@ -59,18 +60,18 @@ namespace UI.BusinessLogic.Bindables
                     // SurfaceDirections uses a cached static list.
                     Func<IEnumerable<GeometryRadialSettings.OffsetMode>> availableModes = () => Enum.GetValues(typeof(GeometryRadialSettings.OffsetMode)).OfType<GeometryRadialSettings.OffsetMode>();
 
-                    _offsetModes = new SelectableValue<GeometryRadialSettings.OffsetMode>(canNull: false,
-                                                                                          ListDataSource: availableModes,
-                                                                                          DataSource: () => RadialSettings?.RadialOffsetMode ?? GeometryRadialSettings.OffsetMode.Inside,
-                                                                                          localizationKeyOrText: () => Strings.Radial_Offset,
-                                                                                          displayFormat: (GeometryRadialSettings.OffsetMode v) => EnumHelper.GetLocalizationKey(v).Translate());
+                    _offsetModes = new SelectableValue<GeometryRadialSettings.OffsetMode>(false,
+                                                                                          availableModes,
+                                                                                          () => RadialSettings?.RadialOffsetMode ?? GeometryRadialSettings.OffsetMode.Inside,
+                                                                                          () => Strings.Radial_Offset,
+                                                                                          namer: (GeometryRadialSettings.OffsetMode v) => EnumHelper.GetLocalizationKey(v).Translate());
                     // The command names the toy so the change is tied to that construction.
                     _offsetModes.OnUserChanged = () => RadialSettings != null
                                                            ? new SetPropertyOrFieldCommand(_facade,
-                                                                                           obj: RadialSettings,
-                                                                                           propertyOrFieldName: nameof(RadialSettings.RadialOffsetMode),
+                                                                                           instance: RadialSettings,
+                                                                                           fieldOrPropName: nameof(RadialSettings.RadialOffsetMode),
                                                                                            newValue: _offsetModes.CurrentSelection,
-                                                                                           toy: Toy)
+                                                                                           thingToRequestDirtSweep: Toy)
                                                            : null;
                     _offsetModes.VisibilityCheck = () => IsVisible;
                 }
@@ -91,17 +92,17 @@ namespace UI.BusinessLogic.Bindables
             {
                 if (_surfaceDirections == null)
                 {
-                    _surfaceDirections = new SelectableValue<GeometryRadialSettings.SurfaceDirection>(canNull: false,
-                                                                                          ListDataSource: () => ListDataSource,
-                                                                                          DataSource: () => RadialSettings?.RadialSurfaceDirection ?? GeometryRadialSettings.SurfaceDirection.Positive,
-                                                                                          localizationKeyOrText: () => Strings.RadialDirectionText,
-                                                                                          displayFormat: (GeometryRadialSettings.SurfaceDirection v) => EnumHelper.GetLocalizationKey(v).Translate());
+                    _surfaceDirections = new SelectableValue<GeometryRadialSettings.SurfaceDirection>(false,
+                                                                                          () => ListDataSource,
+                                                                                          () => RadialSettings?.RadialSurfaceDirection ?? GeometryRadialSettings.SurfaceDirection.Auto,
+                                                                                          () => Strings.RadialDirectionText,
+                                                                                          namer: (GeometryRadialSettings.SurfaceDirection v) => EnumHelper.GetLocalizationKey(v).Translate());
                     _surfaceDirections.OnUserChanged = () => RadialSettings != null
                                                                  ? new SetPropertyOrFieldCommand(_facade,
-                                                                                                 obj: RadialSettings, 
-                                                                                                 propertyOrFieldName: nameof(RadialSettings.RadialSurfaceDirection),
+                                                                                                 instance: RadialSettings, 
+                                                                                                 fieldOrPropName: nameof(RadialSettings.RadialSurfaceDirection),
                                                                                                  newValue: _surfaceDirections.CurrentSelection,
-                                                                                                 toy: Toy)
+                                                                                                 thingToRequestDirtSweep: Toy)
                                                                  : null;
                     _surfaceDirections.VisibilityCheck = () => IsVisible;
                 }

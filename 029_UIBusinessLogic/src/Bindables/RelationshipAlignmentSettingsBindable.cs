@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Bindables
         /// view model helper.
         /// </summary>
         [Property(Group.Tolerances, false, Composite = CompositeGroup.RelationshipTolerance)]
-        public EditLinearToleranceBindable EditDistanceTolerance => _editDistanceTolerance ?? (_editDistanceTolerance = new EditLinearToleranceBindable(_facade, _toy.GetViewModel<IHaveLinearToleranceValue>().GetLinearToleranceHelper()));
+        public EditLinearToleranceBindable EditDistanceTolerance => _editDistanceTolerance ?? (_editDistanceTolerance = new EditLinearToleranceBindable(_facade, EditToleranceHelper.GetLinearToleranceHelper(_toy.GetViewModel<IHaveLinearToleranceValue>())));
         #endregion
 
         #region EditAngleTolerance

@@ -77,7 +77,7 @@ namespace UI.BusinessLogic.Bindables
                                          OnUserClicked = ()
                                                              => new DeleteCommand(Facade,
                                                                                   CubbyVm
-                                                                                     .Children.Select(cubVm => cubVm.Cubby))
+                                                                                     .Children.Select(cubVm => (cubVm as ICubbyViewModel)?.Cubby))
                                                  //Delete all report data - rows, features, cols, etc.
                                      });
 

@@ -35,8 +35,8 @@ namespace UI.BusinessLogic.Bindables
                 // issues a command that sets that method.
                 return _useThickAlgorithm ?? (_useThickAlgorithm = new BoolValue(() => Localization.Strings.Thick)
                 {
-                    DataSource = () => Settings?.DesiredExtractionMethod == SlotExtraction.SlotExtractionMethod.ThickBands,
-                    OnUserChanged = () => new SetSlotCloudExtractionAlgorithmCommand(_facade, this.Construction.Yield(), SlotExtraction.SlotExtractionMethod.ThickBands)
+                    DataSource = () => Settings?.DesiredExtractionMethod == SlotExtraction.SlotExtractionMethod.Thick,
+                    OnUserChanged = () => new SetSlotCloudExtractionAlgorithmCommand(_facade, this.Construction.Yield(), SlotExtraction.SlotExtractionMethod.Thick)
                 });
             }
         }
@@ -48,8 +48,8 @@ namespace UI.BusinessLogic.Bindables
             {
                 return _useThinAlgorithm ?? (_useThinAlgorithm = new BoolValue(() => Localization.Strings.Thin)
                 {
-                    DataSource = () => Settings?.DesiredExtractionMethod == SlotExtraction.SlotExtractionMethod.ThinBands,
-                    OnUserChanged = () => new SetSlotCloudExtractionAlgorithmCommand(_facade, this.Construction.Yield(), SlotExtraction.SlotExtractionMethod.ThinBands)
+                    DataSource = () => Settings?.DesiredExtractionMethod == SlotExtraction.SlotExtractionMethod.Thin,
+                    OnUserChanged = () => new SetSlotCloudExtractionAlgorithmCommand(_facade, this.Construction.Yield(), SlotExtraction.SlotExtractionMethod.Thin)
                 });
             }
         }
@@ -103,7 +103,7 @@ namespace UI.BusinessLogic.Bindables
                 {
                     DataSource = () => Settings?.DepthOffset,
                     OnUserChanged = () => new SetSlotDepthOffsetCloudSettingsCommand(_facade, this.Construction.Yield(), _depthOffset.BuildingValue),
-                    VisibilityCheck = () => Settings?.DesiredExtractionMethod != SlotExtraction.SlotExtractionMethod.ThinBands
+                    VisibilityCheck = () => Settings?.DesiredExtractionMethod != SlotExtraction.SlotExtractionMethod.Thin
                 });
             }
         }

@@ -108,7 +108,7 @@ namespace UI.BusinessLogic.Commands
             // update the graphic view model's graphic settings to be the same as the ovelays
             DrawingCrossSectionGraphicalViewToyViewModel gViewVm = (DrawingCrossSectionGraphicalViewToyViewModel)(Facade.WaitForToyToBeWrapped(graphic));
             // The view gets a copy of the cut's graphic settings, not a shared instance.
-            gViewVm.GraphicSettings = new GraphicSettings(csVM.GraphicSettings);
+            gViewVm.GraphicSettings = new GraphicSettings((GraphicSettings)csVM.GraphicSettings);
 
             // now handle callouts
             var vectorGroup = ToyToWrap.GetVectorGroup();

@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.Commands
             // order, and each has its own prompt.
             var steps = new List<IPromptStep>()
             {
-                new CreateConstructionStep(constructionHolder),
+                new CreateConstructionStep(constructionHolder, false),
                 new ShowToyPropertiesStep(() => constructionHolder.Toy.YieldList()),
                 new SelectInputsForFrameFromAxesStep(() => constructionHolder.Toy, () => constructionHolder.Toy.GetPrimaryBucket(), () => Strings.SelectPrimaryFeaturesPrompt),
                 new SelectInputsForFrameFromAxesStep(() => constructionHolder.Toy, () => constructionHolder.Toy.GetSecondaryBucket(), () => Strings.SelectSecondaryFeaturesPrompt),

@@ -44,8 +44,8 @@ namespace UI.BusinessLogic.Commands
 
 			// The bucket must exist before the check can be added as its child.
 			var result = await GetOrAddInputBucketSynchronously(mbto, PrescribedChild.GdtBucket);
-			var gdtCubby = result.GdtBucket;
-			_gdtBucketCreated = result.BucketAdded ? gdtCubby : null;
+			var gdtCubby = result.Item1;
+			_gdtBucketCreated = result.wasCreated ? gdtCubby : null;
 
 			switch (GdtBucketHolder)
 			{

@@ -23,7 +23,7 @@ namespace UI.BusinessLogic.Commands
         
         public override async Task Do()
         {
-            var newAlignmentCub = Building.AddNetworkAlignment(Building.Root, GARSALIA.Data.Metrology.Strings.Network_Alignment + 1);
+            var newAlignmentCub = Building.AddNetworkAlignment(Building.Root, GARSALIA.Data.Metrology.Strings.Network_Alignment + 1, null);
             _newAlignment = newAlignmentCub.GetToy() as Alignment;
             AddToUndo(newAlignmentCub);
 

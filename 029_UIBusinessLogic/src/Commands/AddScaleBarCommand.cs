@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.Commands
             // With no primary instrument the scale bar is added but not set as the current target.
             if (inst != null)
             {
-                var setTargetCommand = new SetMeasurementTargetCommand(Facade, inst.GetToy(), newScaleBar,true, false);
+                var setTargetCommand = new SetMeasurementTargetCommand(Facade, inst.GetToy() as Instrument, newScaleBar,true, false);
                 await this.DoNestedCommand(setTargetCommand);
             }
 

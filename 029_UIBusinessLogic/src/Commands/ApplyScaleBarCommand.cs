@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.Commands
             // applied.
             foreach (var scaleBar in ScaleBars)
             {
-                if (!scaleBar.GetScaleToApplyToInstrument(ref inst, ref scale))
+                if (!scaleBar.GetScaleToApplyToInstrument(out inst, out scale))
                 {
                     logger.Debug("Error getting scale.");
                     continue;

@@ -37,7 +37,7 @@ public class ConnectInstrumentCommand : CommandBase {
 
     protected override bool Undoable => _canUndo;
 
-    public List<(Instrument Instrument, hudStatusType hudStatusType)>? InstrumentsThatCanSwap { get; private set; }
+    public List<(Instrument instrument, hudStatusType hudStatus)>? InstrumentsThatCanSwap { get; private set; }
 
     public override int?ProgressIndicatorDelay { get; } = 0;
 

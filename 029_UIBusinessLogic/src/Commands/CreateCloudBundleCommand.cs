@@ -71,7 +71,7 @@ namespace UI.BusinessLogic.Commands
                     await DoNestedCommand(addPlayMeasurementTargetCommandPoint);
 
                     // Set the first one as the active play toy, so it's highlighted in the play toy data panel and fit plane is the active drawer
-                    SetActivePlayToyCommand setActivePlayToy = new SetActivePlayToyCommand(Facade, addPlayMeasurementTargetCommandfirstRay.NewToy, makeItTheActiveDrawer: true);
+                    SetActivePlayToyCommand setActivePlayToy = new SetActivePlayToyCommand(Facade, addPlayMeasurementTargetCommandfirstRay.NewToy);
                     // The clipping-plane target, not the bundle target, becomes the active play
                     // toy and drawer.
                     await DoNestedCommand(setActivePlayToy);

@@ -154,7 +154,7 @@ namespace UI.BusinessLogic.Commands
 
             private AlignmentCloudToCADOrMesh GetCloudToCadBeh(Alignment a) => (AlignmentCloudToCADOrMesh)a.Behavior;
 
-            private AlignmentCloudtoCADOrMeshSettings GetSettings(Alignment a) => GetCloudToCadBeh(a).Settings;
+            private AlignmentCloudtoCADOrMeshSettings GetSettings(Alignment a) => (AlignmentCloudtoCADOrMeshSettings)GetCloudToCadBeh(a).Settings;
 
             private List<Toy> GetToysToBeDeleted(Alignment alignment, bool newValue)
             {

@@ -131,7 +131,7 @@ namespace UI.BusinessLogic.Commands
 
             // Without a custom name, the name is the behavior name plus "1", made unique by the
             // building.
-            Cubby addConstruction =  Building.AddConstruction(ParentCubby, _customName ?? Behavior.DescriptiveName + "1", Behavior, Index: Index, generateUniqueName: true);
+            Cubby addConstruction =  Building.AddConstruction(ParentCubby, _customName ?? Behavior.DescriptiveName + "1", Behavior, index: Index, checkNameUniquenessAndAugment: true);
             AddToUndo(addConstruction);   //Undo should only go one level deep (to clear Construction)
             Construction newConstruction = (Construction) addConstruction.GetToy();
 
@@ -173,8 +173,8 @@ namespace UI.BusinessLogic.Commands
                 {
                     if(activeInstrument?.LiveInstrument != null)
                     {
-                        PlayToy nextPlay = Facade.PlayToysManager.GetNextPlayToyForData(actualMeasurementTargetToSet);
-                        SetActivePlayToyCommand setActivePlayToy = new SetActivePlayToyCommand(Facade, nextPlay, makeItTheActiveDrawer: true);
+                        PlayToy nextPlay = Facade.PlayToysManager.GetNextPlayToyForData(actualMeasurementTargetToSet as MetrologyBuildingToy);
+                        SetActivePlayToyCommand setActivePlayToy = new SetActivePlayToyCommand(Facade, nextPlay);
                         await DoNestedCommand(setActivePlayToy);
                     }
                 }

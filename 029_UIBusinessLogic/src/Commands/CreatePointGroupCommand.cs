@@ -54,7 +54,7 @@ namespace UI.BusinessLogic.Commands
             var activeInstrumentToy = Facade.InstManager.PrimaryHudModel?.Toy;
             if (_setMeasurementTarget && activeInstrumentToy != null)
             {
-                var cmd = new SetMeasurementTargetCommand(Facade, activeInstrumentToy, (IMeasurementTarget)newPtGroup, deleteInstancesToy: true, updateLastSticky: false);
+                var cmd = new SetMeasurementTargetCommand(Facade, activeInstrumentToy, (IMeasurementTarget)newPtGroup);
                 await DoNestedCommand(cmd);
             }
 

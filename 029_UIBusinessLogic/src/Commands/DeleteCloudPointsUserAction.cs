@@ -47,7 +47,7 @@ namespace UI.BusinessLogic.Commands
 
             foreach (var toyVm in Facade.AllToyViewModels.OfType<CloudToyViewModel>())
             {
-                if (RemoveCloudPointsCommand.CanPointsBeDeletedFromCloud(toyVm.GetToy()))
+                if (RemoveCloudPointsCommand.CanPointsBeDeletedFromCloud(toyVm.GetToy() as CloudToy))
                 {
                     return true;
                 }

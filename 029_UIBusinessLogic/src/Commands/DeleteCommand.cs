@@ -119,7 +119,7 @@ namespace UI.BusinessLogic.Commands
 			{
 				// Converts measured targets into point toys on the same holders instead of
 				// deleting the measurements with their holder.
-				deletionSettings.measDeletionMode = DeletionTrackerMetrologyBuildingSettings.MeasurementDeletionMode.AllMeasuredPointsToPointToysOnSameHolders;
+				deletionSettings.measDeletionMode = DeletionTrackerMetrologyBuildingSettings.MeasurementDeletionMode.SwapTargetToPoint;
 			}
 			_deletionTracker = FilterCubbiesForDelete(this.Facade, this.CubbiesToDelete, deletionSettings, out DeletionFilterInfo deletionFilterInfo);
 			// With nothing left after filtering, the first run does not go on the undo stack and
@@ -218,7 +218,7 @@ namespace UI.BusinessLogic.Commands
 			// then the command will be finished.  The view models will remain intact and alive so that the matrix math will provide the same results
 			// before or after deletion.
 			IEnumerable<Cubby> cubbiesToRemoveFromSelection = Facade.SelectionManager.SelectedCubbies.Where(c => c.GetBuilding() == null);
-			await Facade.SelectionManager.RemoveFromSelection(cubbiesToRemoveFromSelection.Select(c => Facade.ViewModelForCubby(c)).ToList());
+			await Facade.SelectionManager.RemoveFromSelection(cubbiesToRemoveFromSelection.Select(c => (IDataTreeNode)Facade.ViewModelForCubby(c)).ToList(), SelectionSource.Software);
 
 			if ( !redoing ) ToastDeletionInfo( deletionFilterInfo );
 
@@ -385,7 +385,7 @@ namespace UI.BusinessLogic.Commands
 						continue;
 					}
 
-                    if ( holderToy is DrawingAnnotation acreg && acreg.AnnotationType == AnnotationType.ContentRegion )
+                    if ( holderToy is DrawingAnnotation acreg && acreg.AnnotationType == (int)AnnotationType.ContentRegion )
                     {
                         info.BlockedAnnotationContentRegion = true;
                         continue;
@@ -406,7 +406,7 @@ namespace UI.BusinessLogic.Commands
 								{
 									// This was the primary use case for this filter location.  We are not going to allow users to remove
 									// cross section contributors from their inputs, although they can remove any other type of contributor.
-									if (holderToy is Construction == false && cubby.ChildTag != CrossSectionAnalysis.PlanarProfilesTag)
+									if (holderToy is Construction == false && cubby.ChildTag != (int)SpecialChildrenId.InputCutBucket)
 									{
 										isOutput = true;
 									}
@@ -456,7 +456,7 @@ namespace UI.BusinessLogic.Commands
 			// input node, which was undesirable.  We are going to prevent the top level node, which includes the "master" node
 			// and other additive blocks, from being removed, but we want to allow removal of other hierarchical folders of
 			// the inputlist.  This pruning formula has been designed to deal with this specific use case.
-			List<List<Thing>> allPaths = ((Building)facade.Building).Root.GetSpecificDescendentToys<WorldFrameToy>().First().GetFirstHolderOfMe().GetAllPathsToRoot();
+			List<List<Thing>> allPaths = ((Building)facade.Building).Root.GetSpecificDescendentToys<WorldFrameToy>().First().GetFirstHolderOfMe().GetAllPathsToRoot().ToList();
 			// Walks every path from the world frame's first holder up to the root, from the far
 			// end back. Each path stops at its first cubby that is not the first holder of its
 			// toy, so only the unbroken chain of master holders above the world frame is pruned;

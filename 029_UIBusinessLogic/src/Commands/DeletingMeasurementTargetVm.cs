@@ -38,7 +38,7 @@ namespace UI.BusinessLogic.Commands
             _setMeasurementTargetCommands = new List<ICommandBase>();
             foreach (var instVm in instruments)
             {
-                if (ToysToDelete.Contains(instVm.MeasurementController.MeasurementTarget))
+                if (ToysToDelete.Contains(instVm.MeasurementController.MeasurementTarget as Toy))
                 {
                     // The primary flag goes to the nested command so it knows whether the primary
                     // HUD instrument is being changed.

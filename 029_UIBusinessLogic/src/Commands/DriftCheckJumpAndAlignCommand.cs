@@ -109,7 +109,7 @@ namespace UI.BusinessLogic.Commands
                 alignBestFit.TypedSettings.VaryScale = ScaleFree;
             }
 
-            Toy prescribed = alignment.GetPrescribedChildsToyOrAdd(PrescribedChildType.Building);
+            Toy prescribed = alignment.GetPrescribedChildsToyOrAdd(def.PrescChildTypeIds.MeasuredTargets);
 
             foreach (MetrologyBuildingToy toy in Cycle.GetMeasuredToys())
             {
@@ -125,7 +125,7 @@ namespace UI.BusinessLogic.Commands
                         // new one goes to the new instrument.
                         var newObservation = new ObservationXyz(originalObservations);
                         //Complete Observed Building will be changed
-                        prescribed.AddMeasurement(target.Name, newObservation, newInstrument);
+                        Building.AddMeasurement(prescribed, target.Name, newObservation, newInstrument);
                     }
                 }
             }

@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.Commands
                 createCmd.NewToy.Yield(), physToy);
             await DoNestedCommand(setNominalCmd);
 
-            createCmd.NewToy.Behavior.DesiredConstructionMethod = ConstructionMethod.Extract;
+            createCmd.NewToy.Behavior.DesiredConstructionMethod = ConstructionMethod.ExtractFromCloud;
             // Circles and slots use manual MSR extraction, and lines take the cut plane as input.
             // Any other behaviour fails after the construction and nominal have already been
             // created.

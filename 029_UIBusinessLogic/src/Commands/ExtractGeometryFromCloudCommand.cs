@@ -59,7 +59,8 @@ namespace UI.BusinessLogic.Commands
             CirclesFromPlane,
             SquareSlotFromPlane,
             RoundSlotFromPlane,
-            PointFeatureFromCloud
+            PointFeatureFromCloud,
+            FeaturesOnly
         }
 
         public override async Task Do()
@@ -112,7 +113,7 @@ namespace UI.BusinessLogic.Commands
                     }
                     else
                     {
-                        result = featureExtractionProvider.ExtractPlaneFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance);
+                        result = featureExtractionProvider.ExtractPlaneFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance, 0, null);
                     }
                     break;
                 case ExtractionMode.Cylinder:
@@ -122,7 +123,7 @@ namespace UI.BusinessLogic.Commands
                     }
                     else
                     {
-                        result = featureExtractionProvider.ExtractCylinderFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance);
+                        result = featureExtractionProvider.ExtractCylinderFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance, null);
                     }
                     break;
                 case ExtractionMode.Sphere:
@@ -132,7 +133,7 @@ namespace UI.BusinessLogic.Commands
                     }
                     else
                     {
-                        result = featureExtractionProvider.ExtractSphereFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance);
+                        result = featureExtractionProvider.ExtractSphereFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance, null);
                     }
                     break;
 
@@ -144,7 +145,7 @@ namespace UI.BusinessLogic.Commands
                     }
                     // A circle taken from a cylinder result is only a conversion. Failed results
                     // and non-cylinder geometry pass through unchanged.
-                    result = featureExtractionProvider.ExtractCylinderFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance);
+                    result = featureExtractionProvider.ExtractCylinderFromCloud(CancelToken, cloud, cursorCenter.Value, Tolerance, null);
                     if (result.Successful) {
                         if (result.GeometryResult is Cylinder cylResult) {
                             result.GeometryResult = cylResult.GetCircle();
@@ -279,7 +280,7 @@ namespace UI.BusinessLogic.Commands
 
                 // The input is the enclosing cloud bundle if one exists, otherwise the first
                 // selected cloud itself.
-                var parentToy = _cloudSelections.First().CloudToy.GetCloudBundleThatContainsMe() ?? _cloudSelections.First().CloudToy;
+                var parentToy = _cloudSelections.First().CloudToy.GetCloudBundleThatContainsMe() ?? (Toy)_cloudSelections.First().CloudToy;
                 //input bucket
                 construction.GetInputBucketOrAdd().AddChild(new Cubby(parentToy));
                 AddToUndo(cubby);

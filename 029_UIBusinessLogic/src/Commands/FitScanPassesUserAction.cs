@@ -23,7 +23,7 @@ namespace UI.BusinessLogic.Commands
 
             CloudFitSettingsViewModel editToleranceVm = new CloudFitSettingsViewModel();
             await editToleranceVm.Show();
-            if (editToleranceVm.DialogResult == DialogButton.OK)
+            if (editToleranceVm.DialogResult == DialogButton.Ok)
             {
                 FitScanPassesCommand cmd = new FitScanPassesCommand(Facade, selectedCloudBundles, editToleranceVm.Tolerance);
 

@@ -30,7 +30,7 @@ namespace UI.BusinessLogic.Commands
 
         public override string Description { get; set; }
 
-        public GetOrAddNamedGroupCommand(IFacade facade, Cubby parentCubby ,GroupNodeName groupNode, Cubby newCubby, bool onlyCreateIfMultiple = true)
+        public GetOrAddNamedGroupCommand(IFacade facade, Cubby parentCubby ,GroupNodeName groupNode, Cubby newCubby = null, bool onlyCreateIfMultiple = true)
             :base(facade)
         {
             ParentCubby = parentCubby; 

@@ -10,5 +10,6 @@ namespace UI.BusinessLogic.Commands
         WatchWindowsNode,
         DrawingsNode,
         ReportTemplates,
+        Checking, Machining
     }
 }

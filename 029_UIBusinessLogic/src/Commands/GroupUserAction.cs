@@ -97,7 +97,7 @@ namespace UI.BusinessLogic.Commands
         public static Cubby GetParentCubbyForNewGroup(IFacade facade, List<Cubby> inputs, out int? targetIndex)
         {
             targetIndex = null;
-            var parentCubby = facade.Building.Root;
+            Cubby parentCubby = facade.Building.Root;
             // if we have inputs and they are all children of same tree, then we want to be created in parent.
             if (inputs != null && inputs.Any())
             {

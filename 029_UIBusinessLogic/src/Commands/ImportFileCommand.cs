@@ -71,7 +71,7 @@ namespace UI.BusinessLogic.Commands
         {
             // Cloud imports are refused before any work when the entitlement blocks cloud
             // operations.
-            if (ParseDetails.ImportType == ImportType.Cloud && ProviderStubHub.Entitlement.IsBlockingCloudOperations)
+            if (ParseDetails.ImportType == ImportType.CloudPoints && ProviderStubHub.Entitlement.IsBlockingCloudOperations)
             {
                 throw new CommandFailureException(Strings.License_does_not_include_cloud_operations);
             }
@@ -99,7 +99,7 @@ namespace UI.BusinessLogic.Commands
                         foreach (Cubby block in blocksCreated)
                         {
                             var toy = block.GetToy();                            
-                            Building.GiveToyUniqueNameUsingThingAugmenter(toy, toy.Name);                            
+                            GARSALIA.Data.Framework.Building.GiveToyUniqueNameUsingThingAugmenter(toy, toy.Name);                            
                         }
                     }
                     AddToUndo(blocksCreated);

@@ -65,7 +65,7 @@ namespace UI.BusinessLogic.Commands
 
             // Falls back to the root when the group command gives no node, and to the template
             // name when none was given.
-            var cubby = this.Facade.Building.AddDrawing(parent ?? this.Facade.Building.Root, _name ?? Strings.Template, this.NewDrawingToy);
+            var cubby = this.Facade.Building.AddDrawing((Thing)parent ?? this.Facade.Building.Root, _name ?? Strings.Template, this.NewDrawingToy);
             AddToUndo(cubby);
 
             DrawingContentRegionViewModel dcrvm = null;

@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.Commands
 			{
 				// Update the instrument graphics & display. we don't know where it is coming from, but since we just changed the display,
 				// it's pretty much a guarantee that it'll be here and that we need to update it.
-				Facade.GraphicsPaneMgr.UpdateGraphicsForObjects(instVm.Yield(), GraphicsPriority: 999);
+				Facade.GraphicsPaneMgr.UpdateGraphicsForObjects(instVm.Yield(), updateLevel: 999);
 
 				// Sometimes we'll need to redraw criteria that connect to this construction, as well.
 				// if the old thing has a model, and the new one obviously has a different model, we're going to need to redraw
@@ -230,7 +230,7 @@ namespace UI.BusinessLogic.Commands
 				partialsToUpdate.AddRange(newHolderVm.GetWrappedDescendantToyViewModels());
 			}
 
-			Facade.GraphicsPaneMgr.UpdateGraphicsForObjects(partialsToUpdate, GraphicsPriority: 999);
+			Facade.GraphicsPaneMgr.UpdateGraphicsForObjects(partialsToUpdate, updateLevel: 999);
 		}
 	}
 }

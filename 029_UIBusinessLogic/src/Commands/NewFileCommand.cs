@@ -39,7 +39,7 @@ namespace UI.BusinessLogic.Commands {
                 isVisible: true,
                 statusUpdate: new StatusUpdater(Strings.Please_Wait___, string.Format(Strings._0__in_progress___, Description)))) {
                 var facadeManager = Injection.IoC.Current.Container.GetInstance<IFacadeManager>();
-                await facadeManager.NewFacade(justDisposeCurrentFacade: _justDisposeCurrent);
+                await facadeManager.NewFacade(justDisposeCurrent: _justDisposeCurrent);
                 var startupResult = new StartupFacadeStatus(false);
                 await facadeManager.StartupInstrument(startupResult);
                 // Resolved again after NewFacade so that it refers to the newly created facade.

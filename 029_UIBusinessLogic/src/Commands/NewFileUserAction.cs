@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.Commands {
                 }
             }
             // justDisposeCurrent is passed through to the facade manager's NewFacade call.
-            await FacadelessRunner.RunNewFile(justDisposeCurrentFacade: _justDisposeCurrent);
+            await FacadelessRunner.RunNewFile(justDisposeCurrent: _justDisposeCurrent);
         }
 
         #endregion Protected Methods

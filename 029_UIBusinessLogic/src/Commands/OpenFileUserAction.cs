@@ -72,32 +72,32 @@ namespace UI.BusinessLogic.Commands {
             switch (result.Result) {
                 case LoadFileDescription.FileDoesNotExist:
                     toastSpec = new ShowToastPayload(
-                        header: Strings.Unable_to_Load_File,
+                        title: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.File___0___does_not_exist__561_0__, filePath),
-                        toastSeverity: Interfaces.ToastSeverity.Alert);
+                        severity: Interfaces.ToastSeverity.Alert);
                     break;
 
                 case LoadFileDescription.CouldNotLoad:
                     toastSpec = new ShowToastPayload(
-                        header: Strings.Unable_to_Load_File,
+                        title: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.Can_not_read_file___0____561_1__, filePath),
-                        toastSeverity: Interfaces.ToastSeverity.Alert);
+                        severity: Interfaces.ToastSeverity.Alert);
                     break;
 
                 // The file loaded, but its view state was rebuilt, so this is a warning rather
                 // than an alert.
                 case LoadFileDescription.Reconstructed:
                     toastSpec = new ShowToastPayload(
-                        header: Strings.Unable_to_Load_File,
+                        title: Strings.Unable_to_Load_File,
                         message: Strings.Viewing_information_in_file_reconstructed__visibility__tree_expansion__etc____All_physical_data_preserved___561_2_,
-                        toastSeverity: Interfaces.ToastSeverity.Warning);
+                        severity: Interfaces.ToastSeverity.Warning);
                     break;
 
                 case LoadFileDescription.ParseFailure:
                     toastSpec = new ShowToastPayload(
-                        header: Strings.Unable_to_Load_File,
+                        title: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.Unable_to_load_file___0___Error_23178v, filePath),
-                        toastSeverity: Interfaces.ToastSeverity.Alert);
+                        severity: Interfaces.ToastSeverity.Alert);
                     break;
             }
             if (toastSpec != null) {

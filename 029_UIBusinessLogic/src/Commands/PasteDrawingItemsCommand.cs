@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.Commands
                     // The expansion state is applied once the callout cubby gets its view model,
                     // which may happen later.
                     Facade.OnCubbyWrapped(
-                        pasteItem.Toy.GetPrescribedChild(CalloutToy.ChildSlot.CalloutFormCubby),
+                        pasteItem.Toy.GetPrescribedChild((int)StockChildIds.Data),
                         newCubbyVm => ((CalloutCubbyViewModel)newCubbyVm).SetViewExpanded(calloutContainer.ExpansionState));
                 }
 

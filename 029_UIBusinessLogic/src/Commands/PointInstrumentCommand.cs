@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.Commands
 					{
 						if (CancelToken?.IsCancellationRequested == true)
 						{
-							GetViewModel<InstrumentToyViewModel>(Instrument, Facade).LiveInstrumentVM.CancelDriveToPoint();
+							Instrument.GetViewModel<InstrumentToyViewModel>(Facade).LiveInstrumentVM.CancelDriveToPoint();
 							break;
 						}
 

@@ -170,7 +170,7 @@ namespace UI.BusinessLogic.Commands
 
 		private static bool CanBePointedAt(IToyViewModel tvm)
 		{
-			return tvm.GetToy() is Data.Metrology.PhysicalToy pt && pt is Geometry.IPointReducible && pt.Valid;
+			return tvm.GetToy() is GARSALIA.Data.Metrology.PhysicalToy pt && pt is GARSALIA.Geometry.IPointReducible && pt.Valid;
 		}
 
 		private Toy GetPointableToyFromContext()
@@ -183,7 +183,7 @@ namespace UI.BusinessLogic.Commands
 
 			// A construction is returned itself, not its geometry, so the resolver can offer its
 			// outputs; actual, nominal and computed nominal are tried in that order.
-			if (contextToys[0] is Data.Metrology.Construction construction)
+			if (contextToys[0] is GARSALIA.Data.Metrology.Construction construction)
 			{
 				var actual = construction.GetActualPhysicalToy();
 				if (actual != null && actual.Valid && actual is Geometry.IPointReducible)

@@ -105,13 +105,8 @@ namespace UI.BusinessLogic.Commands {
                 var pt = (PointToy)cub.GetToy ();
                 var newFeatureName = pt.Name;
                 var addConstructionCmd = new CreateConstructionCommand (Facade,
-                    new PointBehavior (), saveDataInCache: true, 
-                    suggestedModelName: null, // will get overridden 
-                    destination: null, // will get overridden
-                    separateClusters: false,
-                    suggestedFeatureName: newFeatureName, 
-                    holdsCosmeticChange: true, 
-                    holdsComputation: true);
+                    new PointBehavior (), false, // the destination is overridden afterwards
+                    useCustomName: newFeatureName);
                 await this.DoNestedCommand (addConstructionCmd);
                 _commands.Add (addConstructionCmd);
                 // The created cubbies can include helpers; the one holding a PointBehavior
@@ -149,7 +144,7 @@ namespace UI.BusinessLogic.Commands {
                 // rename any toys which miss out on the CreateConstructionCommand anonymous rename... 
                 // I mean namerecovery because of Naming Rules (specfically, digit suffix rule)
                 foreach (var constructionWithName in constructionNames) {
-                    var renCmd = new RenameToyCommand(Facade, constructionWithName.Key, constructionWithName.Value, reverse:false, issueNamingRuleMessages:true);
+                    var renCmd = new RenameToyCommand(Facade, constructionWithName.Key, constructionWithName.Value, false, false);
                     await this.DoNestedCommand ( renCmd );
                     _commands.Add ( renCmd );
                 }                

@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.Commands
     /// </summary>
     public class RenameToyCommand : CommandBase
     {
-        public RenameToyCommand(IFacade facade, Toy toy, string newName, bool changedByUser, bool augment) : base(facade)
+        public RenameToyCommand(IFacade facade, Toy toy, string newName, bool changedByUser = true, bool augment = false) : base(facade)
         {
             Toy = toy;
             NewName = newName;

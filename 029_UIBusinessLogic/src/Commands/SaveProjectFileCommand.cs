@@ -46,7 +46,7 @@ namespace UI.BusinessLogic.Commands {
             if (!SaveState.HasFlag(SaveState.Success)) {
                 LastResult = false;
                 LastException = new CommandFailureException(
-                    message: _forAutosave ? Strings.AutosaveFailedMessage : Strings.Could_not_save_file_);
+                    localizedMessageForUser: _forAutosave ? Strings.AutosaveFailedMessage : Strings.Could_not_save_file_);
             }
             var fileInfo = new Settings.FileInfo(FilePath);
             await Settings.Base.OverwriteSettingsProfile<Settings.RecentFilesSettings>.Instance.AddToListOfRecentFiles(fileInfo);

@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.Commands {
                     LeftButton = Interfaces.Dialogs.DialogButton.Retry,
                     LeftButtonShortcut = 'R',
                     DefaultButton = Interfaces.Dialogs.DialogButton.Retry,
-                    Location = Interfaces.GarsaliaMessageBox.StartupLocation.ParentWindowCenter
+                    Location = Interfaces.GarsaliaMessageBox.StartupLocation.CenterOwner
                 });
                 switch (resp) {
                     case Interfaces.Dialogs.DialogButton.Cancel:
@@ -94,7 +94,7 @@ namespace UI.BusinessLogic.Commands {
                     Strings.Unable_to_Save_Project,
                     string.Format(Strings.Unable_to_Save___0__, _filePath),
                     Strings.Please_contact_your_support_representative_if_this_problem_continues_,
-                    Interfaces.GarsaliaMessageBox.StartupLocation.ParentWindowCenter);
+                    Interfaces.GarsaliaMessageBox.StartupLocation.CenterOwner);
                 return;
             }
             var fileInfo = new Settings.FileInfo(_filePath);

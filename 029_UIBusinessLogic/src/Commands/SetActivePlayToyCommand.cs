@@ -76,7 +76,7 @@ namespace UI.BusinessLogic.Commands
             if (_runCmd && _newPlayToy == null)
             {
                 //Clear the measurment target when we are (re)starting fresh with nominal
-                _setTgtCmd = new SetMeasurementTargetCommand(Facade, Facade.InstManager.PrimaryHudModel?.Toy, null, removeMetroKpiWatchItem: false, addMetroKpiWatchItem: false);
+                _setTgtCmd = new SetMeasurementTargetCommand(Facade, Facade.InstManager.PrimaryHudModel?.Toy, null);
 
                 // Clears the measurement target without touching the KPI watch items.
                 await DoNestedCommand(_setTgtCmd);

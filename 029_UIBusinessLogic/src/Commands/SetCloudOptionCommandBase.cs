@@ -87,7 +87,7 @@ namespace UI.BusinessLogic.Commands
                 SetOptionValue(cloudBundle, p.Value);
                 // Restoring sends change notifications, and the building gets a cosmetic change
                 // for every bundle.
-                cloudBundle.OnCreateOptionsChanged(sendNotification: true);
+                cloudBundle.OnCreateOptionsChanged();
                 Facade.Building.OnToyCosmeticChange(cloudBundle);
             }
             await UndoBeforeTheSweep();

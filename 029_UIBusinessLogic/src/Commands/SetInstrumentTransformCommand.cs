@@ -123,7 +123,7 @@ namespace UI.BusinessLogic.Commands
                 newXform.PostMultiplyScale(inst.GetOverallInstrumentScale());
                 inst.InstTrans = newXform;
 
-                PostChangesToToy(inst, shouldSave: false, changeAffectsAlignment: true);
+                PostChangesToToy(inst);
             }
 
 

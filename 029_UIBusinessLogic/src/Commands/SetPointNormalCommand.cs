@@ -22,13 +22,13 @@ namespace UI.BusinessLogic.Commands
 
         public override string Description { get; set; } = Strings.Set_Point_Normal;
 
-        public SetPointNormalCommand(IFacade facade, IEnumerable<PointToy> ptToys, NUnitVector newNormal) : base(facade)
+        public SetPointNormalCommand(IFacade facade, IEnumerable<PointToy> ptToys, NUnitVector newNormal = null) : base(facade)
         {
             _pointToys = ptToys.ToList();
             // Copies are stored so that later edits to a live normal cannot change what undo
             // restores.
-            _previousValues = _pointToys.ToDictionary(p => p, p => p.Normal.MakeCopy());
-            _newNormal = newNormal.MakeCopy();
+            _previousValues = _pointToys.ToDictionary(p => p, p => p.Normal?.MakeCopy());
+            _newNormal = newNormal?.MakeCopy();
         }
 
         public override async Task Do()
@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.Commands
             _pointToys.ForEach(p =>
             {
                 // Each toy gets its own copy, so the toys never share one vector instance.
-                p.Normal = _newNormal.MakeCopy();
+                p.Normal = _newNormal?.MakeCopy();
                 PostChangesToToy(p, true, true);
                 // The construction that owns the point is notified too, so its cosmetic state
                 // follows the point change.

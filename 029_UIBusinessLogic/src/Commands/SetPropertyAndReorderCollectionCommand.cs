@@ -39,7 +39,7 @@ namespace UI.BusinessLogic.Commands
 
         public override async Task Do()
         {
-            _currentProperty.SetValue(_instance, _newValue, isCosmetic: true);
+            _currentProperty.SetValue(_instance, _newValue);
             _reorderIfNeeded = await DoNestedCommand(new ReorderIfNeededCommand(Facade, _minToMax, _instance, _currentProperty));
         }
 
@@ -48,7 +48,7 @@ namespace UI.BusinessLogic.Commands
             // The nested reorder is undone first because it recorded the values after the edit;
             // the original value is restored last.
             await _reorderIfNeeded.Undo();
-            _currentProperty.SetValue(_instance, _previousValue, isCosmetic: true);
+            _currentProperty.SetValue(_instance, _previousValue);
         }
 
         /// <summary>

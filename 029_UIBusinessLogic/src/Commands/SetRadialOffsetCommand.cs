@@ -52,7 +52,7 @@ namespace UI.BusinessLogic.Commands
 			offsets.OffsetRadial = value;
 			toy.SetTargetOffsets(offsets);
 			// Posted with forceUpdate and robustSet so the new offset reaches dependent results.
-			PostChangesToToy(toy, forceUpdate: true, robustSet: true);
+			PostChangesToToy(toy);
 		}
 
 		#region ICommand members

@@ -24,7 +24,7 @@ namespace UI.BusinessLogic.Commands
         /// <summary>
         /// Initializes an instance of the SetReportSectionTemplateCommand class
         /// </summary>
-        public SetReportSectionTemplateCommand(IFacade facade, ReportSectionToy reportSection, DrawingToy newTemplate) : base(facade)
+        public SetReportSectionTemplateCommand(IFacade facade, ReportSectionToy reportSection, DrawingToy newTemplate = null) : base(facade)
         {
             _reportSection = reportSection;
             _otherTemplate = newTemplate;

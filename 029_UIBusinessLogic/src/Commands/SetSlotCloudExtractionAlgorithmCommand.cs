@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands
 		{
 			((SlotCloudExtractionSettings)construction.GetConstructionBehaviorSettingsViewModel(Facade).CloudExtractionSettings).DesiredExtractionMethod = mode;
 			// forceRecursion pushes the change to dependants of the construction.
-			PostChangesToToy(construction, forceRecursion: true, robustSet: true);
+			PostChangesToToy(construction);
 		}
 
 		/// <summary>

@@ -85,7 +85,7 @@ namespace UI.BusinessLogic.Commands
 			}
 
 			// Posted once after either branch so dependants recompute from the new geometry.
-			PostChangesToToy(this.toy, forceRecursion: true, robustSet: true);
+			PostChangesToToy(this.toy);
 		}
 
 	}

@@ -37,7 +37,7 @@ namespace UI.BusinessLogic.Commands
 		{
 			construction.GetConstructionBehaviorViewModel(Facade).UseMinCoverageValue = value;
 
-			PostChangesToToy(construction, forceRecursion: true, robustSet: true);
+			PostChangesToToy(construction);
 		}
 
 		/// <summary>

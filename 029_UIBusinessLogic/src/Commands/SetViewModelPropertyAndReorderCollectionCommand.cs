@@ -40,7 +40,7 @@ namespace UI.BusinessLogic.Commands
             // The value read here is overwritten on every call, so after undo it holds the value
             // undo replaced.
             _previousValue = _propField.GetValue(instance) as double?;
-            _propField.SetValue(instance, newValue, isCosmetic: true);
+            _propField.SetValue(instance, newValue);
             return instance;
         }
 

@@ -190,7 +190,7 @@ namespace UI.BusinessLogic.Commands
 					// point.
 					var regional = toy as CalloutRegionalValueToy;
 					if (regional != null)
-						SetVisibilityState(regional.GetLocationPoint(), newState, false, circularSafety);
+						SetVisibilityState(regional.GetLocationPoint() as Toy, newState, false, circularSafety);
 
 					return;
 				}
@@ -201,7 +201,7 @@ namespace UI.BusinessLogic.Commands
 
 
 				// by default, do the recursive  hiding, with severe recursion protection.
-				foreach (var cubby in ((Thing)toy).GetCubbiesWhoHoldMe())
+				foreach (var cubby in ((Toy)toy).GetCubbiesWhoHoldMe())
 				{
 					var holder = cubby.Data;
 					var children = holder?.Children.OfType<Cubby>() ?? new List<Cubby>();

@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.Commands
             return saveFileService.FileName;
         }
 
-        public static ICommandBase SaveReportForToys(ReportToy reportToy, bool overwriteExisting, string reportFileName = "")
+        public static ICommandBase SaveReportForToys(ReportToy reportToy, bool overwriteExisting = false, string reportFileName = "")
         {
             var command = PrepareReportCommand(reportToy.Yield());
             if (command == null)

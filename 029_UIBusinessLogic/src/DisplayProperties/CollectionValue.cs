@@ -23,10 +23,10 @@ namespace UI.BusinessLogic.DisplayProperties
 
         public bool MergeOnRefresh { get; set; } = true;
 
-        public CollectionValue(Func<IEnumerable<TOption>> listDataSource,
-                                     Func<TOption> currentItemDataSource, 
-                                     bool isEnabled, 
-                                     string label, 
+        public CollectionValue(Func<IEnumerable<TOption>> listDataSource = null,
+                                     Func<TOption> currentItemDataSource = null, 
+                                     bool isEnabled = true, 
+                                     string label = null, 
                                      DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, 
                                      Func<object, string> namer = null,
                                      Predicate<object> optionalFilter = null,

@@ -95,7 +95,7 @@ namespace UI.BusinessLogic.DisplayProperties
         }
 
         /// <summary>A command made by a cell without a description of its own is named after the cell.</summary>
-        protected void UpdateCommandDescriptionIfNeeded(ICommandBase command)
+        protected internal void UpdateCommandDescriptionIfNeeded(ICommandBase command)
         {
             if (command != null && string.IsNullOrWhiteSpace(command.Description))
             {

@@ -280,8 +280,8 @@ namespace UI.BusinessLogic.DisplayProperties
 
             return UnitOfLength.Convert(
                 value: displayLength.Value.Value,
-                unitsProfile: DisplayFormatter.UnitsProfile,
-                unitType: Converter.BuildingUnits);
+                from: DisplayFormatter.UnitsProfile,
+                to: Converter.BuildingUnits);
         }
 
         protected override DisplayLength GetDisplayValue(double? newValue)
@@ -293,7 +293,7 @@ namespace UI.BusinessLogic.DisplayProperties
             }
 
             return new DisplayLength(
-                value: UnitOfLength.Convert(
+                displayLength: UnitOfLength.Convert(
                     newValue.Value,
                     Converter.BuildingUnits,
                     DisplayFormatter.UnitsProfile),

@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.DisplayProperties
     {
         public MultiCriteriaButtonValue(IFacade facade,
                                         IEnumerable<Toy> toys, Func<string> label,
-                                        Func<string> buttonLabel, DisplayPropertyTooltip tooltip,
+                                        Func<string> buttonLabel, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None,
                                         HorizontalAlignment horizontalAlignment = HorizontalAlignment.Left)
             : base(label, buttonLabel, tooltip, horizontalAlignment)
         {

@@ -24,13 +24,13 @@ namespace UI.BusinessLogic.DisplayProperties
 		public Func<IMultiPanel> Panel { get; }
 
 		public MultiSelectableValue(IFacade facade, IEnumerable<object> data, PropertyInfo prop,
-			Func<IMultiPanel> panel) : base(() => facade, () => null)
+			Func<IMultiPanel> panel) : base(true, null, null, () => null)
 		{
 			Panel = panel;
 			Data = data;
 			Property = prop;
 
-            Label = () => Values.FirstOrDefault()?.Label;
+            _labelFunc = () => Values.FirstOrDefault()?.Label;
 
 			EnabledCheck = () => Values.All(v => v?.IsEnabled ?? false);
 			VisibilityCheck = () => Values.All(v => v?.IsVisible ?? false);

@@ -159,6 +159,14 @@ namespace UI.BusinessLogic.DisplayProperties
 		public Func<IMultiPanel> Panel { get; }
 		private readonly MultiIteratorHandler<double, double?, LengthValue, LengthIterator> _handler;
 
+		/// <summary>One slider driving the iterators of every selected item (built by MultiWrapper).</summary>
+		public MultiLengthIterator(IFacade facade, List<LengthIterator> values, IEnumerable<object> data, Func<IMultiPanel> panel)
+			: base(facade, values.First().DisplayProperty, null)
+		{
+			Panel = panel;
+			_handler = new MultiIteratorHandler<double, double?, LengthValue, LengthIterator>(values.Select(v => v.DisplayProperty), this, facade);
+		}
+
 		public override ICommand OnDragStarted => _handler.OnDragStarted;
 
 		public override ICommand OnDragEnded => _handler.OnDragEnded;
@@ -184,6 +192,14 @@ namespace UI.BusinessLogic.DisplayProperties
 	{
 		public Func<IMultiPanel> Panel { get; }
 		private readonly MultiIteratorHandler<double, double?, ScaleValue, ScaleIterator> _handler;
+
+		/// <summary>One slider driving the iterators of every selected item (built by MultiWrapper).</summary>
+		public MultiScaleIterator(IFacade facade, List<ScaleIterator> values, IEnumerable<object> data, Func<IMultiPanel> panel)
+			: base(facade, values.First().DisplayProperty, null)
+		{
+			Panel = panel;
+			_handler = new MultiIteratorHandler<double, double?, ScaleValue, ScaleIterator>(values.Select(v => v.DisplayProperty), this, facade);
+		}
 		public override ICommand OnDragStarted => _handler.OnDragStarted;
 
 		public override ICommand OnDragEnded => _handler.OnDragEnded;
@@ -209,6 +225,14 @@ namespace UI.BusinessLogic.DisplayProperties
 	{
 		public Func<IMultiPanel> Panel { get; }
 		private readonly MultiIteratorHandler<double, double?, UnitlessValue, UnitlessIterator> _handler;
+
+		/// <summary>One slider driving the iterators of every selected item (built by MultiWrapper).</summary>
+		public MultiUnitlessIterator(IFacade facade, List<UnitlessIterator> values, IEnumerable<object> data, Func<IMultiPanel> panel)
+			: base(facade, values.First().DisplayProperty, null)
+		{
+			Panel = panel;
+			_handler = new MultiIteratorHandler<double, double?, UnitlessValue, UnitlessIterator>(values.Select(v => v.DisplayProperty), this, facade);
+		}
 		public override ICommand OnDragStarted => _handler.OnDragStarted;
 
 		public override ICommand OnDragEnded => _handler.OnDragEnded;
@@ -234,6 +258,14 @@ namespace UI.BusinessLogic.DisplayProperties
 	{
 		public Func<IMultiPanel> Panel { get; }
 		private readonly MultiIteratorHandler<int, int?, IntValue, IntIterator> _handler;
+
+		/// <summary>One slider driving the iterators of every selected item (built by MultiWrapper).</summary>
+		public MultiIntIterator(IFacade facade, List<IntIterator> values, IEnumerable<object> data, Func<IMultiPanel> panel)
+			: base(facade, values.First().DisplayProperty, null)
+		{
+			Panel = panel;
+			_handler = new MultiIteratorHandler<int, int?, IntValue, IntIterator>(values.Select(v => v.DisplayProperty), this, facade);
+		}
 		public override ICommand OnDragStarted => _handler.OnDragStarted;
 
 		public override ICommand OnDragEnded => _handler.OnDragEnded;

@@ -84,13 +84,17 @@ namespace UI.BusinessLogic.DisplayProperties
             RaisePropertyChanged(nameof(CurrentSelection));
         }
 
+        private Func<object, string> _optionName;
+
+        /// <summary>Names an option for display; a multi-selection cell sets its own.</summary>
         public Func<object, string> OptionName
         {
             get
             {
                 // A null option is shown as an empty string rather than passed to the namer.
-                return o => o != null ? NamerFunc((T)o) : string.Empty;
+                return _optionName ?? (o => o != null ? NamerFunc((T)o) : string.Empty);
             }
+            set => _optionName = value;
         }
 
         public Func<T, string> NamerFunc { get; set; }

@@ -10,7 +10,7 @@ namespace UI.BusinessLogic.DisplayProperties
     /// </summary>
     public class ToggleButtonValue : ButtonValue
     {
-        public ToggleButtonValue(Func<string> label, Func<string> buttonLabel, DisplayPropertyTooltip tooltip, HorizontalAlignment horizontalAlignment = HorizontalAlignment.Left)
+        public ToggleButtonValue(Func<string> label, Func<string> buttonLabel, DisplayPropertyTooltip tooltip = DisplayPropertyTooltip.None, HorizontalAlignment horizontalAlignment = HorizontalAlignment.Left)
             :base(label, buttonLabel, tooltip, horizontalAlignment)
         {
         }

@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Facade
     /// </summary>
     public int OnCubbiesRemoved(IEnumerable<Cubby> cubbies)
     {
-      return Contents?.Remove(cubbies) ?? 0;
+      return Contents?.RemoveAll(c => cubbies.Contains(c)) ?? 0;
     }
 
     private void SetInCutFlag(IEnumerable<Cubby> cubbies, bool newValue)

@@ -77,7 +77,7 @@ namespace UI.BusinessLogic.Facade
                                      ((IStatusMessage)baseItem.Command).ProgressIndicatorDelay.ToString() + " ms delay");
 
                         statusVm = new StatusDialogViewModel(((IStatusMessage)baseItem.Command).BlockDuringExecution,
-                            baseItem.Command.StatusUpdater, baseItem.Command.ProgressUpdater);
+                            baseItem.Command.StatusUpdater as StatusUpdater, baseItem.Command.ProgressUpdater);
                     }
 
                     if (((IStatusMessage) baseItem.Command).IsCancelable)

@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.Facade
 
         public IFacade Facade { get; private set; }
 
-        public Cubby Cubby { get; private set; }
+        public Cubby Cubby { get; protected set; }
 
         public IToyViewModel ToyViewModel
         {

@@ -663,7 +663,7 @@ namespace UI.BusinessLogic.Facade
                     if (SurfaceComparisonPointViewModel.IsSurfaceComparisonPoint(toy))
                     {
                         var oldToyVm = ViewModelForToy(toy);
-                        ColorBarManager.RemoveToysToColorBarOverlays(toy.YieldList());
+                        ColorBarManager.RemoveToysToColorBarOverlays(toy.YieldList<Toy>());
                         var newToyVm = new SurfaceComparisonPointViewModel(toy, this);
                         SwapToyViewModels(oldToyVm, newToyVm);
                     }
@@ -1355,7 +1355,7 @@ namespace UI.BusinessLogic.Facade
         {
             foreach (var cubbyViewModel in cubbyViewModelsToRemove)
             {
-                await SelectionManager.RemoveFromSelection(cubbyViewModel);
+                await SelectionManager.RemoveFromSelection(cubbyViewModel, SelectionSource.Software);
 
                 var cubby = cubbyViewModel.Cubby;
 
@@ -1689,7 +1689,7 @@ namespace UI.BusinessLogic.Facade
                     //we need to make sure that his has not been paused!  It would stall
                     if (!IsRefreshQueuePaused)
                     {
-                        pauseMarker.WaitOnMarkerToBeProcessed();
+                        pauseMarker.WaitToBeProcessed();
                     }
                     else
                     {

@@ -1,3 +1,4 @@
+using System;
 using GARSALIA.GDT;
 using GARSALIA.Graphics;
 using GARSALIA.Core;
@@ -36,6 +37,13 @@ namespace UI.BusinessLogic.Helpers
     /// </summary>
     public static class EnumHelper
     {
+        /// <summary>The attribute of the given type on the enum member, or null.</summary>
+        public static TAttribute GetAttribute<TAttribute, TEnum>(TEnum value) where TAttribute : Attribute
+        {
+            var member = typeof(TEnum).GetField(value.ToString());
+            return member == null ? null : (TAttribute)Attribute.GetCustomAttribute(member, typeof(TAttribute));
+        }
+
         /// <summary>
         /// This method has a different name from the GetLocalizationKey overloads, so it is not
         /// found by a search for that name.
@@ -109,9 +117,9 @@ namespace UI.BusinessLogic.Helpers
                 case GeometryRadialSettings.OffsetMode.Auto:
                     return Strings.Auto;
                 // The In and Out members are shown with the Inside and Outside keys.
-                case GeometryRadialSettings.OffsetMode.In:
+                case GeometryRadialSettings.OffsetMode.Inside:
                     return Strings.Inside;
-                case GeometryRadialSettings.OffsetMode.Out:
+                case GeometryRadialSettings.OffsetMode.Outside:
                     return Strings.Outside;
                 case GeometryRadialSettings.OffsetMode.None:
                     return Strings.None;
@@ -188,9 +196,9 @@ namespace UI.BusinessLogic.Helpers
                     return "Unknown";
                 case ConstructionMethod.Auto:
                     return Strings.Auto;
-                case ConstructionMethod.BestFitFromPoints:
+                case ConstructionMethod.FitToPoints:
                     return Strings.Fit_To_Points;
-                case ConstructionMethod.BestFitFromCloud:
+                case ConstructionMethod.FitToCloud:
                     return Strings.Fit_to_Cloud;
                 case ConstructionMethod.MeasuredSinglePoint:
                     // MeasuredSinglePoint and SinglePoint show the same text, so the user cannot
@@ -200,9 +208,9 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Single_Point;
                 case ConstructionMethod.ExtractFromCloud:
                     return Strings.Extract_From_Cloud;
-                case ConstructionMethod.CylinderPlane:
+                case ConstructionMethod.CylinderPlaneIntersection:
                     return Strings.Cylinder_Plane_Intersection;
-                case ConstructionMethod.ConePlane:
+                case ConstructionMethod.ConePlaneIntersection:
                     return Strings.Cone_Plane_Intersection;
                 case ConstructionMethod.PlanePlaneIntersection:
                     return Strings.Plane_to_Plane_Intersection;
@@ -212,13 +220,13 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Mutual_Perpendicular;
                 case ConstructionMethod.BetweenPointAndLine:
                     return Strings.Between_Point_and_Line;
-                case ConstructionMethod.BetweenPointAndPlane:
+                case ConstructionMethod.BetweenPointAndIPlanar:
                     return Strings.Between_Point_And_Planar;
                 case ConstructionMethod.FromObjectAxis:
                     return Strings.From_Object_Axis;
                 case ConstructionMethod.LineLineBisector:
                     return Strings.Line_to_Line_Bisector;
-                case ConstructionMethod.ParallelLineThroughPoint:
+                case ConstructionMethod.ParallelThroughPoint:
                     return Strings.Parallel_Through_Point;
                 case ConstructionMethod.PlanePlaneBisector:
                     return Strings.Plane_to_Plane_Bisector;
@@ -234,13 +242,13 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Three_Plane_Intersection;
                 case ConstructionMethod.PointProjectedToLine:
                     return Strings.Point_Projected_to_Line;
-                case ConstructionMethod.LineToLineMidpoint:
+                case ConstructionMethod.LineLineMutualPerpMidpoint:
                     return Strings.Line_to_Line__Mutual_Perpendicular_Midpoint;
-                case ConstructionMethod.ObjectMidpoint:
+                case ConstructionMethod.ObjectMidPoint:
                     return Strings.Object_Midpoint;
-                case ConstructionMethod.PlanarLineToLineIntersection:
+                case ConstructionMethod.PlanarLineLineIntersection:
                     return Strings.Planar_Line_to_Line_Intersection;
-                case ConstructionMethod.CylinderConeIntersection:
+                case ConstructionMethod.ConeCylinderIntersection:
                     return Strings.Cone_Cylinder_Intersection;
                 // An unrecognised method, or a value added later, is shown as blank text. Unknown
                 // has its own case above and is not blank.
@@ -273,9 +281,9 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (method)
             {
-                case MeshMakerSettings.MeshMethod.GridMethod:
+                case MeshMakerSettings.MeshMethod.Grid:
                     return Strings.Grid;
-                case MeshMakerSettings.MeshMethod.GeneralMethod:
+                case MeshMakerSettings.MeshMethod.General:
                     return Strings.General;
             }
 
@@ -286,11 +294,11 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (modeType)
             {
-                case MeasurementMode.SinglePass:
+                case MeasurementMode.Manual:
                     // SinglePass is labelled as manual measurement, not by a name that matches the
                     // member.
                     return Strings.Manual;
-                case MeasurementMode.MultiPass:
+                case MeasurementMode.Multiple:
                     return Strings.Multi_Pass;
             }
 
@@ -629,9 +637,9 @@ namespace UI.BusinessLogic.Helpers
             {
                 case CircleFit.FitType.LeastSquares:
                     return Strings.Least_Squares_FitType;
-                case CircleFit.FitType.MinCircumscribed:
+                case CircleFit.FitType.MinCircumscribe:
                     return Strings.Minimum_Circumscribed;
-                case CircleFit.FitType.MaxInscribed:
+                case CircleFit.FitType.MaxInscribe:
                     return Strings.Maximum_Inscribed;
             }
 
@@ -644,9 +652,9 @@ namespace UI.BusinessLogic.Helpers
             {
                 case CylinderFit.FitType.LeastSquares:
                     return Strings.Least_Squares_FitType;
-                case CylinderFit.FitType.MinCircumscribed:
+                case CylinderFit.FitType.MinCircumscribe:
                     return Strings.Minimum_Circumscribed;
-                case CylinderFit.FitType.MaxInscribed:
+                case CylinderFit.FitType.MaxInscribe:
                     return Strings.Maximum_Inscribed;
             }
 
@@ -659,9 +667,9 @@ namespace UI.BusinessLogic.Helpers
             {
                 case PlaneFit.FitType.LeastSquares:
                     return Strings.Least_Squares_FitType;
-                case PlaneFit.FitType.HighestPlane:
+                case PlaneFit.FitType.LeastSquaresMaxPoint:
                     return Strings.Highest_PlaneFitType;
-                case PlaneFit.FitType.LowestPlane:
+                case PlaneFit.FitType.LeastSquaresMinPoint:
                     return Strings.Lowest_PlaneFitType;
             }
 
@@ -796,7 +804,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Point;
                 case DecimalMark.Comma:
                     return Strings.Comma;
-                case DecimalMark.Apostrophe:
+                case DecimalMark.Single_Quote:
                     // Apostrophe is shown through the Single_Quote key.
                     return Strings.Single_Quote;
             }
@@ -816,7 +824,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Comma;
                 case ThousandsSeparator.Space:
                     return Strings.Space_separator;
-                case ThousandsSeparator.Apostrophe:
+                case ThousandsSeparator.Single_Quote:
                     return Strings.Single_Quote;
                 case ThousandsSeparator.Point:
                     return Strings.Point;
@@ -832,7 +840,7 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (importField)
             {
-                case ImportField.PointName:
+                case ImportField.Name:
                     return Strings.Point_Name;
                 case ImportField.X:
                     return Strings.X;
@@ -840,7 +848,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Y;
                 case ImportField.Z:
                     return Strings.Z;
-                case ImportField.GroupName:
+                case ImportField.Folder:
                     return GARSALIA.Data.Metrology.Strings.Group_Name;
                 case ImportField.Ignored:
                     return Strings.Ignored;
@@ -1137,7 +1145,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Max;
                 case GARSALIA.Data.Metrology.Criteria.Type.Min:
                     return Strings.Min;
-                case GARSALIA.Data.Metrology.Criteria.Type.RMS:
+                case GARSALIA.Data.Metrology.Criteria.Type.Rms:
                     return Strings.RMS;
                 case GARSALIA.Data.Metrology.Criteria.Type.DistanceToAxis:
                     return Strings.Distance_To_Axis;
@@ -1238,11 +1246,11 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Discard;
                 case DialogButton.Cancel:
                     return Strings.Cancel;
-                case DialogButton.Continue:
+                case DialogButton.Confirm:
                     // Continue is labelled with the Confirm text, ExitApplication with Exit, and
                     // None with Do_Nothing. The button text does not always match the member name.
                     return Strings.Confirm;
-                case DialogButton.ExitApplication:
+                case DialogButton.Exit:
                     return Strings.Exit;
                 case DialogButton.Deactivate:
                     return Strings.Deactivate;
@@ -1254,9 +1262,9 @@ namespace UI.BusinessLogic.Helpers
                     // The Delete button always reads as deleting settings, so it suits only
                     // dialogs where settings are what is deleted.
                     return Strings.Delete_Settings;
-                case DialogButton.Overwrite:
+                case DialogButton.OverwriteNewerSettings:
                     return Strings.Overwrite_Existing;
-                case DialogButton.None:
+                case DialogButton.DoNothing:
                     return Strings.Do_Nothing;
             }
 
@@ -1299,11 +1307,11 @@ namespace UI.BusinessLogic.Helpers
             {
                 case AlignmentFeaturePoints.ConstraintSituation.Unknown:
                     return Strings.Unknown;
-                case AlignmentFeaturePoints.ConstraintSituation.Underconstrained:
+                case AlignmentFeaturePoints.ConstraintSituation.UnderConstrained:
                     return Strings.Underconstrained;
-                case AlignmentFeaturePoints.ConstraintSituation.Constrained:
+                case AlignmentFeaturePoints.ConstraintSituation.ExactlyConstrained:
                     return Strings.Constrained;
-                case AlignmentFeaturePoints.ConstraintSituation.Overconstrained:
+                case AlignmentFeaturePoints.ConstraintSituation.OverConstrained:
                     return Strings.Overconstrained;
                 case AlignmentFeaturePoints.ConstraintSituation.WeaklyConstrained:
                     return Strings.Weakly_Constrained;
@@ -1530,9 +1538,9 @@ namespace UI.BusinessLogic.Helpers
                 case ScaleMethod.Manual:
                     return Strings.Manual;
                 // This is shown with the From_CTE text.
-                case ScaleMethod.FromCTE:
+                case ScaleMethod.From_CTE:
                     return Strings.From_CTE;
-                case ScaleMethod.FromScaleBar:
+                case ScaleMethod.From_Scale_Bar:
                     return Strings.From_Scale_Bar;
             }
 

@@ -478,10 +478,10 @@ namespace UI.BusinessLogic.Helpers
             // '\0' so no modifier glyph is drawn.
             switch (matMod)
             {
-                case GDTMatMod.Max:
+                case GDTMatMod.MMC:
                     return MaximumMaterialCondition;
 
-                case GDTMatMod.Least:
+                case GDTMatMod.LMC:
                     return LeastMaterialCondition;
             }
 

@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Helpers
         /// <param name="isPreview">if set to <c>true</c> [is preview].</param>
         /// <param name="isKeyUp">if set to <c>true</c> [is key up].</param>
         /// <returns></returns>
-        public KeyboardShortcut GetShortcut(Key key, ModifierKeys modifiers, Key systemKey, bool isPreview, bool isKeyUp)
+        public KeyboardShortcut GetShortcut(Key key, ModifierKeys modifiers, Key systemKey, bool isPreview = false, bool isKeyUp = false)
         {
             // Key.System is replaced by systemKey before matching. All four conditions must match
             // exactly, and null is returned when none does.

@@ -18,7 +18,7 @@ namespace UI.BusinessLogic.Helpers
 
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("OperationGrouper");
 
-        public OperationGrouper(IFacade facade, string cmdDescription, bool takeAllCommands, Action refreshDialogAction = null, QueuedCommandRunner targetRunner = null)
+        public OperationGrouper(IFacade facade, string cmdDescription, bool takeAllCommands = true, Action refreshDialogAction = null, QueuedCommandRunner targetRunner = null)
         {
             Facade = facade;
             _cmdDescription = cmdDescription;

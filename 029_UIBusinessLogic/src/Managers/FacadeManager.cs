@@ -581,7 +581,7 @@ namespace UI.BusinessLogic.Managers
                 token = Notifier.RegisterAppEvent(AppProjectEvent.StartupHasCompleted, async _ =>
                 {
                     ApplicationRuntimeState.Instance.StartupFilePath = null;
-                    FacadelessRunner.RunOpenFile(filePath);
+                    FacadelessRunner.RunOpenFile(filePath, false);
                     token.Dispose();
                 });
             }

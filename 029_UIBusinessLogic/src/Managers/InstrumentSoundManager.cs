@@ -90,11 +90,11 @@ namespace UI.BusinessLogic.Managers
             // Signals other than Start and Stop play nothing.
             switch (signal)
             {
-                case GARSALIA.Backplane.InstPakScanSignal.Signal.Start:
+                case GARSALIA.Backplane.InstPakScanSignal.Signal.ScanStarted:
                     Stage.PlaySoundFile("scannerOn");
                     break;
 
-                case GARSALIA.Backplane.InstPakScanSignal.Signal.Stop:
+                case GARSALIA.Backplane.InstPakScanSignal.Signal.ScanStopped:
                     Stage.PlaySoundFile("scannerOff");
                     break;
             }

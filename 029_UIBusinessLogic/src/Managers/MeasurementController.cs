@@ -298,7 +298,7 @@ namespace UI.BusinessLogic.Managers
 			{
 				if (_nextMeasurementNameDisplay is null)
 				{
-					_nextMeasurementNameDisplay = new TextValue(facade: () => _instVm.Facade, baseTextValue: () => UI.Localization.Strings.Next_Point_Name, isReadOnly: false)
+					_nextMeasurementNameDisplay = new TextValue(() => _instVm.Facade, () => UI.Localization.Strings.Next_Point_Name, isReadOnly: false)
 					{
 						DataSource = () => NextMeasurementName,
 						ValidChange = (string proposedName) =>
@@ -572,7 +572,9 @@ namespace UI.BusinessLogic.Managers
 		{
 			if (!AutoMeasurementTargetEnabled) return;
 			IMeasurementTarget curTgt = _measurementTarget;
-			IMeasurementTarget newTgt = _facade.Building.FindClosestMeasurementTarget(_instVm.Toy, curTgt).Item1;
+			// Features farther than 0.1 m (the threshold the projection-plane proximity uses) are not
+			// jumped to.
+			IMeasurementTarget newTgt = _facade.Building.FindClosestMeasurementTarget(_instVm.Toy, curTgt, 0.1).Item1;
 			// Nothing happens when no target is found or the closest one is already current.
 			if (newTgt == null || newTgt == curTgt) return;
 			_instVm.SoundManager.OnMeasurementTargetChanged();
@@ -655,7 +657,7 @@ namespace UI.BusinessLogic.Managers
 					double rmsTolerance = settings.MeasurementRmsRejectionTolerance;
 					if (samplingRms > rmsTolerance)
 					{
-						_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.RmsOutsideOfTolerance, Payload = samplingRms });
+						_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.RmsExceeded, Payload = samplingRms });
 						return false;
 					}
 				}
@@ -693,7 +695,7 @@ namespace UI.BusinessLogic.Managers
 				// restricted. Rejecting also closes any temporary accumulator.
 				if (isGuidanceEnabled && ptBehaviorSettings.RestrictToGuideEnabled && !isInsideZone)
 				{
-					_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.MeasurementOutsideGuidanceZone });
+					_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.OutsideOfGuideTolerance });
 					DiscardTemporaryAccumulatorIfApplicable();
 					return false;
 				}
@@ -716,7 +718,7 @@ namespace UI.BusinessLogic.Managers
 					// made rather than a failed measurement.
 					if (OverwriteSettingsProfile<ApplicationSettings>.Instance.RejectMeasurementWhenFeatureIsInvalid)
 					{
-						_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.TargetIsNotValid });
+						_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.TargetInvalid });
 						DiscardTemporaryAccumulatorIfApplicable();
 						return false;
 					}
@@ -924,11 +926,11 @@ namespace UI.BusinessLogic.Managers
 					{
 						// For constructions the actual output toy is added as input, not the
 						// construction itself.
-						constr.AddChild(new Cubby(constrCast.GetActual()), addQuietly: true);
+						constr.AddChild(new Cubby(constrCast.GetActual()));
 					}
 					else
 					{
-						constr.AddChild(new Cubby(initialInputToy), addQuietly: true);
+						constr.AddChild(new Cubby(initialInputToy));
 					}
 				}
 			}
@@ -996,7 +998,7 @@ namespace UI.BusinessLogic.Managers
 			if (_facade.State.QuickComparisonMode)
 			{
 				// Quick comparison mode accepts no clouds.
-				_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.TargetIsNotValid });
+				_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.TargetInvalid });
 				return false;
 			}
 			if (_measurementAccumulator != null)
@@ -1015,7 +1017,7 @@ namespace UI.BusinessLogic.Managers
 			{
 				if (OverwriteSettingsProfile<ApplicationSettings>.Instance.RejectMeasurementWhenFeatureIsInvalid)
 				{
-					_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.TargetIsNotValid });
+					_instVm.LiveInstrument.EnqueueNewPacket(new InstPakMeasurementRejectedForReason { RejectionReason = MeasurementRejectionReason.TargetInvalid });
 					// The session is dropped before anything is created, so a rejected cloud
 					// leaves no command behind.
 					_measurementAccumulator = null;
@@ -1034,7 +1036,7 @@ namespace UI.BusinessLogic.Managers
 			FinishCurrentFeature();
 			MetrologyBuilding building = _facade.Building;
 			string cloudName = NextFeatureNameControlIsEnabled ? GetNextUniqueFeatureName() : UI.Localization.Strings.Cloud1;
-			Cubby cloudCubby = building.AddCloudBundle(building.Root.Data, name: cloudName, voxelizeOnAdd: OverwriteSettingsProfile<ApplicationSettings>.Instance.VoxelizeNewClouds, clipOnAdd: true);
+			Cubby cloudCubby = building.AddCloudBundle(building.Root.Data, name: cloudName, enableVoxelization: OverwriteSettingsProfile<ApplicationSettings>.Instance.VoxelizeNewClouds, addNewClippingPlane: true);
 			_measurementAccumulator.AddCreatedCubby(cloudCubby);
 			CloudBundle cloud = (CloudBundle)cloudCubby.GetToy();
 			cloud.VoxelCloudVoxelSize = OverwriteSettingsProfile<ApplicationSettings>.Instance.VoxelSize;

@@ -56,10 +56,10 @@ namespace UI.BusinessLogic.Managers
                 return _nextFeatureNameDisplay ??
                        (_nextFeatureNameDisplay =
                            new TextValue(
-                               facadeProvider: () => _facade,
-                               titleProvider: () => Strings.Next_Feature_Name,
-                               tooltipProvider: DisplayPropertyTooltip.None,
-                               displayOnSeparateRow: false)
+                               () => _facade,
+                               () => Strings.Next_Feature_Name,
+                               DisplayPropertyTooltip.None,
+                               false)
                            {
                                DataSource = () => NextFeatureName,
                                ValidChange =

@@ -14,6 +14,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using ICommand = System.Windows.Input.ICommand;
 
 namespace UI.BusinessLogic.Managers
@@ -88,7 +89,7 @@ namespace UI.BusinessLogic.Managers
                 {
                     // Remove event handler from the old list
                     _playlistChangedToken?.Dispose();
-                    _playlistChangedToken = value.Children.ObserveCollectionChanged().Subscribe((_) =>
+                    _playlistChangedToken = ((System.Collections.Specialized.INotifyCollectionChanged)value.Children).ObserveCollectionChanged().Subscribe((_) =>
                     {
                         UpdateCanPlayNextPrevious();
                     });
@@ -126,43 +127,43 @@ namespace UI.BusinessLogic.Managers
                 return _addActions ?? (_addActions = new List<IUserAction>()
                 {
                     new AddPlayToyUserAction<PlayInstruction>(_facade,
-                        titleProvider: () => Strings.Show_Message,
-                        descriptionProvider:() => Strings.Show_Message),
+                        newPlayToyName: () => Strings.Show_Message,
+                        menuName:() => Strings.Show_Message),
                     new AddSetMeasurementTargetPlayToyUserAction(_facade),
                     new AddPlayToyWithDataFromPromptUserAction<PlayReport, ReportToy>(_facade,
-                        titleProvider: () => Strings.Show_Report,
-                        promptProvider: () => Strings.Select_Report,
-                        descriptionProvider:() => Strings.Show_Report),
+                        newPlayToyName: () => Strings.Show_Report,
+                        promptText: () => Strings.Select_Report,
+                        menuName:() => Strings.Show_Report),
                     new AddPlayToyWithDataFromPromptUserAction<PlaySaveReport, ReportToy>(_facade,
-                        titleProvider: () => Strings.Save_Report,
-                        promptProvider: () => Strings.Select_Report,
-                        descriptionProvider:() => Strings.Save_Report),
+                        newPlayToyName: () => Strings.Save_Report,
+                        promptText: () => Strings.Select_Report,
+                        menuName:() => Strings.Save_Report),
                     new AddPlayToyWithDataFromPromptUserAction<PlayWatchWindow, WatchWindowToy>(_facade,
-                        titleProvider: () => Strings.Show_Hide_Watch_Window,
-                        promptProvider: () => Strings.Select_Watch_Window,
-                        descriptionProvider:() => Strings.Show_Hide_Watch_Window),
+                        newPlayToyName: () => Strings.Show_Hide_Watch_Window,
+                        promptText: () => Strings.Select_Watch_Window,
+                        menuName:() => Strings.Show_Hide_Watch_Window),
                     new AddPlayToyWithDataFromPromptUserAction<PlayAlignment, Alignment>(_facade,
-                        titleProvider: () => Strings.SetAlignmentState,
-                        promptProvider: () => Strings.SelectTheAlignmentToActivateOrDeactivate,
-                        descriptionProvider:() => Strings.SetAlignmentState),
+                        newPlayToyName: () => Strings.SetAlignmentState,
+                        promptText: () => Strings.SelectTheAlignmentToActivateOrDeactivate,
+                        menuName:() => Strings.SetAlignmentState),
 					new AddPlayToyWithDataFromPromptUserAction<PlayInstrumentConnection, Instrument>(_facade,
-						titleProvider: () => Strings.Connect_Disconnect_Instrument,
-						promptProvider: () => Strings.Select_the_instrument_to_connect_or_disconnect,
-						descriptionProvider: () => Strings.Connect_Disconnect_Instrument),
+						newPlayToyName: () => Strings.Connect_Disconnect_Instrument,
+						promptText: () => Strings.Select_the_instrument_to_connect_or_disconnect,
+						menuName: () => Strings.Connect_Disconnect_Instrument),
 					new AddPlayToyWithDataFromPromptUserAction<PlayJumpInstrument, Instrument>(_facade,
-						titleProvider: () => Strings.Jump_Instrument,
-						promptProvider: () => Strings.Choose_an_instrument_,
-						descriptionProvider:() => Strings.Jump_Instrument),
+						newPlayToyName: () => Strings.Jump_Instrument,
+						promptText: () => Strings.Choose_an_instrument_,
+						menuName:() => Strings.Jump_Instrument),
 					 new AddPlayFrozenStateUserAction(_facade,
-						titleProvider: () => Strings.Freeze_Thaw),
+						menuName: () => Strings.Freeze_Thaw),
 				   new AddPlayToyWithDataFromPromptUserAction<PlaySetProbe, Instrument>(_facade,
-						titleProvider: () => Strings.Set_Probe_Reflector,
-						promptProvider: () => Strings.Select_the_Target_Instrument,
-						descriptionProvider:() => Strings.Set_Probe_Reflector),
+						newPlayToyName: () => Strings.Set_Probe_Reflector,
+						promptText: () => Strings.Select_the_Target_Instrument,
+						menuName:() => Strings.Set_Probe_Reflector),
 					new AddPlayToyWithDataFromPromptUserAction<PlaySetTooling, Instrument>(_facade,
-						titleProvider: () => Strings.Set_Instrument_Tooling,
-						promptProvider: () => Strings.Select_the_Target_Instrument,
-						descriptionProvider:() => Strings.Set_Instrument_Tooling)
+						newPlayToyName: () => Strings.Set_Instrument_Tooling,
+						promptText: () => Strings.Select_the_Target_Instrument,
+						menuName:() => Strings.Set_Instrument_Tooling)
 				});
             }
         }
@@ -193,7 +194,7 @@ namespace UI.BusinessLogic.Managers
                 var target = _firstNonSkippablePlayToy;
                 if (target != null)
                 {
-                    var cub = new RunPlayToyCommand(_facade, target);
+                    var cub = new RunPlayToyCommand(_facade, target, !PlaybackInProgress);
                     await cub.Run();
                 }
             }

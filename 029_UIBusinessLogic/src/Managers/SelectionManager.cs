@@ -34,7 +34,8 @@ namespace UI.BusinessLogic.Managers
             CloudComponent = 4,
             VectorComponent = 8,
             MeshComponent = 32,
-            CrossSectionCutComponent = 64
+            CrossSectionCutComponent = 64,
+            Geometry
         }
 
         public SelectionManager(IFacade facade)
@@ -301,7 +302,7 @@ namespace UI.BusinessLogic.Managers
             var mbt = originalToyVm.GetToy() as MetrologyBuildingToy;
             if (mbt != null)
             {
-                var construction = mbt.GetMyConstruction(skipNonActualOrNominalOwners: true);
+                var construction = mbt.GetMyConstruction(checkInputs: false);
                 if (construction != null)
                 {
                     if (mbt == construction.GetActual() ||

@@ -1,5 +1,6 @@
 using System;
 using GARSALIA.Core;
+using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Attributes;
 
 namespace UI.BusinessLogic.Mapping

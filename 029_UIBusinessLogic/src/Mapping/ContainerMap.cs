@@ -274,7 +274,7 @@ namespace UI.BusinessLogic.Mapping
             var allContainers = AllContainers();
             // Collects every value whose deferred source yields a detail, paired with its
             // container, then links that container to the one holding the detail.
-            foreach (var needsDeferred in allContainers.Select(c => new { c, values = c.Values }).SelectMany(a => a.values, (a, v) => new { a, v }).Select(a => new { a, deferred = a.v.DeferredDisplaySource }).Where(a => a.deferred != null).Select(a => new { a, source = a.deferred() }).Where(a => a.source != null).Select(a => new { Display = a.a.a.c, Detail = a.a.a.v, DeferredDetail = a.source }).ToList())
+            foreach (var needsDeferred in allContainers.Select(c => new { c, values = c.Values }).SelectMany(a => a.values, (a, v) => new { a, v }).Select(a => new { a, deferred = a.v.DeferredDisplaySource }).Where(a => a.deferred != null).Select(a => new { a, source = a.deferred() }).Where(a => a.source != null).Select(a => new { Display = a.a.a.a.c, Detail = a.a.a.v, DeferredDetail = a.source }).ToList())
             {
                 // First throws if no container holds the deferred detail.
                 var matching = allContainers.First(c => c.Values.Contains(needsDeferred.DeferredDetail));

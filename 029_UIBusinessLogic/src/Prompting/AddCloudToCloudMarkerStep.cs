@@ -18,6 +18,13 @@ namespace UI.BusinessLogic.Prompting
 	    private readonly ICloudToCloudViewModel _viewModel;
 	    private bool _pointHasBeenSelected;
 
+	    /// <summary>Prompts for a point on the cloud of the active pane (fixed or moving).</summary>
+	    public AddCloudToCloudMarkerStep(ICloudToCloudViewModel viewModel)
+	        : base(() => viewModel.FirstPaneActive ? Strings.PickFixedCloudAlignmentPointNPrompt : Strings.PickMovingCloudAlignmentPointNPrompt)
+	    {
+	        _viewModel = viewModel;
+	    }
+
 	    protected override IPromptStep OnMakeCopy()
 	    {
 	        return new AddCloudToCloudMarkerStep(_viewModel);

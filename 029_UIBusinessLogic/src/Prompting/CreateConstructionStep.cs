@@ -56,7 +56,7 @@ namespace UI.BusinessLogic.Prompting
 
             // With Control held, the currently selected cubbies are passed as inputs; otherwise an
             // empty list is passed.
-            _createConstructionCommand = new CreateConstructionCommand(Facade, Holder.Behavior, _createPlayToy, _parent, addInputs ? Facade.SelectionManager.SelectedCubbies : new List<Cubby>(), false, null, true, makeActive: true);
+            _createConstructionCommand = new CreateConstructionCommand(Facade, Holder.Behavior, _createPlayToy, _parent, addInputs ? Facade.SelectionManager.SelectedCubbies : new List<Cubby>(), false, null, true);
 
             await _createConstructionCommand.Run();
 

@@ -299,7 +299,7 @@ namespace UI.BusinessLogic.Prompting
                         ? mim.GetNextUniqueFeatureName()
                         : string.Format(Strings.ConstructionName_Offset, _vm.HighlightedToyName);
 
-                    var createPointFeatureCmd = new CreateConstructionCommand(Facade, new PointBehavior(), true, name: featureName, addToWorkspace: true, refreshUi: true);
+                    var createPointFeatureCmd = new CreateConstructionCommand(Facade, new PointBehavior(), true, useCustomName: featureName);
                     await createPointFeatureCmd.Do();
                     multiCmd.Commands.Add(createPointFeatureCmd);
 

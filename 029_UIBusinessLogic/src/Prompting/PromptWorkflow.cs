@@ -80,7 +80,7 @@ namespace UI.BusinessLogic.Prompting
         /// <summary>
         /// Convenience overload for a workflow with a single step.
         /// </summary>
-        public PromptWorkflow(IFacade facade, IPromptStep step, Func<string> name)
+        public PromptWorkflow(IFacade facade, IPromptStep step, Func<string> name = null)
             : this(facade, step.YieldList(), name)
         {
         }
@@ -222,7 +222,7 @@ namespace UI.BusinessLogic.Prompting
         /// Copies of the steps are kept as pristine templates for Reset; null steps are skipped and
         /// an empty list is rejected.
         /// </summary>
-        public PromptWorkflow(IFacade facade, IEnumerable<IPromptStep> stepUnos, Func<string> name)
+        public PromptWorkflow(IFacade facade, IEnumerable<IPromptStep> stepUnos, Func<string> name = null)
         {
             _facade = facade;
             Name = name;
@@ -551,7 +551,7 @@ namespace UI.BusinessLogic.Prompting
                 objs.AddRange(_facade.SelectionManager.CurrentComponentSelection);
 
                 // I've seen this fire when right clicking to cancel... hopefully its harmless.
-                objs.AddRange(_facade.SelectionManager.SelectedToyViewModels.BoilMultiSelection(SelectionSource.TreeView, step.CurrentSettings, step.IsSelectable));
+                objs.AddRange(AmbiguityResolver.BoilMultiSelection(_facade.SelectionManager.SelectedToyViewModels, SelectionSource.TreeView, step.CurrentSettings, step.IsSelectable));
 
                 if (objs.Any())
                 {

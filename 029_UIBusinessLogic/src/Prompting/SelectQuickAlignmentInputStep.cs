@@ -91,8 +91,8 @@ namespace UI.BusinessLogic.Prompting
         /// </summary>
         protected override bool IsSelectable(CadComponentSelection cadSelection)
         {
-            return cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.Planar ||
-                   cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.Cylindrical;
+            var geometry = cadSelection.ComponentInfo.SubEntity.Entity.ExtractResults?.SelectionGeometry;
+            return geometry is GARSALIA.Geometry.Plane || geometry is GARSALIA.Geometry.Cylinder;
         }
 
         /// <summary>

@@ -220,7 +220,7 @@ namespace UI.BusinessLogic.Prompting
                 // when we select a single item and thats it we don't need to be in polyselect or boxselect
                 if (!AllowMultipleSelection)
                 {
-                    Tools.SelectMode = SelectionToolMode.Pointer;
+                    Tools.SelectMode = SelectionToolMode.SelectionTool;
                     Tools.CanPolySelect = false;
                     targetedGraphicsPane.EnablePolySelect = false;
                     targetedGraphicsPane.EnableBoxSelect = false;
@@ -704,7 +704,7 @@ namespace UI.BusinessLogic.Prompting
             targetedGraphicsPane.GeomSelectionModeFeatures = this._savedGeometrySelectSettings;
             // Poly select follows the tool the user has active at cleanup time rather than a value
             // saved in Begin.
-            targetedGraphicsPane.EnablePolySelect = Tools.SelectMode == SelectionToolMode.PolySelect;
+            targetedGraphicsPane.EnablePolySelect = Tools.SelectMode == SelectionToolMode.PolyLassoTool;
             targetedGraphicsPane.EnableBoxSelect = true;
 
 

@@ -58,7 +58,7 @@ namespace UI.BusinessLogic.ViewModels
         {
             get
             {
-                return _description ?? (_description = new TextValue(() => _facade, () => LocalizedStrings.Description, OkCancelValidation: false)
+                return _description ?? (_description = new TextValue(() => _facade, () => LocalizedStrings.Description, DisplayPropertyTooltip.None, false)
                 {
                     DataSource = () => _descriptionString,
                     ValidChange = input =>
@@ -92,7 +92,7 @@ namespace UI.BusinessLogic.ViewModels
         {
             get
             {
-                return _value ?? (_value = new TextValue(() => _facade, () => LocalizedStrings.Value, OkCancelValidation: false)
+                return _value ?? (_value = new TextValue(() => _facade, () => LocalizedStrings.Value, DisplayPropertyTooltip.None, false)
                 {
                     DataSource = () => _valueString,
                     OnUserChanged = () =>

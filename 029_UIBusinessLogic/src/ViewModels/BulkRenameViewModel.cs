@@ -50,7 +50,7 @@ namespace UI.BusinessLogic.ViewModels
         {
             get 
             {
-                return _rename ?? (_rename = new TextValue(() => _facade, () => LocalizedStrings.Format_For_Rename, OkCancelValidation: false)
+                return _rename ?? (_rename = new TextValue(() => _facade, () => LocalizedStrings.Format_For_Rename, DisplayPropertyTooltip.None, false)
                 {
                     DataSource = () => _renameFormat,
                     ValidChange = input =>

@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.ViewModels
       {
         return new DelegateCommand(() =>
         {
-          DialogResult = DialogButton.OK;
+          DialogResult = DialogButton.Ok;
           ForceClose();
         }, IsDialogValid);
       }

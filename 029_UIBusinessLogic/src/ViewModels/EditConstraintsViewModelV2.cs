@@ -249,7 +249,7 @@ namespace UI.BusinessLogic.ViewModels
                 // Passes the merge result so the label can show when the selected items have
                 // different tolerances.
                 var toleranceString =
-                    Helpers.ToleranceHelper.GetToleranceString(tol.UseHigh, tol.UseLow,
+                    ToleranceHelper.GetToleranceString(tol.UseHigh, tol.UseLow,
                                                                HighTolerance.BindableText, LowTolerance.BindableText,
                                                                HighTolerance.DataSource?.Invoke(), LowTolerance.DataSource?.Invoke(),
                                                                _allowLowTolerance, tolResults.AreValuesFriendlyTogether);

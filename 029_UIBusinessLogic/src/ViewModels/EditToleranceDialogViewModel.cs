@@ -44,7 +44,7 @@ namespace UI.BusinessLogic.ViewModels
       // changes.
       if (_operationGrouper == null)
         _operationGrouper = new OperationGrouper(Facade,
-          EditToleranceDoubleVm.GetSetToleranceCommand(new ToleranceDouble(1)).Description, () =>
+          EditToleranceDoubleVm.GetSetToleranceCommand(new ToleranceDouble(1)).Description, true, () =>
           {
             EditToleranceDoubleVm.ProcessorRefresh();
           });

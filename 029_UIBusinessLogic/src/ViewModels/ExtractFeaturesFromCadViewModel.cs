@@ -15,7 +15,7 @@ namespace UI.BusinessLogic.ViewModels
         private IPromptStep _promptStep;
 
         public ExtractFeaturesFromCadViewModel(IFacade facade, IPromptStep prompt)
-            : base(new WindowParameters(), true, true, true, false)
+            : base(new WindowParameters(), null, true, true, true, false)
         {
             _promptStep = prompt;
             Facade = facade;

@@ -16,7 +16,7 @@ namespace UI.BusinessLogic.ViewModels
         private ExtractionMode _extractionMode;
 
         public ExtractFeaturesFromCloudViewModel()
-            : base(new WindowParameters(), true, true, true, true)
+            : base(new WindowParameters(), null, true, true, true, true)
         {
             // An unreadable or missing saved value falls back to FeaturesOnly.
             _extractionMode = Enum.TryParse(OverwriteSettingsProfile<ApplicationSettings>.Instance.ExtractFromCloudMode,

@@ -47,7 +47,7 @@ namespace UI.BusinessLogic.ViewModels
         /// Edit path: each check is linked to its first bucket holder, and no checks are added on
         /// Load.
         /// </summary>
-        protected GDTAddOrEditBase(IFacade facade, List<GDTCheckToy> checkToys, string cmdDescription) : base(new WindowParameters(true), true, true, true, false, facade)
+        protected GDTAddOrEditBase(IFacade facade, List<GDTCheckToy> checkToys, string cmdDescription) : base(new WindowParameters(modal: true), null, true, true, true, false, facade)
         {
             var checkToysToBucketHolders =
                 checkToys.ToDictionary(c => c, c => c.GetFirstGDTBucketHolder());
@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.ViewModels
         /// inside the grouped operation.
         /// </summary>
         public GDTAddOrEditBase(IFacade facade, List<IGDTBucket> bucketHolders, string cmdDescription)
-            : base(new WindowParameters(true), true, true, true, false, facade)
+            : base(new WindowParameters(modal: true), null, true, true, true, false, facade)
         {
             _addedCheckToysToBucketHolders = new Dictionary<GDTCheckToy, IGDTBucket>();
 

@@ -40,6 +40,7 @@ using UI.Settings.SettingsModels;
 using GARSALIA.Backplane;
 using CommonServiceLocator;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using GARSALIA.Core;
 
 namespace UI.BusinessLogic.ViewModels
@@ -1392,20 +1393,20 @@ namespace UI.BusinessLogic.ViewModels
             InstToyVM?.SoundManager.OnScannerStatusChanged(signal);
             switch (signal)
             {
-                case InstPakScanSignal.Signal.Started:
+                case InstPakScanSignal.Signal.ScanStarted:
                     ScannerStatus = ScanMode.Active;
                     break;
-                case InstPakScanSignal.Signal.Ended:
+                case InstPakScanSignal.Signal.ScanStopped:
                     ScannerStatus = ScanMode.Active;
                     break;
-                case InstPakScanSignal.Signal.Enabled:
+                case InstPakScanSignal.Signal.ScannerOn:
                     ScannerStatus = ScanMode.Active;
                     MeasureMode = InstrumentMeasurementType.Scan;
                     // The bindables are rebuilt because the set of usable profiles depends on
                     // whether the scanner is enabled.
                     UpdateScannerProperties();
                     break;
-                case InstPakScanSignal.Signal.Disabled:
+                case InstPakScanSignal.Signal.ScannerOff:
                     ScannerStatus = ScanMode.ScanModeInactive;
                     MeasureMode = InstrumentMeasurementType.Probe;
                     UpdateScannerProperties();
@@ -1698,7 +1699,7 @@ namespace UI.BusinessLogic.ViewModels
                         case MeasurementRejectionReason.IncorrectTargetType:
                             exclamMsg = new ExclamationShowToastPayload(Strings.MeasurementTargetInvalidForMeasurementType, ToastSeverity.Warning);
                             break;
-                        case MeasurementRejectionReason.OutsideOfGuidance:
+                        case MeasurementRejectionReason.OutsideOfGuideTolerance:
                             exclamMsg = new ExclamationShowToastPayload(Strings.Measurement_was_outside_of_guidance_envelope_, ToastSeverity.Warning);
                             break;
                     }
@@ -1731,7 +1732,7 @@ namespace UI.BusinessLogic.ViewModels
                 {
                     // The sample view is replaced only on the primary HUD model; see the
                     // MeasurementSampling setter.
-                    MeasurementSampling = new MeasurementSamplingViewModel(Facade, pt.rms, collared: false);
+                    MeasurementSampling = new MeasurementSamplingViewModel(Facade, pt.rms, rejectedLast: false);
                 }
                 else if (data is InstPakEntitlementIssue iss)
                 {
@@ -1744,7 +1745,7 @@ namespace UI.BusinessLogic.ViewModels
 
         private void OnInstPakEntitlementIssue(InstPakEntitlementIssue issue)
         {
-            if (issue.issue == EntitlementIssues.NoScanEntitlement)
+            if (issue.issue == EntitlementIssues.ScanningBlocked)
             {
                 logger.Error($"Notify user of scanning blockage");
                 var exclamMsg = new ExclamationShowToastPayload(Strings.Scan_Cloud_Entitlement_Issue_, ToastSeverity.Error);

@@ -55,7 +55,6 @@ namespace UI.BusinessLogic.ViewModels
         /// </summary>
         public MakeOffsetCopiesViewModel(Cubby destinationParentCubby, bool prototypeIsFirstCopy) : 
             base(new WindowParameters(null, false, null, true, true), null,
-            resizable: true, addOkCancelButtons: true, addExpanderWithHorizontalOkCancelButtons: true,
             facade: destinationParentCubby.GetFacade())
         {
             _destinationParentCubby = destinationParentCubby;
@@ -202,7 +201,7 @@ namespace UI.BusinessLogic.ViewModels
                             // used. The dialog closes only after Run has finished.
                             var apply =
                                 new MakeOffsetCopiesCommand(Facade, _prototypeToy, OffsetSettings,
-                                    _prototypeIsTheFirstCopy, destinationParentCubby: this._destinationParentCubby);
+                                    _prototypeIsTheFirstCopy, null, this._destinationParentCubby);
                             await apply.Run();
                             ForceClose();
                         }, o => _prototypeToy != null);

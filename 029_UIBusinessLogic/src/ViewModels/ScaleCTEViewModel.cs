@@ -78,9 +78,9 @@ namespace UI.BusinessLogic.ViewModels
                     var materialTypes = Enum.GetValues(typeof(Materials)).OfType<Materials>().ToList();
                     // Changes go through SetPropertyOrFieldCommand by field name. nameof keeps
                     // that name in step if the field is renamed.
-                    _materialsDisplay = new SelectableValue<Materials>(NeedsReference: false,
-                        ObjectsGenerator: () => materialTypes, CurrentValueGenerator: () => _selectedMaterial,
-                        label: () => Strings.Material)
+                    _materialsDisplay = new SelectableValue<Materials>(false,
+                        () => materialTypes, () => _selectedMaterial,
+                        () => Strings.Material)
                     {
                         OnUserChanged = () =>
                             new SetPropertyOrFieldCommand(Facade, this, nameof(_selectedMaterial), _materialsDisplay.BuildingValue),
@@ -138,7 +138,7 @@ namespace UI.BusinessLogic.ViewModels
                 if (_scaleFactorDisplay == null)
                 {
                     _scaleFactorDisplay = new UnitlessValue(() => Facade, () => Strings.Calculated_Scale,
-                        minDigits: -1)
+                        lengthPrecision: -1)
                     {
                         DataSource = CalculateScaleFactor
                     };
@@ -233,7 +233,7 @@ namespace UI.BusinessLogic.ViewModels
                 {
                     // Editable only for Custom. Entries are limited to 1E-09 through 0.01 per
                     // display degree.
-                    _selectedMaterialCTE = new UnitlessValue(() => Facade, () => Strings.Cte_, sign: false, minDigits: 8)
+                    _selectedMaterialCTE = new UnitlessValue(() => Facade, () => Strings.Cte_, lengthPrecision: 8)
                     {
                         EnabledCheck = () => _selectedMaterial == Materials.Custom,
                         DataSource = () =>

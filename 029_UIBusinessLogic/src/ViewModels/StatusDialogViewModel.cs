@@ -37,6 +37,29 @@ namespace UI.BusinessLogic.ViewModels
             protected set;
         }
 
+        /// <summary>How long an operation runs before its status dialog is shown.</summary>
+        private const int ShowDelayMilliseconds = 500;
+
+        public StatusDialogViewModel() : this(false, null)
+        {
+        }
+
+        /// <summary>
+        /// Blocks the user with a modal status dialog once the delay has passed; isVisible false
+        /// keeps it hidden (null shows it).
+        /// </summary>
+        public StatusDialogViewModel(bool? isVisible, StatusUpdater statusUpdate, IUpdateProgress progressUpdate = null)
+            : base(new WindowParameters(modal: true))
+        {
+            _blockerID = Guid.NewGuid();
+            StatusUpdater = statusUpdate;
+            ProgressUpdater = progressUpdate;
+            if (isVisible != false)
+            {
+                InitializeAndStartTimer(ShowDelayMilliseconds);
+            }
+        }
+
         /// <summary>
         /// Single-shot timer: the dialog appears only once the delay has passed, so short
         /// operations never show it.

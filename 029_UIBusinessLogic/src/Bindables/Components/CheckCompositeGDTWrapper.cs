@@ -70,13 +70,13 @@ namespace UI.BusinessLogic.Bindables.Components
                                                     DataSource = () => ClrExtensions.Define(CheckToys, c => c?.PrimaryDatums, false), EnabledCheck = () =>
                                                     {
                                                         // use lower tier datum is only allowed if all the geometries have at least one geometry in the lower tier
-                                                        if (!_getChecks.Invoke().All(c => (c.GetGeometriesInBucketRemovingChildrenInAncestorList(GDTDatumOrder.Datum1)?.Any() ?? false)))
+                                                        if (!_getChecks.Invoke().All(c => (c.GetGeometriesInBucketRemovingChildrenInAncestorList(GDTDatumOrder.Primary)?.Any() ?? false)))
                                                         {
                                                             return false;
                                                         }
                                                         return true;
                                                     },
-                                                    CommandWhenChanged = val => new SetUseLowerTierDatumForCompositeChecksCommand(Facade, CheckToys, val, GDTDatumOrder.Datum1),
+                                                    CommandWhenChanged = val => new SetUseLowerTierDatumForCompositeChecksCommand(Facade, CheckToys, val, GDTDatumOrder.Primary),
                                                     VisibilityCheck = () => IsVisible
                                                 });
 
@@ -89,14 +89,14 @@ namespace UI.BusinessLogic.Bindables.Components
                                                        DataSource = () => ClrExtensions.Define(CheckToys, c => c?.SecondaryDatums, false), EnabledCheck = () =>
                                                        {
                                                            //First check - use lower datum is only allowed if all the geometries have at least one geometry in the lower tier
-                                                           if (!_getChecks.Invoke().All(c => (c.GetGeometriesInBucketRemovingChildrenInAncestorList(GDTDatumOrder.Datum2)?.Any() ?? false)))
+                                                           if (!_getChecks.Invoke().All(c => (c.GetGeometriesInBucketRemovingChildrenInAncestorList(GDTDatumOrder.Secondary)?.Any() ?? false)))
                                                            {
                                                                return false;
                                                            }
                                                            //Can not use use SecondaryDatums unless all upper tier have it
                                                            return CheckToys.All(c => c?.PrimaryDatums ?? false);
                                                        },
-                                                       CommandWhenChanged = val => new SetUseLowerTierDatumForCompositeChecksCommand(Facade, CheckToys, val, GDTDatumOrder.Datum2),
+                                                       CommandWhenChanged = val => new SetUseLowerTierDatumForCompositeChecksCommand(Facade, CheckToys, val, GDTDatumOrder.Secondary),
                                                        VisibilityCheck = () => IsVisible
                                                    });
 
@@ -110,14 +110,14 @@ namespace UI.BusinessLogic.Bindables.Components
                                                       DataSource = () => ClrExtensions.Define(CheckToys, c => c?.TertiaryDatums, false), EnabledCheck = () =>
                                                       {
                                                           //First check - use lower datum is only allowed if all the geometries have at least one geometry in the lower tier
-                                                          if (!_getChecks.Invoke().All(c => (c.GetGeometriesInBucketRemovingChildrenInAncestorList(GDTDatumOrder.Datum3)?.Any() ?? false)))
+                                                          if (!_getChecks.Invoke().All(c => (c.GetGeometriesInBucketRemovingChildrenInAncestorList(GDTDatumOrder.Tertiary)?.Any() ?? false)))
                                                           {
                                                               return false;
                                                           }
                                                           //Can not use use TertiaryDatums unless all upper tier have it
                                                           return CheckToys.All(c => c?.SecondaryDatums ?? false);
                                                       },
-                                                      CommandWhenChanged = val => new SetUseLowerTierDatumForCompositeChecksCommand(Facade, CheckToys, val, GDTDatumOrder.Datum3),
+                                                      CommandWhenChanged = val => new SetUseLowerTierDatumForCompositeChecksCommand(Facade, CheckToys, val, GDTDatumOrder.Tertiary),
                                                       VisibilityCheck = () => IsVisible
                                                   });
 
@@ -144,7 +144,7 @@ namespace UI.BusinessLogic.Bindables.Components
             // above.
             switch (datumOrder)
             {
-                case GDTDatumOrder.Datum1:
+                case GDTDatumOrder.Primary:
                     compositeCheck.PrimaryDatums = useDatum;
                     if (!compositeCheck.PrimaryDatums)
                     {
@@ -152,14 +152,14 @@ namespace UI.BusinessLogic.Bindables.Components
                         compositeCheck.TertiaryDatums = false;
                     }
                     break;
-                case GDTDatumOrder.Datum2:
+                case GDTDatumOrder.Secondary:
                     compositeCheck.SecondaryDatums = useDatum;
                     if (!compositeCheck.SecondaryDatums)
                     {
                         compositeCheck.TertiaryDatums = false;
                     }
                     break;
-                case GDTDatumOrder.Datum3:
+                case GDTDatumOrder.Tertiary:
                     // Tertiary is the last tier, so there is nothing below it to reset.
                     compositeCheck.TertiaryDatums = useDatum;
                     break;

@@ -110,7 +110,7 @@ namespace UI.BusinessLogic.Bindables.Components
                             return source.First();
                         },
                         () => Strings.Options,
-                        translate: GetTranlatedName);
+                        namer: GetTranlatedName);
                     // A user choice is turned into a command that sets both the stop type and how
                     // its value is sourced.
                     _options.OnUserChanged = () => GetCommand(_options.CurrentSelection);

@@ -152,9 +152,9 @@ namespace UI.BusinessLogic.Bindables.Components
                 // through the delegates on each refresh.
                 return _primarySelection ?? (_primarySelection = new ComboBoxSource<DatumWrapperObject>(
                            Facade,
-                           getOptions: () => _primaryWrappedDatums,
-                           getSelected: () => SelectedPrimaryDatum,
-                           getCommand: o => new AddGDTDatumCommand(Facade, o.GeometryConstruction, SelectedSecondaryDatum.GeometryConstruction, GetPrescribedChild, CheckToys))
+                           options: () => _primaryWrappedDatums,
+                           selected: () => SelectedPrimaryDatum,
+                           selectionChanged: o => new AddGDTDatumCommand(Facade, o.GeometryConstruction, SelectedSecondaryDatum.GeometryConstruction, GetPrescribedChild, CheckToys))
                  {
                      EnabledCheck = () =>
                      {
@@ -179,9 +179,9 @@ namespace UI.BusinessLogic.Bindables.Components
             {
                 return _secondarySelection ?? (_secondarySelection = new ComboBoxSource<DatumWrapperObject>(
                            Facade,
-                           getOptions: () => _secondaryWrappedDatums,
-                           getSelected: () => SelectedSecondaryDatum,
-                           getCommand: o => new AddGDTDatumCommand(Facade, SelectedPrimaryDatum.GeometryConstruction, o.GeometryConstruction, GetPrescribedChild, CheckToys))
+                           options: () => _secondaryWrappedDatums,
+                           selected: () => SelectedSecondaryDatum,
+                           selectionChanged: o => new AddGDTDatumCommand(Facade, SelectedPrimaryDatum.GeometryConstruction, o.GeometryConstruction, GetPrescribedChild, CheckToys))
                  {
                      EnabledCheck = () => SelectedPrimaryDatum?.GeometryConstruction != null
                  });
@@ -235,9 +235,9 @@ namespace UI.BusinessLogic.Bindables.Components
             {
                 return _gdtMatModOptions ?? (_gdtMatModOptions = new ComboBoxSource<MaterialModifierWrapperObject>(
                            Facade,
-                           getOptions: () => _wrappedMatMods,
-                           getSelected: () => MatModToy,
-                           getCommand: mod => new SetDatumsMaterialModifierCommand(Facade, mod.MatMod.Value, GetPrescribedChild, CheckToys))
+                           options: () => _wrappedMatMods,
+                           selected: () => MatModToy,
+                           selectionChanged: mod => new SetDatumsMaterialModifierCommand(Facade, mod.MatMod.Value, GetPrescribedChild, CheckToys))
                  {
                      EnabledCheck = () => SelectedPrimaryDatum?.GeometryConstruction != null ||
                                           SelectedSecondaryDatum?.GeometryConstruction != null
@@ -258,7 +258,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 switch (DatumOrder)
                 {
                     // None has no label and returns null. Values outside the enum throw.
-                    case GDTDatumOrder.None:
+                    case GDTDatumOrder.Invalid:
                         return null;
                     case GDTDatumOrder.Primary:
                         return Strings.Primary_Datum_s_;

@@ -222,7 +222,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 if (_plus == null)
                 {
                     _plus = new SimplifiedMultiLengthValue(() => Facade, () => Strings.Plus,
-                                                           DisplayPropertyTooltip.None, hideOnSetError: false)
+                                                           DisplayPropertyTooltip.None, false)
                     {
                         DataSource = () => GetDataSourceAndCheckDiffValues(DimensionChecks.Select(d => d?.Plus), _plus),
                         OnUserChanged = OnUserChanged,
@@ -241,7 +241,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 if (_minus == null)
                 {
                     _minus = new SimplifiedMultiLengthValue(() => Facade, () => Strings.Minus,
-                                                            DisplayPropertyTooltip.None, hideOnSetError: false)
+                                                            DisplayPropertyTooltip.None, false)
                     {
                         OnUserChanged = OnUserChanged,
                         DataSource = () => GetDataSourceAndCheckDiffValues(DimensionChecks.Select(d => d?.Minus), _minus),
@@ -260,7 +260,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 if (_nominal == null)
                 {
                     _nominal = new SimplifiedMultiLengthValue(() => Facade, () => Strings.Nominal,
-                                                              DisplayPropertyTooltip.None, hideOnSetError: false)
+                                                              DisplayPropertyTooltip.None, false)
                     {
                         DataSource = () => GetDataSourceAndCheckDiffValues(DimensionCheckWithNominals.Select(d => d?.Nominal), _nominal),
                         OnUserChanged = OnUserChanged,
@@ -317,7 +317,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 if (_high == null)
                 {
                     _high = new SimplifiedMultiLengthValue(() => Facade, () => Strings.High,
-                                                           DisplayPropertyTooltip.None, hideOnSetError: false)
+                                                           DisplayPropertyTooltip.None, false)
                     {
                         DataSource = () => GetDataSourceAndCheckDiffValues(DimesionTolLimits.Select(d => d?.High), _high),
                         OnUserChanged = OnUserChanged,
@@ -336,7 +336,7 @@ namespace UI.BusinessLogic.Bindables.Components
                 if (_low == null)
                 {
                     _low = new SimplifiedMultiLengthValue(() => Facade, () => Strings.Low,
-                                                          DisplayPropertyTooltip.None, hideOnSetError: false)
+                                                          DisplayPropertyTooltip.None, false)
                     {
                         OnUserChanged = OnUserChanged,
                         DataSource = () => GetDataSourceAndCheckDiffValues(DimesionTolLimits.Select(d => d?.Low), _low),

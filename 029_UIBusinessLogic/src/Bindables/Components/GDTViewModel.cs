@@ -91,8 +91,8 @@ namespace UI.BusinessLogic.Bindables.Components
                     {
                         NewCheckToySet = context =>
                         {
-                            var newCheck = context.newCheckToy;
-                            var oldCheck = context.oldCheckToy;
+                            var newCheck = context.NewCheck;
+                            var oldCheck = context.OriginalCheck;
                             // Only checks held by a geometry construction get a default zone type,
                             // derived from that construction's behavior.
                             if (newCheck.GetFirstGDTBucketHolder() is GeometryConstruction construct)

@@ -117,9 +117,9 @@ namespace UI.BusinessLogic.Bindables.Components
         public char GDTLabel => MatMod != null ? GDTStringFormatHelper.GetMaterialModifierChar(MatMod.Value) : DisplayProperty.MultipleWatermarkChar;
 
         public string Name =>
-            MatMod == GDTMatMod.NoModifier ? Strings.None_Regardless_of_Feature_Size :
-            MatMod == GDTMatMod.LeastMaterial ? Strings.Least_Material_Condition :
-            MatMod == GDTMatMod.MaximumMaterial ? Strings.Maximum_Material_Condition :
+            MatMod == GDTMatMod.None ? Strings.None_Regardless_of_Feature_Size :
+            MatMod == GDTMatMod.LMC ? Strings.Least_Material_Condition :
+            MatMod == GDTMatMod.MMC ? Strings.Maximum_Material_Condition :
             DisplayProperty.MultipleWatermark;
     }
 }

@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.Bindables.Components
         {
             private readonly bool _readOnly;
 
-            public SimplifiedMultiLengthValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip toolTip, bool readOnly = false) : base(facade, label, toolTip, readOnly)
+            public SimplifiedMultiLengthValue(Func<IFacade> facade, Func<string> label, DisplayPropertyTooltip toolTip = DisplayPropertyTooltip.None, bool readOnly = false) : base(facade, label, toolTip, readOnly)
             {
                 _readOnly = readOnly;
             }

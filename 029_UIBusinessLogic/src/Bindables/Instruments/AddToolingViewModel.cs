@@ -37,7 +37,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 
         public AddToolingViewModel(
             IFacade facade,
-            Instrument instrument) : base(new WindowParameters(), true)
+            Instrument instrument) : base(new WindowParameters(), null, true)
         {
             _instrument = instrument;
             LiveInstrumentVm =
@@ -215,7 +215,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 
                 // The grouped changes are committed only after the tooling list and active tooling
                 // are set.
-                await OperationGrouper.Accept(acquireData: false);
+                await OperationGrouper.Accept();
 
                 ForceClose();
 

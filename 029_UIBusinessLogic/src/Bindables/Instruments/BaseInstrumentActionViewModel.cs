@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
             InstrumentAction action,
             Instrument instrument,
             Action<InstrumentAction> updateInstrumentAction)
-            : base(new WindowParameters(), true)
+            : base(new WindowParameters(), null, true)
         {
             _facade = facade;
             _instrument = instrument;

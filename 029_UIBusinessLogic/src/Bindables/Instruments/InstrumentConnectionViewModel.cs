@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
         public ConnectionAttributes ConnectionAttributes { get; private set; }
         private BoolValue _simulate, _compensateLevel;
         private ButtonValue _save;
-        public InstrumentConnectionViewModel(ConnectionAttributes connectionAttributes, IInstrumentAddInInfo addInHelper, Instrument toy)
+        public InstrumentConnectionViewModel(ConnectionAttributes connectionAttributes, IInstrumentAddInInfo addInHelper, Instrument toy = null)
             : base(new WindowParameters(null, true, null, true, true), null, true, true, true, true)
         {
             _toy = toy;
@@ -418,7 +418,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
             {
                 if (_value == null)
                 {
-                    var textValue = new TextValue(() => _facade, () => Label, DisplayPropertyTooltip.None, customValidation: false)
+                    var textValue = new TextValue(() => _facade, () => Label, DisplayPropertyTooltip.None, false)
                         {DataSource = () => _connectionParameter.ipAddress};
                     textValue.OnUserChanged = () => SetIpAddressCmd(_value.BuildingValue);
                     textValue.ValidChange = val =>
@@ -489,7 +489,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 if (_value == null)
                 {
                     // The port number is limited to the range 1 to 100.
-                    var intValue = new IntValue(() => _facade, () => Label, DisplayPropertyTooltip.None, customValidation: false)
+                    var intValue = new IntValue(() => _facade, () => Label, DisplayPropertyTooltip.None, false)
                     {
                         DataSource = () => _connectionParameter.commValue,
                         CommandWhenChanged = value => new SetPropertyOrFieldCommand(_facade, _connectionParameter, "commValue", value),
@@ -523,7 +523,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
             {
                 if (_value == null)
                 {
-                    var textValue = new TextValue(() => _facade, () => Label, DisplayPropertyTooltip.None, customValidation: false)
+                    var textValue = new TextValue(() => _facade, () => Label, DisplayPropertyTooltip.None, false)
                     {
                         DataSource = () => _connectionParameter.id
                     };

@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
             {
                 NeverOnUiThread = false
             };
-            OperationGrouper = new OperationGrouper(_facade, "", onPostCommittedAction: ProcessorRefresh);
+            OperationGrouper = new OperationGrouper(_facade, "", refreshDialogAction: ProcessorRefresh);
             _startCopy = action.MakeCopy();
             SyncOptions();
         }

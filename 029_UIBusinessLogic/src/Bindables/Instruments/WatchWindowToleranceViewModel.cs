@@ -38,7 +38,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 		/// </summary>
 		private double _setValue = 0.005;
 
-		public WatchWindowToleranceViewModel(IFacade facade, WatchWindowToy toy, List<EditToleranceComponent> dataSource) : base(new WindowParameters(includePrintPreview: true, minimizeButton: true), keepAlive: true, isCommandless: true, isTransient: true, facade: facade)
+		public WatchWindowToleranceViewModel(IFacade facade, WatchWindowToy toy, List<EditToleranceComponent> dataSource) : base(new WindowParameters(includePrintPreview: true, minimizeButton: true), facade: facade)
 		{
 			_toy = toy;
 			_watchWindowToyVm = (WatchWindowToyViewModel)facade.ViewModelForToy(_toy);
@@ -306,7 +306,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 		{
 			// The grouped changes are committed before the window is closed; closing first would
 			// end the dialog while the commit is still pending.
-			await _operationGrouper.Accept(saveChanges: true);
+			await _operationGrouper.Accept();
 			ForceClose();
 		});
 

@@ -557,7 +557,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
             CommandWhenChanged = val => new SetViewModelPropertyCommand(Facade, ReflectionExtensions.GetPropOrField(ToyViewModel, nameof(ToyViewModel.ShowMag)), Toy, e => e, val, () => Strings.ToggleWatchWindowComponent)
         });
 
-        public SelectableValue<CoordinateSystem> AxisDisplay => _axisDisplay ?? (_axisDisplay = new SelectableValue<CoordinateSystem>(false, () => Enum.GetValues(typeof(CoordinateSystem)).Cast<CoordinateSystem>(), () => ToyViewModel.CoordinateDisplay)
+        public SelectableValue<CoordinateSystem> AxisDisplay => _axisDisplay ?? (_axisDisplay = new SelectableValue<CoordinateSystem>(false, () => Enum.GetValues(typeof(CoordinateSystem)).Cast<CoordinateSystem>(), () => ToyViewModel.CoordinateDisplay, () => Strings.Coordinate)
         {
             // Changing the coordinate system goes through an undoable command on the toy's view
             // model rather than a direct assignment.
@@ -723,7 +723,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 
                 UpdateResultName(projectionResult.itemProjectedTo);
 
-                var deltaVector = projectionResult.GetProbeSurfaceToProjectedPoint();
+                var deltaVector = projectionResult.projectedPoint - projectionResult.probeSufacePoint;
                 var deltaVectorWithDisplayUnits = converter.ToDisplay(frame.Frame, deltaVector).Value;
                 
                 DeltaXDisplay = deltaVectorWithDisplayUnits.X;

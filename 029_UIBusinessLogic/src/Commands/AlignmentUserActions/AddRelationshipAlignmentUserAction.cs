@@ -23,7 +23,7 @@ namespace UI.BusinessLogic.Commands.AlignmentUserActions
         {
             // The child is cast to InputBucket, so a non-bucket child throws when the step reads
             // it.
-            steps.Add(new AddRelationshipAlignmentInputStep(() => (InputBucket)alignment().GetPrescribedChildsToy(ToyType.Relationship)));
+            steps.Add(new AddRelationshipAlignmentInputStep(() => (InputBucket)alignment().GetPrescribedChildsToy(def.PrescChildTypeIds.Relationships)));
         }
 
         protected override void GetAlignmentInputs(AlignmentHolder holder, ref List<IPromptStep> steps)
@@ -34,7 +34,7 @@ namespace UI.BusinessLogic.Commands.AlignmentUserActions
         /// <summary>
         /// Targets the same Relationship bucket; null when the alignment does not exist yet.
         /// </summary>
-        protected override Func<AlignmentHolder, InputBucket> SetOptionalMeasurementTarget => (AlignmentHolder alignmentHolder) => (InputBucket)alignmentHolder.Alignment?.GetPrescribedChildsToy(ToyType.Relationship);
+        protected override Func<AlignmentHolder, InputBucket> SetOptionalMeasurementTarget => (AlignmentHolder alignmentHolder) => (InputBucket)alignmentHolder.Alignment?.GetPrescribedChildsToy(def.PrescChildTypeIds.Relationships);
 
         public override string MenuTitle => Strings.Add_Relationship_Alignment;
 

@@ -130,7 +130,7 @@ namespace UI.BusinessLogic.DispProps2.Abstract
                         {
                             if (IsInvalid)
                             {
-                                IoC.Current.Container.GetInstance<UI.Interfaces.IGarsaliaMessageBoxService>().ShowError("Invalid Value", "Invalid Value Entered", "An invalid value has been entered. Setting back to previous value.", UI.Interfaces.GarsaliaMessageBox.StartupLocation.ParentCenter);
+                                IoC.Current.Container.GetInstance<UI.Interfaces.IGarsaliaMessageBoxService>().ShowError("Invalid Value", "Invalid Value Entered", "An invalid value has been entered. Setting back to previous value.", UI.Interfaces.GarsaliaMessageBox.StartupLocation.CenterOwner);
                                 // The old text is passed as both old and new, so the component is
                                 // restored without an undo entry.
                                 UpdateValue(this, _originalText, _originalText, false);   // Reset the value back to the previous

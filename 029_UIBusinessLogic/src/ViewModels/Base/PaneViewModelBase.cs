@@ -10,7 +10,7 @@ namespace UI.BusinessLogic.ViewModels.Base
     /// graphics, watch windows). Its view is the one named after it without "Model" (as for
     /// ViewBoss), made on first use, unless one is handed in with SetView.
     /// </summary>
-    public abstract class PaneViewModelBase : ViewModelBase
+    public abstract class PaneViewModelBase : ViewModelBase, UI.Interfaces.Managers.IGarsaliaViewModel
     {
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("PaneViewModelBase");
 

@@ -21,8 +21,16 @@ namespace UI.BusinessLogic.ViewModels.Base
 			bool modal = false, 
 			IGarsaliaWindow parent = null, 
 			bool useDefaultParent = true,
-			bool forceCloseOnNewFacade = true)
+			bool forceCloseOnNewFacade = true,
+			bool dismissOnScreenCaptured = false,
+			bool canMaximize = false,
+			bool includePrintPreview = false,
+			bool minimizeButton = false)
 		{
+			DismissOnScreenCaptured = dismissOnScreenCaptured;
+			CanMaximize = canMaximize;
+			IncludePrintPreview = includePrintPreview;
+			MinimizeButton = minimizeButton;
 			OnClose = onClose;
 			Modal = modal;
 			Parent = parent;
@@ -35,6 +43,12 @@ namespace UI.BusinessLogic.ViewModels.Base
 		public IGarsaliaWindow Parent { get; }
 		public bool UseDefaultParent { get; }
 		public bool ForceCloseOnNewFacade { get; }
+		public bool DismissOnScreenCaptured { get; }
+		public bool CanMaximize { get; }
+		public bool IncludePrintPreview { get; }
+		public bool MinimizeButton { get; }
+		public IGarsaliaWindow OwnedBy { get; set; }
+		public bool SizeToContent { get; set; }
 	}
 
 	/// <summary>

@@ -11,6 +11,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.BusinessLogic.ViewModels.Criteria
 {

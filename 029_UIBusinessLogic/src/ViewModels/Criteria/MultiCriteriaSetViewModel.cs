@@ -70,10 +70,10 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 				if (_filterBy == null)
 				{
 					_filterBy = new SelectableValue<FilterCriteriaItems>(
-						isEditable: false,
-						levelsGetter: () => Enum.GetValues(typeof(FilterCriteriaItems)).OfType<FilterCriteriaItems>().ToList(),
-						currentValueGetter: () => CurrentFilter,
-						labelGetter: () => "Filter By:",
+						false,
+						() => Enum.GetValues(typeof(FilterCriteriaItems)).OfType<FilterCriteriaItems>().ToList(),
+						() => CurrentFilter,
+						() => "Filter By:",
 						tooltip: DisplayPropertyTooltip.None,
 						null,
 						(item) => EnumHelper.GetLocalizationKey(item),

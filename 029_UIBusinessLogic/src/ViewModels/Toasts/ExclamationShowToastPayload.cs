@@ -7,7 +7,7 @@ namespace UI.BusinessLogic.ViewModels.Toasts
 {
     public class ExclamationShowToastPayload : ShowToastPayload
     {
-        public ExclamationShowToastPayload(string message, ToastSeverity severity)
+        public ExclamationShowToastPayload(string message, ToastSeverity severity = ToastSeverity.Warning)
             : base()
         {
             Severity = severity;

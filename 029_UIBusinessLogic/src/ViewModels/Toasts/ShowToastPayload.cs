@@ -16,7 +16,7 @@ namespace UI.BusinessLogic.ViewModels.Toasts
         {
         }
 
-        public ShowToastPayload(string title, string message, ToastSeverity severity) : base()
+        public ShowToastPayload(string title, string message, ToastSeverity severity = ToastSeverity.Notification) : base()
         {
             ToastTitle = title;
             ToastMessage = message;

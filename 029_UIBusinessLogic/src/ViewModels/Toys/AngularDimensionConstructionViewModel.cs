@@ -363,9 +363,8 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 {
                     _angleValue = new AngleValue(
                         () => Facade,
-                        displayName: () => Strings.Angle,
-                        displayPropertyTooltip: DisplayPropertyTooltip.None,
-                        includeNegativeSign: true
+                        () => Strings.Angle,
+                        DisplayPropertyTooltip.None
                     )
                     {
                         DataSource = () => (AngleDimensionToy as ArcToy)?.ArcGeom.SpanDeg

@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		public MeasurementCyclesBindable MeasurementCyclesBindable => MeasurementCycleViewModels;
 
 		private List<MeasurementMode> _availableModes;
-		private List<MeasurementMode> AvailableModes => _availableModes ?? (_availableModes = new List<MeasurementMode>{ MeasurementMode.Manual, MeasurementMode.MultiPass });
+		private List<MeasurementMode> AvailableModes => _availableModes ?? (_availableModes = new List<MeasurementMode>{ MeasurementMode.Manual, MeasurementMode.Multiple });
 
 		private SelectableValue<MeasurementMode> _modes;
 
@@ -89,7 +89,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 							// Choosing a mode only writes a pass count into the pass box, 2 for
 							// multi-pass and 0 for manual, and that written value is what actually
 							// switches CurrentMode.
-							NumberOfPassesDisplay.DisplayProperty.BindableText = (_modes.BuildingValue == MeasurementMode.MultiPass ? 2 : 0).ToString();
+							NumberOfPassesDisplay.DisplayProperty.BindableText = (_modes.BuildingValue == MeasurementMode.Multiple ? 2 : 0).ToString();
 							RaisePropertyChanged(nameof(InMultiMode));
 							RaisePropertyChanged(nameof(InManualMode));
 							return null;
@@ -102,10 +102,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			}
 		}
 
-		public MeasurementMode CurrentMode => _numberOfPasses == 0 ? MeasurementMode.Manual : MeasurementMode.MultiPass;
+		public MeasurementMode CurrentMode => _numberOfPasses == 0 ? MeasurementMode.Manual : MeasurementMode.Multiple;
 
 		[Property(Group.Measurements, false, 0, null, CompositeGroup.None, false, Composite = CompositeGroup.AutoMeasureModeControl)]
-		public bool InMultiMode => CurrentMode == MeasurementMode.MultiPass;
+		public bool InMultiMode => CurrentMode == MeasurementMode.Multiple;
 
 		[Property(Group.Measurements, false, 0, null, CompositeGroup.None, false, Composite = CompositeGroup.AutoMeasureModeControl)]
 		public bool InManualMode => CurrentMode == MeasurementMode.Manual;
@@ -120,7 +120,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 				{
 					// Commands are not run on bind, so filling the box from DataSource does not
 					// issue a set command back to the view model.
-					var displayValue = new IntValue(() => Facade, () => Strings.Number_of_Passes,  allowCommandOnBind: false)
+					var displayValue = new IntValue(() => Facade, () => Strings.Number_of_Passes)
 					{
 						MinValue = 0,
 						DataSource = () => _numberOfPasses,
@@ -148,7 +148,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			{
 				if (_delayBetweenPassesDisplay == null)
 				{
-					var displayValue = new TimeValue(() => Facade, () => Strings.Delay_Between_Passes, allowCommandOnBind:false)
+					var displayValue = new TimeValue(() => Facade, () => Strings.Delay_Between_Passes)
 					{
 						MinValue = 0,
 						DataSource = () => _delayBetweenPasses,

@@ -81,7 +81,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		private LengthValue _errorValue;
 		[Refreshable]
 		public LengthValue ErrorValue =>
-			_errorValue ?? (_errorValue = new LengthValue(() => Facade, () => "Error Value",allowCommandOnBind:true)
+			_errorValue ?? (_errorValue = new LengthValue(() => Facade, () => "Error Value")
 			{
 				DataSource = () => RegionalToy?.GetErrorValue()
 			});

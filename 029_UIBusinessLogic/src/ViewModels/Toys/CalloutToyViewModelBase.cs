@@ -153,7 +153,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			if ((parentDrawing is object))
 				return;
 
-			Facade.RequestRefresh(Facade.MainGraphicsViewModel?.CalloutOverlayViewModel);
+			Facade.RequestRefresh(Facade.MainGraphicsViewModel?.CalloutOverlayViewModel as IRefreshable);
 		}
 
 		public override string IconResource => "CalloutIcon";

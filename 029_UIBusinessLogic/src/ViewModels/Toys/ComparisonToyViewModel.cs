@@ -80,7 +80,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         [Container(Group.VectorSettings, Group.None, 1000, Order = 250)]
         public ContainerDetail VectorSettingsContainer =>
             _vectorSettingsContainer ?? (_vectorSettingsContainer = _vectorSettingsContainer = new ContainerDetail { IsExpanded = true,
-                IsVisible = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.Vectors});
+                IsVisible = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.VectorGroup});
 
         [Container(Group.CloudSettings, Group.None, 1000, Order = 250)]
         public ContainerDetail CloudSettingsContainer =>
@@ -113,7 +113,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public BoolValue IsFrozenDisplayProperty => _isFrozen ?? (_isFrozen = new BoolValue(() => Strings.Frozen)
         {
             DataSource = () => !Toy.ActivelyComputed,
-            OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy, nameof(GARSALIA.Data.Framework.Toy.ActivelyComputed), !_isFrozen.BuildingValue, Toy)
+            OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy, nameof(GARSALIA.Data.Framework.IFreezable.ActivelyComputed), !_isFrozen.BuildingValue, Toy)
         });
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public IntValue MaxVectorCount => _maxVectorCount ?? (_maxVectorCount = new IntValue(() => Facade, () => Strings.MaxVectorCount)
         {
             DataSource = () => Toy.Settings.MaxVectorCount,
-            VisibilityCheck = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.Vectors,
+            VisibilityCheck = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.VectorGroup,
             OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, Toy.Settings, nameof(GARSALIA.Data.Metrology.ComparisonSettings.MaxVectorCount), _maxVectorCount.BuildingValue, Toy),
             MinValue = 0
         });
@@ -220,7 +220,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// </summary>
         [Composite(CompositeGroup.ComparisonSummary)]
         [Drillable(Group.Summary)]
-        public StatisticsBindable Statistics => _statistics ?? (_statistics = new StatisticsBindable(Facade, () => new GARSALIA.Core.StatisticsDouble(Toy.GetEResiduals()), val => GetToleranceDouble.IsOutsideTolerance(val)));
+        public StatisticsBindable Statistics => _statistics ?? (_statistics = new StatisticsBindable(Facade, () => new GARSALIA.Core.StatisticsDouble(Toy.GetEResiduals(null)), val => GetToleranceDouble.IsOutsideTolerance(val)));
 
         UI.BusinessLogic.Bindables.StatisticsBindable _statistics;
 

@@ -103,7 +103,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 				
 				// A point that was or will be fitted from several inputs is shown as an average
 				// point.
-				if (point.EvaluatesToMethod(ConstructionMethod.Fit))
+				if (point.EvaluatesToMethod(ConstructionMethod.FitToPoints))
 				{
 					return "AveragePointFeatureIcon";
 				}
@@ -184,14 +184,14 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		public static bool IsFitTypeVisible(this ConstructionBehavior behavior)
 		{
-			return behavior.EvaluatesToMethod(ConstructionMethod.Fit);
+			return behavior.EvaluatesToMethod(ConstructionMethod.FitToPoints);
 		}
 
 		public static bool IsVectorGroupCreationValid(this ConstructionMethod method)
 		{
 			// Only fit and cloud constructions take many points, so only they allow creating a
 			// vector group.
-			return (method == ConstructionMethod.Fit || method == ConstructionMethod.Cloud);
+			return (method == ConstructionMethod.FitToPoints || method == ConstructionMethod.FitToCloud);
 		}
 	}
 }

@@ -294,9 +294,9 @@ namespace UI.BusinessLogic.ViewModels.Toys
 	        {
 		        // Assumes each construction has an actual behavior; a null would throw here.
 		        var behavior = construction.GetActualBehavior();
-		        if (!behavior.SelectableConstructionMethods.Contains(ConstructionMethod.Cloud))
+		        if (!behavior.SelectableConstructionMethods.Contains(ConstructionMethod.FitToCloud))
 		               return false;
-		        if (!behavior.EvaluatesToMethod(ConstructionMethod.Cloud))
+		        if (!behavior.EvaluatesToMethod(ConstructionMethod.FitToCloud))
 			        return false;
 	        }
 	        return true;

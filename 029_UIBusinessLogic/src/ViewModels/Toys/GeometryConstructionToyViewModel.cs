@@ -469,7 +469,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 // Automatic is only a request; once a construction has run, the icon shows the
                 // method actually used. Before the first run LastConstructionMethod is still the
                 // default value and the Automatic icon is kept.
-                if (method == ConstructionMethod.Automatic && behavior.LastConstructionMethod != default(ConstructionMethod))
+                if (method == ConstructionMethod.Auto && behavior.LastConstructionMethod != default(ConstructionMethod))
                 {
                     method = behavior.LastConstructionMethod;
                 }
@@ -481,11 +481,11 @@ namespace UI.BusinessLogic.ViewModels.Toys
                     case ConstructionMethod.FitWithDeviationPoints:
                     case ConstructionMethod.Target:
                         return "ProbedFeatureIcon";
-                    case ConstructionMethod.SinglePointCircles:
+                    case ConstructionMethod.SinglePointCircle:
                         return "SinglePointCirclesIcon";
                     case ConstructionMethod.FitToExtractedEdgePoints:
                         return "ExtractedFromCloudIcon";
-                    case ConstructionMethod.Automatic:
+                    case ConstructionMethod.Auto:
                         return "AutomaticConstructionMethodIcon";
                     case ConstructionMethod.FitToCloudVertices:
                         return "FitToCloudIcon";

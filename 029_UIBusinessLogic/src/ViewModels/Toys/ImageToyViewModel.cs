@@ -15,6 +15,7 @@ using GARSALIA.Geometry;
 using GARSALIA.Instruments;
 using GARSALIA.Licensing;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using GARSALIA.Logging;
 
 namespace UI.BusinessLogic.ViewModels.Toys

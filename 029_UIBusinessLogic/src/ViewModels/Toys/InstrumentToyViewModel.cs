@@ -157,7 +157,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             CommonInitialization();
         }
 
-        public InstrumentToyViewModel(Instrument instrumentToy, IFacade facade, IInstrumentAddInInfo helper) : base(instrumentToy, facade)
+        public InstrumentToyViewModel(Instrument instrumentToy, IFacade facade, IInstrumentAddInInfo helper = null) : base(instrumentToy, facade)
         {
             AddInHelper = helper;
 
@@ -291,7 +291,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             Intersectable = false,
             Group = Group.None, Order = 30)]
         public  TextValue HardwareDetails => _hardwareDetails ?? (_hardwareDetails = new TextValue(
-                     facadeFunc: () => Facade, nameFunc: () => UI.Localization.Strings.Hardware_Details)
+                     () => Facade, () => UI.Localization.Strings.Hardware_Details)
         { DataSource = () => _systemInfo ?? UI.Localization.Strings.NoDetailsAvailable });
         #endregion
 
@@ -309,7 +309,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             {
                 if (_instrumentTransformDisplay == null)
                 {
-                    _instrumentTransformDisplay = new TransformValue(facadeFunc: () => Facade, nameFunc: () => Strings.Transform)
+                    _instrumentTransformDisplay = new TransformValue(() => Facade, () => Strings.Transform, DisplayPropertyTooltip.None, true)
                     {
                         DataSource = () => Toy.InstTrans,
                         OnUserChanged = () => new SetInstrumentTransformCommand(this.Facade, Toy.Yield<Instrument>(), _instrumentTransformDisplay.BuildingValue)
@@ -362,7 +362,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                     _instrumentScale = new ScaleValue(() => Facade, () => Strings.Scale)
                     {
                         DataSource = () => Toy.GetOverallInstrumentScale(),
-                        EnabledCheck = () => _scaleMethod == ScaleMethod.FixedScale,
+                        EnabledCheck = () => _scaleMethod == ScaleMethod.Manual,
                         OnUserChanged = () => new SetInstrumentScaleCommand(
                             this.Facade, Toy.YieldList<Instrument>(), this._instrumentScale.BuildingValue),
                     };
@@ -384,7 +384,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 {
                     _editCTE = new ButtonValue(() => Strings.Set, () => Strings.Set, horizontalAlignment: HorizontalAlignment.Stretch)
                     {
-                        VisibilityCheck = () => _scaleMethod == ScaleMethod.ScaleUsingCTE,
+                        VisibilityCheck = () => _scaleMethod == ScaleMethod.From_CTE,
                         OnUserClicked = () =>
                         {
                             var vm = new ScaleCTEViewModel(this.Facade, this);
@@ -410,14 +410,14 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 if (_pickScaleBarForInstrumentScale == null)
                 {
                     _pickScaleBarForInstrumentScale = new PromptToggleButtonValue(
-                         facadeFunc: () => Facade.PromptingManager, titleFunc: () => Strings.Select_Scale_Bar,
-                         immediateFunc: () => Strings.Pick___,
-                         horizontalAlignment: HorizontalAlignment.Center)
+                         () => Facade.PromptingManager, () => Strings.Select_Scale_Bar,
+                         () => Strings.Pick___,
+                         DisplayPropertyTooltip.None, HorizontalAlignment.Center)
                     {
                         Workflow = () => new PromptWorkflow(this.Facade,
                                 new List<IPromptStep>() { new SelectScaleBarStep(() => Strings.Select_Scale_Bar, Toy) },
                         () => Strings.Select_Scale_Bar),
-                        VisibilityCheck = () => _scaleMethod == ScaleMethod.ScaleUsingScaleBar
+                        VisibilityCheck = () => _scaleMethod == ScaleMethod.From_Scale_Bar
                     };
                 }
                 return _pickScaleBarForInstrumentScale;
@@ -567,7 +567,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             if (LiveInstrumentVM == null)
                 return Task.Run(async () => await ConnectInstrumentUserAction.ConnectInstrument(this, this.Facade));
 
-            var vm = new DisconnectInstrumentCommand(this.Facade, new List<Instrument> { Toy }, backupXform: false, excuteInUI: true);
+            var vm = new DisconnectInstrumentCommand(this.Facade, new List<Instrument> { Toy });
             return vm.Run();
         }
 

@@ -93,7 +93,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 						() => Enum.GetValues(typeof(MeshMakerSettings.MeshMethod)).Cast<MeshMakerSettings.MeshMethod>(),
 						() => Toy.Settings.DesiredMeshMethod,
 						() => Strings.Mesh_Method,
-						getLabel: (MeshMakerSettings.MeshMethod method) => EnumHelper.GetLocalizationKey(method).Translate()
+						namer: (MeshMakerSettings.MeshMethod method) => EnumHelper.GetLocalizationKey(method).Translate()
 					)
 					{
 						// The user's choice is applied through a command. The displayed value

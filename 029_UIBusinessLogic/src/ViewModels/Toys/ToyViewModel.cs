@@ -561,7 +561,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                     _name = new TextValue(() => Facade,
                                                    () => Strings.Name,
                                                    DisplayPropertyTooltip.None,
-                                                   predefinedNames: false)
+                                                   false)
                     {
                         DataSource = () => Toy?.Name,
                         ValidChange = proposedName => RenameToyUserAction.ValidChange(proposedName, Toy),
@@ -591,7 +591,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 }
                 // Removing a callout yields no command when the Toy has no callout child, so
                 // unchecking with none present does nothing.
-                return toy.GetPrescribedChild(PrescribedToySlot.Callout) == null ? null : new RemoveCalloutFromParentCommand(facade, toy);
+                return toy.GetCallout() == null ? null : new RemoveCalloutFromParentCommand(facade, toy);
             };
 
             return boolVal;

@@ -270,7 +270,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 case DrawingAnnotation drawingAnnotation:
                     // Content regions are a kind of annotation marked only by AnnotationType, so
                     // they are split off here.
-                    if (drawingAnnotation.AnnotationType == DrawingAnnotationType.ContentRegion)
+                    if (drawingAnnotation.AnnotationType == (int)UI.Interfaces.Reports.AnnotationType.ContentRegion)
                         return new DrawingContentRegionViewModel(drawingAnnotation, facade);
                     else
                         return new DrawingAnnotationToyViewModel(drawingAnnotation, facade);

@@ -166,7 +166,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// </summary>
         public void ZeroOutPositionAndSize()
         {
-            WindowState = WindowState.Normal;
+            WindowState = GarsaliaWindowState.Normal;
             PositionTop = null;
             PositionLeft = null;
             Width = null;

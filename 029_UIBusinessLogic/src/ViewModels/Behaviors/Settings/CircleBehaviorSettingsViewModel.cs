@@ -89,13 +89,13 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
         private void CommonInit()
         {
             CenterToAxisVectorGroup = new ContainerDetailWithCheckBox
-                (() => MakeCenterToAxisVectorGroup, "NestedYellowLineCheckBoxStyle", buildAsIs: true)
+                (() => MakeCenterToAxisVectorGroup, "NestedYellowLineCheckBoxStyle")
             {
                 IsExpanded = Behavior.TypedSettings.MakeVectorGroupForNominalAxisToActualCenter
             };
 
             CenterToCenterVectorGroup = new ContainerDetailWithCheckBox
-                (() => MakeCenterToCenterVectorGroup, "NestedYellowLineCheckBoxStyle", buildAsIs: true)
+                (() => MakeCenterToCenterVectorGroup, "NestedYellowLineCheckBoxStyle")
             {
                 IsExpanded = Behavior.TypedSettings.MakeVectorGroupForNominalCenterToActualCenter
             };
@@ -272,10 +272,10 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     // Not nullable, so the selector always holds one of the FitType values taken
                     // from DesiredFitAlgorithm.
                     _fitType = new SelectableValue<FitType>(
-                        isNullable: false,
-                        choicesSource: () => _fitTypes,
-                        dataSource: () => Behavior.TypedSettings.DesiredFitAlgorithm,
-                        nameSource: () => Strings.Fit_Type)
+                        false,
+                        () => _fitTypes,
+                        () => Behavior.TypedSettings.DesiredFitAlgorithm,
+                        () => Strings.Fit_Type)
                     {
                         OnUserChanged = () => new SetPropertyOrFieldCommand(_facade,
                             Behavior.TypedSettings, nameof(CircleBehaviorSettings.DesiredFitAlgorithm), _fitType.CurrentSelection, Toy),

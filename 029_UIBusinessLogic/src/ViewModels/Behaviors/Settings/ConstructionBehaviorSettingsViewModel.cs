@@ -128,7 +128,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                 // AutoFeatureBehavior toy always displays 0 whatever value is stored.
                 if (_measurementLimitDisplay == null)
                     _measurementLimitDisplay = new IntValue(() => _facade,
-                        () => Strings.Desired_Point_Count, indent: true)
+                        () => Strings.Desired_Point_Count)
                     {
                         MinValue = 0,
                         VisibilityCheck = () => Behavior.EvaluatesToMethod(ConstructionMethod.SinglePointWithAxis),

@@ -258,7 +258,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
             // cloud to analyse.
             if (cadToy == null)
                 return null;
-            var cloudsList = ActualInputBucket.GetChildToysAndDrillContainers().GetCloudsForAnalysis(false);
+            var cloudsList = InputBucket.GetCloudsForAnalysis(ActualInputBucket.GetChildToysAndDrillContainers(), false);
             if (!cloudsList.Any())
                 return null;
             // Marks the wrapper as busy until the workflow ends; the DoWhenEnded handler clears
@@ -288,7 +288,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 
                     // Clearing this flag and signalling the change makes the next fit a full
                     // alignment, not one based only on the guide points.
-                    Toy.Behavior.TypedSettings.OnlyPerformHelperPointsAlignment = false;
+                    ((AlignmentCloudToCADOrMesh)Toy.Behavior).TypedSettings.OnlyPerformHelperPointsAlignment = false;
                     Facade.Building.OnThingChanged(Toy, true, true);
 
                     Facade.RequestDirtSweep();
@@ -306,7 +306,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
             if (ReferenceInputBucket.GetSpecificChildToysAndDrillContainers<CADToy>().Count != 1)
                 return false;
 
-            var clouds = ActualInputBucket.GetChildToysAndDrillContainers().GetCloudsForAnalysis(false);
+            var clouds = InputBucket.GetCloudsForAnalysis(ActualInputBucket.GetChildToysAndDrillContainers(), false);
             if (!clouds.Any())
                 return false;
 

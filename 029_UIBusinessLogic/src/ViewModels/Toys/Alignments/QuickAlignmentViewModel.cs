@@ -26,7 +26,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
     /// </summary>
     [Serializable]
     public class QuickAlignmentViewModel : AlignmentToyViewModel, IProvideColorizationSettingsViewModel,
-                                           IHaveLinearToleranceValue
+                                           IHaveLinearToleranceValue, IVectorGroupSettingsProvider
     {
         private const string ToleranceSettingsBindableKey = "ToleranceSettingsBindable";
         private const string VectorSettingsBindableKey = "VectorSettings";

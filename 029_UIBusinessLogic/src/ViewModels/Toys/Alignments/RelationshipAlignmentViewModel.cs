@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         {
             switch (constraintSituation)
             {
-                case AlignmentRelationship.ConstraintSituation.Constrained:
+                case AlignmentRelationship.ConstraintSituation.ExactlyConstrained:
                 case AlignmentRelationship.ConstraintSituation.OverConstrained:
                     return string.Empty;
                 case AlignmentRelationship.ConstraintSituation.SolverFailed:
@@ -94,7 +94,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         {
             // Null-propagating chain: any missing level yields null, not an empty sequence, so
             // callers must handle null.
-            return toy?.GetPrescribedChildsToy(ConstructionType.Measured)?.Children?.OfType<Cubby>()
+            return toy?.GetPrescribedChildsToy(def.PrescChildTypeIds.MeasuredTargets)?.Children?.OfType<Cubby>()
                 ?.Select(c => c.GetToy().GetViewModel());
         }
 
@@ -117,13 +117,13 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
                         horizontalAlignment: HorizontalAlignment.Stretch)
                     {
                         OnUserClicked = RemoveAllFeaturesClicked,
-                        EnabledCheck = () => Toy.Active && (Toy.GetPrescribedChildsToy(ConstructionType.Measured)?.Children.Any() ?? false)
+                        EnabledCheck = () => Toy.Active && (Toy.GetPrescribedChildsToy(def.PrescChildTypeIds.MeasuredTargets)?.Children.Any() ?? false)
                     };
 
                     // The subscription is made once, together with the button, so the button's
                     // enabled state is recomputed whenever prompting starts or stops; it is
                     // disposed in OnDispose.
-                    _observer = Facade.PromptingManager.ObservePropertyChanged()
+                    _observer = ((System.ComponentModel.INotifyPropertyChanged)Facade.PromptingManager).ObservePropertyChanged()
                         .Where(args => args.EventArgs.PropertyName == "PromptingActive")
                         .Subscribe(args => Facade.RequestRefresh(RemoveAllFeatures));
                 }
@@ -137,7 +137,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         private ICommandBase RemoveAllFeaturesClicked()
         {
             var cmd = new DeleteCommand(Facade,
-                Toy?.GetPrescribedChildsToy(ConstructionType.Measured)?.Children?.OfType<Cubby>());
+                Toy?.GetPrescribedChildsToy(def.PrescChildTypeIds.MeasuredTargets)?.Children?.OfType<Cubby>());
 
             // The delete runs on a worker task and the click handler returns no command, so
             // nothing is pushed by the caller; the command handles its own execution.
@@ -249,9 +249,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
                                 if (existingSummaries.FirstOrDefault(c => 
                                     c.ResidualCubbyToyPair.toy == result.ResidualCubbyToyPair.toy) == null)
                                     InputList.Add(new ResidualContributorSummaryBindable(Toy, result, this.Facade, this.Settings,
-                                        isEnabled: () => Toy.Active,
-                                        isLinearOutsideTolerance: linearVal => GetToleranceDouble.IsOutsideTolerance(linearVal),
-                                        isAngularOutsideTolerance: angVal => GetAngularToleranceDouble.IsOutsideTolerance(angVal)));
+                                        canRemoveItem: () => Toy.Active,
+                                        isOutsideLinearTolerance: linearVal => GetToleranceDouble.IsOutsideTolerance(linearVal),
+                                        isOutsideAngularTolerance: angVal => GetAngularToleranceDouble.IsOutsideTolerance(angVal)));
                             }
                         }
                         else

@@ -228,7 +228,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 
             // The nearest rectangle vertex to the graphics point becomes the end of the anchor
             // line.
-            NVector2D p = rect.FindClosestVertex(new NVector2D(graphicsAnchor.x, graphicsAnchor.y), true, false);
+            NVector2D p = rect.FindClosestVertex(new NVector2D(graphicsAnchor.x, graphicsAnchor.y));
 
             // Without a vertex the attach point falls back to a default vector.
             if (p == null) return new NVector2D();

@@ -135,7 +135,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 			{
 				// The camera listener is only registered outside reports, so a report pane never
 				// refires position changes on camera moves.
-				paneViewModel.EventManager.Register(GraphicsPaneEvent.CameraMove, _ =>
+				paneViewModel.EventManager.Register(GraphicsPaneEvent.CameraChanged, _ =>
 				{
 					UpdateManager.Fire(DrawingGraphicsEvent.PositionChanged);
 				});

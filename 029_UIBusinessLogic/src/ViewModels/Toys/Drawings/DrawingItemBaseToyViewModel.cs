@@ -228,7 +228,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
                 return Height;
 
             if (AnchorPos == AnchorPosition.MiddleLeft
-                || AnchorPos == AnchorPosition.MiddleCenter
+                || AnchorPos == AnchorPosition.Center
                 || AnchorPos == AnchorPosition.MiddleRight)
                 return Height / 2;
 
@@ -310,7 +310,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
                 return Width;
 
             if (AnchorPos == AnchorPosition.TopCenter
-                || AnchorPos == AnchorPosition.MiddleCenter
+                || AnchorPos == AnchorPosition.Center
                 || AnchorPos == AnchorPosition.BottomCenter)
                 return Width / 2;
 

@@ -48,7 +48,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 
       [Drillable(Group.None)]
       public ReportItemOptionsToyViewModel ReportItemOptionsVm
-         => Facade.ViewModelForToy(TypedToy?.GetItemsToy()?.GetReportOptions()) as ReportItemOptionsToyViewModel;
+         => Facade.ViewModelForToy((TypedToy?.GetItemsToy() as ReportItemToy)?.GetReportOptions()) as ReportItemOptionsToyViewModel;
 
       public void RegisterForDataRefresh()
       {
@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          // The drawing view model is captured once here, so the handlers refresh the drawing that
          // owned the table at registration time.
          var drawVM = GetDrawingToyViewModel();
-         var vm = Facade.ViewModelForToy(TypedToy.GetItemsToy().GetItemToReport() as Toy);
+         var vm = Facade.ViewModelForToy((TypedToy.GetItemsToy() as ReportItemToy)?.GetItemToReport() as Toy);
          if (vm != null)
          {
             // Any change to the reported item marks the table stale and asks the owning drawing to
@@ -73,7 +73,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          }
 
           
-         var optionsVm = Facade.ViewModelForToy(TypedToy.GetItemsToy().GetReportOptions());
+         var optionsVm = Facade.ViewModelForToy((TypedToy.GetItemsToy() as ReportItemToy)?.GetReportOptions());
          if (optionsVm != null)
          {
             // An options change also refreshes this table itself, since options can alter its own

@@ -155,7 +155,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
       /// <summary>
       /// The first child annotation of type ContentRegion, or null when there is none.
       /// </summary>
-      public DrawingContentRegionViewModel ContentRegion => Facade.ViewModelForToy(Toy.Children.Select(c => c.GetToy() as DrawingAnnotation).FirstOrDefault(t => t?.AnnotationType == AnnotationType.ContentRegion)) as DrawingContentRegionViewModel;
+      public DrawingContentRegionViewModel ContentRegion => Facade.ViewModelForToy(Toy.Children.Select(c => c.GetToy() as DrawingAnnotation).FirstOrDefault(t => t?.AnnotationType == (int)AnnotationType.ContentRegion)) as DrawingContentRegionViewModel;
 
       public object GetPageMarginFromContentRegion(Size pageSize)
       {

@@ -11,6 +11,7 @@ using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
@@ -95,7 +96,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             {
                 if (_span == null)
                 {
-                    _span = new AngleValue(() => Facade, () => Strings.Span, showLeadingZero: true);
+                    _span = new AngleValue(() => Facade, () => Strings.Span);
                     // An invalid toy shows no value rather than a stale span.
                     _span.DataSource = () =>
                         Toy.Valid ? Toy.ArcGeom.SpanDeg : (double?)null;

@@ -174,7 +174,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             }
 
             IComputable computation = Toy.GetMyIComputable();
-            return Facade.ViewModelForToy(computation) as IProvideColorizationSettingsViewModel;
+            return Facade.ViewModelForToy(computation as Toy) as IProvideColorizationSettingsViewModel;
         }
 
         [Refreshable]

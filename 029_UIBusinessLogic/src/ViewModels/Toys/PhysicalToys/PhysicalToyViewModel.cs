@@ -175,7 +175,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         #region Display Properties
         #region Display Properties - Transform
 
-        protected TransformValue GetTransformDisplayProperty(bool showRotation)
+        protected TransformValue GetTransformDisplayProperty(bool showRotation = true)
 		{
 			if (_transform == null)
 			{

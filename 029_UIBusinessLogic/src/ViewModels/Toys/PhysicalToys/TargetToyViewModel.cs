@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Globalization;
 using System.Runtime.Serialization;
 
@@ -139,7 +140,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             _rms ?? (_rms = new LengthValue(() => Facade, () => Strings.RMS, None)
             {
                 VisibilityCheck = doe,
-                DataSource = () => Toy.GetLatestObservation()?.SamplingRms
+                DataSource = () => (Toy as TargetToy)?.GetObservations()?.LastOrDefault()?.SamplingRms
             });
 
         /// <summary>
@@ -148,7 +149,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// </summary>
         private string doc()
         {
-            var obs = Toy.GetLatestObservation();
+            var obs = (Toy as TargetToy)?.GetObservations()?.LastOrDefault();
             if (obs == null)
             {
                 return null;
@@ -161,7 +162,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// </summary>
         private bool doe()
         {
-            var obs = Toy.GetLatestObservation();
+            var obs = (Toy as TargetToy)?.GetObservations()?.LastOrDefault();
             if (obs == null)
             {
                 return false;

@@ -51,12 +51,12 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         protected override Func<ICommandBase> Play => () =>
         {
-            // Items not implementing IComputable, and an empty pick, make the step a no-op.
-            var target = Toy.GetData() as IComputable;
+            // Items not implementing IFreezable, and an empty pick, make the step a no-op.
+            var target = Toy.GetData() as IFreezable;
             return target == null ? null : 
                 new SetPropertyOrFieldCommand(Facade,
                 target, 
-                nameof(IComputable.ActivelyComputed), 
+                nameof(IFreezable.ActivelyComputed), 
                 _freezeOrThaw == FreezeOrThawOption.Thaw, // thaw = activelyComputed
                 target as Toy);
         };

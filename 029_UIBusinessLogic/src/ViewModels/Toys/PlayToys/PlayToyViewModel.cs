@@ -251,7 +251,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         {
             // The message group starts expanded exactly when the message is enabled.
             MessageGroup = new ContainerDetailWithCheckBox(() => ShowMessageValue,
-                displayPropertyStyle: "CheckBoxExpanderStyle", collapseIfEmptyOverride: true)
+                preferredStyle: "CheckBoxExpanderStyle", alwaysShow: false)
             {
                  IsExpanded = _showMessage
             };
@@ -436,10 +436,10 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
                                                          DataSource = () => _instructionText,
                                                          OnUserChanged = () => new SetViewModelPropertyCommand(
                                                              facade: Facade,
-                                                             propertyToSetOnVm: this.GetPropOrField(nameof(_instructionText)),
-                                                             toy: Toy,
-                                                             getVmToSetProp: (toyVm) => toyVm,
-                                                             valueToSetTo: _instructionTextValue.BuildingValue)
+                                                             propField: this.GetPropOrField(nameof(_instructionText)),
+                                                             toysWithVm: Toy,
+                                                             getInstanceContainingPropOrField: (toyVm) => toyVm,
+                                                             newValue: _instructionTextValue.BuildingValue)
                                                      });
 
         private bool _timeout;

@@ -37,9 +37,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         public PromptToggleButtonValue PickInstrument => _pickInstrument ??
                                                   (_pickInstrument =
                                                       new PromptToggleButtonValue(
-                                                          promptingManager: () => Facade?.PromptingManager,
-                                                          headerTextProvider: () => GARSALIA.Data.Metrology.Strings.Instrument,
-                                                          contentTextProvider: () => Toy.GetData()?.Name ??
+                                                          () => Facade?.PromptingManager,
+                                                          () => GARSALIA.Data.Metrology.Strings.Instrument,
+                                                          () => Toy.GetData()?.Name ??
                                                                                      Localization.Strings.Pick)
                                                       {
                                                           Workflow = () =>

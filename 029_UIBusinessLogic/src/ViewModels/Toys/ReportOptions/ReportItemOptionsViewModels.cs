@@ -675,11 +675,11 @@ namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions
             if (_displayProperties[(int)Options.ReportingFrame] == null)
             {
                 var dispProp = new PromptToggleButtonValue(
-                    getPromptManager:() => Facade?.PromptingManager
-                    , getPromptLabel:() => Strings.Reporting_Frame
-                    , getPromptValue:() => FrameLabel
-                    , newTooltip:DisplayPropertyTooltip.None
-                    , newAlignment:UI.BusinessLogic.DisplayProperties.HorizontalAlignment.Left
+                    () => Facade?.PromptingManager
+                    , () => Strings.Reporting_Frame
+                    , () => FrameLabel
+                    , DisplayPropertyTooltip.None
+                    , UI.BusinessLogic.DisplayProperties.HorizontalAlignment.Left
                         );
                 dispProp.Workflow = () =>
                 {

@@ -72,7 +72,8 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
 					var originalColorOnDragStart = _fillColor;
 					var inDrag = false;
 
-					var fillColorValue = new ColorValue(true, () => Strings.Fill, DisplayPropertyTooltip.None)
+					ColorValue fillColorValue = null;
+					fillColorValue = new ColorValue(true, () => Strings.Fill, DisplayPropertyTooltip.None)
 					{
 						DataSource = () => _fillColor,
 						DragStarted = () =>

@@ -61,17 +61,17 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
             if (_imageData != null)
             {
                 var converted = await _bitmapImageService.ToBitmapImage(_imageData);
-                if (converted.success)
-                    _image = converted.result;
+                if (converted.Success)
+                    _image = converted.BitmapImage;
             }
         }
 
         public async Task SetImage(Image imageInput)
         {
             var converted = await _bitmapImageService.ToBitmapImage(imageInput);
-            if (converted.success)
+            if (converted.Success)
             {
-                SetImage(converted.result);
+                SetImage(converted.BitmapImage);
             }
         }
 
