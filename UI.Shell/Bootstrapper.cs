@@ -13,6 +13,7 @@ using GARSALIA.Meshing.Reshaper;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Fitting.Geometry.PrizMetrik;
 using GARSALIA.Logging;
+using GARSALIA.WorkSpace;
 using GARSALIA.Optimization;
 using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
 using Prism.Events;
@@ -52,6 +53,11 @@ namespace UI.Shell
 			Container.RegisterInstance<IDispatcher>(new ContextDispatcher());
 			foreach (var assembly in LoadProgramAssemblies())
 				RegisterExports(assembly);
+			// The FennoVan workspace connector's assembly is not named UI.* or GARSALIA.*: its
+			// export is composed on its own, so the program's commands find IWorkSpaceConnect.
+			var workspace = new System.Composition.Hosting.ContainerConfiguration()
+				.WithAssembly(Assembly.Load("WorkSpace.FennoVan")).CreateContainer();
+			Container.RegisterInstance<IWorkSpaceConnect>(workspace.GetExport<IWorkSpaceConnect>());
 		}
 
 		/// <summary>The engines the parts reach through their provider slots.</summary>

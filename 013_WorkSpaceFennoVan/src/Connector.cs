@@ -2,6 +2,7 @@ using FennoVan.Communication.Messaging.Services.Metrology;
 using Common.Logging;
 using LanreFen.A2M.API;
 using LanreFen.A2M.API.Model;
+using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using System;
@@ -441,9 +442,9 @@ namespace WorkSpace.FennoVan
 				var cubby = toy.GetFirstHolderOfMe();
 				var cubList = new List<Cubby>();
 				cubList.Add(cubby);
-				// Deleting the first holder removes the toy with its cubby. PromptUser lets the
+				// Deleting the first holder removes the toy with its cubby. Default lets the
 				// user decide, and the wait blocks this handler until the command finishes.
-				var delete = new DeleteCommand(_integrator.ActiveFacade, cubList, DeletionMode.PromptUser);
+				var delete = new DeleteCommand(_integrator.ActiveFacade, cubList, DeletionMode.Default);
 				delete.Run().Wait();
 				_logger.Info(String.Format("Project_OnFeatureRemoved Inspire File Delete Toy[{0}] Status: {1}", name, delete.LastResult));
 			}

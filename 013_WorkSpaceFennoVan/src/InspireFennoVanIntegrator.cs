@@ -194,7 +194,7 @@ namespace WorkSpace.FennoVan
         private void UpdateFennoVanPrimative(GeometryConstruction geom, MetrologyFeature fennoVanFeature, bool bNominalUpdate)
         {
             // Get Nominal vs Actual
-            PhysicalToy tPhys = (bNominalUpdate) ? geom.GetNominal() : geom.GetActual();
+            PhysicalToy tPhys = ((bNominalUpdate) ? geom.GetNominal() : geom.GetActual()) as PhysicalToy;
 
             // This always starts null, so every branch below builds a new primitive with the toy's
             // serial number rather than modifying the one already on the feature.
@@ -244,7 +244,7 @@ namespace WorkSpace.FennoVan
                         double y = vec.y.Convert(unitsProf.LengthUnits, FennoVanUnits.LengthUnits);
                         double z = vec.z.Convert(unitsProf.LengthUnits, FennoVanUnits.LengthUnits);
 
-                        Point p = new Point(x, y, z);
+                        LanreFen.FennoVan.Core.Math.Point p = new LanreFen.FennoVan.Core.Math.Point(x, y, z);
                         fennoVanPlane.Points.Add(p);
                     }
 
@@ -702,7 +702,7 @@ namespace WorkSpace.FennoVan
                         NPoint point = new NPoint(tP.X, tP.Y, tP.Z);
                         // Incoming points are in FennoVan millimetres and are converted to the
                         // building's length units before buffering.
-                        point.Convert(FennoVanUnits.LengthUnits, bldUnitsProfile.LengthUnits);
+                        point = point.Convert(FennoVanUnits, bldUnitsProfile);
                         scanLine.points.Add(point);
                     }
                     cloud.AddScanLine(scanLine);

@@ -24,6 +24,7 @@ namespace UI.Shell.Tests
 			Assert.Equal("GARSALIA.Meshing.Reshaper", ProviderStubHub.MeshingOperations.GetType().Assembly.GetName().Name);
 			Assert.Equal("GARSALIA.CADAlignment.Reshaper", ProviderStubHub.CADAlignment.GetType().Assembly.GetName().Name);
 			Assert.NotNull(GarsaliaOptimizationMathProviderFactoryInstance.Instance);
+			Assert.Equal("WorkSpace.FennoVan", IoC.GetInstance<GARSALIA.WorkSpace.IWorkSpaceConnect>().GetType().Assembly.GetName().Name);
 			Assert.Equal("GARSALIA.Fitting.Geometry.PrizMetrik", GeomFitProviderInstance.geomFitProvider.GetType().Assembly.GetName().Name);
 		}
 	}
