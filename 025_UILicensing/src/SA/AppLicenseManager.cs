@@ -237,8 +237,8 @@ namespace SA
                         Header = Strings.Your_software_license_will_expire_soon_,
                         Message = Strings.Your_software_license_will_expire_in_less_than_a_day___Please_contact_your_support_representative_to_extend_your_maintenance_and_continue_receiving_updates_,
                         IconResource = "ShieldWithLockIcon",
-                        DefaultButton = UI.Interfaces.Dialogs.DialogButton.OK,
-                        RightButton = UI.Interfaces.Dialogs.DialogButton.OK,
+                        DefaultButton = UI.Interfaces.Dialogs.DialogButton.Ok,
+                        RightButton = UI.Interfaces.Dialogs.DialogButton.Ok,
                         RightButtonShortcut = 'o'
                     };
                 }
@@ -250,8 +250,8 @@ namespace SA
                         Header = Strings.Your_software_license_has_expired_,
                         Message = string.Format(Strings.Your_software_license_expired_on__0____Please_contact_your_support_representative_to_extend_your_maintenance_and_continue_receiving_updates_, ls.LicenseExpirationDate.ToString("d")),
                         IconResource = "ShieldWithLockIcon",
-                        DefaultButton = UI.Interfaces.Dialogs.DialogButton.OK,
-                        RightButton = UI.Interfaces.Dialogs.DialogButton.OK,
+                        DefaultButton = UI.Interfaces.Dialogs.DialogButton.Ok,
+                        RightButton = UI.Interfaces.Dialogs.DialogButton.Ok,
                         RightButtonShortcut = 'o'
                     };
                 }
@@ -263,8 +263,8 @@ namespace SA
                         Header = Strings.Your_software_license_will_expire_soon_,
                         Message = string.Format(Strings.Your_software_license_will_expire_in__0__day_1____2____Please_contact_your_support_representative_to_extend_your_maintenance_and_continue_receiving_updates_, ls.DaysLeftBeforeExpiration, ls.DaysLeftBeforeExpiration > 1 ? "s" : "", ls.LicenseExpirationDate.ToString("d")),
                         IconResource = "ShieldWithLockIcon",
-                        DefaultButton = UI.Interfaces.Dialogs.DialogButton.OK,
-                        RightButton = UI.Interfaces.Dialogs.DialogButton.OK,
+                        DefaultButton = UI.Interfaces.Dialogs.DialogButton.Ok,
+                        RightButton = UI.Interfaces.Dialogs.DialogButton.Ok,
                         RightButtonShortcut = 'o'
                     };
                 }

@@ -134,7 +134,7 @@ namespace UI.Licensing.ViewModels
                     {
                         // The user can cancel here if there are unsaved changes, and nothing has
                         // been deactivated or deleted at that point.
-                        if (! await UnsavedChangesHelper.ShowDialog(this.Facade))
+                        if (! await UI.BusinessLogic.UnsavedChangesHelper.ShowDialog(this.Facade))
                         {
                             return;
                         }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.Workspace;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;

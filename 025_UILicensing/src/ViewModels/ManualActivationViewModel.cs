@@ -168,7 +168,7 @@ namespace UI.Licensing.ViewModels
 
         public async void FireAppCloseEvent()
         {
-            await Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, true);
+            await Notifier.FireAppEvent(UI.Interfaces.AppProjectEvent.RequestApplicationClose, true);
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace Licensing.Tests
       Assert.False(await Manager(Refusing()).CheckProductLicense(false));
 
       Assert.Equal(Strings.Unable_to_initialize_Inspire__n_nPlease_contact_support_if_this_problem_persists_, Assert.Single(_boxes.Errors));
-      Assert.Equal(new[] { AppProjectEvent.WindowClosing }, _appEvents);
+      Assert.Equal(AppProjectEvent.WindowClosing, Assert.Single(_appEvents));
       Assert.False(_verified);
     }
 
@@ -179,7 +179,7 @@ namespace Licensing.Tests
       public DialogButton ShowCustom(GarsaliaMessageBox options)
       {
         Custom.Add(options);
-        return DialogButton.OK;
+        return DialogButton.Ok;
       }
     }
 
