@@ -65,6 +65,8 @@ namespace UI.Shell
 		{
 			GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
 			GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
+			ProviderStubHub.Translator = Container.Resolve<ITranslate>();
+			ProviderStubHub.Entitlement = new UI.BusinessLogic.Managers.EntitlementManager();
 			ProviderStubHub.CADImporter = Container.Resolve<ICADImporter>();
 			ProviderStubHub.CADAnalysis = Container.Resolve<ICADAnalysis>();
 			ProviderStubHub.GDTAnalysis = Container.Resolve<IGDTAnalysis>();
