@@ -37,7 +37,7 @@ namespace UI.Scripting
                 return;
             }
 
-            SnippetDetail sd = new SnippetDetail(_languageInterpreter, "Python") { Command = new LoggableCommand(ExecutionType.SubCommand, cmd) };
+            SnippetDetail sd = new SnippetDetail(_languageInterpreter, "Python") { Command = new LoggableCommand(ExecutionType.Execute, cmd) };
             if (!_linkedSnippets.ContainsKey(parent))
             {
                 // A parent can run many nested commands; they collect in one list in the order
@@ -50,7 +50,7 @@ namespace UI.Scripting
 
         public void LogCommandRan(ICommandBase cmd)
         {
-            _snippetDetails.Add(new SnippetDetail(_languageInterpreter, "Python") { Command = new LoggableCommand(ExecutionType.SubCommand, cmd) });
+            _snippetDetails.Add(new SnippetDetail(_languageInterpreter, "Python") { Command = new LoggableCommand(ExecutionType.Execute, cmd) });
         }
 
         public void LogCommandUndone(ICommandBase cmd)

@@ -33,6 +33,10 @@ namespace IN_UserScripts
         {
             return ObjectFactory.Wrap(cubby.GetViewModel());
         }
+        public static IN_DataLocation Wrap(this UI.BusinessLogic.Facade.CubbyViewModel vm)
+        {
+            return ObjectFactory.Wrap(vm);
+        }
 
         public static IN_ConstructionBehavior<TConstructionBehaviorSettingsVm> Wrap<TConstructionBehaviorSettingsVm>(
             this IConstructionBehaviorViewModelBase<TConstructionBehaviorSettingsVm> beh)

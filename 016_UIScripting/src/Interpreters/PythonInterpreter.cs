@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using IN_UserScripts.Data;
-using IN_UserScripts.Interfaces;
 using GARSALIA.Logging;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Helpers;

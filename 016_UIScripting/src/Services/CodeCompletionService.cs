@@ -171,7 +171,7 @@ namespace UI.Scripting.Services
                            let last = list.value.Count - 1
                            from detail in list.value
                            select GetCompletionItem(
-                               prefix + shaper.FormatValue(detail.Value) + suffix,
+                               prefix + shaper.FormatValue(detail.Value, false) + suffix,
                                detail.Description, list.index)).ToList();
                 this.AddRange(matchedItems);
             }

@@ -125,7 +125,7 @@ namespace UI.Scripting.ViewModels
 		public ICommand Run => new AsyncDelegateCommand((Func<object, Task>) (async _ =>
 		{
             if (!Helper.ExecutionService.Executing)
-                await Helper.ExecutionService.OnExecute.ExecuteAsync();
+                await Helper.ExecutionService.OnExecute.ExecuteAsync(null);
         }));
 
 		private readonly List<IDisposable> _sessionTokens = new List<IDisposable>();
@@ -325,7 +325,7 @@ namespace UI.Scripting.ViewModels
 			{
 				((Helper.ExecutionService.CancelExecution as DelegateCommand))?.Execute();
 			}
-            Aggregator.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.Closed);
+            Aggregator.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.WindowClosed);
             return true;
 		}
 

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;

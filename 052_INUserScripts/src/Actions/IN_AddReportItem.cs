@@ -1,6 +1,5 @@
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data.Base;
-using IN_UserScripts.Scripting.Help;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Graphics;

@@ -1,7 +1,6 @@
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data;
 using IN_UserScripts.Data.Base;
-using IN_UserScripts.Scripting.Help;
 using GARSALIA.Data.Framework;
 using GARSALIA.Graphics;
 using System.ComponentModel;

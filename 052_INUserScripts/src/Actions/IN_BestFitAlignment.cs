@@ -5,7 +5,6 @@ using System.Linq;
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data.Base;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Features;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Commands.Base;

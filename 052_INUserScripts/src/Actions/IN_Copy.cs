@@ -10,6 +10,7 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace IN_UserScripts.Actions
 {

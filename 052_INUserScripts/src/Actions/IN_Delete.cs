@@ -55,7 +55,7 @@ namespace IN_UserScripts.Actions
             // not.
             return new UI.BusinessLogic.Commands.DeleteCommand(this.Facade,
                 ToDelete.Select(d => d.Object.Cubby),
-                UI.BusinessLogic.Commands.DeletionMode.DeleteOnly);
+                UI.BusinessLogic.Commands.DeletionMode.DeleteInstance);
         }
 
         [AutoComplete]

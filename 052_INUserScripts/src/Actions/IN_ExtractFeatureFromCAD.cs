@@ -118,14 +118,14 @@ namespace IN_UserScripts.Actions
             // A null Selection gives a null list to the command.
             var selections = this.Selection?.Select(s => s.Convert()).ToList();
 
-            // Any non-surface request becomes Centroid mode, so the mode survives a round trip
-            // only as Surface or Centroid.
+            // Any non-surface request becomes Center mode, so the mode survives a round trip
+            // only as Surface or Center.
             UI.BusinessLogic.Commands.CreateConstructionFromPhysicalToyExtractCommand command =
                 new UI.BusinessLogic.Commands.CreateConstructionFromPhysicalToyExtractCommand(
                     facade,
                     selections,
                     Parent?.Object.Cubby,
-                    IsSurfacePoint ? CadExtractionMode.Surface : CadExtractionMode.Centroid,
+                    IsSurfacePoint ? CadExtractionMode.Surface : CadExtractionMode.Center,
                     Name,
                     ReferenceLocation?.Object.Cubby,
                     this.Index,

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UI.BusinessLogic;
-using UI.BusinessLogic.BaseObj;
-using UI.BusinessLogic.BaseObj.Extensions;
 using UI.BusinessLogic.Scripting;
 using UI.BusinessLogic.ViewModels.Base;
 using IN_UserScripts.Actions.Base;

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Commands.Base;
 using UI.BusinessLogic.Scripting;
 using UI.Localization;
 

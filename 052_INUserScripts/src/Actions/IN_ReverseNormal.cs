@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IN_UserScripts.Actions.Base;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Data;

@@ -1,5 +1,6 @@
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data;
+using IN_UserScripts.Data.Base;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
@@ -42,13 +43,13 @@ namespace IN_UserScripts.Actions
             // the list is built.
             if (this.Type == null)
             {
-                ScriptLogger.Error("Type must be specified, like IN_ColorizerStopType()");
+                ScriptLogger.Log("Type must be specified, like IN_ColorizerStopType()");
                 return null;
             }
 
             // Type must name a ColorizerStopType member for ParseEnum to succeed.
             return new SetColorizerStopCommand(
-                this.CurrentFacade,
+                CurrentFacade,
                  this.Parents.Select(p => p.Object.GetToy()).ToList(),
                 this.Type.ParseEnum<ColorizerStopType>(),
                 this.NewValue);

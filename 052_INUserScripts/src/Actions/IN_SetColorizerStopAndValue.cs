@@ -41,7 +41,7 @@ namespace IN_UserScripts.Actions
             // input is reported.
             if (this.Type == null)
             {
-                ScriptLogger.Error("Type must be specified, like IN_ColorizerStopType()");
+                ScriptLogger.Log("Type must be specified, like IN_ColorizerStopType()");
                 return Globals.InUnitTest
                     ? new SetStopTypeAndStopValCommand(this.Facade, null, default(ColorizerStopType), default(StopValDataType))
                     : null;
@@ -49,7 +49,7 @@ namespace IN_UserScripts.Actions
 
             if (this.DataType == null)
             {
-                ScriptLogger.Error("DataType must be specified, like IN_ColorizerStopValueType()");
+                ScriptLogger.Log("DataType must be specified, like IN_ColorizerStopValueType()");
                 return Globals.InUnitTest
                     ? new SetStopTypeAndStopValCommand(this.Facade, null, default(ColorizerStopType), default(StopValDataType))
                     : null;
@@ -57,7 +57,7 @@ namespace IN_UserScripts.Actions
 
             if (this.Colorizer == null)
             {
-                ScriptLogger.Error("Colorizer must be specified");
+                ScriptLogger.Log("Colorizer must be specified");
                 return Globals.InUnitTest
                     ? new SetStopTypeAndStopValCommand(this.Facade, null, default(ColorizerStopType), default(StopValDataType))
                     : null;
@@ -67,7 +67,7 @@ namespace IN_UserScripts.Actions
             // IColorizerBindable or the cast throws; Type and DataType must name members of their
             // enums for ParseEnum to succeed.
             return new SetStopTypeAndStopValCommand(
-                this.CurrentFacade,
+                CurrentFacade,
                 (IColorizerBindable)this.Colorizer.Object,
                 this.Type.ParseEnum<ColorizerStopType>(),
                 this.DataType.ParseEnum<StopValDataType>());

@@ -48,7 +48,7 @@ namespace IN_UserScripts.Actions
 
             // A null Parents list reaches the command as null rather than empty.
             return new SetColorizerStyleCommand(
-                this.CurrentFacade, 
+                CurrentFacade, 
                 this.Parents?.Select(p => p.Object.GetToy()).ToList(),
                 style?.StyleType ?? ColorizerStyleType.Continuous);
         }

@@ -4,7 +4,6 @@ using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Scripting;
-using UI.BusinessLogic.ViewModels.Columns;
 using UI.Settings;
 using IN_UserScripts.Data.Base;
 

@@ -7,15 +7,8 @@ using UI.Settings;
 using IN_UserScripts.Data.Base;
 using IN_UserScripts.Data;
 using IN_UserScripts.Actions.Base;
-using UI.BusinessLogic.Building;
-using UI.BusinessLogic.BuildingProperties;
 using GARSALIA.Geometry;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Targets;
-using GARSALIA.Data.Metrology.Targets.Edge;
-using UI.BusinessLogic.ViewModels.Columns;
-using UI.Interfaces.Columns;
-using UI.BusinessLogic.GraphicsPanes;
 
 namespace IN_UserScripts.Actions
 {

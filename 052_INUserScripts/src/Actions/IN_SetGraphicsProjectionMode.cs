@@ -6,7 +6,6 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 using GARSALIA.Graphics;
 using UI.BusinessLogic;
-using UI.BusinessLogic.Building;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Data;

@@ -8,7 +8,6 @@ using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.BusinessLogic.ViewModels;
-using UI.BusinessLogic.ViewModels.ETRef;
 using UI.Settings;
 using IN_UserScripts.Data.Base;
 

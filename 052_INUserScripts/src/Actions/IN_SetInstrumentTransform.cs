@@ -3,7 +3,6 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Geometry;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
-using UI.BusinessLogic.ViewModels.ETRef;
 using UI.Interfaces.Data;
 using UI.Settings;
 using GARSALIA.Data.Metrology;

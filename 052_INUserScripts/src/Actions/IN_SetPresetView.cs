@@ -4,7 +4,6 @@ using GARSALIA.Graphics;
 using GARSALIA.Data.Framework;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
-using UI.BusinessLogic.ViewModels.ImportExport;
 using UI.Settings;
 using System.Linq;
 using GARSALIA.GraphicsPanes;

@@ -3,7 +3,6 @@ using GARSALIA.Data.Framework;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
-using UI.BusinessLogic.ViewModels.ETRef;
 using UI.Interfaces.Prompting;
 using UI.Settings;
 using IN_UserScripts.Data.Base;
@@ -21,7 +20,7 @@ namespace IN_UserScripts.Actions
 		{
 			// Each item is selected through the first holder of its toy, and items without a view
 			// model are dropped silently.
-			var data = ItemsToSelect.Select(i => i.Object.GetToy().GetFirstHolderOfMe().GetViewModel(Facade)).Where(t => t != null).ToList();
+			var data = ItemsToSelect.Select(i => i.Object.GetToy().GetFirstHolderOfMe().GetViewModel(Facade)).Where(t => t != null).ToList<IDataTreeNode>();
 			// The selection is replaced, not extended, and this is not put on the undo stack.
 			Facade.SelectionManager.SetSelection(data, SelectionSource.Commanded);
 			return true;

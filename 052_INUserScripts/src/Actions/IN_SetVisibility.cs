@@ -44,9 +44,9 @@ namespace IN_UserScripts.Actions
                 return;
 
             Items = cmd.Toys?.Select(t => t.Wrap()).ToList();
-            // Both Hidden and BuildingHidden read back as not visible; any other state reads as
+            // Both Hidden and HiddenAbsolute read back as not visible; any other state reads as
             // visible.
-            Visible = cmd.DesiredVisibilityState != VisibilityState.Hidden && cmd.DesiredVisibilityState != VisibilityState.BuildingHidden;
+            Visible = cmd.DesiredVisibilityState != VisibilityState.Hidden && cmd.DesiredVisibilityState != VisibilityState.HiddenAbsolute;
         }
     }
 }

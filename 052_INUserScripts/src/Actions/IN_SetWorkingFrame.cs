@@ -1,6 +1,7 @@
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data.Base;
 using System;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Data;

@@ -1,5 +1,6 @@
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data.Base;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Data;

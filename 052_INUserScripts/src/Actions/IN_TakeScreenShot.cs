@@ -1,6 +1,7 @@
 using System;
 using IN_UserScripts.Actions.Base;
 using IN_UserScripts.Data.Base;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Scripting;
 using UI.Interfaces.Data;

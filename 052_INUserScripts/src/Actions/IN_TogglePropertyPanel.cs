@@ -32,7 +32,7 @@ namespace IN_UserScripts.Actions
                 }
                 else
                 {
-                    ((IPropertyPanel)Facade.PropertyPanelViewModel).LoadItems(Facade.SelectionManager.SelectedToyViewModels);
+                    ((IPropertyMap)Facade.PropertyPanelViewModel).LoadItems(Facade.SelectionManager.SelectedToyViewModels);
                 }
             }
             else
@@ -40,7 +40,7 @@ namespace IN_UserScripts.Actions
                 // The view model may still be null right after OpenPanel, hence the
                 // null-conditional on the next line.
                 workspaceMan.OpenPanel(PaneType.PropertyPanel);
-                ((IPropertyPanel)Facade.PropertyPanelViewModel)?.LoadItems(Facade.SelectionManager.SelectedToyViewModels);
+                ((IPropertyMap)Facade.PropertyPanelViewModel)?.LoadItems(Facade.SelectionManager.SelectedToyViewModels);
             }
 
             return true;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Resources;
 using IN_UserScripts.Data.Base;
-using IN_UserScripts.Interfaces;
 using GARSALIA;
 using GARSALIA.CAD;
 using GARSALIA.Data.Metrology;
@@ -50,7 +49,7 @@ namespace IN_UserScripts.Data
             return new CADModelEntity(
                 ((DataOwner?.Object.GetToy() as CADToy)?.Model),
                 Path,
-                type);
+                type, null);
         }
     }
 

@@ -3,7 +3,6 @@ using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Scripting;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.BusinessLogic.ViewModels.Toys.ComposedToys;
 using UI.Interfaces.Data;
 
 namespace IN_UserScripts.Data

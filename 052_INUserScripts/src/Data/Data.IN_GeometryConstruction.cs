@@ -1,8 +1,6 @@
 using System;
 using IN_UserScripts.Actions;
-using IN_UserScripts.Attributes;
 using IN_UserScripts.Data.Base;
-using IN_UserScripts.Interfaces;
 using GARSALIA;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;

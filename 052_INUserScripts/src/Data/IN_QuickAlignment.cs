@@ -1,5 +1,6 @@
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Scripting;
+using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using IN_UserScripts.Data.Base;

@@ -36,7 +36,7 @@ namespace IN_UserScripts.Data
 			// being skipped.
 			set
 			{
-				((VectorGroupBindable) ViewModel.VectorGroupBindable).LineThicknessDisplay.DisplayProperty
+				(((VectorGroupBindable) ViewModel.VectorGroupBindable).LineThicknessDisplay as IntIterator).DisplayProperty
 					.BindableText = value.ToString();
 			}
 		}

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using UI.Interfaces.Commands;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
-using UI.Interfaces.Enums;
 using UI.Scripting.Base;
 
 namespace UI.Scripting.Interfaces.Services

@@ -1,6 +1,5 @@
 using System;
 using IronPython.Runtime;
-using UI.Interfaces.Enums.XSD;
 using UI.Scripting.Base;
 
 namespace UI.Scripting.Interfaces.Services

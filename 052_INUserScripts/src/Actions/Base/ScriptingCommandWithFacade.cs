@@ -75,21 +75,19 @@ namespace IN_UserScripts.Actions.Base
         {
             var cmd = GetCommandFromThis();
 
-            // The type must carry ExposeToScripting, otherwise reading its Description throws
-            // before the try block.
             ExposeToScripting? attr = GetType().GetCustomAttribute<ExposeToScripting>();
 
-            ScriptableObject.ScriptLogger.Log($"'{attr.Description}' Begin {System.DateTime.Now.ToString()}");
+            ScriptableObject.ScriptLogger.Log($"'{attr?.Description}' Begin {System.DateTime.Now.ToString()}");
             try
             {
                 ScriptableObject.RunSync(cmd);
                 this.HarvestResults();
 
-                ScriptableObject.ScriptLogger.Log($"'{attr.Description}' End {System.DateTime.Now.ToString()}");
+                ScriptableObject.ScriptLogger.Log($"'{attr?.Description}' End {System.DateTime.Now.ToString()}");
             }
             catch (Exception ex)
             {
-                ScriptableObject.ScriptLogger.Log($"Unable to execute '{attr}': {ex.Message}");
+                ScriptableObject.ScriptLogger.Log($"Unable to execute '{attr?.Description}': {ex.Message}");
             }
 
             return ExecutedSuccessfully;

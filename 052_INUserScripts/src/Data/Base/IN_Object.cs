@@ -171,6 +171,8 @@ namespace IN_UserScripts.Data.Base
 #pragma warning restore 1998
 
                 allDone.WaitOne();
+                // Rethrows what the command threw, so the caller's catch sees it.
+                runLocalThing.GetAwaiter().GetResult();
             }
         }
         
@@ -187,11 +189,15 @@ namespace IN_UserScripts.Data.Base
 #pragma warning disable 1998
                 var runLocalThing = System.Threading.Tasks.Task.Run( async () =>
                 {
-                    await facade.CommandRunner.WaitForQueueToEmpty();
-                    await facade.WaitForBuildingChangeQueueToCatchUp();
-                    // No finally here: if either wait throws, the event is never set and the
-                    // caller blocks for good.
-                    allDone.Set();
+                    try
+                    {
+                        await facade.CommandRunner.WaitForQueueToEmpty();
+                        await facade.WaitForBuildingChangeQueueToCatchUp();
+                    }
+                    finally
+                    {
+                        allDone.Set();
+                    }
                 });
 #pragma warning restore 1998
 
