@@ -126,10 +126,10 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // Rotates the vector (0, 0, 5) by the reported level angles. The gravity direction
             // ends up in the transform's rotation.
             NVector resultVec = new NVector(0, 0, 5);
-            // The level angles are divided by NUC.deg2radian to convert them for NAngleVector.
-            NAngleVector newRotVec = new NAngleVector(mirrorOut.getRX() / NUC.deg2radian,
-                                                            mirrorOut.getRY() / NUC.deg2radian,
-                                                            mirrorOut.getRZ() / NUC.deg2radian);
+            // The level angles are divided by NumConst.DtoR to convert them for NAngleVector.
+            NAngleVector newRotVec = new NAngleVector(mirrorOut.getRX() / NumConst.DtoR,
+                                                            mirrorOut.getRY() / NumConst.DtoR,
+                                                            mirrorOut.getRZ() / NumConst.DtoR);
             resultTransform = new NTransform();
             resultTransform.SetRotation(newRotVec);
             resultTransform.MultiplyRot(resultVec, startVec);

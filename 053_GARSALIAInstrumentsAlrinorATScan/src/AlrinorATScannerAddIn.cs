@@ -2206,8 +2206,8 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     // degrees-to-radians factor to get degrees before theta is mirrored like the
                     // other paths.
                     dhvCorrelate.r = uMeasTrig.D * 1000; // distance arrives in meters
-                    dhvCorrelate.theta = 360.0 - uMeasTrig.H / Constants.UnitConversion.degreesToRad;
-                    dhvCorrelate.phi = uMeasTrig.V / Constants.UnitConversion.degreesToRad;
+                    dhvCorrelate.theta = 360.0 - uMeasTrig.H / NumConst.DtoR;
+                    dhvCorrelate.phi = uMeasTrig.V / NumConst.DtoR;
 
                     NUnitVector dhvApproach = MeasurementUtilities.GetApproachVector(dhvCorrelate.GetCartesian(), 4.0);
                     // Triggered points carry no weather values, unlike the stationary and
