@@ -7,7 +7,8 @@ namespace UI.Shell
 	{
 		public App()
 		{
-			ShutdownMode = ShutdownMode.OnMainWindowClose;
+			// Until the main window is up (the licence check's dialogs come first), only the start ends it.
+			ShutdownMode = ShutdownMode.OnExplicitShutdown;
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using DryIoc;
 using GARSALIA.CAD;
 using GARSALIA.Core;
@@ -17,32 +18,110 @@ using GARSALIA.WorkSpace;
 using GARSALIA.Optimization;
 using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
 using Prism.Events;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Models;
 using UI.Injection;
+using UI.Interfaces;
+using UI.Interfaces.Data;
+using UI.Interfaces.Managers;
+using UI.Scripting.Models;
+using UI.Scripting.ViewModels;
+using UI.Settings;
+using UI.Settings.Base;
 
 namespace UI.Shell
 {
 	/// <summary>
 	/// Sets the program going in the order its parts expect: logging and Globals, the container
 	/// behind IoC with every [Export] of the UI.*/GARSALIA.* assemblies and the services nothing
-	/// else provides. It touches no WPF type, so it runs where WPF does not.
+	/// else provides, the providers, the product licence check and, behind it, the program. It
+	/// touches no WPF type, so it runs where WPF does not.
 	/// </summary>
 	public class Bootstrapper
 	{
 		private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("Bootstrapper");
 
+		/// <summary>
+		/// Whether WPF is there to open the window (not under Mono). Asked by name, so that no WPF
+		/// type is touched where there is none.
+		/// </summary>
+		public static bool WindowCanOpen { get; } = Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") != null;
+
+		private IFacadeManager _facadeManager;
+		private AssemblyResolver _assemblyResolver;
+
 		public IContainer Container { get; private set; }
 
-		public bool Run(string[] args)
+		/// <summary>Logging, Globals and the container; made on the thread the window will run on.</summary>
+		public Bootstrapper()
 		{
 			logger.Info("Starting; settings in " + Globals.SettingsFilePath);
 			StartContainer();
+		}
+
+		/// <summary>
+		/// The providers, then the product licence check; only when it passes, the program
+		/// (<see cref="StartProgram"/>). False when the start ends without the program.
+		/// </summary>
+		public async Task<bool> Run(string[] args, Func<Task> showWindow = null)
+		{
+			// A restart passes the old process's id; anything else is a project file to open.
+			ApplicationRuntimeState.Instance.StartupFilePath = args.FirstOrDefault(a => !int.TryParse(a, out _));
 			InstallProviders();
+			var licensing = Container.Resolve<ILicensingManager>();
+			if (!await licensing.CheckProductLicense(FennoVanWorkSpace.IsConnected))
+			{
+				logger.Warn("The product licence check refused: the start ends");
+				return false;
+			}
+			licensing.WarnOfUpcomingExpirations();
+			await StartProgram(showWindow);
+			// From here an assembly the program cannot find ends it (a file load turns this off).
+			_assemblyResolver.ExitOnError = true;
 			return true;
 		}
 
-		public void Shutdown()
+		/// <summary>
+		/// What the start does behind the licence check: the first facade, the window (when there
+		/// is one), the application events its parts wait for, the default instrument.
+		/// </summary>
+		public async Task StartProgram(Func<Task> showWindow = null)
 		{
+			_facadeManager = Container.Resolve<IFacadeManager>();
+			var status = await _facadeManager.Startup();
+			var aggregator = Container.Resolve<IEventAggregator>();
+			aggregator.GetEvent<OpenScriptingLogEvent>().Subscribe(
+				facade => new ScriptRecorderViewModel((SnippetDetails)facade.CommandLogger.SnippetDetails).ShowAndForget(), true);
+			if (showWindow != null)
+				await showWindow();
+			var notifier = Container.Resolve<IAppProjectNotify>();
+			await notifier.FireAppEvent(AppProjectEvent.ApplicationReady, null);
+			await notifier.FireAppEvent(AppProjectEvent.PostApplicationReady, null);
+			await notifier.FireAppEvent(AppProjectEvent.StartupHasCompleted, null);
+			await _facadeManager.StartupInstrument(status);
+			logger.Info("Started");
+		}
+
+		/// <summary>Where there is no window to close, the program's end: the facades' shutdown.</summary>
+		public async Task Shutdown()
+		{
+			if (_facadeManager != null)
+				await _facadeManager.Shutdown();
 			logger.Info("Shut down");
+		}
+
+		/// <summary>
+		/// A close asked for while the program runs (the title bar, the licence service) ends it
+		/// through the program's own close; asked for during the start, the start's result ends it.
+		/// </summary>
+		private Task OnCloseRequested(object payload)
+		{
+			if (_facadeManager != null)
+				new CloseApplicationCommand().CloseTheApp();
+			else
+				logger.Info("Close asked for during the start");
+			return Task.CompletedTask;
 		}
 
 		private void StartContainer()
@@ -51,8 +130,17 @@ namespace UI.Shell
 			Container = DryCannoli.DryContainer;
 			Container.RegisterInstance<IEventAggregator>(new EventAggregator());
 			Container.RegisterInstance<IDispatcher>(new ContextDispatcher());
+			Container.RegisterInstance<Prism.Regions.IRegionManager>(new Prism.Regions.RegionManager());
+			_assemblyResolver = new AssemblyResolver();
+			Container.RegisterInstance<IAssemblyResolver>(_assemblyResolver);
 			foreach (var assembly in LoadProgramAssemblies())
 				RegisterExports(assembly);
+			// Without WPF the window's message box cannot show: messages go to the log.
+			if (!WindowCanOpen)
+				Container.RegisterInstance<IGarsaliaMessageBoxService>(new LogMessageBoxService(), IfAlreadyRegistered.Replace);
+			var notifier = Container.Resolve<IAppProjectNotify>();
+			foreach (var close in new[] { AppProjectEvent.OnClose, AppProjectEvent.WindowClosing, AppProjectEvent.RequestApplicationClose })
+				notifier.RegisterAppEvent(close, OnCloseRequested);
 			// The FennoVan workspace connector's assembly is not named UI.* or GARSALIA.*: its
 			// export is composed on its own, so the program's commands find IWorkSpaceConnect.
 			var workspace = new System.Composition.Hosting.ContainerConfiguration()
@@ -85,7 +173,7 @@ namespace UI.Shell
 		/// </summary>
 		private static IEnumerable<Assembly> LoadProgramAssemblies()
 		{
-			var folder = AppDomain.CurrentDomain.BaseDirectory;
+			var folder = Path.GetDirectoryName(typeof(Bootstrapper).Assembly.Location);
 			foreach (var file in Directory.GetFiles(folder, "*.dll"))
 			{
 				var name = Path.GetFileNameWithoutExtension(file);
@@ -128,16 +216,26 @@ namespace UI.Shell
 				try
 				{
 					exports = type.GetCustomAttributes(typeof(System.Composition.ExportAttribute), false);
+					// A part whose fields name what this runtime lacks (WPF under Mono) cannot load.
+					if (exports.Length > 0)
+						System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 				}
 				catch (Exception)
 				{
 					continue;
 				}
 				bool shared = exports.Length > 0 && type.IsDefined(typeof(System.Composition.SharedAttribute), false);
+				// A shared part exported under several contracts is one instance for all of them.
+				bool oneForAll = shared && exports.Length > 1;
+				if (oneForAll)
+					Container.Register(type, type, Reuse.Singleton);
 				foreach (System.Composition.ExportAttribute export in exports)
 				{
 					var contract = export.ContractType ?? type;
-					Container.Register(contract, type, shared ? Reuse.Singleton : Reuse.Transient);
+					if (!oneForAll)
+						Container.Register(contract, type, shared ? Reuse.Singleton : Reuse.Transient);
+					else if (contract != type)
+						Container.RegisterMapping(contract, type);
 					logger.Debug($"Export {type.FullName} as {contract.FullName}");
 				}
 			}

@@ -1,17 +1,68 @@
+using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using UI.BusinessLogic;
+using UI.BusinessLogic.ViewModels.Base;
+using UI.Interfaces;
 
 namespace UI.Shell
 {
-	/// <summary>The main window; the body the views are placed in is "MainShellBody".</summary>
+	/// <summary>
+	/// The main window; the body the views are placed in is "MainShellBody". It tells the parts
+	/// of its keys and of its activation, and closes through the program's own close.
+	/// </summary>
 	public class MainWindow : Window
 	{
+		private bool _closeAsked;
+
 		public MainWindow()
 		{
 			Title = "Metrology";
 			Width = 1280;
 			Height = 800;
 			Content = new DockPanel { Name = "MainShellBody" };
+		}
+
+		protected override void OnPreviewKeyDown(KeyEventArgs e)
+		{
+			// The view layer's keys are numbered as UI.Interfaces.UI.Key is.
+			GarsaliaLightVmBase.Aggregator.GetEvent<PreviewKeyDown>().Publish((UI.Interfaces.UI.Key)(int)e.Key);
+			base.OnPreviewKeyDown(e);
+		}
+
+		protected override void OnPreviewKeyUp(KeyEventArgs e)
+		{
+			GarsaliaLightVmBase.Aggregator.GetEvent<PreviewKeyUp>().Publish((UI.Interfaces.UI.Key)(int)e.Key);
+			base.OnPreviewKeyUp(e);
+		}
+
+		protected override void OnActivated(EventArgs e)
+		{
+			GarsaliaLightVmBase.Aggregator.GetEvent<MainWindowActivatedEvent>().Publish(true);
+			base.OnActivated(e);
+		}
+
+		protected override void OnDeactivated(EventArgs e)
+		{
+			GarsaliaLightVmBase.Aggregator.GetEvent<MainWindowActivatedEvent>().Publish(false);
+			base.OnDeactivated(e);
+		}
+
+		/// <summary>
+		/// The first close is handed to the program's close (IFacadeManager.Shutdown and the rest),
+		/// which ends the application; the window goes with it.
+		/// </summary>
+		protected override void OnClosing(CancelEventArgs e)
+		{
+			if (!_closeAsked)
+			{
+				_closeAsked = true;
+				e.Cancel = true;
+				_ = GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.OnClose, null);
+			}
+			base.OnClosing(e);
 		}
 	}
 }

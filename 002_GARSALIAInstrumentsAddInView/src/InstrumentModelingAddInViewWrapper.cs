@@ -109,7 +109,7 @@ namespace GARSALIA.Instruments.AddInView
             bool returner = false;
             // An empty modelID takes the first parsed model. Any other ID must exist in the parsed
             // set, or the indexer throws.
-            if (InstrumentModelFileParser.ImportLstFile(modelingDirectory + "\\" + GetModelFileName()))
+            if (InstrumentModelFileParser.ImportLstFile(System.IO.Path.Combine(modelingDirectory, GetModelFileName())))
             {
                 InstrumentModel model = null;
                 if (String.IsNullOrEmpty(modelID))

@@ -56,7 +56,7 @@ namespace UI.Navigation.ViewModels
             }
         }
 
-        public bool InWelcomePage => CurrentStep == GettingStartedSteps.Welcome;
+        public bool InWelcomePage => CurrentStep == GettingStartedSteps.WelcomePage;
         public string ButtonContent => CurrentStep.GetLocalizationKey().Translate();
         #endregion
 
@@ -163,7 +163,7 @@ namespace UI.Navigation.ViewModels
                     new DeleteCommand(fac,
                             instrumentToyViewModels
                             .Select(t => t.Toy.GetFirstHolderOfMe()),
-                            DeletionMode.DeleteImmediately).RunDoOnly();
+                            DeletionMode.DeleteAll).RunDoOnly();
                 }
 
                 fac.AddDefaultInstrument();
@@ -239,7 +239,7 @@ namespace UI.Navigation.ViewModels
         /// </summary>
         public ICommand NextStep => new DelegateCommand(() =>
         {
-            if (CurrentStep == GettingStartedSteps.ApplyUnits)
+            if (CurrentStep == GettingStartedSteps.ConfigureGDT)
             {
                 Complete();
             }

@@ -13,25 +13,20 @@ using System.Linq;
 using System.Text;
 using System.Windows.Input;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Bindables.Toy.Measure.ViewModels;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys;
-using UI.BusinessLogic.ViewModels.Toys.Flatness;
-using UI.BusinessLogic.ViewModels.Toys.Measure;
-using UI.BusinessLogic.ViewModels.Toys.Profile;
-using UI.BusinessLogic.ViewModels.Toys.SurfaceAnalysis;
 using UI.Interfaces;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using UI.Settings;
 using UI.Settings.Base;
-using UI.Settings.Profiles;
 
 namespace UI.Navigation.ViewModels
 {
@@ -101,7 +96,7 @@ namespace UI.Navigation.ViewModels
                 {
                     _importTypes = new SelectableValue<ImportType>(
                         false,
-                        () => new List<ImportType> { ImportType.SinglePoint, ImportType.MultiPoint, ImportType.Measurements },
+                        () => new List<ImportType> { ImportType.Points, ImportType.CloudPoints, ImportType.PointFeatures },
                         () => CurrentFileParseDetails.ImportType,
                         () => Strings.Import_As)
                     {
@@ -272,7 +267,7 @@ namespace UI.Navigation.ViewModels
                         () => new List<GARSALIA.Core.UnitOfLength.UnitType>((GARSALIA.Core.UnitOfLength.UnitType[])Enum.GetValues(typeof(GARSALIA.Core.UnitOfLength.UnitType))),
                         () => CurrentFileParseDetails.FileUnits.LengthUnits,
                         () => Strings.Length,
-                        null,
+                        DisplayPropertyTooltip.None,
                         null,
                         v => v.GetLocalizationKey(false).Translate())
                     {
@@ -324,7 +319,7 @@ namespace UI.Navigation.ViewModels
                 {
                     _decimalMarkValue = new SelectableValue<DecimalMark>(
                         false,
-                        () => new List<DecimalMark> { DecimalMark.Dot, DecimalMark.Comma, DecimalMark.Both },
+                        () => new List<DecimalMark> { DecimalMark.Point, DecimalMark.Comma, DecimalMark.Single_Quote },
                         () => CurrentFileParseDetails.DecimalMark,
                         () => Strings.Decimal)
                     {
@@ -355,7 +350,7 @@ namespace UI.Navigation.ViewModels
                         () =>
                             new List<ThousandsSeparator>
                             {
-                                ThousandsSeparator.None, ThousandsSeparator.Comma, ThousandsSeparator.Other, ThousandsSeparator.Space, ThousandsSeparator.Both
+                                ThousandsSeparator.None, ThousandsSeparator.Comma, ThousandsSeparator.Single_Quote, ThousandsSeparator.Space, ThousandsSeparator.Point
                             },
                         () => CurrentFileParseDetails.ThousandsSeparator,
                         () => Strings.Thousands)
@@ -472,7 +467,7 @@ namespace UI.Navigation.ViewModels
         {
             // The large-import warning applies only to point imports. Measurement imports skip the
             // line scan entirely.
-            if (CurrentFileParseDetails.ImportType != ImportType.Measurements &&
+            if (CurrentFileParseDetails.ImportType != ImportType.PointFeatures &&
                 CheckForLargePointImport())
             {
                 if (Injector.GetInstance<IGarsaliaMessageBoxService>().ShowCustom(new GarsaliaMessageBox
@@ -481,13 +476,13 @@ namespace UI.Navigation.ViewModels
                     Header = Strings.Large_Point_Import,
                     Message = Strings.Large_Point_Import_Message,
                     IconResource = "ExclamationIconForDialog",
-                    MiddleButton = DialogButton.YES,
+                    MiddleButton = DialogButton.Yes,
                     MiddleButtonShortcut = 'O',
-                    RightButton = DialogButton.NO,
+                    RightButton = DialogButton.No,
                     RightButtonShortcut = 'C',
-                    CancelButton = DialogButton.NO,
-                    DefaultButton = DialogButton.NO
-                }) == DialogButton.NO)
+                    CancelButton = DialogButton.No,
+                    DefaultButton = DialogButton.No
+                }) == DialogButton.No)
                 {
                     return;
                 }

@@ -13,6 +13,7 @@ using UI.Injection;
 using UI.Interfaces.Data;
 using UI.Settings;
 using UI.Settings.Base;
+using UI.Localization;
 using Strings = UI.Localization.Strings;
 
 namespace UI.Navigation.ViewModels
@@ -44,7 +45,7 @@ namespace UI.Navigation.ViewModels
     [Export]
     public class ImportFormatEditorViewModel : ViewBoss
     {
-        public ImportFormatEditorViewModel() : base(new WindowParameters(),isPersisted:true,isSerialized:true,isUpdatable:true,isClosable:true)
+        public ImportFormatEditorViewModel() : base(new WindowParameters())
         {
             // Starts with every ImportField value available and none used; the two lists together
             // always hold each non-Sequence field exactly once.
@@ -69,9 +70,9 @@ namespace UI.Navigation.ViewModels
                                                     // Sequence is never moved out of the available list;
                                                     // each add creates a fresh entry, so a layout may
                                                     // hold several Sequence columns.
-                                                    if (i.Value == ImportField.Sequence)
+                                                    if (i.Value == ImportField.Ignored)
                                                     {
-                                                        UsedFields.Add(new ImportFieldValue(ImportField.Sequence));
+                                                        UsedFields.Add(new ImportFieldValue(ImportField.Ignored));
                                                     }
                                                     else
                                                     {
@@ -96,7 +97,7 @@ namespace UI.Navigation.ViewModels
                                                         // they are dropped rather than returned; returning
                                                         // them would duplicate Sequence in the available
                                                         // list.
-                                                        if (i.Value != ImportField.Sequence)
+                                                        if (i.Value != ImportField.Ignored)
                                                         {
                                                             AvailableFields.Add(i);
                                                         }
@@ -106,16 +107,16 @@ namespace UI.Navigation.ViewModels
 
                                                 });
 
-        public ICommand OnRemoveOneFromUsedFields => new DelegateCommand<ImportFieldValue>(field =>
+        public ICommand OnRemoveOneFromUsedFields => new DelegateCommand<ImportFieldValue>(@field =>
                                                     {
                                                         // A null parameter does nothing and skips the
                                                         // refresh.
-                                                        if (field != null)
+                                                        if (@field != null)
                                                         {
-                                                            UsedFields.Remove(field);
-                                                            if (field.Value != ImportField.Sequence)
+                                                            UsedFields.Remove(@field);
+                                                            if (@field.Value != ImportField.Ignored)
                                                             {
-                                                                AvailableFields.Add(field);
+                                                                AvailableFields.Add(@field);
                                                             }
 
                                                             Facade.RequestRefresh(this);

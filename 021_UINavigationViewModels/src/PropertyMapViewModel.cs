@@ -104,7 +104,7 @@ namespace UI.Navigation.ViewModels
 			
 			// A map already built by RebuildCheck is reused to avoid building it twice; it is
 			// cleared so the next rebuild builds afresh.
-			Map = _newMap ?? await Items.CreateMap();
+			Map = _newMap ?? await MapHelper.CreateMap(Items);
 			_newMap = null;
 
 			if (Items.Count == 1)
@@ -189,7 +189,7 @@ namespace UI.Navigation.ViewModels
 			bool result = false;
 			if (!_suppressRefreshes) //this is the check for when the map should be being rebuilt
 			{
-				var tempMap = await Items.CreateMap();
+				var tempMap = await MapHelper.CreateMap(Items);
 				// Same map layout: values are refreshed in place instead of rebuilding the panel.
 				if (!tempMap.Equals(Map))
 				{

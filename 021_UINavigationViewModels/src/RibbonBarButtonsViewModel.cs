@@ -10,7 +10,7 @@ namespace UI.Navigation.ViewModels
         /// Exposes the shared settings instance so the ribbon buttons can bind to it directly.
         /// </summary>
         public ApplicationSettings State => OverwriteSettingsProfile<ApplicationSettings>.Instance;
-        public RibbonBarButtonsViewModel() : base(uniqueChannelName: "RibbonButtons")
+        public RibbonBarButtonsViewModel() : base(regionName: "RibbonButtons")
         {
         }
     }

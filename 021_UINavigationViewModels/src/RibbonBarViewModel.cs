@@ -16,7 +16,7 @@ namespace UI.Navigation.ViewModels
     public class RibbonBarViewModel : ViewBoss
     {
         private SelectableValue<RibbonModes> _modes;
-        public RibbonBarViewModel() : base(uniqueChannelName :"RibbonBar")
+        public RibbonBarViewModel() : base(regionName: "RibbonBar")
         {
             // Assigning through the setter saves settings and raises the change notification once
             // when the view model is built.
@@ -44,7 +44,7 @@ namespace UI.Navigation.ViewModels
                 {
                     // Created lazily and cached; the options are every RibbonModes value, and the
                     // current selection is always read back from the settings.
-                    _modes = new SelectableValue<RibbonModes>(() =>
+                    _modes = new SelectableValue<RibbonModes>(false, () =>
                                     Enum.GetValues(typeof(RibbonModes)).Cast<RibbonModes>()
                                 , () => SelectedRibbonMode, () => Strings.Mode)
                     {

@@ -4,7 +4,6 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.BusinessLogic.ViewModels.Dialogs.Cameras;
 using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
@@ -19,7 +18,7 @@ namespace UI.Navigation.ViewModels
     {
         private SelectableValue<UnitOfLength.UnitType> _lengthUnits;
         public ApplicationRuntimeState RunState => ApplicationRuntimeState.Instance;
-        public StatusBarViewModel() : base(uniqueChannelName: "StatusBar") {
+        public StatusBarViewModel() : base(regionName: "StatusBar") {
             SelectWorkingFrame = new SelectWorkingFrameViewModel();
         }
         /// <summary>
@@ -45,7 +44,7 @@ namespace UI.Navigation.ViewModels
 
                     // Reads the unit from the current facade's settings and falls back to the enum
                     // default when there is no facade; the label is left empty.
-                    _lengthUnits = new SelectableValue<UnitOfLength.UnitType>(() => UnitsOptionsViewModel.GetOrderedLengthUnits, () => Facade?.Settings.UnitsProfile.LengthUnits ?? default(UnitOfLength.UnitType)
+                    _lengthUnits = new SelectableValue<UnitOfLength.UnitType>(false, () => UnitsOptionsViewModel.GetOrderedLengthUnits, () => Facade?.Settings.UnitsProfile.LengthUnits ?? default(UnitOfLength.UnitType)
                     , () => string.Empty
                      )
                     { OnUserChanged = () => new SetWorkingLengthUnitCommand(Facade, _lengthUnits.CurrentSelection) };

@@ -16,7 +16,7 @@ using System.Windows.Input;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
-using UI.BusinessLogic.KeyboardShortcuts;
+using static UI.BusinessLogic.KeyboardShortcuts;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.Models;
 using UI.BusinessLogic.Prompting;
@@ -34,9 +34,9 @@ using UI.Interfaces.Prompting;
 using UI.Interfaces.Reports;
 using UI.Interfaces.Settings;
 using UI.Navigation.ViewModels.Dialog;
-using UI.Navigation.ViewModels.Dialog.Scripting;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using UI.Settings;
 using UI.Settings.Base;
 using InputKey = UI.Interfaces.UI.Key;
@@ -132,7 +132,7 @@ namespace UI.Navigation.ViewModels
             {
                 // The payload is cast to PaneInfo. Only the script output pane has a flag on this
                 // view model, so changes to other panes are ignored here.
-                if (((PaneInfo)payload).PaneType == PaneType.ScriptOutputPanel)
+                if (((PaneInfo)payload).PaneType == PaneType.ScriptRunning)
                     RaisePropertyChanged(nameof(ScriptOutputShowing));
             });
 
@@ -167,42 +167,42 @@ namespace UI.Navigation.ViewModels
         /// </summary>
         private void SetUpHotKeys()
         {
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new NewFileUserAction(Facade, true).Execute(), InputKey.N, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new OpenFileUserAction(Facade, null).Execute(), InputKey.O, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnFileSave.Execute(null), InputKey.S, InputModifierKeys.LeftControl));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new NewFileUserAction(Facade, true, false).Execute(null), InputKey.N, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new OpenFileUserAction(Facade, null).Execute(null), InputKey.O, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnFileSave.Execute(null), InputKey.S, InputModifierKeys.Control));
             // This differs from the Ctrl+S entry only by its modifier set, so the two are told
             // apart by LeftShift alone.
             ApplicationShortcuts.Push(new KeyboardShortcut(() => OnFileSaveAs.Execute(null), InputKey.S,
-                InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnImport.Execute(null), InputKey.I, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnAppClose.Execute(null), InputKey.F4, InputModifierKeys.LeftAlt));
+                InputModifierKeys.Control | InputModifierKeys.Shift));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnImport.Execute(null), InputKey.I, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnAppClose.Execute(null), InputKey.F4, InputModifierKeys.Alt));
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 // CanExecute is checked first, so the key does nothing when there is nothing to
                 // undo. The undo itself is started and not awaited.
                 if (Facade?.CommandRunner.Undoer.UndoLast.CanExecute(null) == true)
                     Facade?.CommandRunner.Undoer.UndoLast.ExecuteAsync(null);
-            }, InputKey.Z, InputModifierKeys.LeftControl));
+            }, InputKey.Z, InputModifierKeys.Control));
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 // Same pattern as undo: a no-op when the redo stack is empty, and the redo is not
                 // awaited.
                 if (Facade?.CommandRunner.Redoer.RedoLast.CanExecute(null) == true)
                     Facade?.CommandRunner.Redoer.RedoLast.ExecuteAsync(null);
-            }, InputKey.Y, InputModifierKeys.LeftControl));
+            }, InputKey.Y, InputModifierKeys.Control));
 
             // With no project loaded, the null-conditional makes this a no-op.
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade?.UserActions.PushToPropertiesPanelUserAction.ExecuteAsync(null),
-                InputKey.P, InputModifierKeys.LeftControl));
+                InputKey.P, InputModifierKeys.Control));
 
             ApplicationShortcuts.Push(new KeyboardShortcut(() => new PushToCriteriaPanelUserAction
             {
                 Facade = Facade
-            }.Execute(), InputKey.K, InputModifierKeys.LeftControl));
+            }.Execute(null), InputKey.K, InputModifierKeys.Control));
 
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new CutToClipboardUserAction(Facade).Execute(), InputKey.X, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new CopyToClipboardUserAction(Facade).Execute(), InputKey.C, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new PasteFromClipboardUserAction(Facade).Execute(), InputKey.V, InputModifierKeys.LeftControl));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new CutToClipboardUserAction(Facade).Execute(null), InputKey.X, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new CopyToClipboardUserAction(Facade).Execute(null), InputKey.C, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new PasteFromClipboardUserAction(Facade).Execute(null), InputKey.V, InputModifierKeys.Control));
 
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade?.UserActions.DeleteSelectedObjectsUserAction.ExecuteAsync(null),
                 InputKey.Delete, InputModifierKeys.None));
@@ -221,40 +221,40 @@ namespace UI.Navigation.ViewModels
                 setCommandCommand.Run();
             },
                 InputKey.Escape, InputModifierKeys.None));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new SelectAllUserAction(Facade).Execute(), InputKey.A, InputModifierKeys.LeftControl));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new SelectAllUserAction(Facade).Execute(null), InputKey.A, InputModifierKeys.Control));
             // Ctrl+A selects all and Ctrl+Shift+A deselects all. Deselection is tagged as
             // user-sourced.
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade?.SelectionManager.DeselectAll(SelectionSource.User), InputKey.A,
-                InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new InvertCloudSelectionUserAction(Facade).Execute(), InputKey.I, InputModifierKeys.None));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new GroupUserAction(Facade).Execute(), InputKey.G, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new UngroupUserAction(Facade).Execute(), InputKey.G,
-                InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
+                InputModifierKeys.Control | InputModifierKeys.Shift));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new InvertCloudSelectionUserAction(Facade).Execute(null), InputKey.I, InputModifierKeys.None));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new GroupUserAction(Facade).Execute(null), InputKey.G, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new UngroupUserAction(Facade).Execute(null), InputKey.G,
+                InputModifierKeys.Control | InputModifierKeys.Shift));
             // The alpha-row digits 1 to 7 with no modifier select preset views. The same digits
             // with Ctrl toggle panels further down, and only those panel toggles are also bound to
             // the numpad.
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha1, PresetView.Front));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha2, PresetView.Back));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha3, PresetView.Top));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha4, PresetView.Bottom));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha5, PresetView.Left));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha6, PresetView.Right));
-            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.PrimaryNumberAlpha7, PresetView.Oblique));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnAppConfig.Execute(null), InputKey.T, InputModifierKeys.LeftAlt));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D1, PresetView.Front));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D2, PresetView.Back));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D3, PresetView.Top));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D4, PresetView.Bottom));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D5, PresetView.Left));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D6, PresetView.Right));
+            ApplicationShortcuts.Push(GetGraphicsKeyboardShortcut(InputKey.D7, PresetView.Oblique));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnAppConfig.Execute(null), InputKey.T, InputModifierKeys.Alt));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => new ForceRefreshUserAction
             {
                 Facade = Facade
-            }.Execute(), InputKey.R, InputModifierKeys.LeftControl));
+            }.Execute(null), InputKey.R, InputModifierKeys.Control));
             // Shift+F fits everything and plain F fits the selection; they differ only by the
             // Shift modifier.
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new GraphicsFitAllUserAction(Facade).Execute(),
-                InputKey.F, InputModifierKeys.LeftShift));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new GraphicsFitSelectedUserAction(Facade).Execute(),
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new GraphicsFitAllUserAction(Facade).Execute(null),
+                InputKey.F, InputModifierKeys.Shift));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new GraphicsFitSelectedUserAction(Facade).Execute(null),
                 InputKey.F, InputModifierKeys.None));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new ToggleDrawDirectionUserAction(Facade, Facade.MainGraphicsViewModel.GraphicsPaneViewModel).Execute(),
-                InputKey.N, InputModifierKeys.LeftShift));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => new ToggleDrawPointLabelsUserAction(Facade, Facade.MainGraphicsViewModel.GraphicsPaneViewModel).Execute(),
-                InputKey.L, InputModifierKeys.LeftShift));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new ToggleDrawDirectionUserAction(Facade, Facade.MainGraphicsViewModel.GraphicsPaneViewModel).Execute(null),
+                InputKey.N, InputModifierKeys.Shift));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => new ToggleDrawPointLabelsUserAction(Facade, Facade.MainGraphicsViewModel.GraphicsPaneViewModel).Execute(null),
+                InputKey.L, InputModifierKeys.Shift));
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 // Flipping the flag and saving right away means the F11 toggle persists across
@@ -263,46 +263,46 @@ namespace UI.Navigation.ViewModels
                     !OverwriteSettingsProfile<ApplicationSettings>.Instance.AdvancedPromptingEnabled;
                 OverwriteSettingsProfile<ApplicationSettings>.Save();
             }, InputKey.F11, InputModifierKeys.None));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePropertiesShowing.Execute(null), InputKey.PrimaryNumberAlpha1, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePropertiesShowing.Execute(null), InputKey.Numpad1, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleTreeShowing.Execute(null), InputKey.PrimaryNumberAlpha2, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleTreeShowing.Execute(null), InputKey.Numpad2, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePlaylistShowing.Execute(null), InputKey.PrimaryNumberAlpha3, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePlaylistShowing.Execute(null), InputKey.Numpad3, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleCriteriaShowing.Execute(null), InputKey.PrimaryNumberAlpha4, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleCriteriaShowing.Execute(null), InputKey.Numpad4, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnLoadDefaultLayout.Execute(null), InputKey.PrimaryNumberAlpha5, InputModifierKeys.LeftControl));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnLoadDefaultLayout.Execute(null), InputKey.Numpad5, InputModifierKeys.LeftControl));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePropertiesShowing.Execute(null), InputKey.D1, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePropertiesShowing.Execute(null), InputKey.Numpad1, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleTreeShowing.Execute(null), InputKey.D2, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleTreeShowing.Execute(null), InputKey.Numpad2, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePlaylistShowing.Execute(null), InputKey.D3, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => TogglePlaylistShowing.Execute(null), InputKey.Numpad3, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleCriteriaShowing.Execute(null), InputKey.D4, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => ToggleCriteriaShowing.Execute(null), InputKey.Numpad4, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnLoadDefaultLayout.Execute(null), InputKey.D5, InputModifierKeys.Control));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => OnLoadDefaultLayout.Execute(null), InputKey.Numpad5, InputModifierKeys.Control));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => DrawingEditorShowing = !DrawingEditorShowing,
-                InputKey.E, InputModifierKeys.LeftControl));
+                InputKey.E, InputModifierKeys.Control));
             // AllPanelsShowing stores whatever it is given, so assigning the negation of the
             // backing field is what makes Ctrl+0 a toggle.
             ApplicationShortcuts.Push(new KeyboardShortcut(() => AllPanelsShowing = !_hideAllVisiblePanes,
-                InputKey.PrimaryNumberAlpha0, InputModifierKeys.LeftControl));
+                InputKey.D0, InputModifierKeys.Control));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => AllPanelsShowing = !_hideAllVisiblePanes,
-                InputKey.Numpad0, InputModifierKeys.LeftControl));
+                InputKey.Numpad0, InputModifierKeys.Control));
 
             // F5 and F7 step backward and forward through play targets. They only act when the
             // manager is the concrete PlayToysManager; otherwise the cast yields null and nothing
             // runs.
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => (Facade.PlayToysManager as PlayToysManager)?.PreviousPlayTarget.Execute(), InputKey.F5, InputModifierKeys.None));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => (Facade.PlayToysManager as PlayToysManager)?.PreviousPlayTarget.Execute(null), InputKey.F5, InputModifierKeys.None));
             // F6 requests a measurement only when the primary HUD is an instrument view model with
             // a live instrument.
             ApplicationShortcuts.Push(new KeyboardShortcut(() => (Facade.InstManager.PrimaryHudModel as InstrumentToyViewModel)?.LiveInstrumentVM?.DoMeasurementRequest(), InputKey.F6, InputModifierKeys.None));
-            ApplicationShortcuts.Push(new KeyboardShortcut(() => (Facade.PlayToysManager as PlayToysManager)?.NextPlayTarget.Execute(), InputKey.F7, InputModifierKeys.None));
+            ApplicationShortcuts.Push(new KeyboardShortcut(() => (Facade.PlayToysManager as PlayToysManager)?.NextPlayTarget.Execute(null), InputKey.F7, InputModifierKeys.None));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade.InstManager.PrimaryHudModel?.MeasurementController.DeleteLastMeasurement.Execute(null), InputKey.Back, InputModifierKeys.None));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade.InstManager.PrimaryHudModel?.LiveInstrument.CycleAcquisitionProfiles(), InputKey.F8, InputModifierKeys.None));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade.InstManager.PrimaryHudModel?.LiveInstrument.CycleTargets(), InputKey.F9, InputModifierKeys.None));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Facade.InstManager.PrimaryHudModel?.LiveInstrument.CycleTooling(), InputKey.F10, InputModifierKeys.None));
             ApplicationShortcuts.Push(new KeyboardShortcut(() => Aggregator.GetEvent<HoopsRequestForDump>().Publish(null),
-                InputKey.G, InputModifierKeys.LeftAlt | InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
+                InputKey.G, InputModifierKeys.Alt | InputModifierKeys.Control | InputModifierKeys.Shift));
             // The HUD state is tracked only in this local flag and is never read back from the
             // graphics side. It starts false, so the first press publishes true.
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 _hoopsHudShowing = !_hoopsHudShowing;
                 Aggregator.GetEvent<HoopsToggleHudDisplay>().Publish(_hoopsHudShowing);
-            }, InputKey.H, InputModifierKeys.LeftAlt | InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
+            }, InputKey.H, InputModifierKeys.Alt | InputModifierKeys.Control | InputModifierKeys.Shift));
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 // Ctrl+Shift+O reopens the first entry in the recent job list. When the list is
@@ -316,7 +316,7 @@ namespace UI.Navigation.ViewModels
                     IoC.Current.Container.GetInstance<IGarsaliaMessageBoxService>().ShowError(Strings.Cannot_Open_File, Strings.Cannot_open_recently_opened_file_,
                         Strings.Your_opened_file_history_is_empty__or_the_file_has_been_deleted_, UI.Interfaces.GarsaliaMessageBox.StartupLocation.CenterScreen);
                 }
-            }, InputKey.O, InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
+            }, InputKey.O, InputModifierKeys.Control | InputModifierKeys.Shift));
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 // Same as the recent job shortcut, but it uses the recent import list.
@@ -329,14 +329,14 @@ namespace UI.Navigation.ViewModels
                     IoC.Current.Container.GetInstance<IGarsaliaMessageBoxService>().ShowError(Strings.Cannot_Import_File, Strings.Cannot_import_recently_imported_file_,
                         Strings.Your_imported_file_history_is_empty__or_the_file_has_been_deleted_, UI.Interfaces.GarsaliaMessageBox.StartupLocation.CenterScreen);
                 }
-            }, InputKey.I, InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
+            }, InputKey.I, InputModifierKeys.Control | InputModifierKeys.Shift));
             ApplicationShortcuts.Push(new KeyboardShortcut(() =>
             {
                 new OnThingChangeSelectedToysAndSweepUserAction
                 {
                     Facade = Facade
-                }.Execute();
-            }, InputKey.R, InputModifierKeys.LeftAlt | InputModifierKeys.LeftControl | InputModifierKeys.LeftShift));
+                }.Execute(null);
+            }, InputKey.R, InputModifierKeys.Alt | InputModifierKeys.Control | InputModifierKeys.Shift));
         }
 
         /// <summary>
@@ -420,7 +420,7 @@ namespace UI.Navigation.ViewModels
         /// <summary>
         /// Create a new project file
         /// </summary>
-        public ICommand OnNewFile => new DelegateCommand(() => { new NewFileUserAction(Facade, true).Execute(); });
+        public ICommand OnNewFile => new DelegateCommand(() => { new NewFileUserAction(Facade, true, false).Execute(null); });
 
         /// <summary>
         ///  Saves the project to the file it was last saved to
@@ -428,7 +428,7 @@ namespace UI.Navigation.ViewModels
         private void OnFileSaveAction()
         {
             var saveAction = new SaveProjectFileUserAction(Facade, false);
-            saveAction.Execute();
+            saveAction.Execute(null);
         }
 
         /// <summary>
@@ -451,7 +451,7 @@ namespace UI.Navigation.ViewModels
                 // true selects the save-as path; the plain save uses false and keeps the last
                 // file.
                 var saveAction = new SaveProjectFileUserAction(Facade, true);
-                saveAction.Execute();
+                saveAction.Execute(null);
             })));
 
         /// <summary>
@@ -605,11 +605,11 @@ namespace UI.Navigation.ViewModels
             // but nothing is pushed on open.
             if (Facade?.PropertyPanelViewModel != null)
             {
-                wsMgr.ClosePanel(PaneType.PropertiesPanel);
+                wsMgr.ClosePanel(PaneType.PropertyMap);
             }
             else
             {
-                wsMgr.OpenPanel(PaneType.PropertiesPanel);
+                wsMgr.OpenPanel(PaneType.PropertyMap);
             }
         });
 
@@ -621,11 +621,11 @@ namespace UI.Navigation.ViewModels
             var wsMgr = Injector.GetInstance<IWorkspaceManager>();
             if (Facade?.PlayListViewModel != null)
             {
-                wsMgr.ClosePanel(PaneType.PlayListPanel);
+                wsMgr.ClosePanel(PaneType.PlayList);
             }
             else
             {
-                wsMgr.OpenPanel(PaneType.PlayListPanel);
+                wsMgr.OpenPanel(PaneType.PlayList);
             }
         });
 
@@ -637,11 +637,11 @@ namespace UI.Navigation.ViewModels
             var wsMgr = Injector.GetInstance<IWorkspaceManager>();
             if (Facade?.TreeViewModel != null)
             {
-                wsMgr.ClosePanel(PaneType.TreePanel);
+                wsMgr.ClosePanel(PaneType.InspectPlan);
             }
             else
             {
-                wsMgr.OpenPanel(PaneType.TreePanel);
+                wsMgr.OpenPanel(PaneType.InspectPlan);
             }
         });
 
@@ -662,7 +662,7 @@ namespace UI.Navigation.ViewModels
             }
         }
 
-        public bool ScriptOutputShowing => Injector.GetInstance<IWorkspaceManager>().IsPaneVisible(PaneType.ScriptOutputPanel);
+        public bool ScriptOutputShowing => Injector.GetInstance<IWorkspaceManager>().IsPaneVisible(PaneType.ScriptRunning);
 
         public bool ScriptEditorShowing => Injector.GetInstance<IWorkspaceManager>().ScriptEditorShowing;
 
@@ -688,13 +688,13 @@ namespace UI.Navigation.ViewModels
             var workspaceManager = Injector.GetInstance<IWorkspaceManager>();
 
             // Toggle Script Output Panel
-            if (workspaceManager.IsPaneVisible(PaneType.ScriptOutputPanel))
+            if (workspaceManager.IsPaneVisible(PaneType.ScriptRunning))
             {
-                workspaceManager.ClosePanel(PaneType.ScriptOutputPanel);
+                workspaceManager.ClosePanel(PaneType.ScriptRunning);
             }
             else
             {
-                workspaceManager.OpenPanel(PaneType.ScriptOutputPanel);
+                workspaceManager.OpenPanel(PaneType.ScriptRunning);
             }
         });
 

@@ -4,7 +4,7 @@ namespace UI.BusinessLogic
 {
     public static class FileIoExtensions
     {
-        public static bool IsFileLocked(string filePath)
+        public static bool IsFileLocked(this string filePath)
         {
             FileStream fileStream = null;
             try

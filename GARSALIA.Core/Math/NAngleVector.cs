@@ -76,10 +76,12 @@ namespace GARSALIA.Core
             return System.Math.Abs(rX - a.rX) <= tol && System.Math.Abs(rY - a.rY) <= tol && System.Math.Abs(rZ - a.rZ) <= tol;
         }
 
+        /// <summary>Converts these angles in place (callers convert a copy to keep the original) and returns them.</summary>
         public NAngleVector Convert(UnitsProfile from, UnitsProfile to)
         {
             double f = UnitOfAngle.Convert(1.0, from, to);
-            return new NAngleVector(rX * f, rY * f, rZ * f);
+            rX *= f; rY *= f; rZ *= f;
+            return this;
         }
 
         public override string ToString() => string.Format(CultureInfo.CurrentCulture, "({0}, {1}, {2})", rX, rY, rZ);

@@ -19,6 +19,7 @@ namespace DryIoc
         void Register<TService, TImplementation>(IReuse reuse = null, IfAlreadyRegistered ifAlreadyRegistered = IfAlreadyRegistered.AppendNotKeyed) where TImplementation : TService;
         void RegisterInstance<TService>(TService instance, IfAlreadyRegistered ifAlreadyRegistered = IfAlreadyRegistered.AppendNotKeyed, Setup setup = null);
         void RegisterDelegate<TService>(Func<IResolverContext, TService> factoryDelegate, IReuse reuse = null, Setup setup = null, IfAlreadyRegistered ifAlreadyRegistered = IfAlreadyRegistered.AppendNotKeyed);
+        void RegisterMapping(Type serviceType, Type registeredServiceType);
         void Unregister<TService>();
         void ClearCache<TService>();
         bool IsRegistered(Type serviceType);
@@ -133,6 +134,10 @@ namespace DryIoc
 
         public void RegisterDelegate<TService>(Func<IResolverContext, TService> factoryDelegate, IReuse reuse = null, Setup setup = null, IfAlreadyRegistered ifAlreadyRegistered = IfAlreadyRegistered.AppendNotKeyed)
             => Add(typeof(TService), new Factory(c => factoryDelegate(c), reuse == Reuse.Singleton, (setup ?? Setup.Default).WeaklyReferenced), ifAlreadyRegistered);
+
+        /// <summary>The service is resolved as the registered service it is mapped to (one instance for both when that is a singleton).</summary>
+        public void RegisterMapping(Type serviceType, Type registeredServiceType)
+            => Add(serviceType, new Factory(c => c.Resolve(registeredServiceType), false, false), IfAlreadyRegistered.AppendNotKeyed);
 
         public void Unregister<TService>()
         {

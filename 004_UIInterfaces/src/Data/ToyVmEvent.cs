@@ -39,6 +39,7 @@ namespace UI.Interfaces.Data
         ToyChangedEvent,
         ToyDeleted,
         VisibilityChanged,
-        VisibilityStateChanged
+        VisibilityStateChanged,
+        NumChannelsChanged
     }
 }

@@ -33,6 +33,11 @@ namespace UI.Interfaces.Dialogs
         /// <summary>
         /// Error icon "X" in a red circle
         /// </summary>
-        Stop
+        Stop,
+
+        /// <summary>
+        /// Error message (the message box service shows it with the stop icon)
+        /// </summary>
+        Error
     }
 }

@@ -30,7 +30,6 @@ namespace UI.Interfaces.InstrumentInterfaces
         /// </summary>
         Bundle,
         Dimension,
-        NativeProbingMode,
         Probe
     }
 }

@@ -71,6 +71,12 @@ namespace UI.Interfaces.InstrumentInterfaces
         Idle,
         ScanningInProcess,
         StartCheck,
-        UserActionRequired
+        UserActionRequired,
+        // Connection and target-lock states the status light shows.
+        NotConnected,
+        Disconnected,
+        TrackCriteriaNotFound,
+        Locking,
+        Locked
     }
 }

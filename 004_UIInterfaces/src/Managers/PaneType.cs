@@ -1,41 +1,22 @@
 namespace UI.Interfaces.Managers
 {
     /// <summary>
-    /// The dockable panes of the main window. Several parts name the same pane differently (for
-    /// example Toolbox/Tools, PropertyMap/PropertyPanel/PropertiesPanel/Properties); each name is kept
-    /// as its own member until the callers agree on one.
+    /// The dockable panes of the main window, named as the workspace manager registers them. The
+    /// order matters: the workspace manager keeps the first two (Toolbox, InstrumentTray) together.
     /// </summary>
     public enum PaneType
     {
         Toolbox,
-        Tools,
         InstrumentTray,
-        Instruments,
         InspectPlan,
-        TreeView,
-        TreePanel,
         PlayList,
-        PlayListPanel,
-        Actions,
         Graphics,
-        MainControls,
         CriteriaPanel,
-        Criteria,
         PropertyMap,
-        PropertyPanel,
-        PropertiesPanel,
-        Properties,
         ScriptRunning,
-        ScriptRunner,
-        ScriptEditor,
-        ScriptOutputPanel,
-        Output,
         CrossSection,
         WatchWindow,
         CloudToCloud,
-        CloudToCloudAlignment,
-        CloudToCAD,
-        CloudToCADGuidepointUI,
-        Guidepoint
+        CloudToCAD
     }
 }

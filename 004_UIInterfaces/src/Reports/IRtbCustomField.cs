@@ -4,10 +4,8 @@ namespace UI.Interfaces.Reports
     /// A user data field shown in report and drawing text boxes (UI.Reporting RtbCustomUserField):
     /// its type name is its key, its value is what the user typed.
     /// </summary>
-    public interface IRtbCustomField
+    public interface IRtbCustomField : IRtbField
     {
-        string Description { get; }
-        string FieldTypeName { get; }
         string Value { get; set; }
     }
 }

@@ -306,13 +306,13 @@ namespace UI.Scripting.Wpf.Services
             {
                 var editor = (TextEditor)this.Editor;
                 //check to see if this breakpoint is visible; if not stick it in the middle.
-                var visLine = editor.TextArea.TextView.GetVisualLine(lineNumber);
+                var visLine = editor.TextArea.TextView.GetVisualLine(lineNumber + 1);
                 if (visLine == null)
                 {
                     logger.Debug("Breakpoint not presently visible... scrolling into view!");
                     // GetVisualLine returns null for lines not currently rendered, so scroll by
                     // the document line position instead.
-                    var top = editor.TextArea.TextView.GetVisualTopByDocumentLine(lineNumber);
+                    var top = editor.TextArea.TextView.GetVisualTopByDocumentLine(lineNumber + 1);
                     editor.ScrollToVerticalOffset(top);
                     // Document lines start at 1, hence lineNumber + 1.
                     var startOffset = editor.Document.GetOffset(lineNumber + 1, 0);

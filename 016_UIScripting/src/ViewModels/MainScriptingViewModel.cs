@@ -306,7 +306,7 @@ namespace UI.Scripting.ViewModels
 			ForceClose();
 			var man = Injector.GetInstance<IWorkspaceManager>();
 			((ScriptRunningViewModel) man.GetScriptRunningViewModel()).ExecutionService = Helper.ExecutionService;
-			man.OpenPanel(PaneType.ScriptRunner);
+			man.OpenPanel(PaneType.ScriptRunning);
 		});
 
 		/// <summary>

@@ -16,11 +16,11 @@ namespace UI.Navigation.ViewModels.Dialog
     /// Created on first access and bound to the shared overwrite GDT settings profile, so edits
     /// here change that profile directly.
     /// </summary>
-    public GDTOptionsViewModel Options => _options ?? (_options = new GDTOptionsViewModel(OverwriteSettingsProfile<GDTSettings>.Instance));
+    public GDTOptionsViewModel Options => _options ?? (_options = new GDTOptionsViewModel(OverwriteSettingsProfile<GDTSettings>.Instance, false));
     public override string Title { get { return Strings.Defaults; } }
 
     public DefaultGdtOptionsViewModel()
-      : base(noHistory: true)
+      : base(new WindowParameters())
     { }
 
     /// <summary>

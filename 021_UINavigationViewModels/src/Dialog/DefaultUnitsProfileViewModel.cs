@@ -16,11 +16,11 @@ namespace UI.Navigation.ViewModels.Dialog
     /// Created on first access over the shared overwrite application settings profile, so changes
     /// land on that profile directly.
     /// </summary>
-    public UnitsOptionsViewModel Options => _options ?? (_options = new UnitsOptionsViewModel(OverwriteSettingsProfile<ApplicationSettings>.Instance));
+    public UnitsOptionsViewModel Options => _options ?? (_options = new UnitsOptionsViewModel(OverwriteSettingsProfile<ApplicationSettings>.Instance, false));
     public override string Title { get { return Strings.Defaults; } }
 
     public DefaultUnitsProfileViewModel()
-      : base(noHistory: true)
+      : base(new WindowParameters())
     { }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace UI.Navigation.ViewModels.Dialog
     /// No undo step is set up, since this dialog only shows help and changes nothing.
     /// </summary>
     public ManipulateGraphicsHelpViewModel()
-      : base(setupUndoStep: false, isSizableToContent: true)
+      : base(new WindowParameters { SizeToContent = true })
     { }
   }
 }

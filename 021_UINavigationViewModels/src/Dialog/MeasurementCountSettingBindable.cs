@@ -46,7 +46,7 @@ namespace UI.Navigation.ViewModels.Dialog
         if (_measurementLimit == null)
         {
           // Null is not allowed, and the field is only enabled while counting is on.
-          var i = new IntValue(() => Facade, () => MeasurementCountSetting.MeasurementLimitType.Translate(), nullAllowed: false)
+          var i = new IntValue(() => Facade, () => MeasurementCountSetting.MeasurementLimitType.Translate())
           {
             DataSource = () => MeasurementCountSetting.MeasurementLimit,
             EnabledCheck = () => MeasurementCountSetting.IsEnabled,

@@ -14,8 +14,8 @@ namespace UI.Navigation.ViewModels.Dialog
     {
         public ReleaseNotesViewModel()
             : base(
-               new WindowParameters(closedToDoCommand: null, hideMinimizeMaximizeCommand: true,
-                   window: null, resizeable: true, hideCloseCommand: true)
+               new WindowParameters(onClose: null,
+                   parent: null, canMaximize: true)
                , null, true, true, true, true)
         { }
 

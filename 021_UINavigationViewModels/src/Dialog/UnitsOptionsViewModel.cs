@@ -14,6 +14,7 @@ using UI.Interfaces.Attributes;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using UI.Settings;
 
 namespace UI.Navigation.ViewModels.Dialog
@@ -175,9 +176,9 @@ namespace UI.Navigation.ViewModels.Dialog
 
         #region Unit Selections
         [Refreshable]
-        public SelectableValue<UnitOfLength.UnitType> LengthUnits => _lengthUnits ?? (_lengthUnits = new SelectableValue<UnitOfLength.UnitType>(allowNull: false,
-            allowedNominalValues: () => GetOrderedLengthUnits,
-            getter: () => _displayFormatter.LengthUnits,
+        public SelectableValue<UnitOfLength.UnitType> LengthUnits => _lengthUnits ?? (_lengthUnits = new SelectableValue<UnitOfLength.UnitType>(listCanChange: false,
+            optionSource: () => GetOrderedLengthUnits,
+            dataSource: () => _displayFormatter.LengthUnits,
             label: () => Strings.Length)
         {
             OnUserChanged = () =>
@@ -192,9 +193,9 @@ namespace UI.Navigation.ViewModels.Dialog
         private SelectableValue<UnitOfLength.UnitType> _lengthUnits;
 
         [Refreshable]
-        public SelectableValue<UnitOfAngle.UnitType> AngleUnits => _angleUnits ?? (_angleUnits = new SelectableValue<UnitOfAngle.UnitType>(allowNull: false,
-            allowedNominalValues: () => GetOrderedAngleUnits,
-            getter: () => _displayFormatter.AngleUnits,
+        public SelectableValue<UnitOfAngle.UnitType> AngleUnits => _angleUnits ?? (_angleUnits = new SelectableValue<UnitOfAngle.UnitType>(listCanChange: false,
+            optionSource: () => GetOrderedAngleUnits,
+            dataSource: () => _displayFormatter.AngleUnits,
             label: () => Strings.Angle)
         {
             OnUserChanged = () =>
@@ -207,9 +208,9 @@ namespace UI.Navigation.ViewModels.Dialog
         private SelectableValue<UnitOfAngle.UnitType> _angleUnits;
 
         [Refreshable]
-        public SelectableValue<UnitOfTemperature.UnitType> TemperatureUnits => _temperatureUnits ?? (_temperatureUnits = new SelectableValue<UnitOfTemperature.UnitType>(allowNull: false,
-            allowedNominalValues: () => GetOrderedTemperatureUnits,
-            getter: () => _displayFormatter.TemperatureUnits,
+        public SelectableValue<UnitOfTemperature.UnitType> TemperatureUnits => _temperatureUnits ?? (_temperatureUnits = new SelectableValue<UnitOfTemperature.UnitType>(listCanChange: false,
+            optionSource: () => GetOrderedTemperatureUnits,
+            dataSource: () => _displayFormatter.TemperatureUnits,
             label: () => Strings.Temperature)
         {
             OnUserChanged = () =>
@@ -222,9 +223,9 @@ namespace UI.Navigation.ViewModels.Dialog
         private SelectableValue<UnitOfTemperature.UnitType> _temperatureUnits;
 
         [Refreshable]
-        public SelectableValue<UnitOfPressure.UnitType> PressureUnits => _pressureUnits ?? (_pressureUnits = new SelectableValue<UnitOfPressure.UnitType>(allowNull: false,
-            allowedNominalValues: () => GetOrderedPressueUnits,
-            getter: () => _displayFormatter.PressureUnits,
+        public SelectableValue<UnitOfPressure.UnitType> PressureUnits => _pressureUnits ?? (_pressureUnits = new SelectableValue<UnitOfPressure.UnitType>(listCanChange: false,
+            optionSource: () => GetOrderedPressueUnits,
+            dataSource: () => _displayFormatter.PressureUnits,
             label: () => Strings.Pressure)
         {
             OnUserChanged = () =>

@@ -7,7 +7,6 @@ using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces.Managers;
 using UI.Interfaces.Prompting;
-using UI.Interfaces.UI.Accelerator;
 using UI.Localization;
 using UI.BusinessLogic.Prompting;
 using GARSALIA.Data.Metrology;

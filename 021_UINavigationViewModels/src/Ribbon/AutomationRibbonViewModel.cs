@@ -65,7 +65,7 @@ namespace UI.Navigation.ViewModels.Ribbon
                     (() =>
                     {
                         // Opens the Output pane, where script output is shown.
-                        Injector.GetInstance<IWorkspaceManager>().OpenPanel(Interfaces.Managers.PaneType.Output);
+                        Injector.GetInstance<IWorkspaceManager>().OpenPanel(Interfaces.Managers.PaneType.ScriptRunning);
                     }
                     );
             }

@@ -14,6 +14,7 @@ using UI.Interfaces.Managers;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using ModifierKeys = UI.Interfaces.UI.ModifierKeys;
 
 namespace UI.Navigation.ViewModels.Ribbon
@@ -145,8 +146,8 @@ namespace UI.Navigation.ViewModels.Ribbon
                     {
                         // Same path as the point feature but forces the Average construction
                         // method.
-                        var avgBehavior = new PointBehavior() { DesiredConstructionMethod = ConstructionMethod.Average };
-                        new CreateConstructionCommand(Facade, avgBehavior, true, null, IoC.GetInstance<IKeyboardHelper>().IsModifierKeyPressed(ModifierKeys.Shift) ? Facade.SelectionManager.SelectedCubbies : null, customName: GetCustomName()).Run();
+                        var avgBehavior = new PointBehavior() { DesiredConstructionMethod = ConstructionMethod.FitToPoints };
+                        new CreateConstructionCommand(Facade, avgBehavior, true, null, IoC.GetInstance<IKeyboardHelper>().IsModifierKeyPressed(ModifierKeys.Shift) ? Facade.SelectionManager.SelectedCubbies : null, useCustomName: GetCustomName()).Run();
                     }
                     );
             }
@@ -162,7 +163,7 @@ namespace UI.Navigation.ViewModels.Ribbon
                         // Shift means the current selection goes into the new group; otherwise the
                         // group starts empty.
                         bool hasSticky = IoC.GetInstance<IKeyboardHelper>().IsModifierKeyPressed(ModifierKeys.Shift);
-                        new CreatePointGroupCommand(Facade, selectedItems: hasSticky ? Facade.SelectionManager.SelectedCubbies : null) { InstrumentWhoseStickyIsAffected = Facade.InstManager.PrimaryHudModel, Name = GetCustomName()}.Run();
+                        new CreatePointGroupCommand(Facade, inputs: hasSticky ? Facade.SelectionManager.SelectedCubbies : null) { InstrumentWhoseStickyIsAffected = Facade.InstManager.PrimaryHudModel, Name = GetCustomName()}.Run();
                     }
                     );
             }
@@ -178,7 +179,7 @@ namespace UI.Navigation.ViewModels.Ribbon
                     {
                         // No initial selection is passed, and a history point is created so the
                         // bundle creation can be tracked as one step.
-                        new CreateCloudBundleCommand(Facade, initialTsb: null, createHistoryPoint: true)
+                        new CreateCloudBundleCommand(Facade, parentCubby: null)
                         {
                             CustomName = GetCustomName() 
                         }.Run();
@@ -193,7 +194,7 @@ namespace UI.Navigation.ViewModels.Ribbon
         /// </summary>
         private void CreateConstruction(ConstructionBehavior beh)
         {
-            new CreateConstructionCommand(Facade, beh, true, null, IoC.GetInstance<IKeyboardHelper>().IsModifierKeyPressed(ModifierKeys.Shift) ? Facade.SelectionManager.SelectedCubbies : null, customName: GetCustomName()).Run();
+            new CreateConstructionCommand(Facade, beh, true, null, IoC.GetInstance<IKeyboardHelper>().IsModifierKeyPressed(ModifierKeys.Shift) ? Facade.SelectionManager.SelectedCubbies : null, useCustomName: GetCustomName()).Run();
         }
 
         private string GetCustomName()

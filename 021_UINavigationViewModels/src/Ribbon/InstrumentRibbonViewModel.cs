@@ -79,7 +79,7 @@ namespace UI.Navigation.ViewModels.Ribbon
       {
         return new AsyncDelegateCommand(async _ =>
         {
-          var i = new AddInstrumentViewModel(connected: false);
+          var i = new AddInstrumentViewModel(usedByGettingStarted: false);
           await i.Show();
         });
       }

@@ -9,7 +9,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
-using UI.BusinessLogic.KeyboardShortcuts;
+using static UI.BusinessLogic.KeyboardShortcuts;
 using UI.BusinessLogic.Prompting;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
@@ -18,6 +18,7 @@ using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 using UI.Settings;
 using UI.Settings.Base;
 using UI.Injection;
@@ -37,10 +38,10 @@ namespace UI.Navigation.ViewModels.Tree
         {
             // Set before the shortcuts and event subscriptions exist, so no enter or leave handler
             // runs against an unsubscribed state.
-            SelectMode = SelectionToolMode.Single;
+            SelectMode = SelectionToolMode.SelectionTool;
 
-            _shortCuts.Add(new KeyboardShortcut(() => SelectMode = SelectionToolMode.Single, Key.A));
-            _shortCuts.Add(new KeyboardShortcut(() => SelectMode = SelectionToolMode.Poly, Key.D7));
+            _shortCuts.Add(new KeyboardShortcut(() => SelectMode = SelectionToolMode.SelectionTool, Key.A));
+            _shortCuts.Add(new KeyboardShortcut(() => SelectMode = SelectionToolMode.PolyLassoTool, Key.D7));
 
             // Shortcuts are pushed onto the application-wide stack only outside unit tests, and
             // OnDispose removes them under the same condition so the push and remove stay paired.
@@ -86,7 +87,7 @@ namespace UI.Navigation.ViewModels.Tree
         /// </summary>
         public async Task OnDidGenerateFacadeEvent(object param)
         {
-            SelectMode = SelectionToolMode.Single;
+            SelectMode = SelectionToolMode.SelectionTool;
         }
 
         private PromptToggleButtonValue _deleteCloudSelection;
@@ -148,7 +149,7 @@ namespace UI.Navigation.ViewModels.Tree
                 return new DelegateCommand
                     (() =>
                     {
-                        SelectMode = SelectionToolMode.TranslateSelect;
+                        SelectMode = SelectionToolMode.TranslateTool;
                     }
                     );
             }
@@ -161,7 +162,7 @@ namespace UI.Navigation.ViewModels.Tree
                 return new DelegateCommand
                     (() =>
                     {
-                        SelectMode = SelectionToolMode.RotateSelect;
+                        SelectMode = SelectionToolMode.RotateTool;
                     }
                     );
             }
@@ -174,7 +175,7 @@ namespace UI.Navigation.ViewModels.Tree
                 return new DelegateCommand
                     (() =>
                     {
-                        SelectMode = SelectionToolMode.Poly;
+                        SelectMode = SelectionToolMode.PolyLassoTool;
                     }
                     );
             }
@@ -187,7 +188,7 @@ namespace UI.Navigation.ViewModels.Tree
                 return new DelegateCommand
                     (() =>
                     {
-                        SelectMode = SelectionToolMode.Single;
+                        SelectMode = SelectionToolMode.SelectionTool;
                     }
                     );
             }
@@ -218,18 +219,18 @@ namespace UI.Navigation.ViewModels.Tree
 
                 // The old mode is always left before the new one is entered, so listeners see a
                 // false for the old mode before a true for the new one.
-                if (_selectMode == SelectionToolMode.Poly)
+                if (_selectMode == SelectionToolMode.PolyLassoTool)
                     LeavePolySelect();
-                else if (_selectMode == SelectionToolMode.TranslateSelect)
+                else if (_selectMode == SelectionToolMode.TranslateTool)
                     LeaveTranslateSelect();
-                else if (_selectMode == SelectionToolMode.RotateSelect)
+                else if (_selectMode == SelectionToolMode.RotateTool)
                     LeaveRotateSelect();
 
-                if (value == SelectionToolMode.Poly)
+                if (value == SelectionToolMode.PolyLassoTool)
                     EnterPolySelect();
-                else if (value == SelectionToolMode.TranslateSelect)
+                else if (value == SelectionToolMode.TranslateTool)
                     EnterTranslateSelect();
-                else if (value == SelectionToolMode.RotateSelect)
+                else if (value == SelectionToolMode.RotateTool)
                     EnterRotateSelect();
 
                 // The field is updated only after the leave and enter calls, so those calls still

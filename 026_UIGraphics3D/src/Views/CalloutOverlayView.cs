@@ -47,7 +47,7 @@ namespace UI.Graphics3D.Views
             _vm = (CalloutOverlayViewModel)DataContext;
             // Registers on every DataContext change. The cast throws if the context is not a
             // CalloutOverlayViewModel.
-            _calloutsUpdatedToken = _vm.UpdateManager.Register(CalloutOverlayEvent.CalloutsChanged, CalloutsChanged);
+            _calloutsUpdatedToken = _vm.UpdateManager.Register(CalloutOverlayEvent.CalloutsUpdated, CalloutsChanged);
             CalloutsChanged();
         }
 
@@ -234,7 +234,7 @@ namespace UI.Graphics3D.Views
                 {
                     Overlay.Children.OfType<CalloutViewBase>().ForEach(c => c.SetClampedPosition());
                 }
-                _vm.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(_vm.CalloutCubbyVms.Select(cvm => cvm.ToyViewModel), UpdatePriority.High);
+                _vm.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(_vm.CalloutCubbyVms.Select(cvm => cvm.ToyViewModel), GARSALIA.GraphicsPanes.GraphicsPaneUpdateLevels.UPDATELEVEL_MAX);
             }
         }
 

@@ -26,11 +26,10 @@ namespace UI.Graphics3D.Views
         {
             var paneVm = (GraphicsPaneViewModel)DataContext;
             var window = this.FindAncestor<Window>();
-            // Cancel is suppressed, and the dialog is owned by the hosting window so it stays on
-            // top of it.
+            // The dialog is owned by the hosting window so it stays on top of it.
             var addCustomViewVm = new AddNewCustomViewViewModel(paneVm.Facade,
                                                                 paneVm.GraphicsPane,
-                                                                new WindowParameters(prepareToShow: null, suppressCancelOption: true, owner: (IGarsaliaWindow)window));
+                                                                new WindowParameters(parent: (IGarsaliaWindow)window));
             // The dialog is awaited off the UI thread, so the click handler returns at once. Saved
             // views are refreshed after the dialog closes, whatever the outcome.
             Task.Run(async () =>
@@ -44,7 +43,7 @@ namespace UI.Graphics3D.Views
         {
             var paneVm = (GraphicsPaneViewModel)DataContext;
             var window = this.FindAncestor<Window>();
-            var deleteCustomViewVm = new DeleteCustomViewViewModel(paneVm.Facade, new WindowParameters(suppressCancelOption: true, owner: (IGarsaliaWindow)window));
+            var deleteCustomViewVm = new DeleteCustomViewViewModel(paneVm.Facade, new WindowParameters(parent: (IGarsaliaWindow)window));
             // As with adding a view, the saved-view list is refreshed after the delete dialog
             // completes, on a background thread.
             Task.Run(async () =>

@@ -25,6 +25,7 @@ using UI.WpfCore.Controls;
 using gc = UI.Interfaces.Managers.SaCursors;
 using gps = UI.Graphics3D.Models.GraphicsKeyStateManager;
 using Key = UI.Interfaces.UI.Key;
+using ModifierKeys = System.Windows.Input.ModifierKeys;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Point = System.Windows.Point;
 
@@ -168,7 +169,7 @@ namespace UI.Graphics3D.Views
                 _tokens.Add(Aggregator.GetEvent<PolySelectMode>().Subscribe(UpdatePolyMode, true));
                 _tokens.Add(Aggregator.GetEvent<PolySelectModeCancel>().Subscribe(_ => CancelCurrentPolySelect(), true));
                 _tokens.Add(Aggregator.GetEvent<OverridePromptChanged>().Subscribe(_ => UpdateCursor()));
-                _contextMenuToken = _vm.EventManager.Register(GraphicsPaneEvent.ResultSelected, o => ShowContextMenu(o));
+                _contextMenuToken = _vm.EventManager.Register(GraphicsPaneEvent.RequestContextMenu, o => ShowContextMenu(o));
                 // Added once per view because the surrounding handler runs once; the triad is
                 // recomputed from the new actual size on every resize.
                 SizeChanged += (o, args) => ResizeTriad();
@@ -383,7 +384,7 @@ namespace UI.Graphics3D.Views
             Container.Dispatcher.Invoke(new Action(() =>
                                                        {
                                                            var keyCount = gps.GetKeyState().Count;
-                                                           var cursor = _inPolySelect ? gc.Select : gc.Pointer;
+                                                           var cursor = _inPolySelect ? gc.PolygonalLasso : gc.Arrow;
 
                                                            var leftButton = Mouse.LeftButton == MouseButtonState.Pressed;
                                                            var middleButton = Mouse.MiddleButton == MouseButtonState.Pressed;
@@ -398,30 +399,30 @@ namespace UI.Graphics3D.Views
                                                                    // right click opens the context menu.
                                                                    if (!leftButton && !middleButton && !DisableOrbitCursor && _inDrag)
                                                                    {
-                                                                       cursor = gc.OrbitControl;
+                                                                       cursor = gc.Orbit;
                                                                    }
                                                                }
                                                                else if (middleButton)
                                                                {
                                                                    if (!leftButton)
                                                                    {
-                                                                       cursor = gc.ZoomControl;
+                                                                       cursor = gc.Dolly;
                                                                    }
                                                                }
                                                                else if (_inPolySelect)
                                                                {
-                                                                   cursor = gc.Select;
+                                                                   cursor = gc.PolygonalLasso;
                                                                }
                                                                else if (leftButton && _inDrag)
                                                                {
-                                                                   cursor = gc.PanControl;
+                                                                   cursor = gc.PanFast;
                                                                }
                                                            }
                                                            else if (keyCount == 1)
                                                            {
                                                                if (Keyboard.IsKeyDown(System.Windows.Input.Key.Space))
                                                                {
-                                                                   cursor = leftButton ? gc.ZoomControl : gc.Zoom;
+                                                                   cursor = leftButton ? gc.Dolly : gc.Zoom;
                                                                }
                                                                else
                                                                {
@@ -434,11 +435,11 @@ namespace UI.Graphics3D.Views
                                                                            {
                                                                                if (isPoly)
                                                                                {
-                                                                                   cursor = gc.SelectMinus;
+                                                                                   cursor = gc.PolygonalLassoRemove;
                                                                                }
                                                                                else if (_inDrag)
                                                                                {
-                                                                                   cursor = gc.Select3D;
+                                                                                   cursor = gc.ArrowRemove;
                                                                                }
                                                                            }
                                                                            else
@@ -449,11 +450,11 @@ namespace UI.Graphics3D.Views
                                                                        case ModifierKeys.Control:
                                                                            if (rightButton)
                                                                            {
-                                                                               cursor = gc.Pivot;
+                                                                               cursor = gc.Roll;
                                                                            }
                                                                            else if (leftButton)
                                                                            {
-                                                                               cursor = gc.MousePointer;
+                                                                               cursor = gc.Arrow;
                                                                            }
                                                                            break;
                                                                    }

@@ -38,7 +38,7 @@ namespace UI.BusinessLogic.Commands
                 // Opens the property panel if it does not exist, so the callback below can load
                 // the new mesh.
                 if (Facade.PropertyPanelViewModel == null)
-                    UserAction.Injector.GetInstance<IWorkspaceManager>().OpenPanel(Interfaces.Managers.PaneType.PropertyPanel);
+                    UserAction.Injector.GetInstance<IWorkspaceManager>().OpenPanel(Interfaces.Managers.PaneType.PropertyMap);
 
                 // Runs once the new toy has a view model, which may be after this method returns.
                 Facade.OnToyWrapped(createMeshCommand.NewToy, vm =>

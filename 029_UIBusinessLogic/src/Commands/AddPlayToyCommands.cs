@@ -50,7 +50,7 @@ namespace UI.BusinessLogic.Commands
     }
 
     /// <summary>
-    /// The data item is stored but not used; Do only adds the empty toy.
+    /// Adds the play toy and gives it its data item.
     /// </summary>
     public class AddPlayToyWithDataCommand <T, TData>: AddPlayToyCommand<
         T> where T : PlayToyWithData<TData>, new() where TData : MetrologyBuildingToy
@@ -66,6 +66,7 @@ namespace UI.BusinessLogic.Commands
         public override async Task Do()
         {
             await base.Do();
+            NewToy.SetData(_data);
         }
     }
 

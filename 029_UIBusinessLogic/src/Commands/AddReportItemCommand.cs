@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.Commands
                     await DoNestedCommand(addDrawingCmd);
                     
                     //Add Reference
-                    var newReferenceCub = Facade.Building.AddReportItem(ReportSectionToy, string.Format(Strings.NameWithInstanceCount, reportableToy.Name), addDrawingCmd.NewDrawingToy);
+                    var newReferenceCub = Facade.Building.AddReportItem(ReportSectionToy, string.Format(Strings.NameWithInstanceCount, reportableToy.Name, reportableToy.GetCubbiesWhoHoldMe().Count), addDrawingCmd.NewDrawingToy);
                     AddToUndo(newReferenceCub);
                     
                     await MoveToProperIndexIfNeeded(newReferenceCub);
@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.Commands
                 else
                 {
                     //Add Reference 
-                    var newReferenceCub = Facade.Building.AddReportItem(ReportSectionToy, string.Format(Strings.NameWithInstanceCount, reportableToy.Name), reportableToy as MetrologyBuildingToy);
+                    var newReferenceCub = Facade.Building.AddReportItem(ReportSectionToy, string.Format(Strings.NameWithInstanceCount, reportableToy.Name, reportableToy.GetCubbiesWhoHoldMe().Count), reportableToy as MetrologyBuildingToy);
                     AddToUndo(newReferenceCub);
 
                     await MoveToProperIndexIfNeeded(newReferenceCub);

@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.Commands
                 await DoNestedCommand(defaultPageTemplateCmd);
                 // The item name is built from the drawing's name; the null check only stops a
                 // missing drawing from throwing here.
-                var titlePageCubby = Building.AddReportItem(sectionToy, string.Format(Strings.NameWithInstanceCount, titlePage?.Name), titlePage);
+                var titlePageCubby = Building.AddReportItem(sectionToy, string.Format(Strings.NameWithInstanceCount, titlePage?.Name, titlePage?.GetCubbiesWhoHoldMe().Count), titlePage);
                 AddToUndo(titlePageCubby);
             }
 

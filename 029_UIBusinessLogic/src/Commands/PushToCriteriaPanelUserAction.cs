@@ -117,7 +117,7 @@ namespace UI.BusinessLogic.Commands
 
             if (Facade.PropertyPanelViewModel == null)
             {
-                Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyPanel);
+                Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyMap);
             }
             Facade.PropertyPanelViewModel?.LoadItems(viewModels);
 
@@ -138,7 +138,7 @@ namespace UI.BusinessLogic.Commands
 
             if (Facade.PropertyPanelViewModel == null)
             {
-                Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyPanel);
+                Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyMap);
             }
             // Unlike the combined action, this has no null guard after OpenPanel, so it assumes
             // the panel view model exists once opened.

@@ -34,9 +34,9 @@ namespace UI.BusinessLogic.Commands
 			var instVm = Instrument?.GetToy()?.GetViewModel() as IInstrumentToyViewModel;
 			this.Assert(instVm != null, "No ViewModel for the instrument..");
 
-			// Scans are toggled only in native probing mode on an instrument that takes begin/end
+			// Scans are toggled only in scanning mode on an instrument that takes begin/end
 			// commands; otherwise the command does nothing.
-			if (instVm.LiveInstrument != null && instVm.LiveInstrument.HasScanning && instVm.LiveInstrument.MeasureMode == InstrumentMeasurementType.NativeProbingMode && instVm.LiveInstrument.CanAcceptBeginEndScanCommands)
+			if (instVm.LiveInstrument != null && instVm.LiveInstrument.HasScanning && instVm.LiveInstrument.MeasureMode == InstrumentMeasurementType.Scan && instVm.LiveInstrument.CanAcceptBeginEndScanCommands)
 			{
 				// Assumes the live instrument is a LiveInstrumentViewModel; any other
 				// implementation makes lit null.

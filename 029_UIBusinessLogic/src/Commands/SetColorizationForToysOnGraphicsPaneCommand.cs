@@ -26,13 +26,13 @@ namespace UI.BusinessLogic.Commands
             // before this run.
             _newValues = _colorizableToys.ToDictionary(c => c, c => _mode);
 
-            // A toy with no stored setting is recorded as PointError, so undo writes PointError
-            // explicitly instead of removing the entry.
+            // A toy with no stored setting is recorded with the settings' default mode, so undo
+            // brings it back to that default.
             _previousValues = _colorizableToys.ToDictionary(regionalValueToy => regionalValueToy,
                 regionalValueToy =>
                     _graphicSettings.ToyColorizationSettings.TryGetValue(regionalValueToy, out var currentSetting)
                         ? currentSetting
-                        : ColorizationMode.PointError);
+                        : _graphicSettings.CurrentColorizationMode(regionalValueToy));
             SetValues(_newValues);
         }
 

@@ -39,6 +39,41 @@ namespace UI.BusinessLogic.Commands
         {
         }
 
+        protected override void OnFacadeChanged()
+        {
+            // Each flag adds its gate to can-execute and a subscription that re-queries it.
+            _tokens.ForEach(t => t.Dispose());
+            _tokens.Clear();
+            _canExecutes.Clear();
+            var s = Subscription;
+            if (s.HasFlag(Subscriptions.Prompting))
+            {
+                _canExecutes.Add(PromptingCanExecute);
+                if (Facade.PromptingManager is INotifyPropertyChanged prompting)
+                    _tokens.Add(prompting.ObservePropertyChanged().Subscribe(OnPromptingPropertyChanged));
+            }
+            if (s.HasFlag(Subscriptions.Selection))
+            {
+                _canExecutes.Add(SelectionCanExecute);
+                _tokens.Add(Facade.SelectionManager.Events.Register(SelectionEvents.SelectionPrimaryChanged, OnSelectionChanged));
+            }
+            if (s.HasFlag(Subscriptions.InstrumentExistenceInFacade))
+                _canExecutes.Add(InstrumentCanExecute);
+            if (s.HasFlag(Subscriptions.CadExistenceInFacade))
+                _canExecutes.Add(CadCanExecute);
+            if (s.HasFlag(Subscriptions.CloudExistenceInFacade))
+                _canExecutes.Add(CloudCanExecute);
+            if ((s & (Subscriptions.InstrumentExistenceInFacade | Subscriptions.CadExistenceInFacade | Subscriptions.CloudExistenceInFacade)) != 0)
+                _tokens.Add(Facade.FacadeContentInfo.ObservePropertyChanged().Subscribe(OnContentInfoPropertyChanged));
+            if (s.HasFlag(Subscriptions.PrimaryHudModelExists))
+            {
+                _canExecutes.Add(PrimaryHudModelExists);
+                _tokens.Add(Facade.EventAggregator.GetEvent<BecomeHudModel>().Subscribe(OnPrimaryHudModelChanged));
+            }
+            if (s.HasFlag(Subscriptions.InstrumentConnectionStatusChanged) && Aggregator != null)
+                _tokens.Add(Aggregator.GetEvent<InstrumentConnectedEvent>().Subscribe(OnInstrumentConnected));
+        }
+
         protected virtual bool PromptingCanExecute()
         {
             // Blocked while a prompt is active.

@@ -22,11 +22,7 @@ namespace UI.BusinessLogic.Commands
     {
         protected readonly List<Func<bool>> _canExecutes = new List<Func<bool>>();
 
-        /// <summary>
-        /// Read once when the type is first used. If no container exists then, Dispatcher and
-        /// Aggregator stay null for the whole process.
-        /// </summary>
-        protected static readonly IServiceLocator Injector = IoC.Current?.Container;
+        protected static IServiceLocator Injector => IoC.Current?.Container;
 
         protected static IDispatcher Dispatcher => Injector?.GetInstance<IDispatcher>();
 

@@ -173,7 +173,9 @@ namespace UI.BusinessLogic.DisplayProperties
 
         protected virtual DisplayConverter Converter => Facade?.Invoke()?.Building?.Converter;
 
-        protected virtual IDisplayFormatter DisplayFormatter => Converter?.DisplayFormatter;
+        // The building's formatter, not the (overridable) Converter's: the per-instrument values build their
+        // converter from this formatter.
+        protected virtual IDisplayFormatter DisplayFormatter => Facade?.Invoke()?.Building?.Converter?.DisplayFormatter;
 
         public new Func<TEdit> DataSource { get; set; }
 

@@ -311,7 +311,7 @@ public class SelectionHolder : GarsaliaLightVmBase, ISelectionHolder
     public void Remove(IDataTreeNode node)
     {
         var item = _selection.OfType<IDataTreeNode>().FirstOrDefault(s => s == node);
-        Remove(item);
+        Remove((ISelectedItem)item);
     }
     public bool IsSelected(IComponentSelection component)
     {

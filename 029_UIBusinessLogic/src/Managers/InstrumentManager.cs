@@ -99,11 +99,11 @@ namespace UI.BusinessLogic.Managers
             AddInAssemblyDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Nordwick", appDataSubFolder);
             
             // If the per-version folder is missing, the error is logged and add-ins are searched
-            // for in the working directory instead.
+            // for in the program folder instead.
             if (!Directory.Exists(AddInAssemblyDirectory))
             {
-                logger.Error(AddInAssemblyDirectory + " addin directory DNE.  Defaulting to " + System.Environment.CurrentDirectory);
-                AddInAssemblyDirectory = Environment.CurrentDirectory;
+                logger.Error(AddInAssemblyDirectory + " addin directory DNE.  Defaulting to the program folder");
+                AddInAssemblyDirectory = Path.GetDirectoryName(typeof(InstrumentManager).Assembly.Location);
             }
 
             // UriBuilder plus UnescapeDataString turns the assembly location into a plain file
@@ -508,7 +508,7 @@ namespace UI.BusinessLogic.Managers
 
         public InstrumentModel GetLocalModelData(string modelFileName, string modelID)
         {
-            var path = ModelingDirectory + "\\" + modelFileName;
+            var path = Path.Combine(ModelingDirectory, modelFileName);
             InstrumentModel mod = null;
             if (File.Exists(path))
             {

@@ -35,7 +35,7 @@ namespace UI.BusinessLogic.Prompting
             // The view model has to be initialized with both clouds before the pane shows it and
             // the marker step reads its bundles.
             _cloudToCloudViewModel.Initialize(_cloud1Holder.Toy, _cloud2Holder.Toy);
-            Injector.GetInstance<IWorkspaceManager>().AddPane(PaneType.CloudToCloudAlignment, _cloudToCloudViewModel);
+            Injector.GetInstance<IWorkspaceManager>().AddPane(PaneType.CloudToCloud, _cloudToCloudViewModel);
             await StepComplete(new AddCloudToCloudMarkerStep(_cloudToCloudViewModel) { IsCopy = true }.Yield());
         }
 

@@ -38,7 +38,7 @@ namespace UI.BusinessLogic.Prompting
             // opened first; LoadItems below relies on it being set by then.
             if (Facade.PropertyPanelViewModel == null)
             {
-                GarsaliaLightVmBase.Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.Properties);
+                GarsaliaLightVmBase.Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyMap);
             }
             // Toys that have no wrapping view model are dropped rather than passed to the panel as
             // null.

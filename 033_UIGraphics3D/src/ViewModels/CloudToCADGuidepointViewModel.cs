@@ -156,12 +156,12 @@ namespace UI.Graphics3D.ViewModels
 
         public LocationOnCADMarker UpdateCADHoverMarker(ICadComponentSelection cadSelection)
         {
-            LocationOnCADMarker cadMarker = Facade.CadHelper.GenerateCadMarker(cadSelection, CadExtractionMode.Point, CadLocationType.Interior);
+            LocationOnCADMarker cadMarker = Facade.CadHelper.GenerateCadMarker(cadSelection, CadExtractionMode.Point, CadLocationType.HoverPosition);
             HoverCadMarker.CadInfo = cadMarker.CadInfo;
             HoverCadMarker.Normal = cadMarker.Normal;
             HoverCadMarker.Pt = cadMarker.Pt;
             HoverCadMarker.ShowOnMouseOver = true;
-            HoverCadMarker.Type = CadLocationType.Interior;
+            HoverCadMarker.Type = CadLocationType.HoverPosition;
             return HoverCadMarker;
         }
 

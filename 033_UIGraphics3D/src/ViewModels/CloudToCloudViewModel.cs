@@ -1,4 +1,6 @@
+using GARSALIA.Core;
 using GARSALIA.GraphicsPanes;
+using Strings = UI.Localization.Strings;
 using GARSALIA.Data.Metrology;
 using System.Collections.Generic;
 using GARSALIA.Graphics;

@@ -27,6 +27,7 @@ using UI.Interfaces.PopupViews;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Graphics3D.ViewModels
 {
@@ -77,11 +78,11 @@ namespace UI.Graphics3D.ViewModels
                 CrossSectionCutViewsManager.RemovingCutToyView(this);
                 return;
             }
-            // The graphics pane is built only on the first call. Its role depends on ViewMode: 2D
-            // for Default, 3D otherwise. Only the Default mode gets a callout overlay.
+            // The graphics pane is built only on the first call. Its role depends on ViewMode: the
+            // cross-section view for Default, the report or layout one otherwise. Only the Default mode gets a callout overlay.
             if (GraphicsPaneViewModel is null)
             {
-                GraphicsPaneViewModel = new GraphicsPaneViewModel(Facade, true, ViewMode == CrossSectionViewMode.Default ? GraphicViewRole.CrossSection2D : GraphicViewRole.CrossSection3D, new GraphicSettings(DisplayMode.Artistic, Projection.Ortho));
+                GraphicsPaneViewModel = new GraphicsPaneViewModel(Facade, true, ViewMode == CrossSectionViewMode.Default ? GraphicViewRole.CrossSection : ViewMode == CrossSectionViewMode.Report ? GraphicViewRole.ReportCrossSection : GraphicViewRole.CrossSectionInLayout, new GraphicSettings(DisplayMode.Artistic, Projection.Ortho));
                 if (ViewMode == CrossSectionViewMode.Default)
                     CalloutOverlayViewModel = new CalloutOverlayViewModel(Facade, BuildCalloutList, GraphicsPaneViewModel);
             }
@@ -218,7 +219,7 @@ namespace UI.Graphics3D.ViewModels
                 {
                     // Choices are the cuts of the parent analysis, and the selection is the
                     // current cut. A null selection is allowed.
-                    _sectionList = new SelectableValue<CrossSectionCutToy>(allowNullSelection: true, () =>
+                    _sectionList = new SelectableValue<CrossSectionCutToy>(listCanChange: true, () =>
                     {
                         var xsCutAlbum = CrossSectionCutToy.GetParentCrossSectionAnalysis();
                         return xsCutAlbum?.GetSectionCuts();
@@ -332,7 +333,7 @@ namespace UI.Graphics3D.ViewModels
             var gs = CutToyVm.GraphicSettings;
             // An initial camera is computed only when this cut has no stored state yet, so a saved
             // view is kept.
-            gs.CameraState ??= CutToyVm.GetUpdatedCrossSectionCameraState(initial: true, GraphicsPane);
+            gs.CameraState ??= CutToyVm.GetUpdatedCrossSectionCameraState(initializing: true, GraphicsPane);
 
             GraphicsPaneViewModel.GraphicSettings = gs;
             GraphicsPaneViewModel.PushSettingsToPane();
@@ -345,9 +346,9 @@ namespace UI.Graphics3D.ViewModels
                 // Each token is disposed before re-registering, so repeated SetToy calls do not
                 // stack handlers from earlier cuts.
                 _crossSectionViewEventToken?.Dispose();
-                _crossSectionViewEventToken = CutToyVm.ViewEventManager.Register(CrossSectionViewEvents.CrossSectionSelectionChange, () => GraphicsPane.SetCameraState(CutToyVm.GetUpdatedCrossSectionCameraState(false, GraphicsPane)));
+                _crossSectionViewEventToken = CutToyVm.ViewEventManager.Register(CrossSectionViewEvents.ReverseView, () => GraphicsPane.SetCameraState(CutToyVm.GetUpdatedCrossSectionCameraState(false, GraphicsPane)));
                 _onMouseOverEventToken?.Dispose();
-                _onMouseOverEventToken = GraphicsPaneViewModel.EventManager.Register(GraphicsPaneEvent.MouseOver, payload =>
+                _onMouseOverEventToken = GraphicsPaneViewModel.EventManager.Register(GraphicsPaneEvent.OnMouseOver, payload =>
                 {
                     // Hover highlighting is suppressed while a prompt workflow is running.
                     if (Facade.PromptingManager.PromptingActive)
@@ -368,7 +369,7 @@ namespace UI.Graphics3D.ViewModels
                     }
                 });
                 _onMouseLeaveEventToken?.Dispose();
-                _onMouseLeaveEventToken = GraphicsPaneViewModel.EventManager.Register(GraphicsPaneEvent.MouseLeave, payload =>
+                _onMouseLeaveEventToken = GraphicsPaneViewModel.EventManager.Register(GraphicsPaneEvent.OnMouseLeave, payload =>
                 {
                     if (Facade.PromptingManager.PromptingActive)
                         return;
@@ -395,8 +396,8 @@ namespace UI.Graphics3D.ViewModels
                     IgnoreCADEdges = false,
                 };
                 _refreshToken?.Dispose();
-                // A ping from the cut's view model triggers a refresh of this pane's bound values.
-                _refreshToken = CutToyVm.EventManager.Register(ToyVmEvent.Ping, () =>
+                // A finished refresh of the cut's view model triggers a refresh of this pane's bound values.
+                _refreshToken = CutToyVm.EventManager.Register(ToyVmEvent.Refreshed, () =>
                {
                    Facade.RequestRefresh(this);
                });

@@ -12,6 +12,7 @@ using GARSALIA.Graphics;
 using GARSALIA.Logging;
 using Prism.Commands;
 using Prism.Events;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
@@ -504,7 +505,7 @@ namespace UI.Graphics3D.ViewModels
             {
                 if (_eventManager is null)
                 {
-                    _eventManager = new EventManagerWithParameter<GraphicsPaneEvent>(GraphicsPaneEvent.GraphicsPaneUpdated);
+                    _eventManager = new EventManagerWithParameter<GraphicsPaneEvent>(GraphicsPaneEvent.Dispose);
                 }
                 return _eventManager;
             }
@@ -518,8 +519,8 @@ namespace UI.Graphics3D.ViewModels
         {
             LayoutWrapper?.Dispose();
             _eventManager?.Dispose();
-            // GraphicsPane can still be null here if SetPane was never called.
-            Facade.GraphicsPaneMgr.RemovePane(GraphicsPane);
+            // GraphicsPane is still null here if SetPane was never called.
+            if (GraphicsPane != null) Facade.GraphicsPaneMgr.RemovePane(GraphicsPane);
             _onPaneCreated.Clear();
             ColorBarOverlay.Dispose();
             logger.Info($"Shutdown and removed graphics panel. ");
@@ -714,7 +715,7 @@ namespace UI.Graphics3D.ViewModels
                         }
                     }
 
-                    EventManager.Fire(GraphicsPaneEvent.GraphicsPaneMouseEnter, selObInfo);
+                    EventManager.Fire(GraphicsPaneEvent.OnMouseOver, selObInfo);
                     break;
                 case MouseOverEventType.Loiter:
                     // Movement inside one toy can cross from one component to another, so leave
@@ -757,7 +758,7 @@ namespace UI.Graphics3D.ViewModels
                         }
                     }
 
-                    EventManager.Fire(GraphicsPaneEvent.GraphicsPaneMouseExit, selObInfo);
+                    EventManager.Fire(GraphicsPaneEvent.OnMouseLeave, selObInfo);
                     break;
             }
         }
@@ -775,7 +776,7 @@ namespace UI.Graphics3D.ViewModels
                 var toy = (selObInfo.Ob as IExposeToy)?.GetToy();
                 if (toy != null)
                 {
-                    EventManager.Fire(GraphicsPaneEvent.ObjectVisibilityChanged, toy.GetFirstHolderOfMe().GetViewModel());
+                    EventManager.Fire(GraphicsPaneEvent.RequestContextMenu, toy.GetFirstHolderOfMe().GetViewModel());
                 }
                 return;
             }
@@ -833,7 +834,7 @@ namespace UI.Graphics3D.ViewModels
             // assume the UI thread.
             Task.Run(() =>
             {
-                EventManager.Fire(GraphicsPaneEvent.GraphicsPaneCameraChanged, null);
+                EventManager.Fire(GraphicsPaneEvent.CameraChanged, null);
             });
         }
 

@@ -7,7 +7,6 @@ namespace UI.Reporting.Wpf.Helpers
     using BusinessLogic.ViewModels.Toys;
     using BusinessLogic.ViewModels.Toys.Drawings;
     using BusinessLogic.ViewModels.Toys.ReportOptions;
-    using Graphics3D.Helpers;
     using Graphics3D.ViewModels;
     using Interfaces;
     using Interfaces.Data;
@@ -102,7 +101,7 @@ namespace UI.Reporting.Wpf.Helpers
                 FrameworkElement content = null;
                 switch (annotation.AnnotationType)
                 {
-                    case AnnotationType.Textbox:
+                    case AnnotationType.TextBox:
                         itemView = new TextboxItemWrapper(toyVm);
 
                         content = new DrawingTextBoxView();

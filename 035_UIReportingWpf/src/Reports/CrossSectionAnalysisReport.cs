@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Reporting.Wpf.Helper;
 
 namespace UI.Reporting.Wpf.Reports
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Reporting.Wpf.Helper;
 
 namespace UI.Reporting.Wpf.Reports
 {

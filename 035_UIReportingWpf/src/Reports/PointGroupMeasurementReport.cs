@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Reporting.Wpf.Helper;
 using GARSALIA.Data.Framework;
 
 namespace UI.Reporting.Wpf.Reports

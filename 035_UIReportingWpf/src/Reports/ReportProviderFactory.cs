@@ -7,15 +7,12 @@ using System.Windows;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.BusinessLogic.ViewModels.Toys.ReportOptions;
-using UI.BusinessLogic.ViewModels.Toys.Reportable;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
-using UI.Interfaces.Toys;
 using UI.Reporting.Reports;
 using UI.Reporting.Wpf.Reports.AlignmentReports;
 using UI.Reporting.Wpf.Reports.ConstructionReports;
-using UI.Reporting.Wpf.Reports.FeatureReports;
 using UI.Reporting.Wpf.Reports.PhysicalToyReports;
 
 namespace UI.Reporting.Wpf.Reports;
@@ -76,6 +73,8 @@ public class ReportProviderFactory : IReportProviderFactory
 
         return elements;
     }
+
+    object IReportProviderFactory.GetNewProviderFromObjectType(Toy toy, IFacade facade) => GetNewProviderFromObjectType(toy, facade);
 
     public IReportProvider GetNewProviderFromObjectType(Toy toy, IFacade facade)
     {

@@ -1,7 +1,6 @@
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
-using GARSALIA.Data.Metrology.Criteria;
-using GARSALIA.Data.Metrology.FeatureExtraction;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,10 +6,8 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.ReportOptions;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Reporting.Wpf.Helper;
 using UI.Settings;
 using UI.Settings.Base;
-using UI.Settings.ProfileContainer;
 
 namespace UI.Reporting.Wpf.Reports
 {

@@ -46,5 +46,24 @@ namespace UI.Reporting.Wpf.RichTextBoxCommands
         }
 
         public static readonly RtfFormatProvider RtfFormatter = new RtfFormatProvider();
+
+        /// <summary>
+        /// Changes the given boxes, keeping each one's text before and after, and runs one text
+        /// command holding them all, so the change is undone as one step.
+        /// </summary>
+        internal static void RunOnBoxes(Dictionary<DrawingAnnotation, RadRichTextBox> boxes, List<DrawingAnnotation> boxesToChange, Action<RadRichTextBox> change, IFacade facade)
+        {
+            if (!boxesToChange.Any())
+                return;
+            var undoRtfs = new Dictionary<DrawingAnnotation, string>();
+            var redoRtfs = new Dictionary<DrawingAnnotation, string>();
+            foreach (var k in boxesToChange)
+            {
+                undoRtfs.Add(k, RtfFormatter.Export(boxes[k].Document));
+                change(boxes[k]);
+                redoRtfs.Add(k, RtfFormatter.Export(boxes[k].Document));
+            }
+            new SetDrawingTextBoxTextCommand(facade, redoRtfs, undoRtfs).Run();
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System.Windows;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Base;
-using UI.Injection.Data;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Reporting.Wpf.Helpers;

@@ -12,7 +12,7 @@ using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces.Reports;
 using UI.Reporting.Wpf.Helpers;
-using UI.Reporting.Wpf.RichTextBox.Helpers;
+using UI.Reporting.Wpf.RichTextBoxCommands;
 using UI.Reporting.Wpf.Views;
 using UI.Interfaces.Commands.Base;
 

@@ -11,7 +11,6 @@ using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels;
-using UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingGraphicalItemViewModels;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.Localization;

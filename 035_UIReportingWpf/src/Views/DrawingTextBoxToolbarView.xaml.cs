@@ -20,6 +20,7 @@ using UI.Interfaces.Reports;
 using UI.Localization;
 using UI.Reporting.Wpf.Helpers;
 using UI.Reporting.Wpf.ViewModels;
+using UI.Reporting.Wpf.RichTextBoxCommands;
 using UI.WpfCore.Base;
 using UI.WpfCore.Services;
 

@@ -311,6 +311,11 @@ namespace UI.Reporting.Wpf.Views
         /// </summary>
         public IGraphicSettings GetGraphicsSettings => ViewModel.DrawingViewModel.DrawingItems.OfType<DrawingGraphicalBaseToyViewModel>().FirstOrDefault(g => g.InEditMode)?.GraphicSettings;
 
+        /// <summary>
+        /// Get the color bar overlay of the graphics pane of the item that is selected
+        /// </summary>
+        public global::UI.Data.Data.IColorBarOverlay GetColorBarOverlay => (ViewModel.DrawingViewModel.DrawingItems.OfType<DrawingGraphicalBaseToyViewModel>().FirstOrDefault(g => g.InEditMode)?.GraphicsPaneViewModel as global::UI.Graphics3D.ViewModels.GraphicsPaneViewModel)?.ColorBarOverlay;
+
         #region Mouse Events
 
         #region Canvas

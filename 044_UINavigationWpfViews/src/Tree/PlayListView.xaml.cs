@@ -14,6 +14,7 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using UI.Navigation.ViewModels.Tree;
+using UI.WpfCore.Behaviors;
 using UI.WpfCore.Controls;
 using UI.WpfCore.Views;
 using UI.BusinessLogic.ViewModels.Toys.PlayToys;
@@ -207,6 +208,16 @@ namespace UI.Navigation.Wpf.Views.Tree
         {
             get { return DataContext; }
             set { DataContext = value; }
+        }
+
+        /// <summary>
+        /// The toys of the cubbies dragged from the tree, or null when the drop carries no tree drag
+        /// data (for example files or text from elsewhere).
+        /// </summary>
+        private static List<Toy> GetToysFromTreeDrop(DragEventArgs e)
+        {
+            var details = e.Data?.GetData("DragData") as DropIndicationDetails;
+            return details?.CurrentDraggedCubbies?.Select(c => c.GetToy()).ToList();
         }
     }
 }

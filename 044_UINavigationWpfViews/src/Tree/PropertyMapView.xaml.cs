@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows;
 using UI.Interfaces.UI;
+using UI.Navigation.ViewModels;
 using UI.Navigation.ViewModels.Tree;
 using UI.WpfCore.Views;
 using System;
@@ -27,7 +28,7 @@ namespace UI.Navigation.Wpf.Views.Tree
         }
 
         /// <summary>
-        /// Each new PropertyMapViewModel replaces the earlier PanelSorted subscription, so only the
+        /// Each new PropertyMapViewModel replaces the earlier ItemsChanged subscription, so only the
         /// current model rebuilds the panel; other data context values are ignored and keep the old
         /// one.
         /// </summary>
@@ -37,7 +38,7 @@ namespace UI.Navigation.Wpf.Views.Tree
             _vm = vm;
 
             _token?.Dispose();
-            _token = _vm.EventManager.Register(PropertyMapViewModel.Events.PanelSorted, async (o) => { await InitializePanel();});
+            _token = _vm.EventManager.Register(PropertyMapViewModel.Events.ItemsChanged, async (o) => { await InitializePanel();});
 
             await InitializePanel();
         }

@@ -18,6 +18,8 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
+using Key = System.Windows.Input.Key;
+using ModifierKeys = System.Windows.Input.ModifierKeys;
 using UI.Navigation.ViewModels.Tree;
 using UI.Navigation.Wpf.Behaviors;
 using UI.WpfCore;

@@ -8,6 +8,7 @@ using GARSALIA.Data.Framework;
 using Telerik.Windows.Controls;
 using UI.Interfaces.Managers;
 using UI.Interfaces.UI;
+using ModifierKeys = System.Windows.Input.ModifierKeys;
 using UI.WpfCore.Views;
 
 namespace UI.Navigation.Wpf.Views.Tree
@@ -46,11 +47,11 @@ namespace UI.Navigation.Wpf.Views.Tree
                 // default cursor.
                 if (Keyboard.Modifiers == ModifierKeys.Alt)
                 {
-                    Cursor = CursorManager.GetCursor(SaCursors.DropItems);
+                    Cursor = (Cursor)CursorManager.GetCursor(SaCursors.DropItems);
                 }
                 else
                 {
-                    Cursor = CursorManager.GetCursor(SaCursors.Default);
+                    Cursor = (Cursor)CursorManager.GetCursor(SaCursors.Default);
                 }
                 
             }));

@@ -28,7 +28,7 @@ namespace IN_UserScripts.Actions
             {
                 if (ToggleSelected)
                 {
-                    workspaceMan.ClosePanel(PaneType.PropertyPanel);
+                    workspaceMan.ClosePanel(PaneType.PropertyMap);
                 }
                 else
                 {
@@ -39,7 +39,7 @@ namespace IN_UserScripts.Actions
             {
                 // The view model may still be null right after OpenPanel, hence the
                 // null-conditional on the next line.
-                workspaceMan.OpenPanel(PaneType.PropertyPanel);
+                workspaceMan.OpenPanel(PaneType.PropertyMap);
                 ((IPropertyMap)Facade.PropertyPanelViewModel)?.LoadItems(Facade.SelectionManager.SelectedToyViewModels);
             }
 

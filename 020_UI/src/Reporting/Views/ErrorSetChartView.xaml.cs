@@ -18,6 +18,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Key = UI.Interfaces.UI.Key;
 using ModifierKeys = UI.Interfaces.UI.ModifierKeys;
+using Size = System.Windows.Size;
 
 #endregion
 

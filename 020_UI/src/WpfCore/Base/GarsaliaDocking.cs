@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Docking;
-using UI.BusinessLogic.BusinessLogicInterfaces.Docking;
 
 namespace UI.WpfCore.Base
 {

@@ -1,7 +1,6 @@
 using Prism.Events;
 using System.Windows;
 using System.Windows.Input;
-using UI.BusinessLogic.BusinessLogicInterfaces.Docking;
 
 namespace UI.WpfCore.Base
 {

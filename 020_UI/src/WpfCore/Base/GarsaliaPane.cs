@@ -4,7 +4,6 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Docking;
 using GARSALIA.Core;
-using UI.BusinessLogic.Facade.UI;
 using UI.WpfCore.Base;
 
 namespace UI.WpfCore.Base

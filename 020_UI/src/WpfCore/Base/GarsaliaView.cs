@@ -3,10 +3,6 @@ using System.Windows.Controls;
 using GARSALIA.Core;
 using Prism.Events;
 using Telerik.Windows.Controls;
-using UI.BusinessLogic.Events;
-using UI.BusinessLogic.Events.Docking;
-using UI.BusinessLogic.Events.Inspection;
-using UI.BusinessLogic.Facade.UI;
 using UI.WpfCore.Base;
 using UI.WpfCore.WindowSupport;
 using Telerik.Windows;
@@ -30,9 +26,9 @@ namespace UI.WpfCore.Base
         protected GarsaliaView()
         {
             HorizontalAlignment = HorizontalAlignment.Stretch;
-            VerticalAlignment = VerticalAlignment.Stretch;
+            VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
             HorizontalContentAlignment = HorizontalAlignment.Stretch;
-            VerticalContentAlignment = VerticalAlignment.Stretch;
+            VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch;
 
             Loaded += OnLoaded;
             Unloaded += OnUnloaded;

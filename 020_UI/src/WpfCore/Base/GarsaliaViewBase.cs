@@ -6,10 +6,6 @@ using System.Windows.Controls;
 using GARSALIA.Core;
 using Prism.Events;
 using Telerik.Windows.Controls;
-using UI.BusinessLogic.Events;
-using UI.BusinessLogic.Events.Docking;
-using UI.BusinessLogic.Events.Inspection;
-using UI.BusinessLogic.Facade.UI;
 using UI.WpfCore.Base;
 using UI.WpfCore.WindowSupport;
 using Telerik.Windows;
@@ -59,9 +55,9 @@ namespace UI.WpfCore.Base
             var vmName = $"{typeName}Model";
 
             HorizontalAlignment = HorizontalAlignment.Stretch;
-            VerticalAlignment = VerticalAlignment.Stretch;
+            VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
             HorizontalContentAlignment = HorizontalAlignment.Stretch;
-            VerticalContentAlignment = VerticalAlignment.Stretch;
+            VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch;
 
             // In the designer no view model is resolved and no load or unload hooks are attached.
             if (!DesignerProperties.GetIsInDesignMode(this))

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using UI.BusinessLogic.Facade;
-using UI.Interfaces.CubbyTree;
 
 
 namespace UI.WpfCore.Behaviors

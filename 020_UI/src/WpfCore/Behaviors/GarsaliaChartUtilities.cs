@@ -9,7 +9,6 @@ using System.Collections.Specialized;
 using UI.BusinessLogic.Bindables.Components;
 
 using Telerik.Charting;
-using Telerik.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
 

@@ -12,11 +12,8 @@ using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Facade;
-using UI.BusinessLogic.Invocation;
-using UI.BusinessLogic.Services;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.WpfCore.CoreLogic;
-using UI.Interfaces.Injection;
 using UI.Interfaces.UI;
 using DragEventArgs = Telerik.Windows.DragDrop.DragEventArgs;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
@@ -393,7 +390,7 @@ namespace UI.WpfCore.Behaviors
                 // show 5, and the text is formatted with 3. With 5 or fewer the text is empty.
                 var count = value.Count;
                 TruncationText = count > MAX_LIST_SIZE ?
-                    string.Format(Localization.Strings.NMoreForDragVisual, count - MAX_LIST_SIZE)
+                    string.Format(UI.Localization.Strings.NMoreForDragVisual, count - MAX_LIST_SIZE)
                     : string.Empty;
                 // Both properties are derived from the list, so each assignment re-raises them.
                 RaisePropertyChanged(nameof(TruncationText));
@@ -409,7 +406,7 @@ namespace UI.WpfCore.Behaviors
         {
             get
             {
-                return string.Format(Localization.Strings.Drop__0_, this.CurrentDropPosition);
+                return string.Format(UI.Localization.Strings.Drop__0_, this.CurrentDropPosition);
             }
         }
 

@@ -5,6 +5,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Commands.Base;
 using UI.BusinessLogic.Facade;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;

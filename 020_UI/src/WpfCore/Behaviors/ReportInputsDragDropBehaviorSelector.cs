@@ -1,7 +1,6 @@
 using System.Windows;
 using Telerik.Windows.Controls;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Bindables.Base;
 using UI.BusinessLogic.Facade;
 using System.Windows.Controls;
 

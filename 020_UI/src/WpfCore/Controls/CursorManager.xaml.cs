@@ -15,7 +15,6 @@ using UI.Settings;
 using GARSALIA.Logging;
 using System.Composition;
 using UI.Interfaces;
-using GARSALIA.Core.GarsaliaApplication;
 using UI.BusinessLogic;
 
 namespace UI.WpfCore.Controls

@@ -64,9 +64,9 @@ namespace UI.WpfCore.Controls
 
             switch (status)
             {
-                // Idle and Errored use the same red palette as Disconnected.
+                // Idle and Error use the same red palette as Disconnected.
                 case InstrumentState.Idle:
-                case InstrumentState.Errored:
+                case InstrumentState.Error:
                     control.Color1.Color = Color.FromRgb(225, 126, 45);
                     control.Color2.Color = Color.FromRgb(250, 36, 36);
                     control.Color3.Color = Color.FromRgb(125, 18, 18);
@@ -101,7 +101,7 @@ namespace UI.WpfCore.Controls
                     control.AnimateToMeasuring();
                     break;
 
-                case InstrumentState.Ready:
+                case InstrumentState.Normal:
                     control.Color1.Color = Color.FromRgb(84, 178, 120);
                     control.Color2.Color = Color.FromRgb(54, 122, 54);
                     control.Color3.Color = Color.FromRgb(27, 61, 27);

@@ -122,10 +122,10 @@ namespace UI.WpfCore.Controls
         private void SetupTooltip()
         {
             var strFirst = string.Format(Strings.First_Measurement___0_,
-                UI.BusinessLogic.Helpers.StringConverterHelper.GetMeasurementTime(FirstMeasurementTime));
+                UI.BusinessLogic.StringConverterHelper.GetMeasurementTime(FirstMeasurementTime));
 
             var strLast = string.Format(Strings.Last_Measurement___0_,
-                UI.BusinessLogic.Helpers.StringConverterHelper.GetMeasurementTime(LastMeasuredTime));
+                UI.BusinessLogic.StringConverterHelper.GetMeasurementTime(LastMeasuredTime));
 
             MeasurementsTooltip = strFirst + Environment.NewLine + strLast;
         }

@@ -34,12 +34,12 @@ namespace UI.WpfCore.Controls
             {
                 case PowerType.Mains:
                     return MainsPowerTemplate;
-                // Power and Cas share the battery template.
-                case PowerType.Power:
-                case PowerType.Cas:
+                // Battery and BatteryProblem share the battery template.
+                case PowerType.Battery:
+                case PowerType.BatteryProblem:
                     return BatteryTemplate;
                 
-                case PowerType.POE:
+                case PowerType.PowerOverEthernet:
                     return POETemplate;
             }
 

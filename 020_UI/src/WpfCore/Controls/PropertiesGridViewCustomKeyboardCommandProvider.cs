@@ -4,7 +4,6 @@ using System.Windows.Input;
 using GARSALIA.Logging;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using UI.BusinessLogic.Bindables.Interfaces;
 
 namespace UI.WpfCore.Controls
 {

@@ -13,6 +13,7 @@ using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.UI;
 using UI.WpfCore.Behaviors;
+using Key = System.Windows.Input.Key;
 
 namespace UI.WpfCore.Controls
 {

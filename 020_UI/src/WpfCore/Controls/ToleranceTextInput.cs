@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using Prism.Commands;
 using Telerik.Windows.Controls;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Injection;
@@ -95,7 +96,7 @@ namespace UI.WpfCore.Controls
                     // Re-raises BindableText on the view model so the display updates even when
                     // the source value did not change.
                     var radicalMtiVmBase = (e.Source as ToleranceTextInput).DataContext as GarsaliaLightVmBase;
-                    if (radicalMtiVmBase != null) radicalMtiVmBase.RaisePropertyChanged(nameof(radicalMtiVmBase.BindableText));
+                    if (radicalMtiVmBase != null) radicalMtiVmBase.RaisePropertyChanged("BindableText");
 
                     // After a valid Enter, focus moves to the shell body; BeginInvoke delays this
                     // until key handling has finished.
@@ -276,7 +277,7 @@ namespace UI.WpfCore.Controls
             var control = dependencyObject as ToleranceTextInput;
             if (control?.ClearButtonCommand == null) return;
 
-            control.ClearCommand = new DelegateCommand(arg => { ((ICommand)control.ClearButtonCommand).Execute(null); });
+            control.ClearCommand = new DelegateCommand<object>(arg => { ((ICommand)control.ClearButtonCommand).Execute(null); });
         }
     }
 }

@@ -1,8 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces;
+using IDoubleDisplayValue = UI.Interfaces.IDoubleBasedValue<double, double?>;
 
 namespace UI.WpfCore.Controls
 {

@@ -106,6 +106,17 @@ namespace UI.WpfCore.CoreLogic
             var fe = dependencyObject.Parent as FrameworkElement ?? VisualTreeHelper.GetParent(dependencyObject) as FrameworkElement;
             return fe as T ?? FindAncestor<T>(fe);
         }
+
+        /// <summary>
+        /// Walks up the tree like FindAncestor and returns the first ancestor implementing the
+        /// interface <typeparamref name="T"/>, or null.
+        /// </summary>
+        public static T FindInterfacedAncestor<T>(this FrameworkElement dependencyObject) where T : class
+        {
+            if (dependencyObject == null) return null;
+            var fe = dependencyObject.Parent as FrameworkElement ?? VisualTreeHelper.GetParent(dependencyObject) as FrameworkElement;
+            return fe as T ?? FindInterfacedAncestor<T>(fe);
+        }
         /// <summary>
         /// Traverse the logical tree hierachy and list all controls that match <typeparamref name="T"/> 
         /// </summary>

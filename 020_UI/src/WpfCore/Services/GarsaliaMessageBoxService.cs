@@ -37,7 +37,7 @@ namespace UI.WpfCore.Services
         public event EventHandler PreviewShow;
 
         /// <summary> Display an error. </summary>
-        public void ShowError(string title, string header, string message, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.ParentWindow)
+        public void ShowError(string title, string header, string message, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.CenterOwner)
         {
             // Errors carry the stop icon and a single OK button; a null title falls back to the
             // localized error caption.
@@ -45,14 +45,14 @@ namespace UI.WpfCore.Services
         }
 
         /// <inheritdoc />
-        public void ShowInformation(string title, string header, string message, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.ParentWindow)
+        public void ShowInformation(string title, string header, string message, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.CenterOwner)
         {
             // Information boxes show no icon resource and a single OK button.
             ShowMessage(title, header, message, Interfaces.Dialogs.DialogIcon.Information, location);
         }
 
         /// <inheritdoc />
-        public void ShowWarning(string title, string header, string message, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.ParentWindow)
+        public void ShowWarning(string title, string header, string message, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.CenterOwner)
         {
             // Warnings use the exclamation icon with a single OK button.
             ShowMessage(title, header, message, Interfaces.Dialogs.DialogIcon.Warning, location);
@@ -110,7 +110,7 @@ namespace UI.WpfCore.Services
             return message.Result;
         }
 
-        private void ShowMessage(string title, string header, string message, Interfaces.Dialogs.DialogIcon icon, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.ParentWindow)
+        private void ShowMessage(string title, string header, string message, Interfaces.Dialogs.DialogIcon icon, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.CenterOwner)
         {
             var dialog = CreateDialog(title, header, message, icon, location);
 
@@ -123,7 +123,7 @@ namespace UI.WpfCore.Services
         /// Builds the preset options for each icon; Question defaults to No so that Enter does not
         /// confirm by accident.
         /// </summary>
-        private static GarsaliaMessageBox CreateDialog(string title, string header, string message, Interfaces.Dialogs.DialogIcon icon, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.ParentWindow)
+        private static GarsaliaMessageBox CreateDialog(string title, string header, string message, Interfaces.Dialogs.DialogIcon icon, GarsaliaMessageBox.StartupLocation location = GarsaliaMessageBox.StartupLocation.CenterOwner)
         {
             GarsaliaMessageBox dialog = null;
 

@@ -83,10 +83,10 @@ namespace UI.WpfCore.Services
                                      IconResource = "ExclamationIconForDialog",
                                      RightButton = Interfaces.Dialogs.DialogButton.Cancel,
                                      RightButtonShortcut = 'C',
-                                     MiddleButton = Interfaces.Dialogs.DialogButton.Saveas,
+                                     MiddleButton = Interfaces.Dialogs.DialogButton.SaveAs,
                                      MiddleButtonShortcut = 'S',
                                      DefaultButton = Interfaces.Dialogs.DialogButton.Cancel,
-                                     Location = GarsaliaMessageBox.StartupLocation.ParentWindow
+                                     Location = GarsaliaMessageBox.StartupLocation.CenterOwner
                                  };
 
                 var result = IoC.Current.Container.GetInstance<IGarsaliaMessageBoxService>().ShowCustom(msgOptions);
@@ -96,7 +96,7 @@ namespace UI.WpfCore.Services
                     case Interfaces.Dialogs.DialogButton.Cancel:
                         // Cancel in the locked-file box counts as the user cancelling the save.
                         return false;
-                    case Interfaces.Dialogs.DialogButton.Saveas:
+                    case Interfaces.Dialogs.DialogButton.SaveAs:
                         // Save As reopens the dialog recursively until an unlocked file is chosen
                         // or the user cancels; a null result becomes false here.
                         return this.ShowDialog().GetValueOrDefault();

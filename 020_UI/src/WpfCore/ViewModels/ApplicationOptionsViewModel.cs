@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows.Input;
 using IronPython.Runtime.Operations;
 using Prism.Commands;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
@@ -933,6 +934,11 @@ namespace UI.WpfCore.ViewModels
       }
 
       #endregion ViewBoss
+
+      /// <summary>
+      /// The project the options dialog works against, handed over before Show.
+      /// </summary>
+      public void SetFacade(IFacade facade) => Facade = facade;
 
       /// <summary>
       /// The order here matters. Each ResetInitialState call captures the current values as the

@@ -155,7 +155,7 @@ namespace UI.WpfCore.ViewModels
 
                         // The toast reports only CADToy selections; other selected objects are
                         // skipped without counting.
-                        var showToastPayload = new ShowToastPayload("Finished", $"Exported {exportCount} CAD Models to Desktop folder", ToastSeverity.Information);
+                        var showToastPayload = new ShowToastPayload("Finished", $"Exported {exportCount} CAD Models to Desktop folder", ToastSeverity.Info);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     }
                     catch (Exception e)
@@ -221,7 +221,7 @@ namespace UI.WpfCore.ViewModels
                 {
                     // A fresh object as ToastID lets the kill event target exactly this toast,
                     // published right after the show.
-                    var payload = new ShowToastPayload("Testing", "testing", ToastSeverity.Information)
+                    var payload = new ShowToastPayload("Testing", "testing", ToastSeverity.Info)
                     {
                         ToastID = new object()
                     };
@@ -349,7 +349,7 @@ namespace UI.WpfCore.ViewModels
                 var vm = toyVms[i];
                 // Passing the captured camState means every object is measured against the same
                 // camera, even if the live camera changes during the loop.
-                var windowExtents = pane.ComputeExtent(vm.Yield(), spheres: new List<Sphere>(), computeExtentCameraState: camState);
+                var windowExtents = pane.ComputeExtent(vm.Yield(), spheres: new List<Sphere>(), checkAtCameraState: camState);
                 if (windowExtents == null)
                 {
                     // A null extent is recorded as a test object with WasAbleToCompute false, so
@@ -485,7 +485,7 @@ namespace UI.WpfCore.ViewModels
                         var sp = new ShowToastPayload(
                             "Took out the Trash",
                             $"Garbage Collection completed in {sw.Elapsed.TotalMilliseconds} ms",
-                            ToastSeverity.Information);
+                            ToastSeverity.Info);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(sp);
                     }
                 });
@@ -545,7 +545,7 @@ namespace UI.WpfCore.ViewModels
                         successCount++;
                     }
 
-                    var showToastPayload = new ShowToastPayload("Save Completed", $"Saved {successCount} graphics diagnostic files", ToastSeverity.Information);
+                    var showToastPayload = new ShowToastPayload("Save Completed", $"Saved {successCount} graphics diagnostic files", ToastSeverity.Info);
                     Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                 });
             }
@@ -592,7 +592,7 @@ namespace UI.WpfCore.ViewModels
                         }
                     });
 
-                    var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported Job Data to CAD File", ToastSeverity.Information);
+                    var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported Job Data to CAD File", ToastSeverity.Info);
                     Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                 });
             }
@@ -625,7 +625,7 @@ namespace UI.WpfCore.ViewModels
                             ExportToCADFileCommand exportCommand = new ExportToCADFileCommand(Facade, Path.GetFileName(Facade.FilePathForDisplay), exportFP, exportItems, Facade.Settings.UnitsProfile.UnitsProfile);
 
                             await exportCommand.Run();
-                            var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported to " + exportFormat, ToastSeverity.Information);
+                            var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported to " + exportFormat, ToastSeverity.Info);
                             Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                         }
                     });
@@ -823,7 +823,7 @@ namespace UI.WpfCore.ViewModels
                         } 
                     });
 
-                    var toastPayload = new ShowToastPayload("Export Local Cloud Data", $"Exported {numPointsExported} points in {numCloudsExported} clouds", ToastSeverity.Information);
+                    var toastPayload = new ShowToastPayload("Export Local Cloud Data", $"Exported {numPointsExported} points in {numCloudsExported} clouds", ToastSeverity.Info);
                     Aggregator.GetEvent<ShowToastEvent>().Publish(toastPayload);
                 });
             }
@@ -839,7 +839,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         Facade.PauseBuildingChangeProcessor();
 
-                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Paused", "Change Processor Paused", ToastSeverity.Information); 
+                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Paused", "Change Processor Paused", ToastSeverity.Info); 
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     });
                 });
@@ -856,7 +856,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         Facade.ResumeBuildingChangeProcessor();
 
-                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Resumed", "Change Processor Resumed", ToastSeverity.Information);
+                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Resumed", "Change Processor Resumed", ToastSeverity.Info);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     });
                 });
@@ -897,7 +897,7 @@ namespace UI.WpfCore.ViewModels
             {
                 return new DelegateCommand(async () =>
                 {
-                    var showToastPayload = new ShowToastPayload("Testing Testing", "Lorem ipsum dolor sit amet, quo bonorum splendide urbanitas id, eum at primis torquatos, no mel stet omnes deleniti. Pri cu repudiare iracundia, vix cu accusam consectetuer. Usu ad iudico dolore nostrud, at sit tota voluptatum definitionem.", ToastSeverity.Information);
+                    var showToastPayload = new ShowToastPayload("Testing Testing", "Lorem ipsum dolor sit amet, quo bonorum splendide urbanitas id, eum at primis torquatos, no mel stet omnes deleniti. Pri cu repudiare iracundia, vix cu accusam consectetuer. Usu ad iudico dolore nostrud, at sit tota voluptatum definitionem.", ToastSeverity.Info);
                     showToastPayload.ToastIcon = "CylinderIcon";
                     showToastPayload.ToastColor = "WarningBrush";
                     showToastPayload.ToastIconHeight = 22;
@@ -929,7 +929,7 @@ namespace UI.WpfCore.ViewModels
                         // every selected object.
                         Facade?.GraphicsPaneMgr?.UpdateGraphicsForObjects(selected, 999);
 
-                        var showToastPayload = new ShowToastPayload("Update Requested", $"Requested graphical update for {selected.Count} selected objects", ToastSeverity.Information);
+                        var showToastPayload = new ShowToastPayload("Update Requested", $"Requested graphical update for {selected.Count} selected objects", ToastSeverity.Info);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     }
                     else
@@ -968,7 +968,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         Facade.AdjustBuildingChangeProcessorDelay(ProcessorMillisecondsDelay);
 
-                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Delay", $"Change Processor Delay set to {ProcessorMillisecondsDelay} milliseconds.", ToastSeverity.Information);
+                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Delay", $"Change Processor Delay set to {ProcessorMillisecondsDelay} milliseconds.", ToastSeverity.Info);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     });
                 });
@@ -1446,14 +1446,14 @@ namespace UI.WpfCore.ViewModels
                         var upd = new InstPakPowerSourceUpdate();
 
                         PowerSource dummyPowerUpdate = new PowerSource(new PowerObject("testMains1", PowerType.Mains, 100));
-                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testBattery1", PowerType.Battery1, 88));
-                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testBattery2", PowerType.Battery1, 12.5));
-                        var chargingBattery = new PowerObject("testChargingBattery", PowerType.Battery1, 26.8);
+                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testBattery1", PowerType.Battery, 88));
+                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testBattery2", PowerType.Battery, 12.5));
+                        var chargingBattery = new PowerObject("testChargingBattery", PowerType.Battery, 26.8);
                         chargingBattery.SetPowerLevel(29.4);
                         chargingBattery.SetChargingStateOn();
                         dummyPowerUpdate.PowerObjects.Add(chargingBattery);
-                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testPOE", PowerType.POE, 100));
-                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testBatteryProblem", PowerType.Problem, 0));
+                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testPOE", PowerType.PowerOverEthernet, 100));
+                        dummyPowerUpdate.PowerObjects.Add(new PowerObject("testBatteryProblem", PowerType.BatteryProblem, 0));
 
                         upd.powerSourceInfo = dummyPowerUpdate;
 
@@ -1648,7 +1648,7 @@ namespace UI.WpfCore.ViewModels
                 return new DelegateCommand(async () =>
                 {
                     var gatherer =
-                        new ExtractComponentInfoFromCADExtract(() => CadExtractionMode.EntityCentered,
+                        new ExtractComponentInfoFromCADExtract(() => CadExtractionMode.Center,
                         cadComponentSelection =>
                         {
                             try
@@ -1723,7 +1723,7 @@ namespace UI.WpfCore.ViewModels
                     facade.Building.Converter.BuildingUnits,
                     extractedSelectionPoint,
                     entityPath,
-                    extractFeatureTypes: true);
+                    enableSlotSearch: true);
             var subEntity = new CADModelEntity(
                 cadModel,
                 entityPath,
@@ -1873,7 +1873,7 @@ namespace UI.WpfCore.ViewModels
                                     var settings = new VectorGroupSettings()
                                     {
                                         Magnification = 2.0,
-                                        GraphicType = VectorGraphicType.Arrows,
+                                        GraphicType = VectorGraphicType.Arrow,
                                         LineThickness = 2
                                     };
                                     vectorGroupVm.VectorGroupSettings = settings;

@@ -134,7 +134,7 @@ namespace UI.WpfCore.ViewModels
                     // Several points may share entities; Distinct makes each one go to the delete
                     // command only once.
                     var allCubbiesToDelete = deleteCommands.SelectMany(cmd => cmd.CubbiesToDelete);
-                    var deleteCmd = new DeleteCommand(Facade, allCubbiesToDelete.Distinct(), DeletionMode.RemoveFromModel);
+                    var deleteCmd = new DeleteCommand(Facade, allCubbiesToDelete.Distinct(), DeletionMode.DeleteAll);
                     await deleteCmd.Run();
                 }
                 else if (selectedErrorItems.Any())

@@ -13,6 +13,7 @@ namespace UI.WpfCore.ViewModels {
     using UI.Interfaces.Attributes;
     using UI.Interfaces.Dialogs;
     using UI.Localization;
+    using Strings = UI.Localization.Strings;
 
     [Export(typeof(IExtractManyGeometriesFromCAD))]
     public class ExtractMultipleFeaturesFromCadViewModel : ViewBoss, IExtractManyGeometriesFromCAD {

@@ -57,7 +57,7 @@ namespace UI.WpfCore.ViewModels
             {
                 // Created once on first access. User edits are copied into _width, which the Save
                 // command reads.
-                return _widthValue = _widthValue ?? new IntValue(() => Facade)
+                return _widthValue = _widthValue ?? new IntValue(() => Facade, () => Strings.Width)
                 {
                     DataSource = () => _width,
                     OnUserChanged = () => { _width = _widthValue.BuildingValue; return null; },
@@ -69,7 +69,7 @@ namespace UI.WpfCore.ViewModels
             get
             {
                 // Same pattern as WidthValue, feeding _height.
-                return _heightValue = _heightValue ?? new IntValue(() => Facade)
+                return _heightValue = _heightValue ?? new IntValue(() => Facade, () => Strings.Height)
                 {
                     DataSource = () => _height,
                     OnUserChanged = () => { _height = _heightValue.BuildingValue; return null; },

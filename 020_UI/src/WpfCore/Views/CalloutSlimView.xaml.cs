@@ -6,7 +6,6 @@ using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
-using UI.Interfaces.Toys;
 using UI.WpfCore.Converters;
 
 namespace UI.WpfCore.Views

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Toys;
 
 namespace UI.WpfCore.Views
 {

@@ -13,7 +13,6 @@ using UI.Graphics3D.ViewModels;
 using UI.Interfaces.Commands.Base;
 using UI.Interfaces.Data;
 using UI.Interfaces.Prompting;
-using UI.Interfaces.Toys;
 using UI.WpfCore.Controls;
 using UI.WpfCore.Converters;
 

@@ -11,6 +11,7 @@ using UI.BusinessLogic.ViewModels;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Graphics3D.ViewModels;
 using UI.Interfaces.Data;
+using UI.Interfaces.Prompting;
 using UI.WpfCore.Converters;
 
 namespace UI.WpfCore.Views
@@ -107,7 +108,7 @@ namespace UI.WpfCore.Views
 
                 SetClampedPosition(left, top);
 
-                CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), priority: 999);
+                CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: 999);
             }
         }
 
@@ -130,7 +131,7 @@ namespace UI.WpfCore.Views
 
         protected void Toggle_OnClicked(object sender, RoutedEventArgs e)
         {
-            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), priority: 999);
+            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: 999);
         }
 
         protected void CalloutBody_OnSizeChanged(object sender, SizeChangedEventArgs e)
@@ -142,7 +143,7 @@ namespace UI.WpfCore.Views
             {
                 SetClampedPosition();
             }
-            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), priority: 999);
+            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: 999);
         }
     }
 }

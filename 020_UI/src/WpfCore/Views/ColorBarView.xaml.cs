@@ -8,6 +8,7 @@ using GARSALIA.Core;
 using UI.BusinessLogic.DisplayProperties;
 using UI.Interfaces.Data;
 using UI.Localization;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 #endregion
 namespace UI.WpfCore.Views
 {
@@ -139,7 +140,7 @@ namespace UI.WpfCore.Views
           for (var index = 0; index < displayStopList.Count; index++)
           {
             var displayStop = displayStopList[index];
-            var stop1 = new GradientStop { Color = displayStop.BelowColor, Offset = position };
+            var stop1 = new GradientStop { Color = (Color)displayStop.BelowColor, Offset = position };
             gs.Add(stop1);
             var isMinus = displayStop.Stop.StopType == ColorizerStopType.Minus && displayStop.Stop.IgnoreStop;
             var isPlus  = displayStop.Stop.StopType == ColorizerStopType.Plus  && displayStop.Stop.IgnoreStop;
@@ -192,7 +193,7 @@ namespace UI.WpfCore.Views
 
               // Two stops share each position, producing hard color steps rather than a smooth
               // blend.
-              var stop2 = new GradientStop { Color = nextDisplayStop.AboveColor, Offset = position };
+              var stop2 = new GradientStop { Color = (Color)nextDisplayStop.AboveColor, Offset = position };
               gs.Add(stop2);
             }
             else

@@ -13,6 +13,7 @@ using UI.Interfaces.Dialogs.WarningViews;
 using UI.Interfaces.UI;
 using UI.Localization;
 using UI.WpfCore.WindowSupport;
+using Key = System.Windows.Input.Key;
 
 namespace UI.WpfCore.Views
 {
@@ -52,13 +53,13 @@ namespace UI.WpfCore.Views
         {
             switch (vm.Location)
             {
-                case GarsaliaMessageBox.StartupLocation.Center:
+                case GarsaliaMessageBox.StartupLocation.CenterOwner:
                     this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     break;
                 case GarsaliaMessageBox.StartupLocation.CenterScreen:
                     this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                     break;
-                case GarsaliaMessageBox.StartupLocation.Manual:
+                case GarsaliaMessageBox.StartupLocation.None:
                     this.WindowStartupLocation = WindowStartupLocation.Manual;
                     break;
             }

@@ -19,6 +19,7 @@ using UI.WpfCore.Behaviors;
 using UI.WpfCore.Services;
 using Application = System.Windows.Application;
 using Key = UI.Interfaces.UI.Key;
+using Thickness = System.Windows.Thickness;
 
 namespace UI.WpfCore.WindowSupport
 {

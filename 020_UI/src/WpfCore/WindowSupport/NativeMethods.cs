@@ -119,6 +119,34 @@ internal class NativeMethods
 
 	public const int WM_WINDOWPOSCHANGING = 0x46;
 
+	public const int WM_WINDOWPOSCHANGED = 0x47;
+
+	/// <summary>
+	/// WM_SYSCOMMAND commands (wParam with the four low bits masked off).
+	/// </summary>
+	public const int SC_MOVE = 0xF010;
+
+	public const int SC_MINIMIZE = 0xF020;
+
+	public const int SC_MAXIMIZE = 0xF030;
+
+	public const int SC_RESTORE = 0xF120;
+
+	/// <summary>
+	/// WINDOWPLACEMENT.showCmd of a maximized window.
+	/// </summary>
+	public const int SW_SHOWMAXIMIZED = 3;
+
+	/// <summary>
+	/// MonitorFromWindow flags.
+	/// </summary>
+	public enum MonitorOptions
+	{
+		MONITOR_DEFAULTTONULL = 0,
+		MONITOR_DEFAULTTOPRIMARY = 1,
+		MONITOR_DEFAULTTONEAREST = 2
+	}
+
 	[DllImport("user32", EntryPoint = "GetWindowPlacement")]
 	public static extern bool GetWindowPlacement(IntPtr hwnd, ref WINDOWPLACEMENT winPlace);
 

@@ -7,7 +7,6 @@ using Telerik.Windows.Controls.Docking;
 using UI.BusinessLogic.Bindables.Instruments;
 using UI.Graphics3D.ViewModels;
 using UI.Interfaces.Managers;
-using UI.Localization.Resources;
 using UI.Scripting.ViewModels;
 using UI.WpfCore.Base;
 
@@ -27,14 +26,14 @@ namespace UI.WpfCore.WindowSupport
 		/// </summary>
 		private static readonly Dictionary<PaneType, string> SerializationTagLookup = new Dictionary<PaneType, string>
 		                                                                              {
-			                                                                              {PaneType.Tools, "ToolsPane"},
-			                                                                              {PaneType.Instruments, "InstrumentsPane"},
-			                                                                              {PaneType.TreeView, "TreePane"},
-			                                                                              {PaneType.Actions, "ActionsPane"},
-			                                                                              {PaneType.Properties, "PropertiesPane"},
-			                                                                              {PaneType.MainControls, "GraphicsPane"},
-			                                                                              {PaneType.Criteria, "CriteriaPane"},
-			                                                                              {PaneType.ScriptEditor, "ScriptRunningPane"}
+			                                                                              {PaneType.Toolbox, "ToolsPane"},
+			                                                                              {PaneType.InstrumentTray, "InstrumentsPane"},
+			                                                                              {PaneType.InspectPlan, "TreePane"},
+			                                                                              {PaneType.PlayList, "ActionsPane"},
+			                                                                              {PaneType.PropertyMap, "PropertiesPane"},
+			                                                                              {PaneType.Graphics, "GraphicsPane"},
+			                                                                              {PaneType.CriteriaPanel, "CriteriaPane"},
+			                                                                              {PaneType.ScriptRunning, "ScriptRunningPane"}
 		                                                                              };
 
 		protected override RadPane CreatePaneForItem(RadDocking radDocking, object item)
@@ -55,7 +54,7 @@ namespace UI.WpfCore.WindowSupport
 
 			switch (paneType)
 			{
-				case PaneType.Graphics:
+				case PaneType.CrossSection:
 					var crossSectionVm = (CrossSectionViewModel)pane.ViewModel;
 					container.DataContext = crossSectionVm;
 					container.Content     = crossSectionVm.View;
@@ -67,7 +66,7 @@ namespace UI.WpfCore.WindowSupport
 					container.Content     = cloudToCloudVm.View;
 					break;
 
-				case PaneType.Guidepoint:
+				case PaneType.CloudToCAD:
 					var guidepointVm = (CloudToCADGuidepointViewModel)pane.ViewModel;
 					container.DataContext = guidepointVm;
 					container.Content     = guidepointVm.View;
@@ -79,7 +78,7 @@ namespace UI.WpfCore.WindowSupport
 					container.Content     = watchVm.View;
 					break;
 
-				case PaneType.ScriptEditor:
+				case PaneType.ScriptRunning:
 					var scriptEditor = (ScriptRunningViewModel)pane.ViewModel;
 					container.DataContext = scriptEditor;
 					container.Content     = scriptEditor.View;
@@ -87,7 +86,7 @@ namespace UI.WpfCore.WindowSupport
 					container.IsHidden    = true;
 					break;
 
-				case PaneType.MainControls:
+				case PaneType.Graphics:
 					// No content is set here; the graphics pane only becomes the active pane.
 					radDocking.ActivePane = container;
 					break;
@@ -104,8 +103,8 @@ namespace UI.WpfCore.WindowSupport
 
 			switch (paneType)
 			{
-				case PaneType.Graphics:
-					// Graphics and watch windows always open as 700 x 500 floating windows.
+				case PaneType.CrossSection:
+					// Cross sections and watch windows always open as 700 x 500 floating windows.
 					AddFloatingPane(radDocking, pane, 700, 500);
 					return;
 
@@ -115,13 +114,13 @@ namespace UI.WpfCore.WindowSupport
 
 				case PaneType.CloudToCloud:
 					// specific internal document docking, above the MainControlsDocument
-					var mainDockingGroup = radDocking.SplitItems.First(i => i.Control.Name == SerializationTagLookup[PaneType.MainControls]) as RadPaneGroup;
+					var mainDockingGroup = radDocking.SplitItems.First(i => i.Control.Name == SerializationTagLookup[PaneType.Graphics]) as RadPaneGroup;
 					mainDockingGroup.Items.Add(pane);
 					return;
 
-				case PaneType.Guidepoint:
+				case PaneType.CloudToCAD:
 					// specific internal document docking, above the MainControlsDocument
-					var mainDockingGroupG = radDocking.SplitItems.First(i => i.Control.Name == SerializationTagLookup[PaneType.MainControls]) as RadPaneGroup;
+					var mainDockingGroupG = radDocking.SplitItems.First(i => i.Control.Name == SerializationTagLookup[PaneType.Graphics]) as RadPaneGroup;
 					mainDockingGroupG.Items.Add(pane);
 					return;
 

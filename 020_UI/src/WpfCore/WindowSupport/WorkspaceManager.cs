@@ -24,6 +24,7 @@ using UI.Interfaces.UI;
 using UI.Graphics3D.ViewModels;
 using UI.Injection;
 using UI.Localization;
+using UI.Navigation.ViewModels;
 using UI.Navigation.ViewModels.Tree;
 using UI.Scripting.ViewModels;
 using UI.WpfCore.Services;
@@ -547,7 +548,7 @@ namespace UI.WpfCore.WindowSupport
 				return;
 			_scriptEditor = Injector.GetInstance<IScriptRunner>();
 			_scriptEditor.ShowAndForget();
-			Aggregator.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.Shown);
+			Aggregator.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.WindowOpened);
 		}
 
 		public void HideScriptEditor()

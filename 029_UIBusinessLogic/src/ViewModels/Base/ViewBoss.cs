@@ -68,8 +68,8 @@ namespace UI.BusinessLogic.ViewModels.Base
 		private readonly WindowParameters _winParams;
 		private readonly IDisposable _facadeWillDieToken;
 
-		private static IGarsaliaDialogService Service { get; } = Injector.GetInstance<IGarsaliaDialogService>();
-		private static IGarsaliaRegionManager RegionManager { get; } = Injector.GetInstance<IGarsaliaRegionManager>();
+		private static IGarsaliaDialogService Service => Injector.GetInstance<IGarsaliaDialogService>();
+		private static IGarsaliaRegionManager RegionManager => Injector.GetInstance<IGarsaliaRegionManager>();
 
 		private bool _shown;
 

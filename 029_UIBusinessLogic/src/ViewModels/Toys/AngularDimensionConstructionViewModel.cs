@@ -25,7 +25,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 {
     [Serializable]
     public class AngularDimensionConstructionViewModel :
-        MeasurementTargetViewModel<Construction>, ICriteria
+        MeasurementTargetViewModel<Construction>, ICriteria, ICalloutProvider
     {
         #region Member Variables
         private GarsaliaThreadSafeDictionary<GARSALIA.Data.Metrology.Criteria.Type, bool> _activeCriteriaSettings;

@@ -33,7 +33,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 	/// </summary>
 	[Serializable]
 	public class ConstructionToyViewModelBase<TConstruction, TConstructionBehaviorVm, TConstructionBehaviorSettingsVm> : MeasurementTargetViewModel<TConstruction>, 
-				IConstructionToyVmBase, IHaveInputBucketControl
+				IConstructionToyVmBase, IHaveInputBucketControl, ICalloutProvider
         where TConstruction : Construction
 		where TConstructionBehaviorVm : class, IConstructionBehaviorViewModelBase<TConstructionBehaviorSettingsVm>
 		where TConstructionBehaviorSettingsVm : IConstructionBehaviorSettingsViewModel

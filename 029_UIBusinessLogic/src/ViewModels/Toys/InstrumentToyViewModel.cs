@@ -756,7 +756,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 // Imports the model list file from the InstrumentModels folder next to the
                 // executing assembly; when the import fails, the current graphics stay as they
                 // are.
-                if (InstrumentModelFileParser.ImportLstFile(Path.Combine(instExecDir, "InstrumentModels") + "\\" + modelFileName))
+                if (InstrumentModelFileParser.ImportLstFile(Path.Combine(instExecDir, "InstrumentModels", modelFileName)))
                 {
                     var modelData = InstrumentModelFileParser.Model[modelID];
 

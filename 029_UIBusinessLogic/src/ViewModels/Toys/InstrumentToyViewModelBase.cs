@@ -23,7 +23,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
     /// and shown only for instrument types where lines of sight apply.
     /// </summary>
     [Serializable]
-    public class InstrumentToyViewModelBase: ToyViewModel<Instrument>, IInstrumentToyViewModelBase
+    public class InstrumentToyViewModelBase: ToyViewModel<Instrument>, IInstrumentToyViewModelBase, UI.Interfaces.Data.IAppearInGraphics
     {
         #region private fields
         private bool _drawLinesOfSight;

@@ -1,3 +1,4 @@
+using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.GraphicsPanes;
 using System;

@@ -235,7 +235,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                 // Scanning mode shows the scan trace, and only when a scan line exists. Every
                 // other mode shows the probe position.
-                if (addInAdapter.MeasureMode != InstrumentMeasurementType.Scanning)
+                if (addInAdapter.MeasureMode != InstrumentMeasurementType.Scan)
                 {
                     showProbePosition = true;
                 }
@@ -560,7 +560,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             var drawSmallerThanMin = false;
 
             if (!((MeasurementController)instToyVm.MeasurementController)
-                    .IsGuidanceEnabledAndValid(ref guidanceRayWithUnits, ref guidancePoint, ref guidanceSettings, ref drawLargerThanMax, ref drawSmallerThanMin) ||
+                    .IsGuidanceEnabledAndValid(ref guidanceRayWithUnits, ref guidancePoint, out guidanceSettings, out drawLargerThanMax, out drawSmallerThanMin) ||
                 !guidanceRayWithUnits.Length.HasValue)
             {
                 return true;

@@ -34,7 +34,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
             switch (markerVm.Type)
             {
-                case CadLocationType.Laydown:
+                case CadLocationType.Target:
                     if (!(gfxSet.GetOrCreateEntity(gPro.AddTexturedQuad) is IGraphicsTexturedQuad gfxTexturedQuad))
                     {
                         return;
@@ -54,13 +54,14 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                 // Radii 0.1 then 0.0 over a unit-length axis draw a cone from point to tip,
                 // oriented by the marker frame.
-                case CadLocationType.Cylinder:
+                case CadLocationType.Vector:
                     var iGfxCylinder = gfxSet.GetOrCreateEntity(gPro.AddPolyCylinder);
                     var cylinder =  iGfxCylinder as IGraphicsPolyCylinder;
                     var pointBot = new NPoint(0, 0, 0);
                     var pointTop = new NPoint(0, 0, 1);
-                    // Points and radii are appended on every update, so a reused entity keeps
-                    // gaining segments.
+                    // A reused entity is refilled, not appended to.
+                    cylinder.Points.Clear();
+                    cylinder.Radii.Clear();
                     cylinder.Points.Add(new NVector(pointBot));
                     cylinder.Points.Add(new NVector(pointTop));
                     cylinder.Radii.Add(0.1);
@@ -70,7 +71,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     iGfxCylinder.Update();
                     break;
 
-                case CadLocationType.LocationOnly:
+                case CadLocationType.Point:
                     if (!(gfxSet.GetOrCreateEntity(gPro.AddPoint) is IGraphicsPoint gfxPoint))
                     {
                         return;

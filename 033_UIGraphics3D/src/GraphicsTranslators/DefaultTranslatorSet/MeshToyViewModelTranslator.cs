@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Graphics;
 using GARSALIA.GraphicsPanes;
@@ -75,10 +76,10 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet {
                         // untouched.
                         if (valCount == (long)vertexCount || (valCount == nMesh.Vertices.Count))
                         {
-                            nMesh.Colors = vm.GetColors(vm_t.Values); //always push as there is a new mapping function each time
+                            nMesh.Colors = vm.GetColors(vm_t.Values).ToList(); //always push as there is a new mapping function each time
                             // The mode adjustment is applied after the view model's colour
                             // mapping, so it overrides it.
-                            nMesh.Colors = AdjustColorSettingsBasedOnColorizationMode(nMesh.Colors, desiredColorizationMode);
+                            nMesh.Colors = AdjustColorSettingsBasedOnColorizationMode(nMesh.Colors, desiredColorizationMode).ToList();
                         }
                     }
                     gfx.SetMesh(nMesh);
@@ -90,7 +91,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet {
 
             // A fixed opaque grey replaces the display colour here, and runs before the shared
             // settings below, which may set the colour again.
-            if (desiredColorizationMode == ColorizationMode.NoColor) { //happens on non-minimum deviation/contour colorized meshes
+            if (desiredColorizationMode == ColorizationMode.Uncolored) { //happens on non-minimum deviation/contour colorized meshes
                 gfx.DisplayColor = System.Drawing.Color.FromArgb(255, 100, 100, 100);
             }
 

@@ -54,7 +54,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             // Visibility is overridden from the pane setting on every update, before any early
             // return below.
             vm.GraphicsVisibilityOverride = this.PaneVm.GraphicSettings.ShowCallouts;
-            var showLeader = vm.VisibilityState == Interfaces.Data.VisibilityState.Shown && vm.RegionalValuesVm?.VisibilityState == Interfaces.Data.VisibilityState.Shown;
+            var showLeader = vm.VisibilityState == Interfaces.Data.VisibilityState.Visible && vm.RegionalValuesVm?.VisibilityState == Interfaces.Data.VisibilityState.Visible;
             // Any missing precondition removes both entities, so a hidden callout leaves no stale
             // leader or sphere behind.
             if (anchor == null || !vm.InitialOverlayPosition || !showLeader || !this.PaneVm.GraphicSettings.ShowCallouts)
@@ -115,7 +115,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                 }
 
                 // Alpha 50 of 255 keeps the region sphere mostly transparent over the part.
-                gAnchorSphere.DisplayColor = System.Drawing.Color.FromArgb(50, this.CurrentColor(vm.ErrorColor));
+                gAnchorSphere.DisplayColor = System.Drawing.Color.FromArgb(50, vm.ErrorColor.BuildingValue);
                 gAnchorSphere.Frame = xform;
                 gAnchorSphere.Radius = regionalCallout.RegionRadius;
                 gAnchorSphere.Visible = gLeaderLine.Visible;

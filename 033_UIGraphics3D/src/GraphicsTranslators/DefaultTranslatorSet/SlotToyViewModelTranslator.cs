@@ -35,7 +35,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet {
             gfx.Frame = geom.Frame;
 
             //set some specifics as well
-            gfx.Shape = toy.SlotGeom.SlotType;
+            gfx.Shape = toy.SlotGeom.SlotType == Slot.TypeOfSlot.Square ? SlotShape.Square : SlotShape.Round;
             gfx.Length = toy.SlotGeom.Length;
             gfx.Width = toy.SlotGeom.Width;
 

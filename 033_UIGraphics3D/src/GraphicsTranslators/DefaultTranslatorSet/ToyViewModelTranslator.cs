@@ -92,7 +92,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                 {
                     // Modes above SelectEntities allow selecting through a component's bounding
                     // region, so a toy that is not itself selectable can still be picked.
-                    var selectableViaBoundingRegion = selectionStep.AllowedSelectionModes > EnumInteractionMode.SelectEntities
+                    var selectableViaBoundingRegion = selectionStep.AllowedSelectionModes > UI.BusinessLogic.Managers.SelectionManager.SelectionModes.Object
                                     && selectionStep.IsToyValidForComponentSelection(toy);
 
                     gfx.HitTestable = TranslatorSet.HitTestableOverride ?? vm.IsSelectable || selectableViaBoundingRegion;
@@ -123,7 +123,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             gfx.HitTestable = TranslatorSet.HitTestableOverride ?? vm.IsSelectable;
 
             // if 3rd view, don't deemphasize stuff -- not meant for focus, just a reference.
-            if (PaneVm.GraphicViewRole == GraphicViewRole.Misc3rdView || PaneVm.GraphicViewRole == GraphicViewRole.SecondaryImage)
+            if (PaneVm.GraphicViewRole == GraphicViewRole.Misc || PaneVm.GraphicViewRole == GraphicViewRole.SecondaryImage)
             {
                 // These panes are only a reference view, so nothing is dimmed for focus.
                 return;
@@ -236,7 +236,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             var toy = vm.GetToy();
 
             // If this vm is directly selectable, dont deemph it
-            if (selectionStep.AllowedSelectionModes > EnumInteractionMode.SelectEntities
+            if (selectionStep.AllowedSelectionModes > UI.BusinessLogic.Managers.SelectionManager.SelectionModes.Object
                 && selectionStep.IsToyValidForComponentSelection(toy))
             {
                 return false;
@@ -330,7 +330,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             if (facade.PromptingManager.ActivePrompt?.CurrentStep is SelectionStep selectionStep
                 && DeemphasizeForPrompting(vm, selectionStep))
             {
-                colorizationMode = ColorizationMode.Ghosted;
+                colorizationMode = ColorizationMode.Subdued;
             }
 
             return colorizationMode;
@@ -338,13 +338,13 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
         protected IList<Color> AdjustColorSettingsBasedOnColorizationMode(IList<Color> colors, ColorizationMode colorizationMode)
         {
-            if (colorizationMode == ColorizationMode.Ghosted)
+            if (colorizationMode == ColorizationMode.Subdued)
             {
                 // Ghosted colours are desaturated by a factor of 0.75 through the colour service.
                 return colors.Select(c => IoC.GetInstance<IColorService>().DesaturateColor(c, 0.75)).ToList();
             }
 
-            if (colorizationMode == ColorizationMode.OutlinedMonochrome)
+            if (colorizationMode == ColorizationMode.Uncolored)
             {
                 // The list length is kept the same, with every entry replaced by gray.
                 return colors.Select(c => Color.Gray).ToList();

@@ -1,6 +1,7 @@
 namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 {
     using System.Collections.Generic;
+    using System.Linq;
     using GARSALIA.Core;
     using static GARSALIA.Core.UnitOfLength;
     using GARSALIA.Data.Building;
@@ -78,6 +79,61 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             public double? SpikeRadius;
 
             public ColorizationMode DesiredColorizationMode;
+        }
+
+        /// <summary>
+        /// Rebuilds one arrow per vector, scaled by the magnification and coloured by the
+        /// colorizer; shown labels give each delta's length beside the arrow tip.
+        /// </summary>
+        public override void OnUpdateObjectRequest(object obj, int updateLevel, IGraphicsProvider gPro, GraphicsEntitySet gfxSet)
+        {
+            var vm = (VectorGroupToyViewModel)obj;
+            var toy = vm.Toy;
+            ClearAllGraphics(gfxSet);
+            if (!toy.Valid || !ShowAsVisible(vm))
+            {
+                return;
+            }
+
+            var vectors = toy.Vectors.ToList();
+            var colors = AdjustColorSettingsBasedOnColorizationMode(vm.GetColors(vm.GetValuesForColor()), DesiredColorizationMode(vm.Facade, toy, vm));
+            var arrows = gfxSet.GetOrAddEntityList((int)EntityId.Vectors);
+            var labels = vm.ShowLabels ? gfxSet.GetOrAddEntityList((int)EntityId.Labels) : null;
+            for (int i = 0; i < vectors.Count; i++)
+            {
+                if (!TranslatorSet.Active)
+                {
+                    return;
+                }
+                var vec = vectors[i];
+                var arrow = gPro.AddLine();
+                arrow.Frame.SetOriginAndZAxis(vec.Origin, new NUnitVector((NVector)vec.Delta));
+                arrow.Length = GetVecLengthToUseForGraphics(vec, vm.VectorMagnification);
+                arrow.DrawArrowAtEnd = true;
+                arrow.LineThicknessInPixels = vm.VectorLineThickness;
+                arrow.UserIndex = i;
+                GiveEntityNormalToySettings(toy, vm, arrow);
+                if (i < colors.Count)
+                {
+                    arrow.DisplayColor = colors[i];
+                }
+                arrow.Highlighted = arrow.Highlighted || vm.VectorHighlightList.Contains(i);
+                arrow.Update();
+                arrows.Add(arrow);
+
+                if (labels != null)
+                {
+                    var label = gPro.AddText();
+                    label.Frame.SetTranslation(GetVectorAnnotationPosition(vec, vm.VectorMagnification));
+                    label.Text = vm.Facade.Building.Converter.ToDisplay(((NVector)vec.Delta).Length()).DisplayValue;
+                    label.SizeUnits = TextSizeUnits.Pixels;
+                    label.DisplayColor = arrow.DisplayColor;
+                    label.Visible = arrow.Visible;
+                    label.UserData = vm;
+                    label.Update();
+                    labels.Add(label);
+                }
+            }
         }
 
         /// <summary>

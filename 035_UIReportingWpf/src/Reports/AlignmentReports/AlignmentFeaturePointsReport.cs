@@ -5,13 +5,11 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Enums;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.ReportOptions;
 using UI.Interfaces.Data;
 using UI.Localization;
-using Converter = UI.BusinessLogic.Helpers.Converter;
 using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports.AlignmentReports

@@ -6,7 +6,6 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Bindables;
-using UI.BusinessLogic.Enums;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.ReportOptions;

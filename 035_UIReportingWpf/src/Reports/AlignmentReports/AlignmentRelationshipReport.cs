@@ -4,11 +4,9 @@ using System.Windows.Controls;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.Enums;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.ReportOptions;
 using UI.Interfaces.Data;
-using Converter = UI.BusinessLogic.Helpers.Converter;
 using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports.AlignmentReports

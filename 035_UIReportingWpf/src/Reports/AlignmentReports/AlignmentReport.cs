@@ -1,5 +1,4 @@
 using GARSALIA.Data.Metrology;
-using UI.BusinessLogic.Reports;
 using UI.Interfaces.Data;
 
 namespace UI.Reporting.Wpf.Reports.AlignmentReports

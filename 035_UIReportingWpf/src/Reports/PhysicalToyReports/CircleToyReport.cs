@@ -6,9 +6,7 @@ using System.Windows.Controls;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces.Data;
 using UI.Localization;
-using UI.Reporting.Wpf.Helper;
 using UI.Settings.Base;
-using UI.Settings.ProfileContainer;
 
 namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
 {

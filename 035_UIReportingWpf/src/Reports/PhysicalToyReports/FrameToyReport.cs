@@ -1,28 +1,15 @@
-using UI.BusinessLogic.Visualization;
 using GARSALIA.Data.Metrology;
-using UI.Interfaces.UserSettings;
-using FrC = GARSALIA.Fitting.FrameConstructor;
 using FtR = GARSALIA.Fitting.FitResults;
-using LSFBF = GARSALIA.Fitting.LeastSquaresFitterBruteForce;
-using SMC = GARSALIA.Fitting.ScaledMetricsCalculator;
-using VW = UI.BusinessLogic.VectorWrappers;
-using GARSALIA.Framework;
-using GARSALIA.GDT.Strongly_Typed_Tolerances;
-using UI.Interfaces.Navigation.ViewModels.PropertyWindows;
 using GARSALIA.GDT;
 using GARSALIA.Fitting;
 using GARSALIA.Core;
 using SLL = UI.Localization.Strings;
-using UI.BusinessLogic.DisplayableWrappers;
 using UI.BusinessLogic.ViewModels.Toys;
 using System.Windows.Documents;
 using System.Windows;
-using UI.BusinessLogic.ReportGeneration;
-using UI.BusinessLogic.Reporting;
 using UI.Interfaces.Data;
 using System.Windows.Controls;
 using System.Collections.Generic;
-using UI.WpfCore.Graphics;
 
 namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
 {

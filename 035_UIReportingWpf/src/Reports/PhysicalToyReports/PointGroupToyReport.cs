@@ -1,24 +1,11 @@
 using GARSALIA.Data.Metrology;
-using TV = GARSALIA.Data.Metrology.TV;
-using FrC = GARSALIA.Fitting.FrameConstructor;
 using FtR = GARSALIA.Fitting.FitResults;
-using LSFBF = GARSALIA.Fitting.LeastSquaresFitterBruteForce;
-using SMC = GARSALIA.Fitting.ScaledMetricsCalculator;
-using VW = UI.BusinessLogic.VectorWrappers;
-using GARSALIA.Framework;
-using GARSALIA.GDT.Strongly_Typed_Tolerances;
-using UI.Interfaces.Navigation.ViewModels.PropertyWindows;
-using UI.Interfaces.UserSettings;
 using GARSALIA.GDT;
 using GARSALIA.Fitting;
 using GARSALIA.Core;
-using DU1 = GARSALIA.Data.Units.DoubleUnits;
 using SLL = UI.Localization.Strings;
-using UI.BusinessLogic.DisplayableWrappers;
 using UI.BusinessLogic.ViewModels.Toys;
 using System.Windows;
-using UI.BusinessLogic.ReportGeneration;
-using UI.BusinessLogic.Reporting;
 using UI.Interfaces.Data;
 using System.Windows.Controls;
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Commands.Base;
 using UI.Interfaces.Data;
 using Telerik.Windows.DragDrop.Behaviors;
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Commands.Base;
 using Telerik.Windows.DragDrop.Behaviors;
 using GARSALIA.Core;
 using UI.BusinessLogic.ViewModels.Toys;

@@ -27,10 +27,10 @@ namespace UI.Navigation.Wpf.Behaviors
 
             // Each Blank dragged out is replaced by a new Blank appended at the end of the source
             // list, so the source keeps its number of placeholders.
-            int numOfBlanks = state.DraggedItems.OfType<ImportFieldValue>().Count(f => f.Value == ImportField.Blank);
+            int numOfBlanks = state.DraggedItems.OfType<ImportFieldValue>().Count(f => f.Value == ImportField.Ignored);
             for (int i = 0; i < numOfBlanks; i++)
             {
-                state.SourceItemsSource.Add(new ImportFieldValue(ImportField.Blank));
+                state.SourceItemsSource.Add(new ImportFieldValue(ImportField.Ignored));
             }
         }
 
@@ -63,7 +63,7 @@ namespace UI.Navigation.Wpf.Behaviors
             }
 
             // Handle empties
-            draggedItems = draggedItems.OfType<ImportFieldValue>().Where(f => f.Value != ImportField.Blank);
+            draggedItems = draggedItems.OfType<ImportFieldValue>().Where(f => f.Value != ImportField.Ignored);
 
             // Blanks are filtered out here, so dropping a Blank inserts nothing.
             InsertItems(state.DestinationItemsSource, insertIndex, draggedItems);

@@ -3,12 +3,14 @@
 using GARSALIA.Instruments;
 using System;
 using System.Windows.Controls;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Helpers;
 using UI.Interfaces.UI;
 using UI.Localization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using UI.Navigation.ViewModels;
 using UI.Navigation.ViewModels.Tree;
 
 #endregion

@@ -8,8 +8,10 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using GARSALIA.Core;
 using GARSALIA.Logging;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.Mapping;
+using UI.Navigation.ViewModels;
 using UI.Navigation.ViewModels.Tree;
 using UI.WpfCore;
 

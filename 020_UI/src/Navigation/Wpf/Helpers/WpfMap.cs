@@ -9,7 +9,6 @@ using GARSALIA.Core;
 using GARSALIA.Logging;
 using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.Models;
-using UI.WpfCore.Extensions;
 
 namespace UI.Navigation.Wpf.Helpers
 {
@@ -76,7 +75,7 @@ namespace UI.Navigation.Wpf.Helpers
 				// replaced so MapRoots keeps one entry per logical root.
 				if (prevMap.MapRoots.Contains(Container))
 				{
-					var prevRoot = _wpfMap.MapRoots.FirstOrDefault(r => r.SimilarTo(Container, includeProperties: false));
+					var prevRoot = _wpfMap.MapRoots.FirstOrDefault(r => r.SimilarTo(Container, shallow: true));
 					if (prevRoot != null) _wpfMap.MapRoots.Remove(prevRoot);
 					_wpfMap.MapRoots.Add(Container);
 				}
@@ -304,7 +303,7 @@ namespace UI.Navigation.Wpf.Helpers
 			public bool SimilarTo(object other)
 			{
 				var sect = other as WpfMapSection;
-				return sect != null && Container.SimilarTo(sect.Container, includeProperties: true) && ParentGrid != null && sect.ParentGrid != null;
+				return sect != null && Container.SimilarTo(sect.Container, shallow: false) && ParentGrid != null && sect.ParentGrid != null;
 			}
 
 			private ContentPresenter PresenterForProperty(PropertyDisplay prop)
@@ -644,14 +643,14 @@ namespace UI.Navigation.Wpf.Helpers
 			// here without such a counterpart there are dropped.
 			foreach (var root in otherMapRoots)
 			{
-				if (!MapRoots.Any(r => r.SimilarTo(root, includeProperties: false)))
+				if (!MapRoots.Any(r => r.SimilarTo(root, shallow: true)))
 				{
 					MapRoots.Add(root);
 				}
 			}
 			foreach (var mapRoot in MapRoots.ToList())
 			{
-				if (!otherMapRoots.Any(r => r.SimilarTo(mapRoot, includeProperties: false)))
+				if (!otherMapRoots.Any(r => r.SimilarTo(mapRoot, shallow: true)))
 				{
 					MapRoots.Remove(mapRoot);
 				}

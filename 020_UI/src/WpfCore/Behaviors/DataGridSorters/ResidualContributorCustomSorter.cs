@@ -27,7 +27,7 @@ namespace UI.WpfCore.Behaviors.DataGridSorters
                     // Example: -0.5 against 0.2 gives 1, because 0.5 > 0.2.
                     result = Math.Abs(bindableX.LinearResults.Max.BuildingValue) > Math.Abs(bindableY.LinearResults.Max.BuildingValue) ? 1 : -1;
                 }
-                else if (SortMemberPath == (nameof(ResidualContributorSummaryBindable.AngleResults) + "." + nameof(ResidualContributorSummaryBindable.AngleResults.Max) + "." + nameof(ResidualContributorSummaryBindable.AngleResults.Max.BindableText)))
+                else if (SortMemberPath == (nameof(ResidualContributorSummaryBindable.AngleResults) + "." + nameof(ResidualContributorSummaryBindable.AngleResults.AngularMax) + "." + nameof(ResidualContributorSummaryBindable.AngleResults.AngularMax.BindableText)))
                 {
                     result = Math.Abs(bindableX.AngleResults.AngularMax.BuildingValue) > Math.Abs(bindableY.AngleResults.AngularMax.BuildingValue) ? 1 : -1;
                 }

@@ -267,7 +267,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
             var cloudToCadGuidePointVm = Injector.GetInstance<ICloudToCADGuidepointViewModel>();
             cloudToCadGuidePointVm.Initialize(cadToy, cloudsList, Toy);
 
-            Injector.GetInstance<IWorkspaceManager>().AddPane(PaneType.CloudToCADGuidepointUI, cloudToCadGuidePointVm);
+            Injector.GetInstance<IWorkspaceManager>().AddPane(PaneType.CloudToCAD, cloudToCadGuidePointVm);
 
             var guidePointPointWorkflow =
             new PromptWorkflow(

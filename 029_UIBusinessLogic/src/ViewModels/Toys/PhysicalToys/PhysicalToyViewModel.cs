@@ -38,7 +38,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 	}
 
 	[Serializable]
-	public abstract class PhysicalToyViewModel<T> : ToyViewModel<T>, IPhysicalToyViewModel
+	public abstract class PhysicalToyViewModel<T> : ToyViewModel<T>, IPhysicalToyViewModel, ICalloutProvider, IAppearInGraphics
 		where T : PhysicalToy
 	{
 		protected PhysicalToyCalloutInformation _calloutInfo;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using UI.Navigation.ViewModels;
 using UI.Navigation.ViewModels.Tree;
 using UI.Navigation.Wpf.Helpers;
 
@@ -29,7 +30,7 @@ public partial class SubMapView
         // Drops the subscription to the previous view model, so map updates from it no longer
         // redraw this panel.
         _token?.Dispose();
-        _token = _vm.EventManager.Register(PropertyPanelViewModelBase.Events.UpdatedPropertyMap,
+        _token = _vm.EventManager.Register(PropertyPanelViewModelBase.Events.ItemsChanged,
                                            async _ => await InitializePanel());
         // Draws straight away, because the update event fires only on later changes.
         await InitializePanel();

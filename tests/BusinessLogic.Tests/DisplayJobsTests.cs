@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using GARSALIA.Graphics;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Managers;
+using UI.Data.Data;
+using UI.Interfaces.Data;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    public class DisplayJobsTests
+    {
+        private static async Task<(UI.BusinessLogic.Facade.Facade, GeometryConstruction)> FacadeWithFeature()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var bld = facade.Building;
+            var feature = (GeometryConstruction)bld.AddConstruction(bld.Root, "P1", new PointBehavior()).GetToy();
+            await facade.Settle();
+            return (facade, feature);
+        }
+
+        [Fact]
+        public async Task WorkingLengthUnitChangesWhatLengthsShowAndUndoes()
+        {
+            var facade = await StartForJobs.NewFacade();
+            await facade.CommandRunner.Run(new SetWorkingLengthUnitCommand(facade, UnitOfLength.UnitType.Millimeter));
+            // the building keeps lengths in inches
+            Assert.Equal(25.4, facade.Building.Converter.ToDisplay(1).Value.Value, 9);
+
+            await facade.CommandRunner.Run(new SetWorkingLengthUnitCommand(facade, UnitOfLength.UnitType.Inch));
+            Assert.Equal(1, facade.Building.Converter.ToDisplay(1).Value.Value, 9);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(UnitOfLength.UnitType.Millimeter, facade.Settings.UnitsProfile.LengthUnits);
+        }
+
+        [Fact]
+        public async Task ColorizerStyleAndStopColourDeviationsAndUndo()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var colorizer = ((IProvideColorizationSettingsViewModel)facade.WaitForToyToBeWrapped(feature)).ToleranceSettingsBindable.Colorizer;
+
+            await facade.CommandRunner.Run(new SetColorizerStyleCommand(facade, new List<Toy> { feature }, ColorizerStyleType.TolerancedGoNoGo));
+            Assert.Equal(ColorizerStyleType.TolerancedGoNoGo, colorizer.CurrentStyleType);
+            var high = colorizer.GetStopFromStopType(ColorizerStopType.HighTolerance).Val;
+            var inside = colorizer.GetColor(high / 2);
+            Assert.NotEqual(inside, colorizer.GetColor(high * 2));
+
+            // the high tolerance stop moved below the value: it is coloured as out of tolerance
+            await facade.CommandRunner.Run(new SetColorizerStopCommand(facade, new List<Toy> { feature }, ColorizerStopType.HighTolerance, high / 4));
+            Assert.Equal(colorizer.GetColor(high * 2), colorizer.GetColor(high / 2));
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(high, colorizer.GetStopFromStopType(ColorizerStopType.HighTolerance).Val);
+            Assert.Equal(inside, colorizer.GetColor(high / 2));
+        }
+
+        [Fact]
+        public async Task ColourBarIsShownForAFeatureAndHiddenOnUndo()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var overlay = new ColorBarOverlay(facade, facade.MainGraphicSettings);
+
+            await facade.CommandRunner.Run(new ToggleShowColorbarCommand(facade, new List<Toy> { feature }, true, overlay));
+            Assert.True(overlay.IsColorbarVisible(feature));
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.False(overlay.IsColorbarVisible(feature));
+        }
+
+        [Fact]
+        public async Task ColorizationModeOfACloudIsSetAndUndoneToTheDefault()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var cloud = (CloudToy)facade.Building.AddNonMeasuredPointCloud(facade.Building.Root, "Cloud").GetToy();
+            var settings = facade.MainGraphicSettings;
+            var before = settings.CurrentColorizationMode(cloud);
+
+            await facade.CommandRunner.Run(new SetColorizationForToysOnGraphicsPaneCommand(facade, new List<IRegionalValues> { cloud }, ColorizationMode.Colored, settings));
+            Assert.Equal(ColorizationMode.Colored, settings.CurrentColorizationMode(cloud));
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(before, settings.CurrentColorizationMode(cloud));
+        }
+
+        [Fact]
+        public async Task VectorMagnificationIsSetOnTheFeatureAndUndone()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var vm = (IVectorGroupSettingsProvider)facade.WaitForToyToBeWrapped(feature);
+            var before = vm.VectorGroupSettings.Magnification;
+
+            await facade.CommandRunner.Run(new SetVectorMagnificationCommand(facade, new[] { vm }, 50));
+            Assert.Equal(50, vm.VectorGroupSettings.Magnification);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(before, vm.VectorGroupSettings.Magnification);
+        }
+    }
+}

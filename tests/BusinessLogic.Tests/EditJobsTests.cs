@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Commands.Base;
+using UI.Interfaces.Data;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    [Collection("Managed facade")]
+    public class EditJobsTests
+    {
+        [Fact]
+        public async Task ClipboardCopyMoveGroupVisibilityDeleteAndSelection()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            var a = bld.AddPoint(bld.Root, "A", new NVector(1, 0, 0));
+            var b = bld.AddPoint(bld.Root, "B", new NVector(2, 0, 0));
+            var c = bld.AddPoint(bld.Root, "C", new NVector(3, 0, 0));
+            bld.AddConstruction(bld.Root, "F", new GARSALIA.Data.Metrology.PointBehavior());
+            var group = new CreateGroupCommand(facade, bld.Root);
+            await group.Run();
+            var node = group.NewToy;
+            await facade.Settle();
+
+            // Can-execute of a selection-bound action follows the selection.
+            var recompute = facade.UserActions.OnThingChangeSelectedToysAndSweepUserAction;
+            var raised = new TaskCompletionSource<bool>();
+            recompute.CanExecuteChanged += (s, e) => raised.TrySetResult(true);
+            Assert.False(recompute.CanExecute(null));
+            await facade.UserActions.SelectAllUserAction.ExecuteAsync();
+            Assert.Contains(a, facade.SelectionManager.SelectedCubbies);
+            Assert.Same(raised.Task, await Task.WhenAny(raised.Task, Task.Delay(5000)));
+            Assert.True(recompute.CanExecute(null));
+            await facade.UserActions.DeselectAllUserAction.ExecuteAsync();
+            Assert.Empty(facade.SelectionManager.SelectedCubbies);
+
+            await new CopyToClipboardCommand(facade, new List<Cubby> { a }).Run();
+            await new PasteFromClipboardCommand(facade, node).Run();
+            Assert.Single(node.GetSpecificChildToysAndDrillContainers<GARSALIA.Data.Metrology.PointToy>());
+            Assert.Same(a.GetToy(), bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<GARSALIA.Data.Metrology.PointToy>().First());
+            await facade.Undo();
+            Assert.Empty(node.GetSpecificChildToysAndDrillContainers<GARSALIA.Data.Metrology.PointToy>());
+
+            await new MoveCommand(facade, new[] { b }, node).Run();
+            Assert.Same(node, b.GetToy().GetParent().GetToy());
+            await facade.Undo();
+            Assert.Same(bld.Root.GetToy(), b.GetToy().GetParent().GetToy());
+            await facade.Redo();
+            Assert.Same(node, b.GetToy().GetParent().GetToy());
+
+            var around = new CreateGroupCommand(facade, bld.Root, new List<Cubby> { a, c });
+            await around.Run();
+            Assert.Same(around.NewToy, c.GetToy().GetParent().GetToy());
+            await new UngroupCommand(facade, new List<Cubby> { around.FirstNewCubbyCreated }).Run();
+            Assert.Same(bld.Root.GetToy(), c.GetToy().GetParent().GetToy());
+
+            var vm = facade.ViewModelForToy(a.GetToy());
+            await new SetVisibilityCommand(facade, new[] { a.GetToy() }, VisibilityState.Hidden).Run();
+            Assert.Equal(VisibilityState.Hidden, vm.VisibilityState);
+            await facade.Undo();
+            Assert.Equal(VisibilityState.Visible, vm.VisibilityState);
+
+            await new DeleteCommand(facade, new[] { c }).Run();
+            Assert.DoesNotContain("C", facade.Names());
+            await facade.Undo();
+            Assert.Contains("C", facade.Names());
+        }
+    }
+}

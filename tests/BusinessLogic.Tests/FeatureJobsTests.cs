@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using UI.BusinessLogic.Commands;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    [Collection("Managed facade")]
+    public class FeatureJobsTests
+    {
+        [Fact]
+        public async Task FeaturesOfEachKindPointGroupsOffsetsAndPatterns()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            var kinds = new ConstructionBehavior[]
+            {
+                new CircleBehavior(), new ConeBehavior(), new CylinderBehavior(), new EllipseBehavior(), new LineBehavior(),
+                new ParaboloidBehavior(), new PlaneBehavior(), new SlotBehavior(), new SphereBehavior(), new TorusBehavior(),
+                new AutoFeatureBehavior(),
+            };
+            foreach (var kind in kinds)
+            {
+                var cmd = new CreateConstructionCommand(facade, kind, false);
+                await cmd.Run();
+                Assert.Same(kind, cmd.NewToy.Behavior);
+            }
+            var last = kinds.Last().DescriptiveName + "1";
+            Assert.Contains(last, facade.Names());
+            await facade.Undo();
+            Assert.DoesNotContain(last, facade.Names());
+            await facade.Redo();
+            Assert.Contains(last, facade.Names());
+
+            // A point feature from two measured points is their mean: no fit is needed.
+            var a = bld.AddPoint(bld.Root, "A", new NVector(1, 2, 3));
+            var b = bld.AddPoint(bld.Root, "B", new NVector(3, 4, 5));
+            var point = new CreateConstructionCommand(facade, new PointBehavior(), false, inputCubbies: new List<Cubby> { a, b });
+            await point.Run();
+            await facade.Settle();
+            Assert.True(point.NewToy.ComputationValid);
+            var mean = ((PointToy)point.NewToy.GetActual()).GetNVector();
+            Assert.True(mean.IsEqualWithinTolerance(new NVector(2, 3, 4), 1e-9));
+
+            // A least-squares plane stops behind the optimisation library's licence.
+            var c = bld.AddPoint(bld.Root, "C", new NVector(0, 5, 0));
+            var plane = new CreateConstructionCommand(facade, new PlaneBehavior(), false, inputCubbies: new List<Cubby> { a, b, c });
+            await plane.Run();
+            await facade.Settle();
+            Assert.False(plane.NewToy.ComputationValid);
+
+            var group = new CreatePointGroupCommand(facade, inputs: new[] { a, b }, setMeasurementTarget: false, addPlayToy: false);
+            await group.Run();
+            Assert.NotNull(group.FirstNewCubbyCreated);
+
+            var offsets = new MakeOffsetCopiesCommand(facade, (PhysicalToy)a.GetToy(),
+                new OffsetCopySettings { NumberOfCopies = 3, OffsetTransform = new NTransform(new NVector(10, 0, 0)) }, false, "Offsets");
+            await offsets.Run();
+            var copies = offsets.NewCubbiesCreated.Select(x => x.GetToy()).OfType<PointToy>().Select(p => p.GetNVector().X).ToList();
+            Assert.Equal(new[] { 11.0, 21.0, 31.0 }, copies);
+
+            var pattern = new CreatePatternCommand(facade, new List<Toy> { point.NewToy });
+            await pattern.Run();
+            Assert.Single(pattern.NewToy.GetFeaturesBucket().GetSpecificChildToysAndDrillContainers<Construction>());
+        }
+    }
+}

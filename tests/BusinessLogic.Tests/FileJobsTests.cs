@@ -1,0 +1,112 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DryIoc;
+using GARSALIA.Data.Metrology;
+using GARSALIA.Graphics;
+using GARSALIA.Fitting.Geometry;
+using GARSALIA.Fitting.Geometry.PrizMetrik;
+using GARSALIA.Optimization;
+using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
+using GARSALIA.WorkSpace;
+using Moq;
+using Prism.Events;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Facade;
+using UI.BusinessLogic.Managers;
+using UI.Injection;
+using UI.Data.Data;
+using UI.Interfaces;
+using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
+using UI.Interfaces.Managers;
+using UI.Settings.Base;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    /// <summary>
+    /// A facade as FacadeManager makes it, with the services the start registers; the window-side
+    /// services (workspace panes, dialogs, assembly resolver, workspace link) are null objects.
+    /// </summary>
+    internal static class ManagedFacade
+    {
+        private static readonly object gate = new object();
+
+        public static async Task<UI.BusinessLogic.Facade.Facade> New()
+        {
+            lock (gate)
+            {
+                if (IoC.Current == null)
+                {
+                    DryCannoli.Start();
+                    DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
+                    DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
+                    DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
+                }
+                var c = DryCannoli.DryContainer;
+                if (!c.IsRegistered(typeof(IFacadeManager)))
+                {
+                    c.Register<IFacadeManager, FacadeManager>(Reuse.Singleton);
+                    c.RegisterInstance(new Mock<IWorkspaceManager>().Object);
+                    c.RegisterInstance(new Mock<IGarsaliaDialogService>().Object);
+                    c.RegisterInstance(new Mock<IAssemblyResolver>().Object);
+                    c.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
+                    GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
+                    GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
+                }
+            }
+            await IoC.GetInstance<IFacadeManager>().NewFacade();
+            return (UI.BusinessLogic.Facade.Facade)IoC.GetInstance<IFacade>();
+        }
+
+        public static async Task Settle(this IFacade facade)
+        {
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            await facade.DemandDirtSweep();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+        }
+
+        /// <summary>Names of every toy in the facade's building.</summary>
+        public static string[] Names(this IFacade facade)
+            => facade.Building.GenerateSerialNumberDictionaryForAllToys().Values.Select(t => t.Name).ToArray();
+
+        public static Task Undo(this IFacade facade) => facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+
+        public static Task Redo(this IFacade facade) => facade.CommandRunner.Redoer.RedoLast.ExecuteAsync();
+    }
+
+    [Collection("Managed facade")]
+    public class FileJobsTests
+    {
+        [Fact]
+        public async Task SavedProjectOpensBackWithItsFeature()
+        {
+            var facade = await ManagedFacade.New();
+            var create = new CreateConstructionCommand(facade, new PointBehavior(), false, useCustomName: "Saved point");
+            await create.Run();
+            await facade.Settle();
+            // The graphics pane the window opens gives the camera the project keeps.
+            var graphics = new Mock<IMainGraphicsViewModel>();
+            graphics.Setup(g => g.GraphicsPaneViewModel.GraphicsPane.GetCameraState()).Returns(new CameraState());
+            facade.MainGraphicsViewModel = graphics.Object;
+            var path = Path.Combine(Path.GetTempPath(), "filejobs-" + System.Guid.NewGuid() + ".sai");
+
+            var save = new SaveProjectFileCommand(facade, path, false);
+            await save.Run();
+            Assert.True(save.SaveState.HasFlag(SaveState.Success));
+
+            await FacadelessRunner.RunNewFile();
+            var fresh = IoC.GetInstance<IFacade>();
+            Assert.NotSame(facade, fresh);
+            Assert.DoesNotContain("Saved point", fresh.Names());
+
+            await new OpenFileUserAction(fresh, path).ExecuteAsync();
+            var opened = IoC.GetInstance<IFacade>();
+            Assert.Equal(path, opened.FilePath);
+            Assert.Contains("Saved point", opened.Names());
+            File.Delete(path);
+        }
+    }
+}

@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Composition.Hosting;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using DryIoc;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using GARSALIA.Fitting.Geometry;
+using GARSALIA.Fitting.Geometry.PrizMetrik;
+using GARSALIA.GDT;
+using GARSALIA.Geometry;
+using GARSALIA.Optimization;
+using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
+using GARSALIA.WorkSpace;
+using Moq;
+using Prism.Events;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Commands;
+using UI.Injection;
+using UI.BusinessLogic.Managers;
+using UI.Interfaces;
+using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
+using UI.Interfaces.Managers;
+using UI.Settings.Base;
+using Xunit;
+
+// The facades share the one container, the provider slots and the settings: their tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BusinessLogic.Tests
+{
+    /// <summary>
+    /// The services and engines the start sets up, and a facade as FacadeManager makes it (so that a toy
+    /// finds its facade); the window-side services are null objects.
+    /// </summary>
+    internal static class StartForJobs
+    {
+        private static readonly object gate = new object();
+
+        public static async Task<UI.BusinessLogic.Facade.Facade> NewFacade()
+        {
+            lock (gate)
+            {
+                if (IoC.Current == null)
+                {
+                    DryCannoli.Start();
+                    DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
+                    DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
+                    DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
+                }
+                var c = DryCannoli.DryContainer;
+                if (!c.IsRegistered(typeof(IFacadeManager)))
+                {
+                    c.Register<IFacadeManager, FacadeManager>(Reuse.Singleton);
+                    c.RegisterInstance(new Mock<IWorkspaceManager>().Object);
+                    c.RegisterInstance(new Mock<IGarsaliaDialogService>().Object);
+                    c.RegisterInstance(new Mock<IAssemblyResolver>().Object);
+                    c.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
+                }
+                GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
+                GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
+                ProviderStubHub.GDTAnalysis = new ContainerConfiguration()
+                    .WithAssembly(Assembly.Load("GARSALIA.GDT.PrizMetrik")).CreateContainer().GetExport<IGDTAnalysis>();
+            }
+            await IoC.GetInstance<IFacadeManager>().NewFacade();
+            var facade = (UI.BusinessLogic.Facade.Facade)IoC.GetInstance<IFacade>();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            return facade;
+        }
+
+        public static async Task Settle(this UI.BusinessLogic.Facade.Facade facade)
+        {
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            await facade.DemandDirtSweep();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+        }
+    }
+
+    public class GdtJobsTests
+    {
+        /// <summary>A cone feature (fitted by the geometry engine) along z with its nominal and points on rings; ring k is moved sideways by shift(k).</summary>
+        private static GeometryConstruction AddCone(MetrologyBuilding bld, string name, double z0, Func<int, double> shift)
+        {
+            var cone = new Cone(new NTransform(new NVector(0, 0, z0), new NUnitVector(0, 0, 1)), 60, 20);
+            var feature = (GeometryConstruction)bld.AddConstruction(bld.Root, name, new ConeBehavior()).GetToy();
+            feature.SetNominal(new ConeToy { ConeGeom = cone });
+            var inputs = feature.GetInputBucketOrAdd();
+            for (int k = 0; k < 4; k++)
+            {
+                double h = 5 + 4 * k, r = cone.GetRadiusAtDistanceFromVertex(h);
+                for (int a = 0; a < 8; a++)
+                {
+                    bld.AddPoint(inputs, name + k + a, new NVector(shift(k) + r * Math.Cos(a * Math.PI / 4), r * Math.Sin(a * Math.PI / 4), z0 + h));
+                }
+            }
+            return feature;
+        }
+
+        /// <summary>Datum cone A at the origin, its points moved by shiftA, and cone B above it, whose points stand 0.01 off the nominal axis (runout 0.02 about it).</summary>
+        private static async Task<(UI.BusinessLogic.Facade.Facade, GeometryConstruction a, GeometryConstruction b)> TwoCones(double shiftA = 0)
+        {
+            var facade = await StartForJobs.NewFacade();
+            var a = AddCone(facade.Building, "A", 0, k => shiftA);
+            var b = AddCone(facade.Building, "B", 30, k => 0.01);
+            await facade.Settle();
+            return (facade, a, b);
+        }
+
+        private static async Task<GDTCheckToy> AddCheck(UI.BusinessLogic.Facade.Facade facade, GeometryConstruction feature, GDTCheckToy check)
+        {
+            await facade.CommandRunner.Run(new AddGDTCheckCommand(facade, check, feature));
+            await facade.Settle();
+            return check;
+        }
+
+        private static Task AddDatum(UI.BusinessLogic.Facade.Facade facade, GeometryConstruction datum, GDTCheckToy check) =>
+            facade.CommandRunner.Run(new AddGDTDatumCommand(facade, datum, null, PrescribedChild.PrimaryDatums, new List<GDTCheckToy> { check }));
+
+        [Fact]
+        public async Task AddedCheckIsEvaluatedByTheEngineAndUndoRemovesItWithItsBucket()
+        {
+            var (facade, a, _) = await TwoCones();
+            Assert.True(a.ComputationValid, a.ReasonComputationIsInvalid);
+
+            var check = await AddCheck(facade, a, new GDTCheckCircularityToy { Tolerance = 0.05 });
+
+            Assert.Same(check, a.GetGDTBucket().GetChecks().Single());
+            Assert.Equal(GDTResults.Status.Pass, check.LastEvalResults.OverallStatus);
+            Assert.Equal(0, check.LastEvalResults.MeasuredDeviation.Value, 6);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Null(a.GetGDTBucket());
+        }
+
+        [Fact]
+        public async Task AddedDatumGivesTheRunoutItsAxis()
+        {
+            // the datum cone stands 0.01 off its nominal axis too: about the datum's actual axis cone B runs true
+            var (facade, a, b) = await TwoCones(0.01);
+            var runout = await AddCheck(facade, b, new GDTCheckCircularRunoutToy { Tolerance = 0.01 });
+            Assert.Equal(0.02, runout.LastEvalResults.MeasuredDeviation.Value, 6);
+
+            await AddDatum(facade, a, runout);
+            await facade.Settle();
+
+            Assert.Same(a, runout.GetDatumBucketPrimary().GetChildToysAndDrillContainers().Single());
+            Assert.Equal(GDTResults.Status.Pass, runout.LastEvalResults.OverallStatus);
+            Assert.Equal(0, runout.LastEvalResults.MeasuredDeviation.Value, 6);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            await facade.Settle();
+            Assert.Empty(runout.GetDatumBucketPrimary().GetChildToysAndDrillContainers());
+            Assert.Equal(GDTResults.Status.Fail, runout.LastEvalResults.OverallStatus);
+        }
+
+        [Fact]
+        public async Task ToleranceChangeIsReevaluatedAndUndone()
+        {
+            var (facade, a, b) = await TwoCones();
+            var runout = (GDTCheckBasicTolToy)await AddCheck(facade, b, new GDTCheckCircularRunoutToy { Tolerance = 0.01 });
+            await AddDatum(facade, a, runout);
+            await facade.Settle();
+
+            await facade.CommandRunner.Run(new SetGDTToleranceCommand(facade, new List<GDTCheckBasicTolToy> { runout }, 0.05));
+            await facade.Settle();
+            Assert.Equal(GDTResults.Status.Pass, runout.LastEvalResults.OverallStatus);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            await facade.Settle();
+            Assert.Equal(0.01, runout.Tolerance);
+            Assert.Equal(GDTResults.Status.Fail, runout.LastEvalResults.OverallStatus);
+        }
+
+        [Fact]
+        public async Task ClearedDatumLabelTakesTheDatumOutOfItsChecks()
+        {
+            var (facade, a, b) = await TwoCones();
+            await facade.CommandRunner.Run(new SetDatumLabelCommand(facade, a, "a"));
+            Assert.Equal("A", ((GeometryConstructionBehaviorSettings)a.Behavior.Settings).DatumLabel);
+            var runout = await AddCheck(facade, b, new GDTCheckCircularRunoutToy { Tolerance = 0.05 });
+            await AddDatum(facade, a, runout);
+
+            await facade.CommandRunner.Run(new SetDatumLabelCommand(facade, a, ""));
+            Assert.Empty(runout.GetDatumBucketPrimary().GetChildToysAndDrillContainers());
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal("A", ((GeometryConstructionBehaviorSettings)a.Behavior.Settings).DatumLabel);
+            Assert.Same(a, runout.GetDatumBucketPrimary().GetChildToysAndDrillContainers().Single());
+        }
+
+        /// <summary>The add-check dialog's view-model (its view is WPF): a new check is added on load, and Apply keeps it as one undo entry.</summary>
+        [Fact]
+        public async Task AddCheckDialogAddsACheckThatApplyKeeps()
+        {
+            var (facade, a, _) = await TwoCones();
+            var dialog = new UI.BusinessLogic.ViewModels.GDTAddViewModel(facade, new List<IGDTBucket> { a });
+
+            dialog.Load();
+            var check = a.GetGDTBucket().GetChecks().Single();
+            Assert.Same(check, dialog.GDTViewModel.CheckToys.Single());
+            await ((UI.BusinessLogic.ViewModels.Base.AsyncDelegateCommand<object>)dialog.Apply).ExecuteAsync(null);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Null(a.GetGDTBucket());
+        }
+    }
+}

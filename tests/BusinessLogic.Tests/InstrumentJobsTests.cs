@@ -1,0 +1,214 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DryIoc;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using GARSALIA.WorkSpace;
+using Moq;
+using Prism.Events;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Base;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Bindables.Instruments;
+using UI.BusinessLogic.Managers;
+using UI.BusinessLogic.ViewModels;
+using UI.BusinessLogic.ViewModels.Toys;
+using UI.Injection;
+using UI.Interfaces;
+using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
+using UI.Interfaces.Managers;
+using UI.Interfaces.Settings.Instruments;
+using UI.Settings.SettingsModels;
+using UI.Settings.Base;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    /// <summary>A facade as FacadeManager makes it, with the fake instrument added and connected through the pipeline.</summary>
+    internal static class InstrumentStart
+    {
+        private static readonly object gate = new object();
+
+        public static async Task<UI.BusinessLogic.Facade.Facade> NewFacade()
+        {
+            lock (gate)
+            {
+                if (IoC.Current == null)
+                {
+                    DryCannoli.Start();
+                    DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
+                    DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
+                    DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
+                }
+                var c = DryCannoli.DryContainer;
+                if (!c.IsRegistered(typeof(IFacadeManager)))
+                {
+                    c.Register<IFacadeManager, FacadeManager>(Reuse.Singleton);
+                    c.RegisterInstance(new Mock<IWorkspaceManager>().Object);
+                    c.RegisterInstance(new Mock<IGarsaliaDialogService>().Object);
+                    c.RegisterInstance(new Mock<IAssemblyResolver>().Object);
+                    c.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
+                }
+                if (!c.IsRegistered(typeof(ISoundStage)))
+                    c.Register<ISoundStage, SoundStage>(Reuse.Singleton);
+            }
+            await IoC.GetInstance<IFacadeManager>().NewFacade();
+            return (UI.BusinessLogic.Facade.Facade)IoC.GetInstance<IFacade>();
+        }
+
+        public static async Task<Instrument> AddAndConnect(UI.BusinessLogic.Facade.Facade facade, string modelId)
+        {
+            var add = new AddInstrumentCommand(facade, modelId);
+            await add.Run();
+            var instrument = add.NewToy;
+            var connect = new ConnectInstrumentCommand(facade, new List<Instrument> { instrument });
+            await connect.Run();
+            Assert.Equal(new[] { instrument }, connect.ConnectedInstruments);
+            return instrument;
+        }
+
+        /// <summary>Waits until the instrument's packets and the building changes they made are through.</summary>
+        public static async Task Settle(UI.BusinessLogic.Facade.Facade facade, InstrumentToyViewModel vm)
+        {
+            await vm.LiveInstrumentVM.WaitForInstrumentChanges();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+        }
+
+        public static List<TargetToy> Points(Toy parent) => parent.GetSpecificChildToysAndDrillContainers<TargetToy>().ToList();
+    }
+
+    [Collection("Instrument jobs")]
+    public class InstrumentJobsTests
+    {
+        [Fact]
+        public void Every_catalogued_instrument_is_listed_with_its_add_in()
+        {
+            // Unit tests read the catalogue twice (InstrumentManager's static start and Initialize).
+            var listed = InstrumentManager.GetAllAddinInfo();
+            Assert.Equal(22, listed.Select(i => i.ModelId).Distinct().Count());
+            Assert.All(listed, i => Assert.NotNull(i.AddIn));
+            Assert.Equal(new[] { "Alrinor", "Faro", "API", "Hexagon", "Simulator" }, InstrumentManager.AvailableManufacturers.Select(m => m.Name).Distinct());
+        }
+
+        [Fact]
+        public async Task Fake_tracker_from_the_list_is_connected_configured_pointed_moved_levelled_jumped_and_swapped()
+        {
+            var facade = await InstrumentStart.NewFacade();
+
+            // Added from the program's instrument list (the add-instrument dialog's view-model), then connected.
+            var dialog = new AddInstrumentViewModel(false);
+            dialog.Manufacturers.CurrentSelection = dialog.Manufacturers.AvailableOptionsList.Cast<IInstrumentOem>().First(m => m.Name == "Simulator");
+            Assert.Equal("Fake Tracker", dialog.CurrentInstrument.Name);
+            await dialog.FinishAddInstrumentDialog(false);
+            var instrument = facade.Building.Root.GetSpecificDescendentToys<Instrument>().Single();
+            Assert.Equal("Fake_Tracker", instrument.InterfacePlugInID);
+            await new ConnectInstrumentCommand(facade, new List<Instrument> { instrument }).Run();
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument);
+            Assert.True(vm.Connected);
+            Assert.Equal("Fake_Tracker", vm.ConnectionAttributes.modelID);
+
+            // Configure: the add-in's connection parameters, as the configure dialog loads them.
+            var attributes = InstrumentConnectionViewModel.GetConnectionParameters(vm.AddInHelper);
+            Assert.Equal("Fake_Tracker", attributes.modelID);
+
+            // Point the instrument at a building point: it drives there (in its own units).
+            var point = new PointInstrumentCommand(facade, instrument, new NVector(20, 30, 40));
+            await point.Run();
+            Assert.True((bool)point.LastResult);
+            Assert.True(vm.LiveInstrumentVM.LiveInstrument.GetLastDrivenPoint(out var driven));
+            // The instrument stands at (-24, 24, 0) as added; building inches, instrument metres.
+            Assert.True(driven.IsEqualWithinTolerance(new NVector(44 * 0.0254, 6 * 0.0254, 40 * 0.0254), 1e-9), driven.ToString());
+
+            // Move it: the transform is set on the instrument.
+            var xform = new NTransform();
+            xform.SetTranslation(new NVector(100, 200, 0));
+            await new SetInstrumentTransformCommand(facade, new[] { instrument }, xform).Run();
+            Assert.True(instrument.InstTrans.GetTranslation().IsEqualWithinTolerance(new NVector(100, 200, 0), 1e-9));
+
+            // Level compensator through the pipeline.
+            var level = new SetLevelCompensatorCommand(facade, instrument, true);
+            await level.Run();
+            Assert.Null(level.LastException);
+
+            // Jump: a new instrument takes over the connection, 12 over in X and Y.
+            var jump = new JumpInstrumentCommand(facade, new JumpInstrumentInstruction(instrument));
+            await jump.Run();
+            Assert.True(jump.LastException == null, jump.LastException?.ToString());
+            var jumped = jump.DesinationResults.Single();
+            Assert.False(vm.Connected);
+            Assert.True(((InstrumentToyViewModel)facade.WaitForToyToBeWrapped(jumped)).Connected);
+            Assert.True(jumped.InstTrans.GetTranslation().IsEqualWithinTolerance(new NVector(112, 212, 0), 1e-9));
+
+            // Swap: the unconnected instrument gets the configured attributes and connects with them.
+            await new SwapInstrumentCommand(facade, new Dictionary<Instrument, GARSALIA.Instruments.ConnectionAttributes> { { instrument, attributes } }).Run();
+            Assert.True(vm.Connected);
+        }
+
+        [Fact]
+        public async Task Measurements_land_in_the_target_are_remeasured_and_automeasured_in_passes()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker");
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument);
+
+            // A new point group becomes the measurement target; a measurement lands in it as P1.
+            var group = new CreatePointGroupCommand(facade);
+            await group.Run();
+            Assert.Same(group.NewToy, vm.MeasurementController.MeasurementTarget);
+            await new TakeInstrumentMeasurementCommand(facade, instrument.GetFirstHolderOfMe()).Run();
+            await InstrumentStart.Settle(facade, vm);
+            Assert.Equal("P1", InstrumentStart.Points(group.NewToy).Single().Name);
+
+            // Another target, then remeasuring the group: its measured point goes and it is the target again.
+            var other = new CreatePointGroupCommand(facade);
+            await other.Run();
+            Assert.Same(other.NewToy, vm.MeasurementController.MeasurementTarget);
+            await new RemeasureCommand(facade, new List<Toy> { group.NewToy }).Run();
+            await InstrumentStart.Settle(facade, vm);
+            Assert.Empty(InstrumentStart.Points(group.NewToy));
+            Assert.Same(group.NewToy, vm.MeasurementController.MeasurementTarget);
+            await new TakeInstrumentMeasurementCommand(facade, instrument.GetFirstHolderOfMe()).Run();
+            await InstrumentStart.Settle(facade, vm);
+            Assert.Single(InstrumentStart.Points(group.NewToy));
+
+            // Automeasure of the group's point, two passes: the instrument drives to it and measures it in each.
+            var auto = new AddAutoMeasureCommand(facade, instrument) { Sources = new List<Toy> { group.NewToy } };
+            await auto.Run();
+            await new StartMultiPassMeasurementCommand(facade, auto.NewToy, 2, 0).Run();
+            await InstrumentStart.Settle(facade, vm);
+            var passes = auto.NewToy.GetMeasurementCycles();
+            Assert.Equal(new[] { "Pass1", "Pass2" }, passes.Select(p => p.Name));
+            Assert.All(passes, p => Assert.Equal("P1", InstrumentStart.Points(p).Single().Name));
+        }
+
+        [Fact]
+        public async Task Tooling_must_fit_the_selected_probe_and_its_radius_edit_undoes()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker");
+            var live = ((InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument)).LiveInstrumentVM;
+
+            // Select a reflector of the add-in's list through the pipeline.
+            var tip = live.SelectableTargetsViewModels.Select(t => t.SelectableTarget).Single(t => t.name == "RRR 0.5in Rad");
+            await new SetSelectableTargetCommand(facade, instrument, tip).Run();
+            Assert.Equal("RRR 0.5in Rad", live.CurrentTip?.SelectableTarget.name);
+
+            // Tooling is held for a probe radius in inches: one for another radius is refused.
+            var radius = UnitOfLength.Convert(tip.radialOffset, live.InstUnits.LengthUnits, UnitOfLength.UnitType.Inch);
+            var wrong = new SetToolingCommand(facade, instrument, new ToolingDefinition { ForProbeRadius = radius * 2, ToolingDefinitionType = new PinNestToolingType(0.25, 0.5) });
+            await wrong.Run();
+            Assert.IsType<CommandFailureException>(wrong.LastException);
+            var tooling = new ToolingDefinition { ForProbeRadius = radius, ToolingDefinitionType = new PinNestToolingType(0.25, 0.5) };
+            await new SetToolingCommand(facade, instrument, tooling).Run();
+            Assert.Same(tooling, live.ActiveTooling);
+
+            await new SetToolingProbeRadiusCommand(facade, instrument, tooling, 0.75, null).Run();
+            Assert.Equal(0.75, tooling.ForProbeRadius);
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(radius, tooling.ForProbeRadius);
+        }
+    }
+}

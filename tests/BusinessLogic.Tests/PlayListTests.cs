@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GARSALIA.Core;
+using GARSALIA.Data.Metrology;
+using GARSALIA.Data.Metrology.Play_Toys;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.ViewModels.Toys;
+using UI.BusinessLogic.ViewModels.Toys.PlayToys;
+using Xunit;
+
+namespace BusinessLogic.Tests
+{
+    [Collection("Instrument jobs")]
+    public class PlayListTests
+    {
+        /// <summary>
+        /// An automation sequence with the fake instrument: two measurement targets (listed as they are made) and a
+        /// tooling step added after them, played step by step.
+        /// </summary>
+        [Fact]
+        public async Task Play_list_is_built_and_played_step_by_step()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker");
+            var live = ((InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument)).LiveInstrumentVM;
+            var tip = live.SelectableTargetsViewModels.Select(t => t.SelectableTarget).Single(t => t.name == "RRR 1.5in Rad");
+            await new SetSelectableTargetCommand(facade, instrument, tip).Run();
+
+            var a = new CreatePointGroupCommand(facade);
+            await a.Run();
+            var b = new CreatePointGroupCommand(facade);
+            await b.Run();
+            var manager = facade.PlayToysManager;
+            var addTooling = new AddPlayToyWithDataCommand<PlaySetTooling, Instrument>(facade, "Tooling", manager.ActivePlayList, instrument, "Add tooling step");
+            await addTooling.Run();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            Assert.Equal(new[] { a.NewToy.Name, b.NewToy.Name, "Tooling" }, manager.ActivePlayList.GetPlayToys().Select(p => p.Name));
+
+            // The tooling step is set for the selected reflector's radius, as in its property panel.
+            var toolingStep = (PlaySetToolingViewModel)facade.WaitForToyToBeWrapped(addTooling.NewToy);
+            toolingStep.ToolingDefinition.ForProbeRadius = UnitOfLength.Convert(tip.radialOffset, live.InstUnits.LengthUnits, UnitOfLength.UnitType.Inch);
+
+            var first = manager.ActivePlayList.GetPlayToys().First();
+            var run = new RunPlayToyCommand(facade, first, true);
+            await run.Run();
+            Assert.True(run.LastException == null, run.LastException?.ToString());
+            await InstrumentStart.Settle(facade, (InstrumentToyViewModel)live.InstToyVM);
+            Assert.Same(a.NewToy, live.InstToyVM.MeasurementController.MeasurementTarget);
+            await manager.PlayNext();
+            Assert.Same(b.NewToy, live.InstToyVM.MeasurementController.MeasurementTarget);
+            await manager.PlayNext();
+            Assert.Same(addTooling.NewToy, manager.ActivePlayToy);
+            Assert.Equal(toolingStep.ToolingDefinition.ForProbeRadius, live.ActiveTooling.ForProbeRadius);
+            Assert.Contains(live.DefinedTooling, t => t.ToolingDefinition == live.ActiveTooling);
+        }
+    }
+}
