@@ -9,6 +9,10 @@ namespace UI.Shell
 		{
 			// Until the main window is up (the licence check's dialogs come first), only the start ends it.
 			ShutdownMode = ShutdownMode.OnExplicitShutdown;
+			// The callout templates and fonts the views look up by key; the colour theme is merged by
+			// the colour theme manager itself.
+			foreach (var dictionary in new[] { "Views/CalloutTemplates.xaml", "Fonts/Fonts.xaml" })
+				Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new System.Uri("/UI.WpfCore;component/" + dictionary, System.UriKind.Relative) });
 		}
 	}
 }

@@ -6,6 +6,9 @@ using System.Windows.Input;
 using UI.BusinessLogic;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
+using UI.Interfaces.Managers;
+using UI.WpfCore.WindowSupport;
+using Telerik.Windows.Controls;
 
 namespace UI.Shell
 {
@@ -23,6 +26,24 @@ namespace UI.Shell
 			Width = 1280;
 			Height = 800;
 			Content = new DockPanel { Name = "MainShellBody" };
+			Loaded += (s, e) => OnLoaded();
+		}
+
+		/// <summary>
+		/// The body: the docking the workspace manager fills with its panes, one pane group per
+		/// split item the pane factory docks into.
+		/// </summary>
+		private void OnLoaded()
+		{
+			var workspace = GarsaliaLightVmBase.Injector.GetInstance<IWorkspaceManager>();
+			var split = new RadSplitContainer();
+			foreach (var group in new[] { "ToolsPane", "InstrumentsPane", "TreePane", "ActionsPane", "PropertiesPane", "GraphicsPane", "CriteriaPane", "ScriptRunningPane" })
+				split.Items.Add(new RadPaneGroup { Name = group });
+			var docking = new RadDocking { DockingPanesFactory = new TelerikDockingPaneFactory() };
+			docking.Items.Add(split);
+			docking.PanesSource = ((WorkspaceManager)workspace).Panes;
+			((DockPanel)Content).Children.Add(docking);
+			workspace.OnDockingLoaded(docking, true);
 		}
 
 		protected override void OnPreviewKeyDown(KeyEventArgs e)

@@ -1,4 +1,4 @@
-// Stand-in for System.Windows.Media.Color, Colors, DrawingContext and Brush (WPF) at run time under Mono: types to bind
+// Stand-in for System.Windows.Media.Color, Colors, DrawingContext, Brush and ImageSource (WPF) at run time under Mono: types to bind
 // signatures to, and the named colours code sets on its own objects (the script editor's breakpoint markers) while no
 // WPF element is made. Values are the standard named colours.
 namespace System.Windows.Media
@@ -28,6 +28,10 @@ namespace System.Windows.Media
     }
 
     public abstract class Brush
+    {
+    }
+
+    public abstract class ImageSource
     {
     }
 }

@@ -117,13 +117,22 @@ namespace Telerik.Windows.Controls
     public class RadDocking : ItemsControl
     {
         public static readonly DependencyProperty DocumentHostProperty =
-            DependencyProperty.Register(nameof(DocumentHost), typeof(object), typeof(RadDocking));
+            DependencyProperty.Register(nameof(DocumentHost), typeof(object), typeof(RadDocking), new PropertyMetadata(null, OnDocumentHostChanged));
 
-        /// <summary>The content shown in the docking's document area (015's script editor).</summary>
+        /// <summary>The content shown in the docking's document area (015's script editor); a logical child, so it takes the docking's DataContext.</summary>
         public object DocumentHost
         {
             get => GetValue(DocumentHostProperty);
             set => SetValue(DocumentHostProperty, value);
+        }
+
+        private static void OnDocumentHostChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var docking = (RadDocking)d;
+            if (e.OldValue != null)
+                docking.RemoveLogicalChild(e.OldValue);
+            if (e.NewValue != null)
+                docking.AddLogicalChild(e.NewValue);
         }
 
         public static readonly DependencyProperty SerializationTagProperty =

@@ -120,7 +120,7 @@ namespace Telerik.Windows.DragDrop.Behaviors
     }
 
     /// <summary>Moves (or copies with Ctrl) dragged items between the ItemsSource lists of list boxes.</summary>
-    public class ListBoxDragDropBehavior
+    public class ListBoxDragDropBehavior : DependencyObject
     {
         public bool AllowReorder { get; set; } = true;
 

@@ -207,5 +207,20 @@ namespace BusinessLogic.Tests
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Null(a.GetGDTBucket());
         }
+
+        /// <summary>Taking a feature's criterion out of the reported ones, and back on undo.</summary>
+        [Fact]
+        public async Task CriterionIsTakenOutOfReportingAndBackOnUndo()
+        {
+            var (facade, a, _) = await TwoCones();
+            var vm = (ICriteria)facade.WaitForToyToBeWrapped(a);
+            var type = vm.ActiveCriteriaSettings.First(kv => kv.Value).Key;
+
+            await facade.CommandRunner.Run(new SetCriteriaActiveCommand(facade, a, type, false));
+            Assert.False(vm.ActiveCriteriaSettings[type]);
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.True(vm.ActiveCriteriaSettings[type]);
+        }
     }
 }

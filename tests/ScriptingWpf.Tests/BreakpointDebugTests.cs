@@ -46,8 +46,7 @@ c = a + b
                 container.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
                 container.RegisterInstance<IDispatcher>(new ContextDispatcher());
                 container.RegisterInstance<IFacadeManager>(new FacadeManager());
-                // 015's CodeCompletionItem is AvalonEdit completion data (a WPF text area in its signature).
-                container.Register<ICodeCompletionItem, CompletionItem>();
+                container.Register<ICodeCompletionItem, CodeCompletionItem>();
                 foreach (var type in typeof(MainScriptingViewModel).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract))
                 {
                     foreach (System.Composition.ExportAttribute export in type.GetCustomAttributes(typeof(System.Composition.ExportAttribute), false))
@@ -132,15 +131,6 @@ c = a + b
             WaitFor(execution, () => !execution.Executing);
             Assert.Equal(2, (int)execution.Scope.GetVariable("b"));
             facade.Dispose();
-        }
-    
-        private class CompletionItem : ICodeCompletionItem
-        {
-            public string Text { get; set; }
-            public object Content => Text;
-            public object Description { get; set; }
-            public double Priority => 0;
-            public int ArgumentIndex { get; set; }
         }
     }
 }

@@ -65,12 +65,16 @@ namespace UI.Scripting.Wpf.Services
                 RedrawEditor();
         }
 
-        /// <summary>Kept apart from Redraw so that markers without an editor never touch the control.</summary>
+        /// <summary>
+        /// Kept apart from Redraw so that markers without an editor never touch the control. Markers
+        /// change on the script thread too (the debugger's trace callback), so the redraw goes to the
+        /// editor's thread.
+        /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RedrawEditor()
         {
             if (Editor is TextEditor editor)
-                editor.TextArea.TextView.Redraw();
+                editor.Dispatcher.BeginInvoke(new Action(() => editor.TextArea.TextView.Redraw()));
         }
 
         public KnownLayer Layer => KnownLayer.Selection;

@@ -22,9 +22,9 @@ namespace UI.Reporting.Wpf.Helpers
             var commonUserActions = new List<IUserAction>
             {
                 new MoveDrawingItemToLayerAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases, -1),
-                new MoveDrawingItemToLayerAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases),
-                new MoveDrawingItemsAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases, MoveDirection.Up),
-                new MoveDrawingItemsAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases, MoveDirection.Down),
+                new MoveDrawingItemToLayerAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases, 0),
+                new MoveDrawingItemsAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases, MoveDirection.Forward),
+                new MoveDrawingItemsAction(facade, dwgVm.DrawingViewModel.Toy, dwgItemBases, MoveDirection.Backward),
             };
             // Editing is offered only when every item can be edited; an empty set passes, because
             // All is true on no items.

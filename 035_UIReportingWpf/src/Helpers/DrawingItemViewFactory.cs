@@ -16,6 +16,7 @@ namespace UI.Reporting.Wpf.Helpers
     using GARSALIA.Data.Metrology;
     using Reports;
     using Views;
+    using Thickness = System.Windows.Thickness;
 
     /// <summary>
     /// Factory The drawing item view.

@@ -94,7 +94,7 @@ namespace UI.Reporting.Wpf.Helpers
         /// </summary>
         /// <param name="itemsToAdd">The items to add.</param>
         /// <param name="itemsToRemove">The items to remove.</param>
-        public void SetSelection(System.Collections.Generic.List<DrawingItemBaseToyViewModel> itemsToAdd, System.Collections.Generic.List<DrawingItemBaseToyViewModel> itemsToRemove)
+        public void SetSelection(System.Collections.Generic.List<DrawingItemBaseToyViewModel> itemsToAdd, System.Collections.Generic.List<DrawingItemBaseToyViewModel> itemsToRemove = null)
         {
             // prevent infinite loop
             this._supressEvents = true;

@@ -195,18 +195,18 @@ namespace UI.Reporting.Wpf.Helpers
                }
                else if ( rtbField is RtbLengthUnitsField )
                {
-                  rtbField.Refresh( editor, tb.LengthUnitsString );
+                  rtbField.Refresh( editor, () => tb.LengthUnitsString );
                }
                else if ( rtbField is RtbAngleUnitsField )
                {
-                  rtbField.Refresh( editor, tb.AngleUnitsString );
+                  rtbField.Refresh( editor, () => tb.AngleUnitsString );
                }
                else if ( rtbField.GetType() == toUpdate )
                {
                   if ( rtbField is RtbPageTotalField )
-                     rtbField.Refresh( editor, tb.PageTotalString );
+                     rtbField.Refresh( editor, () => tb.PageTotalString );
                   if ( rtbField is RtbPageField )
-                     rtbField.Refresh( editor, tb.PageString );
+                     rtbField.Refresh( editor, () => tb.PageString );
                }
             }
          }

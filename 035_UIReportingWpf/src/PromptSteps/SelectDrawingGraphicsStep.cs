@@ -14,6 +14,7 @@ using UI.Reporting.Wpf.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.PromptSteps
 {
@@ -41,7 +42,7 @@ namespace UI.Reporting.Wpf.PromptSteps
             return new SelectDrawingGraphicsStep(_graphicsHolder, _drawingWindowViewModel);
         }
 
-        public override SelectionManager.SelectionModes AllowedSelectionModes => SelectionManager.SelectionModes.SingleItem;
+        public override SelectionManager.SelectionModes AllowedSelectionModes => SelectionManager.SelectionModes.Object;
 
         protected override async Task OnBegin()
         {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.ReportOptions;
@@ -14,6 +15,7 @@ using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports
 {
@@ -37,7 +39,7 @@ namespace UI.Reporting.Wpf.Reports
 
       // The summary table is shown unless the option is explicitly false, so a missing options
       // object still gets it.
-      if (options?.GetReportOption(OptionID.ReportSummaryStatistics) != false)
+      if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowSummary) != false)
       {
         Grid firstTable = SetupNewTable(TableTitle(), ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource);
 
@@ -70,16 +72,16 @@ namespace UI.Reporting.Wpf.Reports
       }
 
       var fitDetailsBindable = ((ComparisonToyViewModel)ToyVmToReport).FitDetailsBindable;
-      if (fitDetailsBindable.ShowErrorChart && options?.GetReportOption(OptionID.FitAndErrorDetailsGraphs.FitErrorGraph) == true)
+      if (fitDetailsBindable.ShowErrorChart && options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
       {
         AddFitGraphToReport(fitDetailsBindable);
       }
 
-      if (options?.GetReportOption(OptionID.FitAndErrorDetailsGraphs.ErrorGraph) == true)
+      if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
       {
         // When set, AddLength is passed this flag and the loop below checks whether a row was
         // actually added.
-        bool showOOT = options?.GetReportOption(OptionID.FitAndErrorDetailsGraphs.ShowOOTOnly) == true;
+        bool showOOT = options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly) == true;
         Grid tableGrid = new Grid();
         VectorGroupToy vectorGroup = _comparisonToy.GetVectorGroup();
         // A child vector group takes over the details; the local grid then stays empty but is

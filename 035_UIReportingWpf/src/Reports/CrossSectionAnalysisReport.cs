@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports
 {

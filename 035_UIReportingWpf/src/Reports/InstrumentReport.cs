@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using UI.Interfaces.Data;
 using UI.Localization;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports
 {

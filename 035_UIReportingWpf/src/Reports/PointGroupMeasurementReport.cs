@@ -10,6 +10,7 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using UI.Localization;
 using GARSALIA.Data.Framework;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports
 {

@@ -33,6 +33,9 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using PageOrientation = UI.Settings.PageOrientation;
 using Size = System.Windows.Size;
+using Strings = UI.Localization.Strings;
+using Thickness = System.Windows.Thickness;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace UI.Reporting.Wpf.Reports
 {
@@ -517,7 +520,7 @@ namespace UI.Reporting.Wpf.Reports
 
       // The 3D panes inside drawing items are queued to be swapped for bitmaps before export.
       foreach (var childViewbox in drawingView.RawArea.Children.OfType<DrawingItemWrapper>()) {
-        var gPanel = ((FrameworkElement) childViewbox.Content).FindChildByType<GraphicsPaneView>();
+        var gPanel = UI.WpfCore.Services.UiHelper.FindVisualChildren<GraphicsPaneView>((FrameworkElement) childViewbox.Content).FirstOrDefault();
 
         if (gPanel != null) {
           AddGraphicsToReplaceWithImage(gPanel);

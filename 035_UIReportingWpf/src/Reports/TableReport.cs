@@ -18,6 +18,7 @@ using UI.Localization;
 using UI.Reporting.Wpf.Helpers;
 using UI.WpfCore.Converters;
 using UI.WpfCore.Services;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports
 {
@@ -265,7 +266,7 @@ namespace UI.Reporting.Wpf.Reports
                     }
 
                     var tolerance = Converter.ToDisplay(gdtResults.AllowedTolerance);
-                    if (gdtResults.OverallStatus == GARSALIA.GDT.GDTResults.Status.Invalid)
+                    if (gdtResults.OverallStatus == GARSALIA.GDT.GDTResults.Status.Unknown)
                     {
                         // For an invalid result the actual and deviation are replaced by
                         // placeholders, but the allowed tolerance is still shown.
@@ -289,7 +290,7 @@ namespace UI.Reporting.Wpf.Reports
                             SetCell(table, 5, Strings.Pass_Status);
                             SetCellBkgndColor(table, InToleranceColor, 5);
                             break;
-                        case GARSALIA.GDT.GDTResults.Status.Invalid:
+                        case GARSALIA.GDT.GDTResults.Status.Unknown:
                             SetCell(table, 5, Strings.Invalid);
                             SetCellBkgndColor(table, UnknownColor, 5);
                             break;
@@ -301,7 +302,7 @@ namespace UI.Reporting.Wpf.Reports
                     var actualString = criteriaToDisplay.DisplayActual;
                     // A tolerance with no high or low side set, or no tolerance at all, is passed
                     // as both flags false.
-                    var tolerance = ToleranceHelper.GetToleranceString(criteriaDouble.Tolerance?.UseHigh ?? false, criteriaDouble.Tolerance?.UseLow ?? false, criteriaToDisplay);
+                    var tolerance = ToleranceHelper.GetToleranceString(criteriaDouble.Tolerance?.UseHigh ?? false, criteriaDouble.Tolerance?.UseLow ?? false, criteriaToDisplay, false);
                     AddRow(ref table, criteriaToDisplay.Name, criteriaToDisplay.DisplayNominal, actualString, criteriaToDisplay.DisplayDelta, tolerance, criteriaToDisplay.DisplayAmountOut);
                     if (criteriaToDisplay.Value.ToleranceResult != null)
                     {
@@ -498,7 +499,7 @@ namespace UI.Reporting.Wpf.Reports
             textBlock.Foreground = new SolidColorBrush(color);
         }
 
-        protected void SetCellAlignment(Grid table, HorizontalAlignment hAlign, VerticalAlignment vAlign, int col, int row = -1)
+        protected void SetCellAlignment(Grid table, HorizontalAlignment hAlign, VerticalAlignment vAlign, int col = 1, int row = -1)
         {
             if (!(GetCellContents(table, col, row)?.Child is TextBlock textBlock)) return;
             textBlock.HorizontalAlignment = hAlign;
@@ -536,7 +537,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="descriptor">The name to use for the new row.</param>
         /// <param name="val">The value to list in the later columns.</param>
         /// <param name="tolerance">The highest value still in tolerance; 0 to not color the value.</param>
-        protected void AddLong(ref Grid table, string descriptor, ulong? val, ulong tolerance)
+        protected void AddLong(ref Grid table, string descriptor, ulong? val, ulong tolerance = 0)
         {
             AddRow(ref table, descriptor, val?.ToString("N0") ?? InvalidCell);
             SetCellFont(table, RobotoMonoFont, BodyFontSize, false, false, 1);
@@ -557,7 +558,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="val">The scale factor value.</param>
         /// <param name="useHighToleranceOnly">True if only the upper tolerance should be displayed.</param>
         /// <param name="tolerance">The tolerance on this measurement type</param>
-        protected void AddScale(ref Grid table, string descriptor, double? val, bool useHighToleranceOnly, ToleranceDouble tolerance)
+        protected void AddScale(ref Grid table, string descriptor, double? val, bool useHighToleranceOnly = false, ToleranceDouble tolerance = null)
         {
             var isOutOfTolerance = false;
             var i = new List<object> { descriptor, Converter.ToDisplayScale(val).DisplayValue };
@@ -588,7 +589,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="val">The unitless value.</param>
         /// <param name="useHighToleranceOnly">True if only the upper tolerance should be displayed.</param>
         /// <param name="tolerance">The tolerance on this measurement type</param>
-        protected void AddUnitless(ref Grid table, string descriptor, double? val, bool useHighToleranceOnly, ToleranceDouble tolerance)
+        protected void AddUnitless(ref Grid table, string descriptor, double? val, bool useHighToleranceOnly = false, ToleranceDouble tolerance = null)
         {
             var isOutOfTolerance = false;
             var i = new List<object> { descriptor, Converter.ToDisplayUnitless(val).DisplayValue };
@@ -629,7 +630,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="useHighToleranceOnly">True if only the upper tolerance should be displayed.</param>
         /// <param name="tolerance">The tolerance on this measurement type</param>
         /// <param name="onlyShowIfOutOfTolerance">Only add this row if it is out of tolerance</param>
-        protected void AddLength(ref Grid table, string descriptor, double? val, bool useHighToleranceOnly, ToleranceDouble tolerance, bool onlyShowIfOutOfTolerance = false)
+        protected void AddLength(ref Grid table, string descriptor, double? val, bool useHighToleranceOnly = false, ToleranceDouble tolerance = null, bool onlyShowIfOutOfTolerance = false)
         {
             var isOutOfTolerance = false;
             var i = new List<object> { descriptor, Converter.ToDisplay(val).DisplayValue };
@@ -660,7 +661,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="descriptor">The name to use for the new row.</param>
         /// <param name="val">The value in radians to show an angle for.</param>
         /// <param name="angleTolerance">The angle tolerance to use for this measurement.</param>
-        protected void AddAngle(ref Grid table, string descriptor, double? val, ToleranceDouble angleTolerance)
+        protected void AddAngle(ref Grid table, string descriptor, double? val, ToleranceDouble angleTolerance = null)
         {
             var isOutOfTolerance = false;
             var i = new List<object> { descriptor, Converter.ToDisplayAngle(val).DisplayValue };
@@ -708,7 +709,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="vectorToAdd">The coordinate to add to the table.</param>
         /// <param name="showMagnitude">True to show the magnitude in the last cell.</param>
         /// <param name="isOutsideTolerance">A function to call to flag a given number as out of tolerance. If null tolerance is not used.</param>
-        protected void AddNVector(ref Grid table, string descriptor, NVector vectorToAdd, bool showMagnitude, Func<double, bool> isOutsideTolerance)
+        protected void AddNVector(ref Grid table, string descriptor, NVector vectorToAdd, bool showMagnitude = false, Func<double, bool> isOutsideTolerance = null)
         {
             var displayCoordinate = Converter.ToDisplay(FrameOfReference, vectorToAdd);
             AddDisplayVectorValue(ref table, descriptor, displayCoordinate, vectorToAdd, showMagnitude, isOutsideTolerance);
@@ -722,7 +723,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="vectorToAdd">The coordinate to add to the table.</param>
         /// <param name="showMagnitude">True to show the magnitude in the last cell.</param>
         /// <param name="isOutsideTolerance">A function to call to flag a given number as out of tolerance. If null tolerance is not used.</param>
-        protected void AddNFreeVector(ref Grid table, string descriptor, NFreeVector vectorToAdd, bool showMagnitude, Func<double, bool> isOutsideTolerance)
+        protected void AddNFreeVector(ref Grid table, string descriptor, NFreeVector vectorToAdd, bool showMagnitude = false, Func<double, bool> isOutsideTolerance = null)
         {
             var displayVector = Converter.ToDisplay(FrameOfReference, vectorToAdd);
             AddDisplayVectorValue(ref table, descriptor, displayVector, vectorToAdd, showMagnitude, isOutsideTolerance);
@@ -736,7 +737,7 @@ namespace UI.Reporting.Wpf.Reports
         /// <param name="vectorToAdd">The coordinate to add to the table.</param>
         /// <param name="showMagnitude">True to show the magnitude in the last cell.</param>
         /// <param name="isOutsideTolerance">A function to call to flag a given number as out of tolerance. If null tolerance is not used.</param>
-        protected void AddLengthVector(ref Grid table, string descriptor, NVector vectorToAdd, bool showMagnitude, Func<double, bool> isOutsideTolerance)
+        protected void AddLengthVector(ref Grid table, string descriptor, NVector vectorToAdd, bool showMagnitude = false, Func<double, bool> isOutsideTolerance = null)
         {
             var displayVector = Converter.ToDisplayLengthVector(vectorToAdd);
             AddDisplayVectorValue(ref table, descriptor, displayVector, vectorToAdd, showMagnitude, isOutsideTolerance);
@@ -976,7 +977,7 @@ namespace UI.Reporting.Wpf.Reports
             var lowVal = colorizerBindable.LowToleranceWrapper.GetLimitValue;
             if (lowVal.HasValue)
                 tol.SetLow(lowVal.Value);
-            var stats = colorizedToyVm.GetToy().ComputeRegionalValueStatistics();
+            var stats = colorizedToyVm.GetToy() switch { CloudToy c => c.ComputeRegionalValueStatistics(), MeshToy m => m.ComputeRegionalValueStatistics(), VectorGroupToy v => v.ComputeRegionalValueStatistics(), _ => null };
             // Only Min and Max are checked against the colorizer tolerance; the other statistics
             // are shown without color.
             AddLength(ref table, Strings.Abs_Max, stats.MaxAbs, false, null);

@@ -23,7 +23,7 @@ namespace UI.Reporting.Wpf.Reports
       {
         // Falls back to the comparison's vector group child, so this report also serves comparison
         // toys.
-        vecGrp = (((IExposeToy)ToyVmToReport).GetToy() as ComparisonToy)?.GetPrescribedChildsToy((int)ToyType.VectorGroup) as VectorGroupToy;
+        vecGrp = (((IExposeToy)ToyVmToReport).GetToy() as ComparisonToy)?.GetVectorGroup();
       }
 
       if (vecGrp == null)
@@ -37,11 +37,11 @@ namespace UI.Reporting.Wpf.Reports
       FinalizeAndAddTable(firstTable);
 
       ReportItemOptionsDetailsAndReportingFrameToyViewModel options = (ReportItemOptionsDetailsAndReportingFrameToyViewModel)ReportItemOptions;
-      if (options?.GetReportOption(OptionID.FitAndErrorDetailsGraphs.ErrorGraph) == true)
+      if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
       {
         // The cast assumes the ShowOOTOnly option returns a value whenever the error graph option
         // is on.
-        AddVectorGroupTable(vecGrp, (bool)options.GetReportOption(OptionID.FitAndErrorDetailsGraphs.ShowOOTOnly));
+        AddVectorGroupTable(vecGrp, (bool)options.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));
       }
     }
   }

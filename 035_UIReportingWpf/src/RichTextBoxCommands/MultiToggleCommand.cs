@@ -17,6 +17,7 @@ namespace UI.Reporting.Wpf.RichTextBoxCommands
     {
         protected readonly Dictionary<DrawingAnnotation, RadRichTextBox> _boxes;
         protected readonly IFacade Facade;
+        protected static Telerik.Windows.Documents.FormatProviders.Rtf.RtfFormatProvider RtfFormatter => MultiRadRichTextCommand.RtfFormatter;
 
         protected MultiToggleCommand(Dictionary<DrawingAnnotation, RadRichTextBox> boxes, IFacade facade) : base(boxes.First().Value)
         {

@@ -27,6 +27,7 @@ using UI.Interfaces.UI;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.ViewModels
 {
@@ -142,7 +143,7 @@ namespace UI.Reporting.Wpf.ViewModels
         /// The list is created lazily and shared with the getter below, so the custom item is added
         /// to the same list the selector shows.
         /// </summary>
-        public SelectableValue<TemplateSelectionItem> TemplateSelectionValue => _templateSelectionValue ?? (_templateSelectionValue = new SelectableValue<TemplateSelectionItem>(true, () => TemplateSelectionItems, () => _selectedTemplateItem)
+        public SelectableValue<TemplateSelectionItem> TemplateSelectionValue => _templateSelectionValue ?? (_templateSelectionValue = new SelectableValue<TemplateSelectionItem>(true, () => TemplateSelectionItems, () => _selectedTemplateItem, () => Strings.Template)
         {
             OnUserChanged = () =>
             {
@@ -342,15 +343,15 @@ namespace UI.Reporting.Wpf.ViewModels
         private SelectableValue<PageOrientation> _pageOrientations;
 
         public SelectableValue<PageOrientation> PageOrientations => _pageOrientations
-            ?? (_pageOrientations = new SelectableValue<PageOrientation>(false, () => new List<PageOrientation> { PageOrientation.Orientation_Portrait, PageOrientation.Orientation_Landscape }, () => _selectedPageOrientation, () => Strings.Orientation)
+            ?? (_pageOrientations = new SelectableValue<PageOrientation>(false, () => new List<PageOrientation> { PageOrientation.Portrait, PageOrientation.Landscape }, () => _selectedPageOrientation, () => Strings.Orientation)
             {
                 OnUserChanged = () =>
                 {
                     _selectedPageOrientation = PageOrientations.BuildingValue;
                     // Changing orientation swaps the sides only when they disagree with it, so a
                     // square page is never swapped.
-                    if ((_selectedPageOrientation == PageOrientation.Orientation_Landscape && _height > _width) ||
-                        (_selectedPageOrientation == PageOrientation.Orientation_Portrait && _width > _height))
+                    if ((_selectedPageOrientation == PageOrientation.Landscape && _height > _width) ||
+                        (_selectedPageOrientation == PageOrientation.Portrait && _width > _height))
                     {
                         SwapWidthAndHeight();
                     }
@@ -502,11 +503,11 @@ namespace UI.Reporting.Wpf.ViewModels
         {
             if (_width > _height)
             {
-                _selectedPageOrientation = PageOrientation.Orientation_Landscape;
+                _selectedPageOrientation = PageOrientation.Landscape;
             }
             else
             {
-                _selectedPageOrientation = PageOrientation.Orientation_Portrait;
+                _selectedPageOrientation = PageOrientation.Portrait;
             }
 
             PageOrientations.ProcessorRefresh();

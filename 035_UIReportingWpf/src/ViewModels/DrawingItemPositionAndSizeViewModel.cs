@@ -37,7 +37,7 @@ namespace UI.Reporting.Wpf.ViewModels
             // Any property change on any selected item asks the facade to refresh this view model,
             // so shared values follow edits made elsewhere.
             foreach (var item in _selectedItems)
-                _toks.Add(item?.EventManager.Register(ToyVmEvent.OnOtherPropertyChanged, () =>
+                _toks.Add(item?.EventManager.Register(ToyVmEvent.Refreshed, () =>
                 {
                     _facade.RequestRefresh(this);
                 }));
@@ -49,14 +49,14 @@ namespace UI.Reporting.Wpf.ViewModels
             {
                 // Middle-centre stands for both an empty selection and a selection whose anchors
                 // differ, so the two cases cannot be told apart.
-                var returnValue = AnchorPosition.MiddleCentre;
+                var returnValue = AnchorPosition.Center;
 
                 if (_selectedItems.Count > 0)
                 {
                     returnValue = _selectedItems[0].AnchorPos;
 
                     if (_selectedItems.Any(s => s.AnchorPos != returnValue))
-                        returnValue = AnchorPosition.MiddleCentre;
+                        returnValue = AnchorPosition.Center;
                 }
 
                 return returnValue;

@@ -36,7 +36,7 @@ namespace UI.Reporting.Wpf.ViewModels {
         /// refreshed.
         /// </summary>
         public Dictionary<DrawingAnnotation, RadRichTextBox> SelectedTextBoxes;
-        public DrawingTextBoxToolbarViewModel() : base(_withDefaultCommands: true)
+        public DrawingTextBoxToolbarViewModel() : base()
         {
             // Units fields use deferred lambdas, so the text reflects the display units at
             // insertion time, not at construction.

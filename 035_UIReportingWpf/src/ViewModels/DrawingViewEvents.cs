@@ -7,3 +7,12 @@ namespace UI.Reporting.Wpf.ViewModels
         EditModeChanged
     }
 }
+
+namespace UI.Reporting.Wpf.ViewModels
+{
+    internal static class DrawingTypeExtensions
+    {
+        /// <summary>The localization key of a drawing type: its name (Translate finds the text).</summary>
+        public static string GetLocalizationKey(this UI.Interfaces.Reports.DrawingType drawingType) => drawingType.ToString();
+    }
+}

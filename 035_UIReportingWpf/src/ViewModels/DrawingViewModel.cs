@@ -38,8 +38,8 @@ namespace UI.Reporting.Wpf.ViewModels {
         public List<TextBoxAnnotationViewModel> TextBoxAnnotationViewModelsForReporting { get; } =
             new List<TextBoxAnnotationViewModel>();
 
-        public DrawingViewModel() : base(_withDefaultCommands: true) { }
-        public DrawingViewModel(int pageNumber) : base(_withDefaultCommands: true) {
+        public DrawingViewModel() : base() { }
+        public DrawingViewModel(int pageNumber) : base() {
             PageNumber = pageNumber;
         }
 
@@ -91,8 +91,8 @@ namespace UI.Reporting.Wpf.ViewModels {
                 // In read-only mode the item list is built once and never tracks later changes or
                 // removal.
                 if (!readOnly) {
-                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.ToyChanged, BuildItemList));
-                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.ToyRemoved, CleanUp));
+                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.ToyChangedEvent, BuildItemList));
+                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.Deleted, CleanUp));
                 }
             }
         }

@@ -25,7 +25,9 @@ using UI.Interfaces.Settings;
 using UI.Localization;
 using UI.Reporting.Wpf.Helpers;
 using UI.Reporting.Wpf.PromptSteps;
+using UI.Navigation.ViewModels;
 using UI.Navigation.ViewModels.Tree;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.ViewModels
 {
@@ -392,7 +394,7 @@ namespace UI.Reporting.Wpf.ViewModels
             // replace it rather than merge with it.
             SelectionManager.SetSelection(
                 newSelection,
-                oldSelection: SelectionManager.SelectedItems.ToList());
+                itemsToRemove: SelectionManager.SelectedItems.ToList());
         }
 
 
@@ -810,7 +812,7 @@ namespace UI.Reporting.Wpf.ViewModels
             CopyItems(toCopy);
             // The delete runs on the holder of each toy rather than the toy itself, in safe-delete
             // mode. Its task is not awaited, so Cut returns before the deletion completes.
-            new DeleteCommand(Facade, toCopy.Select(s => s.GetToy().GetFirstHolderOfMe()), DeletionMode.SafeDelete).Run();
+            new DeleteCommand(Facade, toCopy.Select(s => s.GetToy().GetFirstHolderOfMe()), DeletionMode.Default).Run();
         });
 
         public ICommand Paste => new DelegateCommand(async () =>

@@ -15,7 +15,7 @@ namespace UI.Reporting.Wpf.Views
     // wrapper; its DataContext is the item's annotation or toy view model.
 
     /// <summary>A 3-D graphical view item: the graphics pane with its controls docked above it.</summary>
-    public class DrawingGraphicsWithControlsView : UserControl, IDisposable
+    public class DrawingGraphicsWithControlsView : UserControl, IDisposable, IDrawingEditControls
     {
         public DrawingGraphicsWithControlsView()
         {
@@ -31,6 +31,8 @@ namespace UI.Reporting.Wpf.Views
         public GraphicsControlsView GraphicsControlsView { get; }
 
         public GraphicsPaneView GraphicsView3D { get; }
+
+        public void SetControlsVisibility(bool visible) => GraphicsControlsView.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
 
         public void Dispose() => GraphicsView3D.Dispose();
     }
@@ -56,9 +58,7 @@ namespace UI.Reporting.Wpf.Views
     {
         public DrawingCalloutView()
         {
-            var view = new CalloutView();
-            view.SetBinding(DataContextProperty, new Binding("CalloutVm"));
-            Content = new Viewbox { Child = view };
+            DataContextChanged += (s, e) => Content = e.NewValue is DrawingCalloutToyViewModel vm ? new Viewbox { Child = new CalloutView(vm.CalloutCubbyVm, null) } : null;
         }
     }
 
@@ -67,9 +67,7 @@ namespace UI.Reporting.Wpf.Views
     {
         public DrawingCalloutSlimView()
         {
-            var view = new CalloutSlimView();
-            view.SetBinding(DataContextProperty, new Binding("CalloutVm"));
-            Content = new Viewbox { Child = view };
+            DataContextChanged += (s, e) => Content = e.NewValue is DrawingCalloutToyViewModel vm ? new Viewbox { Child = new CalloutSlimView(vm.CalloutCubbyVm, null) } : null;
         }
     }
 

@@ -11,6 +11,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.RichTextBoxCommands;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;
+using Telerik.Windows.Documents.Model.Fields;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Helpers;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;

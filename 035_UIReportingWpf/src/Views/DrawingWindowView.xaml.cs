@@ -110,7 +110,7 @@ namespace UI.Reporting.Wpf.Views
                 };
 
                 this.SetupHotkeys();
-                this.Aggregator?.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.Load);
+                this.Aggregator?.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.WindowOpened);
 
                 //supporting zoom with mouse events
                 this.ScrollViewer.ScrollChanged += ScrollViewerOnScrollChanged;
@@ -118,7 +118,7 @@ namespace UI.Reporting.Wpf.Views
             };
 
             // Publishes unload so listeners can match it with the load event sent on Loaded.
-            Unloaded += (s, e) => this.Aggregator?.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.Unload);
+            Unloaded += (s, e) => this.Aggregator?.GetEvent<WindowStateChangedEvent>().Publish(WindowStateChanged.WindowClosed);
 
         }
 
@@ -173,7 +173,7 @@ namespace UI.Reporting.Wpf.Views
             {
                 // Deletes the holders of the selected items recursively, through the command
                 // runner, so the deletion can be undone.
-                DeleteCommand deleteCommand = new DeleteCommand(this.ViewModel.Facade, this.ViewModel.SelectionManager.SelectedItems.Select(s => s.GetToy().GetFirstHolderOfMe()), DeletionMode.Recursive);
+                DeleteCommand deleteCommand = new DeleteCommand(this.ViewModel.Facade, this.ViewModel.SelectionManager.SelectedItems.Select(s => s.GetToy().GetFirstHolderOfMe()), DeletionMode.DeleteAll);
                 this.ViewModel.Facade.CommandRunner.Run(deleteCommand);
             }, Key.Delete));
             this.WindowShortcuts.Push(new KeyboardShortcut(() =>

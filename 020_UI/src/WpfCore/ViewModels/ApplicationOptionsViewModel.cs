@@ -1168,6 +1168,7 @@ namespace UI.WpfCore.ViewModels
          {
             return () =>
             {
+               _operationGrouper = new OperationGrouper(Facade, Strings.Application_Settings);
                CurrentUnitsOptionsVm.BeginEdit();
                CurrentGDTOptionsVm.BeginEdit();
             };

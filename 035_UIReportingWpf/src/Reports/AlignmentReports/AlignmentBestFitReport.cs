@@ -30,7 +30,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 			// A null options object or an unset option counts as on, so statistics print by
 			// default; the graph and deviations below need an explicit true.
-			if (options?.GetReportOption(ReportItemOptionTypes.FitStatistics) != false)
+			if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowSummary) != false)
 			{
 				string errLengthUnitString = Facade.Settings.UnitsProfile.LengthUnits.GetLocalizationKey(true).Translate();
 
@@ -47,14 +47,14 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			}
 
 			var fitModel = ((PointsToPointsAlignmentViewModel)ToyVmToReport).FitDetailsBindable;
-			if (fitModel.ShowErrorChart && options?.GetReportOption(ReportItemOptionTypes.IncludeGraph) == true)
+			if (fitModel.ShowErrorChart && options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
 				AddFitGraphToReport(fitModel);
 
 			// With no error set or an empty list, the details table is skipped entirely rather
 			// than printed empty.
 			if (Alignment.LastErrorSet != null && Alignment.LastErrorSet.ErrorList.Count > 0)
 			{
-				if (options?.GetReportOption(ReportItemOptionTypes.ErrorDeviations) == true)
+				if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowDetails) == true)
 				{
 					var errDetails = SetupNewTable(string.Format(Strings._0__Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.NamedXdYdZdMag, null);
 

@@ -72,7 +72,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 			// Statistics print unless the option is explicitly false; a null options object keeps
 			// them on.
-			if (options?.GetReportOption(ReportItemOptionTypes.FitStatistics) != false)
+			if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowSummary) != false)
 			{
 				var fit = alignment.LastFitResults;
 				errAlignment = SetupNewTable(string.Format(Strings._0__Summary, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.StatisticValueTolAmtOut);
@@ -86,10 +86,10 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			}
 
 			var fitModel = ((NetworkAlignmentViewModel)ToyVmToReport).FitDetailsBindable;
-			if (fitModel.ShowErrorChart && options?.GetReportOption(ReportItemOptionTypes.IncludeGraph) == true)
+			if (fitModel.ShowErrorChart && options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
 				AddFitGraphToReport(fitModel);
 
-			if (options?.GetReportOption(ReportItemOptionTypes.ErrorDeviations) == true)
+			if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowDetails) == true)
 			{
 				var errorSet = alignment.LastErrorSet;
 				// The details table is added even when the error set is null, so it may print with

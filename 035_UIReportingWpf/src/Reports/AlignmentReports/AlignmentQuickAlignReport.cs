@@ -23,7 +23,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
             var options = (QuickAlignmentReportItemOptionsViewModel) ReportItemOptions;
             // Comparing with != false means the summary is also written when there are no options
             // or the option is unset; the chart and error table below need an explicit true.
-            if (options?.GetReportOption(QuickAlignmentReportItemOptionsViewModel.QuickAlignmentReportOptionsEnum.Summary) != false)
+            if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowSummary) != false)
             {
                 var table = SetupNewTable($"{ToyVmToReport.GetToy().Name} ({alignmentQuickAlign.DescriptiveName})", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource);
 
@@ -41,7 +41,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
             // This cast throws if the reported view model is not a QuickAlignmentViewModel.
             var bindable = ((QuickAlignmentViewModel) ToyVmToReport).FitDetailsBindable;
-            if (bindable.ShowErrorChart && options?.GetReportOption(QuickAlignmentReportItemOptionsViewModel.QuickAlignmentReportOptionsEnum.Charts) == true)
+            if (bindable.ShowErrorChart && options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
             {
                 AddFitGraphToReport(bindable);
             }
@@ -54,7 +54,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
                 return;
             }
 
-            if (options?.GetReportOption(QuickAlignmentReportItemOptionsViewModel.QuickAlignmentReportOptionsEnum.ErrorTable) == true)
+            if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowDetails) == true)
             {
                 var table = SetupNewTable(string.Format(Strings._0__Details, ToyVmToReport.GetToy().Name), ColumnFormats.NameError);
                 foreach (var errItem in errorSet.ErrorList)

@@ -40,7 +40,7 @@ namespace UI.Reporting.Wpf.Reports.ConstructionReports
       var fitresults = GeometryConstruction.LastFitResults;
 
       // A fit summary needs both fit results and the FitSummary option turned on.
-      if (!(fitresults is null) && opts?.GetReportOption(OptionFlags.FitSummary) == true )
+      if (!(fitresults is null) && opts?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowSummary) == true )
       {
         AddFitSummary(ref g, fitresults);
       }
@@ -52,15 +52,15 @@ namespace UI.Reporting.Wpf.Reports.ConstructionReports
       FinalizeAndAddTable(g);
 
       // The chart needs the view model to allow it as well as the FitGraph option.
-      if(vm.FitDetailsBindable.ShowErrorChart && opts?.GetReportOption(OptionFlags.FitGraph)== true)
+      if(vm.FitDetailsBindable.ShowErrorChart && opts?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph)== true)
       {
         AddFitGraphToReport(vm.FitDetailsBindable);       
       }
 
-      if (opts?.GetReportOption(OptionFlags.FitDetails) == true)
+      if (opts?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowDetails) == true)
       {
         // WorstFitErrors decides whether only the worst errors are listed.
-        AddFitDetails(vm.FitDetailsWorstErrors,(bool)opts.GetReportOption(OptionFlags.WorstFitErrors));        
+        AddFitDetails(vm.FitDetailsWorstErrors,(bool)opts.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));        
       }
 
     }

@@ -7,6 +7,7 @@ using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings.Base;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
 {

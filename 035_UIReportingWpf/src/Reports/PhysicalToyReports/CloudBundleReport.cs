@@ -10,6 +10,7 @@ using System.Windows;
 using UI.Localization;
 using System.Windows.Controls;
 using UI.WpfCore.Converters;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
 {

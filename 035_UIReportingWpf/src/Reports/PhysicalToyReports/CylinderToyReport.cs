@@ -40,7 +40,7 @@ namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
       if (cyl.Valid)
       {
         // Both end points are filled through ref arguments in a single call.
-        cyl.CylinderGeom.GetEndPoints(ref begin, ref end);
+        cyl.CylinderGeom.GetEndPoints(out begin, out end);
         length = cyl.CylinderGeom.Length;
         direction = cyl.GetDirection();
         // The radius comes from the toy, while the length and end points come from CylinderGeom.

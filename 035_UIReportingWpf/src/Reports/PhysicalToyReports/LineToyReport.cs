@@ -39,7 +39,7 @@ namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
       {
         // The end points, direction and length all come from LineGeom, so they describe the same
         // line.
-        lin.LineGeom.GetEndPoints(ref begin, ref end);
+        lin.LineGeom.GetEndPoints(out begin, out end);
         direction = lin.LineGeom.GetDirection();
         length = lin.LineGeom.Length;
       }

@@ -600,6 +600,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions
             _optionsDictionary[key] = value;
         }
 
+        /// <summary>Whether the option is on (the report providers ask by option name).</summary>
+        public bool GetReportOption(Options key) => GetReportOption((int)key) is true;
+
         public object GetReportOption(int key)
         {
             // Throws KeyNotFoundException for a key that was never added or defaulted.

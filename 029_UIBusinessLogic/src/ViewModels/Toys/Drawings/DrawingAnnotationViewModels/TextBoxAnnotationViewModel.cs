@@ -55,7 +55,13 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
 
         public string PageString => PageNumber.ToString();
 
-        public string PageTotalString => (_facade?.Building?.Root?.GetSpecificDescendentToys<DrawingToy>().Count() ?? 0).ToString();
+        /// <summary>The number of printed pages (set on the copies a report makes, once all pages are laid out); 0 when not printed.</summary>
+        public int PageTotal { get; set; }
+
+        /// <summary>The annotation toy this text box shows.</summary>
+        public DrawingAnnotation Toy => _annotationToy;
+
+        public string PageTotalString => PageTotal > 0 ? PageTotal.ToString() : (_facade?.Building?.Root?.GetSpecificDescendentToys<DrawingToy>().Count() ?? 0).ToString();
 
         public string LengthUnitsString => _facade?.Settings?.UnitsProfile?.LengthUnits.GetLocalizationKey(true);
 
