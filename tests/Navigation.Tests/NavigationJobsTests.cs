@@ -63,7 +63,7 @@ namespace Navigation.Tests
         private static readonly HeldKeys keys = new HeldKeys();
 
         /// <summary>The services the start registers, and a facade made as FacadeManager makes it and makes it the active one.</summary>
-        private static async Task<UI.BusinessLogic.Facade.Facade> NewActiveFacade()
+        internal static async Task<UI.BusinessLogic.Facade.Facade> NewActiveFacade()
         {
             if (IoC.Current == null)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading.Tasks;
 using DryIoc;
 using GARSALIA.Core;
@@ -46,8 +45,7 @@ namespace Navigation.Tests
         public async Task OptionsDialog_FromTheTitleBar_OkSavesTheChangedSettingToItsFile_CancelWritesNothing()
         {
             // The container, services and active facade exactly as the other navigation tests set them up.
-            var facade = await (Task<UI.BusinessLogic.Facade.Facade>)typeof(NavigationJobsTests)
-                .GetMethod("NewActiveFacade", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var facade = await NavigationJobsTests.NewActiveFacade();
             var c = DryCannoli.DryContainer;
             var dialogs = new ClosingDialogService();
             c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
