@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
+using GARSALIA.Core;
 using System.Linq;
 using System.Reflection;
 using GARSALIA.GraphicsPanes;

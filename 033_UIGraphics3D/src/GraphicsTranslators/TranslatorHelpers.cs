@@ -1,19 +1,8 @@
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 
 namespace UI.Graphics3D
 {
-    internal static class ColorExtensionMethods
-    {
-        /// <summary>Black on light colours, white on dark ones (by perceived luminance).</summary>
-        public static Color GetBlackOrWhiteWithMostContrast(this Color color)
-        {
-            var luminance = 0.299 * color.R + 0.587 * color.G + 0.114 * color.B;
-            return luminance > 127.5 ? Color.Black : Color.White;
-        }
-    }
-
     internal static class ListExtensions
     {
         /// <summary>Same items in the same order.</summary>

@@ -2,12 +2,10 @@ using System;
 using System.Drawing;
 using System.Linq;
 
-namespace GARSALIA.Graphics.HOOPSVisualize
+namespace GARSALIA.Core
 {
-	/// <summary>
-	/// The enum and colour helpers the dump and the colour theme call (GARSALIA.Core has none yet).
-	/// </summary>
-	internal static class EnumAndColorExtensions
+	/// <summary>The enum helper the renderer's dump calls.</summary>
+	public static class EnumExtensions
 	{
 		/// <summary>The names of the flags set in the value, joined by the separator; a plain value gives its name.</summary>
 		public static string GetIndividualFlags(this Enum value, string separator)
@@ -19,7 +17,11 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 				.Select(v => v.ToString()).Distinct().ToList();
 			return names.Count > 1 ? string.Join(separator, names) : value.ToString();
 		}
+	}
 
+	/// <summary>The colour helper the renderer's colour theme and the graphics translators call.</summary>
+	public static class ColorExtensionMethods
+	{
 		/// <summary>Black on light colours, white on dark ones (by perceived luminance).</summary>
 		public static Color GetBlackOrWhiteWithMostContrast(this Color color)
 		{
