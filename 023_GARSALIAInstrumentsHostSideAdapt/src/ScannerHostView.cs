@@ -329,7 +329,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
 		{
 			try
 			{
-				_view.OnMeasurement(data);
+				_view.OnMeasurement(CopyOf(data));
 			}
 			catch (Exception e)
 			{
@@ -341,11 +341,27 @@ namespace GARSALIA.Instruments.HostSideAdapter
 		{
 			try
 			{
-				_view.OnUpdate(data);
+				_view.OnUpdate(CopyOf(data));
 			}
 			catch (Exception e)
 			{
 				logger.Warn($"HostScannerViewToContractHostAdapter Exception thrown in OnUpdate {e}");
+			}
+		}
+
+		/// <summary>
+		/// A call from the add-in's domain hands the host a serialized copy; the add-in reuses and
+		/// clears the object it sent. In-process the host gets its copy here.
+		/// </summary>
+		private static Measurement CopyOf(Measurement data)
+		{
+			if (data == null) return null;
+			using (var stream = new System.IO.MemoryStream())
+			{
+				var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				formatter.Serialize(stream, data);
+				stream.Position = 0;
+				return (Measurement)formatter.Deserialize(stream);
 			}
 		}
 	}

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
@@ -19,6 +21,7 @@ using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
+using UI.Interfaces.InstrumentInterfaces;
 using UI.Interfaces.Managers;
 using UI.Interfaces.Settings.Instruments;
 using UI.Settings.SettingsModels;
@@ -209,6 +212,36 @@ namespace BusinessLogic.Tests
             Assert.Equal(0.75, tooling.ForProbeRadius);
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(radius, tooling.ForProbeRadius);
+        }
+
+        [Fact]
+        public async Task A_scan_triggered_with_the_scanner_switched_on_in_the_fake_window_lands_as_a_cloud()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            // Connected outside unit-test mode, the fake opens its own window (under Xvfb), not the headless stand-in.
+            if (!DryCannoli.DryContainer.IsRegistered(typeof(ILicenseAndAnalyticsWrapper)))
+                DryCannoli.DryContainer.RegisterInstance(new Mock<ILicenseAndAnalyticsWrapper>().Object);
+            Globals.InUnitTest = false;
+            Instrument instrument;
+            try { instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker"); }
+            finally { Globals.InUnitTest = true; }
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument);
+
+            // The user ticks "Scanner on" in the fake's window: the instrument is in scan mode.
+            var form = Application.OpenForms.OfType<Form>().Single(f => f.Text == "Fake Instrument");
+            var scannerOn = form.Controls.OfType<CheckBox>().Single(c => c.Text == "Scanner on");
+            form.Invoke(new Action(() => scannerOn.Checked = true));
+            await InstrumentStart.Settle(facade, vm);
+            Assert.Equal(InstrumentMeasurementType.Scan, vm.LiveInstrumentVM.MeasureMode);
+
+            // Begin and end of the scan: the lines it sent land as one measured cloud in a new cloud.
+            await new ScanTriggerCommand(facade, instrument, true).Run();
+            await Task.Delay(600);
+            await new ScanTriggerCommand(facade, instrument, false).Run();
+            await InstrumentStart.Settle(facade, vm);
+            await InstrumentStart.Settle(facade, vm);
+            var bundle = facade.Building.Root.GetSpecificDescendentToys<CloudBundle>().Single();
+            Assert.True(bundle.GetSpecificDescendentToys<MeasuredCloudToy>().Single().ComputePointCount() > 0);
         }
     }
 }

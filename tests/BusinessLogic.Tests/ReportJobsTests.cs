@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Moq;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
@@ -67,6 +69,41 @@ namespace BusinessLogic.Tests
 
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Empty(facade.Building.Root.GetSpecificDescendentToys<ReportToy>());
+        }
+
+        [Fact]
+        public async Task ReportOutsideTestModeGetsTheShippedTitlePageAndPageTemplate()
+        {
+            var facade = await StartForJobs.NewFacade();
+            // Stands in for the program's WPF resource lookup: the start's shipped resources, linked beside the tests.
+            if (!DryCannoli.DryContainer.IsRegistered(typeof(IResourceFinder)))
+            {
+                var resources = new Mock<IResourceFinder>();
+                resources.Setup(r => r.GetResourceStream(It.IsAny<Uri>()))
+                    .Returns((Uri uri) => File.OpenRead(Path.Combine(Path.GetDirectoryName(typeof(ReportJobsTests).Assembly.Location), uri.OriginalString)));
+                DryCannoli.DryContainer.RegisterInstance(resources.Object);
+            }
+            Globals.InUnitTest = false;
+            try
+            {
+                var cmd = new CreateReportCommand(facade, null);
+                await facade.CommandRunner.Run(cmd);
+
+                var section = cmd.NewToy.GetSpecificChildToysAndDrillContainers<ReportSectionToy>().Single();
+                Assert.NotNull(section.GetSectionTemplateToy());
+                var template = (DrawingToyViewModel)facade.WaitForToyToBeWrapped(section.GetSectionTemplateToy());
+                Assert.Equal(DrawingType.PageTemplate, template.DrawingType);
+                Assert.True(template.Default);
+                var titlePage = section.GetSpecificChildToysAndDrillContainers<ReportItemToy>().Single().GetItemToReport();
+                Assert.Equal(DrawingType.TitlePage, ((DrawingToyViewModel)facade.WaitForToyToBeWrapped(titlePage)).DrawingType);
+
+                await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+                Assert.Empty(facade.Building.Root.GetSpecificDescendentToys<DrawingToy>());
+            }
+            finally
+            {
+                Globals.InUnitTest = true;
+            }
         }
 
         [Fact]

@@ -22,6 +22,5 @@ public enum DrawingType
 	CrossSection,
 	Editable,
 	GraphicsItem,
-	ReportView,
 	ThreeD
 }

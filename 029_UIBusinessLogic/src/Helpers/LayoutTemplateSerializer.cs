@@ -129,7 +129,7 @@ namespace UI.BusinessLogic.Helpers
                     resFileName = "Resources/DefaultTitle.int";
                     name = Strings.Default_Title_Page;
                     break;
-                case DrawingType.ReportView:
+                case DrawingType.PageTemplate:
                     saveFileName = DefaultPageTemplateFileName;
                     resFileName = "Resources/DefaultPageTemplate.inp";
                     name = Strings.Default_Page_Template;
