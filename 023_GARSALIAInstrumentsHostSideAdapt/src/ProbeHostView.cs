@@ -455,7 +455,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
 		{
 			try
 			{
-				_view.OnMeasurement(data);
+				_view.OnMeasurement(HostScannerViewToContractHostAdapter.CopyOf(data));
 			}
 			catch (RemotingException e)
 			{

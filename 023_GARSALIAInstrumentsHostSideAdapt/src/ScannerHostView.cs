@@ -353,7 +353,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
 		/// A call from the add-in's domain hands the host a serialized copy; the add-in reuses and
 		/// clears the object it sent. In-process the host gets its copy here.
 		/// </summary>
-		private static Measurement CopyOf(Measurement data)
+		internal static Measurement CopyOf(Measurement data)
 		{
 			if (data == null) return null;
 			using (var stream = new System.IO.MemoryStream())
