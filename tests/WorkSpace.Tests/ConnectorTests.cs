@@ -117,7 +117,7 @@ namespace WorkSpace.Tests
 			{
 				// As the connector's AddProject and AddFeature push them.
 				var integrator = new InspireFennoVanIntegrator();
-				var project = integrator.AddOrGetFennoVanProject(facade, "Inspire Test Project", out _);
+				var project = integrator.AddOrGetFennoVanProject(facade, "Test Project", out _);
 				client.Projects.AddProject(project);
 				project.Features.AddFeature(integrator.AddOrUpdateFennoVanGeometryConstruction(geom));
 
