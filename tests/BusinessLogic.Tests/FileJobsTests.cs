@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -34,7 +35,8 @@ namespace BusinessLogic.Tests
     {
         private static readonly object gate = new object();
 
-        public static async Task<UI.BusinessLogic.Facade.Facade> New()
+        /// <param name="register">More services a group of tests needs, registered once with the others.</param>
+        public static async Task<UI.BusinessLogic.Facade.Facade> New(Action<IContainer> register = null)
         {
             lock (gate)
             {
@@ -56,6 +58,7 @@ namespace BusinessLogic.Tests
                     GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
                     GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
                 }
+                register?.Invoke(c);
             }
             await IoC.GetInstance<IFacadeManager>().NewFacade();
             return (UI.BusinessLogic.Facade.Facade)IoC.GetInstance<IFacade>();

@@ -4,28 +4,19 @@ using System.Composition.Hosting;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting.Geometry;
-using GARSALIA.Fitting.Geometry.PrizMetrik;
 using GARSALIA.GDT;
 using GARSALIA.Geometry;
-using GARSALIA.Optimization;
-using GARSALIA.Optimization.ExtremeOptimizationMathProvider;
-using GARSALIA.WorkSpace;
-using Moq;
-using Prism.Events;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.Injection;
 using UI.BusinessLogic.Managers;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Dialogs;
 using UI.Interfaces.Managers;
-using UI.Settings.Base;
 using Xunit;
 
 // The facades share the one container, the provider slots and the settings: their tests run one at a time.
@@ -39,44 +30,12 @@ namespace BusinessLogic.Tests
     /// </summary>
     internal static class StartForJobs
     {
-        private static readonly object gate = new object();
-
         public static async Task<UI.BusinessLogic.Facade.Facade> NewFacade()
         {
-            lock (gate)
-            {
-                if (IoC.Current == null)
-                {
-                    DryCannoli.Start();
-                    DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
-                    DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
-                    DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
-                }
-                var c = DryCannoli.DryContainer;
-                if (!c.IsRegistered(typeof(IFacadeManager)))
-                {
-                    c.Register<IFacadeManager, FacadeManager>(Reuse.Singleton);
-                    c.RegisterInstance(new Mock<IWorkspaceManager>().Object);
-                    c.RegisterInstance(new Mock<IGarsaliaDialogService>().Object);
-                    c.RegisterInstance(new Mock<IAssemblyResolver>().Object);
-                    c.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
-                }
-                GarsaliaOptimizationMathProviderFactoryInstance.Instance = new MathProviderFactoryExtremeOptimization();
-                GeomFitProviderInstance.geomFitProvider = GeomFitProviderFactoryPrizMetrik.GetInstance();
-                ProviderStubHub.GDTAnalysis = new ContainerConfiguration()
-                    .WithAssembly(Assembly.Load("GARSALIA.GDT.PrizMetrik")).CreateContainer().GetExport<IGDTAnalysis>();
-            }
-            await IoC.GetInstance<IFacadeManager>().NewFacade();
-            var facade = (UI.BusinessLogic.Facade.Facade)IoC.GetInstance<IFacade>();
+            var facade = await ManagedFacade.New(c => ProviderStubHub.GDTAnalysis = new ContainerConfiguration()
+                .WithAssembly(Assembly.Load("GARSALIA.GDT.PrizMetrik")).CreateContainer().GetExport<IGDTAnalysis>());
             await facade.WaitForBuildingChangeQueueToCatchUp();
             return facade;
-        }
-
-        public static async Task Settle(this UI.BusinessLogic.Facade.Facade facade)
-        {
-            await facade.WaitForBuildingChangeQueueToCatchUp();
-            await facade.DemandDirtSweep();
-            await facade.WaitForBuildingChangeQueueToCatchUp();
         }
     }
 

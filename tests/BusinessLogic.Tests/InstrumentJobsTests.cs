@@ -7,9 +7,7 @@ using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
-using GARSALIA.WorkSpace;
 using Moq;
-using Prism.Events;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Base;
 using UI.BusinessLogic.Commands;
@@ -20,12 +18,10 @@ using UI.BusinessLogic.ViewModels.Toys;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
-using UI.Interfaces.Dialogs;
 using UI.Interfaces.InstrumentInterfaces;
 using UI.Interfaces.Managers;
 using UI.Interfaces.Settings.Instruments;
 using UI.Settings.SettingsModels;
-using UI.Settings.Base;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -33,34 +29,11 @@ namespace BusinessLogic.Tests
     /// <summary>A facade as FacadeManager makes it, with the fake instrument added and connected through the pipeline.</summary>
     internal static class InstrumentStart
     {
-        private static readonly object gate = new object();
-
-        public static async Task<UI.BusinessLogic.Facade.Facade> NewFacade()
+        public static Task<UI.BusinessLogic.Facade.Facade> NewFacade() => ManagedFacade.New(c =>
         {
-            lock (gate)
-            {
-                if (IoC.Current == null)
-                {
-                    DryCannoli.Start();
-                    DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
-                    DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
-                    DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
-                }
-                var c = DryCannoli.DryContainer;
-                if (!c.IsRegistered(typeof(IFacadeManager)))
-                {
-                    c.Register<IFacadeManager, FacadeManager>(Reuse.Singleton);
-                    c.RegisterInstance(new Mock<IWorkspaceManager>().Object);
-                    c.RegisterInstance(new Mock<IGarsaliaDialogService>().Object);
-                    c.RegisterInstance(new Mock<IAssemblyResolver>().Object);
-                    c.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
-                }
-                if (!c.IsRegistered(typeof(ISoundStage)))
-                    c.Register<ISoundStage, SoundStage>(Reuse.Singleton);
-            }
-            await IoC.GetInstance<IFacadeManager>().NewFacade();
-            return (UI.BusinessLogic.Facade.Facade)IoC.GetInstance<IFacade>();
-        }
+            if (!c.IsRegistered(typeof(ISoundStage)))
+                c.Register<ISoundStage, SoundStage>(Reuse.Singleton);
+        });
 
         public static async Task<Instrument> AddAndConnect(UI.BusinessLogic.Facade.Facade facade, string modelId)
         {
