@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using UI.BusinessLogic;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
@@ -13,10 +12,11 @@ using Telerik.Windows.Controls;
 namespace UI.Shell
 {
 	/// <summary>
-	/// The main window; the body the views are placed in is "MainShellBody". It tells the parts
-	/// of its keys and of its activation, and closes through the program's own close.
+	/// The main window, a GarsaliaWindow like the program's others (it publishes the keys and runs
+	/// the shortcuts); the body the views are placed in is "MainShellBody". It tells the parts of
+	/// its activation, is the message boxes' default owner, and closes through the program's own close.
 	/// </summary>
-	public class MainWindow : Window
+	public class MainWindow : GarsaliaWindow
 	{
 		private bool _closeAsked;
 
@@ -25,6 +25,7 @@ namespace UI.Shell
 			Title = "Metrology";
 			Width = 1280;
 			Height = 800;
+			ShowInTaskbar = true;
 			Content = new DockPanel { Name = "MainShellBody" };
 			Loaded += (s, e) => OnLoaded();
 		}
@@ -44,19 +45,7 @@ namespace UI.Shell
 			docking.PanesSource = ((WorkspaceManager)workspace).Panes;
 			((DockPanel)Content).Children.Add(docking);
 			workspace.OnDockingLoaded(docking, true);
-		}
-
-		protected override void OnPreviewKeyDown(KeyEventArgs e)
-		{
-			// The view layer's keys are numbered as UI.Interfaces.UI.Key is.
-			GarsaliaLightVmBase.Aggregator.GetEvent<PreviewKeyDown>().Publish((UI.Interfaces.UI.Key)(int)e.Key);
-			base.OnPreviewKeyDown(e);
-		}
-
-		protected override void OnPreviewKeyUp(KeyEventArgs e)
-		{
-			GarsaliaLightVmBase.Aggregator.GetEvent<PreviewKeyUp>().Publish((UI.Interfaces.UI.Key)(int)e.Key);
-			base.OnPreviewKeyUp(e);
+			UI.WpfCore.Services.GarsaliaMessageBoxService.DefaultWindow = this;
 		}
 
 		protected override void OnActivated(EventArgs e)
@@ -77,13 +66,13 @@ namespace UI.Shell
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
+			base.OnClosing(e);
 			if (!_closeAsked)
 			{
 				_closeAsked = true;
 				e.Cancel = true;
 				_ = GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.OnClose, null);
 			}
-			base.OnClosing(e);
 		}
 	}
 }
