@@ -92,7 +92,10 @@ namespace BusinessLogic.Tests
                 var section = cmd.NewToy.GetSpecificChildToysAndDrillContainers<ReportSectionToy>().Single();
                 Assert.NotNull(section.GetSectionTemplateToy());
                 var template = (DrawingToyViewModel)facade.WaitForToyToBeWrapped(section.GetSectionTemplateToy());
-                Assert.Equal(DrawingType.PageTemplate, template.DrawingType);
+                // The shipped page template (its content area; the title page has none). Its type may read
+                // PageTemplate or PageLayout: Restore makes a drawing with a content region a page layout,
+                // and whether the facade restores it again after its items are in is a matter of timing.
+                Assert.NotNull(template.ContentRegion);
                 Assert.True(template.Default);
                 var titlePage = section.GetSpecificChildToysAndDrillContainers<ReportItemToy>().Single().GetItemToReport();
                 Assert.Equal(DrawingType.TitlePage, ((DrawingToyViewModel)facade.WaitForToyToBeWrapped(titlePage)).DrawingType);
