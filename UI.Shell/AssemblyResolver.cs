@@ -10,8 +10,10 @@ namespace UI.Shell
 	/// <summary>
 	/// The program's answer when the runtime cannot find an assembly: one of the same name already
 	/// loaded or beside the start (another version than the one asked for). One that cannot be had
-	/// is logged and, while ExitOnError is set, ends the program; loading a project or settings file
-	/// turns it off, so that the load's own catch reports the file instead.
+	/// is logged and, while ExitOnError is set, ends the program when a loaded assembly references it;
+	/// loading a project or settings file turns it off, so that the load's own catch reports the file
+	/// instead. One that nothing references is only probed for by a library (MathNet.Numerics' native
+	/// providers), which goes on without it.
 	/// </summary>
 	public class AssemblyResolver : IAssemblyResolver
 	{
@@ -37,12 +39,15 @@ namespace UI.Shell
 			if (name.EndsWith(".resources") || name.EndsWith(".XmlSerializers"))
 				return null;
 			logger.Warn("Cannot find assembly " + args.Name);
-			if (ExitOnError)
+			if (ExitOnError && IsReferenced(name))
 			{
 				logger.Fatal("The program ends: assembly " + args.Name + " is missing");
 				Environment.Exit(1);
 			}
 			return null;
 		}
+
+		private static bool IsReferenced(string name)
+			=> AppDomain.CurrentDomain.GetAssemblies().Any(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == name));
 	}
 }

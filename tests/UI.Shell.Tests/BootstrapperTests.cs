@@ -71,7 +71,7 @@ namespace UI.Shell.Tests
 			Assert.Equal("Fake_Tracker", Assert.Single(((MetrologyBuilding)facade.Building).Root.GetSpecificDescendentToys<Instrument>()).InterfacePlugInID);
 		}
 
-		private class Workspace : IWorkspaceManager
+		internal class Workspace : IWorkspaceManager
 		{
 			public IFacade Facade;
 			public void SetFacade(IFacade facade) => Facade = facade;

@@ -6,13 +6,21 @@ namespace UI.Settings.Base
     /// One settings profile per class: <see cref="Instance"/> is read from its JSON file
     /// (JsonSettingsManager) on first use, or made with defaults when there is none, and
     /// <see cref="Save"/> overwrites the file. A profile that is not <see cref="IManuallySave"/> is
-    /// saved on every property change.
+    /// saved on every property change. A read of <see cref="Instance"/> from inside the profile's own
+    /// construction (a setter's event whose handler reads the profile) gets the profile being built.
     /// </summary>
     public abstract class OverwriteSettingsProfile<T> : ResettableSettingsBase, ISettingsSchema
         where T : OverwriteSettingsProfile<T>, new()
     {
         private static readonly object _lock = new object();
         private static T _instance;
+        private static bool _reading;
+
+        protected OverwriteSettingsProfile()
+        {
+            if (_reading && _instance == null)
+                _instance = (T)this;
+        }
 
         public static T Instance
         {
@@ -20,9 +28,18 @@ namespace UI.Settings.Base
             {
                 lock (_lock)
                 {
-                    if (_instance == null)
+                    if (_instance == null && !_reading)
                     {
-                        IsNew = !JsonSettingsManager.RetrieveSettings(out T loaded);
+                        _reading = true;
+                        T loaded;
+                        try
+                        {
+                            IsNew = !JsonSettingsManager.RetrieveSettings(out loaded);
+                        }
+                        finally
+                        {
+                            _reading = false;
+                        }
                         if (!(loaded is IManuallySave))
                             loaded.PropertyChanged += (s, e) => Save();
                         _instance = loaded;
