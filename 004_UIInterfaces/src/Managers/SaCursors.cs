@@ -4,19 +4,14 @@ namespace UI.Interfaces.Managers
     public enum SaCursors
     {
         None,
-        Default,
-        Normal,
         Arrow,
         ArrowAdd,
         ArrowCant,
         ArrowLink,
         ArrowRemove,
         ArrowToggle,
-        CrossHair,
         Dolly,
         DragWorkstation,
-        DropItems,
-        HandHover,
         Orbit,
         Pan,
         PanFast,
@@ -35,7 +30,6 @@ namespace UI.Interfaces.Managers
         PrecisionToggle,
         Roll,
         ScriptSelect,
-        WinDrag,
         Zoom
     }
 }

@@ -81,7 +81,7 @@ namespace UI.Reporting.Wpf.Thumbs
         private void UpdateCursor()
         {
             IoC.Current.Container.GetInstance<IDispatcher>().BeginInvoke(() =>
-                Cursor = (Cursor) IoC.Current.Container.GetInstance<ICursorManager>().GetCursor(SaCursors.HandHover)); //can't update cursor outside of dispatcher
+                Cursor = (Cursor) IoC.Current.Container.GetInstance<ICursorManager>().GetCursor(SaCursors.Pan)); //can't update cursor outside of dispatcher
         }
     }
 }

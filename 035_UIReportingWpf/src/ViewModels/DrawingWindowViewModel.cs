@@ -302,7 +302,7 @@ namespace UI.Reporting.Wpf.ViewModels
 
                 _ellipseMode = value;
                 if (value)
-                    OverrideCursor = (Cursor)Injector.GetInstance<ICursorManager>().GetCursor(SaCursors.CrossHair);
+                    OverrideCursor = (Cursor)Injector.GetInstance<ICursorManager>().GetCursor(SaCursors.Precision);
 
                 RaisePropertyChanged(nameof(EllipseMode));
             }
@@ -318,7 +318,7 @@ namespace UI.Reporting.Wpf.ViewModels
 
                 _rectangleMode = value;
                 if (value)
-                    OverrideCursor = (Cursor)Injector.GetInstance<ICursorManager>().GetCursor(SaCursors.CrossHair);
+                    OverrideCursor = (Cursor)Injector.GetInstance<ICursorManager>().GetCursor(SaCursors.Precision);
 
                 RaisePropertyChanged(nameof(RectangleMode));
             }
@@ -334,7 +334,7 @@ namespace UI.Reporting.Wpf.ViewModels
 
                 _lineMode = value;
                 if (value)
-                    OverrideCursor = (Cursor)Injector.GetInstance<ICursorManager>().GetCursor(SaCursors.CrossHair);
+                    OverrideCursor = (Cursor)Injector.GetInstance<ICursorManager>().GetCursor(SaCursors.Precision);
 
                 RaisePropertyChanged(nameof(LineMode));
             }

@@ -940,7 +940,7 @@ namespace UI.Reporting.Wpf.Views
         {
             this.Dispatcher.BeginInvoke(new Action(
                 () => this.ViewModel.OverrideCursor = (Cursor)IoC.Current.Container.GetInstance<ICursorManager>()
-                    .GetCursor(SaCursors.Default)));
+                    .GetCursor(SaCursors.Arrow)));
 
         }
         #endregion

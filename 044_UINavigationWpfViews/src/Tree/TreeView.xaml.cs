@@ -47,11 +47,11 @@ namespace UI.Navigation.Wpf.Views.Tree
                 // default cursor.
                 if (Keyboard.Modifiers == ModifierKeys.Alt)
                 {
-                    Cursor = (Cursor)CursorManager.GetCursor(SaCursors.DropItems);
+                    Cursor = (Cursor)CursorManager.GetCursor(SaCursors.ArrowAdd);
                 }
                 else
                 {
-                    Cursor = (Cursor)CursorManager.GetCursor(SaCursors.Default);
+                    Cursor = (Cursor)CursorManager.GetCursor(SaCursors.Arrow);
                 }
                 
             }));

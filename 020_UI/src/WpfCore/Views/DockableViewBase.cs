@@ -60,7 +60,7 @@ namespace UI.WpfCore.Views
     {
       // The default implementation always shows the default cursor; derived views override it for
       // context-specific cursors.
-      Dispatcher.BeginInvoke(new Action(() => Cursor = (Cursor)CursorManager.GetCursor(SaCursors.Default)));
+      Dispatcher.BeginInvoke(new Action(() => Cursor = (Cursor)CursorManager.GetCursor(SaCursors.Arrow)));
     }
   }
 }

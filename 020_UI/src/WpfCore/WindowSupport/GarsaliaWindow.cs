@@ -632,7 +632,7 @@ namespace UI.WpfCore.WindowSupport
             Dispatcher.BeginInvoke(new Action(() =>
                                               {
                                                   Cursor = (Cursor)IoC.Current.Container.GetInstance<ICursorManager>()
-                                                                       .GetCursor(SaCursors.Normal);
+                                                                       .GetCursor(SaCursors.Arrow);
                                               }));
         }
         /// <summary>

@@ -50,7 +50,7 @@ namespace UI.WpfCore.WindowSupport
 			/// Resolved once, on first use of the converter type, so the container must be ready
 			/// before any tool window is dragged.
 			/// </summary>
-			private static readonly Cursor _winDragCursor = (Cursor)IoC.Current.Container.GetInstance<ICursorManager>().GetCursor(SaCursors.WinDrag);
+			private static readonly Cursor _winDragCursor = (Cursor)IoC.Current.Container.GetInstance<ICursorManager>().GetCursor(SaCursors.DragWorkstation);
 
 			public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 			{
