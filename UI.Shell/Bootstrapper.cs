@@ -93,6 +93,8 @@ namespace UI.Shell
 			var aggregator = Container.Resolve<IEventAggregator>();
 			aggregator.GetEvent<OpenScriptingLogEvent>().Subscribe(
 				facade => new ScriptRecorderViewModel((SnippetDetails)facade.CommandLogger.SnippetDetails).ShowAndForget(), true);
+			// The title bar (shared) registers the application shortcuts when it is made; the window shows it.
+			Container.Resolve<UI.Navigation.ViewModels.TitleBarViewModel>();
 			if (showWindow != null)
 				await showWindow();
 			var notifier = Container.Resolve<IAppProjectNotify>();

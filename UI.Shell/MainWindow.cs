@@ -1,11 +1,13 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using UI.BusinessLogic;
 using UI.BusinessLogic.ViewModels.Base;
 using UI.Interfaces;
 using UI.Interfaces.Managers;
+using UI.Navigation.ViewModels;
 using UI.WpfCore.WindowSupport;
 using Telerik.Windows.Controls;
 
@@ -13,8 +15,9 @@ namespace UI.Shell
 {
 	/// <summary>
 	/// The main window, a GarsaliaWindow like the program's others (it publishes the keys and runs
-	/// the shortcuts); the body the views are placed in is "MainShellBody". It tells the parts of
-	/// its activation, is the message boxes' default owner, and closes through the program's own close.
+	/// the shortcuts); the body the views are placed in is "MainShellBody": the title bar, ribbon and
+	/// status bar regions around the docking. It tells the parts of its activation, is the message
+	/// boxes' default owner, and closes through the program's own close.
 	/// </summary>
 	public class MainWindow : GarsaliaWindow
 	{
@@ -26,8 +29,29 @@ namespace UI.Shell
 			Width = 1280;
 			Height = 800;
 			ShowInTaskbar = true;
-			Content = new DockPanel { Name = "MainShellBody" };
+			var body = new DockPanel { Name = "MainShellBody" };
+			body.Children.Add(RegionHost("Title", Dock.Top));
+			body.Children.Add(RegionHost("RibbonBar", Dock.Top));
+			body.Children.Add(RegionHost("RibbonButtons", Dock.Top));
+			body.Children.Add(RegionHost("StatusBar", Dock.Bottom));
+			Content = body;
 			Loaded += (s, e) => OnLoaded();
+		}
+
+		/// <summary>
+		/// Hosts the named region, as Prism's content control region adapter does: the host shows
+		/// the region's active view (a view-model's Show puts its view there).
+		/// </summary>
+		private static ContentControl RegionHost(string regionName, Dock dock)
+		{
+			var regions = GarsaliaLightVmBase.Injector.GetInstance<Prism.Regions.IRegionManager>().Regions;
+			if (!regions.ContainsRegionWithName(regionName))
+				regions.Add(new Prism.Regions.Region { Name = regionName });
+			var region = regions[regionName];
+			var host = new ContentControl { Content = region.ActiveViews.FirstOrDefault() };
+			region.ActiveViews.CollectionChanged += (s, e) => host.Content = region.ActiveViews.FirstOrDefault();
+			DockPanel.SetDock(host, dock);
+			return host;
 		}
 
 		/// <summary>
@@ -46,6 +70,11 @@ namespace UI.Shell
 			((DockPanel)Content).Children.Add(docking);
 			workspace.OnDockingLoaded(docking, true);
 			UI.WpfCore.Services.GarsaliaMessageBoxService.DefaultWindow = this;
+			// The title bar (made at the start, shared), ribbon and status bar show their views in their regions.
+			GarsaliaLightVmBase.Injector.GetInstance<TitleBarViewModel>().ShowAndForget();
+			new RibbonBarViewModel().ShowAndForget();
+			new RibbonBarButtonsViewModel().ShowAndForget();
+			new StatusBarViewModel().ShowAndForget();
 		}
 
 		protected override void OnActivated(EventArgs e)

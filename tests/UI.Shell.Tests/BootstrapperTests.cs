@@ -67,6 +67,8 @@ namespace UI.Shell.Tests
 			Assert.Same(facade, workspace.Facade);
 			Assert.NotNull(facade.CommandLogger);
 			Assert.Equal(new[] { AppProjectEvent.ApplicationReady, AppProjectEvent.PostApplicationReady, AppProjectEvent.StartupHasCompleted }, raised.ToArray());
+			// the title bar is made: the application shortcuts are registered
+			Assert.NotNull(UI.BusinessLogic.KeyboardShortcuts.ApplicationShortcuts.GetShortcut(Key.N, ModifierKeys.Control, Key.None));
 			// the default instrument is in the new project
 			Assert.Equal("Fake_Tracker", Assert.Single(((MetrologyBuilding)facade.Building).Root.GetSpecificDescendentToys<Instrument>()).InterfacePlugInID);
 		}

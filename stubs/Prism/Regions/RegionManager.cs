@@ -1,9 +1,12 @@
 // Stand-in for Prism's Prism.Regions (Prism.Wpf; not served): named regions holding views, with the
-// calls UI.WpfCore.Services.RegionManager makes. No XAML host: a region comes into being the first
-// time a view is registered with it.
+// calls UI.WpfCore.Services.RegionManager makes. A host (the main window) adds a region by name and
+// shows its active views as they change, as Prism's region adapters do; a view registered with a
+// region no host has added brings the region into being.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 
 namespace Prism.Regions
@@ -18,13 +21,22 @@ namespace Prism.Regions
     public interface IRegionCollection : IEnumerable<IRegion>
     {
         IRegion this[string regionName] { get; }
+        void Add(IRegion region);
+        bool ContainsRegionWithName(string regionName);
+    }
+
+    /// <summary>A region's views, told of each change.</summary>
+    public interface IViewsCollection : IEnumerable<object>, INotifyCollectionChanged
+    {
+        bool Contains(object value);
     }
 
     public interface IRegion
     {
         string Name { get; }
-        IEnumerable<object> Views { get; }
-        IEnumerable<object> ActiveViews { get; }
+        IRegionManager RegionManager { get; set; }
+        IViewsCollection Views { get; }
+        IViewsCollection ActiveViews { get; }
         IRegionManager Add(object view);
         void Remove(object view);
         void Activate(object view);
@@ -40,8 +52,9 @@ namespace Prism.Regions
 
         public IRegionManager RegisterViewWithRegion(string regionName, Func<object> getContentDelegate)
         {
-            var region = _regions.GetOrAdd(regionName);
-            region.Add(getContentDelegate());
+            if (!_regions.ContainsRegionWithName(regionName))
+                _regions.Add(new Region { Name = regionName });
+            _regions[regionName].Add(getContentDelegate());
             return this;
         }
 
@@ -55,7 +68,7 @@ namespace Prism.Regions
         private sealed class RegionCollection : IRegionCollection
         {
             private readonly RegionManager _manager;
-            private readonly List<Region> _regions = new List<Region>();
+            private readonly List<IRegion> _regions = new List<IRegion>();
 
             public RegionCollection(RegionManager manager) => _manager = manager;
 
@@ -63,58 +76,58 @@ namespace Prism.Regions
                 => _regions.FirstOrDefault(r => r.Name == regionName)
                    ?? throw new KeyNotFoundException($"The region manager does not contain the {regionName} region.");
 
-            public Region GetOrAdd(string regionName)
+            public void Add(IRegion region)
             {
-                var region = _regions.FirstOrDefault(r => r.Name == regionName);
-                if (region == null)
-                    _regions.Add(region = new Region(regionName, _manager));
-                return region;
+                if (ContainsRegionWithName(region.Name))
+                    throw new ArgumentException($"Region with name '{region.Name}' already exists.", nameof(region));
+                region.RegionManager = _manager;
+                _regions.Add(region);
             }
 
-            public IEnumerator<IRegion> GetEnumerator() => _regions.Cast<IRegion>().GetEnumerator();
+            public bool ContainsRegionWithName(string regionName) => _regions.Any(r => r.Name == regionName);
+
+            public IEnumerator<IRegion> GetEnumerator() => _regions.GetEnumerator();
             IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
+    }
 
-        private sealed class Region : IRegion
+    public class Region : IRegion
+    {
+        private readonly ViewsCollection _views = new ViewsCollection();
+        private readonly ViewsCollection _active = new ViewsCollection();
+
+        public string Name { get; set; }
+        public IRegionManager RegionManager { get; set; }
+        public IViewsCollection Views => _views;
+        public IViewsCollection ActiveViews => _active;
+
+        public IRegionManager Add(object view)
         {
-            private readonly RegionManager _manager;
-            private readonly List<object> _views = new List<object>();
-            private readonly List<object> _active = new List<object>();
+            if (_views.Contains(view))
+                throw new InvalidOperationException("The view already exists in the region.");
+            _views.Add(view);
+            // A view is shown (active) as soon as it is added, as in an items region.
+            _active.Add(view);
+            return RegionManager;
+        }
 
-            public Region(string name, RegionManager manager)
-            {
-                Name = name;
-                _manager = manager;
-            }
+        public void Remove(object view)
+        {
+            if (!_views.Remove(view))
+                throw new ArgumentException("The view is not in the region.", nameof(view));
+            _active.Remove(view);
+        }
 
-            public string Name { get; }
-            public IEnumerable<object> Views => _views.ToList();
-            public IEnumerable<object> ActiveViews => _active.ToList();
-
-            public IRegionManager Add(object view)
-            {
-                if (_views.Contains(view))
-                    throw new InvalidOperationException("The view already exists in the region.");
-                _views.Add(view);
-                // A view is shown (active) as soon as it is added, as in an items region.
+        public void Activate(object view)
+        {
+            if (!_views.Contains(view))
+                throw new ArgumentException("The view is not in the region.", nameof(view));
+            if (!_active.Contains(view))
                 _active.Add(view);
-                return _manager;
-            }
+        }
 
-            public void Remove(object view)
-            {
-                if (!_views.Remove(view))
-                    throw new ArgumentException("The view is not in the region.", nameof(view));
-                _active.Remove(view);
-            }
-
-            public void Activate(object view)
-            {
-                if (!_views.Contains(view))
-                    throw new ArgumentException("The view is not in the region.", nameof(view));
-                if (!_active.Contains(view))
-                    _active.Add(view);
-            }
+        private sealed class ViewsCollection : ObservableCollection<object>, IViewsCollection
+        {
         }
     }
 }
