@@ -9,6 +9,7 @@ using GARSALIA.Graphics;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Managers;
+using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Data.Data;
 using UI.Interfaces.Data;
 using Xunit;
@@ -39,6 +40,28 @@ namespace BusinessLogic.Tests
 
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(UnitOfLength.UnitType.Millimeter, facade.Settings.UnitsProfile.LengthUnits);
+        }
+
+        [Fact]
+        public async Task WorkingLengthUnitChangeRefreshesTheShownLengths()
+        {
+            // Made as the program makes it (unit-test mode skips the facade's unit subscription).
+            Globals.InUnitTest = false;
+            UI.BusinessLogic.Facade.Facade facade;
+            try { facade = await StartForJobs.NewFacade(); }
+            finally { Globals.InUnitTest = true; }
+            await facade.CommandRunner.Run(new SetWorkingLengthUnitCommand(facade, UnitOfLength.UnitType.Inch));
+            var sphere = new SphereToy { Radius = 1 };
+            facade.Building.AddToy(facade.Building.Root, "S1", sphere);
+            await facade.Settle();
+            var radius = ((SphereToyViewModel)facade.WaitForToyToBeWrapped(sphere)).Radius;
+            facade.RequestRefresh(radius);
+            await facade.WaitForRefreshesToComplete();
+            Assert.Equal(1, radius.DisplayValue.Value.Value, 9);
+
+            await facade.CommandRunner.Run(new SetWorkingLengthUnitCommand(facade, UnitOfLength.UnitType.Millimeter));
+            await facade.WaitForRefreshesToComplete();
+            Assert.Equal(25.4, radius.DisplayValue.Value.Value, 9);
         }
 
         [Fact]

@@ -14,10 +14,6 @@ namespace UI.Interfaces.Data
         /// The Class in which this instance resides is being 
         /// teared down.
         /// </summary>
-        Disposed,
-        ClearUnitFormatterCache,
-        PropertyChanged,
-        Renumber,
-        Last
+        Disposed
     }
 }

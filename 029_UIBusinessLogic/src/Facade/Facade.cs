@@ -857,7 +857,7 @@ namespace UI.BusinessLogic.Facade
             // those refreshes never happen in tests.
             if (!Globals.InUnitTest)
             {
-                _unitsChangedToken = Settings.UnitsProfile.EventManager.Register(UnitsEvents.ClearUnitFormatterCache, RefreshAllToyVms);
+                _unitsChangedToken = Settings.UnitsProfile.EventManager.Register(UnitsEvents.UnitsChanged, RefreshAllToyVms);
                 _workingFrameChangedToken = WorkingFrameManager.Notifier.Register(WorkingFrameEvents.Changed,
                     async toy =>
                     {

@@ -12,7 +12,7 @@ namespace UI.BusinessLogic.Facade
 {
   /// <summary>
   /// Per-project units, decimal places and rounding mode, saved with the project. Every change
-  /// fires Renumber.
+  /// fires UnitsChanged.
   /// </summary>
   [Serializable]
   public class FacadeUnitsProfile : GarsaliaLightVmBase, IFacadeUnitsProfile, IDisplayFormatter, ISerializable
@@ -73,7 +73,7 @@ namespace UI.BusinessLogic.Facade
       { }
 
       // Now that we've filled in our properties, let UiFormatter know
-      EventManager.Fire(UnitsEvents.Renumber);
+      EventManager.Fire(UnitsEvents.UnitsChanged);
     }
 
     [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
@@ -100,14 +100,14 @@ namespace UI.BusinessLogic.Facade
       SetInitialValues(true);
 
       // Our locally known state was already issued as an event to Facade level but UiFormatter will ignore at that level as it should already be in same default state.. so if we're considered changed here, go ahead and tell UiFormatter
-      EventManager.Fire(UnitsEvents.Renumber);
+      EventManager.Fire(UnitsEvents.UnitsChanged);
     }
 
     private void CommonInit()
     {
       // A fresh event manager and profile are created for each instance. Both constructors call
       // this before SetInitialValues, which writes into UnitsProfile.
-      EventManager = new EventManager<UnitsEvents>(UnitsEvents.Last);
+      EventManager = new EventManager<UnitsEvents>(UnitsEvents.Disposed);
       UnitsProfile = new UnitsProfile();
     }
 
@@ -120,7 +120,7 @@ namespace UI.BusinessLogic.Facade
       // Here asking for them not to be based on values that might have changed with user changes in save in APP (versus Project as is typically this case)
       SetInitialValues(false);
 
-      EventManager.Fire(UnitsEvents.Renumber);
+      EventManager.Fire(UnitsEvents.UnitsChanged);
     }
 
     /// <summary>
@@ -154,7 +154,7 @@ namespace UI.BusinessLogic.Facade
     public UnitsProfile UnitsProfile { get; private set; }
 
     /// <summary>
-    /// Each setter returns early when the value is unchanged, so Renumber fires only on a real
+    /// Each setter returns early when the value is unchanged, so UnitsChanged fires only on a real
     /// change.
     /// </summary>
     public UnitOfLength.UnitType LengthUnits
@@ -166,7 +166,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         UnitsProfile.LengthUnits = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -179,7 +179,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         UnitsProfile.AngleUnits = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -192,7 +192,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         UnitsProfile.PressureUnits = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -205,7 +205,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         UnitsProfile.TemperatureUnits = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -218,7 +218,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         UnitsProfile.TimeUnits = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -231,7 +231,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _roundingMode = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -244,7 +244,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _lengthDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -257,7 +257,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _angleDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -270,7 +270,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _pressureDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -283,7 +283,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _temperatureDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -296,7 +296,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _scaleDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -309,7 +309,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _unitlessDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
 
@@ -322,7 +322,7 @@ namespace UI.BusinessLogic.Facade
           return;
 
         _timeDecimalsDisplayed = value;
-        EventManager.Fire(UnitsEvents.Renumber);
+        EventManager.Fire(UnitsEvents.UnitsChanged);
       }
     }
     /// <summary>

@@ -104,7 +104,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 			{
 				// Facade?. covers the facade being cleared later while this registration is still
 				// alive.
-				_unitsToken = Facade.Settings.UnitsProfile.EventManager.Register(UnitsEvents.PropertyChanged,
+				_unitsToken = Facade.Settings.UnitsProfile.EventManager.Register(UnitsEvents.UnitsChanged,
 					() => Facade?.RequestRefresh(this));
 
 			}
@@ -154,7 +154,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 				// on properties in the facade
 				if (_reactToUnitChangeEvent)
 				{
-					_unitsToken = Facade.Settings.UnitsProfile.EventManager.Register(UnitsEvents.PropertyChanged,
+					_unitsToken = Facade.Settings.UnitsProfile.EventManager.Register(UnitsEvents.UnitsChanged,
 						() => Facade?.RequestRefresh(this));
 
 				}
