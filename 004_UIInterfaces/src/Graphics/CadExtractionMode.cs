@@ -44,25 +44,6 @@ namespace UI.Interfaces.Graphics
         /// No nominal is extracted from CAD.
         /// </summary>
         Disabled,
-        Center,
-        Closest,
-        CurveQuadraticClosestFlattenedSegment,
-        Edge,
-        Face,
-        FaceNormalSelectPointUseExistingFace,
-        FacePatternSlotSearch,
-        Feature,
-        Features,
-        Geometry,
-        Intersection,
-        IntersectionOrClosestPoint,
-        Mesh,
-        Multipoint,
-        Multipoint_by_Plane,
-        Point,
-        SelectedPointAndNormalOnCADModelUseExactGeometry,
-        Surface,
-        Surroundings,
         Vertex
     }
 }

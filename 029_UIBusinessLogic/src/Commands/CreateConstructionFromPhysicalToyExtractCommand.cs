@@ -51,7 +51,7 @@ namespace UI.BusinessLogic.Commands
                 if (newConstruction != null)
                 {
                     // Single-point mode applies only to point extraction, and only when requested.
-                    if (ExtractMode == CadExtractionMode.Point && _setSinglePointMode)
+                    if (ExtractMode == CadExtractionMode.CadSurfacePoints && _setSinglePointMode)
                     {
                         await DoNestedCommand(new SetConstructionMethodCommand(Facade,
                             newConstruction.Yield(), ConstructionMethod.SinglePoint));

@@ -62,7 +62,7 @@ namespace UI.BusinessLogic.Commands
                 this.Facade, 
                 this.CadSelection.YieldList(),
                 this.ParentCubby,
-                CadExtractionMode.Surroundings,
+                CadExtractionMode.CadSurfacePoints,
                 null,
                 null,
                 -1,

@@ -204,7 +204,7 @@ namespace UI.BusinessLogic.Helpers
             // Modes not listed here leave the result null.
             switch(extractionMode)
             {
-                case CadExtractionMode.Face:
+                case CadExtractionMode.CadSurfacePoints:
                 case CadExtractionMode.Vertex:
 
                     newFaceToy = new PointToy
@@ -215,7 +215,7 @@ namespace UI.BusinessLogic.Helpers
                     };
 
                     break;
-                case CadExtractionMode.Edge:
+                case CadExtractionMode.CadEdgePoints:
 
                     // An edge pick with no edge point produces no toy, so callers must handle
                     // null.
@@ -233,14 +233,14 @@ namespace UI.BusinessLogic.Helpers
 
 
                     break;
-                case CadExtractionMode.Feature:
-                case CadExtractionMode.Mesh:
+                case CadExtractionMode.CadSurface:
+                case CadExtractionMode.CadGeneralSurface:
 
                     var geometryExtractionResults = ExtractGeometryFromCad(cadSelection.ComponentInfo);
-                    // Mesh mode always yields a raw mesh feature; Feature mode falls back to the
+                    // CadGeneralSurface always yields a raw mesh feature; CadSurface falls back to the
                     // mesh only when no fitted geometry was found. The extraction result is used
                     // without a null check, so the selection must have an owning model.
-                    if (extractionMode == CadExtractionMode.Mesh || (geometryExtractionResults.GotGeometry == false))
+                    if (extractionMode == CadExtractionMode.CadGeneralSurface || (geometryExtractionResults.GotGeometry == false))
                     {
                         newFaceToy = new CADFeatureToy
                         {
@@ -477,7 +477,7 @@ namespace UI.BusinessLogic.Helpers
         /// <param name="cadSelection"></param>
         /// <param name="extractionMode"></param>
         /// <returns></returns>
-        public LocationOnCADMarker GenerateCadMarker(ICadComponentSelection cadSelection, CadExtractionMode extractionMode = CadExtractionMode.Face, CadLocationType markerType = CadLocationType.Point)
+        public LocationOnCADMarker GenerateCadMarker(ICadComponentSelection cadSelection, CadExtractionMode extractionMode = CadExtractionMode.CadSurfacePoints, CadLocationType markerType = CadLocationType.Point)
         {
             LocationOnCADMarker loc = new LocationOnCADMarker();
 
@@ -486,7 +486,7 @@ namespace UI.BusinessLogic.Helpers
 
             switch(extractionMode)
             {
-                case CadExtractionMode.Face:
+                case CadExtractionMode.CadSurfacePoints:
                     loc.Pt = new NVector(cadSelection.ComponentInfo.SelectedPointOnModel);
                     loc.Normal = null;
                     if(cadSelection.ComponentInfo.SelectedNormalOnModel != null)
@@ -501,10 +501,10 @@ namespace UI.BusinessLogic.Helpers
                         loc.Normal = new NUnitVector(0.0, 0.0, 1.0);
                     }
                     break;
-                case CadExtractionMode.Edge:
+                case CadExtractionMode.CadEdgePoints:
                     if(cadSelection.ComponentInfo.EdgePoint == null)
                     {
-                        // An edge pick without an edge point gives no marker at all, unlike Face
+                        // An edge pick without an edge point gives no marker at all, unlike CadSurfacePoints
                         // mode, which falls back.
                         return null;
                     }

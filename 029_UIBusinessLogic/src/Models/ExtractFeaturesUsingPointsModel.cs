@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.Models
 
         public void AddPoint(CadComponentSelection cadSelection, IFacade facade, SelectionStep step)
         {
-            var physicalToyFromCad = facade.CadHelper.CreatePhysicalToyFromCadExtraction(cadSelection, CadExtractionMode.Surface);
+            var physicalToyFromCad = facade.CadHelper.CreatePhysicalToyFromCadExtraction(cadSelection, CadExtractionMode.CadSurfacePoints);
 
             if (physicalToyFromCad is PointToy p)
             {

@@ -119,7 +119,7 @@ namespace UI.BusinessLogic.Prompting
         public static object GenerateCadMarkerIfNotPointReducible(IFacade facade, CadComponentSelection candidate)
         {
             var finalResult = candidate.ComponentInfo.SubEntity.Entity.ExtractResults?.SelectionGeometry;
-            return finalResult is IPointReducible ? candidate : facade.CadHelper.GenerateCadMarker(candidate, CadExtractionMode.IntersectionOrClosestPoint);
+            return finalResult is IPointReducible ? candidate : facade.CadHelper.GenerateCadMarker(candidate, CadExtractionMode.CadSurfacePoints);
         }
 
         protected override async Task<IEnumerable<IPromptStep>> OnSelected(List<object> selectedObjects, SelectionSource selectionSource)
@@ -151,8 +151,8 @@ namespace UI.BusinessLogic.Prompting
             // Point-reducible geometry is extracted by intersection; faces and meshes use the
             // closest point to the pick.
             return finalResult is IPointReducible ? 
-                new CreateConstructionFromPhysicalToyExtractCommand(Facade, selection.YieldList(), Facade.Building.Root, CadExtractionMode.Intersection, null, _bucket().GetFirstHolderOfMe(), -1, false, false, false, true) :
-                new CreateConstructionFromPhysicalToyExtractCommand(Facade, selection.YieldList(), Facade.Building.Root, CadExtractionMode.Closest, null, _bucket().GetFirstHolderOfMe(), -1, false, false, true, false, true);
+                new CreateConstructionFromPhysicalToyExtractCommand(Facade, selection.YieldList(), Facade.Building.Root, CadExtractionMode.CadSurface, null, _bucket().GetFirstHolderOfMe(), -1, false, false, false, true) :
+                new CreateConstructionFromPhysicalToyExtractCommand(Facade, selection.YieldList(), Facade.Building.Root, CadExtractionMode.CadSurfacePoints, null, _bucket().GetFirstHolderOfMe(), -1, false, false, true, false, true);
         }
     }
 }

@@ -97,7 +97,7 @@ namespace UI.BusinessLogic.Prompting
                 object firstItem = selectedObjects[0];
                 if (firstItem is ICadComponentSelection cadComponentSelection)
                 {
-                    var extract = new CreateConstructionFromPhysicalToyExtractCommand(Facade, cadComponentSelection.YieldList(), Facade.Building.Root, CadExtractionMode.Intersection, null, null, -1, false, false, false, true) {BlockSweeps = true};
+                    var extract = new CreateConstructionFromPhysicalToyExtractCommand(Facade, cadComponentSelection.YieldList(), Facade.Building.Root, CadExtractionMode.CadSurface, null, null, -1, false, false, false, true) {BlockSweeps = true};
                     await extract.Run();
                     // The raw CAD component is dropped from the selection so it is not extracted a
                     // second time in OnSelected.
@@ -136,7 +136,7 @@ namespace UI.BusinessLogic.Prompting
             }
 
             // Runs even when no CAD pieces were picked; the list is then empty.
-            await new CreateConstructionFromPhysicalToyExtractCommand(Facade, cadPieces, Facade.Building.Root, CadExtractionMode.Intersection, null, bucket.GetFirstHolderOfMe()) { BlockSweeps = true }.Run().ConfigureAwait(true);
+            await new CreateConstructionFromPhysicalToyExtractCommand(Facade, cadPieces, Facade.Building.Root, CadExtractionMode.CadSurface, null, bucket.GetFirstHolderOfMe()) { BlockSweeps = true }.Run().ConfigureAwait(true);
 
             return null;
         }

@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.Prompting
         /// Only point-and-normal mode repeats after a selection, so several points can be picked
         /// before the prompt is confirmed; every other mode finishes after one pick.
         /// </summary>
-        protected override bool RepeatAfterSelection => _extractMode?.Invoke() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry;
+        protected override bool RepeatAfterSelection => _extractMode?.Invoke() == CadExtractionMode.NominalGeometryFromPoints;
 
         protected override IPromptStep OnMakeCopy()
         {
@@ -44,7 +44,7 @@ namespace UI.BusinessLogic.Prompting
                 return null;
 
             var selectedCadEntities = selectedObjects.Cast<CadComponentSelection>().ToList();
-            if (_extractMode() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry)
+            if (_extractMode() == CadExtractionMode.NominalGeometryFromPoints)
             {
 
                 if (_extractFeaturesUsingPointsModel == null)
@@ -80,7 +80,7 @@ namespace UI.BusinessLogic.Prompting
             _extractFeaturesUsingPointsModel?.CleanUp(Facade);
 
             // Unlike the null check in OnSelected, _extractMode is called here without one.
-            if (_extractMode() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry && toy != null)
+            if (_extractMode() == CadExtractionMode.NominalGeometryFromPoints && toy != null)
             {
                 var nomCmd = new SetNominalCommand(Facade, _constructions, toy);
                 await nomCmd.Run();

@@ -47,25 +47,25 @@ namespace UI.BusinessLogic.Prompting
                 var features = base.MouseOverSelectionFeatures;
                 switch (_extractMode())
                 {
-                    case CadExtractionMode.CurveQuadraticClosestFlattenedSegment:
+                    case CadExtractionMode.CadEdgePoints:
                         features.OnFaceSelectionExtractClosestEdgePoint = 
                             true; //only care about curves on faces not planes as these can be extracted via other modes
                         features.PointSelection = false;
                         break;
-                    case CadExtractionMode.FacePatternSlotSearch:
+                    case CadExtractionMode.CadGeneralSurface:
                         features.GeomExtract = true;
                         features.PointSelection = false;
                         break;
-                    case CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry:
+                    case CadExtractionMode.NominalGeometryFromPoints:
                         features.PointSelection = false;
                         features.SelectedPointAndNormalOnCADModelUseExactGeometry = true;
                         break;
                     // On hover this mode only turns point selection off, while on click it also
                     // asks for exact point and normal.
-                    case CadExtractionMode.FaceNormalSelectPointUseExistingFace:
+                    case CadExtractionMode.CadSurfacePoints:
                         features.PointSelection = false;
                         break;
-                    case CadExtractionMode.Geometry:
+                    case CadExtractionMode.CadSurface:
                         features.GeomExtract = true;
                         features.GeomExtractSlotSearch = true;
                         features.PointSelection = false;
@@ -82,24 +82,24 @@ namespace UI.BusinessLogic.Prompting
                 var features = base.MouseClickSelectionFeatures;
                 switch (_extractMode())
                 {
-                    case CadExtractionMode.CurveQuadraticClosestFlattenedSegment:
+                    case CadExtractionMode.CadEdgePoints:
                         features.OnFaceSelectionExtractClosestEdgePoint = 
                             true; //only care about curves on faces not planes as these can be extracted via other modes
                         features.PointSelection = false;
                         break;
-                    case CadExtractionMode.FacePatternSlotSearch:
+                    case CadExtractionMode.CadGeneralSurface:
                         features.GeomExtract = true;
                         features.PointSelection = false;
                         break;
-                    case CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry:
+                    case CadExtractionMode.NominalGeometryFromPoints:
                         features.PointSelection = false;
                         features.SelectedPointAndNormalOnCADModelUseExactGeometry = true;
                         break;
-                    case CadExtractionMode.FaceNormalSelectPointUseExistingFace:
+                    case CadExtractionMode.CadSurfacePoints:
                         features.PointSelection = false;
                         features.SelectedPointAndNormalOnCADModelUseExactGeometry = true;
                         break;
-                    case CadExtractionMode.Geometry:
+                    case CadExtractionMode.CadSurface:
                         features.GeomExtract = true;
                         features.GeomExtractSlotSearch = true;
                         features.PointSelection = false;
@@ -111,16 +111,16 @@ namespace UI.BusinessLogic.Prompting
 
         protected override bool IsSelectable(CadComponentSelection cadSelection)
         {
-            // Face-based modes accept faces only; Geometry and point-and-normal accept any entity,
+            // Face-based modes accept faces only; CadSurface and NominalGeometryFromPoints accept any entity,
             // and unknown modes accept nothing.
             switch (_extractMode())
             {
-                case CadExtractionMode.Geometry:
-                case CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry:
+                case CadExtractionMode.CadSurface:
+                case CadExtractionMode.NominalGeometryFromPoints:
                     return true;
-                case CadExtractionMode.CurveQuadraticClosestFlattenedSegment:
-                case CadExtractionMode.FaceNormalSelectPointUseExistingFace:
-                case CadExtractionMode.FacePatternSlotSearch:
+                case CadExtractionMode.CadEdgePoints:
+                case CadExtractionMode.CadSurfacePoints:
+                case CadExtractionMode.CadGeneralSurface:
                     return cadSelection.ComponentInfo.SubEntity.Entity.TypeOfEntity == 
                            CADModelEntity.EntityType.Face;
                 default:
@@ -134,7 +134,7 @@ namespace UI.BusinessLogic.Prompting
             if (_extractFeaturesUsingPointsModel == null) 
                 return;
 
-            if (_extractMode() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry)
+            if (_extractMode() == CadExtractionMode.NominalGeometryFromPoints)
             {
                 // Re-entering the step in point mode removes a point from the shared model.
                 _extractFeaturesUsingPointsModel.RemovePoint(Facade, this);
@@ -150,7 +150,7 @@ namespace UI.BusinessLogic.Prompting
             var vm = Facade.MainGraphicsViewModel.GraphicsPaneViewModel.GraphicsPane;
             vm.MouseOverSelectionModeFeatures = MouseOverSelectionFeatures;
             vm.MouseClickSelectionModeFeatures = MouseClickSelectionFeatures;
-            if (_extractMode() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry)
+            if (_extractMode() == CadExtractionMode.NominalGeometryFromPoints)
             {
                 // Entering point mode always starts a fresh model; the old one is replaced without
                 // CleanUp.
@@ -188,7 +188,7 @@ namespace UI.BusinessLogic.Prompting
         protected override async Task<System.Collections.Generic.IEnumerable<IPromptStep>> OnSelected(System.Collections.Generic.List<object> selectedObjects, SelectionSource selectionSource)
         {
             var cads = selectedObjects.Cast<CadComponentSelection>().ToList();
-            if (_extractMode() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry)
+            if (_extractMode() == CadExtractionMode.NominalGeometryFromPoints)
             {
                 if (_extractFeaturesUsingPointsModel == null)
                 {
@@ -206,7 +206,7 @@ namespace UI.BusinessLogic.Prompting
                 {
                     firstFeatureName = Facade.ProjectionPlaneSelector.DataContext.GetNextUniqueFeatureName();
                 }
-                else if (_extractMode() == CadExtractionMode.CurveQuadraticClosestFlattenedSegment)
+                else if (_extractMode() == CadExtractionMode.CadEdgePoints)
                 {
                     firstFeatureName = Localization.Strings.EdgePoint + 1;
                 }
@@ -226,7 +226,7 @@ namespace UI.BusinessLogic.Prompting
         }
         public override async Task<System.Collections.Generic.IEnumerable<IPromptStep>> PromptConfirmedWithNoSelection()
         {
-            if (_extractMode() == CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry)
+            if (_extractMode() == CadExtractionMode.NominalGeometryFromPoints)
             {
                 // The proxy toy is read before CleanUp.
                 var toy = _extractFeaturesUsingPointsModel?.ProxyPhysicalToy;
@@ -259,20 +259,20 @@ namespace UI.BusinessLogic.Prompting
             var extractMode = _extractMode();
             switch (extractMode)
             {
-                case CadExtractionMode.FacePatternSlotSearch:
-                case CadExtractionMode.Geometry:
+                case CadExtractionMode.CadGeneralSurface:
+                case CadExtractionMode.CadSurface:
                     // These modes use the default hover feedback.
                     return base.OnMouseEnter(candidate); //hover selection feedback is fine
-                case CadExtractionMode.CurveQuadraticClosestFlattenedSegment:
-                case CadExtractionMode.FaceNormalSelectPointUseExistingFace:
+                case CadExtractionMode.CadEdgePoints:
+                case CadExtractionMode.CadSurfacePoints:
                     // Face-based modes place the marker at the hover position.
                     return CadHelper.GenerateCadMarker(candidate, extractMode, CadLocationType.HoverPosition);  //use hover pos as exact
-                case CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry:
+                case CadExtractionMode.NominalGeometryFromPoints:
                     if (candidate.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.Edge)
                     {
                         CadHelper.HighlightCad( candidate.ComponentInfo);
                     }
-                    return CadHelper.GenerateCadMarker(candidate, CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry, CadLocationType.ExactPosition);
+                    return CadHelper.GenerateCadMarker(candidate, CadExtractionMode.NominalGeometryFromPoints, CadLocationType.ExactPosition);
                 default:
                     return null;
             }
@@ -280,8 +280,8 @@ namespace UI.BusinessLogic.Prompting
     }
 
     /// <summary>
-    /// Extracts a set of <typeparamref name="TToy"/> toys from CAD whilst using <see cref="CadExtractionMode.FaceNormalSelectPointUseExistingFace"/> for points and 
-    /// <see cref="CadExtractionMode.Geometry"/> for all other toys. 
+    /// Extracts a set of <typeparamref name="TToy"/> toys from CAD whilst using <see cref="CadExtractionMode.CadSurfacePoints"/> for points and 
+    /// <see cref="CadExtractionMode.CadSurface"/> for all other toys. 
     /// For each extracted <typeparamref name="TToy"/> the supplied delegate <paramref name="toyExtracted"/> is run.
     /// </summary>
     public class ExtractFromCADFeatureOfType<TToy> 
@@ -293,8 +293,8 @@ namespace UI.BusinessLogic.Prompting
         public ExtractFromCADFeatureOfType(
             Func<TToy, Interfaces.Commands.Base.ICommandBase> toyExtracted) 
             : base(()=>typeof(TToy) == typeof(PointToy) 
-                       ? CadExtractionMode.FaceNormalSelectPointUseExistingFace 
-                       : CadExtractionMode.Geometry, null)
+                       ? CadExtractionMode.CadSurfacePoints 
+                       : CadExtractionMode.CadSurface, null)
         {
             _toyExtracted = toyExtracted;
             // TToy needs a public parameterless constructor; the instance only supplies a geometry

@@ -74,7 +74,7 @@ namespace UI.BusinessLogic.Prompting
         {
             return
                 CadHelper.GenerateCadMarker(
-                    candidate, CadExtractionMode.Center);
+                    candidate, CadExtractionMode.CadSurface);
         }
 
         protected override object OnMouseLoiter(
@@ -82,7 +82,7 @@ namespace UI.BusinessLogic.Prompting
         {
             return
                 CadHelper.GenerateCadMarker(
-                    candidate, CadExtractionMode.Center);
+                    candidate, CadExtractionMode.CadSurface);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace UI.BusinessLogic.Prompting
                     Facade,
                     cadObj.YieldList(),
                     inputBucket.GetFirstHolderOfMe(),
-                    CadExtractionMode.Center,
+                    CadExtractionMode.CadSurface,
                     Strings.Hardpoint + "1");
             // The CAD toy is taken before the extract command runs. The nominal copy below then
             // uses the picked face, not the new construction.

@@ -77,19 +77,19 @@ namespace UI.BusinessLogic.ViewModels
         {
             switch (extractionMode)
             {
-                case CadExtractionMode.Features:
+                case CadExtractionMode.CadSurface:
                     return Strings.Select_CAD_Features_to_Extract;
 
-                case CadExtractionMode.Point:
+                case CadExtractionMode.CadSurfacePoints:
                     return Strings.Select_Surface_Points_to_Extract;
 
-                case CadExtractionMode.Edge:
+                case CadExtractionMode.CadEdgePoints:
                     return Strings.Select_Edge_Points_to_Extract;
 
-                case CadExtractionMode.Multipoint_by_Plane:
+                case CadExtractionMode.CadGeneralSurface:
                     return Strings.Select_General_Surface_Feature;
 
-                case CadExtractionMode.Multipoint:
+                case CadExtractionMode.NominalGeometryFromPoints:
                     return Strings.Click_to_lay_several_points_on_a_CAD_feature_to_extract;
 
                 // Modes with no instruction text show an empty prompt.

@@ -156,7 +156,7 @@ namespace UI.Graphics3D.ViewModels
 
         public LocationOnCADMarker UpdateCADHoverMarker(ICadComponentSelection cadSelection)
         {
-            LocationOnCADMarker cadMarker = Facade.CadHelper.GenerateCadMarker(cadSelection, CadExtractionMode.Point, CadLocationType.HoverPosition);
+            LocationOnCADMarker cadMarker = Facade.CadHelper.GenerateCadMarker(cadSelection, CadExtractionMode.CadSurfacePoints, CadLocationType.HoverPosition);
             HoverCadMarker.CadInfo = cadMarker.CadInfo;
             HoverCadMarker.Normal = cadMarker.Normal;
             HoverCadMarker.Pt = cadMarker.Pt;

@@ -94,8 +94,8 @@ namespace IN_UserScripts.Actions
             Selection = cmd.CadSelections?.Select(s => new IN_UserScripts.Data.IN_CADSelection(s))?.ToList();
             Parent = cmd.ParentCubby?.Wrap();
             ReferenceLocation = cmd.ReferenceParentCubby?.Wrap();
-            // Only Surface mode maps to true; every other extraction mode reads back as false.
-            IsSurfacePoint = cmd.ExtractMode == CadExtractionMode.Surface;
+            // Only CadSurfacePoints maps to true; every other extraction mode reads back as false.
+            IsSurfacePoint = cmd.ExtractMode == CadExtractionMode.CadSurfacePoints;
             IsGuidePoint = cmd.IsGuidePoint;
             ProjectToCloud = cmd.ProjectToCloud;
             // The marker flag is not read from the command and always comes back false, so a round
@@ -118,14 +118,14 @@ namespace IN_UserScripts.Actions
             // A null Selection gives a null list to the command.
             var selections = this.Selection?.Select(s => s.Convert()).ToList();
 
-            // Any non-surface request becomes Center mode, so the mode survives a round trip
-            // only as Surface or Center.
+            // Any non-surface request extracts the face's feature (CadSurface), so the mode
+            // survives a round trip only as CadSurfacePoints or CadSurface.
             UI.BusinessLogic.Commands.CreateConstructionFromPhysicalToyExtractCommand command =
                 new UI.BusinessLogic.Commands.CreateConstructionFromPhysicalToyExtractCommand(
                     facade,
                     selections,
                     Parent?.Object.Cubby,
-                    IsSurfacePoint ? CadExtractionMode.Surface : CadExtractionMode.Center,
+                    IsSurfacePoint ? CadExtractionMode.CadSurfacePoints : CadExtractionMode.CadSurface,
                     Name,
                     ReferenceLocation?.Object.Cubby,
                     this.Index,

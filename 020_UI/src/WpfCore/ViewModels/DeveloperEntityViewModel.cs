@@ -1648,7 +1648,7 @@ namespace UI.WpfCore.ViewModels
                 return new DelegateCommand(async () =>
                 {
                     var gatherer =
-                        new ExtractComponentInfoFromCADExtract(() => CadExtractionMode.Center,
+                        new ExtractComponentInfoFromCADExtract(() => CadExtractionMode.CadSurface,
                         cadComponentSelection =>
                         {
                             try
