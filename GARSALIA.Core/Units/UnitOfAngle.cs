@@ -28,6 +28,20 @@ namespace GARSALIA.Core
             { UnitType.ArcSeconds, Math.PI / (180.0 * 3600.0) },
         };
 
+        /// <summary>The other spellings the program and its scripts use for the units.</summary>
+        private static readonly Dictionary<string, UnitType> OtherNames = new Dictionary<string, UnitType>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "Degrees", UnitType.Degree }, { "Deg", UnitType.Degree }, { "Radians", UnitType.Radian }, { "Rad", UnitType.Radian },
+            { "Grad", UnitType.Gons }, { "MRAD", UnitType.MilliRadians }, { "Min", UnitType.ArcMinutes }, { "Sec", UnitType.ArcSeconds },
+            { "ARCSEC", UnitType.ArcSeconds },
+        };
+
+        /// <summary>A unit by its member name in any case ("Degree", "Milliradians") or by another spelling ("Degrees", "Deg").</summary>
+        public static bool TryParse(string name, out UnitType unit)
+        {
+            return Enum.TryParse(name, true, out unit) || OtherNames.TryGetValue(name ?? "", out unit);
+        }
+
         /// <summary>Factor f with value_in_to = value_in_from * f.</summary>
         public static double GetConversionFactor(UnitType from, UnitType to)
         {

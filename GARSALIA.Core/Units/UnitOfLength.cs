@@ -48,6 +48,22 @@ namespace GARSALIA.Core
             { UnitType.Picometer, 1e-12 },
         };
 
+        /// <summary>The other spellings the program and its scripts use for the units.</summary>
+        private static readonly Dictionary<string, UnitType> OtherNames = new Dictionary<string, UnitType>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "Inches", UnitType.Inch }, { "Meters", UnitType.Meter }, { "Metre", UnitType.Meter }, { "m", UnitType.Meter },
+            { "Centimeters", UnitType.Centimeter }, { "cm", UnitType.Centimeter }, { "Millimeters", UnitType.Millimeter },
+            { "Milimeters", UnitType.Millimeter }, { "mm", UnitType.Millimeter }, { "enumUnitMillimeter", UnitType.Millimeter },
+            { "Feet", UnitType.Foot }, { "Microns", UnitType.Micron }, { "Mil", UnitType.MilliInch },
+            { "Nanometers", UnitType.Nanometer }, { "Picometers", UnitType.Picometer },
+        };
+
+        /// <summary>A unit by its member name in any case ("Millimeter", "INCH") or by another spelling ("Millimeters", "mm").</summary>
+        public static bool TryParse(string name, out UnitType unit)
+        {
+            return Enum.TryParse(name, true, out unit) || OtherNames.TryGetValue(name ?? "", out unit);
+        }
+
         /// <summary>Factor f with value_in_to = value_in_from * f.</summary>
         public static double GetConversionFactor(UnitType from, UnitType to)
         {

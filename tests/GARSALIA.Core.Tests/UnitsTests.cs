@@ -18,6 +18,16 @@ namespace GARSALIA.Core.Tests
         }
 
         [Fact]
+        public void Unit_names_parse_in_the_spellings_scripts_use_and_unknown_names_do_not()
+        {
+            Assert.True(UnitOfLength.TryParse("Millimeters", out var mm) && mm == UnitOfLength.UnitType.Millimeter);
+            Assert.True(UnitOfLength.TryParse("INCH", out var inch) && inch == UnitOfLength.UnitType.Inch);
+            Assert.True(UnitOfAngle.TryParse("Degrees", out var deg) && deg == UnitOfAngle.UnitType.Degree);
+            Assert.True(UnitOfAngle.TryParse("Milliradians", out var mrad) && mrad == UnitOfAngle.UnitType.MilliRadians);
+            Assert.False(UnitOfLength.TryParse("Furlongs", out _));
+        }
+
+        [Fact]
         public void Other_quantities_convert()
         {
             Assert.Equal(180.0, UnitOfAngle.Convert(System.Math.PI, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree), 12);

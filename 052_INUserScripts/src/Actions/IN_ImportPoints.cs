@@ -68,8 +68,8 @@ namespace IN_UserScripts.Actions
       // the autocomplete list produce; a string that matches no saved format leaves FieldsToImport
       // null.
       cmdOptions.FieldsToImport = OverwriteSettingsProfile<ImportSettings>.Instance.ImportFormats.FirstOrDefault(f => string.Join(",", f) == SelectedColumnFormat);
-      cmdOptions.FileUnits.AngleUnits = Enum.TryParse(Angle, out GARSALIA.Core.UnitOfAngle.UnitType a) ? a : GARSALIA.Core.UnitOfAngle.UnitType.Degree;
-      cmdOptions.FileUnits.LengthUnits = Enum.TryParse(Distance, out GARSALIA.Core.UnitOfLength.UnitType l) ? l : GARSALIA.Core.UnitOfLength.UnitType.Inch;
+      cmdOptions.FileUnits.AngleUnits = GARSALIA.Core.UnitOfAngle.TryParse(Angle, out var a) ? a : GARSALIA.Core.UnitOfAngle.UnitType.Degree;
+      cmdOptions.FileUnits.LengthUnits = GARSALIA.Core.UnitOfLength.TryParse(Distance, out var l) ? l : GARSALIA.Core.UnitOfLength.UnitType.Inch;
       cmdOptions.ImportType = Enum.TryParse(Type, out ImportType it) ? it : ImportType.Points;
       cmdOptions.ThousandsSeparator = Enum.TryParse(ThousandsSeparator, out ThousandsSeparator t) ? t : GARSALIA.Data.Metrology.Import.ThousandsSeparator.Comma;
       cmdOptions.CommentCharacters = CommentCharacters;
