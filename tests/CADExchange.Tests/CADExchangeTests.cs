@@ -135,6 +135,28 @@ namespace CADExchange.Tests
         }
 
         [Fact]
+        public void ExportedPlaneImportsBackAsAPlaneWithItsOutline()
+        {
+            var exporter = new ContainerConfiguration().WithAssembly(typeof(CADImporterFactoryHOOPSExchange).Assembly).CreateContainer().GetExport<ICADExporter>();
+            var plane = new BoundedPlane(new Plane(new NVector(1, 2, 5), new NUnitVector(0, 0, 1)));
+            plane.SetBoundingPoints(10, 20);
+            var bundle = new ExportBundle { Title = "features" };
+            bundle.Items.Add(new ExportItemGeom { Name = "plane", Geom = plane });
+            var file = Path.Combine(Path.GetTempPath(), "plane.stp");
+
+            exporter.ExportToCADFile(file, Mm, bundle, Mm);
+
+            var back = Import(file);
+            var face = back.ExtractGeometryFromCAD(Mm, new NVector(3, 4, 9), FacePath(back, 0), false);
+            var backPlane = Assert.IsType<Plane>(face.SelectionGeometry);
+            Assert.Equal(5, backPlane.GetOrigin().z, 9);
+            Assert.Equal(1, backPlane.GetNormal().z, 9);
+            // a point past the outline's edge (x from -4 to 6) lands on that edge
+            var res = CADAnalysisFactoryHOOPSExchange.GetInstance().ProjectPointsToCADModels(new[] { back }, null, new List<NVector> { new NVector(20, 2, 9) }, Mm, 1);
+            Assert.True(res.Results[0].ProjPoint.GetNVector().IsEqualWithinTolerance(new NVector(6, 2, 5), 1e-9));
+        }
+
+        [Fact]
         public void DeletedFaceIsGoneAfterReload_AndModelSurvivesSerialization()
         {
             var model = Import();

@@ -773,6 +773,17 @@ namespace JalriLor
                     face.Surface = "Cylinder";
                     face.Data = new[] { o.x * scale, o.y * scale, o.z * scale, a.x, a.y, a.z, c.Radius * scale, c.Length * scale };
                     return face;
+                case Plane p:
+                    // the patch spans the outline's extent (none for an unbounded plane) along the plane's X and Y
+                    var outline = (p as BoundedPlane)?.BoundingXYPointsInPlaneFrame ?? new List<NVector>();
+                    double x0 = outline.Select(q => q.x).DefaultIfEmpty().Min(), x1 = outline.Select(q => q.x).DefaultIfEmpty().Max();
+                    double y0 = outline.Select(q => q.y).DefaultIfEmpty().Min(), y1 = outline.Select(q => q.y).DefaultIfEmpty().Max();
+                    var corner = p.Frame * new NVector(x0, y0, 0);
+                    var n = p.GetNormal();
+                    var u = p.Frame.GetXAxis();
+                    face.Surface = "Plane";
+                    face.Data = new[] { corner.x * scale, corner.y * scale, corner.z * scale, n.x, n.y, n.z, u.x, u.y, u.z, (x1 - x0) * scale, (y1 - y0) * scale };
+                    return face;
                 default:
                     return null;
             }
