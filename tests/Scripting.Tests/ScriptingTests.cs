@@ -1,8 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DryIoc;
+using GARSALIA.CAD;
+using GARSALIA.CAD.HOOPSExchange;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using IronPython.Runtime.Exceptions;
@@ -41,6 +44,11 @@ namespace Scripting.Tests
             container.RegisterInstance<IFacadeManager>(new FacadeManager());
             container.RegisterInstance<IBreakpointMarkerService>(new NoBreakpoints());
             container.Register<ICodeCompletionItem, CompletionItem>();
+            // The CAD part's importer and analysis, and the translator the start installs.
+            var cad = new System.Composition.Hosting.ContainerConfiguration().WithAssembly(typeof(CADImporterFactoryHOOPSExchange).Assembly).CreateContainer();
+            container.RegisterInstance(cad.GetExport<ICADImporter>());
+            ProviderStubHub.CADAnalysis = cad.GetExport<ICADAnalysis>();
+            ProviderStubHub.Translator = new BuildingTranslator();
             foreach (var type in typeof(CommandLoggerForScripting).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract))
             {
                 bool shared = type.IsDefined(typeof(System.Composition.SharedAttribute), false);
@@ -85,6 +93,7 @@ print('line: ' + str(line.Run()))
 alignment = IN_AddAlignment()
 alignment.Behavior = 'AlignmentBestFit'
 print('alignment: ' + str(alignment.Run()))
+print('alignment name: ' + alignment.NewAlignment.Name)
 comparison = IN_AddComparison()
 comparison.Name = 'Script comparison'
 print('comparison: ' + str(comparison.Run()))
@@ -96,10 +105,85 @@ print('items: ' + str(len(IN_GetObjects().FindDataEx('.*'))))
             Assert.Contains("point 2: True", output);
             Assert.Contains("line: True", output);
             Assert.Contains("alignment: True", output);
+            Assert.Contains("alignment name: Best Fit to Points Alignment1", output);
             Assert.Contains("comparison: True", output);
             Assert.Contains("found: Script comparison", output);
             var comparisons = facade.AllToyViewModels.Select(vm => vm.GetToy()).OfType<ComparisonToy>().ToList();
             Assert.Contains(comparisons, c => c.Name == "Script comparison");
+            facade.Dispose();
+        }
+
+        /// <summary>A part in millimetres with a plane, a cylinder and a sphere face, a point and a GD&amp;T check.</summary>
+        private const string PartPrc = @"{ ""Units"": ""Millimeter"", ""UnitValue"": 1.0, ""Children"": [
+  { ""Type"": ""AsmProductOccurrence"", ""Name"": ""Part"", ""Children"": [ { ""Type"": ""AsmPartDefinition"", ""Children"": [
+    { ""Type"": ""RiBrepModel"", ""Children"": [ { ""Type"": ""TopoBrepData"", ""Children"": [
+      { ""Type"": ""TopoFace"", ""Name"": ""Top"", ""Surface"": ""Plane"", ""Data"": [0,0,10, 0,0,1, 1,0,0, 40,30] },
+      { ""Type"": ""TopoFace"", ""Name"": ""Bore"", ""Surface"": ""Cylinder"", ""Data"": [20,15,0, 0,0,1, 5,10] },
+      { ""Type"": ""TopoFace"", ""Name"": ""Ball"", ""Surface"": ""Sphere"", ""Data"": [60,0,0, 8] } ] } ] },
+    { ""Type"": ""RiPoint"", ""Name"": ""Ref1"", ""Data"": [1,2,3] },
+    { ""Type"": ""MarkupGDT"", ""Name"": ""Flatness top"", ""GDT"": ""Flatness"", ""Tolerance"": 0.05 } ] } ] } ] }";
+
+        [Fact]
+        public async Task ScriptImportsCadInNamedGroupsAndExtractsPlaneCylinderAndSphereFeaturesAndASurfacePoint()
+        {
+            var facade = await NewFacade();
+            var file = Path.Combine(Path.GetTempPath(), "scripted-part.prc");
+            File.WriteAllText(file, PartPrc);
+            var runner = IoC.Current.Container.GetInstance<IScriptRunner>();
+
+            var output = await runner.LoadAndRun(@"
+cad = IN_ImportCAD()
+cad.FilePath = r'" + file + @"'
+print('import: ' + str(cad.Run()))
+paths, types = cad.Result.Object.GetToy().Model.EnumerateCADPaths()
+faces = [p for p in paths if types[p] == 10]
+def extract(path, pick, surfacePoint):
+    entity = IN_CADModelEntityWrapper(False, True, IN_CADEntityDetails(path, 'Face', cad.Result))
+    details = IN_CADSelectionDetails(IN_NVector(pick[0] / 25.4, pick[1] / 25.4, pick[2] / 25.4), IN_UnitVector(0, 0, 1), entity)
+    ex = IN_ExtractFeatureFromCAD()
+    ex.Selection = List[IN_CADSelection]([IN_CADSelection(cad.Result, None, details)])
+    ex.IsSurfacePoint = surfacePoint
+    return ex.Run()
+for path, pick in zip(faces, [(10, 10, 10), (25, 15, 5), (60, 0, 8)]):
+    extract(path, pick, False)
+extract(faces[0], (10, 10, 10), True)
+", facade);
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            Assert.Contains("import: True", output);
+            var names = facade.Building.GenerateSerialNumberDictionaryForAllToys().Values.Select(t => t.Name).ToList();
+            Assert.Contains("Points for scripted-part.prc", names);
+            Assert.Contains("GD&T for scripted-part.prc", names);
+            PhysicalToy Nominal(string feature) => facade.Building.Root.GetSpecificDescendentToys<GeometryConstruction>().Single(c => c.Name == feature).GetNominal();
+            Assert.IsType<PlaneToy>(Nominal("Plane1"));
+            Assert.Equal(5 / 25.4, Assert.IsType<CylinderToy>(Nominal("Cylinder1")).Radius, 9);
+            Assert.Equal(8 / 25.4, Assert.IsType<SphereToy>(Nominal("Sphere1")).Radius, 9);
+            Assert.True(Assert.IsType<PointToy>(Nominal("Point1")).Point.IsEqualWithinTolerance(new NVector(10, 10, 10) / 25.4, 1e-9));
+            facade.Dispose();
+        }
+
+        [Fact]
+        public async Task PointsImportedWithTheDocumentedUnitNameComeInThatUnit()
+        {
+            var facade = await NewFacade();
+            var file = Path.Combine(Path.GetTempPath(), "scripted-points.txt");
+            File.WriteAllText(file, "P1,10,20,30\n");
+            var runner = IoC.Current.Container.GetInstance<IScriptRunner>();
+
+            var output = await runner.LoadAndRun(@"
+points = IN_ImportPoints()
+points.FilePath = r'" + file + @"'
+points.Delimiter = 'Comma'
+points.DecimalSeparator = 'Point'
+points.SelectedColumnFormat = 'Name,X,Y,Z'
+points.Distance = 'Millimeters'
+print('import: ' + str(points.Run()))
+", facade);
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            Assert.Contains("import: True", output);
+            var point = facade.Building.Root.GetSpecificDescendentToys<PointToy>().Single(p => p.Name == "P1");
+            Assert.True(point.GetNVector().IsEqualWithinTolerance(new NVector(10, 20, 30) / 25.4, 1e-9));
             facade.Dispose();
         }
 
