@@ -157,14 +157,22 @@ namespace FennoVanClient.Tests
         {
             Assert.True((bool)await _client.Connect(CancellationToken.None));
             var heard = new List<MeasurementLinesEventArgs>();
-            _client.Measurements.OnMeasurementLines += (s, e) => heard.Add(e);
+            _client.Measurements.OnMeasurementLines += (s, e) => { lock (heard) heard.Add(e); };
             var lines = new List<List<Point>> { new List<Point> { new Point(1, 2, 3), new Point(4, 5, 6) } };
 
-            // Cloud lines travel on the point channel.
+            // Cloud lines travel on the point channel. The pong showed the client's channel 0
+            // joined, not this one: empty packets go until one is heard, then the lines once.
+            for (var i = 0; i < 50 && heard.Count == 0; i++)
+            {
+                _backend.Publish(new MeasurementCloudLineEvent(null, new List<List<Point>>()), 1);
+                WaitFor(() => heard.Count > 0, 100);
+            }
             _backend.Publish(new MeasurementCloudLineEvent(null, lines), 1);
-            Assert.True(WaitFor(() => heard.Count > 0));
+            Assert.True(WaitFor(() => { lock (heard) return heard.Any(e => e.Lines.Any()); }));
             Thread.Sleep(200);
-            var line = Assert.Single(Assert.Single(heard).Lines);
+            MeasurementLinesEventArgs relay;
+            lock (heard) relay = Assert.Single(heard.Where(e => e.Lines.Any()));
+            var line = Assert.Single(relay.Lines);
             Assert.Equal(new[] { 4.0, 5.0, 6.0 }, new[] { line.Last().X, line.Last().Y, line.Last().Z });
         }
 

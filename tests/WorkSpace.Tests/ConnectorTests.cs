@@ -15,6 +15,7 @@ using FennoVan.Core.Data.Primitives;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using LanreFen.A2M.API;
+using LanreFen.A2M.API.Interfaces;
 using LanreFen.FennoVan.Core.Math;
 using Prism.Events;
 using UI.Injection;
@@ -94,13 +95,25 @@ namespace WorkSpace.Tests
 			return facade;
 		}
 
-		/// <summary>The stand-in backend and a client connected to it, as the connector connects.</summary>
+		/// <summary>The stand-in backend and a client connected to it on both its channels, as the connector connects.</summary>
 		private static async Task<(FennoVanBackend.FennoVanBackend, MetrologyComponent)> ConnectClient()
 		{
 			string inbound = FreeAddress(), outbound = FreeAddress();
 			var backend = new FennoVanBackend.FennoVanBackend(new NoOpLogger(), BusArgs("ZMQInternalBus", inbound, outbound));
 			var client = new MetrologyComponent(new NoOpLogger(), BusArgs("ZMQExternalBus", inbound, outbound));
 			Assert.True((bool)await client.Connect(CancellationToken.None));
+			// The pong showed the client's channel 0 joined; its point channel (1) joins on its
+			// own: empty line packets, which the integrator skips, go on it until one is heard.
+			var joined = new ManualResetEventSlim();
+			EventHandler<MeasurementLinesEventArgs> probe = (s, e) => joined.Set();
+			client.Measurements.OnMeasurementLines += probe;
+			for (var i = 0; i < 50 && !joined.IsSet; i++)
+			{
+				backend.Publish(new MeasurementCloudLineEvent(null, new List<List<Point>>()), 1);
+				joined.Wait(100);
+			}
+			client.Measurements.OnMeasurementLines -= probe;
+			Assert.True(joined.IsSet);
 			return (backend, client);
 		}
 
