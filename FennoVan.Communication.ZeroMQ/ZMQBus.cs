@@ -15,10 +15,12 @@ namespace FennoVan.Communication.ZeroMQ
     /// <summary>
     /// A bus between processes over ZeroMQ (NetMQ). Every process publishes to the broker's
     /// inbound (XSUB) address and subscribes at its outbound (XPUB) address; the broker is run
-    /// by the ZMQInternalBus of the hosting process. Each message is two frames: the channel
+    /// by the ZMQInternalBus of the hosting process. Each message is three frames: the channel
     /// index (GetPublisher/GetSubscriber index, so a publisher reaches only the subscribers of
-    /// its index) and the serialized event. Subscribers dispatch on the event's exact type, on
-    /// their own receiving thread.
+    /// its index), the sending bus and the serialized event. The broker hands every message to
+    /// every subscriber, the sender's own too: a bus's subscribers skip what its own publishers
+    /// sent, so a process hears the others and not itself. Subscribers dispatch on the event's
+    /// exact type, on their own receiving thread.
     /// </summary>
     public abstract class ZMQBus : IBus
     {
@@ -30,6 +32,9 @@ namespace FennoVan.Communication.ZeroMQ
 
         protected ISerializer Serializer { get; }
         protected ILog Logger { get; }
+
+        /// <summary>Names this bus in the messages its publishers send.</summary>
+        internal string Origin { get; } = Guid.NewGuid().ToString("N");
 
         /// <summary>Address publishers connect to.</summary>
         public string PublishAddress { get; protected set; }
@@ -197,7 +202,7 @@ namespace FennoVan.Communication.ZeroMQ
         private void Send(Event data)
         {
             if (_socket == null) throw new ObjectDisposedException(nameof(ZMQPublisher));
-            _socket.SendMoreFrame(_topic).SendFrame(_bus.Serialize(data));
+            _socket.SendMoreFrame(_topic).SendMoreFrame(_bus.Origin).SendFrame(_bus.Serialize(data));
         }
 
         public void Dispose()
@@ -212,8 +217,8 @@ namespace FennoVan.Communication.ZeroMQ
     }
 
     /// <summary>
-    /// Receives the events of one channel on its own thread and hands each to the callbacks
-    /// subscribed for its exact type.
+    /// Receives the events of one channel on its own thread, but for those its own bus sent, and
+    /// hands each to the callbacks subscribed for its exact type.
     /// </summary>
     internal sealed class ZMQSubscriber : ISubscriber
     {
@@ -257,8 +262,8 @@ namespace FennoVan.Communication.ZeroMQ
             try
             {
                 var frames = e.Socket.ReceiveMultipartStrings();
-                if (frames.Count < 2) return;
-                data = _bus.Deserialize(frames[1]);
+                if (frames.Count < 3 || frames[1] == _bus.Origin) return;
+                data = _bus.Deserialize(frames[2]);
                 if (data == null) return;
                 lock (_handlers)
                 {

@@ -66,9 +66,15 @@ namespace UI.Shell
 		/// </summary>
 		public async Task<bool> Run(string[] args, Func<Task> showWindow = null)
 		{
-			// A restart passes the old process's id; anything else is a project file to open.
-			ApplicationRuntimeState.Instance.StartupFilePath = args.FirstOrDefault(a => !int.TryParse(a, out _));
+			// Started by the FennoVan backend, the command line is its bus (type, then addresses). A
+			// restart passes the old process's id; anything else is a project file to open.
+			var fennoVanBus = args.Length > 0 && args[0].StartsWith("Communication.ZeroMQ.");
+			ApplicationRuntimeState.Instance.StartupFilePath = fennoVanBus ? null : args.FirstOrDefault(a => !int.TryParse(a, out _));
 			InstallProviders();
+			// The workspace connector reads that bus from the command line; the licence check asks
+			// whether it is linked, so it is linked first.
+			if (fennoVanBus)
+				await Container.Resolve<IWorkSpaceConnect>().Connect();
 			var licensing = Container.Resolve<ILicensingManager>();
 			if (!await licensing.CheckProductLicense(FennoVanWorkSpace.IsConnected))
 			{

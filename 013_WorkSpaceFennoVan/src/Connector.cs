@@ -337,7 +337,7 @@ namespace WorkSpace.FennoVan
 
 			var filename = _integrator.ActiveFacade.FilePath;
 			// A facade with no file path sends no load request and does no sync.
-			if (filename.Length > 0)
+			if (!string.IsNullOrEmpty(filename))
 			{
 				// Reset before the load request so that a Set left over from an earlier load
 				// cannot release the WaitOne below early. OnLoadFinished sets this event, and

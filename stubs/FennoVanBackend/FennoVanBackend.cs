@@ -19,6 +19,7 @@ namespace FennoVanBackend
 {
     public class FennoVanBackend : IDisposable
     {
+        private readonly ILog _logger;
         private readonly IBus _bus;
         private readonly IPublisher[] _publishers;
         private readonly ISubscriber _subscriber;
@@ -29,11 +30,12 @@ namespace FennoVanBackend
         /// </summary>
         public FennoVanBackend(ILog logger, string[] busArgs)
         {
+            _logger = logger;
             _bus = new BusFactory(logger).Create(busArgs) ?? throw new ArgumentException("No bus for these arguments.");
             // Channel 1 carries the measured cloud lines, channel 0 everything else.
             _publishers = new[] { _bus.GetPublisher(0), _bus.GetPublisher(1) };
             _subscriber = _bus.GetSubscriber(0);
-            _subscriber.Subscribe<PingEvent>(e => Publish(new PongEvent()));
+            _subscriber.Subscribe<PingEvent>(OnPing);
             _subscriber.Subscribe<LoadEvent>(OnLoad);
             _subscriber.Subscribe<MetrologyCreatedEvent>(e => Items[e.Item.Id] = e.Item);
             _subscriber.Subscribe<ItemDeletedEvent>(e => Items.TryRemove(e.Item.Id, out _));
@@ -51,6 +53,14 @@ namespace FennoVanBackend
         {
             e.Sender = SenderComponent.FennoVan;
             _publishers[channel].Publish(e);
+        }
+
+        private void OnPing(PingEvent e)
+        {
+            // No licence here: the pong does not let the external metrology component run.
+            var pong = new PongEvent();
+            _logger.Info($"Ping from {e.Sender}; Pong: CanRunMetrologyExternalComponent={pong.CanRunMetrologyExternalComponent}");
+            Publish(pong);
         }
 
         private void OnLoad(LoadEvent e)

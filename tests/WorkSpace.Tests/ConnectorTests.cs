@@ -8,17 +8,19 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Logging.Simple;
-using DryIoc;
+using FennoVan.API.Common;
+using FennoVan.Communication.Messaging.Services;
+using FennoVan.Communication.Messaging.Services.Metrology;
 using FennoVan.Communication.Messaging.Services.Sensors;
 using FennoVan.Core.Data.Features;
+using FennoVan.Core.Data.Parts;
 using FennoVan.Core.Data.Primitives;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using LanreFen.A2M.API;
 using LanreFen.A2M.API.Interfaces;
+using LanreFen.A2M.API.Messages;
 using LanreFen.FennoVan.Core.Math;
-using Prism.Events;
-using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using WorkSpace.FennoVan;
@@ -29,8 +31,9 @@ namespace WorkSpace.Tests
 	/// <summary>
 	/// The workspace connector (013) against the stand-in backend over the ZeroMQ bus on free
 	/// loopback ports. The connector takes the bus from its process's command line, so it runs in
-	/// WorkSpace.TestHost. The stand-in holds no licence: past the pong the connector shuts down,
-	/// so what it wires behind that gate is tested through the integrator and the client it uses.
+	/// WorkSpace.TestHost (or the program, UI.Shell). The stand-in holds no licence: past the pong
+	/// the connector shuts down, so what it wires behind that gate is tested through the integrator
+	/// and the client it uses, and the push through a harness backend that sets the gate's flag.
 	/// </summary>
 	public class ConnectorTests
 	{
@@ -57,12 +60,15 @@ namespace WorkSpace.Tests
 
 		private static string[] BusArgs(string type, string inbound, string outbound) => new[] { "Communication.ZeroMQ." + type, inbound, outbound };
 
-		/// <summary>Runs the connector in a process started with the bus arguments; returns its output.</summary>
-		private static string RunConnectorProcess(string[] busArgs)
+		/// <summary>
+		/// Runs an exe beside the tests with these arguments (whileRunning runs meanwhile); returns
+		/// its exit code and output.
+		/// </summary>
+		private static (int, string) RunProcess(string exe, IEnumerable<string> args, Action whileRunning = null)
 		{
-			var host = Path.Combine(Path.GetDirectoryName(typeof(ConnectorTests).Assembly.Location), "WorkSpace.TestHost.exe");
+			var path = Path.Combine(Path.GetDirectoryName(typeof(ConnectorTests).Assembly.Location), exe);
 			var onMono = Type.GetType("Mono.Runtime") != null;
-			var info = new ProcessStartInfo(onMono ? "mono" : host, (onMono ? "\"" + host + "\" " : "") + string.Join(" ", busArgs))
+			var info = new ProcessStartInfo(onMono ? "mono" : path, (onMono ? "\"" + path + "\" " : "") + string.Join(" ", args.Select(a => "\"" + a + "\"")))
 			{
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
@@ -72,28 +78,16 @@ namespace WorkSpace.Tests
 			{
 				var output = process.StandardOutput.ReadToEndAsync();
 				var error = process.StandardError.ReadToEndAsync();
+				whileRunning?.Invoke();
 				Assert.True(process.WaitForExit(60000));
-				return output.Result + error.Result;
+				return (process.ExitCode, output.Result + error.Result);
 			}
 		}
 
-		/// <summary>A facade built as the start builds it, made the active one the integrator reads.</summary>
-		private static async Task<IFacade> StartFacade()
-		{
-			if (IoC.Current == null)
-			{
-				DryCannoli.Start();
-				DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
-				DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new UI.BusinessLogic.AppProjectNotifier());
-				DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
-			}
-			var facade = new UI.BusinessLogic.Facade.Facade(new MetrologyBuilding(), false);
-			facade.SetRootCubby();
-			facade.Initialize();
-			await facade.WaitForBuildingChangeQueueToCatchUp();
-			DryCannoli.DryContainer.RegisterInstance<IFacade>(facade, IfAlreadyRegistered.Replace);
-			return facade;
-		}
+		/// <summary>Runs the connector in a process started with the bus arguments; returns its output.</summary>
+		private static string RunConnectorProcess(string[] busArgs) => RunProcess("WorkSpace.TestHost.exe", busArgs).Item2;
+
+		private static Task<IFacade> StartFacade() => TestHost.Program.StartFacade();
 
 		/// <summary>The stand-in backend and a client connected to it on both its channels, as the connector connects.</summary>
 		private static async Task<(FennoVanBackend.FennoVanBackend, MetrologyComponent)> ConnectClient()
@@ -223,6 +217,72 @@ namespace WorkSpace.Tests
 			Assert.Contains("Failed to Connect with FennoVan", output);
 			Assert.DoesNotContain("Metrology DAL Queue", output);
 			Assert.Contains("Connect=False Connected=False", output);
+		}
+
+		[Fact]
+		public void StartedWithTheBusTheProgramConnectsBeforeTheLicenceCheck()
+		{
+			string inbound = FreeAddress(), outbound = FreeAddress();
+			var pings = new List<PingEvent>();
+			var pongs = new List<PongEvent>();
+			int exit;
+			string output;
+			using (new FennoVanBackend.FennoVanBackend(new NoOpLogger(), BusArgs("ZMQInternalBus", inbound, outbound)))
+			using (var bus = new BusFactory(new NoOpLogger()).Create(BusArgs("ZMQExternalBus", inbound, outbound)))
+			using (var listener = bus.GetSubscriber(0))
+			{
+				listener.Subscribe<PingEvent>(e => { lock (pings) pings.Add(e); });
+				listener.Subscribe<PongEvent>(e => { lock (pongs) pongs.Add(e); });
+				(exit, output) = RunProcess("UI.Shell.exe", BusArgs("ZMQExternalBus", inbound, outbound));
+			}
+
+			// The program pinged; the backend answered that the external component may not run.
+			Assert.Contains(pings, p => p.Sender == global::FennoVan.Communication.Messaging.SenderComponent.Metrology);
+			Assert.NotEmpty(pongs);
+			Assert.All(pongs, p => Assert.False(p.CanRunMetrologyExternalComponent));
+			// So the link ended, the licence check ran for an unlinked program and refused.
+			Assert.DoesNotContain("for FennoVan connection configuration", output);
+			Assert.Contains("The product licence check refused", output);
+			Assert.Equal(1, exit);
+		}
+
+		[Fact]
+		public void PushAllIsNotDisturbedByItsOwnLoadRequest()
+		{
+			string inbound = FreeAddress(), outbound = FreeAddress();
+			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sai");
+			File.WriteAllText(file, "");
+			var loads = new List<string>();
+			var items = new System.Collections.Concurrent.ConcurrentDictionary<LanreFen.FennoVan.Core.Data.BfKey, global::FennoVan.Core.Data.Item>();
+			int exit;
+			string output;
+			using (var bus = new BusFactory(new NoOpLogger()).Create(BusArgs("ZMQInternalBus", inbound, outbound)))
+			using (var publisher = bus.GetPublisher(0))
+			using (var subscriber = bus.GetSubscriber(0))
+			{
+				// A backend that lets the external component run: the gate's flag, set in this
+				// harness only. It answers the load request and keeps what is pushed.
+				subscriber.Subscribe<PingEvent>(e => publisher.Publish(new PongEvent { CanRunMetrologyExternalComponent = true }));
+				subscriber.Subscribe<LoadEvent>(e => { lock (loads) loads.Add(e.FileName); publisher.Publish(new BfLoadFinishedEvent()); });
+				subscriber.Subscribe<MetrologyCreatedEvent>(e => items[e.Item.Id] = e.Item);
+				(exit, output) = RunProcess("WorkSpace.TestHost.exe", BusArgs("ZMQExternalBus", inbound, outbound).Concat(new[] { "push", file }), () =>
+				{
+					// Once the project and its feature are in, the backend ends the link.
+					Assert.True(WaitFor(() => items.Values.OfType<Part>().Any() && items.Values.OfType<Feature>().Any(), 30000));
+					publisher.Publish(new ExitEvent(0));
+				});
+			}
+			File.Delete(file);
+
+			Assert.Contains("Connect=True Connected=True", output);
+			Assert.Contains("Pushed", output);
+			// The program's own load request went to the backend only.
+			Assert.Equal(new[] { file }, loads);
+			Assert.DoesNotContain("OnLoadFromBf", output);
+			var part = Assert.Single(items.Values.OfType<Part>());
+			Assert.Equal("Circle 1", Assert.Single(items.Values.OfType<Feature>(), f => f.PhysicalParent.Equals(part.Id)).Name);
+			Assert.Contains("OnExit Notification from FennoVan", output);
+			Assert.Equal(0, exit);
 		}
 	}
 }
