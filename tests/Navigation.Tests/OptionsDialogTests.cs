@@ -11,6 +11,7 @@ using UI.Interfaces.UI;
 using UI.Navigation.ViewModels;
 using UI.Settings;
 using UI.Settings.Base;
+using UI.WpfCore.Services;
 using UI.WpfCore.ViewModels;
 using Xunit;
 
@@ -82,6 +83,57 @@ namespace Navigation.Tests
             finally
             {
                 settings.VoxelizeNewClouds = old;
+                Globals.InUnitTest = true;
+                Globals.SettingsFilePath = oldFolder;
+                c.RegisterInstance<IGarsaliaDialogService>(new HeadlessDialogService(), IfAlreadyRegistered.Replace);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+                facade.Dispose();
+            }
+        }
+
+        [Fact]
+        public async Task OptionsDialog_RestoreDefaults_SavesTheDefaultsAtOnce_TheyStayOnDiskAfterCancel()
+        {
+            var facade = await NavigationJobsTests.NewActiveFacade();
+            var c = DryCannoli.DryContainer;
+            var dialogs = new ClosingDialogService();
+            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
+            c.Register<IApplicationOptionsViewModel, ApplicationOptionsViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
+            // The colour rows refresh through the program's colour service, as the start registers it.
+            c.RegisterInstance<IColorService>(new ColorService(), IfAlreadyRegistered.Replace);
+
+            var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
+            var oldFolder = Globals.SettingsFilePath;
+            Globals.SettingsFilePath = folder;
+            Globals.InUnitTest = false;
+            var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
+            var oldPlane = settings.PlaneDisplaySize;
+            var oldVoxelize = settings.VoxelizeNewClouds;
+            settings.PlaneDisplaySize = 7;
+            settings.VoxelizeNewClouds = false;
+            try
+            {
+                var shown = new TitleBarViewModel().OnAppConfig.ExecuteAsync(null);
+                var dialog = (ApplicationOptionsViewModel)dialogs.Shown;
+                dialog.OnRestoreDefaults.Execute(null);
+
+                Assert.True(JsonSettingsManager.RetrieveSettings(out ApplicationSettings onDisk));
+                Assert.Equal(1, onDisk.PlaneDisplaySize);
+                Assert.True(onDisk.VoxelizeNewClouds);
+                // The dialog's plane size field shows the restored value.
+                Assert.Equal(1, dialog.PlaneDisplaySize.DisplayProperty.BuildingValue);
+
+                // Cancel rolls the open settings back to where the dialog found them; the saved file keeps the defaults.
+                dialog.OnCancel.Execute(null);
+                await shown;
+                Assert.True(JsonSettingsManager.RetrieveSettings(out onDisk));
+                Assert.Equal(1, onDisk.PlaneDisplaySize);
+            }
+            finally
+            {
+                settings.PlaneDisplaySize = oldPlane;
+                settings.VoxelizeNewClouds = oldVoxelize;
                 Globals.InUnitTest = true;
                 Globals.SettingsFilePath = oldFolder;
                 c.RegisterInstance<IGarsaliaDialogService>(new HeadlessDialogService(), IfAlreadyRegistered.Replace);

@@ -177,7 +177,22 @@ namespace UI.BusinessLogic.DisplayProperties
         // converter from this formatter.
         protected virtual IDisplayFormatter DisplayFormatter => Facade?.Invoke()?.Building?.Converter?.DisplayFormatter;
 
-        public new Func<TEdit> DataSource { get; set; }
+        private Func<TEdit> _dataSource;
+
+        public new Func<TEdit> DataSource
+        {
+            get => _dataSource;
+            set
+            {
+                _dataSource = value;
+                OnDataSourceSet();
+            }
+        }
+
+        /// <summary>Runs when a source is set (a number cell reads its model then).</summary>
+        protected virtual void OnDataSourceSet()
+        {
+        }
 
         /// <summary>The value in display units (what a slider or step works on).</summary>
         public virtual T RawDisplayValue => BuildingValue;

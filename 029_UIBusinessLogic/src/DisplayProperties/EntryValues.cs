@@ -60,6 +60,18 @@ namespace UI.BusinessLogic.DisplayProperties
             MaxValue = double.MaxValue;
         }
 
+        /// <summary>
+        /// A number cell reads its model as soon as it has a source, so that it holds its display
+        /// value before the first refresh of what shows it (an iterator starts from that value).
+        /// </summary>
+        protected override void OnDataSourceSet()
+        {
+            if (DataSource != null)
+            {
+                ProcessorRefresh();
+            }
+        }
+
         protected virtual TDisplay GetDisplayValue(double? buildingValue)
         {
             var c = Converter;
