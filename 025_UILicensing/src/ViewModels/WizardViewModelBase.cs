@@ -8,7 +8,7 @@ namespace UI.Licensing.ViewModels
     /// <summary>
     /// The step and its events are static, so all wizard pages share one current step.
     /// </summary>
-    public abstract class WizardViewModelBase: ValidationViewModelBase
+    public abstract class WizardViewModelBase: ValidationViewModelBase, IViewModelWithTitle
     {
         static Step _currentStep;
 
