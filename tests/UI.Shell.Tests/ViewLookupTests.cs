@@ -36,6 +36,11 @@ namespace UI.Shell.Tests
 			"AddCustomFieldViewModel", "UnitlessCadPromptViewModel", "StatusDialogViewModel",
 			// GD&T, criteria, drawings
 			"GDTAddViewModel", "GDTEditorViewModel", "CriteriaPanelViewModel", "DrawingFrameSelectViewModel", "DrawingAddObjectsViewModel",
+			// options, help, import, charts and reports, licensing
+			"ApplicationOptionsViewModel", "DefaultGdtOptionsViewModel", "DefaultUnitsProfileViewModel", "ManipulateGraphicsHelpViewModel",
+			"ReleaseNotesViewModel", "GettingStartedViewModel", "UxDeveloperViewModel", "ImportFileViewModel", "ImportFormatEditorViewModel",
+			"ErrorSetChartWindowViewModel", "DocumentSettingsViewModel",
+			"AboutViewModel", "EulaViewModel", "ActivationShellViewModel", "ManualDeactivationViewModel",
 		};
 
 		[Fact]
