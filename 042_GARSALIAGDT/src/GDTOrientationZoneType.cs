@@ -7,7 +7,6 @@ namespace GARSALIA.GDT
     {        
         Planar,
         Cylindrical,
-        ControlFrame,
-        None, Diameter, ZoneAbove, ConstantTwoLineZone, ConstantTwoLineZoneDiametralOrOrthogonal
+        ControlFrame
     }
 }

@@ -9,7 +9,6 @@ namespace GARSALIA.GDT
         Flatness,
         Circularity,
         Cylindricity,
-        Straightness,
-        Profile
+        Straightness
     }
 }

@@ -6,7 +6,6 @@ namespace GARSALIA.GDT
     public enum GDTStraightnessZoneType
     {        
         Cylindrical, 
-        Surface,         
-        None, Diameter, Flat, ConstantMaxTotalIndicatorReading, ConstantMaxTotalIndicatorReadingDiametralOrOrthogonal
+        Surface
     }
 }

@@ -7,7 +7,6 @@ namespace GARSALIA.GDT
     {        
         Cylindrical,        
         Spherical,
-        Planar,        
-        None, Diameter, ParallelPlanes, TwoDimensionalCircularOrLine, TwoDimensionalRectangular
+        Planar
     }   
 }

@@ -151,6 +151,25 @@ namespace BusinessLogic.Tests
             Assert.Same(a, runout.GetDatumBucketPrimary().GetChildToysAndDrillContainers().Single());
         }
 
+        /// <summary>A circle's position is judged across its axis: its centre stands (0.02, 0.01) off the nominal and 0.03 along the axis.</summary>
+        [Fact]
+        public async Task CirclePositionLeavesTheOffsetAlongTheAxisOut()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var bld = facade.Building;
+            var circle = (GeometryConstruction)bld.AddConstruction(bld.Root, "C", new CircleBehavior()).GetToy();
+            circle.SetNominal(new CircleToy { CircleGeom = new Circle(new NVector(0, 0, 0), new NUnitVector(0, 0, 1), 10) });
+            var inputs = circle.GetInputBucketOrAdd();
+            for (int a = 0; a < 8; a++)
+                bld.AddPoint(inputs, "P" + a, new NVector(0.02 + 10 * Math.Cos(a * Math.PI / 4), 0.01 + 10 * Math.Sin(a * Math.PI / 4), 0.03));
+            await facade.Settle();
+
+            var position = (GDTCheckTruePositionToy)await AddCheck(facade, circle, new GDTCheckTruePositionToy { Tolerance = 0.05 });
+
+            Assert.Equal(GDTTruePositionZoneType.Cylindrical, position.ZoneType);
+            Assert.Equal(2 * Math.Sqrt(0.02 * 0.02 + 0.01 * 0.01), position.LastEvalResults.MeasuredDeviation.Value, 6);
+        }
+
         /// <summary>The add-check dialog's view-model (its view is WPF): a new check is added on load, and Apply keeps it as one undo entry.</summary>
         [Fact]
         public async Task AddCheckDialogAddsACheckThatApplyKeeps()

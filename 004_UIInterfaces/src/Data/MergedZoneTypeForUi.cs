@@ -30,12 +30,6 @@ namespace UI.Interfaces.Data
         /// At that more than one zone is selected, but the zones are of different UI types.
         /// </summary>
         Surface,
-        Above,
-        Flat,
-        ISO,
-        MZLeftUnbound,
-        MZdiameter,
-        MZspherical,
-        MZtangentplane
+        MZLeftUnbound
     }
 }

@@ -122,29 +122,29 @@ namespace UI.BusinessLogic.Commands
 				case GDTCheckStraightnessToy straightnessToy:
 					if (behavior is ConeBehavior || behavior is CylinderBehavior || behavior is LineBehavior)
 					{
-						straightnessToy.ZoneType = GARSALIA.GDT.GDTStraightnessZoneType.ConstantMaxTotalIndicatorReadingDiametralOrOrthogonal;
+						straightnessToy.ZoneType = GARSALIA.GDT.GDTStraightnessZoneType.Cylindrical;
 					}
 					else
 					{
-						straightnessToy.ZoneType = GARSALIA.GDT.GDTStraightnessZoneType.ConstantMaxTotalIndicatorReading;
+						straightnessToy.ZoneType = GARSALIA.GDT.GDTStraightnessZoneType.Surface;
 					}
 
 					break;
 				case GDTCheckOrientationToy orientationToy:
 					if (behavior is ConeBehavior || behavior is CylinderBehavior || behavior is LineBehavior || behavior is CircleBehavior || behavior is EllipseBehavior)
 					{
-						orientationToy.ZoneType = GARSALIA.GDT.GDTOrientationZoneType.ConstantTwoLineZoneDiametralOrOrthogonal;
+						orientationToy.ZoneType = GARSALIA.GDT.GDTOrientationZoneType.Cylindrical;
 					}
 					else
 					{
-						orientationToy.ZoneType = GARSALIA.GDT.GDTOrientationZoneType.ConstantTwoLineZone;
+						orientationToy.ZoneType = GARSALIA.GDT.GDTOrientationZoneType.Planar;
 					}
 
 					break;
 				case GDTCheckTruePositionToy trueposToy:
 					if (behavior is ConeBehavior || behavior is CylinderBehavior || behavior is LineBehavior || behavior is CircleBehavior || behavior is EllipseBehavior)
 					{
-						trueposToy.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.TwoDimensionalCircularOrLine;
+						trueposToy.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.Cylindrical;
 					}
 					else if (behavior is SphereBehavior)
 					{
@@ -152,14 +152,14 @@ namespace UI.BusinessLogic.Commands
 					}
 					else
 					{
-						trueposToy.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.TwoDimensionalRectangular;
+						trueposToy.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.Planar;
 					}
 
 					break;
 				case GDTCheckCompositeTruePositionToy composite:
 					if (behavior is ConeBehavior || behavior is CylinderBehavior || behavior is LineBehavior || behavior is CircleBehavior || behavior is EllipseBehavior)
 					{
-						composite.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.TwoDimensionalCircularOrLine;
+						composite.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.Cylindrical;
 					}
 					else if (behavior is SphereBehavior)
 					{
@@ -167,7 +167,7 @@ namespace UI.BusinessLogic.Commands
 					}
 					else
 					{
-						composite.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.TwoDimensionalRectangular;
+						composite.ZoneType = GARSALIA.GDT.GDTTruePositionZoneType.Planar;
 					}
 
 					break;

@@ -385,13 +385,13 @@ namespace UI.BusinessLogic.Helpers
             {
                 switch (ctp.ZoneType)
                 {
-                    case GDTTruePositionZoneType.Diameter:
+                    case GDTTruePositionZoneType.Cylindrical:
                         return Diameter;
 
                     case GDTTruePositionZoneType.Spherical:
                         return SphericalDiameter;
 
-                    case GDTTruePositionZoneType.None:
+                    case GDTTruePositionZoneType.Planar:
                         return '\0';
                 }
             }
@@ -401,11 +401,11 @@ namespace UI.BusinessLogic.Helpers
                 {
                     switch (tp.ZoneType)
                     {
-                        case GDTTruePositionZoneType.Diameter:
+                        case GDTTruePositionZoneType.Cylindrical:
                             return Diameter;
                         case GDTTruePositionZoneType.Spherical:
                             return SphericalDiameter;
-                        case GDTTruePositionZoneType.None:
+                        case GDTTruePositionZoneType.Planar:
                             return '\0';
                     }
                 }
@@ -413,10 +413,10 @@ namespace UI.BusinessLogic.Helpers
                 {
                     switch (sty.ZoneType)
                     {
-                        case GDTStraightnessZoneType.Diameter:
+                        case GDTStraightnessZoneType.Cylindrical:
                             return Diameter;
 
-                        case GDTStraightnessZoneType.None:
+                        case GDTStraightnessZoneType.Surface:
                             return '\0';
                     }
                 }
@@ -424,10 +424,10 @@ namespace UI.BusinessLogic.Helpers
                 {
                     switch (oy.ZoneType)
                     {
-                        case GDTOrientationZoneType.None:
+                        case GDTOrientationZoneType.Planar:
                             return '\0';
 
-                        case GDTOrientationZoneType.Diameter:
+                        case GDTOrientationZoneType.Cylindrical:
                             return Diameter;
                     }
                 }
@@ -448,18 +448,18 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (mergedZoneType)
             {
-                case MergedZoneTypeForUi.MZdiameter:
+                case MergedZoneTypeForUi.Cylindrical:
                     return Diameter;
 
-                // Tangent-plane and left-unbound zones return a space rather than '\0', so callers
+                // Planar and left-unbound zones return a space rather than '\0', so callers
                 // that test only for '\0' will still append a character.
-                case MergedZoneTypeForUi.MZtangentplane:
+                case MergedZoneTypeForUi.Planar:
                     return None;
 
                 case MergedZoneTypeForUi.MZLeftUnbound:
                     return None;
 
-                case MergedZoneTypeForUi.MZspherical:
+                case MergedZoneTypeForUi.Spherical:
                     return SphericalDiameter;
 
                 default:
@@ -777,13 +777,12 @@ namespace UI.BusinessLogic.Helpers
         /// <returns>the composite symbol (¸,´,³,¶) for the given form check</returns>
         private static char ConvertSimpleFormCheck(GDTSimpleFormCheckType formCheck)
         {
-            // Profile maps to the straightness glyph here, not a profile glyph.
             switch (formCheck)
             {
                 case GDTSimpleFormCheckType.Flatness: return Flatness;
                 case GDTSimpleFormCheckType.Circularity: return Circularity;
                 case GDTSimpleFormCheckType.Cylindricity: return Cylindricity;
-                case GDTSimpleFormCheckType.Profile: return Straightness;
+                case GDTSimpleFormCheckType.Straightness: return Straightness;
                 default: return '\0';
             }
         }

@@ -39,7 +39,7 @@ namespace UI.BusinessLogic.Bindables.Components
         {
             get
             {
-                // With no checks, FirstOrDefault gives null and the zone type falls back to ISO.
+                // With no checks, FirstOrDefault gives null and the zone type falls back to None.
                 var result = GetZoneTypeForCheckToy(CheckToys.FirstOrDefault());
                 // The "multiple" entry is the one item without a zone value; at most one is kept
                 // in the list.
@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.Bindables.Components
                         _wrappedZones.Remove(multipleItem);
                     }
                     // Returns null if the common zone type is not among the current options, for
-                    // example ISO after intersection.
+                    // example None after intersection.
                     return _wrappedZones.FirstOrDefault(w => w.MergedZoneTypeForUi == result);
                 }
             }
@@ -76,10 +76,10 @@ namespace UI.BusinessLogic.Bindables.Components
             {
                 // Starts from an empty list so no item from an earlier selection is kept.
                 _wrappedZones = new GarsaliaThreadSafeList<ZoneTypeWrapperItem>();
-                // ISO is added only as a guard marker; it is replaced below by the intersection of
+                // None is added only as a guard marker; it is replaced below by the intersection of
                 // the checks' zone lists.
                 if (CheckToys.Any(c => GetZoneTypesForCheckToy(c).Any()))
-                    _wrappedZones.Add(new ZoneTypeWrapperItem(MergedZoneTypeForUi.ISO));
+                    _wrappedZones.Add(new ZoneTypeWrapperItem(MergedZoneTypeForUi.None));
                 else
                     return _wrappedZones;
 
@@ -151,29 +151,29 @@ namespace UI.BusinessLogic.Bindables.Components
 
         /// <summary>
         /// Lists the zone types a single check supports; any check type not matched below offers
-        /// only ISO.
+        /// only None.
         /// </summary>
         private List<ZoneTypeWrapperItem> GetZoneTypesForCheckToy(GDTCheckToy checkToy)
         {
-            var result = new List<ZoneTypeWrapperItem> { new ZoneTypeWrapperItem (MergedZoneTypeForUi.ISO) };
+            var result = new List<ZoneTypeWrapperItem> { new ZoneTypeWrapperItem (MergedZoneTypeForUi.None) };
             if (checkToy is GDTCheckTruePositionToy || checkToy is GDTCheckCompositeTruePositionToy)
                 result = new List<ZoneTypeWrapperItem>
                 {
                     new ZoneTypeWrapperItem (MergedZoneTypeForUi.Cylindrical),
                     new ZoneTypeWrapperItem (MergedZoneTypeForUi.Spherical),
-                    new ZoneTypeWrapperItem (MergedZoneTypeForUi.Above)
+                    new ZoneTypeWrapperItem (MergedZoneTypeForUi.Planar)
                 };
 
             if (checkToy is GDTCheckStraightnessToy)
                 result = new List<ZoneTypeWrapperItem>
                 {
                     new ZoneTypeWrapperItem (MergedZoneTypeForUi.Cylindrical),
-                    new ZoneTypeWrapperItem (MergedZoneTypeForUi.Flat)
+                    new ZoneTypeWrapperItem (MergedZoneTypeForUi.Planar)
                 };
             if (checkToy is GDTCheckOrientationToy)
                 result = new List<ZoneTypeWrapperItem>
                 {
-                    new ZoneTypeWrapperItem (MergedZoneTypeForUi.Above),
+                    new ZoneTypeWrapperItem (MergedZoneTypeForUi.Planar),
                     new ZoneTypeWrapperItem (MergedZoneTypeForUi.Cylindrical),
                 };
             return result;
@@ -181,11 +181,11 @@ namespace UI.BusinessLogic.Bindables.Components
 
         /// <summary>
         /// Maps a check's own zone enum to the shared UI enum; checks without a zone type report
-        /// ISO.
+        /// None.
         /// </summary>
         public static MergedZoneTypeForUi GetZoneTypeForCheckToy(GDTCheckToy checkToy)
         {
-            var zoneType = MergedZoneTypeForUi.ISO;
+            var zoneType = MergedZoneTypeForUi.None;
             if (checkToy is GDTCheckTruePositionToy truePositionToy)
                 zoneType = MergeZoneEnum(truePositionToy.ZoneType);
             if (checkToy is GDTCheckCompositeTruePositionToy compoitte)
@@ -197,29 +197,28 @@ namespace UI.BusinessLogic.Bindables.Components
             return zoneType;
         }
         /// <summary>
-        /// The UI names differ from the enum names: ParallelPlanes shows as Spherical and Spherical
-        /// shows as Above.
+        /// Each position zone shows under the UI type of the same name.
         /// </summary>
         public static MergedZoneTypeForUi MergeZoneEnum(GDTTruePositionZoneType truePositionZoneType)
         {
-            var result = MergedZoneTypeForUi.ISO;
+            var result = MergedZoneTypeForUi.None;
             switch (truePositionZoneType)
             {
                 case GDTTruePositionZoneType.Cylindrical:
                     result = MergedZoneTypeForUi.Cylindrical;
                     break;
-                case GDTTruePositionZoneType.ParallelPlanes:
-                    result = MergedZoneTypeForUi.Spherical;
+                case GDTTruePositionZoneType.Planar:
+                    result = MergedZoneTypeForUi.Planar;
                     break;
                 case GDTTruePositionZoneType.Spherical:
-                    result = MergedZoneTypeForUi.Above;
+                    result = MergedZoneTypeForUi.Spherical;
                     break;
             }
             return result;
         }
 
         /// <summary>
-        /// Inverse of the mapping above; any other value, ISO included, becomes Cylindrical.
+        /// Inverse of the mapping above; any other value, None included, becomes Cylindrical.
         /// </summary>
         public static GDTTruePositionZoneType ConvertTruePositionZoneType(MergedZoneTypeForUi mergedZoneType)
         {
@@ -228,9 +227,9 @@ namespace UI.BusinessLogic.Bindables.Components
                 case MergedZoneTypeForUi.Cylindrical:
                     return GDTTruePositionZoneType.Cylindrical;
                 case MergedZoneTypeForUi.Spherical:
-                    return GDTTruePositionZoneType.ParallelPlanes;
-                case MergedZoneTypeForUi.Above:
                     return GDTTruePositionZoneType.Spherical;
+                case MergedZoneTypeForUi.Planar:
+                    return GDTTruePositionZoneType.Planar;
                 default:
                     return GDTTruePositionZoneType.Cylindrical;
             }
@@ -238,20 +237,20 @@ namespace UI.BusinessLogic.Bindables.Components
 
         private static MergedZoneTypeForUi MergeZoneEnum(GDTStraightnessZoneType straightnessZoneType)
         {
-            var result = MergedZoneTypeForUi.ISO;
+            var result = MergedZoneTypeForUi.None;
             switch (straightnessZoneType)
             {
                 case GDTStraightnessZoneType.Cylindrical:
                     result = MergedZoneTypeForUi.Cylindrical;
                     break;
-                case GDTStraightnessZoneType.Flat:
-                    result = MergedZoneTypeForUi.Flat;
+                case GDTStraightnessZoneType.Surface:
+                    result = MergedZoneTypeForUi.Planar;
                     break;
             }
             return result;
         }        
         /// <summary>
-        /// Any value other than Flat, ISO included, becomes Cylindrical.
+        /// Any value other than Planar, None included, becomes Cylindrical.
         /// </summary>
         public static GDTStraightnessZoneType ConvertStraightnessZoneType(MergedZoneTypeForUi mergedZoneType)
         {
@@ -259,19 +258,19 @@ namespace UI.BusinessLogic.Bindables.Components
             {
                 case MergedZoneTypeForUi.Cylindrical:
                     return GDTStraightnessZoneType.Cylindrical;
-                case MergedZoneTypeForUi.Flat:
-                    return GDTStraightnessZoneType.Flat;
+                case MergedZoneTypeForUi.Planar:
+                    return GDTStraightnessZoneType.Surface;
                 default:
                     return GDTStraightnessZoneType.Cylindrical;
             }
         }
         private static MergedZoneTypeForUi MergeZoneEnum(GDTOrientationZoneType orientationZoneType)
         {
-            var result = MergedZoneTypeForUi.ISO;
+            var result = MergedZoneTypeForUi.None;
             switch (orientationZoneType)
             {
-                case GDTOrientationZoneType.ZoneAbove:
-                    result = MergedZoneTypeForUi.Above;
+                case GDTOrientationZoneType.Planar:
+                    result = MergedZoneTypeForUi.Planar;
                     break;
                 case GDTOrientationZoneType.Cylindrical:
                     result = MergedZoneTypeForUi.Cylindrical;
@@ -280,14 +279,14 @@ namespace UI.BusinessLogic.Bindables.Components
             return result;
         }
         /// <summary>
-        /// Any value other than Above, ISO included, becomes Cylindrical.
+        /// Any value other than Planar, None included, becomes Cylindrical.
         /// </summary>
         public static GDTOrientationZoneType ConvertOrientationZoneType (MergedZoneTypeForUi mergedZoneType)
         {
             switch (mergedZoneType)
             {
-                case MergedZoneTypeForUi.Above:
-                    return GDTOrientationZoneType.ZoneAbove;
+                case MergedZoneTypeForUi.Planar:
+                    return GDTOrientationZoneType.Planar;
                 case MergedZoneTypeForUi.Cylindrical:
                     return GDTOrientationZoneType.Cylindrical;
                 default:
