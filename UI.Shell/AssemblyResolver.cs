@@ -33,8 +33,9 @@ namespace UI.Shell
 			var file = Path.Combine(Path.GetDirectoryName(typeof(AssemblyResolver).Assembly.Location), name + ".dll");
 			if (File.Exists(file))
 				return Assembly.LoadFrom(file);
-			// Translations and pre-built serializers are optional: the runtime goes on without them.
-			if (name.EndsWith(".resources") || name.EndsWith(".XmlSerializers"))
+			// Translations, pre-built serializers and MathNet's native providers (it probes for them and
+			// falls back to its managed code) are optional: the runtime goes on without them.
+			if (name.EndsWith(".resources") || name.EndsWith(".XmlSerializers") || name.StartsWith("MathNet.Numerics.Providers."))
 				return null;
 			logger.Warn("Cannot find assembly " + args.Name);
 			if (ExitOnError)
