@@ -139,8 +139,7 @@ namespace UI.Shell
 			if (!WindowCanOpen)
 				Container.RegisterInstance<IGarsaliaMessageBoxService>(new LogMessageBoxService(), IfAlreadyRegistered.Replace);
 			var notifier = Container.Resolve<IAppProjectNotify>();
-			foreach (var close in new[] { AppProjectEvent.OnClose, AppProjectEvent.WindowClosing, AppProjectEvent.RequestApplicationClose })
-				notifier.RegisterAppEvent(close, OnCloseRequested);
+			notifier.RegisterAppEvent(AppProjectEvent.RequestApplicationClose, OnCloseRequested);
 			// The FennoVan workspace connector's assembly is not named UI.* or GARSALIA.*: its
 			// export is composed on its own, so the program's commands find IWorkSpaceConnect.
 			var workspace = new System.Composition.Hosting.ContainerConfiguration()

@@ -71,7 +71,7 @@ namespace UI.Shell
 			{
 				_closeAsked = true;
 				e.Cancel = true;
-				_ = GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.OnClose, null);
+				_ = GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, null);
 			}
 		}
 	}

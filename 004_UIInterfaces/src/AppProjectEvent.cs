@@ -15,8 +15,6 @@ namespace UI.Interfaces
 		FacadeWillDie,
 		PostApplicationReady,
 		StartupHasCompleted,
-		WindowClosing,
-		OnClose,
 		ProjectSavedToFile
 	}
 }

@@ -12,10 +12,5 @@ public enum CriteriaDeviationState
 	NoTolerance = 1,
 	InTolerance = 2,
 	OutOfTolerance = 3,
-	CapabilityUnavailable,
-	Failed,
-	InToleranceGood,
-	InToleranceWarning,
-	Passed,
-	Tolerance
+	InToleranceWarning
 }

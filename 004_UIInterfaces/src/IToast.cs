@@ -30,10 +30,5 @@ public enum ToastSeverity
 	Notification,
 	Status,
 	Warning,
-	Error,
-	Alert,
-	FatalError,
-	Important,
-	InProgress,
-	Info
+	Error
 }

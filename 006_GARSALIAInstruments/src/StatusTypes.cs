@@ -16,9 +16,8 @@ namespace GARSALIA.Instruments
         warningDontUnpopOnReady,
         HudStatusApplyingPreset, HudStatusApplyingPresetDone, HudStatusDriftDetected, HudStatusWaitingForEUser,
         HudStatusWaitingForEUserNoInput, HudStatusWaitingForEUserCanceled, HudStatusWaitingForEUserAcknowledged,
-        HudStatusFatalError, HudStatusAddInProcessWasMurdered, HudStatusStartingCheck, HudStatusConnectedIdle,
-        HudStatusFollowMode, HudStatusScanning, HudStatusComputing, HudStatusDone, HudStatusMeasurementDone,
-        HudStatusNone, RespOK, nonoperable, Disbanded, STA_ERR_TIMEOUT_, STA_ERR_COMM_ERROR_
+        HudStatusFatalError, HudStatusAddInProcessWasMurdered, HudStatusStartingCheck,
+        HudStatusFollowMode, HudStatusScanning, HudStatusComputing, HudStatusDone, RespOK, Disbanded, STA_ERR_TIMEOUT_, STA_ERR_COMM_ERROR_
     };
     [Serializable]
     public enum procWaitStatus { pw_waiting, pw_donesuccess, pw_donefail, pw_doneabort };

@@ -51,7 +51,7 @@ namespace FennoVan.Backend.Model
 
         public override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            // Inside moves the dropped items into this group; Above and Below place them next to
+            // Inside moves the dropped items into this group; Before and After place them next to
             // this group in whatever list contains it.
             if (dropPosition == DropPosition.Inside)
             {
@@ -64,7 +64,7 @@ namespace FennoVan.Backend.Model
 
                 // Without a containing list the drop does nothing here and falls through to the
                 // base handling.
-                if (dropPosition == DropPosition.Above)
+                if (dropPosition == DropPosition.Before)
                 {
                     parent?.InsertRangeBefore(this, dropItems);
                 }

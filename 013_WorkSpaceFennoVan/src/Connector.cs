@@ -534,8 +534,8 @@ namespace WorkSpace.FennoVan
 					slotToy.Name = bfNomSlot.Name;
 					slotToy.Length = bfNomSlot.Length.Convert(_integrator.FennoVanUnits.LengthUnits, units.LengthUnits);
 					slotToy.SlotGeom.Width = bfNomSlot.Width.Convert(_integrator.FennoVanUnits.LengthUnits, units.LengthUnits);
-					// Circular maps to Square. Every other slot type maps to Round.
-					slotToy.SlotGeom.SlotType = (bfNomSlot.Type == global::FennoVan.Core.Data.Primitives.SlotType.Circular) ?
+					// Arc maps to Square. Every other slot type maps to Round.
+					slotToy.SlotGeom.SlotType = (bfNomSlot.Type == global::FennoVan.Core.Data.Primitives.SlotType.Arc) ?
 						GARSALIA.Geometry.Slot.TypeOfSlot.Square : GARSALIA.Geometry.Slot.TypeOfSlot.Round;
 					slotToy.Transform = _integrator.FennoVanToInspireTransform(bfNomSlot.Transform, units);
 					slotGeom.SetNominal(slotToy);

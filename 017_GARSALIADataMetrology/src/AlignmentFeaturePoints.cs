@@ -28,8 +28,7 @@ namespace GARSALIA.Data.Metrology
 		public enum ConstraintSituation
 		{
 			Unknown,
-			UnderConstrained, ExactlyConstrained, OverConstrained, RedundancyDetected, SolverFailed,
-			WeaklyConstrained, Third
+			UnderConstrained, ExactlyConstrained, OverConstrained, RedundancyDetected, SolverFailed
 		};
 
 		public ConstraintSituation LastConstraintSituation

@@ -83,8 +83,7 @@ namespace GARSALIA.Data.Metrology
         public FitResults RelationshipAngularResults { get; set; }
         public double RelationshipFitRobustnessFactor { get; set; } //1 or less.  For measuring output redundancy.  Less than 1 means error fed back into the X (degrees of freedom) more than the E (equations) in some subtle way.  1 is good, it means all of the error was justifily accounted for in the error metric.
 
-        public enum ConstraintSituation { Unknown, UnderConstrained, ExactlyConstrained, OverConstrained, RedundancyDetected, SolverFailed,
-        None }
+        public enum ConstraintSituation { Unknown, UnderConstrained, ExactlyConstrained, OverConstrained, RedundancyDetected, SolverFailed }
         public ConstraintSituation LastConstraintSituation { get; set; }
 
         public override void MakeInputContainers(Alignment align)

@@ -383,7 +383,7 @@ namespace GARSALIA.Data.Metrology
             RzFromX,
             OriginR,
             OriginTheta,
-            Angle, CircleForm, CircularityLocAll, Cloud, Concentricity, ConeAngle, ConstructionErrorVectors, CylV2, FitError, GeneralVectorGroup, IdealPositionVectors, PlusMinus, Position, RmmCyl, RotationalSymmetry, SquareError, Tolerance
+            CircularityLocAll, Cloud, Concentricity, ConstructionErrorVectors, CylV2, GeneralVectorGroup, IdealPositionVectors, PlusMinus, Position, RmmCyl, RotationalSymmetry, SquareError, Tolerance
         }
     }
 }

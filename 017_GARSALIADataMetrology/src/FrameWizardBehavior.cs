@@ -513,8 +513,7 @@ namespace GARSALIA.Data.Metrology
     [Serializable]
     public class FrameWizardBehaviorSettings : ConstructionBehaviorSettings
     {
-        public enum FrameWizardMethod { FromAxes, FromObject,
-        AutoLevel, BestFitAlignment, DatumObjectAndOrigin, FeaturesMethod, ModelMethod }
+        public enum FrameWizardMethod { FromAxes, FromObject, BestFitAlignment }
 
         public NVector DesiredOriginValues;
         public bool ProjectOriginToPrimaryPlane;

@@ -16,8 +16,7 @@ namespace GARSALIA.Data.Metrology
             /// </summary>
             Auto,
             ReverseOffset,
-            Ignore,
-            None
+            Ignore
         }
 
         public Mode PlanarOffsetMode = Mode.Auto;

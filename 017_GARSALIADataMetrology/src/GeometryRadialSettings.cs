@@ -16,8 +16,7 @@ namespace GARSALIA.Data.Metrology
             /// <summary>
             /// Ignore turns off offset compensation entirely, whatever the surface direction.
             /// </summary>
-            Ignore,
-            None
+            Ignore
         }
 
         public enum SurfaceDirection

@@ -376,8 +376,7 @@ namespace GARSALIA.Data.Metrology
             None,
             VectorGroup,
             Cloud,
-            Mesh,
-            Actual, Nominal, UseName, Point
+            Mesh, UseName, Point
         }
 
         public ToleranceDouble Tolerance;

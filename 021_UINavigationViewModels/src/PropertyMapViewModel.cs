@@ -166,10 +166,10 @@ namespace UI.Navigation.ViewModels
 			logger.Debug($"{Map}");
 			await EventManager.Fire(PropertyPanelViewModelBase.Events.ItemsChanged);
 
-			// Each toy's NumChannelsChanged only enqueues a check; the queue keeps the latest
+			// Each toy's Refresh only enqueues a check; the queue keeps the latest
 			// check, so bursts collapse into one.
 			foreach (var token in from toy in Items.OfType<IToyViewModel>()
-				let token = toy.EventManager.Register(ToyVmEvent.NumChannelsChanged, async () =>
+				let token = toy.EventManager.Register(ToyVmEvent.Refresh, async () =>
 				{
 					//forced refresh when a numchannels property is changed
 					_queue.Enqueue(new RebuildCheckPacket());

@@ -733,7 +733,7 @@ namespace UI.Navigation.ViewModels
         /// </summary>
         private static async void ExecuteOnAppClose()
         {
-            await Notifier.FireAppEvent(AppProjectEvent.OnClose);
+            await Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose);
         }
 
         protected override void OnDispose()

@@ -257,14 +257,14 @@ namespace UI.BusinessLogic
         /// </summary>
         public ColorizationMode CurrentColorizationMode(IRegionalValues colorizableToy)
         {
-            // Toys with no entry report Continuous, the default mode, which is why Continuous is
+            // Toys with no entry report Colored, the default mode, which is why Colored is
             // never stored.
             ColorizationMode mode;
-            return ToyColorizationSettings.TryGetValue(colorizableToy, out mode) ? mode : ColorizationMode.Continuous;
+            return ToyColorizationSettings.TryGetValue(colorizableToy, out mode) ? mode : ColorizationMode.Colored;
         }
 
         /// <summary>
-        /// Keeps the dictionary holding only non-default modes. Setting Continuous removes an
+        /// Keeps the dictionary holding only non-default modes. Setting Colored removes an
         /// entry, and an unchanged mode writes nothing. The lock covers the read and the write
         /// together, so they act as one step.
         /// </summary>
@@ -283,11 +283,11 @@ namespace UI.BusinessLogic
                     }
 
                     // this means reset to default, not track.
-                    if (mode == ColorizationMode.Continuous)
+                    if (mode == ColorizationMode.Colored)
                     {
                         // remove from dictionary since back to default
                         ToyColorizationSettings.Remove(colorableToy);
-                        // Continuous after a stored Track-style mode removes the entry rather than
+                        // Colored after a stored other mode removes the entry rather than
                         // storing Continuous.
                         return;
                     }
@@ -298,7 +298,7 @@ namespace UI.BusinessLogic
                 else
                 {
                     //setting continuous doesn't modify the dictionary, as it is the default behavior.
-                    if (mode != ColorizationMode.Continuous)
+                    if (mode != ColorizationMode.Colored)
                     {
                         // First non-default mode for this toy.
                         ToyColorizationSettings.Add(colorableToy, mode);

@@ -4,8 +4,7 @@ public enum MeasurementRejectionReason
 {
     RmsExceeded,
     TargetInvalid,
-    OutsideOfGuideTolerance,
-    DoesNotCollar, IncorrectTargetType
+    OutsideOfGuideTolerance
 }
 
 /// <summary>

@@ -8,8 +8,7 @@ public class InstPakPointScanSignal : InstPak
     public enum Signal
     {
         ScanStarted,
-        ScanStopped,
-        Dots
+        ScanStopped
     }
 
     public Signal signal;

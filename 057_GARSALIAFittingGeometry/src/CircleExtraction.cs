@@ -30,7 +30,6 @@ namespace GARSALIA.Fitting.Geometry
             CylinderAndPlane = 1, //Being changed to cylinder and user specified plane
             PlaneOnly = 2, //Cannot be measured accurately if center is extremely eccentric. 
             SectionCut = 3 //This is the old original circle extraction method.  Leaving for testing purposes.  Will likely be deprecated.                
-            , Thick, Thin, MSR
         }
 
         /// 

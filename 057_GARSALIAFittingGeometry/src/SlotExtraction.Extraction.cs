@@ -19,8 +19,7 @@ namespace GARSALIA.Fitting.Geometry
 
         public enum SlotExtractionMethod
         {
-            Auto=0, Thick=1, Thin=2, SectionCut=3,
-            BoundingPlanes, MSR
+            Auto=0, Thick=1, Thin=2, SectionCut=3
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace FennoVanClient.Tests
             project.Features.OnFeatureAdded += (s, f) => added = f;
 
             var feature = new Feature { Id = new BfKey(Guid.NewGuid()), Name = "Slot 1", PhysicalParent = project.Id };
-            feature.Primitives.Add(new Slot { Id = new BfKey(Guid.NewGuid()), Type = PrimitiveType.Nominal, Length = 20, Width = 4, SlotType = SlotType.Circular });
+            feature.Primitives.Add(new Slot { Id = new BfKey(Guid.NewGuid()), Type = PrimitiveType.Nominal, Length = 20, Width = 4, SlotType = SlotType.Arc });
             _backend.Publish(new ItemCreatedEvent(feature));
 
             Assert.True(WaitFor(() => added != null));
@@ -131,7 +131,7 @@ namespace FennoVanClient.Tests
             var slot = Assert.IsType<MetrologySlot>(added.Nominal);
             Assert.False(slot.IsActual);
             Assert.Equal(20, slot.Length);
-            Assert.Equal(SlotType.Circular, slot.Type);
+            Assert.Equal(SlotType.Arc, slot.Type);
             Assert.Null(added.Actual);
         }
 

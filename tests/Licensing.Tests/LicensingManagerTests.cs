@@ -30,7 +30,7 @@ namespace Licensing.Tests
     public LicensingManagerTests()
     {
       var notifier = new AppProjectNotifier();
-      foreach (var evt in new[] { AppProjectEvent.WindowClosing, AppProjectEvent.RequestApplicationClose })
+      foreach (var evt in new[] { AppProjectEvent.RequestApplicationClose })
         notifier.RegisterAppEvent(evt, _ => { _appEvents.Add(evt); return Task.CompletedTask; });
       var aggregator = new EventAggregator();
       aggregator.GetEvent<ProductLicenseVerifiedEvent>().Subscribe(_ => _verified = true, true);
@@ -61,7 +61,7 @@ namespace Licensing.Tests
       Assert.False(await Manager(Refusing()).CheckProductLicense(false));
 
       Assert.Equal(Strings.Unable_to_initialize_Inspire__n_nPlease_contact_support_if_this_problem_persists_, Assert.Single(_boxes.Errors));
-      Assert.Equal(AppProjectEvent.WindowClosing, Assert.Single(_appEvents));
+      Assert.Equal(AppProjectEvent.RequestApplicationClose, Assert.Single(_appEvents));
       Assert.False(_verified);
     }
 

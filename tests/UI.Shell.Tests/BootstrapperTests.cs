@@ -26,7 +26,7 @@ namespace UI.Shell.Tests
 		{
 			var bootstrapper = new Bootstrapper();
 			var closeAsked = false;
-			bootstrapper.Container.Resolve<IAppProjectNotify>().RegisterAppEvent(AppProjectEvent.WindowClosing, _ => { closeAsked = true; return Task.CompletedTask; });
+			bootstrapper.Container.Resolve<IAppProjectNotify>().RegisterAppEvent(AppProjectEvent.RequestApplicationClose, _ => { closeAsked = true; return Task.CompletedTask; });
 
 			Assert.False(await bootstrapper.Run(new string[0]));
 

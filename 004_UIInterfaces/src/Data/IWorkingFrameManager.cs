@@ -44,8 +44,6 @@ namespace UI.Interfaces.Data
         /// Fires when the working frame has finished computing its toy.
         /// </summary>
         Computed,
-        Initialized,
-        WorkingFrameSet,
-        WorkingFrameUpdated
+        Initialized
     }
 }

@@ -29,11 +29,6 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Unable to create Building from file.
         /// </summary>
-        UnableToWrapBuilding,
-        CorruptedContents,
-        CouldNotLoad,
-        InvalidFormat,
-        ParseFailure,
-        Reconstructed
+        UnableToWrapBuilding
     }
 }

@@ -39,9 +39,6 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Target has measurements but no tolerance.
         /// </summary>
-        MeasurementsNoTol,
-        NoTolerancesSetWithMeasurementsNoData,
-        TolerancesSetMeasurementsHasDataBadComputation,
-        Valid
+        MeasurementsNoTol
     }
 }

@@ -14,7 +14,6 @@ namespace UI.Interfaces.Data
         /// The selection is being disposed.
         /// </summary>
         Dispose,
-        SelectionPrimaryChanged,
         LastEvent
     }
 }

@@ -18,8 +18,6 @@ namespace UI.Interfaces.Data
         /// <summary>
         /// Multiple mixed items.
         /// </summary>
-        Extended,
-        Free,
-        None
+        Extended
     }
 }

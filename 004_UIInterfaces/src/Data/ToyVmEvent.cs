@@ -29,17 +29,6 @@ namespace UI.Interfaces.Data
         /// Toy has become connected
         /// </summary>
         Connected,
-        ConnectionChanged,
-        Deleted,
-        Destroyed,
-        ProbingProbeChanged,
-        Processor,
-        Refreshed,
-        Removed,
-        ToyChangedEvent,
-        ToyDeleted,
-        VisibilityChanged,
-        VisibilityStateChanged,
-        NumChannelsChanged
+        ProbingProbeChanged
     }
 }

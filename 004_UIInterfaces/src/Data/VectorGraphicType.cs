@@ -14,7 +14,6 @@ namespace UI.Interfaces.Data
         /// A line from flyaway to touchpoints and a hat on the flyaway end
         /// </summary>
         Spike = 2,
-        None = 0,
-        Arrow = 3
+        None = 0
     }
 }

@@ -18,8 +18,6 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// Create a new CAD model
         /// </summary>
-        CopyToNewCad,
-        Copy,
-        Extract
+        CopyToNewCad
     }
 }

@@ -24,9 +24,6 @@ namespace UI.Interfaces.Graphics
         /// Marker should be a splat
         /// </summary>
         Splat,
-        FeatureMarker,
-        Point,
-        HoverPosition,
-        ExactPosition
+        Point
     }
 }

@@ -29,7 +29,6 @@ namespace UI.Interfaces.Graphics
         /// <summary>
         /// Graphics pane should dispose all its resources
         /// </summary>
-        Dispose,
-        Mouse
+        Dispose
     }
 }

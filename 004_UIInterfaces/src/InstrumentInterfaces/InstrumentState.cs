@@ -68,8 +68,6 @@ namespace UI.Interfaces.InstrumentInterfaces
         Complete = 31,
         Computing,
         FollowModeActive,
-        Idle,
-        ScanningInProcess,
         StartCheck,
         UserActionRequired,
         // Connection and target-lock states the status light shows.

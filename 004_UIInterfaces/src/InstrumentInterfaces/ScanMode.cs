@@ -18,7 +18,6 @@ namespace UI.Interfaces.InstrumentInterfaces
         /// <summary>
         /// Scanning is operating presently.
         /// </summary>
-        Active = 2,
-        ScanModeInactive
+        Active = 2
     }
 }

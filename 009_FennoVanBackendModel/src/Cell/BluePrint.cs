@@ -38,7 +38,7 @@ namespace FennoVan.Backend.Model.Cell
         /// </summary>
         public override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            if (dropPosition == DropPosition.None)
+            if (dropPosition == DropPosition.Inside)
                 return;
 
             var items = new List<Item>();

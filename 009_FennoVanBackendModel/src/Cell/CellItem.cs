@@ -31,7 +31,7 @@ namespace FennoVan.Backend.Model.Cell
         /// </summary>
         public override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            if (dropItems.TrueForAll(item => item is CellItem || item is CellItemGroup) && dropPosition != DropPosition.None)
+            if (dropItems.TrueForAll(item => item is CellItem || item is CellItemGroup) && dropPosition != DropPosition.Inside)
             {
                 var items = new List<Item>();
 

@@ -42,12 +42,12 @@ namespace FennoVan.Backend.Model.Cell
         public ObservableCollection Children { get; }
 
         /// <summary>
-        /// Only a drop onto the group itself (position None) is handled; Before and After drops
+        /// Only a drop onto the group itself (position Inside) is handled; Before and After drops
         /// return without calling the base class.
         /// </summary>
         public override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            if(dropPosition != DropPosition.None)
+            if(dropPosition != DropPosition.Inside)
                 return;
 
             var items = new List<Item>();

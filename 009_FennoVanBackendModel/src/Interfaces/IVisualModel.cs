@@ -53,13 +53,6 @@ namespace FennoVan.Backend.Model.Interfaces
 	    Reflector_RRR_15,
 	    Reflector_RRR_05,
 	    Reflector_SCE,
-	    Reflector_TBR_05,
-        // Built-in CAD primitives for object and frame axes.
-        ObjectX,
-        ObjectY,
-        ObjectZ,
-        FrameX,
-        FrameY,
-        FrameZ
+	    Reflector_TBR_05
     }
 }

@@ -61,7 +61,7 @@ namespace FennoVan.Backend.Model.Machines
 		{
 			if (dropItems.Count > 1) return;
 
-			if (dropPosition != DropPosition.Into) return;
+			if (dropPosition != DropPosition.Inside) return;
 
 			if (!(dropItems.FirstOrDefault() is RobotExtension extension)) return;
 

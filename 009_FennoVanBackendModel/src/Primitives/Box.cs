@@ -60,7 +60,7 @@ namespace FennoVan.Backend.Model.Primitives
         {
             get
             {
-                return GeometryType.Volume;
+                return GeometryType.Box;
             }
         }
 

@@ -62,7 +62,7 @@ namespace FennoVan.Backend.Model.Primitives
         {
             get
             {
-                return GeometryType.Volume;
+                return GeometryType.Box;
             }
         }
 

@@ -54,7 +54,7 @@ namespace FennoVan.Backend.Model.Primitives
         {
             get
             {
-                return GeometryType.Area;
+                return GeometryType.Circle;
             }
         }
 

@@ -87,7 +87,7 @@ namespace FennoVan.Backend.Model.Primitives
         /// <value>
         /// The type of the geometry.
         /// </value>
-        public override GeometryType GeometryType => GeometryType.SlotedHexagon;
+        public override GeometryType GeometryType => GeometryType.Slot;
 
         /// <summary>
         /// Gets a value indicating whether this instance is a 2d feature.

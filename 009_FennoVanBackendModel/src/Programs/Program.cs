@@ -31,12 +31,12 @@ namespace FennoVan.Backend.Model.Programs
         }
 
         /// <summary>
-        /// With InsideLast, any commands may be added as children. At any other position, only
+        /// With Inside, any commands may be added as children. At any other position, only
         /// programs may be dropped, as siblings in the repository.
         /// </summary>
         public override void Drop(System.Collections.Generic.List<Item> dropItems, DropPosition dropPosition)
         {
-            if (dropPosition != DropPosition.InsideLast)
+            if (dropPosition != DropPosition.Inside)
             {
                 // One non-program item rejects the whole drop.
                 if (dropItems.Any(item => item as Program == null))
@@ -56,11 +56,11 @@ namespace FennoVan.Backend.Model.Programs
 
             // Program.IsLeaf is always false, so this guard only takes effect in subclasses that
             // override IsLeaf.
-            if (dropPosition == DropPosition.InsideLast && IsLeaf)
+            if (dropPosition == DropPosition.Inside && IsLeaf)
             {
                 return; 
             }
-            if (dropPosition == DropPosition.InsideLast)
+            if (dropPosition == DropPosition.Inside)
             {
                 // Add a command in the program
                 Children.AddRange(commands) ;

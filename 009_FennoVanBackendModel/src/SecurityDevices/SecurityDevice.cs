@@ -65,12 +65,12 @@ namespace FennoVan.Backend.Model.SecurityDevices
 		public override GraphicLayer Layer => GraphicLayer.Layer1;
 
 		/// <summary>
-		/// A drop counts as securing only when it is Within and every dropped item is a Machine.
+		/// A drop counts as securing only when it is Inside and every dropped item is a Machine.
 		/// Any mix of item types goes to the base handling.
 		/// </summary>
 		public override void Drop(List<Item> dropItems, DropPosition dropPosition)
 		{
-			if (dropItems.TrueForAll(drop => drop is Machine) && dropPosition == DropPosition.Within)
+			if (dropItems.TrueForAll(drop => drop is Machine) && dropPosition == DropPosition.Inside)
 			{
 				SecuredMachines.AddRange(dropItems);
 			}

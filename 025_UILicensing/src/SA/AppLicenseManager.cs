@@ -123,7 +123,7 @@ namespace SA
                     Strings.Remote_Session_license_block_
                 );
 
-                await GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.WindowClosing, true);
+                await GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, true);
                 return false;
             }
             // this includes internet, hardlock  exceptions, obv
@@ -142,7 +142,7 @@ namespace SA
                     Strings.Unable_to_initialize_Inspire__n_nPlease_contact_support_if_this_problem_persists_ 
                 );
 
-                await GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.WindowClosing, true);
+                await GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, true);
                 return false;
             }
 

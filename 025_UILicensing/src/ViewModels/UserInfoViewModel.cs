@@ -239,7 +239,7 @@ namespace UI.Licensing.ViewModels
 
         public async void FireAppCloseEvent()
         {
-            await GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.WindowClosing, true);
+            await GarsaliaLightVmBase.Notifier.FireAppEvent(AppProjectEvent.RequestApplicationClose, true);
         }
 
         public override string Title => Strings.License_Activation;

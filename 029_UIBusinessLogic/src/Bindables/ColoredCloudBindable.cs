@@ -48,10 +48,10 @@ namespace UI.BusinessLogic.Bindables
                 CloudToyViewModel result = Toy().GetViewModel<CloudToyViewModel>();
                 if (result != null)
                 {
-                    _vmTokens.Add(result.EventManager.Register(ToyVmEvent.Processor, ProcessorRefresh));
+                    _vmTokens.Add(result.EventManager.Register(ToyVmEvent.Refresh, ProcessorRefresh));
                     // When the view model is destroyed, the bindable unsubscribes itself so it
                     // holds no handlers on a dead instance.
-                    _vmTokens.Add(result.EventManager.Register(ToyVmEvent.Destroyed, () =>
+                    _vmTokens.Add(result.EventManager.Register(ToyVmEvent.Dispose, () =>
                     {
                         // Disposes a copy of the list, because disposing may touch the list being
                         // cleared.

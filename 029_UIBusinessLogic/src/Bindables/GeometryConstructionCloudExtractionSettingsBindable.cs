@@ -256,9 +256,9 @@ namespace UI.BusinessLogic.Bindables
                     _useThickAlgorithm = new BoolValue(() => Strings.Thick, DisplayProperties.DisplayPropertyTooltip.None);
                     // Each algorithm toggle is true only for its own method, so exactly one reads
                     // true while settings exist and all read false without them.
-                    _useThickAlgorithm.DataSource = () => Settings?.DesiredExtractionMethod == CircleExtractionMethod.Thick;
+                    _useThickAlgorithm.DataSource = () => Settings?.DesiredExtractionMethod == CircleExtractionMethod.CylinderAndPlane;
 
-                    _useThickAlgorithm.OnUserChanged = () => new SetCircleCloudExtractionAlgorithmCommand(_facade, Construction.Yield(), CircleExtractionMethod.Thick);
+                    _useThickAlgorithm.OnUserChanged = () => new SetCircleCloudExtractionAlgorithmCommand(_facade, Construction.Yield(), CircleExtractionMethod.CylinderAndPlane);
                 }
                 return _useThickAlgorithm;
             }
@@ -273,9 +273,9 @@ namespace UI.BusinessLogic.Bindables
                 {
                     _useThinAlgorithm = new BoolValue(() => Strings.Thin, DisplayProperties.DisplayPropertyTooltip.None);
 
-                    _useThinAlgorithm.DataSource = () => Settings?.DesiredExtractionMethod == CircleExtractionMethod.Thin;
+                    _useThinAlgorithm.DataSource = () => Settings?.DesiredExtractionMethod == CircleExtractionMethod.PlaneOnly;
 
-                    _useThinAlgorithm.OnUserChanged = () => new SetCircleCloudExtractionAlgorithmCommand(_facade, Construction.Yield(), CircleExtractionMethod.Thin);
+                    _useThinAlgorithm.OnUserChanged = () => new SetCircleCloudExtractionAlgorithmCommand(_facade, Construction.Yield(), CircleExtractionMethod.PlaneOnly);
                 }
                 return _useThinAlgorithm;
             }
@@ -343,7 +343,7 @@ namespace UI.BusinessLogic.Bindables
                     _depthOffset.OnUserChanged = () => new SetDepthOffsetCloudSettingsCommand(_facade, (Construction.Yield()), _depthOffset.BuildingValue);
                     // Depth offset is hidden only for the thin method; missing settings compare
                     // unequal, so the row stays visible then.
-                    _depthOffset.VisibilityCheck = () => !(Settings?.DesiredExtractionMethod == CircleExtractionMethod.Thin);
+                    _depthOffset.VisibilityCheck = () => !(Settings?.DesiredExtractionMethod == CircleExtractionMethod.PlaneOnly);
                 }
                 return _depthOffset;
             }

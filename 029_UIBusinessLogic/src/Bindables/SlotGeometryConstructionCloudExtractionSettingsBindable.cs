@@ -61,8 +61,8 @@ namespace UI.BusinessLogic.Bindables
             {
                 return _useSectionCutAlgorithm ?? (_useSectionCutAlgorithm = new BoolValue(() => Localization.Strings.Cross_Section)
                 {
-                    DataSource = () => Settings?.DesiredExtractionMethod == SlotExtraction.SlotExtractionMethod.BoundingPlanes,
-                    OnUserChanged = () => new SetSlotCloudExtractionAlgorithmCommand(_facade, this.Construction.Yield(), SlotExtraction.SlotExtractionMethod.BoundingPlanes)
+                    DataSource = () => Settings?.DesiredExtractionMethod == SlotExtraction.SlotExtractionMethod.SectionCut,
+                    OnUserChanged = () => new SetSlotCloudExtractionAlgorithmCommand(_facade, this.Construction.Yield(), SlotExtraction.SlotExtractionMethod.SectionCut)
                 });
             }
         }

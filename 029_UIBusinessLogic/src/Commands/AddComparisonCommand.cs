@@ -33,7 +33,7 @@ namespace UI.BusinessLogic.Commands
             // was actually used.
             ParentCubby = ParentCubby ?? Building.Root;
 
-            var toy = new ComparisonToy { Settings = { DesiredOutput = ComparisonSettings.OutputMode.Actual } };
+            var toy = new ComparisonToy { Settings = { DesiredOutput = ComparisonSettings.OutputMode.Cloud } };
 
             var comparison = Building.AddComparisonToy(ParentCubby, name, toy);
             AddToUndo(comparison);

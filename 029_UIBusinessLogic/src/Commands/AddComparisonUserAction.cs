@@ -44,8 +44,8 @@ namespace UI.BusinessLogic.Commands
                 return toys;
             });
             // Point clouds and cloud bundles under the input bucket are set to
-            // VisibilityState.none.
-            var setVisibility = new SetVisibilityStep(getToys, VisibilityState.None);
+            // VisibilityState.Hidden.
+            var setVisibility = new SetVisibilityStep(getToys, VisibilityState.Hidden);
 
             var steps = new List<IPromptStep>()
             {

@@ -37,7 +37,7 @@ namespace UI.BusinessLogic.Commands
             Facade.State.QuickComparisonMode = true;
 
             var newToy = new ComparisonToy();
-            newToy.Settings.DesiredOutput = ComparisonSettings.OutputMode.Nominal;
+            newToy.Settings.DesiredOutput = ComparisonSettings.OutputMode.VectorGroup;
 
             //Add comparison to building top cubby (bypass tree selection adding into the selected object)
             var newComparison = Building.AddComparisonToy(Building.Root, Strings.Comparison1, newToy);

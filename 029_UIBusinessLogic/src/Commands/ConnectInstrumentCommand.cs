@@ -117,7 +117,7 @@ public class ConnectInstrumentCommand : CommandBase {
                     }
                     else
                     {
-                        InstrumentsThatCanSwap.Add((instrument, hudStatusType.nonoperable));
+                        InstrumentsThatCanSwap.Add((instrument, hudStatusType.Disbanded));
                     }
                 } else {
                     FailedToConnectInstruments.Add(instrument);

@@ -20,7 +20,7 @@ namespace UI.BusinessLogic.Commands
         /// </summary>
         protected override async Task OnExecute()
         {
-            var prompt = new PromptWorkflow(Facade, new FaceOperationStep(CadFaceOperation.Extract),
+            var prompt = new PromptWorkflow(Facade, new FaceOperationStep(CadFaceOperation.CopyToNewCad),
                () => Strings.Create_CAD_from_Faces);
 
             Facade.PromptingManager.BeginPrompt(prompt);

@@ -45,7 +45,7 @@ namespace UI.BusinessLogic.Commands
                 cloudToys.AddRange(buckets.SelectMany(buck => buck.GetSpecificChildToysAndDrillContainers<CloudToy>()));
                 cloudToys.AddRange(buckets.SelectMany(buck => buck.GetSpecificChildToysAndDrillContainers<CloudBundle>()));
                 // make any clouds created translucent
-                var setVisCmd = new SetVisibilityCommand(Facade, cloudToys, VisibilityState.Translucent);
+                var setVisCmd = new SetVisibilityCommand(Facade, cloudToys, VisibilityState.Visible);
                 await DoNestedCommand(setVisCmd);
             }
           

@@ -66,7 +66,7 @@ namespace UI.BusinessLogic.Commands
 
                     if (CreateMarker)
                     {
-                        var mark = CadHelper.GenerateCadMarker(cadSelection, ExtractMode, CadLocationType.FeatureMarker);
+                        var mark = CadHelper.GenerateCadMarker(cadSelection, ExtractMode, CadLocationType.Point);
                         CadHelper.AddTargetToCad(mark);
 
                         // The marker is attached when the construction's view model is wrapped,

@@ -99,7 +99,7 @@ namespace UI.BusinessLogic.Commands
 		{
 			if ( info.WasAnythingBlocked )
 			{
-				var toast = new ExclamationShowToastPayload( info.ToString(), ToastSeverity.Important )
+				var toast = new ExclamationShowToastPayload( info.ToString(), ToastSeverity.Warning )
 				{ ToastTitle = UI.Localization.Strings.SomeItemsCouldNotBeDeleted };
 
 				GarsaliaLightVmBase.Aggregator.GetEvent<ShowToastEvent>().Publish( toast );

@@ -68,7 +68,7 @@ namespace UI.BusinessLogic.Commands
                     ToastMessage = ConstructionsUsingPlanesToBeDeleted.Count == 1 ?
                         Strings.Projection_plane_deleted_ :
                         Strings.Projection_planes_deleted_,
-                    Severity = ToastSeverity.Info
+                    Severity = ToastSeverity.Notification
                 };
 
                 GarsaliaLightVmBase.Aggregator.GetEvent<ShowToastEvent>().Publish(toastPayload);

@@ -31,7 +31,7 @@ namespace UI.BusinessLogic.Commands
         protected override bool OnCanExecute()
         {
             // Available only once the last constraint situation reached is the third.
-            return _rpsAlignmentVm.Behavior.LastConstraintSituation == ConstraintSituation.Third;
+            return _rpsAlignmentVm.Behavior.LastConstraintSituation == ConstraintSituation.OverConstrained;
         }
 
         public override string MenuTitle => Strings.Enable_Advanced_RPS_Alignment;

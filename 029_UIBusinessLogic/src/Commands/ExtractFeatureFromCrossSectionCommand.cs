@@ -80,7 +80,7 @@ namespace UI.BusinessLogic.Commands
                     var settings = cb.TypedSettings.TypedCloudExtractionSettings;
                     settings.Automatic = false;
                     settings.DesiredExtractionMethod =
-                        GARSALIA.Fitting.Geometry.CircleExtraction.CircleExtractionMethod.MSR;
+                        GARSALIA.Fitting.Geometry.CircleExtraction.CircleExtractionMethod.SectionCut;
                     break;
                 }
                 case LineBehavior _:
@@ -91,7 +91,7 @@ namespace UI.BusinessLogic.Commands
                     var settings = sb.TypedSettings.TypedCloudExtractionSettings;
                     settings.Automatic = false;
                     settings.DesiredExtractionMethod =
-                        GARSALIA.Fitting.Geometry.SlotExtraction.SlotExtractionMethod.MSR;
+                        GARSALIA.Fitting.Geometry.SlotExtraction.SlotExtractionMethod.SectionCut;
                     break;
                 }
                 default:

@@ -59,8 +59,7 @@ namespace UI.BusinessLogic.Commands
             CirclesFromPlane,
             SquareSlotFromPlane,
             RoundSlotFromPlane,
-            PointFeatureFromCloud,
-            FeaturesOnly
+            PointFeatureFromCloud
         }
 
         public override async Task Do()

@@ -20,7 +20,7 @@ namespace UI.BusinessLogic.Commands
             {
                 var command = new ForceRefreshCommand(Facade);
                 await command.Run();
-                var payload = new ShowToastPayload(Strings.RefreshComplete, String.Empty, ToastSeverity.Info);
+                var payload = new ShowToastPayload(Strings.RefreshComplete, String.Empty, ToastSeverity.Notification);
                 UserAction.Aggregator.GetEvent<ShowToastEvent>().Publish(payload);
             });
         }

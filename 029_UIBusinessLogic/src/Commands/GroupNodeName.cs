@@ -9,7 +9,6 @@ namespace UI.BusinessLogic.Commands
         InstrumentsNode,
         WatchWindowsNode,
         DrawingsNode,
-        ReportTemplates,
-        Checking, Machining
+        ReportTemplates
     }
 }

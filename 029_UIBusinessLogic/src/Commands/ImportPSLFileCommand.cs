@@ -102,7 +102,7 @@ namespace UI.BusinessLogic.Commands
                     bucket.AddChild(newCubby, true);
 
                     // New scans start hidden once their view model is wrapped.
-                    Facade.OnCubbyWrapped(newCubby, vm => vm.GetToyViewModel().VisibilityState = VisibilityState.None);
+                    Facade.OnCubbyWrapped(newCubby, vm => vm.GetToyViewModel().VisibilityState = VisibilityState.Hidden);
                 }
             }
             else

@@ -44,7 +44,7 @@ namespace UI.BusinessLogic.Commands
         public override async Task Do()
         {
             // Get or add the group that will hold the new drawing
-            var getOrAddCmd = new GetOrAddNamedGroupCommand(this.Facade, this.Facade.Building.Root, _newDrawingSettings?.DrawingType == DrawingType.Checking ? GroupNodeName.Checking : GroupNodeName.Machining);
+            var getOrAddCmd = new GetOrAddNamedGroupCommand(this.Facade, this.Facade.Building.Root, _newDrawingSettings?.DrawingType == DrawingType.Checking ? GroupNodeName.DrawingsNode : GroupNodeName.DrawingsNode);
             await this.DoNestedCommand(getOrAddCmd);
             var parent = getOrAddCmd.ResultNode;
 

@@ -88,8 +88,8 @@ namespace UI.BusinessLogic.Commands
 			var oldBucket = (_oldTgt as Construction)?.GetInputBucket();
 			if (oldBucket != null)
 			{
-				// The old bucket stays on screen, only demoted to VisibleBW rather than hidden.
-				cmd = new SetVisibilityCommand(Facade, oldBucket.Yield(), VisibilityState.VisibleBW);
+				// The old bucket stays on screen rather than hidden.
+				cmd = new SetVisibilityCommand(Facade, oldBucket.Yield(), VisibilityState.Visible);
 				await DoNestedCommand(cmd);
 				_commands.Add(cmd);
 			}

@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.Commands
                 var listToList = toys.Count > 10 ? Strings.MoreThanTen : string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator + " ", toys.Select(toy => toy.Name));
                 var payload = new ShowToastPayload(Localization.Strings.ItemsRecomputed,
                     string.Format(Strings.RecomputedItemsList, listToList) ,
-                    ToastSeverity.Info);
+                    ToastSeverity.Notification);
                 UserAction.Aggregator.GetEvent<ShowToastEvent>().Publish(payload);
             });
         }

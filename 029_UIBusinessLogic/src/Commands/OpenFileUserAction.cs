@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.Commands {
             return ofs.FileName;
         }
         /// <summary>
-        /// Shows a toast for each failure result and for Reconstructed; other results, including
+        /// Shows a toast for each failure result and for UnableToRestoreFacade; other results, including
         /// success, show nothing.
         /// </summary>
         public static async Task Finish(LoadFileResult result, string filePath, bool mainFacade = true) {
@@ -74,30 +74,30 @@ namespace UI.BusinessLogic.Commands {
                     toastSpec = new ShowToastPayload(
                         title: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.File___0___does_not_exist__561_0__, filePath),
-                        severity: Interfaces.ToastSeverity.Alert);
+                        severity: Interfaces.ToastSeverity.Error);
                     break;
 
-                case LoadFileDescription.CouldNotLoad:
+                case LoadFileDescription.FileNotReadable:
                     toastSpec = new ShowToastPayload(
                         title: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.Can_not_read_file___0____561_1__, filePath),
-                        severity: Interfaces.ToastSeverity.Alert);
+                        severity: Interfaces.ToastSeverity.Error);
                     break;
 
                 // The file loaded, but its view state was rebuilt, so this is a warning rather
                 // than an alert.
-                case LoadFileDescription.Reconstructed:
+                case LoadFileDescription.UnableToRestoreFacade:
                     toastSpec = new ShowToastPayload(
                         title: Strings.Unable_to_Load_File,
                         message: Strings.Viewing_information_in_file_reconstructed__visibility__tree_expansion__etc____All_physical_data_preserved___561_2_,
                         severity: Interfaces.ToastSeverity.Warning);
                     break;
 
-                case LoadFileDescription.ParseFailure:
+                case LoadFileDescription.UnableToWrapBuilding:
                     toastSpec = new ShowToastPayload(
                         title: Strings.Unable_to_Load_File,
                         message: string.Format(Strings.Unable_to_load_file___0___Error_23178v, filePath),
-                        severity: Interfaces.ToastSeverity.Alert);
+                        severity: Interfaces.ToastSeverity.Error);
                     break;
             }
             if (toastSpec != null) {

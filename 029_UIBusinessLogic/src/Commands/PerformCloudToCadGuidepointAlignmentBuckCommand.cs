@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.Commands
 
             // turn off the construction
             var newConstruction = _createConstructionCommand.NewConstruction;
-            var setVisibilityCommand = new SetVisibilityCommand(this.Facade, newConstruction.Yield(), VisibilityState.Off);
+            var setVisibilityCommand = new SetVisibilityCommand(this.Facade, newConstruction.Yield(), VisibilityState.Hidden);
             await DoNestedCommand(setVisibilityCommand);
 
             // add the point to the cloud bundle

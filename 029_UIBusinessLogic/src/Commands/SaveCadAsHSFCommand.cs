@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.Commands
         public override async Task Do()
         {
             Facade.MainGraphicsViewModel.GraphicsPaneViewModel.GraphicsPane.SaveGraphicalCADEntitiesAsSceneObjects();
-            var ttsp = new ShowToastPayload(Strings.Results_Summary, Strings.Saved_CAD__instrument_and_imported_CAD__as__hsf_files, ToastSeverity.Info);
+            var ttsp = new ShowToastPayload(Strings.Results_Summary, Strings.Saved_CAD__instrument_and_imported_CAD__as__hsf_files, ToastSeverity.Notification);
             GarsaliaLightVmBase.Aggregator.GetEvent<ShowToastEvent>().Publish(ttsp);
         }
 

@@ -76,8 +76,8 @@ namespace UI.BusinessLogic.Commands
 
         private async Task SetVisibilityState(ToyViewModelWrapper toyVm, VisibilityState vis, bool topLevel = true)
         {
-            // Excluded items are never changed at any level.
-            if (toyVm.VisibilityState == VisibilityState.Excluded)
+            // NotApplicable items are never changed at any level.
+            if (toyVm.VisibilityState == VisibilityState.NotApplicable)
             {
                 return;
             }
@@ -98,7 +98,7 @@ namespace UI.BusinessLogic.Commands
                 {
                     case VisibilityState.Hidden:
                         if (toyVm.VisibilityState == VisibilityState.Visible ||
-                            toyVm.VisibilityState == VisibilityState.ImplicitlyHidden)
+                            toyVm.VisibilityState == VisibilityState.AncestorHidden)
                         {
                             desired = VisibilityState.Hidden;
                         }
@@ -119,7 +119,7 @@ namespace UI.BusinessLogic.Commands
                         break;
                     case VisibilityState.ImplicitlyShown:
                         if (toyVm.VisibilityState == VisibilityState.Hidden
-                            || toyVm.VisibilityState == VisibilityState.ImplicitlyHidden)
+                            || toyVm.VisibilityState == VisibilityState.AncestorHidden)
                         {
                             desired = VisibilityState.Visible;
                         }
@@ -128,7 +128,7 @@ namespace UI.BusinessLogic.Commands
                             return;
                         }
                         break;
-                    case VisibilityState.ImplicitlyHidden:
+                    case VisibilityState.AncestorHidden:
                         if (toyVm.VisibilityState == VisibilityState.Hidden)
                         {
                             desired = VisibilityState.Visible;
@@ -162,7 +162,7 @@ namespace UI.BusinessLogic.Commands
                     }
 
                     var parentVis = _drawingGraphicalBaseToyViewModel.VisibilityStateForToyVm(parentVm, out var explicitVis);
-                    if (parentVis == VisibilityState.ImplicitlyHidden || parentVis == VisibilityState.Visible || parentVis == VisibilityState.ImplicitlyShown)
+                    if (parentVis == VisibilityState.AncestorHidden || parentVis == VisibilityState.Visible || parentVis == VisibilityState.ImplicitlyShown)
                     {
                         desired = VisibilityState.Visible;
                     }

@@ -99,9 +99,9 @@ namespace UI.BusinessLogic.Commands
 			// model exists here.
 			var tvm = Facade.WaitForToyToBeWrapped(toy);
 
-			// HiddenAbsolute toys are never changed by this command, neither directly nor through
+			// NotApplicable toys are never changed by this command, neither directly nor through
 			// a parent.
-			if (tvm.VisibilityState == VisibilityState.HiddenAbsolute)
+			if (tvm.VisibilityState == VisibilityState.NotApplicable)
 				return;
 
 			// figure out the new state of the tvm
@@ -162,7 +162,7 @@ namespace UI.BusinessLogic.Commands
 						if (parent.GetViewModel(Facade) == null && !ToyViewModelFactory.ShouldWrapToy(parent))
 							return;
 						var parentTvm = Facade.WaitForToyToBeWrapped(parent);
-						if (parentTvm != null && parentTvm.VisibilityState != VisibilityState.HiddenAbsolute && parentTvm.VisibilityState != VisibilityState.Visible)
+						if (parentTvm != null && parentTvm.VisibilityState != VisibilityState.NotApplicable && parentTvm.VisibilityState != VisibilityState.Visible)
 						{
 							newState = VisibilityState.AncestorHidden;
 						}
@@ -252,7 +252,7 @@ namespace UI.BusinessLogic.Commands
 		{
 			// Enabled while at least one context toy is not absolutely hidden.
 			return ContextToyViewModels.Any(tvm =>
-				tvm.VisibilityState != VisibilityState.HiddenAbsolute);
+				tvm.VisibilityState != VisibilityState.NotApplicable);
 		}
 
 		public override string MenuTitle

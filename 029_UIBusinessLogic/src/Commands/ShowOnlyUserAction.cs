@@ -54,9 +54,9 @@ namespace UI.BusinessLogic.Commands
             allRootChildren.ExceptWith(toysToShow);
 
             // Hiding runs before showing, so the shown set wins on any overlapping toy.
-            _hideCmd = new SetVisibilityCommand(Facade, allRootChildren, VisibilityState.Off);
+            _hideCmd = new SetVisibilityCommand(Facade, allRootChildren, VisibilityState.Hidden);
             await DoNestedCommand(_hideCmd);
-            _showCmd = new SetVisibilityCommand(Facade, toysToShow, VisibilityState.On);
+            _showCmd = new SetVisibilityCommand(Facade, toysToShow, VisibilityState.Visible);
             await DoNestedCommand(_showCmd);
         }
 

@@ -55,7 +55,7 @@ namespace UI.BusinessLogic.Commands
             if (s.HasFlag(Subscriptions.Selection))
             {
                 _canExecutes.Add(SelectionCanExecute);
-                _tokens.Add(Facade.SelectionManager.Events.Register(SelectionEvents.SelectionPrimaryChanged, OnSelectionChanged));
+                _tokens.Add(Facade.SelectionManager.Events.Register(SelectionEvents.SelectionChanged, OnSelectionChanged));
             }
             if (s.HasFlag(Subscriptions.InstrumentExistenceInFacade))
                 _canExecutes.Add(InstrumentCanExecute);

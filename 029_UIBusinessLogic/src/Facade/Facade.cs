@@ -437,7 +437,7 @@ namespace UI.BusinessLogic.Facade
                 //set footnotes on
                 foreach (var drawingVm in this.AllToyViewModelsOfType<DrawingToyViewModel>())
                 {
-                    drawingVm.VisibilityState = VisibilityState.ShowText;
+                    drawingVm.VisibilityState = VisibilityState.Visible;
                 }
 
             }

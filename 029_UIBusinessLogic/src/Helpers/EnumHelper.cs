@@ -103,7 +103,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Auto;
                 case GeometryPlanarSettings.Mode.ReverseOffset:
                     return Strings.Reverse_Offset;
-                case GeometryPlanarSettings.Mode.None:
+                case GeometryPlanarSettings.Mode.Ignore:
                     return Strings.None;
             }
 
@@ -121,7 +121,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Inside;
                 case GeometryRadialSettings.OffsetMode.Outside:
                     return Strings.Outside;
-                case GeometryRadialSettings.OffsetMode.None:
+                case GeometryRadialSettings.OffsetMode.Ignore:
                     return Strings.None;
             }
 
@@ -258,16 +258,16 @@ namespace UI.BusinessLogic.Helpers
         }
 
         /// <summary>
-        /// The model method is labelled with the From_Object key, the same text used for
+        /// FromObject is labelled with the From_Object key, the same text used for
         /// ConstructionMethod.FromObject.
         /// </summary>
         public static string GetLocalizationKey(this FrameWizardBehaviorSettings.FrameWizardMethod method)
         {
             switch (method)
             {
-                case FrameWizardBehaviorSettings.FrameWizardMethod.FeaturesMethod:
+                case FrameWizardBehaviorSettings.FrameWizardMethod.FromAxes:
                     return Strings.From_Features;
-                case FrameWizardBehaviorSettings.FrameWizardMethod.ModelMethod:
+                case FrameWizardBehaviorSettings.FrameWizardMethod.FromObject:
                     return Strings.From_Object;
             }
 
@@ -1313,7 +1313,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Constrained;
                 case AlignmentFeaturePoints.ConstraintSituation.OverConstrained:
                     return Strings.Overconstrained;
-                case AlignmentFeaturePoints.ConstraintSituation.WeaklyConstrained:
+                case AlignmentFeaturePoints.ConstraintSituation.RedundancyDetected:
                     return Strings.Weakly_Constrained;
                 case AlignmentFeaturePoints.ConstraintSituation.SolverFailed:
                     return Strings.Solver_Failed;

@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Managers
             facade.OnToyWrapped(colorbarProvider, vm =>
             {
                 ColorizationProviderVm = (IProvideColorizationSettingsViewModel) vm;
-                _visibilityToken = vm.EventManager.Register(ToyVmEvent.VisibilityStateChanged, () => RaisePropertyChanged(nameof(IsVisible)));
+                _visibilityToken = vm.EventManager.Register(ToyVmEvent.Visibility, () => RaisePropertyChanged(nameof(IsVisible)));
             });
         }
 

@@ -114,10 +114,10 @@ namespace UI.BusinessLogic.Managers
             async Task<LoadFileResult> Act()
             {
                 LoadFileResult result = await LoadFile(filePath, rebuild);
-                // InvalidFormat still carries a usable facade built around the recovered building,
+                // UnableToRestoreFacade still carries a usable facade built around the recovered building,
                 // so it is activated just like a full success; every other status returns without
                 // touching the active document.
-                if (result.Result != LoadFileDescription.NoError && result.Result != LoadFileDescription.InvalidFormat)
+                if (result.Result != LoadFileDescription.NoError && result.Result != LoadFileDescription.UnableToRestoreFacade)
                 {
                     return result;
                 }
@@ -158,12 +158,12 @@ namespace UI.BusinessLogic.Managers
                     // No facade segment was read, either because only the building could be
                     // recovered or because the full load lacked a facade. A fresh facade is
                     // wrapped around the recovered building and the result is marked
-                    // InvalidFormat, which OpenFile still activates.
+                    // UnableToRestoreFacade, which OpenFile still activates.
                     if (loadedFacade == null)
                     {
                         logger.Debug("loadedFacade is null!");
                         loadedFacade = new Facade.Facade(data, true);
-                        result.Result = LoadFileDescription.InvalidFormat;
+                        result.Result = LoadFileDescription.UnableToRestoreFacade;
                     }
 
                     // The building has to be registered before ReattachBuilding runs, and the
@@ -176,7 +176,7 @@ namespace UI.BusinessLogic.Managers
                     }
                     catch
                     {
-                        result.Result = LoadFileDescription.InvalidFormat;
+                        result.Result = LoadFileDescription.UnableToRestoreFacade;
                         _facadeLookup.Remove(data);
                         throw;
                     }
@@ -203,12 +203,12 @@ namespace UI.BusinessLogic.Managers
 
                     logger.Error(@"Unable to load project file. Error 7754", exception);
                     result.LoadedFacade = null;
-                    // A status already set by an earlier step, such as InvalidFormat after
+                    // A status already set by an earlier step, such as UnableToRestoreFacade after
                     // ReattachBuilding threw, is kept; only a load that still claimed success is
-                    // turned into CorruptedContents.
+                    // turned into UnableToWrapBuilding.
                     if (result.Result == LoadFileDescription.NoError)
                     {
-                        result.Result = LoadFileDescription.CorruptedContents;
+                        result.Result = LoadFileDescription.UnableToWrapBuilding;
                     }
                 }
                 finally
@@ -228,13 +228,13 @@ namespace UI.BusinessLogic.Managers
                 {
                     // A failed normal load is retried once with rebuild set, which reads only the
                     // MetrologyBuilding segment; a failure during that retry ends here as
-                    // CorruptedContents, so the recursion is at most one level deep.
+                    // UnableToWrapBuilding, so the recursion is at most one level deep.
                     result = await LoadFile(filePath: filePath, true);
                 }
                 else
                 {
                     logger.Error(@"Unable to wrap building.. #209");
-                    result.Result = LoadFileDescription.CorruptedContents;
+                    result.Result = LoadFileDescription.UnableToWrapBuilding;
                 }
 
                 return result;
@@ -316,7 +316,7 @@ namespace UI.BusinessLogic.Managers
                 // including a partial load after Load failed.
                 if (newFacade == null)
                 {
-                    result.Result = LoadFileDescription.InvalidFormat;
+                    result.Result = LoadFileDescription.UnableToRestoreFacade;
                 }
             }
 

@@ -34,8 +34,7 @@ namespace UI.BusinessLogic.Managers
             CloudComponent = 4,
             VectorComponent = 8,
             MeshComponent = 32,
-            CrossSectionCutComponent = 64,
-            Geometry
+            CrossSectionCutComponent = 64
         }
 
         public SelectionManager(IFacade facade)
@@ -56,7 +55,7 @@ namespace UI.BusinessLogic.Managers
 
         #region Selecting DataTreeNodes
 
-        private SelectionMode _selectionMode = SelectionMode.Free;
+        private SelectionMode _selectionMode = SelectionMode.Extended;
         private IDataTreeNode _context;
 
         /// <summary>
@@ -372,7 +371,7 @@ namespace UI.BusinessLogic.Managers
 
                 if (needEvent)
                 {
-                    Events.Fire(SelectionEvents.SelectionPrimaryChanged,
+                    Events.Fire(SelectionEvents.SelectionChanged,
                         new FacadeSelectionPayload {Added = addedNodes, Removed = removedNodes});
                 }
 

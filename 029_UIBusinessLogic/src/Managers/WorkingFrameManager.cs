@@ -47,7 +47,7 @@ namespace UI.BusinessLogic.Managers
             _token?.Dispose();
             _facade.Building.Converter.WorkingFrameToy = toy;
             _token = wrapper.EventManager.Register(ToyVmEvent.Computed, async () => await OnComputedHandler(toy));
-            await Notifier.Fire(WorkingFrameEvents.WorkingFrameSet, toy);
+            await Notifier.Fire(WorkingFrameEvents.Changed, toy);
         }
 
         private IDisposable _token;

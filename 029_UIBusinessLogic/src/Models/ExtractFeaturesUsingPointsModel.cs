@@ -118,7 +118,7 @@ namespace UI.BusinessLogic.Models
                 physicalToyFromFit.WasExtractedFromCad = true;
                 step.ToysToExcludeFromGhosting.Add(physicalToyFromFit);
                 temporaryFeatureVm = ToyViewModelFactory.CreateNewToyVm(physicalToyFromFit, facade);
-                temporaryFeatureVm.VisibilityState = VisibilityState.InStageAutoAddToStageUserCanToggle;
+                temporaryFeatureVm.VisibilityState = VisibilityState.Visible;
                 temporaryFeatureVm.IsSelectable = false; //this prevents it from getting ghosted and extra added to the same stage
             }
             else

@@ -266,13 +266,13 @@ namespace UI.BusinessLogic.Prompting
                 case CadExtractionMode.CurveQuadraticClosestFlattenedSegment:
                 case CadExtractionMode.FaceNormalSelectPointUseExistingFace:
                     // Face-based modes place the marker at the hover position.
-                    return CadHelper.GenerateCadMarker(candidate, extractMode, CadLocationType.HoverPosition);  //use hover pos as exact
+                    return CadHelper.GenerateCadMarker(candidate, extractMode, CadLocationType.Point);  //use hover pos as exact
                 case CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry:
                     if (candidate.ComponentInfo.SubEntity.Entity.TypeOfEntity == CADModelEntity.EntityType.Edge)
                     {
                         CadHelper.HighlightCad( candidate.ComponentInfo);
                     }
-                    return CadHelper.GenerateCadMarker(candidate, CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry, CadLocationType.ExactPosition);
+                    return CadHelper.GenerateCadMarker(candidate, CadExtractionMode.SelectedPointAndNormalOnCADModelUseExactGeometry, CadLocationType.Point);
                 default:
                     return null;
             }

@@ -88,7 +88,7 @@ namespace UI.BusinessLogic.Prompting
 				case CadFaceOperation.Remove:
 					cmd = new DeleteCadFacesCommand( Facade, selections );
 					break;
-				case CadFaceOperation.Copy:
+				case CadFaceOperation.CopyToNewCad:
 					cmd = new CreateCadToyFromFacesCommand( Facade, selections );
 					break;
 			}
@@ -102,7 +102,7 @@ namespace UI.BusinessLogic.Prompting
 		{
 			switch ( operation )
 			{
-				case CadFaceOperation.Copy: return Strings.CopyCadFacesPrompt;
+				case CadFaceOperation.CopyToNewCad: return Strings.CopyCadFacesPrompt;
 				case CadFaceOperation.Remove: return Strings.SelectCadFacesToDeletePrompt;
 				case CadFaceOperation.Reverse: return Strings.SelectCadFacesToReversePrompt;
 				// Unlisted operations get an empty prompt.

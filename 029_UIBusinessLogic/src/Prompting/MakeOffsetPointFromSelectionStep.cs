@@ -72,7 +72,7 @@ namespace UI.BusinessLogic.Prompting
                 // never gets picked itself.
                 _previewPoint = new PointToy() {ObjectColor = Color.FromArgb(128, 255, 255, 255) };
                 _offsetPreviewPointVm = ToyViewModelFactory.CreateNewToyVm(_previewPoint, Facade);
-                _offsetPreviewPointVm.VisibilityState = VisibilityState.AlwaysHidden;
+                _offsetPreviewPointVm.VisibilityState = VisibilityState.Hidden;
                 _offsetPreviewPointVm.IsSelectable = false;
                 _offsetPreviewPointVm.IsGraphicallyHighlighted = true;
                 ToysToExcludeFromGhosting.Add(_previewPoint);
@@ -203,7 +203,7 @@ namespace UI.BusinessLogic.Prompting
 
             if (ptReducibleToy == null)
             {
-                _offsetPreviewPointVm.VisibilityState = VisibilityState.AlwaysHidden;
+                _offsetPreviewPointVm.VisibilityState = VisibilityState.Hidden;
             }
             else
             {

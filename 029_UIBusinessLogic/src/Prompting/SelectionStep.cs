@@ -143,10 +143,10 @@ namespace UI.BusinessLogic.Prompting
                     this.TargetedGraphicsPaneViewModel = this.Facade.MainGraphicsViewModel.GraphicsPaneViewModel;
                 }
 
-                // Any mouse event of this kind registered on the targeted pane cancels the whole
+                // The targeted pane's disposal cancels the whole
                 // prompt. The registration is disposed in OnCleanup; leaving it alive would cancel
                 // later, unrelated prompts.
-                this._graphicsDisposeToken = this.TargetedGraphicsPaneViewModel.EventManager.Register(GraphicsPaneEvent.Mouse, (info) =>
+                this._graphicsDisposeToken = this.TargetedGraphicsPaneViewModel.EventManager.Register(GraphicsPaneEvent.Dispose, (info) =>
                 {
                     Facade.PromptingManager.CancelPrompt();
                 });
@@ -184,7 +184,7 @@ namespace UI.BusinessLogic.Prompting
                 // logic does not also claim the click; the original mode is restored in OnCleanup.
                 if (!AllowMultipleSelection)
                 {
-                    selMgr.SelectionMode = SelectionMode.None;
+                    selMgr.SelectionMode = SelectionMode.Single;
                 }
                 // Selectability is evaluated only after pending building changes are applied, so
                 // view models created by those changes are included.
@@ -206,7 +206,7 @@ namespace UI.BusinessLogic.Prompting
 
                 // We are in a step where we should not be able to switch modes if AllowedSelectionModes is Component
                 // So let's lock it down!
-                if (AllowedSelectionModes > SelectionModes.Geometry)
+                if (AllowedSelectionModes > SelectionModes.Object)
                 {
                     Settings.ApplicationRuntimeState.Instance.InComponentEdit = true;
                     Settings.ApplicationRuntimeState.Instance.CanUserChangeSelectionMode = false;

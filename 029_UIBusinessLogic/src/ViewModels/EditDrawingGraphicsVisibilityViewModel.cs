@@ -75,7 +75,7 @@ namespace UI.BusinessLogic.ViewModels
               newVisibility = VisibilityState.Hidden;
               break;
             case VisibilityState.Hidden:
-            case VisibilityState.PartiallyHidden:
+            case VisibilityState.AncestorHidden:
               newVisibility = VisibilityState.Visible;
               break;
             default:

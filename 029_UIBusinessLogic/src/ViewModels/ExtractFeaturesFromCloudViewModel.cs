@@ -18,11 +18,11 @@ namespace UI.BusinessLogic.ViewModels
         public ExtractFeaturesFromCloudViewModel()
             : base(new WindowParameters(), null, true, true, true, true)
         {
-            // An unreadable or missing saved value falls back to FeaturesOnly.
+            // An unreadable or missing saved value falls back to Cylinder, the settings' default.
             _extractionMode = Enum.TryParse(OverwriteSettingsProfile<ApplicationSettings>.Instance.ExtractFromCloudMode,
                                             out ExtractionMode exMode)
                                   ? exMode
-                                  : ExtractionMode.FeaturesOnly;
+                                  : ExtractionMode.Cylinder;
         }
 
         protected override System.Action PreviewShow => () =>

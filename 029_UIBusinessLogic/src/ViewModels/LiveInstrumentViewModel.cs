@@ -503,7 +503,7 @@ namespace UI.BusinessLogic.ViewModels
         /// scanner that is not inactive, and begin/end-scan support.
         /// </summary>
         public bool MeasureButtonIsEnabled => (HasProbing && MeasureMode != InstrumentMeasurementType.Scan && CanAcceptMeasureStopMeasureCommands)
-                                              || (HasScanning && MeasureMode == InstrumentMeasurementType.Scan && ScannerStatus != ScanMode.ScanModeInactive && CanAcceptBeginEndScanCommands)
+                                              || (HasScanning && MeasureMode == InstrumentMeasurementType.Scan && ScannerStatus != ScanMode.Available && CanAcceptBeginEndScanCommands)
                                               ;
 
         public bool ScanningIsActive => ScannerStatus == ScanMode.Active;
@@ -925,7 +925,7 @@ namespace UI.BusinessLogic.ViewModels
             SetupScanFilterProfile();
             // Scanner status is reset from whether a scan filter profile exists. A Scanning state
             // is dropped whenever actions are rewrapped.
-            ScannerStatus = HasScanning ? ScanMode.Active : ScanMode.ScanModeInactive;
+            ScannerStatus = HasScanning ? ScanMode.Active : ScanMode.Available;
         }
 
         private void SetupProbingProfiles(InstrumentAction instrumentAction = null)
@@ -1189,7 +1189,7 @@ namespace UI.BusinessLogic.ViewModels
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     InstrumentStatusBindable.SetCurrentState(InstrumentState.UserActionRequired);
                     var toast = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Waiting_for_Instrument__ + InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(), args.hudStat,
-                        ToastSeverity.InProgress);
+                        ToastSeverity.Status);
                     InstToyVM.ShowToast(toast);
                     break;
                 case hudStatusType.HudStatusWaitingForEUserCanceled:
@@ -1216,9 +1216,9 @@ namespace UI.BusinessLogic.ViewModels
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUserNoInput);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUser);
                     break;
-                case hudStatusType.HudStatusConnectedIdle:
-                    InstrumentStatusBindable.SetCurrentState(InstrumentState.Idle);
-                    // The connected-idle state marks the probe as being searched for. Only a
+                case hudStatusType.ready:
+                    InstrumentStatusBindable.SetCurrentState(InstrumentState.Normal);
+                    // The ready state marks the probe as being searched for. Only a
                     // search-completed packet clears the flag.
                     SearchingForProbe = true;
                     break;
@@ -1227,7 +1227,7 @@ namespace UI.BusinessLogic.ViewModels
                     break;
                 case hudStatusType.HudStatusScanning:
                     PerformingMeasurement = true;
-                    InstrumentStatusBindable.SetCurrentState(InstrumentState.ScanningInProcess);
+                    InstrumentStatusBindable.SetCurrentState(InstrumentState.Measuring);
                     break;
                 case hudStatusType.measuring:
                     PerformingMeasurement = true;
@@ -1252,7 +1252,7 @@ namespace UI.BusinessLogic.ViewModels
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUserNoInput);
                     InstToyVM.RemoveToast(hudStatusType.HudStatusWaitingForEUser);
                     break;
-                case hudStatusType.HudStatusMeasurementDone:
+                case hudStatusType.measureStopped:
                     //done with the measurement transactions
                     //but if we set this to false during scanning, it may get tapped many times during old points being melted or what not.
                     PerformingMeasurement = false;
@@ -1262,7 +1262,7 @@ namespace UI.BusinessLogic.ViewModels
                     InstToyVM.RemoveToast(hudStatusType.HudStatusApplyingPreset);
                     var currentStatusMessage = new InstrumentStatusShowToastPayload(InstToyVM, Strings.Precondition__ + InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(),
                         args.hudStat,
-                        ToastSeverity.InProgress);
+                        ToastSeverity.Status);
                     InstToyVM.ShowToast(currentStatusMessage);
                     break;
                 case hudStatusType.warning:
@@ -1287,11 +1287,11 @@ namespace UI.BusinessLogic.ViewModels
                     // its earlier toasts are just cleared.
                     if (args.generalStatusMsg?.Length > 0)
                     {
-                        var message1 = new InstrumentStatusShowToastPayload(InstToyVM, InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(), args.hudStat, ToastSeverity.Info);
+                        var message1 = new InstrumentStatusShowToastPayload(InstToyVM, InstToyVM.Name.BindableText, args.generalStatusMsg.Translate(), args.hudStat, ToastSeverity.Notification);
                         InstToyVM.ShowToast(message1);
                     }
                     break;
-                case hudStatusType.HudStatusNone:
+                case hudStatusType.unknown:
                     break;
             }
 
@@ -1407,7 +1407,7 @@ namespace UI.BusinessLogic.ViewModels
                     UpdateScannerProperties();
                     break;
                 case InstPakScanSignal.Signal.ScannerOff:
-                    ScannerStatus = ScanMode.ScanModeInactive;
+                    ScannerStatus = ScanMode.Available;
                     MeasureMode = InstrumentMeasurementType.Probe;
                     UpdateScannerProperties();
                     break;
@@ -1430,7 +1430,7 @@ namespace UI.BusinessLogic.ViewModels
 
         private async Task OnInstPakPointScan(InstInterfacePakPointScanSignal pak)
         {
-            if (LiveInstrument.LastPointScanSignal == InstPakPointScanSignal.Signal.Dots)
+            if (LiveInstrument.LastPointScanSignal == InstPakPointScanSignal.Signal.ScanStarted)
             {
                 MeasureMode = InstrumentMeasurementType.Dimension;
             }
@@ -1690,13 +1690,13 @@ namespace UI.BusinessLogic.ViewModels
                     ExclamationShowToastPayload exclamMsg = null;
                     switch (collar.RejectionReason)
                     {
-                        case MeasurementRejectionReason.DoesNotCollar:
+                        case MeasurementRejectionReason.RmsExceeded:
                             // The cast throws when the payload of a collar rejection is not a
                             // boxed double.
                             var collarAmt = (double)collar.Payload;
                             MeasurementSampling = new MeasurementSamplingViewModel(Facade, collarAmt, true);
                             break;
-                        case MeasurementRejectionReason.IncorrectTargetType:
+                        case MeasurementRejectionReason.TargetInvalid:
                             exclamMsg = new ExclamationShowToastPayload(Strings.MeasurementTargetInvalidForMeasurementType, ToastSeverity.Warning);
                             break;
                         case MeasurementRejectionReason.OutsideOfGuideTolerance:

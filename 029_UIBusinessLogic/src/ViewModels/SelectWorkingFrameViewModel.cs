@@ -109,7 +109,7 @@ namespace UI.BusinessLogic.ViewModels
 
             if (Facade != null)
             {
-                _computedToken = Facade.WorkingFrameManager.Notifier.Register(WorkingFrameEvents.WorkingFrameUpdated, async _ =>
+                _computedToken = Facade.WorkingFrameManager.Notifier.Register(WorkingFrameEvents.Computed, async _ =>
                 {
                     // Only requests a refresh; the property notifications happen later in
                     // ProcessorRefresh.

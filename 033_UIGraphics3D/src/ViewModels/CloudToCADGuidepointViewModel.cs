@@ -156,12 +156,12 @@ namespace UI.Graphics3D.ViewModels
 
         public LocationOnCADMarker UpdateCADHoverMarker(ICadComponentSelection cadSelection)
         {
-            LocationOnCADMarker cadMarker = Facade.CadHelper.GenerateCadMarker(cadSelection, CadExtractionMode.Point, CadLocationType.HoverPosition);
+            LocationOnCADMarker cadMarker = Facade.CadHelper.GenerateCadMarker(cadSelection, CadExtractionMode.Point, CadLocationType.Point);
             HoverCadMarker.CadInfo = cadMarker.CadInfo;
             HoverCadMarker.Normal = cadMarker.Normal;
             HoverCadMarker.Pt = cadMarker.Pt;
             HoverCadMarker.ShowOnMouseOver = true;
-            HoverCadMarker.Type = CadLocationType.HoverPosition;
+            HoverCadMarker.Type = CadLocationType.Point;
             return HoverCadMarker;
         }
 

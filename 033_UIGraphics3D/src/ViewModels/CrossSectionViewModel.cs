@@ -397,7 +397,7 @@ namespace UI.Graphics3D.ViewModels
                 };
                 _refreshToken?.Dispose();
                 // A finished refresh of the cut's view model triggers a refresh of this pane's bound values.
-                _refreshToken = CutToyVm.EventManager.Register(ToyVmEvent.Refreshed, () =>
+                _refreshToken = CutToyVm.EventManager.Register(ToyVmEvent.Refresh, () =>
                {
                    Facade.RequestRefresh(this);
                });

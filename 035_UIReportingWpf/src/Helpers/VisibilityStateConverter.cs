@@ -17,11 +17,8 @@ namespace UI.Reporting.Wpf.Helpers
             switch (value as VisibilityState?)
             {
                 case VisibilityState.Visible:
-                case VisibilityState.VisibleOnly:
-                case VisibilityState.VisibleBW:
                 case VisibilityState.VisibleButLocked:
                 case VisibilityState.PartiallyVisible:
-                case VisibilityState.AlwaysShow:
                 case null:
                     return Visibility.Visible;
                 default:

@@ -37,7 +37,7 @@ namespace UI.Reporting.Wpf.ViewModels
             // Any property change on any selected item asks the facade to refresh this view model,
             // so shared values follow edits made elsewhere.
             foreach (var item in _selectedItems)
-                _toks.Add(item?.EventManager.Register(ToyVmEvent.Refreshed, () =>
+                _toks.Add(item?.EventManager.Register(ToyVmEvent.Refresh, () =>
                 {
                     _facade.RequestRefresh(this);
                 }));

@@ -91,8 +91,8 @@ namespace UI.Reporting.Wpf.ViewModels {
                 // In read-only mode the item list is built once and never tracks later changes or
                 // removal.
                 if (!readOnly) {
-                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.ToyChangedEvent, BuildItemList));
-                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.Deleted, CleanUp));
+                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.Refresh, BuildItemList));
+                    _toks.Add(ViewModel.EventManager.Register(ToyVmEvent.Dispose, CleanUp));
                 }
             }
         }

@@ -22,9 +22,6 @@ namespace FennoVan.Core.Data.Features
     PolyLine,
     PolySurface,
     Slot,
-    Sphere,
-    Volume,
-    Area,
-    SlotedHexagon
+    Sphere
   }
 }

@@ -8,7 +8,6 @@ namespace FennoVan.Core.Data.Primitives
     Square,
     Round,
     Outer,
-    Circular,
     Arc,
     Linear
   }

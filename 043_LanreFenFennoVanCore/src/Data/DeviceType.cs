@@ -22,9 +22,6 @@ namespace LanreFen.FennoVan.Core.Data
         MagnetDirect,
         RMP,
         Gimbal,
-        TrackerAlrinor,
-        AlrinorTScan,
-        AlrinorTMac,
-        TrackerAlrinorTwoTb
+        TrackerAlrinor
     }
 }

@@ -44,9 +44,9 @@ namespace IN_UserScripts.Actions
                 return;
 
             Items = cmd.Toys?.Select(t => t.Wrap()).ToList();
-            // Both Hidden and HiddenAbsolute read back as not visible; any other state reads as
+            // Both Hidden and NotApplicable read back as not visible; any other state reads as
             // visible.
-            Visible = cmd.DesiredVisibilityState != VisibilityState.Hidden && cmd.DesiredVisibilityState != VisibilityState.HiddenAbsolute;
+            Visible = cmd.DesiredVisibilityState != VisibilityState.Hidden && cmd.DesiredVisibilityState != VisibilityState.NotApplicable;
         }
     }
 }

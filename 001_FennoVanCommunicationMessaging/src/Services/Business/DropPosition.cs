@@ -9,13 +9,6 @@ namespace FennoVan.Communication.Messaging.Services.Business
         /// Before and After place the item next to the target at the same level; Inside makes it a
         /// child.
         /// </summary>
-        Inside, Before, After,
-        Into,
-        InsideLast,
-        None,
-        Above,
-        Within,
-        Child,
-        Parent
+        Inside, Before, After
     }
 }

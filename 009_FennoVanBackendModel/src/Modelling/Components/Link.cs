@@ -230,12 +230,12 @@ namespace FennoVan.Backend.Model.Modelling.Components
                 switch (dropPosition)
                 {
                     // If this is a child, put new child as child.
-                    case DropPosition.Child:
+                    case DropPosition.Inside:
                         this.Add(link);
                         return;
 
                     // If this is a parent, put new child before us.
-                    case DropPosition.Parent:
+                    case DropPosition.Before:
                         // The root has no ParentLink to insert under, so the model itself swaps
                         // its root.
                         if (this.IsRoot)

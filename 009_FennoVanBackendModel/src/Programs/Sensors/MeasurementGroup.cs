@@ -77,7 +77,7 @@ namespace FennoVan.Backend.Model.Programs.Sensors
         public
  override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            if (dropPosition == DropPosition.Into && dropItems.Count == 1)
+            if (dropPosition == DropPosition.Inside && dropItems.Count == 1)
             {
                 if (dropItems[0] is FennoVan.Backend.Model.Sensors.Sensor sensor)
                 {
@@ -86,7 +86,7 @@ namespace FennoVan.Backend.Model.Programs.Sensors
                 }
             }
             // An empty drop list also passes TrueForAll, so it adds nothing and returns.
-            if (dropPosition == DropPosition.Into && dropItems.TrueForAll(item => item is Feature || item is Calibrations.Calibration))
+            if (dropPosition == DropPosition.Inside && dropItems.TrueForAll(item => item is Feature || item is Calibrations.Calibration))
             {
                 Associations.AddRange(dropItems);
                 return;

@@ -60,7 +60,7 @@ namespace FennoVan.Backend.Model.Programs.Sensors
         public
  override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            if (dropPosition == DropPosition.Into && dropItems.Count == 1)
+            if (dropPosition == DropPosition.Inside && dropItems.Count == 1)
             {
                 if (dropItems.First() is Sensor sensor)
                 {

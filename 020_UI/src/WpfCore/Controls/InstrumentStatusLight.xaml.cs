@@ -64,8 +64,7 @@ namespace UI.WpfCore.Controls
 
             switch (status)
             {
-                // Idle and Error use the same red palette as Disconnected.
-                case InstrumentState.Idle:
+                // Error uses the same red palette as Disconnected.
                 case InstrumentState.Error:
                     control.Color1.Color = Color.FromRgb(225, 126, 45);
                     control.Color2.Color = Color.FromRgb(250, 36, 36);

@@ -155,7 +155,7 @@ namespace UI.WpfCore.ViewModels
 
                         // The toast reports only CADToy selections; other selected objects are
                         // skipped without counting.
-                        var showToastPayload = new ShowToastPayload("Finished", $"Exported {exportCount} CAD Models to Desktop folder", ToastSeverity.Info);
+                        var showToastPayload = new ShowToastPayload("Finished", $"Exported {exportCount} CAD Models to Desktop folder", ToastSeverity.Notification);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     }
                     catch (Exception e)
@@ -221,7 +221,7 @@ namespace UI.WpfCore.ViewModels
                 {
                     // A fresh object as ToastID lets the kill event target exactly this toast,
                     // published right after the show.
-                    var payload = new ShowToastPayload("Testing", "testing", ToastSeverity.Info)
+                    var payload = new ShowToastPayload("Testing", "testing", ToastSeverity.Notification)
                     {
                         ToastID = new object()
                     };
@@ -485,7 +485,7 @@ namespace UI.WpfCore.ViewModels
                         var sp = new ShowToastPayload(
                             "Took out the Trash",
                             $"Garbage Collection completed in {sw.Elapsed.TotalMilliseconds} ms",
-                            ToastSeverity.Info);
+                            ToastSeverity.Notification);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(sp);
                     }
                 });
@@ -545,7 +545,7 @@ namespace UI.WpfCore.ViewModels
                         successCount++;
                     }
 
-                    var showToastPayload = new ShowToastPayload("Save Completed", $"Saved {successCount} graphics diagnostic files", ToastSeverity.Info);
+                    var showToastPayload = new ShowToastPayload("Save Completed", $"Saved {successCount} graphics diagnostic files", ToastSeverity.Notification);
                     Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                 });
             }
@@ -592,7 +592,7 @@ namespace UI.WpfCore.ViewModels
                         }
                     });
 
-                    var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported Job Data to CAD File", ToastSeverity.Info);
+                    var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported Job Data to CAD File", ToastSeverity.Notification);
                     Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                 });
             }
@@ -625,7 +625,7 @@ namespace UI.WpfCore.ViewModels
                             ExportToCADFileCommand exportCommand = new ExportToCADFileCommand(Facade, Path.GetFileName(Facade.FilePathForDisplay), exportFP, exportItems, Facade.Settings.UnitsProfile.UnitsProfile);
 
                             await exportCommand.Run();
-                            var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported to " + exportFormat, ToastSeverity.Info);
+                            var showToastPayload = new ShowToastPayload("Export to CAD Completed", "Exported to " + exportFormat, ToastSeverity.Notification);
                             Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                         }
                     });
@@ -823,7 +823,7 @@ namespace UI.WpfCore.ViewModels
                         } 
                     });
 
-                    var toastPayload = new ShowToastPayload("Export Local Cloud Data", $"Exported {numPointsExported} points in {numCloudsExported} clouds", ToastSeverity.Info);
+                    var toastPayload = new ShowToastPayload("Export Local Cloud Data", $"Exported {numPointsExported} points in {numCloudsExported} clouds", ToastSeverity.Notification);
                     Aggregator.GetEvent<ShowToastEvent>().Publish(toastPayload);
                 });
             }
@@ -839,7 +839,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         Facade.PauseBuildingChangeProcessor();
 
-                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Paused", "Change Processor Paused", ToastSeverity.Info); 
+                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Paused", "Change Processor Paused", ToastSeverity.Notification); 
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     });
                 });
@@ -856,7 +856,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         Facade.ResumeBuildingChangeProcessor();
 
-                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Resumed", "Change Processor Resumed", ToastSeverity.Info);
+                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Resumed", "Change Processor Resumed", ToastSeverity.Notification);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     });
                 });
@@ -897,7 +897,7 @@ namespace UI.WpfCore.ViewModels
             {
                 return new DelegateCommand(async () =>
                 {
-                    var showToastPayload = new ShowToastPayload("Testing Testing", "Lorem ipsum dolor sit amet, quo bonorum splendide urbanitas id, eum at primis torquatos, no mel stet omnes deleniti. Pri cu repudiare iracundia, vix cu accusam consectetuer. Usu ad iudico dolore nostrud, at sit tota voluptatum definitionem.", ToastSeverity.Info);
+                    var showToastPayload = new ShowToastPayload("Testing Testing", "Lorem ipsum dolor sit amet, quo bonorum splendide urbanitas id, eum at primis torquatos, no mel stet omnes deleniti. Pri cu repudiare iracundia, vix cu accusam consectetuer. Usu ad iudico dolore nostrud, at sit tota voluptatum definitionem.", ToastSeverity.Notification);
                     showToastPayload.ToastIcon = "CylinderIcon";
                     showToastPayload.ToastColor = "WarningBrush";
                     showToastPayload.ToastIconHeight = 22;
@@ -929,7 +929,7 @@ namespace UI.WpfCore.ViewModels
                         // every selected object.
                         Facade?.GraphicsPaneMgr?.UpdateGraphicsForObjects(selected, 999);
 
-                        var showToastPayload = new ShowToastPayload("Update Requested", $"Requested graphical update for {selected.Count} selected objects", ToastSeverity.Info);
+                        var showToastPayload = new ShowToastPayload("Update Requested", $"Requested graphical update for {selected.Count} selected objects", ToastSeverity.Notification);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     }
                     else
@@ -968,7 +968,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         Facade.AdjustBuildingChangeProcessorDelay(ProcessorMillisecondsDelay);
 
-                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Delay", $"Change Processor Delay set to {ProcessorMillisecondsDelay} milliseconds.", ToastSeverity.Info);
+                        var showToastPayload = new ShowToastPayload("BuildingChangeProcessor Delay", $"Change Processor Delay set to {ProcessorMillisecondsDelay} milliseconds.", ToastSeverity.Notification);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);
                     });
                 });
@@ -1873,7 +1873,7 @@ namespace UI.WpfCore.ViewModels
                                     var settings = new VectorGroupSettings()
                                     {
                                         Magnification = 2.0,
-                                        GraphicType = VectorGraphicType.Arrow,
+                                        GraphicType = VectorGraphicType.Spike,
                                         LineThickness = 2
                                     };
                                     vectorGroupVm.VectorGroupSettings = settings;

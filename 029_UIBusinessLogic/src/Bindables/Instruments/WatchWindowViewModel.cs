@@ -187,7 +187,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 _instrumentToken?.Dispose();
                 // Deleting the instrument closes this window; the previous instrument's
                 // subscription is released first.
-                _instrumentToken = InstToyVm?.EventManager.Register(ToyVmEvent.ToyDeleted, () => WatchWindowManager.CloseWatchWindow(this));
+                _instrumentToken = InstToyVm?.EventManager.Register(ToyVmEvent.Dispose, () => WatchWindowManager.CloseWatchWindow(this));
 
                 ProcessProbeUpdate();
             }

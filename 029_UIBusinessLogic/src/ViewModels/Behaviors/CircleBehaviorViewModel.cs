@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors
 			var crits = base.GetDefaultCriteria();
             // Circle defaults: form, cylindricity, concentricity, diameter and radius, all
             // switched on.
-            crits.Add(Type.CircleForm, true);
+            crits.Add(Type.Circularity, true);
             crits.Add(Type.Cylindricity, true);
             crits.Add(Type.Concentricity, true);
             crits.Add(Type.Diameter, true);

@@ -27,10 +27,10 @@ namespace UI.BusinessLogic.ViewModels.Behaviors
 			// Same base-plus-add pattern as the circle model, with cone angle in place of diameter
 			// and radius.
 			var crits = base.GetDefaultCriteria();
-            crits.Add(Type.CircleForm, true);
+            crits.Add(Type.Circularity, true);
             crits.Add(Type.Cylindricity, true);
             crits.Add(Type.Concentricity, true);
-            crits.Add(Type.ConeAngle, true);
+            crits.Add(Type.IncludedAngle, true);
 			return crits;
 		}
 	}

@@ -139,7 +139,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
                 var deviation = ((CriteriaGDT)Criteria.Criteria).AmountOut;
                 if (!deviation.HasValue)
                 {
-                    return CriteriaDeviationState.CapabilityUnavailable;
+                    return CriteriaDeviationState.NoValue;
                 }
                 // Compared against zero with a tolerance so rounding noise does not flag an
                 // in-tolerance check as out.

@@ -457,14 +457,14 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 
 				var tol = Criteria?.Tolerance;
 
-				// Tolerance is null or inactive: the result is NoTol, not Failed.
+				// Tolerance is null or inactive: the result is NoTolerance, not OutOfTolerance.
 				if (tol?.IsActive() != true) return CriteriaDeviationState.NoTolerance;
 
-                // Passed means the amount outside the tolerance is zero within floating-point
+                // InTolerance means the amount outside the tolerance is zero within floating-point
                 // tolerance. Any nonzero amount out is Failed.
-                if (tol.EvaluateAmountOut(delta.Value).IsZeroWithinTolerance()) return CriteriaDeviationState.Passed;
+                if (tol.EvaluateAmountOut(delta.Value).IsZeroWithinTolerance()) return CriteriaDeviationState.InTolerance;
 
-				return CriteriaDeviationState.Failed;
+				return CriteriaDeviationState.OutOfTolerance;
 			}
 		}
 

@@ -407,7 +407,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
                     // When any item in a multi-item view is removed, the whole set is rebuilt. The
                     // handler reads the Items property when it fires, not the list captured now,
                     // so it rebuilds from whatever set is current at that moment.
-                    var tok = item.EventManager.Register(ToyVmEvent.Removed, () =>
+                    var tok = item.EventManager.Register(ToyVmEvent.Dispose, () =>
                     {
                         _queue.Enqueue(new RebuildPacket(Items));
                     });

@@ -276,15 +276,15 @@ namespace UI.BusinessLogic.ViewModels.Criteria
         {
             get
             {
-                // Merges the states by priority: Tolerance beats InToleranceGood, which beats
-                // InToleranceWarning, which beats None. One out-of-tolerance item marks the whole
-                // row. An empty list gives None.
+                // Merges the states by priority: OutOfTolerance beats InTolerance, which beats
+                // InToleranceWarning, which beats NoValue. One out-of-tolerance item marks the whole
+                // row. An empty list gives NoValue.
                 var states = SourceItems.Select(si => si.CriteriaDeviationState).ToList();
-                if (states.Any(s => s == CriteriaDeviationState.Tolerance))
-                    return CriteriaDeviationState.Tolerance;
+                if (states.Any(s => s == CriteriaDeviationState.OutOfTolerance))
+                    return CriteriaDeviationState.OutOfTolerance;
 
-                if (states.Any(s => s == CriteriaDeviationState.InToleranceGood))
-                    return CriteriaDeviationState.InToleranceGood;
+                if (states.Any(s => s == CriteriaDeviationState.InTolerance))
+                    return CriteriaDeviationState.InTolerance;
 
                 if (states.Any(s => s == CriteriaDeviationState.InToleranceWarning))
                     return CriteriaDeviationState.InToleranceWarning;

@@ -20,7 +20,7 @@ namespace UI.BusinessLogic.ViewModels.Toasts
             if (converter == null)
                 return;
 
-            Severity = ToastSeverity.Info;
+            Severity = ToastSeverity.Notification;
             // The alignment itself is the toast ID, so toasts for the same alignment share one ID.
             ToastID = alignment;
             ToastIcon = "AlignmentIcon";

@@ -13,7 +13,7 @@ namespace UI.BusinessLogic.ViewModels.Toasts
             ToastMessage = notice;
             ToastTitle = Strings.Circular_Dependency_Blocked_;
             // Shown at fatal-error severity with the base icon and color defaults.
-            Severity = ToastSeverity.FatalError;
+            Severity = ToastSeverity.Error;
         }
     }
 }

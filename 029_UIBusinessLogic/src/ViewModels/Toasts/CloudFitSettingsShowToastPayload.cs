@@ -11,7 +11,7 @@ namespace UI.BusinessLogic.ViewModels.Toasts
         public CloudFitSettingsShowToastPayload(IFacade facade, FitResults fitResults, string toastTitle, string toastMessage)
             : base()
         {
-            Severity = ToastSeverity.Info;
+            Severity = ToastSeverity.Notification;
             ToastID = fitResults;
             ToastIcon = "CloudIcon";
             ToastDuration = TimeSpan.FromSeconds(3);

@@ -116,7 +116,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		{
 			if (Toy is null) return;
 
-			_visibilityChangeToken = Toy.GetData()?.GetViewModel(Facade)?.EventManager.Register(ToyVmEvent.VisibilityChanged,
+			_visibilityChangeToken = Toy.GetData()?.GetViewModel(Facade)?.EventManager.Register(ToyVmEvent.Visibility,
 				() =>
 				{
 					_gfxPaneMgr?.UpdateGraphicsForObjects(this.Yield(), 999);

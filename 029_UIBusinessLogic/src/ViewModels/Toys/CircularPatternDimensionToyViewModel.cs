@@ -227,7 +227,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             var ret = CriteriaSetViewModel.GlobalDefaultCriteria();
 
             ret.Add(Type.Position, true);
-            ret.Add(Type.Angle, true);
+            ret.Add(Type.PatternAngles, true);
             ret.Add(Type.Diameter, true);
             ret.Add(Type.Radius, true);
             ret.Add(Type.CylV2, true);

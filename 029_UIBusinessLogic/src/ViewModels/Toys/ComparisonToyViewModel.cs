@@ -62,7 +62,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         {
             // A newly created comparison shows on the HUD. A loaded one keeps whatever state the
             // base class restores.
-            _visibilityState = UI.Interfaces.Data.VisibilityState.HUD;
+            _visibilityState = UI.Interfaces.Data.VisibilityState.Visible;
         }
         
         public override string IconResource => "ComparisonIcon";

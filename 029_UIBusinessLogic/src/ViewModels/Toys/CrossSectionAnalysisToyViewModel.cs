@@ -89,7 +89,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         {
             get => _vectorGroupSettings ?? (_vectorGroupSettings = new VectorGroupSettings()
             {
-                GraphicType = VectorGraphicType.Arrow,
+                GraphicType = VectorGraphicType.Spike,
                 Magnification = 25d
             });
         }

@@ -63,7 +63,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         public DataFieldsToyViewModel(DataFieldsToy toy, IFacade facade)
-            : base(toy, facade, VisibilityState.ShowByDefault)
+            : base(toy, facade, VisibilityState.Visible)
         {
             CustomFields = new GarsaliaThreadSafeList<IRtbCustomField>();
         }

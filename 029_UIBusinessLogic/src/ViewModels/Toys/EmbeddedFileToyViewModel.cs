@@ -26,7 +26,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// <summary>
         /// Embedded files are hidden in the tree by default, unlike folders and data fields.
         /// </summary>
-        public EmbeddedFileToyViewModel(EmbeddedFileToy fileToy, IFacade facade) : base(fileToy, facade, VisibilityState.HideByDefault)
+        public EmbeddedFileToyViewModel(EmbeddedFileToy fileToy, IFacade facade) : base(fileToy, facade, VisibilityState.Hidden)
         {
         }
 

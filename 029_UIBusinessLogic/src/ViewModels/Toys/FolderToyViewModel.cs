@@ -42,7 +42,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         public FolderToyViewModel(Node toy, IFacade facade) : 
-            base(toy, facade, VisibilityState.ShowByDefault)
+            base(toy, facade, VisibilityState.Visible)
         {
             Name.OnUserChanged = () =>
             {

@@ -58,7 +58,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         {
             // The header is a lambda, so it is worked out again from the current method each time
             // it is shown, not fixed at construction.
-            FrameFeaturesContainer.HeaderString = () => SettingsCopy.DesiredMethod == FrameWizardBehaviorSettings.FrameWizardMethod.AutoLevel ? Strings.Primary_Secondary_Tertiary_Features : Strings.Object_and_Origin;
+            FrameFeaturesContainer.HeaderString = () => SettingsCopy.DesiredMethod == FrameWizardBehaviorSettings.FrameWizardMethod.FromAxes ? Strings.Primary_Secondary_Tertiary_Features : Strings.Object_and_Origin;
         }
 
         public override string IconResource
@@ -184,16 +184,16 @@ namespace UI.BusinessLogic.ViewModels.Toys
             {
                 if (_inputsBindable != null) return _inputsBindable;
 
-                // Only two methods are handled. For any other method the property stays null and
+                // Only FromAxes and FromObject are handled. For any other method the property stays null and
                 // is built again on every read.
                 switch (SettingsCopy.DesiredMethod)
                 {
-                    case FrameWizardBehaviorSettings.FrameWizardMethod.AutoLevel:
+                    case FrameWizardBehaviorSettings.FrameWizardMethod.FromAxes:
                     {
                         _inputsBindable = new FrameConstructionFromAxesBindable(Facade, this);
                         break;
                     }
-                    case FrameWizardBehaviorSettings.FrameWizardMethod.DatumObjectAndOrigin:
+                    case FrameWizardBehaviorSettings.FrameWizardMethod.FromObject:
                     {
                         _inputsBindable = new FrameConstructionFromObjectBindable(Facade, this);
                         break;
@@ -248,7 +248,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                         DataSource = () => FrameSettings.ProjectOriginToPrimaryPlane,
                         OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, FrameSettings, nameof(FrameSettings.ProjectOriginToPrimaryPlane), _projectToPrimaryDisplay.BuildingValue, Toy),
                         EnabledCheck = () => IsAlignmentActive,
-                        VisibilityCheck = () => FrameSettings.DesiredMethod == FrameWizardBehaviorSettings.FrameWizardMethod.AutoLevel
+                        VisibilityCheck = () => FrameSettings.DesiredMethod == FrameWizardBehaviorSettings.FrameWizardMethod.FromAxes
                     };
                 return _projectToPrimaryDisplay;
             }
@@ -274,7 +274,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                         DataSource = () => FrameSettings.OffsetOriginInSecondaryAndTertiaryDirectionForPlaneLinePoint,
                         OnUserChanged = () => new SetPropertyOrFieldCommand(Facade, FrameSettings, nameof(FrameSettings.OffsetOriginInSecondaryAndTertiaryDirectionForPlaneLinePoint), _projectToCornerDisplay.BuildingValue, Toy),
                         EnabledCheck = () => IsAlignmentActive,
-                        VisibilityCheck = () => FrameSettings.DesiredMethod == FrameWizardBehaviorSettings.FrameWizardMethod.AutoLevel
+                        VisibilityCheck = () => FrameSettings.DesiredMethod == FrameWizardBehaviorSettings.FrameWizardMethod.FromAxes
                     };
                 return _projectToCornerDisplay;
             }

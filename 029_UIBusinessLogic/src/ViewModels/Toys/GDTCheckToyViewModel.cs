@@ -34,7 +34,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         public GDTCheckToyViewModel(GDTCheckToy checkToy, IFacade facade)
-            : base(checkToy, facade, VisibilityState.AlwaysShow)
+            : base(checkToy, facade, VisibilityState.Visible)
         {
         }
 

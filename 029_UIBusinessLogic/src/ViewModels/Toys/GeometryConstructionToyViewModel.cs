@@ -204,7 +204,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             List<GARSALIA.Data.Metrology.Criteria.Type> typesToHide = new List<GARSALIA.Data.Metrology.Criteria.Type>();
             if (Toy.Behavior.EvaluatesToMethod(ConstructionMethod.Target))
             {
-                typesToHide.Add(GARSALIA.Data.Metrology.Criteria.Type.FitError);
+                typesToHide.Add(GARSALIA.Data.Metrology.Criteria.Type.MaxFitError);
             }
 
             return typesToHide;
@@ -495,7 +495,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        public ToleranceDouble GetToleranceDouble => ToleranceHelper.GetOrCreateTolerance(CriteriaSource, GARSALIA.Data.Metrology.Criteria.Type.FitError, ApplicationSettings.Instance.FeatureFitTolerance);
+        public ToleranceDouble GetToleranceDouble => ToleranceHelper.GetOrCreateTolerance(CriteriaSource, GARSALIA.Data.Metrology.Criteria.Type.MaxFitError, ApplicationSettings.Instance.FeatureFitTolerance);
 
         /// <summary>
         /// Does nothing while there is no toy; otherwise the fit error tolerance is created if

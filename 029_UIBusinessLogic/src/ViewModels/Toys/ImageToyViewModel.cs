@@ -38,7 +38,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		#endregion SERIALIZATION
 
-		public ImageToyViewModel(ImageToy toy, IFacade facade) : base(toy, facade, VisibilityState.VMV_OnInitialDataTablePopulate)
+		public ImageToyViewModel(ImageToy toy, IFacade facade) : base(toy, facade, VisibilityState.Visible)
 		{
 		}
 

@@ -659,7 +659,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             GarsaliaLightVmBase.Aggregator.GetEvent<InstrumentConnectedEvent>().Publish(
                 new InstrumentConnectedPayload { InstrumentToyVm = this, Connected = true });
 
-            EventManager.Fire(ToyVmEvent.ConnectionChanged);
+            EventManager.Fire(ToyVmEvent.Connected);
         }
 
         public bool Connect(out ConnectionAttributes connectionAttributes, out StatusChangedEventArgs statusChangedEventArgs)

@@ -103,7 +103,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
             else if (hasMeasurements)
             {
-                return MeasurementTargetToleranceState.Valid;
+                return MeasurementTargetToleranceState.MeasurementsNoTol;
             }
             else
             {

@@ -50,7 +50,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			base.GetObjectData(info, context);
 		}
 
-		public MeshMakerToyViewModel(MeshMaker toy, IFacade facade) : base(toy, facade, VisibilityState.Everything)
+		public MeshMakerToyViewModel(MeshMaker toy, IFacade facade) : base(toy, facade, VisibilityState.Visible)
 		{
 		}
 

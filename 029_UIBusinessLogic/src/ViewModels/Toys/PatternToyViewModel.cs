@@ -50,7 +50,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			base.GetObjectData(info, context);
 		}
 
-		public PatternToyViewModel(PatternToy toy, IFacade facade) : base(toy, facade, VisibilityState.Everything)
+		public PatternToyViewModel(PatternToy toy, IFacade facade) : base(toy, facade, VisibilityState.Visible)
 		{
 		}
 

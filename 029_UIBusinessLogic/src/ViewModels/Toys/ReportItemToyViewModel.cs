@@ -31,7 +31,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         public ReportItemToyViewModel(ReportItemToy toy, IFacade facade) :
-            base(toy, facade, VisibilityState.CollectionItem)
+            base(toy, facade, VisibilityState.Visible)
         {
         }
 

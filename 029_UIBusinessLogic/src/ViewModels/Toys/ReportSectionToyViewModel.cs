@@ -33,7 +33,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         public ReportSectionToyViewModel(ReportSectionToy toy, IFacade facade) : 
-            base(toy, facade, VisibilityState.CollectionItem)
+            base(toy, facade, VisibilityState.Visible)
         {
             CommonInit();
         }

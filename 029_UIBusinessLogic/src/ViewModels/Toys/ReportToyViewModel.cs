@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         
         public ReportToyViewModel(ReportToy toy, IFacade facade) : 
-            base(toy, facade, VisibilityState.CollectionItem)
+            base(toy, facade, VisibilityState.Visible)
         {
         }
 

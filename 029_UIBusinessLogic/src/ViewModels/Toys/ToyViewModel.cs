@@ -107,6 +107,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         protected override void OnDispose()
         {
+            _eventManager?.Fire(ToyVmEvent.Dispose);
             _eventManager?.Dispose();
 
             base.OnDispose();
@@ -194,7 +195,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
             return new ColorBindable(colorValue, specialColorBinding);
         }
-        public EventManager<ToyVmEvent> EventManager => _eventManager ?? (_eventManager = new EventManager<ToyVmEvent>(ToyVmEvent.Deleted));
+        public EventManager<ToyVmEvent> EventManager => _eventManager ?? (_eventManager = new EventManager<ToyVmEvent>(ToyVmEvent.Dispose));
         #region IToyViewModel implementation
 
         protected override bool RefreshFieldsOnly => true;
@@ -301,12 +302,12 @@ namespace UI.BusinessLogic.ViewModels.Toys
             set
             {
                 // The equality guard keeps repeat sets from raising events, redrawing graphics or
-                // firing VisibilityChanged.
+                // firing Visibility.
                 if (value == _visibilityState) return;
                 _visibilityState = value;
                 RaisePropertyChanged(nameof(VisibilityState));
                 _gfxPaneMgr?.UpdateGraphicsForObjects(this.Yield());
-                EventManager.Fire(ToyVmEvent.VisibilityChanged);
+                EventManager.Fire(ToyVmEvent.Visibility);
             }
         }
 
@@ -503,9 +504,9 @@ namespace UI.BusinessLogic.ViewModels.Toys
             RaisePropertyChanged(nameof(AdornmentIconResource));
             RaisePropertyChanged(nameof(IconResource));
             base.ProcessorRefresh();
-            // The null-conditional means Refreshed is fired only if someone has already created
+            // The null-conditional means Refresh is fired only if someone has already created
             // the event manager; refresh never creates one.
-            _eventManager?.Fire(ToyVmEvent.Refreshed);
+            _eventManager?.Fire(ToyVmEvent.Refresh);
         }
 
         public virtual void OnComputed()
@@ -536,8 +537,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             switch (treeNodeDescriptor.VisibilityState)
             {
                 case VisibilityState.Visible:
-                case VisibilityState.ShownButAncestorsHidden:
-                case VisibilityState.ShownButAncestorsDisabled:
+                case VisibilityState.AncestorHidden:
                     // Under a shown parent, a default request becomes Shown. Any other parent
                     // state passes the request through unchanged.
                     VisibilityState = desiredVisibility == default(VisibilityState) ? VisibilityState.Visible : desiredVisibility;

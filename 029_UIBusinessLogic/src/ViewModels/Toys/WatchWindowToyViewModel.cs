@@ -143,7 +143,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         public override string IconResource => "WatchWindowIcon";
 
-        public WatchWindowToyViewModel(WatchWindowToy toy, IFacade facade) : base(toy, facade, VisibilityState.Complete)
+        public WatchWindowToyViewModel(WatchWindowToy toy, IFacade facade) : base(toy, facade, VisibilityState.Visible)
         {
             ShowXYZ = true;
             ShowTolerance = true;

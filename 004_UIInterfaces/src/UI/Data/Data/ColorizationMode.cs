@@ -10,8 +10,6 @@ public enum ColorizationMode
 	/// </summary>
 	Uncolored  = 0,
 	Subdued    = 1,
-	Colored    = 2,
-	Continuous = 3,
-	PointError = 4
+	Colored    = 2
 }
 }

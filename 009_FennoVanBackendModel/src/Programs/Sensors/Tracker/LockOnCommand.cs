@@ -58,7 +58,7 @@ namespace FennoVan.Backend.Model.Programs.Sensors.Tracker
         public
  override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
-            if (dropPosition == DropPosition.Into && dropItems.Count == 1)
+            if (dropPosition == DropPosition.Inside && dropItems.Count == 1)
             {
                 if (dropItems.FirstOrDefault() is VisualItem visual && !(visual is FennoVan.Backend.Model.Sensors.Sensor))
                 {

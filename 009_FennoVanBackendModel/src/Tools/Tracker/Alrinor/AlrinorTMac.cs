@@ -29,7 +29,7 @@ namespace FennoVan.Backend.Model.Tools.Tracker.Alrinor
 
             // 1 Face reflector
             Faces.Add(FaceFactory.CreateTMacIFace(modelManager));
-            DeviceType = DeviceType.AlrinorTMac;
+            DeviceType = DeviceType.TMAC;
         }
 
         /// <summary>

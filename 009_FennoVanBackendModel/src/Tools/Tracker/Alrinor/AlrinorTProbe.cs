@@ -31,7 +31,7 @@ namespace FennoVan.Backend.Model.Tools.Tracker.Alrinor
 
             Faces.Add(FaceFactory.CreateTProbeFace(modelManager));
             // This device type is set after the face is added; the base tool has no default.
-            DeviceType = DeviceType.TrackerAlrinorTwoTb;
+            DeviceType = DeviceType.TPROBE;
         }
 
         internal AlrinorTProbe(

@@ -41,7 +41,7 @@ namespace FennoVan.Backend.Model.Tools.Tracker.Alrinor
             Faces.Add(FaceFactory.CreateTScanFace2(modelManager));
             Faces.Add(FaceFactory.CreateTScanFace3(modelManager));
             Faces.Add(FaceFactory.CreateTScanFace4(modelManager));
-            DeviceType = DeviceType.AlrinorTScan;
+            DeviceType = DeviceType.TSCAN;
             // Scheduled after faces, CAD and device type are set, so the update sees the complete
             // tool.
             ModelManager.ScheduleUpdate(this);

@@ -144,10 +144,10 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         /// </summary>
         public MeasurementTargetToleranceState ToleranceState =>
             DoubleExtensionMethods.IsZeroWithinTolerance(Toy.Behavior.Settings.Tolerance.HighTol, 1e-14)
-                ? Toy.GetMeasurementCount() <= 0 ? MeasurementTargetToleranceState.NoTolerancesSetWithMeasurementsNoData
+                ? Toy.GetMeasurementCount() <= 0 ? MeasurementTargetToleranceState.NoTolNoMeasurements
                                                                         : MeasurementTargetToleranceState.MeasurementsNoTol
                 : Toy.GetMeasurementCount() <= 0 ? MeasurementTargetToleranceState.TolNoMeasurements
-                : !Toy.ComputationValid ? MeasurementTargetToleranceState.TolerancesSetMeasurementsHasDataBadComputation
+                : !Toy.ComputationValid ? MeasurementTargetToleranceState.TolInsufficientMeasurements
                 : Toy.LastFitResults != null && Toy.Behavior.Settings.Tolerance.IsOutsideTolerance(Toy.LastFitResults.Max)
                     ? MeasurementTargetToleranceState.OutOfTolerance
                     : MeasurementTargetToleranceState.InTolerance;

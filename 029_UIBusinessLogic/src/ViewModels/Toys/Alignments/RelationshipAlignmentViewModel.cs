@@ -78,9 +78,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
                     return Strings.Underconstrained;
                 case AlignmentRelationship.ConstraintSituation.RedundancyDetected:
                     return Strings.Redundancy_Detected;
-                // None means no solve has run yet and shows the shared null text rather than an
+                // Unknown means no solve has run yet and shows the shared null text rather than an
                 // error.
-                case AlignmentRelationship.ConstraintSituation.None:
+                case AlignmentRelationship.ConstraintSituation.Unknown:
                     return DisplayTypeBase.NullText;
                 default:
                     return Strings.Unknown;

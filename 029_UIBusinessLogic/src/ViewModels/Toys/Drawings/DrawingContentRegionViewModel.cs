@@ -44,7 +44,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
                 // is.
                 if (GetDrawingToyViewModel()?.ReadOnly ?? false)
                 {
-                    return VisibilityState.Grayed;
+                    return VisibilityState.Visible;
                 }
                 else
                 {

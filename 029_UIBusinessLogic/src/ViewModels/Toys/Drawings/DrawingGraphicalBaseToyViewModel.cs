@@ -203,7 +203,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 			var toy = toyVmToConsider.GetToy();
 			if (!IsToyValidForGraphicsVisibilityFilter(toy))
 			{
-				return VisibilityState.Invalid;
+				return VisibilityState.NotApplicable;
 			}
 		
 			var toyPath = toy.GetPathAsCubbies();
@@ -228,7 +228,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 					//if it's hidden at leaf node, we will do nothing. (visible state debatable. Invisible, mixed or hidden).  mixed does not apply at the leaf node.
 					if (i == toyPath.Count - 1)
 						return VisibilityState.Hidden;
-					return VisibilityState.Mixed;
+					return VisibilityState.AncestorHidden;
 				}
 			}
 
@@ -248,7 +248,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 				//if un-ancestored ToyToCheck has hidden ancestor, then answer, is mixed
 				if (state == VisibilityState.Hidden)
 				{
-					return VisibilityState.Mixed;
+					return VisibilityState.AncestorHidden;
 				}
 			}
 			// Only reached when toyPath is empty.
@@ -283,8 +283,8 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 		            {
 			            case VisibilityState.Visible:
 				            return VisibilityState.Visible;
-			            case VisibilityState.Invalid:
-				            return VisibilityState.Invalid;
+			            case VisibilityState.NotApplicable:
+				            return VisibilityState.NotApplicable;
 		            }
 	            }
             }

@@ -65,7 +65,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          {
             // Any change to the reported item marks the table stale and asks the owning drawing to
             // redraw.
-            _dataRefreshToken = vm.EventManager.Register(ToyVmEvent.ToyChangedEvent, () =>
+            _dataRefreshToken = vm.EventManager.Register(ToyVmEvent.Refresh, () =>
             {
                NeedsRedraw = true;
                Facade.RequestRefresh(drawVM);
@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          {
             // An options change also refreshes this table itself, since options can alter its own
             // display and not only its contents.
-            _optionsRefreshToken = optionsVm.EventManager.Register(ToyVmEvent.ToyChangedEvent, () =>
+            _optionsRefreshToken = optionsVm.EventManager.Register(ToyVmEvent.Refresh, () =>
             {
                NeedsRedraw = true;
                Facade.RequestRefresh(drawVM);

@@ -83,7 +83,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          if (_schema < Schema)
          {
             //Older Project Restore Error
-            VisibilityState = VisibilityState.HiddenEverywhere;
+            VisibilityState = VisibilityState.Hidden;
          }
 
          // Stamping the current schema means the next save no longer counts as old.
@@ -121,7 +121,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
         #region Ctor
 
         public DrawingToyViewModel(DrawingToy toy, IFacade facade)
-      : base(toy, facade, VisibilityState.HiddenEverywhere)
+      : base(toy, facade, VisibilityState.Hidden)
       {
          // New drawings are stamped with the current schema so Restore does not hide them.
          _schema = Schema;

@@ -57,9 +57,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             : base(toy, facade)
         {
             _usingSpecialColor = true; // Angular dimensions always get the dimension special color
-            // A toy that is the computed nominal of its own construction starts visible-only.
+            // A toy that is the computed nominal of its own construction starts visible.
             if (toy.GetConstructionWhoMakesMe()?.GetComputedNominal() == toy)
-                VisibilityState = VisibilityState.VisibleOnly;
+                VisibilityState = VisibilityState.Visible;
         }
 
         // Override to hide ShowDimensions for angular dimensions

@@ -86,12 +86,12 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             Construction construction = Toy.GetConstructionWhoMakesMe();
             if (construction != null && construction.GetFeatureExtractionCloud() == Toy) // if we're a complex measurement, stow our cloud away in a browsing folder
             {
-                VisibilityState = VisibilityState.Browser;
+                VisibilityState = VisibilityState.AutoHidden;
             }
 
             if (Toy.GetFirstTypeInPathsToRoot<CrossSectionCutToy>() != null) // if we're the result of creating a cross-section cut, stow our cloud away in a browsing folder
             {
-                VisibilityState = VisibilityState.Browser;
+                VisibilityState = VisibilityState.AutoHidden;
             }
 
             CommonInitialization();

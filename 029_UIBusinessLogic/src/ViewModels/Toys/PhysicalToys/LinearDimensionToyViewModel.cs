@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             // in visibility, so the user cannot hide it on its own.
             if (construction?.GetComputedNominal() == toy)
             {
-                VisibilityState = VisibilityState.Locked;
+                VisibilityState = VisibilityState.Visible;
             }
         }
         

@@ -243,7 +243,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         
         
         
-        protected PlayToyViewModel(T toy, IFacade facade) : base(toy, facade, VisibilityState.MetrologyStationEditor)
+        protected PlayToyViewModel(T toy, IFacade facade) : base(toy, facade, VisibilityState.Visible)
         {
             CommonInit();
         }

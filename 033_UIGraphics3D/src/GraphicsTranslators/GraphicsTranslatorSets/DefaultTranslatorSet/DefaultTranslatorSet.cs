@@ -50,12 +50,12 @@ namespace UI.Graphics3D.GraphicsTranslators.GraphicsTranslatorSets.DefaultTransl
         }
 
         /// <summary>
-        /// Callouts that are ShownButAncestorsHidden are still laid out, which keeps their space
+        /// Callouts that are AncestorHidden are still laid out, which keeps their space
         /// reserved even though they are marked hidden below.
         /// </summary>
         protected virtual bool IsValidCalloutForAutoArrange(CalloutToyViewModelBase candidate)
         {
-            return candidate.VisibilityState == VisibilityState.Visible || candidate.VisibilityState == VisibilityState.ShownButAncestorsHidden;
+            return candidate.VisibilityState == VisibilityState.Visible || candidate.VisibilityState == VisibilityState.AncestorHidden;
         }
 
         /// <summary>
