@@ -59,6 +59,6 @@ namespace GARSALIA.Data.Metrology
         CopyPoints,
         ProjectPoints,
         ConeCylinderIntersection,
-        MeasuredSinglePoint, Nominal, AlgoCircle, Target, FitToExtractedEdgePoints, FitToCloudVertices, FitWithDeviationPoints, Manual, Align, ExtremisContact, FromWillManager, ScanLine, SinglePointWithAxis, MultiplePointWithAxis, ProjectedLineAlongProbingVector, Geometric_BestFitPlaneBetweenIntersectingPlanes, Geometric_BestFitPlaneFromPoints_Box_Cylinder_Ellipse__ExtractedPlaneOffsetFromCone
+        MeasuredSinglePoint, Nominal, AlgoCircle, Target, FitToExtractedEdgePoints, FitToCloudVertices, FitWithDeviationPoints, SinglePointWithAxis, MultiplePointWithAxis, ProjectedLineAlongProbingVector, Geometric_BestFitPlaneBetweenIntersectingPlanes, Geometric_BestFitPlaneFromPoints_Box_Cylinder_Ellipse__ExtractedPlaneOffsetFromCone
     }
 }

@@ -54,5 +54,37 @@ namespace BusinessLogic.Tests
             Assert.Equal(toolingStep.ToolingDefinition.ForProbeRadius, live.ActiveTooling.ForProbeRadius);
             Assert.Contains(live.DefinedTooling, t => t.ToolingDefinition == live.ActiveTooling);
         }
+
+        /// <summary>
+        /// A play list of two measured points (each listed as it is made), a constructed point and a message, played from the start with the
+        /// fake instrument: each step makes its point the measurement target, a take lands in it and the play goes on.
+        /// </summary>
+        [Fact]
+        public async Task Play_list_of_measured_points_and_a_message_plays_through()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker");
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument);
+            var a = new CreateConstructionCommand(facade, new PointBehavior(), true);
+            await a.Run();
+            var b = new CreateConstructionCommand(facade, new PointBehavior(), true);
+            await b.Run();
+            // A point made from planes takes no measurement: its step is passed over.
+            await new CreateConstructionCommand(facade, new PointBehavior { DesiredConstructionMethod = ConstructionMethod.ThreePlaneIntersection }, true).Run();
+            var manager = facade.PlayToysManager;
+            var message = new AddPlayToyCommand<PlayInstruction>(facade, "Message", manager.ActivePlayList, "Add message step");
+            await message.Run();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            await manager.PlayNext();
+            foreach (var point in new[] { a.NewToy, b.NewToy })
+            {
+                Assert.Same(point, vm.MeasurementController.MeasurementTarget);
+                await new TakeInstrumentMeasurementCommand(facade, instrument.GetFirstHolderOfMe()).Run();
+                await InstrumentStart.Settle(facade, vm);
+                Assert.Single(InstrumentStart.Points(point));
+            }
+            Assert.Same(message.NewToy, manager.ActivePlayToy);
+        }
     }
 }

@@ -10,15 +10,17 @@ namespace UI.BusinessLogic.ViewModels.Behaviors
 	public static class ConstructionBehaviorViewModelFactory
 	{
 		/// <summary>
-		/// Methods listed here are not skipped in the actions panel.
+		/// Methods listed here are not skipped in the actions panel: those that make the feature from what is measured
+		/// into it (points or a scanned cloud), and Auto, which picks the method from the inputs once measured.
 		/// </summary>
 		public static readonly HashSet<ConstructionMethod> ConstructionMethodsThatDontSkipInActionsPanel = new HashSet<ConstructionMethod>
 		{
-			ConstructionMethod.Manual,
-			ConstructionMethod.Align,
-			ConstructionMethod.ExtremisContact,
-			ConstructionMethod.FromWillManager,
-			ConstructionMethod.ScanLine
+			ConstructionMethod.Auto,
+			ConstructionMethod.FitToPoints,
+			ConstructionMethod.SinglePoint,
+			ConstructionMethod.SinglePointCircle,
+			ConstructionMethod.FitToCloud,
+			ConstructionMethod.ExtractFromCloud
 		};
 
 		public static object WrapBehavior(IFacade facade, Construction toy)
