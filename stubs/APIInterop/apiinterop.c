@@ -4,7 +4,7 @@
    set (address, tracker model and generation, target position, weather) and reports from it. Connect answers
    through the task callback on a worker thread as the SDK does; a sigma measurement averages the target position
    over the requested time after the trigger. standin_* set the device as the operator would (plug in a tracker,
-   hold the target somewhere). Positions in millimetres. */
+   hold the target somewhere), in millimetres; the SDK reports positions in metres, as the add-ins read them. */
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
@@ -292,9 +292,9 @@ int GetRTData(REALTIME_INFO *rt)
 	memset(rt, 0, sizeof *rt);
 	rt->Operation_Mode = 2; /* tracking */
 	rt->Time_Stamp = (uint32_t)((now() - started) * 1000);
-	rt->Current_Position_X = (float)target[0];
-	rt->Current_Position_Y = (float)target[1];
-	rt->Current_Position_Z = (float)target[2];
+	rt->Current_Position_X = (float)(target[0] / 1000);
+	rt->Current_Position_Y = (float)(target[1] / 1000);
+	rt->Current_Position_Z = (float)(target[2] / 1000);
 	rt->Air_Temperature = (float)weather[0];
 	rt->Air_Pressure = (float)weather[1];
 	rt->Air_Humidity = (float)weather[2];
@@ -322,7 +322,7 @@ int getSigmaMeasurement(D_VECTOR3 *result, int *done, int *valid, double *averag
 	if (*done)
 	{
 		pthread_mutex_lock(&mu);
-		result->x = target[0]; result->y = target[1]; result->z = target[2];
+		result->x = target[0] / 1000; result->y = target[1] / 1000; result->z = target[2] / 1000;
 		pthread_mutex_unlock(&mu);
 		*average = *max = *rms = 0;
 		trigger_at = -1;

@@ -65,28 +65,25 @@ namespace GARSALIA.Instruments.Tests
         [Theory]
         [InlineData("API Tracker", T3)]
         [InlineData("API OTII Tracker", OtTwo)]
-        public void Measures_a_single_point_at_the_target(string name, int own)
+        public void A_take_lands_the_point_at_the_target(string name, int own)
         {
             PlugIn(name, own);
+            // The operator holds the target 100, 200 and 300 mm out along the tracker's x, y and z.
             if (name == "API Tracker")
                 T3Target(100, 200, 300);
             else
                 Ot2Target(100, 200, 300);
-            var view = Pipeline.Connect(name, Attributes(name), new Statuses(), out var connected);
-            Assert.True(connected);
-            var probe = view.GetProbingInterface();
-            var probed = new ProbeEvents();
-            probe.RegisterProbeEventHandler(probed);
-            var single = probe.GetAcquisitionProfiles().acs.First(p => p.ActionType == InstrumentAction.AcType.SinglePt);
+            using (var host = new Host(name, Attributes(name)))
+            {
+                Assert.True(host.Connected);
+                Assert.True(host.Live.TakeMeasurement());
 
-            Assert.True(probe.Measure(single.name));
-
-            // The SDK's x, y, z come back as the add-in's (y, -x, z).
-            var point = Assert.Single(probed.Measurements).pointData.Single().point3d;
-            Assert.Equal(200, point.x, 4);
-            Assert.Equal(-100, point.y, 4);
-            Assert.Equal(300, point.z, 4);
-            view.Disconnect();
+                // The SDK's x, y, z come into the building as the add-in's (y, -x, z).
+                var point = host.LandedMm();
+                Assert.Equal(200, point.x, 3);
+                Assert.Equal(-100, point.y, 3);
+                Assert.Equal(300, point.z, 3);
+            }
         }
     }
 }

@@ -2,8 +2,12 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
+using GARSALIA.Core;
+using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
 using GARSALIA.Instruments.AddInFramework;
 using GARSALIA.Instruments.HostView;
+using GARSALIA.Instruments.Interface;
 
 namespace GARSALIA.Instruments.Tests
 {
@@ -52,6 +56,55 @@ namespace GARSALIA.Instruments.Tests
                 Thread.Sleep(20);
             }
             return false;
+        }
+    }
+
+    /// <summary>
+    /// The program's side of an instrument: the add-in connected under the host's LiveInstrumentInterface, whose packets the
+    /// Backplane puts into a building; measured points land under the world frame.
+    /// </summary>
+    internal sealed class Host : Backplane.IMeasurementPlacement, IDisposable
+    {
+        private readonly MetrologyBuilding _building = new MetrologyBuilding();
+        private readonly WorldFrameToy _world;
+        private readonly Backplane.Backplane _backplane;
+        public readonly LiveInstrumentInterface Live = new LiveInstrumentInterface();
+
+        public Host(string name, ConnectionAttributes attributes)
+        {
+            _world = _building.Root.GetSpecificDescendentToys<WorldFrameToy>().Single();
+            var instrument = new Instrument();
+            _building.AddInstrument(_world, name, instrument);
+            _backplane = new Backplane.Backplane(_building);
+            Live.LoadAddIn(Pipeline.Find(name).AddIn, Pipeline.Root, Pipeline.Root);
+            Live.PrepareConnectionMessaging(_backplane, instrument);
+            Live.SetIMeasurementPlacement(this);
+            Connected = Live.Connect(attributes, out _, out _);
+        }
+
+        public bool Connected { get; }
+
+        /// <summary>The first measured point in the building, in millimetres (null when none lands within 10 s).</summary>
+        public NVector LandedMm()
+        {
+            TargetToy target = null;
+            Pipeline.WaitUntil(() => (target = _world.GetSpecificDescendentToys<TargetToy>().FirstOrDefault()) != null);
+            var point = ((ObservationXyz)target?.GetObservations().Single())?.Measurement;
+            return point == null ? null : point * UnitOfLength.GetConversionFactor(_building.Converter.BuildingUnits.LengthUnits, UnitOfLength.UnitType.Millimeter);
+        }
+
+        public bool GetMeasuredPointPlacement(ObservationXyz observation, out Toy parent, out string name) { parent = _world; name = "P1"; return true; }
+        public TargetOffsets GetMeasuredPointTargetOffsets() => null;
+        public void OnBeginProbeScan() { }
+        public void OnEndProbeScan() { }
+        public void OnMeasuredPointPlaced(TargetToy newPoint) { }
+        public bool GetMeasuredCloudPlacement(out Toy parent, out string name) { parent = _world; name = "C1"; return true; }
+        public void OnMeasuredCloudPlaced(MeasuredCloudToy newCloud) { }
+
+        public void Dispose()
+        {
+            Live.Dispose();
+            _backplane.ShutDown();
         }
     }
 
