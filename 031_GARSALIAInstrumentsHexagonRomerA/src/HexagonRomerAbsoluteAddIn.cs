@@ -677,7 +677,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             // probe scan was started and there is nothing to end.
             if (!lastPressWasLong || scannerOn) return;
             (_probing as HexagonRDSProbing)?.OnPointScanStopped();
-            SendHUDStatusMsg(hudStatusType.waitingForController);
+            SendHUDStatusMsg(hudStatusType.measureStopped);
             lastSentSec = 0;
         }
 
@@ -829,7 +829,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 if (playArmSounds)
                     rds.RDS_PlaySound(1200, 15, 100, cRDS_API.eRDSPlaySoundPriority.RDS_PLAYSOUND_NOT_QUEUED);
 
-                SendHUDStatusMsg(hudStatusType.waitingForController);
+                SendHUDStatusMsg(hudStatusType.measureStopped);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using GARSALIA.Instruments.HostView;
 using Romer.RDS_API;
@@ -71,22 +72,21 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
-        public void A_measure_command_takes_the_probe_position()
+        public void A_take_from_the_program_returns_at_once_with_the_probe_position()
         {
             PlugIn();
-            var view = Connect(out _);
-            var probe = view.GetProbingInterface();
-            var probed = new ProbeEvents();
-            probe.RegisterProbeEventHandler(probed);
+            using (var host = new Host(AddIn, new ConnectionAttributes { modelID = "Romer_Absolute_8x25_7Axis" }))
+            {
+                Assert.True(host.Connected);
+                var took = Stopwatch.StartNew();
+                Assert.True(host.Live.TakeMeasurement());
+                Assert.True(took.Elapsed < TimeSpan.FromSeconds(10), took.Elapsed.ToString());
 
-            Assert.True(probe.Measure("Single Point"));
-            Assert.True(Pipeline.WaitFor(probed.Measurements, m => m.pointData.Count > 0));
-
-            var point = probed.Measurements.First().pointData.First().point3d;
-            Assert.Equal(600.0, point.x, 6);
-            Assert.Equal(0.0, point.y, 6);
-            Assert.Equal(800.0, point.z, 6);
-            view.Disconnect();
+                var point = host.LandedMm();
+                Assert.Equal(600.0, point.x, 6);
+                Assert.Equal(0.0, point.y, 6);
+                Assert.Equal(800.0, point.z, 6);
+            }
         }
 
         [Fact]
