@@ -43,25 +43,10 @@ namespace Navigation.Tests
     public class OptionsDialogTests
     {
         [Fact]
-        public async Task OptionsDialog_FromTheTitleBar_OkSavesTheChangedSettingToItsFile_CancelWritesNothing()
-        {
-            // The container, services and active facade exactly as the other navigation tests set them up.
-            var facade = await NavigationJobsTests.NewActiveFacade();
-            var c = DryCannoli.DryContainer;
-            var dialogs = new ClosingDialogService();
-            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
-            // As the start registers a non-shared [Export]: a new dialog each time.
-            c.Register<IApplicationOptionsViewModel, ApplicationOptionsViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
-
-            var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
-            var oldFolder = Globals.SettingsFilePath;
-            Globals.SettingsFilePath = folder;
-            // The settings managers read and write nothing while a test framework is loaded.
-            Globals.InUnitTest = false;
-            var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
-            var old = settings.VoxelizeNewClouds;
-            try
+        public Task OptionsDialog_FromTheTitleBar_OkSavesTheChangedSettingToItsFile_CancelWritesNothing()
+            => WithOptionsDialogAndSettingsFolder(async (dialogs, settings) =>
             {
+                var old = settings.VoxelizeNewClouds;
                 var titleBar = new TitleBarViewModel();
 
                 var shown = titleBar.OnAppConfig.ExecuteAsync(null);
@@ -79,41 +64,17 @@ namespace Navigation.Tests
                 await shown;
                 Assert.True(JsonSettingsManager.RetrieveSettings(out ApplicationSettings onDisk));
                 Assert.Equal(!old, onDisk.VoxelizeNewClouds);
-            }
-            finally
-            {
-                settings.VoxelizeNewClouds = old;
-                Globals.InUnitTest = true;
-                Globals.SettingsFilePath = oldFolder;
-                c.RegisterInstance<IGarsaliaDialogService>(new HeadlessDialogService(), IfAlreadyRegistered.Replace);
-                if (Directory.Exists(folder))
-                    Directory.Delete(folder, true);
-                facade.Dispose();
-            }
-        }
+            });
 
         [Fact]
-        public async Task OptionsDialog_RestoreDefaults_SavesTheDefaultsAtOnce_TheyStayOnDiskAfterCancel()
-        {
-            var facade = await NavigationJobsTests.NewActiveFacade();
-            var c = DryCannoli.DryContainer;
-            var dialogs = new ClosingDialogService();
-            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
-            c.Register<IApplicationOptionsViewModel, ApplicationOptionsViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
-            // The colour rows refresh through the program's colour service, as the start registers it.
-            c.RegisterInstance<IColorService>(new ColorService(), IfAlreadyRegistered.Replace);
-
-            var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
-            var oldFolder = Globals.SettingsFilePath;
-            Globals.SettingsFilePath = folder;
-            Globals.InUnitTest = false;
-            var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
-            var oldPlane = settings.PlaneDisplaySize;
-            var oldVoxelize = settings.VoxelizeNewClouds;
-            settings.PlaneDisplaySize = 7;
-            settings.VoxelizeNewClouds = false;
-            try
+        public Task OptionsDialog_RestoreDefaults_SavesTheDefaultsAtOnce_TheyStayOnDiskAfterCancel()
+            => WithOptionsDialogAndSettingsFolder(async (dialogs, settings) =>
             {
+                // The colour rows refresh through the program's colour service, as the start registers it.
+                DryCannoli.DryContainer.RegisterInstance<IColorService>(new ColorService(), IfAlreadyRegistered.Replace);
+                settings.PlaneDisplaySize = 7;
+                settings.VoxelizeNewClouds = false;
+
                 var shown = new TitleBarViewModel().OnAppConfig.ExecuteAsync(null);
                 var dialog = (ApplicationOptionsViewModel)dialogs.Shown;
                 dialog.OnRestoreDefaults.Execute(null);
@@ -129,6 +90,33 @@ namespace Navigation.Tests
                 await shown;
                 Assert.True(JsonSettingsManager.RetrieveSettings(out onDisk));
                 Assert.Equal(1, onDisk.PlaneDisplaySize);
+            });
+
+        /// <summary>
+        /// The container, services and active facade exactly as the other navigation tests set them up, the
+        /// options dialog made anew each time (as the start registers a non-shared [Export]) and shown by a
+        /// closing headless window, and a new settings folder that the settings managers write to; the
+        /// settings the tests change are put back afterwards.
+        /// </summary>
+        private static async Task WithOptionsDialogAndSettingsFolder(Func<ClosingDialogService, ApplicationSettings, Task> test)
+        {
+            var facade = await NavigationJobsTests.NewActiveFacade();
+            var c = DryCannoli.DryContainer;
+            var dialogs = new ClosingDialogService();
+            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
+            c.Register<IApplicationOptionsViewModel, ApplicationOptionsViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
+
+            var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
+            var oldFolder = Globals.SettingsFilePath;
+            Globals.SettingsFilePath = folder;
+            // The settings managers read and write nothing while a test framework is loaded.
+            Globals.InUnitTest = false;
+            var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
+            var oldPlane = settings.PlaneDisplaySize;
+            var oldVoxelize = settings.VoxelizeNewClouds;
+            try
+            {
+                await test(dialogs, settings);
             }
             finally
             {
