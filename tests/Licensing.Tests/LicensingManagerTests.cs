@@ -2,16 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using CommonServiceLocator;
+using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Licensing;
 using Prism.Events;
 using SA;
 using UI.BusinessLogic;
 using UI.BusinessLogic.ViewModels.Base;
+using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.UI;
 using UI.Licensing;
+using UI.Licensing.ViewModels;
 using UI.Localization;
 using UI.Settings;
 using UI.Settings.Base;
@@ -24,6 +27,7 @@ namespace Licensing.Tests
   public class LicensingManagerTests
   {
     private readonly MessageBoxRecorder _boxes = new MessageBoxRecorder();
+    private readonly DialogRecorder _dialogs = new DialogRecorder();
     private readonly List<AppProjectEvent> _appEvents = new List<AppProjectEvent>();
     private bool _verified;
 
@@ -34,7 +38,7 @@ namespace Licensing.Tests
         notifier.RegisterAppEvent(evt, _ => { _appEvents.Add(evt); return Task.CompletedTask; });
       var aggregator = new EventAggregator();
       aggregator.GetEvent<ProductLicenseVerifiedEvent>().Subscribe(_ => _verified = true, true);
-      GarsaliaLightVmBase.Injector = new Locator(new Dictionary<Type, object> { { typeof(IGarsaliaMessageBoxService), _boxes } });
+      GarsaliaLightVmBase.Injector = new Locator(new Dictionary<Type, object> { { typeof(IGarsaliaMessageBoxService), _boxes }, { typeof(IGarsaliaDialogService), _dialogs } });
       GarsaliaLightVmBase.Aggregator = aggregator;
       GarsaliaLightVmBase.Notifier = notifier;
     }
@@ -131,6 +135,21 @@ namespace Licensing.Tests
       Assert.Empty(_boxes.Custom);
     }
 
+    [Fact]
+    public async Task Deactivation_WhenTheSeatCannotBeReturned_TheManualWindowFromAboutShowsTheCode()
+    {
+      // The clipboard is reached through IoC; the licence double cannot return the seat but gives an offline code.
+      DryCannoli.Start();
+      DryCannoli.DryContainer.RegisterInstance<IClipboardService>(new Clipboard());
+      _boxes.Answer = DialogButton.Deactivate;
+      var dataService = new LicenseDataService();
+
+      await ((AsyncDelegateCommand)new AboutViewModel(new ExpiringLicence(LicenseType.PerpetualLicense, 10), dataService).OnDeactivate).ExecuteAsync(null);
+
+      var manual = Assert.IsType<ManualDeactivationViewModel>(_dialogs.Shown);
+      Assert.Equal("offline deactivation code", manual.LicenseService.DeactivationCode);
+    }
+
     private class ExpiringLicence : IGarsaliaLicensing
     {
       public ExpiringLicence(LicenseType type, int daysLeft)
@@ -157,7 +176,7 @@ namespace Licensing.Tests
       public bool GarsaliaFeatureEnd(string featureName, uint featureTransactionId) => throw new NotSupportedException();
       public string GarsaliaGenerateOfflineLicenseActivationCertificate(string licenseCode, string registrationData) => throw new NotSupportedException();
       public void GarsaliaActivateOfflineCertificate(string licenseCode, string certificate) => throw new NotSupportedException();
-      public string GarsaliaGenerateOfflineLicenseDeActivationCertificate(string licenseCode) => throw new NotSupportedException();
+      public string GarsaliaGenerateOfflineLicenseDeActivationCertificate(string licenseCode) => "offline deactivation code";
       public void GarsaliaReturnLicense(string licenseCode) => throw new NotSupportedException();
       public bool GarsaliaGetLicenseUserDefinedField(string agilityName, out string agilityValue) => throw new NotSupportedException();
       public bool IsGarsaliaDemoLicense() => throw new NotSupportedException();
@@ -176,11 +195,30 @@ namespace Licensing.Tests
       public void ShowError(string title, string header, string message, GarsaliaMessageBox.StartupLocation location) => Errors.Add(message);
       public void ShowInformation(string title, string header, string message, GarsaliaMessageBox.StartupLocation location) { }
       public void ShowWarning(string title, string header, string message, GarsaliaMessageBox.StartupLocation location) { }
+      public DialogButton Answer = DialogButton.Ok;
       public DialogButton ShowCustom(GarsaliaMessageBox options)
       {
         Custom.Add(options);
-        return DialogButton.Ok;
+        return Answer;
       }
+    }
+
+    private class DialogRecorder : IGarsaliaDialogService
+    {
+      public IDriveDialog Shown;
+      public Task ShowDialog(IDriveDialog viewModel, IGarsaliaWindow owner = null, bool useDefaultOwner = true)
+      {
+        Shown = viewModel;
+        return Task.CompletedTask;
+      }
+      public Task ShowDialog<TViewType>(IGarsaliaWindow owner = null, bool useDefaultOwner = true) where TViewType : class, IDriveDialog => throw new NotSupportedException();
+      public void Show(IDriveDialog viewModel, Action onClose = null, IGarsaliaWindow owner = null, bool useDefaultOwner = true) => throw new NotSupportedException();
+      public void Show<TViewType>(Action onClose = null, IGarsaliaWindow owner = null, bool useDefaultOwner = true) where TViewType : class, IDriveDialog => throw new NotSupportedException();
+    }
+
+    private class Clipboard : IClipboardService
+    {
+      public void SetTextAsUnicode(string text) { }
     }
 
     private class Locator : ServiceLocatorImplBase

@@ -65,10 +65,19 @@ namespace UI.Shell.Tests
 			Assert.Contains("Cone fit: True 60.000 0.500", output);
 		}
 
+		[Fact]
+		public void TheLicenceAgreementReadsItsDocumentBesideTheProgram()
+		{
+			var (exit, output) = RunStart("eula");
+			Assert.True(exit == 0, output);
+			Assert.Contains(@"Licence agreement: {\rtf1", output);
+		}
+
 		/// <summary>
 		/// The Bootstrapper, then behind its licence check (which refuses here) StartProgram; from then
 		/// on a missing assembly ends the program, as Run sets it. With "cone", a cone fitted by the
-		/// geometry engine from points standing 0.5 off its nominal axis.
+		/// geometry engine from points standing 0.5 off its nominal axis. With "eula", the document the
+		/// licence agreement (About) shows, read from the program's folder (this assembly's).
 		/// </summary>
 		public static int Main(string[] args)
 		{
@@ -79,6 +88,8 @@ namespace UI.Shell.Tests
 			bootstrapper.Container.Resolve<IAssemblyResolver>().ExitOnError = true;
 			if (args.Contains("cone"))
 				FitCone().GetAwaiter().GetResult();
+			if (args.Contains("eula"))
+				Console.WriteLine("Licence agreement: " + new UI.Licensing.ViewModels.EulaViewModel(null).DocumentSource);
 			bootstrapper.Shutdown().GetAwaiter().GetResult();
 			return 0;
 		}

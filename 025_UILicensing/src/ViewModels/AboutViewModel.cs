@@ -173,7 +173,7 @@ namespace UI.Licensing.ViewModels
                         _licenseDataService.DeactivationCode = code;
                         IoC.GetInstance<IClipboardService>().SetTextAsUnicode(AppLicenseManager.DeactivationURL + Environment.NewLine + _licenseDataService.DeactivationCode);
 
-                        await new ManualDeactivationViewModel().Show();
+                        await new ManualDeactivationViewModel { LicenseService = _licenseDataService }.Show();
                     }
                 });
             }

@@ -22,7 +22,7 @@ namespace UI.Licensing.ViewModels
             get
             {
                 // try find form local path
-                string curFilePath = System.AppDomain.CurrentDomain.BaseDirectory + "\\license.rtf";
+                string curFilePath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "license.rtf");
 
                 StringBuilder wholeFile = new StringBuilder();
 

@@ -9,8 +9,7 @@ namespace UI.Licensing.ViewModels
     public class ManualDeactivationViewModel : ViewBoss
     {
         /// <summary>
-        /// Filled by property import, so it stays null when the view model is created with new and
-        /// not composed.
+        /// Filled by property import, or handed on by the About view-model that opens this window.
         /// </summary>
         private LicenseDataService _licenseService;
 
