@@ -8,7 +8,9 @@ using GARSALIA.CAD;
 using GARSALIA.CAD.HOOPSExchange;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
+using GARSALIA.WorkSpace;
 using IronPython.Runtime.Exceptions;
+using Moq;
 using Prism.Events;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
@@ -17,9 +19,11 @@ using UI.BusinessLogic.Managers;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
+using UI.Interfaces.Managers;
 using UI.Scripting;
 using UI.Scripting.Interfaces;
 using UI.Scripting.Interfaces.Services;
+using UI.Settings.Base;
 using Xunit;
 
 namespace Scripting.Tests
@@ -44,6 +48,10 @@ namespace Scripting.Tests
             container.RegisterInstance<IFacadeManager>(new FacadeManager());
             container.RegisterInstance<IBreakpointMarkerService>(new NoBreakpoints());
             container.Register<ICodeCompletionItem, CompletionItem>();
+            // The window-side services opening a project reaches, as null objects.
+            container.RegisterInstance(new Mock<IWorkspaceManager>().Object);
+            container.RegisterInstance(new Mock<IAssemblyResolver>().Object);
+            container.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
             // The CAD part's importer and analysis, and the translator the start installs.
             var cad = new System.Composition.Hosting.ContainerConfiguration().WithAssembly(typeof(CADImporterFactoryHOOPSExchange).Assembly).CreateContainer();
             container.RegisterInstance(cad.GetExport<ICADImporter>());
@@ -184,6 +192,29 @@ print('import: ' + str(points.Run()))
             Assert.Contains("import: True", output);
             var point = facade.Building.Root.GetSpecificDescendentToys<PointToy>().Single(p => p.Name == "P1");
             Assert.True(point.GetNVector().IsEqualWithinTolerance(new NVector(10, 20, 30) / 25.4, 1e-9));
+            facade.Dispose();
+        }
+
+        [Fact]
+        public async Task ScriptGoesOnWithTheProjectItOpened()
+        {
+            var saved = await NewFacade();
+            saved.Building.AddPoint(saved.Building.Root, "Saved point", new NVector(1, 2, 3));
+            await saved.WaitForBuildingChangeQueueToCatchUp();
+            var file = Path.Combine(Path.GetTempPath(), "scripted-project.sai");
+            var runner = IoC.Current.Container.GetInstance<IScriptRunner>();
+            await runner.LoadAndRun("s = IN_SaveAsFile()\ns.FilePath = r'" + file + "'\ns.Run()", saved);
+            var facade = await NewFacade();
+
+            var output = await runner.LoadAndRun(@"
+o = IN_OpenFile()
+o.FilePath = r'" + file + @"'
+o.Run()
+print('names: ' + ', '.join(d.Name for d in IN_GetObjects().FindDataEx('.*')))
+", facade);
+
+            Assert.Contains("Saved point", output);
+            saved.Dispose();
             facade.Dispose();
         }
 

@@ -33,7 +33,7 @@ namespace IN_UserScripts.Actions
     [InputAttribute("Parent for imported points.")]
     public IN_Data Parent { get; set; }
 
-    [InputAttribute("Format type - Points, CloudData, or PointFeatures")]
+    [InputAttribute("Format type - Points, CloudPoints, or PointFeatures")]
     public string Type { get; set; }
 
     protected override void OnSetThisFromCommand(ImportFileCommand cmd)

@@ -17,8 +17,8 @@ namespace IN_UserScripts.Actions
 
     public override bool Run()
     {
-      // Run bypasses the base flow so the facade can be switched right after opening.
-      GetCommandFromThis().Do();
+      // Run bypasses the base flow so the facade can be switched once the open has ended.
+      GetCommandFromThis().Do().Wait();
       // Without this, later scripts would keep using the facade of the previously open file.
       IN_Data.SetFacade(ViewModelBase.ActiveFacade);
       return true;
