@@ -229,6 +229,31 @@ print('after')
             facade.Dispose();
         }
 
+        [Fact]
+        public async Task CriteriaExportedToATextFileCarryTheirItemsNames()
+        {
+            var facade = await NewFacade();
+            var file = Path.Combine(Path.GetTempPath(), "scripted-criteria.csv");
+            var runner = IoC.Current.Container.GetInstance<IScriptRunner>();
+
+            var output = await runner.LoadAndRun(@"
+sphere = IN_AddFeature()
+sphere.Behavior = 'SphereBehavior'
+sphere.Run()
+items = IN_GetObjects().FindDataEx('.*')
+items.Clear()
+items.Add(sphere.NewFeature)
+export = IN_ExportToTextFile()
+export.FileName = r'" + file + @"'
+export.ItemsToExport = items
+print('export: ' + str(export.Run()))
+", facade);
+
+            Assert.Contains("export: True", output);
+            Assert.StartsWith("Sphere1" + System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator, File.ReadAllLines(file)[1]);
+            facade.Dispose();
+        }
+
         /// <summary>No breakpoints: what the editor's service reports with an empty document.</summary>
         private class NoBreakpoints : IBreakpointMarkerService
         {

@@ -125,7 +125,7 @@ namespace UI.BusinessLogic.Commands {
 
                     // Name and geometry type are inserted after filling, because StuffIf indexes
                     // into the table without these two leading columns.
-                    row.values.Insert(0, crit.Name.BindableText);
+                    row.values.Insert(0, crit.GetToy().Name);
                     // Toys that are not a Construction, or have no Behavior, get an empty geometry
                     // type.
                     row.values.Insert(1, (crit.GetToy() as Construction)?.Behavior?.DescriptiveName ?? "");
