@@ -32,6 +32,15 @@ namespace CADExchange.Tests
             return paths.Where(p => types[p] == 10).ElementAt(index);
         }
 
+        /// <summary>The geometry exported as a feature to file, imported back.</summary>
+        static CADModel ExportedAndImportedBack(GeometryBase geom, string file)
+        {
+            var bundle = new ExportBundle { Title = "features" };
+            bundle.Items.Add(new ExportItemGeom { Name = "plane", Geom = geom });
+            new ContainerConfiguration().WithAssembly(typeof(CADImporterFactoryHOOPSExchange).Assembly).CreateContainer().GetExport<ICADExporter>().ExportToCADFile(file, Mm, bundle, Mm);
+            return Import(file);
+        }
+
         [Fact]
         public void ImportGivesModelWithUnitsAndTree()
         {
@@ -137,23 +146,31 @@ namespace CADExchange.Tests
         [Fact]
         public void ExportedPlaneImportsBackAsAPlaneWithItsOutline()
         {
-            var exporter = new ContainerConfiguration().WithAssembly(typeof(CADImporterFactoryHOOPSExchange).Assembly).CreateContainer().GetExport<ICADExporter>();
             var plane = new BoundedPlane(new Plane(new NVector(1, 2, 5), new NUnitVector(0, 0, 1)));
             plane.SetBoundingPoints(10, 20);
-            var bundle = new ExportBundle { Title = "features" };
-            bundle.Items.Add(new ExportItemGeom { Name = "plane", Geom = plane });
-            var file = Path.Combine(Path.GetTempPath(), "plane.stp");
 
-            exporter.ExportToCADFile(file, Mm, bundle, Mm);
+            var back = ExportedAndImportedBack(plane, Path.Combine(Path.GetTempPath(), "plane.stp"));
 
-            var back = Import(file);
             var face = back.ExtractGeometryFromCAD(Mm, new NVector(3, 4, 9), FacePath(back, 0), false);
-            var backPlane = Assert.IsType<Plane>(face.SelectionGeometry);
+            var backPlane = Assert.IsType<BoundedPlane>(face.SelectionGeometry);
             Assert.Equal(5, backPlane.GetOrigin().z, 9);
             Assert.Equal(1, backPlane.GetNormal().z, 9);
             // a point past the outline's edge (x from -4 to 6) lands on that edge
             var res = CADAnalysisFactoryHOOPSExchange.GetInstance().ProjectPointsToCADModels(new[] { back }, null, new List<NVector> { new NVector(20, 2, 9) }, Mm, 1);
             Assert.True(res.Results[0].ProjPoint.GetNVector().IsEqualWithinTolerance(new NVector(6, 2, 5), 1e-9));
+        }
+
+        [Fact]
+        public void PlaneExtractedFromAFaceExportsWithTheFaceOutline()
+        {
+            var model = Import();
+            var top = model.ExtractGeometryFromCAD(Mm, new NVector(3, 4, 9), FacePath(model, 0), false);
+
+            var back = ExportedAndImportedBack(top.SelectionGeometry, Path.Combine(Path.GetTempPath(), "extracted.prc"));
+
+            // the top face spans x 0..10, y 0..20: a point past its far corner lands on that corner
+            var res = CADAnalysisFactoryHOOPSExchange.GetInstance().ProjectPointsToCADModels(new[] { back }, null, new List<NVector> { new NVector(20, 30, 9) }, Mm, 1);
+            Assert.True(res.Results[0].ProjPoint.GetNVector().IsEqualWithinTolerance(new NVector(10, 20, 5), 1e-9));
         }
 
         [Fact]

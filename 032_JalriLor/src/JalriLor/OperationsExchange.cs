@@ -354,10 +354,10 @@ namespace JalriLor
         #region extraction
 
         /// <summary>
-        /// The analytic geometry of a face in CAD units: a plane at the given point, a cylinder over
-        /// the face's length, or a sphere; null for other surfaces.
+        /// The analytic geometry of a face in CAD units: a plane at the given point (with the face's
+        /// outline when asked), a cylinder over the face's length, or a sphere; null for other surfaces.
         /// </summary>
-        static GeometryBase GetFaceGeometry(A3DEntity face, double[] onFace)
+        static GeometryBase GetFaceGeometry(A3DEntity face, double[] onFace, bool withOutline = false)
         {
             var d = face?.Data;
             switch (face?.Surface)
@@ -365,7 +365,14 @@ namespace JalriLor
                 case "Plane":
                     var n = new NUnitVector(d[3], d[4], d[5]);
                     if (face.Reversed) n.Reverse();
-                    return new Plane(onFace != null ? ToNVector(onFace) : new NVector(d[0], d[1], d[2]), n);
+                    var plane = new Plane(onFace != null ? ToNVector(onFace) : new NVector(d[0], d[1], d[2]), n);
+                    if (!withOutline) return plane;
+                    // the face's corners, in a frame whose X runs along the face's U, as the export reads them
+                    var bounded = new BoundedPlane(plane);
+                    bounded.Frame.SetRotationZAxisXAxis(n, new NVector(d[6], d[7], d[8]));
+                    A3DStandIn.A3DFaceTessellate(face, 3, out var corners, out _);
+                    bounded.SetBoundingPoints(corners.Select(ToNVector));
+                    return bounded;
                 case "Cylinder":
                     var axis = new NUnitVector(d[3], d[4], d[5]);
                     var start = new NVector(d[0], d[1], d[2]);
@@ -432,7 +439,7 @@ namespace JalriLor
                 result.SelectionPoint = ToNVector(onFace);
                 result.SelectionNormal = new NUnitVector(normal[0], normal[1], normal[2]);
             }
-            result.SelectionGeometry = GetFaceGeometry(faceEntity, onFace);
+            result.SelectionGeometry = GetFaceGeometry(faceEntity, onFace, true);
             result.GotGeometry = result.SelectionGeometry != null;
             result.FaceMesh = GetFaceMesh(faceEntity);
             return result;
