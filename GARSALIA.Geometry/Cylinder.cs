@@ -168,12 +168,13 @@ namespace GARSALIA.Geometry
                                                     bool treatOppositeDirectionAsEqual = false)
         {
             if (!(geom is Cylinder c) || geom.GetType() != GetType()) return false;
-            if (!Near(Radius, c.Radius, linearTolerance) || !Near(Length, c.Length, linearTolerance)) return false;
-            if (base.IsEqualWithinTolerance(geom, linearTolerance, angleToleranceDeg, false)) return true;
-            if (!treatOppositeDirectionAsEqual) return false;
-            var r = c.MakeCopy();
-            r.ReverseDirection();
-            return base.IsEqualWithinTolerance(r, linearTolerance, angleToleranceDeg, false);
+            if (!Near(Radius, c.Radius, linearTolerance)) return false;
+            double angle = GetAxis().AngleBetween(c.GetAxis());
+            if (treatOppositeDirectionAsEqual) angle = Math.Min(angle, 180.0 - angle);
+            if (angle > angleToleranceDeg) return false;
+            // same axis (a cylinder measured over part of its length matches): the other origin lies on this axis
+            var local = !Frame * c.GetOrigin();
+            return Math.Sqrt(local.x * local.x + local.y * local.y) <= linearTolerance;
         }
 
         public override void SetWithRandomData()

@@ -120,7 +120,8 @@ namespace GARSALIA.Geometry
         public override bool IsEqualWithinTolerance(GeometryBase geom, double linearTolerance = 1E-14, double angleToleranceDeg = 1E-14,
                                                     bool treatOppositeDirectionAsEqual = false)
         {
-            if (!(geom is Plane p) || geom.GetType() != GetType()) return false;
+            // a plane and a bounded plane on the same plane match, either way round
+            if (!(geom is Plane p)) return false;
             double angle = GetNormal().AngleBetween(p.GetNormal());
             if (treatOppositeDirectionAsEqual) angle = Math.Min(angle, 180.0 - angle);
             if (angle > angleToleranceDeg) return false;

@@ -4,11 +4,22 @@ using System.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using DryIoc;
 using GARSALIA.CAD;
 using GARSALIA.CAD.HOOPSExchange;
 using GARSALIA.Core;
+using GARSALIA.Data.Metrology;
 using GARSALIA.GDT;
 using GARSALIA.Geometry;
+using Prism.Events;
+using UI.BusinessLogic;
+using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Facade;
+using UI.BusinessLogic.Managers;
+using UI.Injection;
+using UI.Interfaces;
+using UI.Interfaces.Data;
 using Xunit;
 
 namespace CADExchange.Tests
@@ -16,7 +27,8 @@ namespace CADExchange.Tests
     public class CADExchangeTests
     {
         static readonly UnitsProfile Mm = new UnitsProfile { LengthUnits = UnitOfLength.UnitType.Millimeter };
-        static string BlockFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "block.prc");
+        static string BlockFile => DataFile("block.prc");
+        static string DataFile(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
 
         static CADModel Import(string file = null)
         {
@@ -24,6 +36,26 @@ namespace CADExchange.Tests
                 new CADImportListenerTestDouble { CompletedEvent = new ManualResetEvent(false) }, () => new UnitlessPromptResult { Units = CADModelUnits.Inch }, out bool _);
             CADAnalysisFactoryHOOPSExchange.GetInstance().PrepareCADModelsForAnalysis(new[] { model }, new CancellationTokenSource());
             return model;
+        }
+
+        /// <summary>A facade on a new building, made the active one, as FacadeManager.NewFacade makes it.</summary>
+        static async Task<Facade> NewFacade()
+        {
+            if (IoC.Current == null)
+            {
+                DryCannoli.Start();
+                DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
+                DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
+                DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
+                DryCannoli.DryContainer.RegisterInstance<IFacadeManager>(new FacadeManager());
+            }
+            var facade = new Facade(new MetrologyBuilding(), false);
+            IoC.GetInstance<IFacadeManager>().AddFacade(facade);
+            facade.SetRootCubby();
+            facade.Initialize();
+            DryCannoli.DryContainer.RegisterInstance<IFacade>(facade, IfAlreadyRegistered.Replace);
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            return facade;
         }
 
         static string FacePath(CADModel model, int index)
@@ -105,6 +137,56 @@ namespace CADExchange.Tests
             Assert.Equal(0, edge.EdgePoint.z, 9);
             var nominal = model.GetNominalForActualFeature(Mm, new Plane(new NVector(3, 3, 5.01), new NUnitVector(0, 0, 1)), 0.1);
             Assert.Equal(5, nominal.Item1.GetOrigin().z, 9);
+        }
+
+        /// <summary>Extract multiple features from CAD, circles only, as the dialog's Extract runs it, with the command's size limits.</summary>
+        [Fact]
+        public async Task ExtractingCirclesMakesACircleConstructionAtEachCylinderRim()
+        {
+            var facade = await NewFacade();
+            var bld = facade.Building;
+            var toys = new[] { "mm-part.prc", "inch-part.prc" }.Select(f => new CADToy(Import(DataFile(f)))).ToList();
+            toys.ForEach(t => bld.AddToy(bld.Root, "CAD", t));
+
+            await new ExtractManyGeometriesFromCadCommand(facade, toys, true, .25, 5, false, .5, 2, .25, 5).Run();
+
+            // in the building's inches: the 12 mm bore's rims (z 0 and 20 mm) and the 0.75 in shaft's (z 0 and 3 in)
+            var circles = bld.Root.GetSpecificDescendentToys<GeometryConstruction>().Select(c => Assert.IsType<Circle>(c.GetNominal().GetGeometry())).ToList();
+            Assert.Equal(4, circles.Count);
+            foreach (var (centre, radius) in new[] { (new NVector(30, 20, 0) / 25.4, 6 / 25.4), (new NVector(30, 20, 20) / 25.4, 6 / 25.4), (new NVector(6, 1, 0), 0.75), (new NVector(6, 1, 3), 0.75) })
+            {
+                Assert.Contains(circles, c => c.GetOrigin().Distance(centre) < 1e-9 && Math.Abs(c.Radius - radius) < 1e-9 && Math.Abs(c.GetAxis().z) > 1 - 1e-9);
+            }
+            facade.Dispose();
+        }
+
+        /// <summary>
+        /// A measured feature takes the CAD nominal that matches it (GeometryFitBehavior's auto nominal); the
+        /// actuals are shaped as the fits give them: a bounded plane, a circle, a cylinder over the measured stretch.
+        /// </summary>
+        [Fact]
+        public void MeasuredPlaneRimCircleAndPartOfAShaftTakeTheirCADNominal()
+        {
+            var bld = new MetrologyBuilding();
+            bld.AddToy(bld.Root, "mm part", new CADToy(Import(DataFile("mm-part.prc"))));
+            bld.AddToy(bld.Root, "inch part", new CADToy(Import(DataFile("inch-part.prc"))));
+            var top = new BoundedPlane(new Plane(new NVector(20, 10, 20.05) / 25.4, new NUnitVector(0, 0.01, 1)));
+            top.SetBoundingPoints(30 / 25.4, 20 / 25.4);
+            var cases = new (GeometryBehavior, GeometryBase, Func<GeometryBase, bool>)[]
+            {
+                (new PlaneBehavior(), top, n => Math.Abs(n.GetOrigin().z - 20 / 25.4) < 1e-9),
+                (new CircleBehavior(), new Circle(new NVector(30.02, 20, 20) / 25.4, new NUnitVector(0, 0, -1), 6.01 / 25.4), n => n.GetOrigin().Distance(new NVector(30, 20, 20) / 25.4) < 1e-9),
+                (new CylinderBehavior(), new Cylinder(new NVector(6, 1, 0.5), new NVector(6.001, 1, 2.5), 0.751), n => Math.Abs(((Cylinder)n).Length - 3) < 1e-9),
+                (new SphereBehavior(), new Sphere(new NVector(10, 1, 1.01), 0.5), n => n.GetOrigin().Distance(new NVector(10, 1, 1)) < 1e-9),
+            };
+            foreach (var (behavior, actual, isTheCADFeature) in cases)
+            {
+                var feature = bld.AddConstruction(bld.Root, actual.GetType().Name, behavior).GetToy() as GeometryConstruction;
+                feature.SoleInputInstrument = new Instrument { HasBeenAligned = true };
+
+                Assert.True(behavior.AutoExtractNearbyNominal(actual), actual.GetType().Name);
+                Assert.True(isTheCADFeature(feature.GetNominal().GetGeometry()), actual.GetType().Name);
+            }
         }
 
         [Fact]

@@ -384,6 +384,23 @@ namespace JalriLor
             }
         }
 
+        /// <summary>The face's surface geometry and, for a cylinder, the circles at its two rims (normal along the axis).</summary>
+        static IEnumerable<GeometryBase> GetFaceFeatures(A3DEntity face, double[] onFace)
+        {
+            var geom = GetFaceGeometry(face, onFace);
+            if (geom == null)
+            {
+                yield break;
+            }
+            yield return geom;
+            if (geom is Cylinder cyl)
+            {
+                cyl.GetEndPoints(out var start, out var end);
+                yield return new Circle(start, cyl.GetAxis(), cyl.Radius);
+                yield return new Circle(end, cyl.GetAxis(), cyl.Radius);
+            }
+        }
+
         static NMesh GetFaceMesh(A3DEntity face)
         {
             if (A3DStandIn.A3DFaceTessellate(face, TessellationSegments, out var verts, out var tris) != A3DStatus.A3D_SUCCESS)
@@ -505,16 +522,20 @@ namespace JalriLor
                 {
                     continue;
                 }
-                var geom = GetFaceGeometry(faceEntity, p);
-                if (geom == null || geom.GetType() != actualFeature.GetType() || ToNVector(p).Distance(origin) > proximityTolerance && !(geom is Cylinder || geom is Sphere))
+                foreach (var geom in GetFaceFeatures(faceEntity, p))
                 {
-                    continue;
-                }
-                double score = geom.GetDifferenceScore(actualFeature);
-                if (score < bestScore)
-                {
-                    best = geom;
-                    bestScore = score;
+                    // a circle is judged by its centre, not by the point on the face
+                    var near = geom is Circle ? geom.GetOrigin() : ToNVector(p);
+                    if (!geom.GetType().IsInstanceOfType(actualFeature) || near.Distance(origin) > proximityTolerance && !(geom is Cylinder || geom is Sphere))
+                    {
+                        continue;
+                    }
+                    double score = geom.GetDifferenceScore(actualFeature);
+                    if (score < bestScore)
+                    {
+                        best = geom;
+                        bestScore = score;
+                    }
                 }
             }
             getNominalFromActualLogger.Trace("GetNominalForActualFeature: " + (best == null ? "none" : best.GetType().Name + " score " + bestScore));
@@ -527,10 +548,12 @@ namespace JalriLor
             var features = new List<GeometryBase>();
             foreach (var face in faces)
             {
-                var geom = GetFaceGeometry(Entity(face.Item2), null);
-                if (geom != null && (desiredTypes == null || desiredTypes.Count == 0 || desiredTypes.Contains(geom.GetType())))
+                foreach (var geom in GetFaceFeatures(Entity(face.Item2), null))
                 {
-                    features.Add(geom);
+                    if (desiredTypes == null || desiredTypes.Count == 0 || desiredTypes.Contains(geom.GetType()))
+                    {
+                        features.Add(geom);
+                    }
                 }
                 progListener?.Report(new ProgressUpdate());
             }
