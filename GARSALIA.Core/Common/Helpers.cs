@@ -112,6 +112,10 @@ namespace GARSALIA.Core
             {
                 return default(T);
             }
+            if (source.GetType().IsGenericType && source.GetType().GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return (T)Activator.CreateInstance(source.GetType(), source);
+            }
             if (!source.GetType().IsSerializable)
             {
                 return (T)MemberwiseCloneMethod.Invoke(source, null);

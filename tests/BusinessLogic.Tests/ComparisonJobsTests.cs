@@ -1,11 +1,21 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using DryIoc;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Geometry;
+using Moq;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
+using UI.Data.Data;
+using UI.Interfaces;
+using UI.Interfaces.Data;
+using UI.Interfaces.Graphics;
+using UI.Interfaces.Managers;
+using UI.Interfaces.Prompting;
+using UI.Interfaces.UI;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -56,6 +66,41 @@ namespace BusinessLogic.Tests
             Assert.Same(bld, cut.GetBuilding());
             await facade.Undo();
             Assert.Null(cut.GetBuilding());
+        }
+
+        [Fact]
+        public async Task LinearDimensionPromptEndsWithItsDimensionAndOneUndoRemovesIt()
+        {
+            var facade = await ManagedFacade.New(c =>
+            {
+                c.RegisterInstance(new Mock<ICursorManager>().Object, IfAlreadyRegistered.Replace);
+                c.RegisterInstance(new Mock<IKeyboardHelper>().Object, IfAlreadyRegistered.Replace);
+            });
+            // What the window gives a pick prompt: the 3D pane, the toolbox and the property panel.
+            var graphics = new Mock<IMainGraphicsViewModel> { DefaultValue = DefaultValue.Mock };
+            graphics.Setup(g => g.GraphicsPaneViewModel.EventManager).Returns(new EventManagerWithParameter<GraphicsPaneEvent>(GraphicsPaneEvent.Dispose));
+            facade.MainGraphicsViewModel = graphics.Object;
+            facade.ToolsViewModel = new Mock<IToolsViewModel>().Object;
+            facade.PropertyPanelViewModel = new Mock<IPropertyMap>().Object;
+            var bld = facade.Building;
+            var a = bld.AddPoint(bld.Root, "A", new NVector(0, 0, 0));
+            var b = bld.AddPoint(bld.Root, "B", new NVector(3, 4, 0));
+
+            await facade.UserActions.AddLinearDimensionUserAction.ExecuteAsync();
+            foreach (var end in new[] { a, b })
+            {
+                await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+                facade.PromptingManager.SelectionChanged(new List<object> { facade.WaitForToyToBeWrapped(end.GetToy()) }, SelectionSource.GraphicsPane);
+            }
+            // Ending on the next dimension's first pick drops that one and wraps the prompt in one command.
+            facade.PromptingManager.RequestPromptStepEnd();
+            await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+            await facade.Settle();
+            var dimension = bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<Construction>().Single();
+            Assert.Equal(5.0, ((LineToy)dimension.GetActual()).LineGeom.Length, 9);
+
+            await facade.Undo();
+            Assert.Empty(bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<Construction>());
         }
     }
 }
