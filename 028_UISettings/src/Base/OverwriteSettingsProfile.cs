@@ -15,6 +15,7 @@ namespace UI.Settings.Base
         private static readonly object _lock = new object();
         private static T _instance;
         private static bool _reading;
+        private static bool _isNew;
 
         protected OverwriteSettingsProfile()
         {
@@ -34,7 +35,7 @@ namespace UI.Settings.Base
                         T loaded;
                         try
                         {
-                            IsNew = !JsonSettingsManager.RetrieveSettings(out loaded);
+                            _isNew = !JsonSettingsManager.RetrieveSettings(out loaded);
                         }
                         finally
                         {
@@ -49,10 +50,18 @@ namespace UI.Settings.Base
             }
         }
 
-        /// <summary>True when no settings file was read, so the instance holds defaults.</summary>
-        public static bool IsNew { get; private set; }
+        /// <summary>
+        /// True while the profile has no settings file: none was read when <see cref="Instance"/> was
+        /// (which this reads first), and no <see cref="Save"/> has written one since.
+        /// </summary>
+        public static bool IsNew { get { _ = Instance; return _isNew; } }
 
-        public static bool Save() => JsonSettingsManager.SaveSettings(Instance, out _);
+        public static bool Save()
+        {
+            var saved = JsonSettingsManager.SaveSettings(Instance, out _);
+            _isNew &= !saved;
+            return saved;
+        }
 
         /// <summary>Schema of the data held (as read from disk until brought up to date).</summary>
         public abstract ulong FileSchema { get; protected set; }

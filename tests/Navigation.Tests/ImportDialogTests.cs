@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using DryIoc;
+using GARSALIA.Core;
+using UI.BusinessLogic.Commands;
+using UI.Injection;
+using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
+using UI.Interfaces.UI;
+using UI.Navigation.ViewModels;
+using Xunit;
+
+namespace Navigation.Tests
+{
+    /// <summary>The headless window, where the user notes the file units the import dialog shows, picks others if asked, and imports.</summary>
+    internal class ImportingDialogService : IGarsaliaDialogService
+    {
+        private readonly HeadlessDialogService _inner = new HeadlessDialogService();
+        public readonly List<UnitOfLength.UnitType> Shown = new List<UnitOfLength.UnitType>();
+        public UnitOfLength.UnitType? Pick;
+
+        public Task ShowDialog(IDriveDialog viewModel, IGarsaliaWindow owner = null, bool useDefaultOwner = true)
+        {
+            var closed = _inner.ShowDialog(viewModel, owner, useDefaultOwner);
+            var dialog = (ImportFileViewModel)viewModel;
+            Shown.Add(dialog.FileLengthUnits.CurrentSelection);
+            if (Pick != null)
+                dialog.FileLengthUnits.CurrentSelection = Pick.Value;
+            dialog.OnImport.Execute(null);
+            return closed;
+        }
+
+        public Task ShowDialog<TViewType>(IGarsaliaWindow owner = null, bool useDefaultOwner = true) where TViewType : class, IDriveDialog
+            => throw new NotSupportedException();
+
+        public void Show(IDriveDialog viewModel, Action onClose = null, IGarsaliaWindow owner = null, bool useDefaultOwner = true)
+            => throw new NotSupportedException();
+
+        public void Show<TViewType>(Action onClose = null, IGarsaliaWindow owner = null, bool useDefaultOwner = true) where TViewType : class, IDriveDialog
+            => throw new NotSupportedException();
+    }
+
+    public class ImportDialogTests
+    {
+        [Fact]
+        public async Task TextImport_FirstUseShowsTheUnitsProfilesUnits_TheNextShowsTheChoiceTheImportSaved()
+        {
+            var facade = await NavigationJobsTests.NewActiveFacade();
+            var c = DryCannoli.DryContainer;
+            var dialogs = new ImportingDialogService();
+            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
+            c.Register<IImportFileViewModel, ImportFileViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
+            var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
+            var oldFolder = Globals.SettingsFilePath;
+            Globals.SettingsFilePath = folder;
+            // The settings managers read and write nothing while a test framework is loaded.
+            Globals.InUnitTest = false;
+            try
+            {
+                var file = Path.Combine(folder, "points.csv");
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(file, "A,1,2,3\n");
+                UnitOfLength.UnitType profileUnits = facade.Settings.UnitsProfile.LengthUnits;
+
+                dialogs.Pick = UnitOfLength.UnitType.Meter;
+                await new ImportFileUserAction(facade, new[] { file }, facade.Building.Root.Data).ExecuteAsync(null);
+                dialogs.Pick = null;
+                await new ImportFileUserAction(facade, new[] { file }, facade.Building.Root.Data).ExecuteAsync(null);
+
+                Assert.Equal(new List<UnitOfLength.UnitType> { profileUnits, UnitOfLength.UnitType.Meter }, dialogs.Shown);
+            }
+            finally
+            {
+                Globals.InUnitTest = true;
+                Globals.SettingsFilePath = oldFolder;
+                c.RegisterInstance<IGarsaliaDialogService>(new HeadlessDialogService(), IfAlreadyRegistered.Replace);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+                facade.Dispose();
+            }
+        }
+    }
+}
