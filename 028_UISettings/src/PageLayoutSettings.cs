@@ -113,6 +113,9 @@ namespace UI.Settings
             var printer = doc.PrinterSettings.DefaultPageSettings.PrinterSettings.PrinterName;
 
             doc.PrinterSettings.PrinterName = printer;
+            // With no printer Mono throws for the paper sizes, where .NET gives none.
+            if (!doc.PrinterSettings.IsValid)
+                return ps;
             foreach (PaperSize paperSize in doc.PrinterSettings.PaperSizes)
             {
                 if (!ps.Contains(paperSize) && !String.IsNullOrEmpty(paperSize.PaperName))
