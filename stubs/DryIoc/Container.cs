@@ -184,12 +184,14 @@ namespace DryIoc
             }
         }
 
-        // Constructor injection: the [ImportingConstructor] if any, else the public constructor with the most
-        // parameters; then properties marked [Import] are filled.
+        // Constructor injection, chosen as the attributed model chooses: the [ImportingConstructor] if any, else
+        // the public parameterless one, else the public constructor with the most parameters; then properties
+        // marked [Import] are filled.
         private object Create(Type implementationType)
         {
             var ctors = implementationType.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             var ctor = ctors.FirstOrDefault(c => HasAttribute(c, "ImportingConstructorAttribute"))
+                       ?? ctors.FirstOrDefault(c => c.IsPublic && c.GetParameters().Length == 0)
                        ?? ctors.Where(c => c.IsPublic).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
                        ?? throw new ContainerException($"{implementationType} has no public constructor.");
             object instance;

@@ -1,16 +1,22 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DryIoc;
 using GARSALIA.Audio;
 using GARSALIA.CAD;
+using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Optimization;
+using UI.BusinessLogic.Commands;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
 using UI.Interfaces.Managers;
+using UI.Interfaces.Reports;
 using UI.Interfaces.UI;
 using UI.Licensing;
+using UI.Reporting.Wpf.ViewModels;
 using UI.Settings;
 using UI.Settings.Base;
 using UI.Shell;
@@ -71,6 +77,33 @@ namespace UI.Shell.Tests
 			Assert.NotNull(UI.BusinessLogic.KeyboardShortcuts.ApplicationShortcuts.GetShortcut(Key.N, ModifierKeys.Control, Key.None));
 			// the default instrument is in the new project
 			Assert.Equal("Fake_Tracker", Assert.Single(((MetrologyBuilding)facade.Building).Root.GetSpecificDescendentToys<Instrument>()).InterfacePlugInID);
+		}
+
+		[Fact]
+		public async Task AddDrawingShowsTheDocumentSettingsDialogTheContainerMakes()
+		{
+			var bootstrapper = new Bootstrapper();
+			var dialogs = new Dialogs();
+			bootstrapper.Container.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
+			bootstrapper.Container.RegisterInstance<IWorkspaceManager>(new Workspace());
+			await bootstrapper.StartProgram();
+
+			// Outside unit-test mode the action opens its dialog.
+			Globals.InUnitTest = false;
+			try { await new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Drawing }).ExecuteAsync(); }
+			finally { Globals.InUnitTest = true; }
+
+			// the exported view-model, set up for a new drawing (its template choice shows)
+			Assert.True(Assert.IsType<DocumentSettingsViewModel>(dialogs.Shown).ShowTemplateSelection);
+		}
+
+		private class Dialogs : IGarsaliaDialogService
+		{
+			public IDriveDialog Shown;
+			public Task ShowDialog(IDriveDialog viewModel, IGarsaliaWindow owner = null, bool useDefaultOwner = true) { Shown = viewModel; return Task.CompletedTask; }
+			public Task ShowDialog<TViewType>(IGarsaliaWindow owner = null, bool useDefaultOwner = true) where TViewType : class, IDriveDialog => Task.CompletedTask;
+			public void Show(IDriveDialog viewModel, System.Action onClose = null, IGarsaliaWindow owner = null, bool useDefaultOwner = true) { Shown = viewModel; onClose?.Invoke(); }
+			public void Show<TViewType>(System.Action onClose = null, IGarsaliaWindow owner = null, bool useDefaultOwner = true) where TViewType : class, IDriveDialog => onClose?.Invoke();
 		}
 
 		internal class Workspace : IWorkspaceManager
