@@ -313,7 +313,7 @@ namespace GARSALIA.Data.Metrology
 			}
 
 			return measuredClouds.ToDictionary(measuredCloudToy => measuredCloudToy,
-				measuredCloudToy => measuredCloudToy.WedgedCloudToCloudBase.MakeCopy());
+				measuredCloudToy => measuredCloudToy.GetWedgedCloudToCloudBaseOrNull());
 		}
 
 		public void SetCloudsWedgeTransforms(Dictionary<CloudToy, NScalingTransform> dict)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
@@ -60,6 +61,24 @@ namespace BusinessLogic.Tests
             Assert.False(bestFit.Active);
             await facade.Redo();
             Assert.True(bestFit.Active);
+        }
+
+        [Fact]
+        public async Task FitScanPassesOnUnfittedPassesReachesTheFitAndUndoKeepsTheirWedgesNull()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            var bundle = (CloudBundle)bld.AddCloudBundle(bld.Root, "Scan", true).GetToy();
+            foreach (var x in new[] { 0.0, 0.3 })
+                bld.AddCloudPoints((CloudToy)bld.AddNonMeasuredPointCloud(bundle.GetScanBucket(), "Pass").GetToy(),
+                    new List<NPoint> { new NPoint(x, 0, 0), new NPoint(x, 1, 0), new NPoint(x, 0, 1) });
+
+            var fit = new FitScanPassesCommand(facade, new List<CloudBundle> { bundle }, 0.05);
+            await fit.Run();
+            Assert.Null(fit.LastException);
+            Assert.Null(fit.FitResultsList.Single());
+            await facade.Undo();
+            Assert.Equal(new NScalingTransform[2], bundle.GetRawScanPasses().Select(p => p.WedgedCloudToCloudBase));
         }
     }
 }
