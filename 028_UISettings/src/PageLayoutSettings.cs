@@ -113,7 +113,7 @@ namespace UI.Settings
             var printer = doc.PrinterSettings.DefaultPageSettings.PrinterSettings.PrinterName;
 
             doc.PrinterSettings.PrinterName = printer;
-            // With no printer Mono throws for the paper sizes, where .NET gives none.
+            // With no printer there are no paper sizes to list (Mono throws for them).
             if (!doc.PrinterSettings.IsValid)
                 return ps;
             foreach (PaperSize paperSize in doc.PrinterSettings.PaperSizes)
