@@ -90,7 +90,7 @@ namespace UI.Shell.Tests
 
 			// Outside unit-test mode the action opens its dialog.
 			Globals.InUnitTest = false;
-			try { await new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Drawing }).ExecuteAsync(); }
+			try { await IoC.GetInstance<IFacade>().UserActions.AddDrawingUserAction.ExecuteAsync(); }
 			finally { Globals.InUnitTest = true; }
 
 			// the exported view-model, set up for a new drawing (its template choice shows)

@@ -143,11 +143,11 @@ namespace UI.BusinessLogic.Facade
             AddCrossSectionUserAction = new AddCrossSectionUserAction() { Facade = facade };
             // The four drawing entries are the same action class and differ only in their
             // NewDrawingSettings: quick standard, standard, title page and page layout.
-            AddQuickDrawingUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Standard, QuickDrawing = true }) { Facade = facade };
-            AddDrawingUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Standard }) { Facade = facade };
-            AddTitlePageUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.TitlePage }) { Facade = facade };
+            AddQuickDrawingUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Drawing, QuickDrawing = true }) { Facade = facade };
+            AddDrawingUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Drawing }) { Facade = facade };
+            AddTitlePageUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.TitlePageTemplate }) { Facade = facade };
             LoadTitlePageUserAction = new LoadTitlePageUserAction { Facade = facade };
-            AddPageLayoutUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.PageLayout }) { Facade = facade };
+            AddPageLayoutUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.PageTemplate }) { Facade = facade };
             LoadPageLayoutUserAction = new LoadPageLayoutUserAction { Facade = facade };
 
             RemeasureAllUserAction = new RemeasureAllUserAction() { Facade = facade };
