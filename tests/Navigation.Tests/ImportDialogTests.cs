@@ -45,20 +45,12 @@ namespace Navigation.Tests
     public class ImportDialogTests
     {
         [Fact]
-        public async Task TextImport_FirstUseShowsTheUnitsProfilesUnits_TheNextShowsTheChoiceTheImportSaved()
+        public Task TextImport_FirstUseShowsTheUnitsProfilesUnits_TheNextShowsTheChoiceTheImportSaved()
         {
-            var facade = await NavigationJobsTests.NewActiveFacade();
-            var c = DryCannoli.DryContainer;
             var dialogs = new ImportingDialogService();
-            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
-            c.Register<IImportFileViewModel, ImportFileViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
-            var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
-            var oldFolder = Globals.SettingsFilePath;
-            Globals.SettingsFilePath = folder;
-            // The settings managers read and write nothing while a test framework is loaded.
-            Globals.InUnitTest = false;
-            try
+            return OptionsDialogTests.WithDialogsAndSettingsFolder(dialogs, async (facade, folder) =>
             {
+                DryCannoli.DryContainer.Register<IImportFileViewModel, ImportFileViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
                 var file = Path.Combine(folder, "points.csv");
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(file, "A,1,2,3\n");
@@ -70,16 +62,7 @@ namespace Navigation.Tests
                 await new ImportFileUserAction(facade, new[] { file }, facade.Building.Root.Data).ExecuteAsync(null);
 
                 Assert.Equal(new List<UnitOfLength.UnitType> { profileUnits, UnitOfLength.UnitType.Meter }, dialogs.Shown);
-            }
-            finally
-            {
-                Globals.InUnitTest = true;
-                Globals.SettingsFilePath = oldFolder;
-                c.RegisterInstance<IGarsaliaDialogService>(new HeadlessDialogService(), IfAlreadyRegistered.Replace);
-                if (Directory.Exists(folder))
-                    Directory.Delete(folder, true);
-                facade.Dispose();
-            }
+            });
         }
     }
 }

@@ -93,35 +93,51 @@ namespace Navigation.Tests
             });
 
         /// <summary>
-        /// The container, services and active facade exactly as the other navigation tests set them up, the
-        /// options dialog made anew each time (as the start registers a non-shared [Export]) and shown by a
-        /// closing headless window, and a new settings folder that the settings managers write to; the
-        /// settings the tests change are put back afterwards.
+        /// The options dialog made anew each time (as the start registers a non-shared [Export]) and shown by a
+        /// closing headless window, in a new settings folder; the settings the tests change are put back afterwards.
         /// </summary>
-        private static async Task WithOptionsDialogAndSettingsFolder(Func<ClosingDialogService, ApplicationSettings, Task> test)
+        private static Task WithOptionsDialogAndSettingsFolder(Func<ClosingDialogService, ApplicationSettings, Task> test)
+        {
+            var dialogs = new ClosingDialogService();
+            return WithDialogsAndSettingsFolder(dialogs, async (facade, folder) =>
+            {
+                DryCannoli.DryContainer.Register<IApplicationOptionsViewModel, ApplicationOptionsViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
+                var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
+                var oldPlane = settings.PlaneDisplaySize;
+                var oldVoxelize = settings.VoxelizeNewClouds;
+                try
+                {
+                    await test(dialogs, settings);
+                }
+                finally
+                {
+                    settings.PlaneDisplaySize = oldPlane;
+                    settings.VoxelizeNewClouds = oldVoxelize;
+                }
+            });
+        }
+
+        /// <summary>
+        /// The container, services and active facade exactly as the other navigation tests set them up, dialogs
+        /// shown by the given window, and a new settings folder that the settings managers write to.
+        /// </summary>
+        internal static async Task WithDialogsAndSettingsFolder(IGarsaliaDialogService dialogs, Func<UI.BusinessLogic.Facade.Facade, string, Task> test)
         {
             var facade = await NavigationJobsTests.NewActiveFacade();
             var c = DryCannoli.DryContainer;
-            var dialogs = new ClosingDialogService();
-            c.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
-            c.Register<IApplicationOptionsViewModel, ApplicationOptionsViewModel>(ifAlreadyRegistered: IfAlreadyRegistered.Replace);
+            c.RegisterInstance(dialogs, IfAlreadyRegistered.Replace);
 
             var folder = Path.Combine(Path.GetTempPath(), "Navigation.Tests", Guid.NewGuid().ToString("N"));
             var oldFolder = Globals.SettingsFilePath;
             Globals.SettingsFilePath = folder;
             // The settings managers read and write nothing while a test framework is loaded.
             Globals.InUnitTest = false;
-            var settings = OverwriteSettingsProfile<ApplicationSettings>.Instance;
-            var oldPlane = settings.PlaneDisplaySize;
-            var oldVoxelize = settings.VoxelizeNewClouds;
             try
             {
-                await test(dialogs, settings);
+                await test(facade, folder);
             }
             finally
             {
-                settings.PlaneDisplaySize = oldPlane;
-                settings.VoxelizeNewClouds = oldVoxelize;
                 Globals.InUnitTest = true;
                 Globals.SettingsFilePath = oldFolder;
                 c.RegisterInstance<IGarsaliaDialogService>(new HeadlessDialogService(), IfAlreadyRegistered.Replace);
