@@ -99,6 +99,8 @@ namespace BusinessLogic.Tests
             var dimension = bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<Construction>().Single();
             Assert.Equal(5.0, ((LineToy)dimension.GetActual()).LineGeom.Length, 9);
 
+            // The prompt hands its runner back to the facade's in its async-void dispose, after the queue has caught up.
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => facade.CommandRunner.Undoer.CanUndo, 10000));
             await facade.Undo();
             Assert.Empty(bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<Construction>());
         }
