@@ -24,14 +24,14 @@ namespace UI.Navigation.ViewModels.Ribbon
     /// </summary>
     public ICommand AddDefaultPageTemplateCommand => new DelegateCommand(async () =>
     {
-      var cmd = new GetOrAddDefaultDrawingCommand(Facade, DrawingType.DefaultPage);
+      var cmd = new GetOrAddDefaultDrawingCommand(Facade, DrawingType.PageTemplate);
       await cmd.Run();
       Injector.GetInstance<IDrawingManager>().ShowEditor(cmd.ResultDrawingToy);
     });
 
     public ICommand AddDefaultTitlePageCommand => new DelegateCommand(async () =>
     {
-      var cmd = new GetOrAddDefaultDrawingCommand(Facade, DrawingType.DefaultTitlePage);
+      var cmd = new GetOrAddDefaultDrawingCommand(Facade, DrawingType.TitlePage);
       await cmd.Run();
       Injector.GetInstance<IDrawingManager>().ShowEditor(cmd.ResultDrawingToy);
     });

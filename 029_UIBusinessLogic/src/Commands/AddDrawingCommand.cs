@@ -62,7 +62,7 @@ namespace UI.BusinessLogic.Commands
                     case DrawingType.PageTemplate:
                         theName = Strings.Page_Layout + "1";
                         break;
-                    case DrawingType.TitlePageTemplate:
+                    case DrawingType.TitlePage:
                         theName = Strings.Title_Page + "1";
                         break;
                 }

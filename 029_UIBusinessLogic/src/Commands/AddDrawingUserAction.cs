@@ -55,7 +55,7 @@ namespace UI.BusinessLogic.Commands
                         return "AddDrawingIcon";
                     case DrawingType.PageTemplate:
                         return "AddPageTemplateIcon";
-                    case DrawingType.TitlePageTemplate:
+                    case DrawingType.TitlePage:
                         return "AddTitlePageIcon";
                     default:
                         return "CreateQuickDrawingIcon";
@@ -76,7 +76,7 @@ namespace UI.BusinessLogic.Commands
                         return Strings.CreateDrawingTooltip;
                     case DrawingType.PageTemplate:
                         return Strings.CreatePageTemplateTooltip;
-                    case DrawingType.TitlePageTemplate:
+                    case DrawingType.TitlePage:
                         return Strings.CreateTitlePageTemplateTooltip;
                     default:
                         return Strings.CreateDrawingTooltip;
@@ -97,7 +97,7 @@ namespace UI.BusinessLogic.Commands
                     return Strings.CreateDrawing;
                 case DrawingType.PageTemplate:
                     return Strings.CreatePageTemplate;
-                case DrawingType.TitlePageTemplate:
+                case DrawingType.TitlePage:
                     return Strings.CreateTitlePageTemplate;
                 default:
                     return Strings.CreateDrawing;

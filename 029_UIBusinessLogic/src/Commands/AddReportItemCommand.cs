@@ -49,7 +49,7 @@ namespace UI.BusinessLogic.Commands
                 //Add Drawing
                 if (reportableToy is CrossSectionCutToy cutToy)
                 {
-                    var addDrawingCmd = new AddDrawingCommand(Facade, new NewDrawingSettings {DrawingType = DrawingType.CrossSection, NewDrawingName = cutToy.Name + " " + Strings.Drawing + 1 });
+                    var addDrawingCmd = new AddDrawingCommand(Facade, new NewDrawingSettings {DrawingType = DrawingType.Drawing, NewDrawingName = cutToy.Name + " " + Strings.Drawing + 1 });
                     await DoNestedCommand(addDrawingCmd);
                     
                     //Add Reference

@@ -91,7 +91,7 @@ namespace UI.BusinessLogic.Commands
                         return Strings.Add_Default_Drawing;
                     case DrawingType.TitlePage:
                         return Strings.Add_Default_TitlePage;
-                    case DrawingType.PageLayout:
+                    case DrawingType.PageTemplate:
                         return Strings.Add_Default_PageLayout;
                 }
                 // Types not listed fall back to the generic drawing text.

@@ -38,13 +38,13 @@ namespace UI.BusinessLogic.Commands
 
         private static readonly IGarsaliaRichTextBoxHelper RtbHelper = IoC.Current.Container.GetInstance<IGarsaliaRichTextBoxHelper>();
         /// <summary>
-        /// Builds a new drawing from the template view models under the Checking or Machining
-        /// group, and for quick drawings adds a graphical view.
+        /// Builds a new drawing from the template view models under the Drawings group, and for
+        /// quick drawings adds a graphical view.
         /// </summary>
         public override async Task Do()
         {
             // Get or add the group that will hold the new drawing
-            var getOrAddCmd = new GetOrAddNamedGroupCommand(this.Facade, this.Facade.Building.Root, _newDrawingSettings?.DrawingType == DrawingType.Checking ? GroupNodeName.DrawingsNode : GroupNodeName.DrawingsNode);
+            var getOrAddCmd = new GetOrAddNamedGroupCommand(this.Facade, this.Facade.Building.Root, _newDrawingSettings?.DrawingType == DrawingType.Drawing ? GroupNodeName.DrawingsNode : GroupNodeName.DrawingsNode);
             await this.DoNestedCommand(getOrAddCmd);
             var parent = getOrAddCmd.ResultNode;
 
@@ -72,9 +72,9 @@ namespace UI.BusinessLogic.Commands
             // Set the Content (the Data of the children, and the ViewModel of the Contents)
             foreach (var item in _drawingItems)
             {
-                // On checking drawings the content region is not added as an annotation; its
-                // bounds are kept to size the graphical view below.
-                if (_newDrawingSettings?.DrawingType == DrawingType.Checking && item is DrawingContentRegionViewModel contentRegion)
+                // A drawing made from the template does not get its content region as an
+                // annotation; the region's bounds are kept to size the graphical view below.
+                if (_newDrawingSettings?.DrawingType == DrawingType.Drawing && item is DrawingContentRegionViewModel contentRegion)
                 {
                     dcrvm = contentRegion;
                     continue;

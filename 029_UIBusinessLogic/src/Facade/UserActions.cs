@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.Facade
             // NewDrawingSettings: quick standard, standard, title page and page layout.
             AddQuickDrawingUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Drawing, QuickDrawing = true }) { Facade = facade };
             AddDrawingUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.Drawing }) { Facade = facade };
-            AddTitlePageUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.TitlePageTemplate }) { Facade = facade };
+            AddTitlePageUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.TitlePage }) { Facade = facade };
             LoadTitlePageUserAction = new LoadTitlePageUserAction { Facade = facade };
             AddPageLayoutUserAction = new AddDrawingUserAction(new NewDrawingSettings { DrawingType = DrawingType.PageTemplate }) { Facade = facade };
             LoadPageLayoutUserAction = new LoadPageLayoutUserAction { Facade = facade };

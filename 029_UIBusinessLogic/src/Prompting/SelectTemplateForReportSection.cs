@@ -44,10 +44,9 @@ namespace UI.BusinessLogic.Prompting
 
         public override bool IsSelectable(IToyViewModel toyVmCandidate)
         {
-            // The check uses the view model type, not the toy, and only drawings of type Template
-            // pass.
+            // The check uses the view model type, not the toy, and only page templates pass.
             if (toyVmCandidate is DrawingToyViewModel dvm)
-                return dvm.DrawingType == DrawingType.Template;
+                return dvm.DrawingType == DrawingType.PageTemplate;
 
             return false;
         }

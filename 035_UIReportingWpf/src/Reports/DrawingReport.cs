@@ -10,7 +10,7 @@ using UI.Reporting.Wpf.Views;
 namespace UI.Reporting.Wpf.Reports
 {
     /// <summary>
-    /// Places a drawing three ways: a template sets the page template, a graphics item goes on the
+    /// Places a drawing three ways: a page template sets the page template, a figure goes on the
     /// current page, and anything else gets its own page.
     /// </summary>
     public class DrawingReport : ReportProvider
@@ -24,13 +24,13 @@ namespace UI.Reporting.Wpf.Reports
             if (drawingToyViewModel != null
                 && ReportGenerator != null)
             {
-                if (drawingToyViewModel.DrawingType == DrawingType.Template)
+                if (drawingToyViewModel.DrawingType == DrawingType.PageTemplate)
                 {
                     ReportGenerator.SetPageTemplate(drawingToyViewModel);
                     // A template returns early, so ReadOnly is left as it is for it alone.
                     return;
                 }
-                else if (drawingToyViewModel.DrawingType == DrawingType.GraphicsItem)
+                else if (drawingToyViewModel.DrawingType == DrawingType.Figure)
                 {
                     ReportGenerator.AddDrawingFigureToCurrentPage(drawingToyViewModel.Toy);
                 }

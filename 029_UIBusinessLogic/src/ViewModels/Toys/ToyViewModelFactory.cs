@@ -174,7 +174,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                         // wrapped; otherwise the lookup or cast can fail here.
                         var drawingViewModel = (DrawingToyViewModel) facade.ViewModelForToy((DrawingToy)itemToReport);
 
-                        if (drawingViewModel.DrawingType == DrawingType.Editable)
+                        if (drawingViewModel.DrawingType == DrawingType.Drawing)
                             return new EditableReportItemOptionsPageBreakToyViewModel(reportItemOptionsToy, facade);
                         else
                             return new TemplateReportItemOptionsViewModel(reportItemOptionsToy, facade);

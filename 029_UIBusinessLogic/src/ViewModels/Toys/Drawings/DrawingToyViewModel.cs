@@ -72,10 +72,10 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
       public override void Restore()
       {
          base.Restore();
-         // A drawing that has a content region is always treated as a page layout.
-         if (DrawingType != DrawingType.PageLayout && ContentRegion != null)
+         // A drawing that has a content region is always treated as a page template.
+         if (DrawingType != DrawingType.PageTemplate && ContentRegion != null)
          {
-            DrawingType = DrawingType.PageLayout;
+            DrawingType = DrawingType.PageTemplate;
          }
 
          // Drawings saved with a lower schema number than the current one are hidden after
@@ -280,9 +280,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
       public object WorkingMargin => ReadOnly ? _thicknessService.Empty() : _thicknessService.Generate(WorkingSpace);
 
       /// <summary>
-      /// Charts are drawn edge to edge; other drawings get a 45 unit page margin.
+      /// Figures are drawn edge to edge; other drawings get a 45 unit page margin.
       /// </summary>
-      public object PageMargin => _thicknessService.Generate(DrawingType == DrawingType.Chart ? 0d : 45d);
+      public object PageMargin => _thicknessService.Generate(DrawingType == DrawingType.Figure ? 0d : 45d);
 
       public PercentageValue ZoomValue
       {
@@ -400,13 +400,13 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          {
             switch (DrawingType)
             {
-               case DrawingType.Custom:
+               case DrawingType.Drawing:
                   return "DrawingIcon";
-               case DrawingType.PageLayout:
+               case DrawingType.PageTemplate:
                   return "PageLayoutTreeIcon";
-               case DrawingType.Title:
+               case DrawingType.TitlePage:
                   return "TitlePageTreeIcon";
-               case DrawingType.Chart:
+               case DrawingType.Figure:
                   return "FigureIcon";
                default:
                   return "UndefinedIcon";
