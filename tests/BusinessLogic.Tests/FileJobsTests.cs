@@ -75,6 +75,17 @@ namespace BusinessLogic.Tests
         public static string[] Names(this IFacade facade)
             => facade.Building.GenerateSerialNumberDictionaryForAllToys().Values.Select(t => t.Name).ToArray();
 
+        /// <summary>Saves the project whole; the graphics pane the window opens gives the camera the project keeps.</summary>
+        public static async Task Save(this IFacade facade, string path)
+        {
+            var graphics = new Mock<IMainGraphicsViewModel>();
+            graphics.Setup(g => g.GraphicsPaneViewModel.GraphicsPane.GetCameraState()).Returns(new CameraState());
+            facade.MainGraphicsViewModel = graphics.Object;
+            var save = new SaveProjectFileCommand(facade, path, false);
+            await save.Run();
+            Assert.True(save.SaveState.HasFlag(SaveState.Success));
+        }
+
         public static Task Undo(this IFacade facade) => facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
 
         public static Task Redo(this IFacade facade) => facade.CommandRunner.Redoer.RedoLast.ExecuteAsync();
@@ -90,15 +101,9 @@ namespace BusinessLogic.Tests
             var create = new CreateConstructionCommand(facade, new PointBehavior(), false, useCustomName: "Saved point");
             await create.Run();
             await facade.Settle();
-            // The graphics pane the window opens gives the camera the project keeps.
-            var graphics = new Mock<IMainGraphicsViewModel>();
-            graphics.Setup(g => g.GraphicsPaneViewModel.GraphicsPane.GetCameraState()).Returns(new CameraState());
-            facade.MainGraphicsViewModel = graphics.Object;
             var path = Path.Combine(Path.GetTempPath(), "filejobs-" + System.Guid.NewGuid() + ".sai");
 
-            var save = new SaveProjectFileCommand(facade, path, false);
-            await save.Run();
-            Assert.True(save.SaveState.HasFlag(SaveState.Success));
+            await facade.Save(path);
 
             await FacadelessRunner.RunNewFile();
             var fresh = IoC.GetInstance<IFacade>();

@@ -92,10 +92,9 @@ namespace BusinessLogic.Tests
                 var section = cmd.NewToy.GetSpecificChildToysAndDrillContainers<ReportSectionToy>().Single();
                 Assert.NotNull(section.GetSectionTemplateToy());
                 var template = (DrawingToyViewModel)facade.WaitForToyToBeWrapped(section.GetSectionTemplateToy());
-                // The shipped page template (its content area; the title page has none). Its type may read
-                // PageTemplate or PageLayout: Restore makes a drawing with a content region a page layout,
-                // and whether the facade restores it again after its items are in is a matter of timing.
+                // The shipped page template (its content area; the title page has none).
                 Assert.NotNull(template.ContentRegion);
+                Assert.Equal(DrawingType.PageTemplate, template.DrawingType);
                 Assert.True(template.Default);
                 var titlePage = section.GetSpecificChildToysAndDrillContainers<ReportItemToy>().Single().GetItemToReport();
                 Assert.Equal(DrawingType.TitlePage, ((DrawingToyViewModel)facade.WaitForToyToBeWrapped(titlePage)).DrawingType);
@@ -107,6 +106,24 @@ namespace BusinessLogic.Tests
             {
                 Globals.InUnitTest = true;
             }
+        }
+
+        [Fact]
+        public async Task PageTemplateSavedInAProjectOpensAgainAsAPageTemplate()
+        {
+            var facade = await StartForJobs.NewFacade();
+            // What the facade's Page Layout entry hands its dialog, whose Save runs this command.
+            await facade.CommandRunner.Run(new AddDrawingCommand(facade, ((AddDrawingUserAction)facade.UserActions.AddPageLayoutUserAction).DrawingSettings));
+            var path = Path.Combine(Path.GetTempPath(), "reportjobs-" + Guid.NewGuid() + ".sai");
+            await facade.Save(path);
+
+            await new OpenFileUserAction(facade, path).ExecuteAsync();
+            File.Delete(path);
+
+            var opened = IoC.GetInstance<IFacade>();
+            Assert.NotSame(facade, opened);
+            var template = (DrawingToyViewModel)opened.WaitForToyToBeWrapped(opened.Building.Root.GetSpecificDescendentToys<DrawingToy>().Single());
+            Assert.Equal(DrawingType.PageTemplate, template.DrawingType);
         }
 
         [Fact]

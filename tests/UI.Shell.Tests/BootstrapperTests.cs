@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Resources;
 using System.Threading.Tasks;
 using DryIoc;
 using GARSALIA.Audio;
@@ -7,18 +10,24 @@ using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Fitting.Geometry;
 using GARSALIA.Optimization;
+using UI.BusinessLogic.Helpers;
+using UI.BusinessLogic.ViewModels.Base;
+using UI.BusinessLogic.ViewModels.Toys.Drawings;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.Managers;
+using UI.Interfaces.Reports;
 using UI.Interfaces.UI;
 using UI.Licensing;
+using UI.Navigation.ViewModels.Ribbon;
 using UI.Reporting.Wpf.ViewModels;
 using UI.Settings;
 using UI.Settings.Base;
 using UI.Shell;
 using Xunit;
+using Strings = UI.Localization.Strings;
 
 namespace UI.Shell.Tests
 {
@@ -80,11 +89,7 @@ namespace UI.Shell.Tests
 		[Fact]
 		public async Task AddDrawingShowsTheDocumentSettingsDialogTheContainerMakes()
 		{
-			var bootstrapper = new Bootstrapper();
-			var dialogs = new Dialogs();
-			bootstrapper.Container.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
-			bootstrapper.Container.RegisterInstance<IWorkspaceManager>(new Workspace());
-			await bootstrapper.StartProgram();
+			var (dialogs, _) = await StartWithDialogsAndEditor();
 
 			// Outside unit-test mode the action opens its dialog.
 			Globals.InUnitTest = false;
@@ -93,6 +98,91 @@ namespace UI.Shell.Tests
 
 			// the exported view-model, set up for a new drawing (its template choice shows)
 			Assert.True(Assert.IsType<DocumentSettingsViewModel>(dialogs.Shown).ShowTemplateSelection);
+		}
+
+		[Fact]
+		public async Task FacadeDrawingEntriesMakeDrawingsWithTheirOwnIconAndLabel()
+		{
+			var (dialogs, editor) = await StartWithDialogsAndEditor();
+			var entries = IoC.GetInstance<IFacade>().UserActions;
+
+			foreach (var (entry, icon, label) in new[]
+			{
+				(entries.AddQuickDrawingUserAction, "DrawingIcon", Strings.Drawing),
+				(entries.AddDrawingUserAction, "DrawingIcon", Strings.Drawing),
+				(entries.AddTitlePageUserAction, "TitlePageTreeIcon", Strings.Title_Page),
+				(entries.AddPageLayoutUserAction, "PageLayoutTreeIcon", Strings.Page_Template),
+			})
+			{
+				Globals.InUnitTest = false;
+				try { await entry.ExecuteAsync(); }
+				finally { Globals.InUnitTest = true; }
+				// the dialog's Save makes the drawing and opens the editor on it
+				await ((AsyncDelegateCommand)Assert.IsType<DocumentSettingsViewModel>(dialogs.Shown).SaveChanges).ExecuteAsync();
+				var drawing = (DrawingToyViewModel)IoC.GetInstance<IFacade>().WaitForToyToBeWrapped(await editor.Opened());
+
+				Assert.Equal(icon, drawing.IconResource);
+				Assert.Equal(label, drawing.DrawingType.GetLocalizationKey());
+			}
+		}
+
+		[Fact]
+		public async Task ReportingRibbonOpensTheDefaultPageTemplateAndTitlePage()
+		{
+			var (_, editor) = await StartWithDialogsAndEditor();
+			var ribbon = IoC.Current.Container.GetInstance<ReportingRibbonViewModel>();
+
+			ribbon.AddDefaultPageTemplateCommand.Execute(null);
+			var pageTemplate = await editor.Opened();
+			ribbon.AddDefaultTitlePageCommand.Execute(null);
+			var titlePage = await editor.Opened();
+
+			// the factory files: the page template has a content region, the title page none
+			var template = (DrawingToyViewModel)IoC.GetInstance<IFacade>().WaitForToyToBeWrapped(pageTemplate);
+			Assert.Equal(DrawingType.PageTemplate, template.DrawingType);
+			Assert.NotNull(template.ContentRegion);
+			var title = (DrawingToyViewModel)IoC.GetInstance<IFacade>().WaitForToyToBeWrapped(titlePage);
+			Assert.Equal(DrawingType.TitlePage, title.DrawingType);
+			Assert.Null(title.ContentRegion);
+			// pressed again, it finds the default page template and adds none
+			ribbon.AddDefaultPageTemplateCommand.Execute(null);
+			Assert.Same(pageTemplate, await editor.Opened());
+		}
+
+		/// <summary>
+		/// The started program with what its window gives the drawing jobs: the dialog service, the drawing editor and
+		/// the program's own resources (WPF's Application.GetResourceStream reads them from UI.Shell's g.resources).
+		/// </summary>
+		private static async Task<(Dialogs, Editor)> StartWithDialogsAndEditor()
+		{
+			var bootstrapper = new Bootstrapper();
+			var dialogs = new Dialogs();
+			var editor = new Editor();
+			bootstrapper.Container.RegisterInstance<IGarsaliaDialogService>(dialogs, IfAlreadyRegistered.Replace);
+			bootstrapper.Container.RegisterInstance<IDrawingManager>(editor, IfAlreadyRegistered.Replace);
+			bootstrapper.Container.RegisterInstance<IResourceFinder>(new ShellResources(), IfAlreadyRegistered.Replace);
+			bootstrapper.Container.RegisterInstance<IWorkspaceManager>(new Workspace());
+			await bootstrapper.StartProgram();
+			return (dialogs, editor);
+		}
+
+		private class ShellResources : IResourceFinder
+		{
+			public object TryFindResource(string key) => null;
+			public T TryFindResource<T>(string key) where T : class => null;
+			public Stream GetResourceStream(Uri uri) => new ResourceManager("UI.Shell.g", typeof(Bootstrapper).Assembly).GetStream(uri.OriginalString.ToLowerInvariant());
+		}
+
+		/// <summary>The drawing editor window: gives each drawing it is opened on, in turn.</summary>
+		private class Editor : IDrawingManager
+		{
+			private readonly System.Collections.Concurrent.BlockingCollection<DrawingToy> opened = new System.Collections.Concurrent.BlockingCollection<DrawingToy>();
+			public Task<DrawingToy> Opened() => Task.Run(() => opened.TryTake(out var d, 20000) ? d : throw new TimeoutException("the editor was not opened"));
+			public void ShowEditor() => ShowEditor(null);
+			public void ShowEditor(DrawingToy drawing) => opened.Add(drawing);
+			public void CloseEditor() { }
+			public bool IsDrawingEditorOpen() => false;
+			public void CubbiesWillBeDeleted(List<GARSALIA.Data.Framework.Cubby> cubbies) { }
 		}
 
 		private class Dialogs : IGarsaliaDialogService
