@@ -124,6 +124,21 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task Trackers_scanners_and_arms_take_their_kind_from_the_catalogue_class()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            foreach (var (model, icon) in new[] { ("Alrinor AT960", "TrackerTreeIcon"), ("Alrinor ATS600", "RoomScannerTreeIcon"), ("Faro_Edge", "ArmTreeIcon") })
+            {
+                var add = new AddInstrumentCommand(facade, model);
+                await add.Run();
+                var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(add.NewToy);
+                // The "Draw lines of sight" toggle shows, and the probe's line of sight is drawn, only where this holds.
+                Assert.True(vm.LinesOfSightMakeSense, model);
+                Assert.Equal(icon, vm.IconResource);
+            }
+        }
+
+        [Fact]
         public async Task Measurements_land_in_the_target_are_remeasured_and_automeasured_in_passes()
         {
             var facade = await InstrumentStart.NewFacade();

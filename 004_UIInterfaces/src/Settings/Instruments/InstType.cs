@@ -12,10 +12,10 @@ namespace UI.Interfaces.Settings.Instruments
         PHOTOGRAMMETRY,
         ROOMSCANNER,
         ALRINOR_AT930,
-        LaserTracker,
-        Scanner,
-        MobileCmm,
-        RCMM,
+        LaserTracker = TRACKER,
+        Scanner = ROOMSCANNER,
+        MobileCmm = CMM,
+        RCMM = 9,
         VisionCMM,
         Opt
     }
