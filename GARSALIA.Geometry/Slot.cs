@@ -15,8 +15,8 @@ namespace GARSALIA.Geometry
         public enum TypeOfSlot
         {
             Slot,
-            Round,
-            Square,
+            Round = Slot,
+            Square = 2,
             Open,
             ThroughSlot,
             Shortened,

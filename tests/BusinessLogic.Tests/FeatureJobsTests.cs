@@ -5,6 +5,8 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.ViewModels.Toys;
+using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -66,6 +68,19 @@ namespace BusinessLogic.Tests
             var pattern = new CreatePatternCommand(facade, new List<Toy> { point.NewToy });
             await pattern.Run();
             Assert.Single(pattern.NewToy.GetFeaturesBucket().GetSpecificChildToysAndDrillContainers<Construction>());
+        }
+
+        [Fact]
+        public async Task A_new_slot_is_named_and_shown_round_as_it_is_drawn_and_fitted()
+        {
+            var facade = await ManagedFacade.New();
+            var cmd = new CreateConstructionCommand(facade, new SlotBehavior(), false);
+            await cmd.Run();
+            await facade.Settle();
+            Assert.Equal("RoundSlotFeatureIcon", ((GeometryConstructionToyViewModel)facade.WaitForToyToBeWrapped(cmd.NewToy)).IconResource);
+            var slot = (SlotToyViewModel)facade.WaitForToyToBeWrapped(cmd.NewToy.GetActual());
+            Assert.Equal("RoundSlotIcon", slot.IconResource);
+            Assert.NotEmpty(slot.SlotType.NamerFunc(slot.SlotType.CurrentSelection));
         }
     }
 }

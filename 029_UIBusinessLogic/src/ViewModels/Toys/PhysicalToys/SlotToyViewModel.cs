@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// in the selector with no change here.
         /// </summary>
         private static readonly List<TypeOfSlot> availableSlotTypes
-            = new List<TypeOfSlot>(Enum.GetValues(typeof(TypeOfSlot)).Cast<TypeOfSlot>());
+            = new List<TypeOfSlot>(Enum.GetValues(typeof(TypeOfSlot)).Cast<TypeOfSlot>().Distinct());
         protected SlotToyViewModel(System.Runtime.Serialization.SerializationInfo info, 
             System.Runtime.Serialization.StreamingContext context) : base(info, context)
         {
