@@ -38,7 +38,10 @@ namespace Graphics3D.Tests
             DryCannoli.DryContainer.RegisterInstance<IEventAggregator>(new EventAggregator());
             DryCannoli.DryContainer.RegisterInstance<IAppProjectNotify>(new AppProjectNotifier());
             DryCannoli.DryContainer.RegisterInstance<IDispatcher>(new ContextDispatcher());
-            DryCannoli.DryContainer.RegisterInstance<IColorThemeManager>(new Mock<IColorThemeManager>().Object);
+            // The printing background differs from the screen one, as in the program's themes.
+            var theme = new Mock<IColorThemeManager>();
+            theme.Setup(t => t.Graphics3DBackgroundColorForPrinting).Returns(System.Drawing.Color.White);
+            DryCannoli.DryContainer.RegisterInstance<IColorThemeManager>(theme.Object);
         }
 
         private static async Task<Facade> NewFacade()
@@ -142,12 +145,30 @@ namespace Graphics3D.Tests
             }
 
             var onScreen = CurveIn(GraphicViewRole.CrossSection);
-            var inReport = CurveIn(GraphicViewRole.Reporting);
+            // the role CrossSectionViewModel gives its report mode's pane
+            var inReport = CurveIn(GraphicViewRole.ReportCrossSection);
 
             Assert.Equal(2, onScreen.Points.Count);
             Assert.Equal(GraphicsTranslatorSetBase.PrimaryForegroundColor, onScreen.DisplayColor);
             Assert.Equal(GraphicsTranslatorSetBase.ReportingForegroundColor, inReport.DisplayColor);
             Assert.NotEqual(onScreen.DisplayColor, inReport.DisplayColor);
+            facade.Dispose();
+        }
+
+        [Fact]
+        public async Task ViewsInsideADrawingTakeThePrintingBackground()
+        {
+            var facade = await NewFacade();
+            var printing = IoC.GetInstance<IColorThemeManager>().Graphics3DBackgroundColorForPrinting;
+
+            // the roles DrawingItemViewFactory gives a drawing's graphical and cross-section views
+            foreach (var role in new[] { GraphicViewRole.ViewableDrawing, GraphicViewRole.EditableCrossSection })
+            {
+                var (provider, factory, _) = RecordingProvider();
+                var pane = AddPane(facade, new GraphicsPaneViewModel(facade, true, role, CrossSectionCutToyViewModel.DefaultCrossSectionGraphicSettings()), factory);
+                pane.WaitForQueueToCatchUp();
+                provider.VerifySet(p => p.BackgroundColor = printing);
+            }
             facade.Dispose();
         }
 

@@ -5,16 +5,22 @@ namespace UI.Interfaces.UI
     {
         MetrologyGraphicsView,
         CrossSection,
-        EditableCrossSection,
         CrossSectionInLayout,
-        ReportCrossSection,
         Drawing,
-        ViewableDrawing,
-        Report,
         Reporting,
         Preview,
         Overlay,
         SecondaryImage,
-        Misc
+        Misc,
+
+        /// <summary>A cross-section view inside a drawing (DrawingItemViewFactory says EditableCrossSection).</summary>
+        EditableCrossSection = CrossSectionInLayout,
+
+        /// <summary>A graphical view inside a drawing (DrawingItemViewFactory says ViewableDrawing).</summary>
+        ViewableDrawing = Drawing,
+
+        /// <summary>A report view (CrossSectionViewModel's report mode says ReportCrossSection, the callout translator Report).</summary>
+        ReportCrossSection = Reporting,
+        Report = Reporting
     }
 }
