@@ -7,12 +7,15 @@ using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Graphics;
 using UI.BusinessLogic;
+using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Data.Data;
 using UI.Interfaces.Data;
+using UI.Localization;
 using Xunit;
+using Strings = UI.Localization.Strings;
 
 namespace BusinessLogic.Tests
 {
@@ -83,6 +86,21 @@ namespace BusinessLogic.Tests
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(high, colorizer.GetStopFromStopType(ColorizerStopType.HighTolerance).Val);
             Assert.Equal(inside, colorizer.GetColor(high / 2));
+        }
+
+        [Fact]
+        public async Task ColorizationSelectorNamesTheStyleWithWarningsAndPickingItGivesItsStops()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var settings = ((IProvideColorizationSettingsViewModel)facade.WaitForToyToBeWrapped(feature)).ToleranceSettingsBindable;
+            var selector = ((ColorizerBindable)settings.ColorizerBindable).ColorizerStyle;
+
+            var named = (ColorizerStyleType)selector.AvailableOptionsList.Single(o => selector.OptionName(o) == Strings.Toleranced_Go_NoGo_WithWarning.Translate());
+            selector.CurrentSelection = named;
+            await facade.CommandRunner.WaitForQueueToEmpty();
+
+            Assert.Equal(named, settings.Colorizer.CurrentStyleType);
+            Assert.Contains(settings.Colorizer.WorkingStyle.Stops, s => s.StopType == ColorizerStopType.LowWarning);
         }
 
         [Fact]

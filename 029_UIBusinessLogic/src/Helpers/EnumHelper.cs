@@ -392,6 +392,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Toleranced_Go_NoGo;
                 case ColorizerStyleType.TolerancedContinuous:
                     return Strings.Toleranced_Continuous;
+                case ColorizerStyleType.Shrinking:
                 case ColorizerStyleType.TolerancedGoNoGoWithWarning:
                     return Strings.Toleranced_Go_NoGo_WithWarning;
                 // The step count appears only in the key name. This code adds no number.
