@@ -15,11 +15,13 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
+using UI.Localization;
 using UI.Navigation.ViewModels.Dialog;
 using UI.Navigation.ViewModels.Ribbon;
 using UI.Settings;
 using UI.Settings.Base;
 using Xunit;
+using Strings = UI.Localization.Strings;
 
 // The container, the active facade and the settings profiles are process-wide: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -138,6 +140,29 @@ namespace Navigation.Tests
             finally
             {
                 settings.LengthUnits = UnitOfLength.UnitType.Millimeter;
+                facade.Dispose();
+            }
+        }
+
+        [Fact]
+        public async Task UnitsDialogs_NameThePressureUnitsTheSettingsAndTheWeatherDisplayUse()
+        {
+            var facade = await NewActiveFacade();
+            try
+            {
+                var dialog = new DefaultUnitsProfileViewModel();
+                var shown = dialog.Show();
+                // PSI: the settings' default and the dialog's first pressure unit
+                Assert.Equal(Strings.PsiAbsolute.Translate(), dialog.Options.PressureUnits.OptionName(UnitOfPressure.UnitType.PSI));
+                dialog.OnCancel.Execute(null);
+                await shown;
+
+                // Torr: the weather display's unit, offered by the first-start wizard
+                var wizard = new UI.Navigation.ViewModels.GettingStartedViewModel();
+                Assert.Equal(Strings.MillimetersofMercury.Translate(), wizard.PressureUnitType.OptionName(UnitOfPressure.UnitType.Torr));
+            }
+            finally
+            {
                 facade.Dispose();
             }
         }

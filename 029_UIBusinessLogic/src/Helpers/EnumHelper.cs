@@ -597,12 +597,14 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (pressureType)
             {
+                case UnitOfPressure.UnitType.Torr:
                 case UnitOfPressure.UnitType.MillimetersOfMercury:
                     return abbreviated ? Strings.MillimetersofMercury_Abbreviated : Strings.MillimetersofMercury;
                 case UnitOfPressure.UnitType.InchesOfWater:
                     return abbreviated ? Strings.InchesOfWater_Abbreviated : Strings.InchesOfWater;
                 case UnitOfPressure.UnitType.InchesOfMercury:
                     return abbreviated ? Strings.InchesOfMercury_Abbreviated : Strings.InchesOfMercury;
+                case UnitOfPressure.UnitType.PSI:
                 case UnitOfPressure.UnitType.PsiAbsolute:
                     return abbreviated ? Strings.PsiAbsolute_Abbreviated : Strings.PsiAbsolute;
                 case UnitOfPressure.UnitType.MilliBar:
