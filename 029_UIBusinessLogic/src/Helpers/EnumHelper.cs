@@ -392,6 +392,7 @@ namespace UI.BusinessLogic.Helpers
                     return Strings.Toleranced_Go_NoGo;
                 case ColorizerStyleType.TolerancedContinuous:
                     return Strings.Toleranced_Continuous;
+                case ColorizerStyleType.Shrinking:
                 case ColorizerStyleType.TolerancedGoNoGoWithWarning:
                     return Strings.Toleranced_Go_NoGo_WithWarning;
                 // The step count appears only in the key name. This code adds no number.
@@ -596,12 +597,14 @@ namespace UI.BusinessLogic.Helpers
         {
             switch (pressureType)
             {
+                case UnitOfPressure.UnitType.Torr:
                 case UnitOfPressure.UnitType.MillimetersOfMercury:
                     return abbreviated ? Strings.MillimetersofMercury_Abbreviated : Strings.MillimetersofMercury;
                 case UnitOfPressure.UnitType.InchesOfWater:
                     return abbreviated ? Strings.InchesOfWater_Abbreviated : Strings.InchesOfWater;
                 case UnitOfPressure.UnitType.InchesOfMercury:
                     return abbreviated ? Strings.InchesOfMercury_Abbreviated : Strings.InchesOfMercury;
+                case UnitOfPressure.UnitType.PSI:
                 case UnitOfPressure.UnitType.PsiAbsolute:
                     return abbreviated ? Strings.PsiAbsolute_Abbreviated : Strings.PsiAbsolute;
                 case UnitOfPressure.UnitType.MilliBar:
