@@ -69,7 +69,7 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
-        public async Task LinearDimensionPromptEndsWithItsDimensionAndOneUndoRemovesIt()
+        public async Task LinearDimensionPromptEndsWithItsDimensionTellsUndoRedoAndOneUndoRemovesIt()
         {
             var facade = await ManagedFacade.New(c =>
             {
@@ -86,6 +86,9 @@ namespace BusinessLogic.Tests
             var a = bld.AddPoint(bld.Root, "A", new NVector(0, 0, 0));
             var b = bld.AddPoint(bld.Root, "B", new NVector(3, 4, 0));
 
+            // The undoer and redoer re-read AllowUndoRedo when the facade raises it.
+            var heard = new List<bool>();
+            facade.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(facade.AllowUndoRedo)) heard.Add(facade.AllowUndoRedo); };
             await facade.UserActions.AddLinearDimensionUserAction.ExecuteAsync();
             foreach (var end in new[] { a, b })
             {
@@ -98,6 +101,7 @@ namespace BusinessLogic.Tests
             await facade.Settle();
             var dimension = bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<Construction>().Single();
             Assert.Equal(5.0, ((LineToy)dimension.GetActual()).LineGeom.Length, 9);
+            Assert.Equal(new[] { false, true }, heard.Distinct());
 
             // The prompt hands its runner back to the facade's in its async-void dispose, after the queue has caught up.
             Assert.True(System.Threading.SpinWait.SpinUntil(() => facade.CommandRunner.Undoer.CanUndo, 10000));

@@ -4,7 +4,7 @@ namespace UI.Interfaces.Prompting
     public enum PromptingEvents
     {
         ActiveStateChanged,
-        ActivePromptUpdated,
+        ActivePromptUpdated = ActiveStateChanged,
         Any,
         LastEvent
     }
