@@ -498,8 +498,7 @@ namespace UI.Navigation.ViewModels
             OverwriteSettingsProfile<ImportSettings>.Instance.CommentCharacters = CurrentFileParseDetails.CommentCharacters;
             OverwriteSettingsProfile<ImportSettings>.Instance.DecimalMark = CurrentFileParseDetails.DecimalMark;
             OverwriteSettingsProfile<ImportSettings>.Instance.DelimeterType = CurrentFileParseDetails.DelimeterType;
-            OverwriteSettingsProfile<ImportSettings>.Instance.FileUnits.AngleUnits = CurrentFileParseDetails.FileUnits.AngleUnits;
-            OverwriteSettingsProfile<ImportSettings>.Instance.FileUnits.LengthUnits = CurrentFileParseDetails.FileUnits.LengthUnits;
+            OverwriteSettingsProfile<ImportSettings>.Instance.FileUnits = CurrentFileParseDetails.FileUnits.MakeCopy();
             OverwriteSettingsProfile<ImportSettings>.Instance.ImportType = CurrentFileParseDetails.ImportType;
             OverwriteSettingsProfile<ImportSettings>.Instance.LinesToSkip = CurrentFileParseDetails.LinesToSkip;
             OverwriteSettingsProfile<ImportSettings>.Instance.OtherDelimiter = CurrentFileParseDetails.OtherDelimiter?.ToString() ?? "";

@@ -10,6 +10,8 @@ using UI.Interfaces.Data;
 using UI.Interfaces.Dialogs;
 using UI.Interfaces.UI;
 using UI.Navigation.ViewModels;
+using UI.Settings;
+using UI.Settings.Base;
 using Xunit;
 
 namespace Navigation.Tests
@@ -45,7 +47,7 @@ namespace Navigation.Tests
     public class ImportDialogTests
     {
         [Fact]
-        public Task TextImport_FirstUseShowsTheUnitsProfilesUnits_TheNextShowsTheChoiceTheImportSaved()
+        public Task TextImport_FirstUseShowsTheUnitsProfilesUnits_TheNextShowsTheChoiceTheImportSaved_UnitsAloneAreSavedForTheNextStart()
         {
             var dialogs = new ImportingDialogService();
             return OptionsDialogTests.WithDialogsAndSettingsFolder(dialogs, async (facade, folder) =>
@@ -58,10 +60,13 @@ namespace Navigation.Tests
 
                 dialogs.Pick = UnitOfLength.UnitType.Meter;
                 await new ImportFileUserAction(facade, new[] { file }, facade.Building.Root.Data).ExecuteAsync(null);
-                dialogs.Pick = null;
+                dialogs.Pick = UnitOfLength.UnitType.Millimeter;
                 await new ImportFileUserAction(facade, new[] { file }, facade.Building.Root.Data).ExecuteAsync(null);
 
                 Assert.Equal(new List<UnitOfLength.UnitType> { profileUnits, UnitOfLength.UnitType.Meter }, dialogs.Shown);
+                // The next start reads the settings anew from the folder: an import that changed only the units saved them too.
+                JsonSettingsManager.RetrieveSettings(out ImportSettings next);
+                Assert.Equal(dialogs.Pick, next.FileUnits.LengthUnits);
             });
         }
     }
