@@ -268,7 +268,9 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         /// <summary>
         /// On Windows the dispatcher's loop also delivers the window's messages. Mono's dispatcher
         /// does not, so there the window's messages are handled from the dispatcher's queue every
-        /// 20 ms while the window and the dispatcher exist.
+        /// 20 ms while the window and the dispatcher exist. They are posted at the priority the
+        /// host's calls use: Mono's dispatcher can lose a post made while one of another priority
+        /// is taken from its queue.
         /// </summary>
         private void PumpOnMonoDispatcher()
         {
@@ -278,7 +280,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             var timer = new System.Threading.Timer(_ =>
             {
                 if (!dispatcher.HasShutdownStarted)
-                    dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(Application.DoEvents));
+                    dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(Application.DoEvents));
             }, null, 0, 20);
             Disposed += (s, e) => timer.Dispose();
         }

@@ -19,7 +19,7 @@ namespace GARSALIA.Instruments.FakeInstrument.Tests
     /// </summary>
     public class FakeInstrumentTests : IDisposable
     {
-        private const int Wait = 20000;
+        private const int Wait = 5000;
         private static readonly string PipelineRoot = AppDomain.CurrentDomain.BaseDirectory;
         private readonly InstrumentConnectHostView _view;
         private readonly ConnectionHandlers _connection = new ConnectionHandlers();
