@@ -19,6 +19,7 @@ using UI.BusinessLogic.Managers;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
 using UI.Interfaces.Managers;
 using UI.Scripting;
 using UI.Scripting.Interfaces;
@@ -52,6 +53,7 @@ namespace Scripting.Tests
             container.RegisterInstance(new Mock<IWorkspaceManager>().Object);
             container.RegisterInstance(new Mock<IAssemblyResolver>().Object);
             container.RegisterInstance(new Mock<IWorkSpaceConnect>().Object);
+            container.RegisterInstance(new Mock<IGarsaliaDialogService>().Object);
             // The CAD part's importer and analysis, and the translator the start installs.
             var cad = new System.Composition.Hosting.ContainerConfiguration().WithAssembly(typeof(CADImporterFactoryHOOPSExchange).Assembly).CreateContainer();
             container.RegisterInstance(cad.GetExport<ICADImporter>());
