@@ -94,6 +94,8 @@ namespace BusinessLogic.Tests
             var (facade, feature) = await FacadeWithFeature();
             var settings = ((IProvideColorizationSettingsViewModel)facade.WaitForToyToBeWrapped(feature)).ToleranceSettingsBindable;
             var selector = ((ColorizerBindable)settings.ColorizerBindable).ColorizerStyle;
+            // A pick made while the properties refresh is taken as the refresh's own and runs no command.
+            await facade.WaitForRefreshesToComplete();
 
             var named = (ColorizerStyleType)selector.AvailableOptionsList.Single(o => selector.OptionName(o) == Strings.Toleranced_Go_NoGo_WithWarning.Translate());
             selector.CurrentSelection = named;
