@@ -37,6 +37,27 @@ namespace FennoVan.Tests
             Assert.Equal(new[] { "Mass:2", "Name:c" }, sink.Changes.ToArray());
         }
 
+        [Fact]
+        public void AnAnsweredSyncEventLeavesTheRestOfItsBatchProcessed()
+        {
+            var bus = new Bus();
+            var publisher = bus.GetPublisher();
+            var sink = new RecordingProcessor();
+            var item = new BfKey(Guid.NewGuid());
+            using (new EventProcessor(sink, bus.GetSubscriber(), bus.GetPublisher(), new NoOpLogger()))
+            {
+                // The responder gets its own answered sync event back, with a change after it in the same batch.
+                publisher.AccumulateDataEvents();
+                publisher.Publish(new SyncEvent(SenderComponent.Model) { WasProcessed = true });
+                publisher.Publish(new PropertyChangedEvent(item, "Name", "a", "b"));
+                publisher.Release();
+
+                Assert.True(sink.BatchDone.Wait(TimeSpan.FromSeconds(5)));
+            }
+
+            Assert.Equal(new[] { "Name:b" }, sink.Changes.ToArray());
+        }
+
         private sealed class RecordingProcessor : IDataEventProcessor
         {
             public readonly List<string> Changes = new List<string>();

@@ -132,9 +132,9 @@ namespace FennoVan.Communication.Processing
                             // Skips this event only and moves on to the next one in the batch.
                             continue;
                         }
-                        // Returns from the whole method, so the rest of the batch and
-                        // OnBatchProcessingFinished are skipped for this batch.
-                        if (e.WasProcessed) { return; }
+                        // Skips an already answered event only and moves on to the next one in
+                        // the batch.
+                        if (e.WasProcessed) { continue; }
                         e.WasProcessed = true;
                         e.Sender = _messageProcessor.Component;
                         _publisher.Publish(e);
