@@ -78,7 +78,7 @@ public class SwappableBehavior : ICultureChanged, INotifyPropertyChanged
 		unchecked
 		{
 			// unchecked lets the 397 multiply wrap on overflow instead of throwing.
-			return ((Data != null ? Data.GetHashCode() : 0) * 397) ^ (Type != null ? Type.GetHashCode() : 0);
+			return ((DescriptiveName != null ? DescriptiveName.GetHashCode() : 0) * 397) ^ (Type != null ? Type.GetHashCode() : 0);
 		}
 	}
 }
