@@ -211,9 +211,13 @@ namespace GARSALIA.CAD.HOOPSExchange
         public CADModel CreateCADModelFromFaces(IEnumerable<CADModelEntity> sourceFaces, out CADAnalysisErrorCode errCode)
         {
             errCode = CADAnalysisErrorCode.None;
-            // An empty face list gives zero distinct units, and the index into the list below then
-            // throws.
+            // An empty face list gives zero distinct units, which is reported as invalid arguments.
             var sourceUnits = sourceFaces.Select(sf => sf.Owner.Units).Distinct().ToList();
+            if (sourceUnits.Count == 0)
+            {
+                errCode = CADAnalysisErrorCode.InvalidArgs;
+                return null;
+            }
             // Faces from models with different units cannot share one unit in the new model, so
             // the call is refused.
             if (sourceUnits.Count > 1)
