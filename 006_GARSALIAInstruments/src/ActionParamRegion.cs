@@ -16,8 +16,8 @@ namespace GARSALIA.Instruments
     {
         static readonly ILogIt logger = LogItFactory.Instance.GetLogger("InstrumentActionParameters");
         /// <summary>
-        /// These stay null until a restore or a SetEqualTo from a source that has them. The
-        /// Set*Dist methods and TraceOut throw while they are null.
+        /// These stay null until a restore, a Set*Dist call, or a SetEqualTo from a source that
+        /// has them. TraceOut throws while they are null.
         /// </summary>
         public ActionParamDoubleWithRange ptToPt;
         public ActionParamDoubleWithRange lineToLine;
@@ -93,12 +93,18 @@ namespace GARSALIA.Instruments
 
         public void SetPtToPtDist(ActionParamDoubleWithRange ptToPtIn)
         {
-            this.ptToPt.SetEqualTo(ptToPtIn);
+            if (this.ptToPt == null)
+                this.ptToPt = new ActionParamDoubleWithRange(ptToPtIn);
+            else
+                this.ptToPt.SetEqualTo(ptToPtIn);
         }
 
         public void SetLineToLineDist(ActionParamDoubleWithRange lineToLineIn)
         {
-            this.lineToLine.SetEqualTo(lineToLineIn);
+            if (this.lineToLine == null)
+                this.lineToLine = new ActionParamDoubleWithRange(lineToLineIn);
+            else
+                this.lineToLine.SetEqualTo(lineToLineIn);
         }
 
         public override bool Equals(object obj)
