@@ -72,6 +72,7 @@ namespace GARSALIA.Instruments {
         public async Task<bool> IsCurrentConnectable(string newAddress) {
             bool result = false;
             await _semaphore.WaitAsync();
+            try {
             await Task.Run(async () => {
                 if (!ValidCheck(newAddress)) {
                     return;
@@ -102,8 +103,11 @@ namespace GARSALIA.Instruments {
                     }
                 });
             });
-            // Not reached if the awaited work throws, which would leave the semaphore held.
-            _semaphore.Release();
+            }
+            finally {
+                // Runs even if the awaited work throws, so the semaphore is always released.
+                _semaphore.Release();
+            }
             return result;
         }
 
