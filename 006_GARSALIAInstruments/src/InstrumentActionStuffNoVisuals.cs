@@ -212,10 +212,10 @@ namespace GARSALIA.Instruments
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // This hashes the list reference, not its contents, so two actions that Equals reports
-            // as equal can still produce different hash codes. This matters when actions are used
+            // This hashes the parameter count, not the list reference, so two actions that Equals
+            // reports as equal produce the same hash code. This matters when actions are used
             // as dictionary or set keys.
-            return name.GetHashCode() ^ parameters.GetHashCode() ^ ActionType.GetHashCode();
+            return name.GetHashCode() ^ parameters.Count.GetHashCode() ^ ActionType.GetHashCode();
         }
         /// <summary>
         /// Trace out current data over a log appender
