@@ -243,11 +243,11 @@ namespace GARSALIA.Instruments
             {
                 last3dUpdateRotation = new NAngleVector();
             }
-            // These are signed differences, so only increases beyond the tolerance count. Example,
-            // with tolerance 1: a change of rX from 0 to -5 returns false.
-            var distanceMovedInRotationX = currentRotation.rX - last3dUpdateRotation.rX;
-            var distanceMovedInRotationY = currentRotation.rY - last3dUpdateRotation.rY;
-            var distanceMovedInRotationZ = currentRotation.rZ - last3dUpdateRotation.rZ;
+            // These are absolute differences, so increases and decreases beyond the tolerance both
+            // count. Example, with tolerance 1: a change of rX from 0 to -5 returns true.
+            var distanceMovedInRotationX = Math.Abs(currentRotation.rX - last3dUpdateRotation.rX);
+            var distanceMovedInRotationY = Math.Abs(currentRotation.rY - last3dUpdateRotation.rY);
+            var distanceMovedInRotationZ = Math.Abs(currentRotation.rZ - last3dUpdateRotation.rZ);
             if (distanceMovedInRotationX > updateRotationTolerance || distanceMovedInRotationY > updateRotationTolerance || distanceMovedInRotationZ > updateRotationTolerance)
             {
                 last3dUpdateRotation = currentRotation;
