@@ -65,11 +65,12 @@ namespace GARSALIA.Instruments
             {
                 selected             = (bool)info.GetValue("selected", typeof(bool));
                 // Any failure leaves the values read so far in place. If this read fails, the
-                // wrapped parameter stays null and IsValid would throw.
+                // wrapped parameter stays null and IsValid reports false.
                 _connectionParameter = (ConnectionParameter)info.GetValue("connectionParam", typeof(ConnectionParameter));
             }
-            catch
+            catch (Exception ex)
             {
+                logger.Warn("Unable to restore the selectable connection parameter " + label, ex);
             }
         }
 
@@ -80,7 +81,7 @@ namespace GARSALIA.Instruments
         public override bool IsValid()
         {
             // Validity is decided entirely by the wrapped parameter.
-            return _connectionParameter.IsValid();
+            return _connectionParameter != null && _connectionParameter.IsValid();
         }
 
         // you must implement this in a derived class - it is not safe to cast in the base class
