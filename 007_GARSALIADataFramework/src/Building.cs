@@ -1035,7 +1035,7 @@ namespace GARSALIA.Data.Framework
         public void MergeAnotherBuilding(Thing parentIn, Building incomingBuilding)
         {
             var parent = parentIn.GetToy();
-            var children = incomingBuilding.Root.GetToy().Children;
+            var children = incomingBuilding.Root.GetToy().Children.ToList();
             foreach (var child in children)
             {
                 var cubby = child as Cubby;
