@@ -106,7 +106,7 @@ namespace GARSALIA.Data.Framework {
 
 		/// <summary>
 		/// Returns the current toy only when its type matches exactly; otherwise it swaps in a
-		/// fresh instance and returns null.
+		/// fresh instance and returns that instance.
 		/// </summary>
 		public Toy GetToyOfTypeOrMakeNew(System.Type requiredType) {
 			Toy t = GetToy();
@@ -115,7 +115,7 @@ namespace GARSALIA.Data.Framework {
 			}
 			Toy newT = Activator.CreateInstance(requiredType) as Toy;
 			ReplaceToyKeepingExistingHolders(newT);
-			return null;
+			return newT;
 		}
 
 		[UsedImplicitly]
