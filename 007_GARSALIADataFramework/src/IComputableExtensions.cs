@@ -126,6 +126,11 @@ namespace GARSALIA.Data.Framework
                     return true;
                 }
 
+                if (item == null)
+                {
+                    continue;
+                }
+
                 bool childOrHolderChagned = item.GetAllDescendents(false, false).Any(cubby=>
                 cubby == changedItem ||
                     changedItem == cubby.GetToy() ||
