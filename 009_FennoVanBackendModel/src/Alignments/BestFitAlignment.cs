@@ -189,7 +189,9 @@ namespace FennoVan.Backend.Model.Alignments
                 case nameof(ReferenceTargetGroup):
                     // An unresolved key keeps the old group, but a recalculation is scheduled
                     // either way.
-                    if (ModelManager.TryResolve(newValue as BfKey, out Group group))
+                    if (newValue == null)
+                        _referenceTargetGroup.Set((Group) null);
+                    else if (ModelManager.TryResolve(newValue as BfKey, out Group group))
                         _referenceTargetGroup.Set(group);
                     ModelManager.ScheduleUpdate(this);
                     break;
