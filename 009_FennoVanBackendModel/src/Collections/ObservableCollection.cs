@@ -412,7 +412,7 @@ namespace FennoVan.Backend.Model.Collections
             {
                 var item = _inner[oldIndex];
                 _inner.RemoveAt(oldIndex);
-                _inner.Insert(newIndex, item);
+                _inner.Insert(newIndex > oldIndex ? newIndex - 1 : newIndex, item);
             }
         }
         private void OnItemInserted(BfKey key, int index)
@@ -573,26 +573,26 @@ namespace FennoVan.Backend.Model.Collections
 
         #region IThreadSafeList
         /// <summary>
-        /// With another thread-safe list as the source, both locks are held so the source can't
-        /// change between parenting and copying. Two lists adding into each other from two threads
-        /// take the locks in opposite order.
+        /// With another thread-safe list as the source, the source is copied under its own lock
+        /// first, so the items parented are the ones added. The two locks are never held together.
         /// </summary>
         public virtual void AddRange(IEnumerable<Item> source)
         {
             if (source is IThreadSafeList<Item> source2)
             {
+                List<Item> sourceInner;
+                lock (source2.GetLock())
+                {
+                    sourceInner = source2.UnsafeGetInner().ToList();
+                }
                 lock (this)
                 {
-                    lock (source2.GetLock())
+                    foreach (var item in sourceInner)
                     {
-                        var sourceInner = source2.UnsafeGetInner();
-                        foreach (var item in source)
-                        {
-                            SetParent(item);
-                        }
-                        _inner.AddRange(sourceInner);
-                        OnRangeAdded(sourceInner);
+                        SetParent(item);
                     }
+                    _inner.AddRange(sourceInner);
+                    OnRangeAdded(sourceInner);
                 }
             }
             else
@@ -802,28 +802,27 @@ namespace FennoVan.Backend.Model.Collections
             }
         }
         /// <summary>
-        /// These queries return lazy LINQ sequences over the live list. The lock covers only their
-        /// creation, not their enumeration.
+        /// These queries return snapshots of their results, built entirely under the lock.
         /// </summary>
         public IEnumerable<TR> Select<TR>(Func<Item, TR> selector)
         {
             lock (this)
             {
-                return _inner.Select(selector);
+                return _inner.Select(selector).ToList();
             }
         }
         public IEnumerable<Item> Where(Func<Item, bool> predicate)
         {
             lock (this)
             {
-                return _inner.Where(predicate);
+                return _inner.Where(predicate).ToList();
             }
         }
         public IEnumerable<TC> OfType<TC>()
         {
             lock (this)
             {
-                return _inner.OfType<TC>();
+                return _inner.OfType<TC>().ToList();
             }
         }
         public Item First()
