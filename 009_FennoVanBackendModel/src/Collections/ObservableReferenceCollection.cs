@@ -236,23 +236,24 @@ namespace FennoVan.Backend.Model.Collections {
         }
 
         /// <summary>
-        /// Lock order is this list then the source list; two lists adding from each other in
-        /// opposite order can block each other.
+        /// The source list is copied under its own lock before this list is locked, so the two
+        /// locks are never held together.
         /// </summary>
         public virtual void AddRange(IEnumerable<Item> source) {
             if (source is IThreadSafeList<Item>) {
                 // ReSharper disable once SuspiciousTypeConversion.Global
                 var otherList = (IThreadSafeList<Item>) source;
+                List<Item> otherListUnsafeItems;
+                lock (otherList.GetLock()) {
+                    otherListUnsafeItems = otherList.UnsafeGetInner().ToList();
+                }
                 lock (this) {
-                    lock (otherList.GetLock()) {
-                        var otherListUnsafeItems = otherList.UnsafeGetInner();
-                        _inner.AddRange(otherListUnsafeItems);
-                        foreach (var item in otherListUnsafeItems) {
-                            RegisterContainingCollection(item);
-                        }
-
-                        OnRangeAdded(otherListUnsafeItems);
+                    _inner.AddRange(otherListUnsafeItems);
+                    foreach (var item in otherListUnsafeItems) {
+                        RegisterContainingCollection(item);
                     }
+
+                    OnRangeAdded(otherListUnsafeItems);
                 }
             } else {
                 lock (this) {
@@ -269,7 +270,7 @@ namespace FennoVan.Backend.Model.Collections {
         }
 
         /// <summary>
-        /// Same locking and enumeration rules as AddRange.
+        /// Locks this list then the source list; same enumeration rules as AddRange.
         /// </summary>
         public virtual void InsertRange(int index, IEnumerable<Item> source) {
             if (source is IThreadSafeList<Item>) {
@@ -394,23 +395,23 @@ namespace FennoVan.Backend.Model.Collections {
         }
 
         /// <summary>
-        /// The LINQ query is lazy and runs after the lock is released, over the live list.
+        /// The LINQ queries run under the lock and their results are copied.
         /// </summary>
         public IEnumerable<TR> Select<TR>(Func<Item, TR> selector) {
             lock (this) {
-                return _inner.Select(selector);
+                return _inner.Select(selector).ToList();
             }
         }
 
         public IEnumerable<Item> Where(Func<Item, bool> predicate) {
             lock (this) {
-                return _inner.Where(predicate);
+                return _inner.Where(predicate).ToList();
             }
         }
 
         public IEnumerable<TC> OfType<TC>() {
             lock (this) {
-                return _inner.OfType<TC>();
+                return _inner.OfType<TC>().ToList();
             }
         }
 
@@ -442,7 +443,7 @@ namespace FennoVan.Backend.Model.Collections {
         object IThreadSafeList<Item>.GetLock() { return this; }
 
         /// <summary>
-        /// The setter publishes the change but does not register the new item or unregister the old
+        /// The setter publishes the change, registers the new item and unregisters the old
         /// one.
         /// </summary>
         public Item this[int index] {
@@ -455,6 +456,8 @@ namespace FennoVan.Backend.Model.Collections {
                 lock (this) {
                     var oldItme = _inner[index];
                     _inner[index] = value;
+                    if (oldItme != value) UnregisterContainingCollection(oldItme);
+                    RegisterContainingCollection(value);
                     OnItemSet(oldItme, value, index);
                 }
             }
@@ -551,13 +554,13 @@ namespace FennoVan.Backend.Model.Collections {
         }
 
         /// <summary>
-        /// The message indices are applied directly, without the adjustment Move makes.
+        /// The message carries the requested index, so the same adjustment as in Move is made.
         /// </summary>
         private void OnItemMoved(BfKey key, int oldIndex, int newIndex) {
             lock (this) {
                 var item = _inner[oldIndex];
                 _inner.RemoveAt(oldIndex);
-                _inner.Insert(newIndex, item);
+                _inner.Insert(newIndex > oldIndex ? newIndex - 1 : newIndex, item);
             }
         }
 
@@ -572,13 +575,15 @@ namespace FennoVan.Backend.Model.Collections {
         }
 
         /// <summary>
-        /// The replaced item is not unregistered here.
+        /// The replaced item is unregistered, as in the indexer.
         /// </summary>
         private void OnItemSet(BfKey newItem, BfKey oldItem, int index) {
             Item item;
             if (_modelManager.TryResolve(newItem, out item)) {
                 lock (this) {
+                    var replaced = _inner[index];
                     _inner[index] = item;
+                    if (replaced != item) UnregisterContainingCollection(replaced);
                     RegisterContainingCollection(item);
                 }
             }
