@@ -303,21 +303,27 @@ namespace FennoVan.Backend.Model
 		}
 
 		/// <summary>
-		/// The first item always sets the candidate to its own parent, because IsChildOf(null) is
-		/// false. Later items replace the candidate only if they are not below it. The result can
+		/// The first item sets the candidate to its own parent. Later items move the candidate up
+		/// its ancestors until they are below it. The result can
 		/// be null for top-level items or an empty sequence.
 		/// </summary>
 		public static Item GetCommonParent(IEnumerable<Item> items)
 		{
 			Item parent = null;
+			bool first = true;
 			foreach (Item item in items)
 			{
-				// if the current item is not a child of the parent we are in right now,
-				// then its own parent becomes the new candidate
-				if (item.IsChildOf(parent))
+				if (first)
+				{
+					parent = item.FindParent<Item>();
+					first = false;
 					continue;
+				}
 
-				parent = item.FindParent<Item>();
+				// if the current item is not a child of the parent we are in right now,
+				// then the candidate moves up until it contains the item
+				while (parent != null && !item.IsChildOf(parent))
+					parent = parent.FindParent<Item>();
 			}
 			return parent;
 		}
@@ -339,9 +345,12 @@ namespace FennoVan.Backend.Model
         /// </summary>
         public List<Item> SelectAllInBetween(Item item1, Item item2)
         {
-            // Throws if both items are top-level, because the common parent is null in the general
-            // and feature branches.
+            // If the items have no common parent, the result is empty.
             Item parent = GetCommonParent(new List<Item> { item1, item2 });
+            if (parent == null)
+            {
+                return new List<Item>();
+            }
             List<Item> selectedItems = new List<Item>();
             bool selectionStarted = false;
             bool selectionStopped = false;
