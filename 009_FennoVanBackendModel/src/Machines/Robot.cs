@@ -105,7 +105,7 @@ namespace FennoVan.Backend.Model.Machines
 
 		/// <summary>
 		/// Same rules as Add: when the list was empty, only the first tool of the range is
-		/// activated. An empty range leaves nothing active and passes null to ActivateTool.
+		/// activated. An empty range leaves nothing active.
 		/// </summary>
 		public void AddRange(List<Tool> tools)
 		{
@@ -125,7 +125,7 @@ namespace FennoVan.Backend.Model.Machines
 			Tools.AddRange(tools);
 
 			// need to add tool to model 
-			if (activateTool)
+			if (activateTool && tools.Count > 0)
 			{
 				ActivateTool(tools.FirstOrDefault());
 			}
