@@ -98,7 +98,8 @@ namespace FennoVan.Backend.Model.Measurements
             switch (propertyName)
             {
                 case nameof(Tool):
-                    if(ModelManager.TryResolve<Tool>(newValue as BfKey, out var tool))
+                    Tool tool = null;
+                    if(newValue == null || ModelManager.TryResolve<Tool>(newValue as BfKey, out tool))
                     {
                         _tool.Set(tool);
                     }
