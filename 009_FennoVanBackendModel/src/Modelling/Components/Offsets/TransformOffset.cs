@@ -290,12 +290,14 @@ namespace FennoVan.Backend.Model.Modelling.Components.Offsets
                     break;
 
                 case nameof(this.CalibrationParameters):
-                    // An unresolved key keeps the previous parameter set, yet an update is still
+                    // A cleared or unresolved key clears the parameter set, and an update is
                     // scheduled.
-                    if (this.ModelManager.TryResolve(newValue as BfKey, out TransformCalibrationParameters parameters))
+                    if (!this.ModelManager.TryResolve(newValue as BfKey, out TransformCalibrationParameters parameters))
                     {
-                        this._calibrationParameters.Set(parameters);
+                        parameters = null;
                     }
+
+                    this._calibrationParameters.Set(parameters);
 
                     this.NotifyOffsetChanged();
                     break;
