@@ -57,7 +57,7 @@ namespace FennoVan.Backend.Model.Modelling.Joints.Couplings
             var coupling = item as Core.Data.Modelling.Joints.Couplings.Coupling;
             if (coupling != null)
             {
-                coupling.CoupledJoint = CoupledJoint.Id;
+                coupling.CoupledJoint = CoupledJoint?.Id;
             }
 
             base.Convert(converter, item);
