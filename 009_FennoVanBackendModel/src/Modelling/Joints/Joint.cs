@@ -105,6 +105,8 @@ namespace FennoVan.Backend.Model.Modelling.Joints
             _maxDeceleration = joint.MaxDeceleration;
             _isExternal = joint.IsExternal;
             _axisType = joint.AxisType;
+            _backlash = joint.Backlash;
+            _gearRatio = joint.GearRatio;
 
             _calibrateZeroOffset = joint.CalibrateZeroOffset;
             _calibrateTorsionalElasticityX = joint.CalibrateTorsionalElasticityX;
@@ -365,6 +367,14 @@ namespace FennoVan.Backend.Model.Modelling.Joints
 
                 case nameof(CalibrateGearRatio):
                     _calibrateGearRatio = (bool)newValue;
+                    break;
+
+                case nameof(GearRatio):
+                    _gearRatio = (double)newValue;
+                    break;
+
+                case nameof(Backlash):
+                    _backlash = (double)newValue;
                     break;
 
                 // If the key is null or cannot be resolved, the current parameters stay unchanged.
