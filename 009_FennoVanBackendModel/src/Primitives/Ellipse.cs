@@ -120,7 +120,7 @@ namespace FennoVan.Backend.Model.Primitives
             {
                 double t = ( i / 50.0 ) * 2 * BfMath.Pi;
 
-                points.Add( new Point( MinorLength * BfMath.Cos( t ), MajorLength * BfMath.Sin( t ), 0.0f ) );
+                points.Add( new Point( MajorLength / 2.0 * BfMath.Cos( t ), MinorLength / 2.0 * BfMath.Sin( t ), 0.0f ) );
             }
 
             return points;
