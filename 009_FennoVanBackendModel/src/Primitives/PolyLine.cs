@@ -91,9 +91,9 @@ public class PolyLine : Primitive
 
     public override List<Point> GetRelativeOutlinePoints()
     {
-        // Point origins are mapped through the inverse of the absolute transform, so the outline
+        // Point origins are already relative to this primitive, so the outline
         // is expressed in this primitive's own frame.
-        return Points.Select(transform => AbsoluteTransform.Inverse() * transform.Origin).ToList();
+        return Points.Select(transform => transform.Origin).ToList();
     }
 
     #endregion
