@@ -56,9 +56,8 @@ namespace FennoVan.Backend.Model.Programs.Calibration
         {
             if (item is Core.Data.Programs.Calibration.ActivateCalibrationCommand command)
             {
-                // Calibration must be set before converting, otherwise reading its Id throws a
-                // null reference.
-                command.Calibration = Calibration.Id;
+                // An unset calibration is stored as a null reference.
+                command.Calibration = Calibration?.Id;
             }
             base.Convert(converter, item);
         }
