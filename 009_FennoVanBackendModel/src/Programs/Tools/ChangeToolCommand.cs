@@ -80,13 +80,15 @@ namespace FennoVan.Backend.Model.Programs.Tools
         #region Conversion
 
         /// <summary>
-        /// Only the tool key is written here. The robot reference is not copied to the data item in
-        /// this method.
+        /// Both the tool key and the robot key are written to the data item here.
         /// </summary>
         internal override void Convert(ModelToDataConverter converter, Core.Data.Item item)
         {
             if (item is Core.Data.Programs.Tools.ChangeToolCommand cmd)
+            {
                 cmd.Tool = Tool?.Id;
+                cmd.Robot = Robot?.Id;
+            }
 
             base.Convert(converter, item);
         }
