@@ -27,7 +27,7 @@ namespace FennoVan.Backend.Model.Reporting.Dimensions
 
 		/// <summary>
 		/// The feature is resolved later through the converter, because it may not have been loaded
-		/// yet. ScreenLocation is not read from the data here, so it starts at zero.
+		/// yet. ScreenLocation is read directly from the data.
 		/// </summary>
 		internal FeatureDimension(IModelManager modelManager, IConverter converter, object item, bool keepDataId)
 			: base(modelManager, converter, item, keepDataId)
@@ -38,6 +38,7 @@ namespace FennoVan.Backend.Model.Reporting.Dimensions
 			if (dimension == null) return;
 
 			converter.RegisterReference(_feature, dimension.Feature);
+			_screenLocation = dimension.ScreenLocation ?? Vector2D.Zero;
 		}
 
 		public Feature Feature
