@@ -113,13 +113,15 @@ namespace FennoVan.Backend.Model.Reporting.Dimensions
             {
                 case "Reference1":
                     VisualItem reference1;
-                    // If the key does not resolve, including a null key, the old reference stays
-                    // as it was.
-                    if (ModelManager.TryResolve(newValue as BfKey, out reference1)) _reference1.Set(reference1);
+                    // A null key clears the reference. If a key does not resolve, the old
+                    // reference stays as it was.
+                    if (newValue == null) _reference1.Set((VisualItem) null);
+                    else if (ModelManager.TryResolve(newValue as BfKey, out reference1)) _reference1.Set(reference1);
                     break;
                 case "Reference2":
                     VisualItem reference2;
-                    if (ModelManager.TryResolve(newValue as BfKey, out reference2)) _reference2.Set(reference2);
+                    if (newValue == null) _reference2.Set((VisualItem) null);
+                    else if (ModelManager.TryResolve(newValue as BfKey, out reference2)) _reference2.Set(reference2);
                     break;
                 case "Distance":
                     // Writes the field directly instead of going through the setter, so the change
