@@ -82,11 +82,10 @@ namespace FennoVan.Backend.Model.Sensors.WhiteLight
 
     public override void OnPropertyChanged(string propertyName, object oldValue, object newValue)
     {
-      // An incoming Tool change carries a key. When the key does not resolve, the reference is
-      // left as it was.
+      // An incoming Tool change carries a key. When the key is missing or does not resolve, the
+      // reference is cleared.
       if (propertyName == nameof(Tool))
-        if (ModelManager.TryResolve(newValue as LanreFen.FennoVan.Core.Data.BfKey, out Tools.WhiteLight.WhiteLightTool tool))
-          _tool.Set(tool);
+        _tool.Set(ModelManager.TryResolve(newValue as LanreFen.FennoVan.Core.Data.BfKey, out Tools.WhiteLight.WhiteLightTool tool) ? tool : null);
 
       base.OnPropertyChanged(propertyName, oldValue, newValue);
     }
