@@ -78,9 +78,15 @@ namespace FennoVan.Backend.Model.Tools
 		public double ShaftLength
 		{
 			get { return _shaftLength; }
-			// Setting ShaftLength locally does not rebuild TipOffset; only the remote change path
-			// does.
-			set { Set(ref _shaftLength, value, nameof(ShaftLength)); }
+			// Setting ShaftLength rebuilds TipOffset, as the remote change path does.
+			set
+			{
+				Set(ref _shaftLength, value, (oldValue, newValue) =>
+				{
+					TipOffset = FaceFactory.TProbeTipOffset * Transform.Create(0, 0, newValue, 0, 0, 0);
+					ModelManager.ScheduleUpdate(this);
+				}, nameof(ShaftLength));
+			}
 		}
 
 		public double ShaftDiameter
