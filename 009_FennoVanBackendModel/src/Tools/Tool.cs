@@ -152,6 +152,7 @@ namespace FennoVan.Backend.Model.Tools
             {
                 tool.IsAttachedToRobot = IsAttachedToRobot;
                 tool.PickOnSurfaceOffset = PickOnSurfaceOffset;
+                tool.ControllerId        = ControllerId;
                 tool.CalibrateRx         = CalibrateRx;
                 tool.CalibrateRy         = CalibrateRy;
                 tool.CalibrateRz         = CalibrateRz;
