@@ -166,6 +166,7 @@ namespace FennoVan.Backend.Model.Tools.WhiteLight
             if (tool != null)
             {
                 tool.Settings = Settings;
+                tool.IpAddress = IpAddress;
                 tool.Projector = converter.Convert<Core.Data.Tools.WhiteLight.Projector>(Projector);
                 tool.Sensor = converter.Convert<Core.Data.Sensors.WhiteLight.WhiteLightSensor>(Sensor);
 
