@@ -384,8 +384,11 @@ namespace WorkSpace.FennoVan
 						// True allows the FennoVan instrument to be created if it is missing, so
 						// the project's transform always has an alignment to land in.
 						UpdateInspireInstrumentTransform(bfProject.Transform, true);
+						bfProject.PropertyChanged -= Project_OnPropertyChanged;
 						bfProject.PropertyChanged += Project_OnPropertyChanged;
+						bfProject.Features.OnFeatureRemoved -= Project_OnFeatureRemoved;
 						bfProject.Features.OnFeatureRemoved += Project_OnFeatureRemoved;
+						bfProject.Features.OnFeatureAdded -= Project_OnFeatureAdded;
 						bfProject.Features.OnFeatureAdded += Project_OnFeatureAdded;
 
 						// Register the FennoVan Project's
