@@ -999,7 +999,7 @@ namespace WorkSpace.FennoVan
 
                 // Remove from list
                 bSucc = InspireToFennoVanMapping.Remove(guid);
-                logger.Info($"RemoveFennoVanObject Removing {bfItem.Name}: {bSucc}");
+                logger.Info($"RemoveFennoVanObject Removing {bfItem?.Name}: {bSucc}");
             }
 
             return bSucc;
