@@ -1232,6 +1232,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 			APITrackerProbing thisProbingObj = _probing as APITrackerProbing;
 			if (thisProbingObj != null)
 			{
+				// Cleared first, so a stable-point wait stopped for homing starts again instead of
+				// being toggled off.
+				thisProbingObj.isStablePtMeasuring = false;
 				thisProbingObj.Measure(thisProbingObj.GetCurrentAcquisitionProfile());
 			}
 		}

@@ -286,6 +286,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
         }
         public override bool Measure(string acquisitionName)
         {
+            bool wasStablePtMeasuring = isStablePtMeasuring;
             if (!SetCurrentAcquisitionProfile(acquisitionName))
                 return false;
 
@@ -319,7 +320,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             // next call aborts it.
             if (acProf.ActionType == InstrumentAction.AcType.StablePt)
             {
-                if (!isStablePtMeasuring)
+                if (!wasStablePtMeasuring)
                 {
                     isStablePtMeasuring = true;
                     // wait for the motion to stop, then restart the measurement
