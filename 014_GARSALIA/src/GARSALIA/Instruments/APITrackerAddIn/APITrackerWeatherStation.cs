@@ -42,6 +42,8 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                     currentWeatherAndSettings.temperature.Value = parent.rtInfo.Air_Temperature;
                     currentWeatherAndSettings.pressure.Value = parent.rtInfo.Air_Pressure;
                     currentWeatherAndSettings.humidity.Value = parent.rtInfo.Air_Humidity;
+                    if (currentWeatherAndSettings.partTemperature == null)
+                        currentWeatherAndSettings.partTemperature = new WeatherStationValue();
                     currentWeatherAndSettings.partTemperature.Value = parent.rtInfo.Body_Temperature;
                 }
                 else
