@@ -171,6 +171,9 @@ namespace UI.Scripting.Wpf.Controls
                     _completionListeners.Add(ieditor, null);
                 }
 
+                // Close any window still open for this editor before opening a new one.
+                _completionListeners[ieditor]?.Close();
+
                 // Create the popup window
                 var completionWindow = new CompletionWindow(avalonEditTextEditor.TextArea)
                 {
@@ -182,8 +185,8 @@ namespace UI.Scripting.Wpf.Controls
                 completionWindow.CompletionList.ListBox.Background = Application.Current.TryFindResource("UiDarkBrush") as System.Windows.Media.Brush;
                 completionWindow.CompletionList.ListBox.Foreground = Application.Current.TryFindResource("PrimaryForegroundBrush") as System.Windows.Media.Brush;
 
-                // Overwriting keeps one tracked window per editor; a window replaced here is not
-                // closed by this code.
+                // Overwriting keeps one tracked window per editor; the window replaced here was
+                // closed above.
                 _completionListeners[ieditor] = completionWindow;
 
                 var data = completionWindow.CompletionList.CompletionData;
