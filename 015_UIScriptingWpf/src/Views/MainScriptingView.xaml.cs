@@ -80,7 +80,7 @@ namespace UI.Scripting.Wpf.Views
             var offset = this.textEditor.Document.GetOffset(lineNumber, column);
             // Word borders are searched both ways from the hovered offset. At the end of the
             // document the forward search returns -1, so word stays empty and no tooltip is shown.
-            var wordStart = TextUtilities.GetNextCaretPosition(this.textEditor.Document, offset, LogicalDirection.Backward, CaretPositioningMode.WordBorder);
+            var wordStart = Math.Max(0, TextUtilities.GetNextCaretPosition(this.textEditor.Document, offset, LogicalDirection.Backward, CaretPositioningMode.WordBorder));
             var wordEnd = TextUtilities.GetNextCaretPosition(this.textEditor.Document, offset, LogicalDirection.Forward, CaretPositioningMode.WordBorder);
             var word = string.Empty;
             if (wordEnd != -1)
@@ -104,7 +104,7 @@ namespace UI.Scripting.Wpf.Views
                     // locals of the current frame are handled by the else branch.
                     if (scope.GetVariableNames().Contains(word))
                     {
-                        dynamic obj = scope.GetVariable(word);
+                        dynamic obj = scope.GetVariable(word) ?? "None";
 
                         var t = obj.GetType();
                         // String counts as a value type here, so it prints as its text rather than
@@ -119,7 +119,7 @@ namespace UI.Scripting.Wpf.Views
                             for (int i = 0; i < list.Count; i++)
                             {
                                 var v = list[i];
-                                sb.Append(v.ToString());
+                                sb.Append(v?.ToString() ?? "None");
                                 if (i < list.Count - 1)
                                 {
                                     sb.Append(", ");
@@ -157,11 +157,21 @@ namespace UI.Scripting.Wpf.Views
                                             // is listed as <Indexed> instead of being evaluated.
                                             if (field.GetIndexParameters().Length == 0)
                                             {
+                                                object value;
+                                                try
+                                                {
+                                                    value = field.GetValue(obj);
+                                                }
+                                                catch (Exception ex)
+                                                {
+                                                    value = "<" + (ex.InnerException ?? ex).GetType().Name + ">";
+                                                }
+
                                                 s = string.Format(
                                                     "   {0} ({1}): {2}\n",
                                                     field.Name,
                                                     field.PropertyType.Name,
-                                                    field.GetValue(obj));
+                                                    value);
                                             }
                                             else
                                             {
