@@ -58,7 +58,7 @@ namespace UI.Scripting.Interpreters
 				if (value != null)
 				{
 					var valueType = value.GetType();
-					if (IsGenericList(valueType) && ((IList) value).Count == 0)
+					if (IsGenericList(valueType) && !((IEnumerable) value).Cast<object>().Any())
 					{
 						// Empty collections are left out because the command keeps its default
 						// value for them.
@@ -79,8 +79,8 @@ namespace UI.Scripting.Interpreters
 		}
 
 		/// <summary>
-		/// True for any type implementing ICollection&lt;T&gt; or IList&lt;T&gt;, which the cast to
-		/// IList above relies on.
+		/// True for any type implementing ICollection&lt;T&gt; or IList&lt;T&gt;, which the emptiness
+		/// check above relies on.
 		/// </summary>
 		public bool IsGenericList(Type type)
 		{
