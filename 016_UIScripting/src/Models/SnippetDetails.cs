@@ -87,9 +87,9 @@ namespace UI.Scripting.Models
 
                 var s = detail.ToString();
                 detail.ScriptLength = s.Length;
-                // The offset is one less than the current length, so for a 10-character string a
-                // new snippet gets index 9, not 10.
-                detail.ScriptIndex = _snippetString.Length == 0 ? 0 : _snippetString.Length - 1;
+                // The offset is the current length, so for a 10-character string a new snippet
+                // gets index 10.
+                detail.ScriptIndex = _snippetString.Length;
 
                 _snippetString += s;
 
@@ -111,7 +111,7 @@ namespace UI.Scripting.Models
                     // ScriptLength.
                     var s = d + "\n";
                     d.ScriptLength = s.Length;
-                    d.ScriptIndex = _snippetString.Length == 0 ? 0 : _snippetString.Length - 1;
+                    d.ScriptIndex = _snippetString.Length;
 
                     _snippetString += s;
                 }
@@ -141,7 +141,7 @@ namespace UI.Scripting.Models
                     {
                         var s = d.ToString();
                         d.ScriptLength = s.Length;
-                        d.ScriptIndex = _snippetString.Length == 0 ? 0 : _snippetString.Length - 1;
+                        d.ScriptIndex = _snippetString.Length;
 
                         _snippetString += s;
                     }
