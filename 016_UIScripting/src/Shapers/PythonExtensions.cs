@@ -26,7 +26,7 @@ namespace UI.Scripting.Shapers
 			                    ray.Normal.PythonString();
 
 			return (commandString,
-				"IN_Ray(" + startPoint + ", " + normal + ", " + (ray.Length?.ToString() ?? "None") + ")" + System.Environment.NewLine);
+				"IN_Ray(" + startPoint + ", " + normal + ", " + (ray.Length?.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? "None") + ")" + System.Environment.NewLine);
 		}
 
 		public static string PythonString(this IN_NVector vector)
@@ -35,7 +35,7 @@ namespace UI.Scripting.Shapers
 				return "None" + System.Environment.NewLine;
 
             return
-                $"IN_NVector({vector.GetNVector().x}, {vector.GetNVector().y}, {vector.GetNVector().z})" +
+                System.FormattableString.Invariant($"IN_NVector({vector.GetNVector().x}, {vector.GetNVector().y}, {vector.GetNVector().z})") +
                 System.Environment.NewLine;
         }
 
@@ -44,7 +44,7 @@ namespace UI.Scripting.Shapers
 			if (vector == null)
 				return "None" + System.Environment.NewLine;
 
-            return $"IN_UnitVector({vector.UnitVector.x}, {vector.UnitVector.y}, {vector.UnitVector.z})" + System.Environment.NewLine;
+            return System.FormattableString.Invariant($"IN_UnitVector({vector.UnitVector.x}, {vector.UnitVector.y}, {vector.UnitVector.z})") + System.Environment.NewLine;
 		}
 
 		public static (string command, string shaped) PythonString(this IN_CADModelEntityWrapper wrapper, ref int index)
