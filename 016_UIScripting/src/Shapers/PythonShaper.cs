@@ -31,7 +31,10 @@ namespace UI.Scripting.Shapers
 
         public string FormatString(string input)
         {
-            // A Python raw string keeps backslashes, such as those in Windows paths, literally.
+            // A Python raw string keeps backslashes, such as those in Windows paths, literally. It
+            // cannot hold a double quote or end with a backslash, so such input is escaped instead.
+            if (input != null && (input.Contains("\"") || input.EndsWith("\\")))
+                return "\"" + input.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
             return "r\"" + input + "\"";
         }
 
