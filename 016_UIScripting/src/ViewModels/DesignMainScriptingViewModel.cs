@@ -7,8 +7,7 @@ namespace UI.Scripting.ViewModels
     public class DesignMainScriptingViewModel: MainScriptingViewModel
     {
         /// <summary>
-        /// Passes null as the breakpoint service; the base constructor writes to it, so this only
-        /// works where that call tolerates null.
+        /// Passes null as the breakpoint service, which the base constructor skips.
         /// </summary>
         public DesignMainScriptingViewModel() : base(null)
         {

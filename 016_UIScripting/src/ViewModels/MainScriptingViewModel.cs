@@ -138,7 +138,8 @@ namespace UI.Scripting.ViewModels
 			Helper = new PythonLanguageHelper(breakpointService);
 			// The shaper must be handed to the breakpoint service before BreakpointService is
 			// assigned below, which reads Helper.Shaper.
-			breakpointService.Shaper = Helper.Shaper;
+			if (breakpointService != null)
+				breakpointService.Shaper = Helper.Shaper;
 			DocTitle = Strings.Script_Editor;
             CompletionItems = new CodeCompletionService(Helper.Shaper);
             BreakpointService = breakpointService;
