@@ -167,6 +167,7 @@ namespace GARSALIA.Data.Metrology
 						align.LastAlignmentWasApproximate = true;
 						// With one or two points some degrees of freedom are undetermined, so the
 						// result is flagged as really rough.
+						align.LastAlignmentWasReallyRough = false;
 						if (pointFit.points.Count < 3)
 						{
 							align.LastAlignmentWasReallyRough = true;
@@ -177,8 +178,8 @@ namespace GARSALIA.Data.Metrology
 				}
 			}
 
-			// Reset here because this path produces a full fit. The rough flag is otherwise only
-			// ever set, never cleared.
+			// Reset here because this path produces a full fit. The approximate path sets the
+			// rough flag from its own point count.
 			align.LastAlignmentWasReallyRough = false;
 
 			if (pointFit != null)
@@ -386,6 +387,7 @@ namespace GARSALIA.Data.Metrology
 		public void Set(AlignmentQuickAlignSettings source)
 		{
 			base.Set(source);
+			AllowPointNormalNominalsInsteadOfProjection = source.AllowPointNormalNominalsInsteadOfProjection;
 		}
 
 		/// <summary>
