@@ -264,6 +264,7 @@ namespace GARSALIA.Data.Metrology
                 var nomToy = nomPoints[match.Item1];
                 var nomCub = nominalCubToys.Where(nominalFeatAndCubby => nominalFeatAndCubby.toy == nomToy)
                     .Select(nominalFeatAndCubby => nominalFeatAndCubby.cubby).FirstOrDefault();
+                var weightVector = weightToyVectors[nominalCubToys.FindIndex(nominalFeatAndCubby => nominalFeatAndCubby.toy == nomToy)];
 
                 var newPoint = new BestFitPoint
                 {
@@ -272,7 +273,8 @@ namespace GARSALIA.Data.Metrology
                     actual = actualPts[match.Item2].Point,
                     actualSourceEntity = actualPoints[match.Item2],
                     actualPointEntity = actualPoints[match.Item2],
-                    nominalSourceEntity = nomCub
+                    nominalSourceEntity = nomCub,
+                    weight = (weightVector.ComponentWeights ?? new NVector(1, 1, 1)) * weightVector.OverallWeight
                 };
                 // track if an actual was sourced from a point in a computed feature
                 var actToy = actualPoints[match.Item2] as Toy;
