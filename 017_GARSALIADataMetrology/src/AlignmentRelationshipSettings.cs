@@ -36,6 +36,7 @@ namespace GARSALIA.Data.Metrology
         /// <param name="source"></param>
         public AlignmentRelationshipSettings(AlignmentRelationshipSettings source)
         {
+            SetDefaults();
             Set(source);
         }
 
