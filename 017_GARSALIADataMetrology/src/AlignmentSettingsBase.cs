@@ -43,7 +43,7 @@ namespace GARSALIA.Data.Metrology
         /// Copies <paramref name="source"/>.
         /// </summary>
         /// <param name="source"></param>
-        public AlignmentSettingsBase(AlignmentSettingsBase source)
+        public AlignmentSettingsBase(AlignmentSettingsBase source) : this()
         {
             Set(source);
         }
