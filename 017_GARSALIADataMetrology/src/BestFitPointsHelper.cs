@@ -31,7 +31,7 @@ namespace GARSALIA.Data.Metrology
                     if (string.Compare(a.Name, b.Name, true) == 0)  // if a and b have the same name
                     {
                         // don't allow redundant names in listB.
-                        Tuple<int, int> existingMatch = matches.Where(match => match.Item2 == iB).FirstOrDefault();
+                        Tuple<int, int> existingMatch = matches.Where(match => match.Item1 == iA || match.Item2 == iB).FirstOrDefault();
                         if (existingMatch != null)
                         {
                             redundantNames = true;
