@@ -274,7 +274,7 @@ namespace GARSALIA.Data.Metrology
 					NameA = prev.Name, NameB = item.Name, Angle = angle, NominalAngle = nomAngle
 				});
 
-				NVector prevPoint = nomRules ? prev.Nominal?.GetReduciblePoint() : prev.Actual?.GetReduciblePoint();
+				NVector prevPoint = prev.Actual?.GetReduciblePoint();
 				NVector currPoint = nomRules ? item.Nominal?.GetReduciblePoint() : item.Actual?.GetReduciblePoint();
 				// An arc is drawn only for items that have an actual and a measured angle. Arcs
 				// are placed at the actual origin in the actual pattern frame.
