@@ -36,12 +36,12 @@ namespace GARSALIA.Data.Metrology
         }
 
         /// <summary>
-        /// Only the points are cleared. Any values stay in place and no longer match the point
-        /// count.
+        /// The points and any values are cleared. A cloud that could hold values still can.
         /// </summary>
         public override void Clear()
         {
             cloud.Clear();
+            values?.Clear();
         }
 
   
