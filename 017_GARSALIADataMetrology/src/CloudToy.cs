@@ -551,14 +551,14 @@ namespace GARSALIA.Data.Metrology
 		/// <summary>
 		/// Returns the number of indicies removed.  Note, you may provide a mask with multiple points in the same voxel, and the return may not equal the size of the mask.
 		/// </summary>
-		public ulong RemovePoints(NVoxelCloud deletionMaskInWorld)
+		public ulong RemovePoints(NVoxelCloud deletionMask, NScalingTransform maskToWorld = null)
 		{
 			lock (this)
 			{
-				// Only the wedge is passed, even though the mask is named as being in world
-				// coordinates.
-				var xform = GetWedgedCloudToCloudBaseOrNull();
-				ulong result = CloudData.RemovePoints(deletionMaskInWorld, xform);
+				// The full cloud-to-world transform is passed, taken into the mask's frame (world
+				// when maskToWorld is null).
+				var xform = maskToWorld == null ? GetCloudToWorldOrNull() : !maskToWorld * GetCloudToWorldOrIdentity();
+				ulong result = CloudData.RemovePoints(deletionMask, xform);
 				MarkRevision();
 				return result;
 			}

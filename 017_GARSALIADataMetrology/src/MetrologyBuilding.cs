@@ -500,7 +500,7 @@ namespace GARSALIA.Data.Metrology
                             CopyOfCloud = cloud.MakeClone()
                         };
 
-                        if (cloud.RemovePoints(deleteSetVoxel) > 0)
+                        if (cloud.RemovePoints(deleteSetVoxel, cloudSelectedFromUI.GetCloudToWorldOrNull()) > 0)
                         {
                             if (!cloud.HasPoints())
                             {
