@@ -223,7 +223,8 @@ namespace GARSALIA.Data.Metrology
 
             // GetLimitedSubset caps the count at MaxPointCount. The index pairing with positions
             // below holds only when the subset keeps the leading items in order.
-            List<NVector> ptList = positions.Select(pointToy => pointToy.GetNVector()).ToList().GetLimitedSubset(Settings.MaxPointCount).ToList();
+            List<NVector> positionVectors = positions.Select(pointToy => pointToy.GetNVector()).ToList();
+            List<NVector> ptList = positionVectors.GetLimitedSubset(Settings.MaxPointCount).ToList();
 
             List<IProjectionTarget> projectionTargets = refList.GetSpecificToys<IProjectionTarget>();
             if(projectionTargets.Count < 1)
@@ -258,6 +259,16 @@ namespace GARSALIA.Data.Metrology
             // drift from positions.
             PerformComparisonProjection(positions, hasPoints, ptList, projectionTargets, out probeBundle, cancelToken, Settings.IgnoreEdgeProjections, Settings.RejectOutliers ? Settings.OutlierRejectionTolerance : 0);
 
+            var sourceByCenter = new Dictionary<NVector, PointToy>(new ReferenceComparer());
+            if (hasPoints)
+            {
+                for (int i = 0; i < positionVectors.Count; i++)
+                {
+                    if (positionVectors[i] != null)
+                        sourceByCenter[positionVectors[i]] = positions[i];
+                }
+            }
+
             this.SignedErrorList = ProbeOffsetHelper.GetSignedErrorList(probeBundle).ToArray();
 
             // The projection checks for cancellation only inside its loop, so a second check here
@@ -276,11 +287,11 @@ namespace GARSALIA.Data.Metrology
                 {
                     ProbeOffsetCompensationBundle pocb = useBundle[i];
                     PointToy positionToy = null;
-                    // Source entities are matched by index, which holds only while no earlier
-                    // projection was skipped.
-                    if (hasPoints && positions?.HasIndex(i) == true)
+                    // Source entities are matched through the probe centre each result was
+                    // projected from.
+                    if (hasPoints && pocb.ProbeCompInput?.probeCenter != null)
                     {
-                        positionToy = positions[i];
+                        sourceByCenter.TryGetValue(pocb.ProbeCompInput.probeCenter, out positionToy);
                     }
                     object src = GetSourceEntityFromPointToy(fpts, positionToy);
                     var vgi = new VectorGroupItem(pocb);
@@ -348,15 +359,17 @@ namespace GARSALIA.Data.Metrology
                 }
             }
 
-            // Each feature point gets a nominal made from its projected foot point. This is again
-            // matched by index and holds only when probeBundle lines up with positions.
+            // Each feature point gets a nominal made from its projected foot point. It is matched
+            // through the probe centre each result was projected from.
             if (hasPoints && fpts.Any())
             {
                 // Now fill result points to give them values.
                 for (int i = 0; i < probeBundle.Count; i++)
                 {
                     GeometryConstruction fc;
-                    if (positions.HasIndex(i) && fpts.TryGetValue(positions[i], out fc))
+                    PointToy sourcePoint;
+                    NVector center = probeBundle[i].ProbeCompInput?.probeCenter;
+                    if (center != null && sourceByCenter.TryGetValue(center, out sourcePoint) && fpts.TryGetValue(sourcePoint, out fc))
                     {
                         PointAndNormal pcp = probeBundle[i].ProbeCompInput?.projectionResults;
                         if (pcp?.point != null)
@@ -393,6 +406,12 @@ namespace GARSALIA.Data.Metrology
             ComputeOutputPoints(bld, probeBundle);
         
             return true;
+        }
+
+        private sealed class ReferenceComparer : IEqualityComparer<NVector>
+        {
+            public bool Equals(NVector a, NVector b) { return ReferenceEquals(a, b); }
+            public int GetHashCode(NVector v) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(v); }
         }
 
         public object GetSourceEntityFromPointToy(Dictionary<PointToy, GeometryConstruction> ptsToFeatDict, PointToy ptToy)

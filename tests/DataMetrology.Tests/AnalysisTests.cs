@@ -37,6 +37,31 @@ namespace DataMetrology.Tests
             Assert.Equal(3ul, comparison.GetColoredCloud().ComputePointCount());   // the default output: a cloud coloured by deviation
         }
 
+        [Fact]
+        public void VectorGroup_TagsEachVectorWithThePointItCameFrom_WhenAnOutlierIsRejected()
+        {
+            var bld = TestBuilding.New();
+            var inst = bld.AddTestInstrument("Tracker");
+            var reference = new PlaneToy();
+            bld.AddToy(bld.Root, "Floor", reference);
+            reference.BoundedPlaneGeom.SetFromCoefficients(new NUnitVector(0, 0, 1), 0);
+
+            var comparison = bld.AddComparisonToy(bld.Root, "Floor deviation", new ComparisonToy()).Toy<ComparisonToy>();
+            comparison.Settings.DesiredOutput = ComparisonSettings.OutputMode.VectorGroup;
+            comparison.Settings.RejectOutliers = true;
+            comparison.Settings.OutlierRejectionTolerance = 1;
+            comparison.GetReferenceBucket().AddChild(new Cubby(reference));
+            bld.AddMeasurement(comparison.GetInputBucket(), "far", new ObservationXyz { Measurement = new NVector(1, 0, 5) }, inst);
+            bld.AddMeasurement(comparison.GetInputBucket(), "m2", new ObservationXyz { Measurement = new NVector(0, 3, -0.5) }, inst);
+            bld.AddMeasurement(comparison.GetInputBucket(), "m3", new ObservationXyz { Measurement = new NVector(-2, 1, 0.1) }, inst);
+            bld.OnThingChanged(comparison);
+            bld.Sweep();
+
+            Assert.True(comparison.ComputationValid, comparison.ReasonComputationIsInvalid);
+            // "far" lies 5 off the floor and is rejected; the other two keep their own names.
+            Assert.Equal(new[] { "m2", "m3" }, comparison.GetVectorGroup().GetSourceEntities().Select(s => (s as Toy)?.Name));
+        }
+
         /// <summary>A CAD model standing for the plane z = 0.</summary>
         [Serializable]
         private sealed class FloorModel : CADModel
