@@ -95,15 +95,15 @@ namespace GARSALIA.Data.Metrology
         }
 
         /// <summary>
-        /// FitToCloud is not listed here even though it consumes clouds; only Auto and
-        /// ExtractFromCloud report cloud input.
+        /// Auto, ExtractFromCloud and FitToCloud report cloud input.
         /// </summary>
         public override bool CanUseClouds
         {
             get
             {
                 return (DesiredConstructionMethod == ConstructionMethod.Auto ||
-                        DesiredConstructionMethod == ConstructionMethod.ExtractFromCloud);
+                        DesiredConstructionMethod == ConstructionMethod.ExtractFromCloud ||
+                        DesiredConstructionMethod == ConstructionMethod.FitToCloud);
             }
         }
 
