@@ -56,6 +56,7 @@ namespace GARSALIA.Data.Metrology
 		{
 			base.SetDefaults(c);
             CloudExtractionSettings = new ConeCloudExtractionSettings();
+            Radial = new GeometryRadialSettings();
         }
 
 	}
