@@ -251,8 +251,8 @@ namespace GARSALIA.Data.Metrology
             {
                 cCubby.ReplaceToyKeepingExistingHolders(computedNominal);
 
-                // Here GetBuilding is not null-checked, unlike the other setters.
-                GetBuilding().RenameToyAugmentIfNeeded(computedNominal, computedNominal.Name);
+                // Here GetBuilding is null-checked, like the other setters.
+                GetBuilding()?.RenameToyAugmentIfNeeded(computedNominal, computedNominal.Name);
             }
 
             logger.Info("Set Computed nominal for " + Name);
