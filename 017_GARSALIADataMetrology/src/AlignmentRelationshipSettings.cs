@@ -60,6 +60,7 @@ namespace GARSALIA.Data.Metrology
             base.SetDefaults(c);
             UseDirectSearch = false;
             AngularTolerance = new ToleranceDouble(1.0);
+            AngularErrorTolerance = double.MinValue;
         }
 
         /// <summary>

@@ -77,6 +77,7 @@ namespace GARSALIA.Data.Metrology
             MakeVectorGroup = false;
             VaryScale = false;
             Tolerance = GetDefaultTolerance(0.005); // same for angular and translation tolerance.
+            ErrorTolerance = double.MinValue;
         }
 
         /// <summary>

@@ -20,12 +20,13 @@ namespace GARSALIA.Data.Metrology
 
         public CrossSectionAnalysisSettings(CrossSectionAnalysisSettings source)
         {
+            SetDefaults ();
             Set (source);
         }
 
         /// <summary>
         /// Tolerance is copied into the existing instance rather than replaced, so it must already
-        /// be non-null; the copy constructor skips SetDefaults, which leaves Tolerance null there.
+        /// be non-null; the copy constructor runs SetDefaults first for that reason.
         /// </summary>
         public void Set(CrossSectionAnalysisSettings source)
         {
@@ -61,6 +62,7 @@ namespace GARSALIA.Data.Metrology
             Tolerance = new ToleranceDouble (0.005);
             MaxPointCountPerSection = 5000;
             SectionVoxelSize = 0.04;
+            ErrorTolerance = double.MinValue;
         }
 
         [OnDeserialized]
