@@ -61,7 +61,7 @@ namespace GARSALIA.Data.Metrology
 		public override string DescriptiveName { get { return Strings.Cylinder; } }
 
 		public override bool CanUseTargets { get { return DesiredConstructionMethod == ConstructionMethod.Auto || DesiredConstructionMethod == ConstructionMethod.FitToPoints; } }
-		public override bool CanUseClouds { get { return DesiredConstructionMethod == ConstructionMethod.Auto || DesiredConstructionMethod == ConstructionMethod.ExtractFromCloud; } }
+		public override bool CanUseClouds { get { return DesiredConstructionMethod == ConstructionMethod.Auto || DesiredConstructionMethod == ConstructionMethod.ExtractFromCloud || DesiredConstructionMethod == ConstructionMethod.FitToCloud; } }
 
 		public override HashSet<ConstructionMethod> SelectableConstructionMethods { get { return AvailableConstructionMethods; } }
 
