@@ -185,10 +185,14 @@ namespace GARSALIA.Data.Metrology
       var rayMidPt = rayLine.GetMidPoint();
       var boundedPlane1 = planeIn.GetPlane();
 
-      // The factory status strings are ignored, so a parallel ray leaves the pierce point and the
-      // line to whatever the factories return.
+      // The factory status strings are ignored; if either factory returns no pierce point or
+      // line, no dimension is made.
       PointFactory.MakePoint(rayLine, boundedPlane1, out NVector linePiercesPlanePt, out string _);
       LineFactory.MakeLine(rayLine, boundedPlane1, out Line linesOnPlane, out string _);
+      if (linePiercesPlanePt == null || linesOnPlane == null)
+      {
+        return null;
+      }
       var linesOnPlaneMidPt = linesOnPlane.GetMidPoint();
 
       var toRay1 = rayMidPt - linePiercesPlanePt;
