@@ -65,7 +65,7 @@ namespace GARSALIA.Data.Metrology
         {
             var EllipseGeom_ = EllipseGeom;
 
-            double majorAxis = 2.0 * EllipseGeom_.MinorAxis;
+            double majorAxis = 2.0 * EllipseGeom_.MajorAxis;
 
             // !Frame is the inverse frame. It maps the target into ellipse-local coordinates,
             // where |z| is the height above or below the ellipse plane.
