@@ -75,14 +75,19 @@ namespace GARSALIA.Data.Metrology
             if (actualFrame == null)
             {
                 var actualFrames = actBucket.GetSpecificChildToysAndDrillContainers<FrameToy>();
-                // If exactly one frame is present but it is invalid, actualFrame stays null and
-                // execution reaches the inversion below without a reason being set.
+                // If exactly one frame is present but it is invalid, the alignment fails with a
+                // reason set.
                 if (actualFrames?.Count == 1)
                 {
                     // can fall back to physical input construction
                     // actual = given physical input
                     if (actualFrames[0].Valid)
                         actualFrame = actualFrames[0].Frame.MakeCopy();
+                    else
+                    {
+                        align.ReasonComputationIsInvalid = Strings.GetKey(() => Strings.Invalid_inputs);
+                        return (null, false);
+                    }
                 }
                 else
                 {
