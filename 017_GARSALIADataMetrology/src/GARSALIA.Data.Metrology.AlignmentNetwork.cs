@@ -135,9 +135,9 @@ namespace GARSALIA.Data.Metrology
 
             // did the user give any nominal points?  - use it to adjut trans
             NScalingTransform nominalAlignTrans = null;
-            // A nominal fit is attempted only with 4 or more nominals, yet below it needs just 3
-            // name matches. With exactly 3 nominals, the nominal fit is skipped entirely.
-            if (nominals != null && nominals.Count > 3)
+            // A nominal fit is attempted with 3 or more nominals, matching the 3 name matches
+            // needed below.
+            if (nominals != null && nominals.Count >= 3)
             {
                 // need to perform 3-dim fit without scaling factored in
 
