@@ -318,7 +318,7 @@ namespace GARSALIA.Data.Metrology
                             // Checks are taken from every pattern lying on any path from this
                             // feature to the root, so a feature inside a pattern also sees the
                             // pattern's checks.
-                            var gChecks = g.GetAllPathsToRoot().SelectMany(p => p).OfType<PatternToy>().Select(p => p.GetGDTBucket()).SelectMany(b => b.GetChecks()).OfType<GDTCheckToy>();
+                            var gChecks = g.GetAllPathsToRoot().SelectMany(p => p).OfType<PatternToy>().Select(p => p.GetGDTBucket()).Where(b => b != null).SelectMany(b => b.GetChecks()).OfType<GDTCheckToy>();
                             foundChecks.AddRange(gChecks);
                         }
                     }
