@@ -118,7 +118,7 @@ namespace GARSALIA.Data.Metrology
                         SourceEntity = fp.sourceEntity,
                         Value = fp.error,
                         Radial = fp.errorRadial,
-                        Planar = fp.errorRadial
+                        Planar = fp.errorPlanar
                     };
                 }
                 else
