@@ -247,7 +247,7 @@ namespace GARSALIA.Data.Metrology
 
 		public override IList<MetrologyBuildingToy> GetMeasuredToys(RecursionSafety circularSafety = null)
 		{
-			var ret = base.GetMeasuredToys().ToList();
+			var ret = base.GetMeasuredToys(circularSafety).ToList();
 
 			if (circularSafety == null)
 			{

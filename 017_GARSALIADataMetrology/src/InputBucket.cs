@@ -61,7 +61,7 @@ namespace GARSALIA.Data.Metrology
             {
                 var lInnerConstructions = GetSpecificChildToysAndDrillContainers<Construction>();
                 foreach (var tConstruction in lInnerConstructions)
-                    lMeasured.AddRange(tConstruction.GetMeasuredToys());
+                    lMeasured.AddRange(tConstruction.GetMeasuredToys(circularSafety));
             }
 
             // Pop matches the push above; the early return happens before the push, so it needs
