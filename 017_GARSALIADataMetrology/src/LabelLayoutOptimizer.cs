@@ -455,19 +455,19 @@ namespace GARSALIA.Data.Metrology
                 {
                     double yVal = Board.BottomLeft.y - itmRect.BottomLeft.y;
                     if (yVal < 0)
-                        return (-yVal) * itmRect.Size.x;
+                        outsideBoardValue = (-yVal) * itmRect.Size.x;
                 }
                 else if (bestSide==NRectangle.Side.Left)
                 {
                     double xVal = itmRect.TopLeft.x - Board.TopLeft.x;
                     if (xVal < 0)
-                        return (-xVal) * itmRect.Size.y;
+                        outsideBoardValue = (-xVal) * itmRect.Size.y;
                 }
                 else if (bestSide==NRectangle.Side.Right)
                 {
                     double xVal = Board.TopRight.x - itmRect.TopRight.x;
                     if (xVal < 0)
-                        return (-xVal) * itmRect.Size.y;
+                        outsideBoardValue = (-xVal) * itmRect.Size.y;
                 }
             }
             return comboArea + outsideBoardValue;
