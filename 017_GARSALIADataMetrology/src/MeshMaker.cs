@@ -157,7 +157,10 @@ namespace GARSALIA.Data.Metrology
             }
 
             if (!ret)
+            {
                 ClearMesh ();
+                soleInputInstrument = null;
+            }
 
             // if vertex cloud is needed it will be computed below
             OnCreateOptionsChanged ();
@@ -292,6 +295,11 @@ namespace GARSALIA.Data.Metrology
 
             var swMeshAddingAccum = Stopwatch.StartNew ();
 
+            // Taken out of the cache while passes are added, so a cancelled run leaves no
+            // accumulator holding passes that the tracker has not recorded.
+            var meshAccumulator = grid.meshAccumulator;
+            grid.meshAccumulator = null;
+
             foreach (var cloud in clouds)
             {
                 var scanCloud = usingCloudWedgeInsteadOfScanDirection ? cloud.GetClippedScanCloudWithWedge () : cloud.GetClippedScanCloudInWorldFrame ();
@@ -316,7 +324,7 @@ namespace GARSALIA.Data.Metrology
                         scanCloud = scanCloud.GetClippedCloud (clip);
                     }
 
-                    if (grid.meshAccumulator.AddPassToAccumulator (scanCloud, cancelToken))
+                    if (meshAccumulator.AddPassToAccumulator (scanCloud, cancelToken))
                         logger.Trace ("   Added cloud " + cloud.Name + " to Mesh Accumulator");
 
                     CheckCancelOnMeshingAndThrow (cancelToken);
@@ -326,6 +334,7 @@ namespace GARSALIA.Data.Metrology
             // Recorded after all clouds were added; cancellation throws before this, so an
             // interrupted run does not mark clouds as added.
             grid.cloudTracker.OnCloudsAdded (clouds);
+            grid.meshAccumulator = meshAccumulator;
 
             logger.Trace (string.Format ("  Total time for all Mesh Accum Clouds = {0}", swMeshAddingAccum.Elapsed));
 
