@@ -197,25 +197,27 @@ namespace GARSALIA.Data.Metrology
 
         private IProjectableMesh GetProjectableMesh()
         {
-            // The revision is read before building. If the mesh changes during the build, the
-            // stored level is older than the current one and the next call rebuilds.
-            var currL = RevisionLevel;
-            if (currL != this.projectibleMeshCacheRevisionLevel)
-                this.projectibleMeshCache = null;
-
-
-            if (this.projectibleMeshCache == null)
+            // The revision is read before building, under the lock that guards the mesh.
+            lock (this)
             {
-                //because IMeshOperations can be swapped out by a different provider pointer we 
-                //must acquire the interface for it every time
-                var topStub = ProviderStubHub.MeshingOperations;
-                var projectableMesh = topStub.CreateProjectableMesh(this.meshData);
-                // The mesh is prepared once per revision. Later calls reuse the prepared instance.
-                projectableMesh.PrepareMesh();
-                this.projectibleMeshCache = projectableMesh;
-                this.projectibleMeshCacheRevisionLevel = currL;
+                var currL = RevisionLevel;
+                if (currL != this.projectibleMeshCacheRevisionLevel)
+                    this.projectibleMeshCache = null;
+
+
+                if (this.projectibleMeshCache == null)
+                {
+                    //because IMeshOperations can be swapped out by a different provider pointer we 
+                    //must acquire the interface for it every time
+                    var topStub = ProviderStubHub.MeshingOperations;
+                    var projectableMesh = topStub.CreateProjectableMesh(this.meshData);
+                    // The mesh is prepared once per revision. Later calls reuse the prepared instance.
+                    projectableMesh.PrepareMesh();
+                    this.projectibleMeshCache = projectableMesh;
+                    this.projectibleMeshCacheRevisionLevel = currL;
+                }
+                return this.projectibleMeshCache;
             }
-            return this.projectibleMeshCache;
         }
 
         #region IRegionalValues
