@@ -50,9 +50,13 @@ namespace GARSALIA.Data.Metrology
         /// <param name="source"></param>
         public void Set(Observation source)
         {
-            // Set copies only the time stamp, offsets and name. Temperature, pressure, humidity,
-            // SamplingRms and the instrument child are not copied.
+            // Set copies the time stamp, offsets, name, temperature, pressure, humidity and
+            // SamplingRms. The instrument child is not copied.
             TimeStamp = new DateTime(source.TimeStamp.Ticks);
+            Temperature = source.Temperature;
+            Pressure = source.Pressure;
+            Humidity = source.Humidity;
+            SamplingRms = source.SamplingRms;
             Offsets = new TargetOffsets(source.Offsets);
             // Throws if source.Name is null.
             Name = string.Copy(source.Name);
