@@ -198,6 +198,7 @@ namespace GARSALIA.Data.Metrology
 				}
 			}
 
+			LastConstructionMethod = method;
 			return true;
 		}
 
