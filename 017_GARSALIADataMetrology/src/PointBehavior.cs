@@ -632,7 +632,7 @@ namespace GARSALIA.Data.Metrology
             {
                 method = ConstructionMethod.LinePlaneIntersection;
             }
-            else if (npoints.Count == 1 && nplanes.Count <= 1)
+            else if (npoints.Count == 1 && nplanes.Count <= 1 && !(lines.Count == 1 && nplanes.Count == 0))
             {
                 method = ConstructionMethod.SinglePoint;
             }
