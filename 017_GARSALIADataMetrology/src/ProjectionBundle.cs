@@ -113,7 +113,7 @@ namespace GARSALIA.Data.Metrology
                     {
                         ProjectionBundleProjectionResult pbr = ptNorm as ProjectionBundleProjectionResult;
 
-                        if (pbr != null)
+                        if (pbr != null || ptNorm == null)
                         {
                             bundleRes.Add(pbr);
                         }
@@ -214,7 +214,7 @@ namespace GARSALIA.Data.Metrology
             var res = new List<ProjectionBundleProjectionResult>();
 
             if (bldUnits == null)
-                return res;
+                return null;
 
             PointProjectionResults projRes = ProviderStubHub.CADAnalysis.ProjectPointsToCADModels(cadModels, null, measuredPts, bldUnits, GarsaliaParallelProcessing.GetNumComputationThreads(), cancelToken);
 
@@ -354,6 +354,7 @@ namespace GARSALIA.Data.Metrology
 
         public ComparisonSettings(ComparisonSettings source)
         {
+            SetDefaults();
             Set(source);
         }
 
