@@ -81,10 +81,9 @@ namespace GARSALIA.Data.Metrology
         public override bool CanUseTargets => DesiredConstructionMethod == ConstructionMethod.Auto || DesiredConstructionMethod == ConstructionMethod.FitToPoints;
 
         /// <summary>
-        /// Clouds are accepted here only for Auto or ExtractFromCloud, even though BuildIt can also
-        /// run FitToCloud.
+        /// Clouds are accepted here for Auto, ExtractFromCloud and FitToCloud.
         /// </summary>
-        public override bool CanUseClouds => DesiredConstructionMethod == ConstructionMethod.Auto || DesiredConstructionMethod == ConstructionMethod.ExtractFromCloud;
+        public override bool CanUseClouds => DesiredConstructionMethod == ConstructionMethod.Auto || DesiredConstructionMethod == ConstructionMethod.ExtractFromCloud || DesiredConstructionMethod == ConstructionMethod.FitToCloud;
 
         public override HashSet<ConstructionMethod> SelectableConstructionMethods => AvailableConstructionMethods;
 
