@@ -50,6 +50,7 @@ namespace GARSALIA.Data.Metrology
         protected void SetDefaults(StreamingContext c = new StreamingContext())
         {
             base.SetDefaults(c);
+            Radial = new GeometryRadialSettings();
         }
     }
 }
