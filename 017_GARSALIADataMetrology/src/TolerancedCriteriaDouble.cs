@@ -92,9 +92,8 @@ namespace GARSALIA.Data.Metrology
             TolerancedCriteriaDouble that = obj as TolerancedCriteriaDouble;
             if (that != null)
             {
-                // Throws when this criterion is null and the other object is a
-                // TolerancedCriteriaDouble.
-                if (this.Criteria.Equals(that.Criteria))
+                // Two null criteria count as equal.
+                if (this.Criteria?.Equals(that.Criteria) ?? that.Criteria == null)
                 {
                     // Two null tolerances count as equal.
                     if (this.Tolerance?.Equals(that.Tolerance) ?? that.Tolerance == null)
