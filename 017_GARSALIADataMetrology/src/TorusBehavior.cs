@@ -69,7 +69,7 @@ namespace GARSALIA.Data.Metrology
 		}
 
 		public override bool CanUseTargets => true;
-		public override bool CanUseClouds => false;
+		public override bool CanUseClouds => true;
 		public override HashSet<ConstructionMethod> SelectableConstructionMethods //2021-03-31 - COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 			=> AvailableConstructionMethods;
 
@@ -407,6 +407,7 @@ namespace GARSALIA.Data.Metrology
 		protected new void SetDefaults(StreamingContext c = new StreamingContext())
 		{
 			base.SetDefaults(c);
+			Radial = new GeometryRadialSettings();
 		}
 	}
 }
