@@ -189,6 +189,23 @@ namespace GARSALIA.Audio.WASAPI
 				return;
 			}
 
+			// A pending stop left by a finished sequence is cancelled, and an output it left
+			// running at volume 0 is reused for the continuous tone.
+			lock (_playerStopLock)
+			{
+				if (_playerStopPending)
+				{
+					_playerStopPending = false;
+					_playerStopTimer?.Stop();
+					if (PInvoke.ToneGen_IsPlaying(_toneGenInstance))
+					{
+						PInvoke.ToneGen_SetFrequency(_toneGenInstance, _continuousToneFrequency);
+						PInvoke.ToneGen_SetVolume(_toneGenInstance, _continuousToneVolume);
+						return;
+					}
+				}
+			}
+
 			// Start is only called when nothing is playing. If a tone sequence is still playing,
 			// the continuous tone is not started.
 			if (!PInvoke.ToneGen_IsPlaying(_toneGenInstance))
