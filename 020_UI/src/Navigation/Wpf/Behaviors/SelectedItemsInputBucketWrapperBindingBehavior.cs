@@ -37,7 +37,7 @@ namespace UI.Navigation.Wpf.Behaviors
             base.OnAttached();
             // Runs the handler once at once, in case the DataContext is already set.
             AssociatedObjectOnDataContextChanged(AssociatedObject, default(DependencyPropertyChangedEventArgs));
-            if (AssociatedObject.DataContext == null)
+            if (!(AssociatedObject.DataContext is PromptInputsWrapper))
             {
                 AssociatedObject.DataContextChanged += AssociatedObjectOnDataContextChanged;
             }
