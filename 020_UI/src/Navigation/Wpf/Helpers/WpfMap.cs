@@ -284,7 +284,7 @@ namespace UI.Navigation.Wpf.Helpers
 				IndexInParent = section.IndexInParent;
 				// Root status moves to this section only if the other map actually listed its
 				// container as a root.
-				if (section._wpfMap.MapRoots.Remove(section.Container))
+				if (section._wpfMap.MapRoots.Contains(section.Container))
 				{
 					_wpfMap.MapRoots.Add(Container);
 				}
