@@ -16,6 +16,15 @@ public partial class SubMapView
     {
         InitializeComponent();
         DataContextChanged += SubMapView_DataContextChanged;
+        Loaded += SubMapView_OnLoaded;
+    }
+
+    private void SubMapView_OnLoaded(object sender, RoutedEventArgs e)
+    {
+        DataContextChanged -= SubMapView_DataContextChanged;
+        DataContextChanged += SubMapView_DataContextChanged;
+        if (_token == null)
+            SubMapView_DataContextChanged(this, default);
     }
 
     private async void SubMapView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -43,8 +52,8 @@ public partial class SubMapView
     private void SubMapView_OnUnloaded(object sender, RoutedEventArgs e)
     {
         _token?.Dispose();
-        // Once unloaded, the view stops listening even if it is loaded again later; a new
-        // DataContext no longer subscribes.
+        _token = null;
+        // While unloaded, the view stops listening; loading it again subscribes anew.
         DataContextChanged -= SubMapView_DataContextChanged;
     }
 }
