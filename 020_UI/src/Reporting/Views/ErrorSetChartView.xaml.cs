@@ -35,6 +35,11 @@ namespace UI.Reporting.Views
         /// (see DisableInteraction).
         /// </summary>
         private ChartPanAndZoomBehavior _chartAndZoomBehavior;
+
+        /// <summary>
+        /// Window that already holds this view's keyboard shortcuts, so Loaded adds them only once.
+        /// </summary>
+        private IGarsaliaWindow _shortcutsWindow;
         public static readonly DependencyProperty FitDetailsProperty =
             DependencyProperty.Register(nameof(FitDetails), typeof( object ), typeof( ErrorSetChartView ),
                                         new PropertyMetadata(null, FitDetailsPropertyChangedCallback));
@@ -224,10 +229,11 @@ namespace UI.Reporting.Views
 
             // Without a host window of this type there is nowhere to register the shortcuts.
             var mainWindow = Window.GetWindow(this) as IGarsaliaWindow;
-            if (mainWindow == null)
+            if (mainWindow == null || ReferenceEquals(mainWindow, _shortcutsWindow))
             {
                 return;
             }
+            _shortcutsWindow = mainWindow;
 
             var deletePointsShortcut =
                 new KeyboardShortcut(RemoveSelectedPointsFromErrorSet, Key.Space, ModifierKeys.None);
@@ -238,7 +244,7 @@ namespace UI.Reporting.Views
             var zoomInSecondaryShortcut = new KeyboardShortcut(()=>ZoomChart(true), Key.U, ModifierKeys.Control);
             var zoomOutSecondaryShortcut = new KeyboardShortcut(()=>ZoomChart(false), Key.W, ModifierKeys.Control);
 
-            // Each Loaded pushes another set, so reloading the view registers duplicate shortcuts.
+            // The set is pushed once per host window, so reloading the view does not add duplicates.
             mainWindow.WindowShortcuts.Push(deletePointsShortcut);
             mainWindow.WindowShortcuts.Push(deselectAllShortcut);
             mainWindow.WindowShortcuts.Push(zoomInShortcut);
