@@ -179,6 +179,7 @@ namespace Telerik.Windows.Controls.GridView
     public class GridViewSortingEventArgs : RadRoutedEventArgs
     {
         public GridViewColumn Column { get; set; }
+        public bool Cancel { get; set; }
     }
 
     public class GridViewCurrentCellChangedEventArgs : RadRoutedEventArgs

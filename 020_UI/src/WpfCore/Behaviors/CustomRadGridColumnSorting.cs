@@ -100,9 +100,9 @@ namespace UI.WpfCore.Behaviors
 				return;
 			}
 
-			// Marking the event handled stops the grid's own sort, so only the custom comparer
+			// Cancelling the event stops the grid's own sort, so only the custom comparer
 			// orders the rows.
-			e.Handled = true;
+			e.Cancel = true;
 
 			// Cycles through the three states in enum order. One past the last state wraps back to
 			// 0, so a third click clears the sort.
