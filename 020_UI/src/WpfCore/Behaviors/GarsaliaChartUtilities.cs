@@ -428,6 +428,18 @@ namespace UI.WpfCore.Behaviors
 
         private static void SelectedItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
+            if (args.Action == NotifyCollectionChangedAction.Reset)
+            {
+                isSyncingSelection = true;
+                foreach (var behavior in GetOrCreateSelectionBehaviors((INotifyCollectionChanged)sender))
+                    foreach (ChartSeries series in GetSeries(behavior.Chart))
+                        foreach (DataPoint point in GetDataPoints(series))
+                            point.IsSelected = false;
+                isSyncingSelection = false;
+                OnSelectedItemsChanged((INotifyCollectionChanged)sender, null, sender as IList);
+                return;
+            }
+
             OnSelectedItemsChanged((INotifyCollectionChanged)sender, args.OldItems, args.NewItems);
         }
 
