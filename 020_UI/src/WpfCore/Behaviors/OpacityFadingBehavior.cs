@@ -127,7 +127,9 @@ namespace UI.WpfCore.Behaviors
 					};
 			}
 
+			_showTextTimer.Tick -= OnTimerTick;
 			_showTextTimer.Tick += OnTimerTick;
+			_showTextTimer.Stop();
 			_showTextTimer.Start();
 
 			// The element is shown fully again until the timer fires and starts a new fade.
