@@ -239,8 +239,8 @@ namespace UI.WpfCore.Controls
         /// <summary>
         /// Keeps the current prompt text but renders it with another template. If no override is
         /// active it does nothing. Unlike OverrideCursorForPrompting, it neither uses the
-        /// dispatcher nor publishes OverridePromptChanged, and it leaves _currentCursorTemplate
-        /// unchanged.
+        /// dispatcher nor publishes OverridePromptChanged, and it records the new template in
+        /// _currentCursorTemplate.
         /// </summary>
         public async Task SwapOverrideCursor(string dataTemplate)
         {
@@ -253,6 +253,7 @@ namespace UI.WpfCore.Controls
                 };
 
                 this._overrideCursor = ToCursor(contentPresenter, _currentHotSpot);
+                _currentCursorTemplate = dataTemplate;
             }
         }
 
