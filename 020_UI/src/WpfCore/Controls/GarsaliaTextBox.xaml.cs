@@ -120,6 +120,7 @@ namespace UI.WpfCore.Controls
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
+            base.OnTextChanged(e);
             // While the user is typing the content stays visible, even when the box is emptied;
             // the swap waits until focus is lost.
             if (!IsKeyboardFocused)
