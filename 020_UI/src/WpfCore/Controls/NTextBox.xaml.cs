@@ -193,6 +193,8 @@ namespace UI.WpfCore.Controls
         /// <param name="e">The <see cref="TextChangedEventArgs"/> instance containing the event data.</param>
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
+            base.OnTextChanged(e);
+
             // The watermark never hides text while the user types; it is rechecked on focus loss.
             if (IsKeyboardFocused)
                 return;
