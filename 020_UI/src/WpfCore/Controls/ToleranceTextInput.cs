@@ -90,6 +90,7 @@ namespace UI.WpfCore.Controls
                         if (ControlValueIsInvalid==true && keyPressed == Key.Tab)
                             e.Handled = true;
                         _inEdit = false;
+                        _oldValue = null;
                     }
 
 
@@ -238,6 +239,7 @@ namespace UI.WpfCore.Controls
                 {
                     bindingExpression.UpdateSource();
                     _inEdit = false;
+                    _oldValue = null;
                 }
             }
 
