@@ -74,17 +74,27 @@ namespace UI.WpfCore.Services
 
             await _dispatcher.BeginInvoke(() =>
             {
-                if (CaptureMouse)
-                {
-                    _menu.Opened += (s, a) => { _menu.CaptureMouse(); };
-                    _menu.Closed += (s, a) => { _menu.ReleaseMouseCapture(); allDone.Set(); };
-                }
-                else
-                {
-                    _menu.Closed += (s, a) => { allDone.Set(); };
-                }
+                var capture = CaptureMouse;
+                System.Windows.RoutedEventHandler opened = (s, a) => { _menu.CaptureMouse(); };
+                System.Windows.Input.KeyEventHandler keyUp = null;
                 if (previewKeyUp != null)
-                    _menu.PreviewKeyUp += (s, a) => { previewKeyUp(KeyboardService.ConvertToKey(a.Key)); };
+                    keyUp = (s, a) => { previewKeyUp(KeyboardService.ConvertToKey(a.Key)); };
+                System.Windows.RoutedEventHandler closed = null;
+                closed = (s, a) =>
+                {
+                    _menu.Opened -= opened;
+                    _menu.Closed -= closed;
+                    if (keyUp != null)
+                        _menu.PreviewKeyUp -= keyUp;
+                    if (capture)
+                        _menu.ReleaseMouseCapture();
+                    allDone.Set();
+                };
+                if (capture)
+                    _menu.Opened += opened;
+                _menu.Closed += closed;
+                if (keyUp != null)
+                    _menu.PreviewKeyUp += keyUp;
 
                 _menu.IsOpen = true;
             });
