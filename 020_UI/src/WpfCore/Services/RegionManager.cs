@@ -59,8 +59,10 @@ namespace UI.WpfCore.Services
                         foreach (var uncheckedObject in region.ActiveViews.Where(v => v != view).ToList())
                             region.Remove(uncheckedObject);
 
-                        if (!region.ActiveViews.Contains(view))
+                        if (!region.Views.Contains(view))
                             region.Add(view);
+                        else if (!region.ActiveViews.Contains(view))
+                            region.Activate(view);
                     }
                     else
                         this.Manager.RegisterViewWithRegion(regionName, () => view);
