@@ -929,7 +929,7 @@ namespace UI.WpfCore.ViewModels
       {
          // Ends the grouped operation before the base close logic runs. The two false arguments
          // are passed on to Accept as they stand.
-         _operationGrouper.Accept(false, false);
+         _operationGrouper?.Accept(false, false);
          return base.Closing();
       }
 
