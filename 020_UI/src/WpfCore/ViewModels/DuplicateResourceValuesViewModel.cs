@@ -61,8 +61,7 @@ namespace UI.WpfCore.ViewModels
 
         /// <summary>
         /// Maps each value to the first key seen with it; later keys with the same value become
-        /// duplicates. These maps are never cleared, so running the scan again finds every value
-        /// already present.
+        /// duplicates. Both maps are cleared at the start of each scan.
         /// </summary>
         private Dictionary<String, String> _resourceValues = new Dictionary<string, string>();
         private Dictionary<String, List<String>> _duplicateValues = new Dictionary<string, List<string>>();
@@ -77,6 +76,10 @@ namespace UI.WpfCore.ViewModels
             {
                 Searching = true;
                 OnPropertyChanged(nameof(Searching));
+
+                _resourceValues.Clear();
+                _duplicateValues.Clear();
+                DuplicateResxValues.Clear();
 
                 // Result is discarded here; the list is fetched again for each new duplicate group
                 // below.
@@ -168,7 +171,12 @@ namespace UI.WpfCore.ViewModels
 
                 Searching = false;
                 OnPropertyChanged(nameof(Searching));
-            });
+            }).ContinueWith(t =>
+            {
+                Console.WriteLine(t.Exception);
+                Searching = false;
+                OnPropertyChanged(nameof(Searching));
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
 
@@ -184,13 +192,16 @@ namespace UI.WpfCore.ViewModels
                 return new DelegateCommand(() =>
                 {
                     var items = new List<DuplicateResxValues>();
-                    // Rebuilds each group with only the value and selection flag, so the duplicate
-                    // key lists and chosen key are not carried over.
+                    // Rebuilds each group with the selection flag set, carrying over the duplicate
+                    // key lists and chosen key.
                     foreach (var mr in DuplicateResxValues)
                     {
                         items.Add(new DuplicateResxValues
                         {
                             ResourceValue = mr.ResourceValue,
+                            DuplicateValues = mr.DuplicateValues,
+                            SelectedItem = mr.SelectedItem,
+                            PreferredKey = mr.PreferredKey,
                             IsSelected = true
                         });
                     }
@@ -218,6 +229,9 @@ namespace UI.WpfCore.ViewModels
                         items.Add(new DuplicateResxValues
                         {
                             ResourceValue = mr.ResourceValue,
+                            DuplicateValues = mr.DuplicateValues,
+                            SelectedItem = mr.SelectedItem,
+                            PreferredKey = mr.PreferredKey,
                             IsSelected = false
                         });
                     }
@@ -284,7 +298,8 @@ namespace UI.WpfCore.ViewModels
                 foreach (var entry in DuplicateResxValues)
                 {
                     // Groups still on the placeholder have no chosen key and are left untouched.
-                    if (entry.IsSelected && entry.DuplicateValues.Count > 0 && entry.SelectedItem != null)
+                    if (entry.IsSelected && entry.DuplicateValues.Count > 0 && entry.SelectedItem != null
+                        && entry.SelectedItem.ItemName != "-- Select --")
                     {
                         // remove the non-selected duplicate keys from the resx file
                         foreach (var key in entry.DuplicateValues.Where(v => v.ItemName != entry.SelectedItem.ItemName).ToList())
