@@ -68,9 +68,15 @@ namespace UI.WpfCore.ViewModels {
         /// going four levels up.
         /// </summary>
         public void FindFiles() {
+            if (this.Searching) {
+                return;
+            }
+            this.Searching = true;
+            this.RaisePropertyChanged("Searching");
             Task.Run(() => {
-                    this.Searching = true;
-                    this.RaisePropertyChanged("Searching");
+                try {
+                    this.UnusedStrings.Clear();
+                    this.instrumentnames.Clear();
                     string resourceFilepath = "..\\..\\..\\..\\User Interface\\UI.Localization\\Strings.resx";
                     // The ".xaml.cs" test is already covered by ".cs". Strings.Designer.cs is
                     // excluded because it names every key and would make all of them look used.
@@ -140,8 +146,14 @@ namespace UI.WpfCore.ViewModels {
                         }
                     }
 
+                }
+                catch (Exception ex) {
+                    Console.WriteLine(ex);
+                }
+                finally {
                     this.Searching = false;
                     this.RaisePropertyChanged("Searching");
+                }
                 });
         }
 
