@@ -90,7 +90,7 @@ namespace UI.WpfCore.ViewModels
                         // Create command instance
                         var instance = Activator.CreateInstance(scriptCommand.Value);
                         //Take its scriptCommandMethod and invoke it to get its corresponding script command
-                        var scriptCommandName = instance.GetMethods().FirstOrDefault(mi => mi.Name.Equals("GetCommandFromThis"))?.ReturnParameter?.Member?.DeclaringType?.GenericTypeArguments[0].Name;
+                        var scriptCommandName = instance.GetType().GetMethods().FirstOrDefault(mi => mi.Name.Equals("GetCommandFromThis"))?.ReturnParameter?.Member?.DeclaringType?.GenericTypeArguments[0].Name;
 
 
                         // The match is a substring test on the full type name, so the first UI
