@@ -180,6 +180,8 @@ namespace UI.WpfCore.Views
                 // reaches a multiple of twice the shrink factor.
                 if (!updateText)
                 {
+                  ColorBoxes.RowDefinitions.Add(new RowDefinition { Height = new GridLength(val, GridUnitType.Star) });
+                  i++;
                   if ((index + 1) % (_levelsShrunk * 2) == 0)
                     updateText = true;
                 }
