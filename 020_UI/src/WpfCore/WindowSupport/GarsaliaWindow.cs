@@ -611,6 +611,7 @@ namespace UI.WpfCore.WindowSupport
             // Closing is cancelled only when the driver explicitly returns false. With no driver
             // the window always closes.
             e.Cancel = Driver?.Closing() == false;
+            base.OnClosing(e);
         }
 
         void SetupWindowClosingEvent()
