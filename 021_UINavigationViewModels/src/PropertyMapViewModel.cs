@@ -153,7 +153,7 @@ namespace UI.Navigation.ViewModels
 							if (newTDisplay != null)
 							{
 								prop.PreparedDataContext = newTDisplay;
-								if (!_multiProperties.Remove(oldRefreshable))
+								if (oldRefreshable != null && !_multiProperties.Remove(oldRefreshable))
 								{
 									Debugger.Break(); //means refreshable not properly removed
 								}
@@ -202,6 +202,7 @@ namespace UI.Navigation.ViewModels
 				{
 					Map?.UpdatePropertyValues();
 					_multiProperties.ToList().ForEach(mm => mm?.ProcessorRefresh());
+					tempMap.Dispose();
 				}
 			}
 			return result;
