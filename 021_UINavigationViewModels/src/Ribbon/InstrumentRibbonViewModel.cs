@@ -166,6 +166,8 @@ namespace UI.Navigation.ViewModels.Ribbon
         {
           return new DelegateCommand(() =>
           {
+            if (InstrumentTokenClass == null)
+              return;
             var action = new AddInstrumentUserAction(Facade) { AddInUniqueId = InstrumentTokenClass.ModelId };
             action.Execute(null);
           });
