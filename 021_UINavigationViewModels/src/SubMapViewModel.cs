@@ -20,11 +20,17 @@ namespace UI.Navigation.ViewModels
 		protected override async System.Threading.Tasks.Task Rebuild()
 		{
 			await semaphore.WaitAsync();
-			_refreshTokens.ToList().ForEach(t => t?.Dispose());
-			_refreshTokens.Clear();
-			_multiProperties.Clear();
-			await InnerRebuild();
-			semaphore.Release();
+			try
+			{
+				_refreshTokens.ToList().ForEach(t => t?.Dispose());
+				_refreshTokens.Clear();
+				_multiProperties.Clear();
+				await InnerRebuild();
+			}
+			finally
+			{
+				semaphore.Release();
+			}
 		}
 	}
 }
