@@ -55,11 +55,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 // exits at once.
                 while (rds == null)
                 {
-                    await Task.Delay(10);
+                    await Task.Delay(10, ct);
                 }
                 while (!rds.connectedToScanner)
                 {
-                    await Task.Delay(10);
+                    await Task.Delay(10, ct);
                 }
             }
             catch (OperationCanceledException e)
@@ -92,6 +92,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             catch (Exception e)
             {
                 logger.Debug("WaitForConnected Exception..." + e.Message);
+            }
+            finally
+            {
+                connectionWaitTokenSource.Cancel();
             }
 
             return rds.connectedToScanner;

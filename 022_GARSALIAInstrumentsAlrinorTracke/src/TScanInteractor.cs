@@ -218,8 +218,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
     #endregion
 
     /// <summary>
-    /// Polls every 10 ms; the token is never checked inside the loop, so it ends only when
-    /// dispatchCreated becomes true.
+    /// Polls every 10 ms until dispatchCreated becomes true or the token is cancelled.
     /// </summary>
     private async Task CheckForConnected(CancellationToken ct)
     {
@@ -227,7 +226,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
       {
         while (!dispatchCreated)
         {
-          await Task.Delay(10);
+          await Task.Delay(10, ct);
         }
       }
       catch (OperationCanceledException oEx)
@@ -242,11 +241,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
     private void WaitForConnected()
     {
+      // The wait token is linked, so ending the poll after the wait leaves the static source usable.
+      using (var waitSource = CancellationTokenSource.CreateLinkedTokenSource(connectionWaitTokenSource.Token))
       try
       {
         // Returns after 5 seconds or when ConnectionEventReceived cancels the received token,
         // whichever comes first; the cancellation surfaces as OperationCanceledException.
-        CheckForConnected(connectionWaitTokenSource.Token).Wait(5000, connectionReceivedTokenSource.Token);
+        CheckForConnected(waitSource.Token).Wait(5000, connectionReceivedTokenSource.Token);
       }
       catch (OperationCanceledException oEx)
       {
@@ -255,6 +256,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
       catch (Exception ex)
       {
         logger.Debug("WaitForConnected Exception..." + ex.Message);
+      }
+      finally
+      {
+        waitSource.Cancel();
       }
     }
 

@@ -135,12 +135,12 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             try
             {
                 while (rds == null)
-                    await Task.Delay(10);
+                    await Task.Delay(10, ct);
                 while (!rds.connectedToArm)
                 {
                     if (rds.rdsConfiguredForTracker)
                         return false;
-                    await Task.Delay(10);
+                    await Task.Delay(10, ct);
                 }
             }
             catch (OperationCanceledException e)
@@ -160,8 +160,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             try
             {
                 // The wait lasts at most 10 seconds, and ConnectionEventReceived can cancel it
-                // sooner. The token passed to CheckForConnected is never checked inside it, so the
-                // poll loop itself keeps running after the wait gives up.
+                // sooner. The poll loop is cancelled once the wait gives up.
                 return CheckForConnected(connectionWaitTokenSource.Token).Wait(10000, connectionReceivedTokenSource.Token);
             }
             catch (OperationCanceledException e)
@@ -171,6 +170,10 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
             catch (Exception e)
             {
                 logger.Error("WaitForConnected Exception..." + e.Message);
+            }
+            finally
+            {
+                connectionWaitTokenSource.Cancel();
             }
             return rds.connectedToArm;
         }
