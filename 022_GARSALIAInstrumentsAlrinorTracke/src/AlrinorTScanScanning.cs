@@ -38,6 +38,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             if (ts.Connect() == false)
                 return false;
             connected = true;
+            closing = false;
             StartScanner();
             return true;
         }
@@ -585,8 +586,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         /// </summary>
         private static TScanInteractor ts = new TScanInteractor();
         /// <summary>
-        /// Static and never reset to false here, so after one disconnect all later callbacks on
-        /// every instance stay ignored.
+        /// Static, so it is shared by every instance; set while disconnecting and cleared again
+        /// on a successful connect.
         /// </summary>
         public static bool closing = false;
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("AlrinorTScanScanning");
