@@ -149,8 +149,8 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         private bool isRunningScanner = false;
         private bool isRunningTPWizard = false;
         /// <summary>
-        /// Once either scanner connection has failed, Connect returns false after wiring events
-        /// until the flag is cleared; nothing shown here clears it.
+        /// Once either scanner connection has failed, the next Connect returns false after wiring
+        /// events and clears both flags.
         /// </summary>
         private bool failedLASConnection = false;
         private bool failedTScanConnection = false;
@@ -707,10 +707,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 AlrinorMF.Tkr.Settings.CoordinateType = LMF.Units.ECoordinateType.Spherical;
                 AlrinorMF.Tkr.Settings.RotationType = LMF.Units.ERotationType.EulerZYX;
 
-                // After a failed scanner connection, reconnecting LMF is reported as a failure,
-                // even though events are wired and the units are set.
+                // After a failed scanner connection, the next LMF reconnect is reported as a
+                // failure, even though events are wired and the units are set.
                 if (failedLASConnection || failedTScanConnection)
                 {
+                    failedLASConnection = false;
+                    failedTScanConnection = false;
                     return false;
                 }
                 AlrinorTrackerLevel levelInterface = _level as AlrinorTrackerLevel;
