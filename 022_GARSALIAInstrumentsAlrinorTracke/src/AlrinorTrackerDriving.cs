@@ -653,7 +653,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn {
 			eSearchWaiting = procWaitStatus.pw_waiting;
 			try
 			{
-				RunTkrFindTarget();
+				if (!RunTkrFindTarget())
+				{
+					eSearchWaiting = procWaitStatus.pw_donefail;
+					FinishedTargetSearch(false);
+					return false;
+				}
 			}
 			catch (Exception)
 			{
