@@ -40,7 +40,21 @@ namespace GARSALIA.Instruments.HostSideAdapter
             _alive = true;
         }
 
-        private IConnect ContractAccess => _contract;
+        private IConnect ContractAccess
+        {
+            get
+            {
+                try
+                {
+                    // Reading Alive reaches the add-in, so a lost contract throws here.
+                    return _contract?.Alive == false ? OnLostContract("Contract still accessible, but claims to be non-functional") : _contract;
+                }
+                catch (Exception ex)
+                {
+                    return OnLostContract($"{ex.GetType()}: {ex.Message}");
+                }
+            }
+        }
 
         /// <summary>
         /// This marks the add-in as dead and sends one fatal notice. It then clears the callback so
