@@ -28,7 +28,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
         /// </summary>
         private Action<AddInFramework.HostViewNoticeToApp> _actionForNoticeToApp;
 
-        private bool _alive;
+        private bool _alive = true;
         #endregion
 
         #region Properties

@@ -15,7 +15,7 @@ namespace GARSALIA.Instruments.HostSideAdapter
     public class ModelContractToViewHostAdapter : ModelHostView
     {
         private Action<HostViewNoticeToApp> _actionForNoticeToApp;
-        private bool _alive;
+        private bool _alive = true;
         private readonly IModel _contract;
         private ContractHandle _contractHandle;
 

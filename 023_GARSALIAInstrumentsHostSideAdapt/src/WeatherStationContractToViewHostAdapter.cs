@@ -26,10 +26,10 @@ namespace GARSALIA.Instruments.HostSideAdapter
         private Action<AddInFramework.HostViewNoticeToApp> _actionForNoticeToApp;
         
         /// <summary>
-        /// This is false until the first call through ContractAccess, and it is updated only by
+        /// This is true until the first call through ContractAccess, and it is updated only by
         /// those calls.
         /// </summary>
-        private bool _alive;
+        private bool _alive = true;
         #endregion
 	
         #region Properties
