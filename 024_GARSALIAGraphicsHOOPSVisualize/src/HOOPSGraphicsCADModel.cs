@@ -513,6 +513,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             }
             _hiddenPMI = null;
             _hiddenPMIOrigSegs = null;
+            _showPMIAppliedValue = true;
         }
 
         /// <summary>
