@@ -243,7 +243,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       }
 
       NTransform RotMat = new NTransform(0.0, 0.0, ThetaStart);
-      for (int i = 0; i < EndPoint; i++)
+      for (int i = 0; i <= EndPoint; i++)
       {
         _points[i] = RotMat * _points[i];
       }
