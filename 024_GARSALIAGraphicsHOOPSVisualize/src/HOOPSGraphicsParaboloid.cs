@@ -219,6 +219,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       for (int i = 0; i < EndPoint; i++)
       {
         _points[i] = RotMat * _points[i];
+        _normals[i] = new NUnitVector(RotMat.MultiplyRot(_normals[i]));
       }
 
       if (ThetaSpan != 360.0)
