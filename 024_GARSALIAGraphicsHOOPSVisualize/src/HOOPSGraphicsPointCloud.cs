@@ -60,14 +60,14 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         }
 
         /// <summary>
-        /// Queues points for the next push and widens the local extents; a batch of one point is
-        /// queued but does not change the extents.
+        /// Queues points for the next push and widens the local extents, including for a batch of
+        /// one point.
         /// </summary>
         public void Add(IList<NPoint> pts)
         {
             _points.AddRange(pts);
 
-            if (pts.Count > 1)
+            if (pts.Count > 0)
             {
                 // On the first batch the first point seeds both extents, so the min/max
                 // comparisons never start from the zero vector.
@@ -115,13 +115,16 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             }
             
             // A transformed min corner can end up above the transformed max corner under rotation
-            // or mirroring, so the cuboid is rebuilt per axis from both; only these two corners
-            // are transformed, not all eight.
-            NVector minTransf = this.Frame * _minExtent;
-            NVector maxTransf = this.Frame * _maxExtent;
+            // or mirroring, so the cuboid is rebuilt per axis from all eight transformed corners.
+            NVector pMin = null;
+            NVector pMax = null;
 
-            NVector pMin = new NVector(System.Math.Min(minTransf.x, maxTransf.x), System.Math.Min(minTransf.y, maxTransf.y), System.Math.Min(minTransf.z, maxTransf.z));
-            NVector pMax = new NVector(System.Math.Max(minTransf.x, maxTransf.x), System.Math.Max(minTransf.y, maxTransf.y), System.Math.Max(minTransf.z, maxTransf.z));
+            for (int c = 0; c < 8; c++)
+            {
+                NVector t = this.Frame * new NVector((c & 1) == 0 ? _minExtent.x : _maxExtent.x, (c & 2) == 0 ? _minExtent.y : _maxExtent.y, (c & 4) == 0 ? _minExtent.z : _maxExtent.z);
+                pMin = pMin == null ? new NVector(t.x, t.y, t.z) : new NVector(System.Math.Min(pMin.x, t.x), System.Math.Min(pMin.y, t.y), System.Math.Min(pMin.z, t.z));
+                pMax = pMax == null ? new NVector(t.x, t.y, t.z) : new NVector(System.Math.Max(pMax.x, t.x), System.Math.Max(pMax.y, t.y), System.Math.Max(pMax.z, t.z));
+            }
 
             HPS.BoundingKit bk = new BoundingKit();
             bk.SetVolume(new SimpleCuboid(pMin.GetHPSPoint(), pMax.GetHPSPoint()));
