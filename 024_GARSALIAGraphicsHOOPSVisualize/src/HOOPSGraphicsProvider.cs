@@ -280,8 +280,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 		}
 
 		/// <summary>
-		/// Read and written through Interlocked, so threads see a consistent flag. Shutdown also
-		/// switches it from 1 to 0 atomically, so only one Shutdown call proceeds.
+		/// Read and written through Interlocked, so threads see a consistent flag. Shutdown sets it
+		/// to 0 after removing entities, and a separate flag lets only one Shutdown call proceed.
 		/// </summary>
 		public bool Active
 		{
@@ -1304,11 +1304,13 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
 		#endregion
 		#region webupdate
+		private int _shutdownStarted;
+
 		public void Shutdown()
 		{
-			// Only the first caller sees 1 and goes on. Later or concurrent calls return at once,
-			// so teardown and the provider count decrement happen once.
-			if (Interlocked.CompareExchange(ref _active, 0, 1) == 0)
+			// Only the first caller on an active provider goes on. Later or concurrent calls
+			// return at once, so teardown and the provider count decrement happen once.
+			if (!Active || Interlocked.CompareExchange(ref _shutdownStarted, 1, 0) != 0)
 			{
 				// already shutdown
 				return;
@@ -1316,6 +1318,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			// Entities are removed before the view and model segments are deleted, while ModelKey
 			// is still valid. No new model is created.
 			RemoveAll(true, false);
+			Active = false;
 			ViewKey.DeleteSafe();
 			Layout?.GetSegmentKey().DeleteSafe();
 
@@ -2711,6 +2714,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
 			// restore BGND to normal
 			ViewKey.GetMaterialMappingControl().SetWindowColor(oldWinClr).SetWindowContrastColor(oldWinCntsClr);
+			cap.DeleteSafe();
+			cap.Dispose();
 			return retVal;
 		}
 
