@@ -16,6 +16,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         public object Data { get; set; }
         public bool OverrideColorRGB { get; set; }
 
+        private bool _awaitingData;
+
         public HOOPSGraphicsSceneObject(HOOPSGraphicsProvider graphicsProvider) : base(graphicsProvider)
         {
         }
@@ -72,22 +74,24 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
         protected override void PushToScene()
         {
-            bool isNew = this.SegKey == null;
+            bool isNew = this.SegKey == null || this._awaitingData;
 
             _graphicsProvider.SegMgr.GetSegment(this, out var seg);
             this.SegKey = seg;
 
             // Without a SegmentKey in Data the segment exists but stays empty.
             SegmentKey meta = this.Data as SegmentKey;
-            if (meta == null) { return; }
+            if (meta == null) { this._awaitingData = isNew; return; }
 
             meta.CheckHPSObject();
 
             this.UpdateSegmentAttributes();
 
-            // The include and live key are only set up on the first push; later pushes only
+            // The include and live key are only set up on the first push that has Data; later pushes only
             // refresh attributes.
             if (!isNew) { return; }
+
+            this._awaitingData = false;
 
             IncludeKey iKey = SegKey.IncludeSegment(meta).CheckHPSObject();
             meta.GetPerformanceControl().SetStaticModel(Performance.StaticModel.AttributeSpatial);
