@@ -51,7 +51,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
         {
             // With a filled background, the background-specific highlight style is used. Without
             // one, the plain text variant is used.
-            return Background ? HighlightHOKTextFilledBackground : HighlectHOKText;
+            return Background ? HighlightHOKTextFilledBackground : HighlightHOKText;
         }
 
         protected override HighlightOptionsKit GetSelectHOK()
