@@ -105,7 +105,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     Point newCameraPosition = new Point(_zoomStartCameraTarget - new Point(reverseDolly));
 
                     // A position equal to the target would give no view direction.
-                    if (currentProjection != HPS.Camera.Projection.Perspective && !newCameraPosition.Equals(target))
+                    if (currentProjection == HPS.Camera.Projection.Perspective && !newCameraPosition.Equals(target))
                     {
                         _graphicsProvider.GetContainer().OnNewCameraStateRequestedByProvider(CameraState.GetFreeLookCamera(
                             (newCameraPosition).GetNVector(),
@@ -115,7 +115,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                             transitionTimeSecs: 0, stopInProgressAnimation: true);
                         returnValue = true;
                     }
-                    if (currentProjection == HPS.Camera.Projection.Perspective)
+                    if (currentProjection != HPS.Camera.Projection.Perspective)
                     {
                         // Width and height are swapped in the products, so non-square fields
                         // change aspect.
