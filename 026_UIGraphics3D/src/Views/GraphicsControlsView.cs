@@ -22,7 +22,7 @@ namespace UI.Graphics3D.Views
             return ControlsDock.ActualWidth;
         }
 
-        private void NewCustomView_OnClick(object sender, RoutedEventArgs e)
+        private async void NewCustomView_OnClick(object sender, RoutedEventArgs e)
         {
             var paneVm = (GraphicsPaneViewModel)DataContext;
             var window = this.FindAncestor<Window>();
@@ -30,27 +30,21 @@ namespace UI.Graphics3D.Views
             var addCustomViewVm = new AddNewCustomViewViewModel(paneVm.Facade,
                                                                 paneVm.GraphicsPane,
                                                                 new WindowParameters(parent: (IGarsaliaWindow)window));
-            // The dialog is awaited off the UI thread, so the click handler returns at once. Saved
+            // The dialog is awaited on the UI thread without blocking it. Saved
             // views are refreshed after the dialog closes, whatever the outcome.
-            Task.Run(async () =>
-                     {
-                         await addCustomViewVm.Show();
-                         paneVm.OnSavedViewsChanged();
-                     });
+            await addCustomViewVm.Show();
+            paneVm.OnSavedViewsChanged();
         }
 
-        private void DeleteCustomView_OnClick(object sender, RoutedEventArgs e)
+        private async void DeleteCustomView_OnClick(object sender, RoutedEventArgs e)
         {
             var paneVm = (GraphicsPaneViewModel)DataContext;
             var window = this.FindAncestor<Window>();
             var deleteCustomViewVm = new DeleteCustomViewViewModel(paneVm.Facade, new WindowParameters(parent: (IGarsaliaWindow)window));
             // As with adding a view, the saved-view list is refreshed after the delete dialog
-            // completes, on a background thread.
-            Task.Run(async () =>
-                     {
-                         await deleteCustomViewVm.Show();
-                         paneVm.OnSavedViewsChanged();
-                     });
+            // completes, on the UI thread.
+            await deleteCustomViewVm.Show();
+            paneVm.OnSavedViewsChanged();
         }
     }
 }
