@@ -220,7 +220,7 @@ namespace UI.Graphics3D.Views
         /// </summary>
         private async void ShowContextMenu(object o)
         {
-            if (PointPastThreshold(mouseDownPoint))                //If we have moved past the threshold, do not show the context menu
+            if (Container.Dispatcher.Invoke(() => PointPastThreshold(Mouse.GetPosition(this))))                //If we have moved past the threshold, do not show the context menu
                 return;
 
             var treeNode = o as IDataTreeNode;
