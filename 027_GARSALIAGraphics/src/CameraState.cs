@@ -334,8 +334,10 @@ namespace GARSALIA.Graphics
       {
         double newLen = retVal._fieldWidth * DesiredDistToFieldWidthRatio;
         NVector tmp = retVal._position - retVal._target;
-        // If position equals target the difference has zero length and there is no direction to
-        // normalize.
+        // If position equals target the difference has zero length, so the default camera's
+        // direction from target to position is used instead.
+        if (tmp.Length() == 0)
+          tmp = defaultCam.Position - defaultCam.Target;
         tmp.Normalize();
         tmp.Scale(newLen);
         retVal._position = retVal._target + tmp;
