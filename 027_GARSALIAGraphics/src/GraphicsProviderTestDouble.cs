@@ -294,7 +294,7 @@ namespace GARSALIA.Graphics
       // size arguments are ignored. The Select is deferred and runs on each enumeration.
       return worldPts.Select(p =>
       {
-        return new NPoint(p.X, p.Y, p.z);
+        return new NPoint(p.x, p.y, p.z);
       });
     }
 
