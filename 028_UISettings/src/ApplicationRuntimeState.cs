@@ -69,12 +69,22 @@ namespace UI.Settings
 
         private double getScalingFactor()
         {
-            Graphics g = Graphics.FromHwnd(IntPtr.Zero);
-            IntPtr desktop = g.GetHdc();
-            int LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.LOGPIXELSY);
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                IntPtr desktop = g.GetHdc();
+                int LogicalScreenHeight;
+                try
+                {
+                    LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.LOGPIXELSY);
+                }
+                finally
+                {
+                    g.ReleaseHdc(desktop);
+                }
 
-            // 96 logical pixels per inch means 100% scaling, so 144 gives 1.5.
-            return ((double)LogicalScreenHeight / 96.0d);
+                // 96 logical pixels per inch means 100% scaling, so 144 gives 1.5.
+                return ((double)LogicalScreenHeight / 96.0d);
+            }
         }
 
         private enum DeviceCap
