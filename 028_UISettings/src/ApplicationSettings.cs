@@ -538,7 +538,7 @@ namespace UI.Settings
             // machines.
             LengthUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfLength.UnitType.Millimeter : UnitOfLength.UnitType.Inch );
             TemperatureUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfTemperature.UnitType.Celsius : UnitOfTemperature.UnitType.Fahrenheit );
-            PressureUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfPressure.UnitType.PSI : UnitOfPressure.UnitType.Bar );
+            PressureUnits = ( RegionInfo.CurrentRegion.IsMetric ? UnitOfPressure.UnitType.Bar : UnitOfPressure.UnitType.PSI );
 
             #endregion
 
