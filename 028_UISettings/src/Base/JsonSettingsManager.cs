@@ -81,19 +81,8 @@ namespace UI.Settings.Base
                     return false;
                 }
 
-                if (fileExistsAlready)
-                {
-                    try
-                    {
-                        System.IO.File.Delete(settingsFile);
-                    }
-                    catch (Exception e)
-                    {
-                        Logger.Error("Error deleting settings file " + settingsFile + ".", e);
-                        return false;
-                    }
-                }
-                else
+                var tempFile = settingsFile + ".tmp";
+                if (!fileExistsAlready)
                 {
                     var dirName = Path.GetDirectoryName(settingsFile);
                     if (!Directory.Exists(dirName))
@@ -102,7 +91,7 @@ namespace UI.Settings.Base
                     }
                 }
 
-                using (Stream stm = new FileStream(settingsFile, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (Stream stm = new FileStream(tempFile, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     logger.Info("Saving: " + settingsFile);
                     var fileSettings = new SegmentedSettingsFile();
@@ -116,6 +105,21 @@ namespace UI.Settings.Base
                                                          settingsFile);
                     }
                 }
+
+                if (fileExistsAlready)
+                {
+                    try
+                    {
+                        System.IO.File.Delete(settingsFile);
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.Error("Error deleting settings file " + settingsFile + ".", e);
+                        return false;
+                    }
+                }
+
+                File.Move(tempFile, settingsFile);
 
                 return true;
             }
