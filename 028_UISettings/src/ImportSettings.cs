@@ -32,6 +32,7 @@ namespace UI.Settings
         {
             //ensure import formats is empty
             ImportFormats.Clear();
+            SelectedImportFormat?.Clear();
         }
 
         /// <summary>
