@@ -40,10 +40,12 @@ namespace UI.Settings
         /// <summary>
         /// Targets the latest file schema.
         /// </summary>
+        [JsonProperty]
         public override ulong FileSchema { get; protected set; } = _codeSchema;
         const ulong _codeSchema = 3;
 
         #region Instrument Properties
+        [JsonProperty]
         public string LastSelectedModelKey
         {
             get { return _lastInstrumentOEMKey; }
@@ -54,6 +56,7 @@ namespace UI.Settings
             }
         }
 
+        [JsonProperty]
         public string LastSelectedInstrumentKey
         {
             get { return _lastInstrumentTokenKey; }
@@ -100,6 +103,7 @@ namespace UI.Settings
             }
         }
 
+        [JsonProperty]
         public string DefaultInstrumentKey
         {
             get { return _defaultInstKey; }
@@ -117,6 +121,7 @@ namespace UI.Settings
             }
         }
 
+        [JsonProperty]
         public bool InstrumentAutoConnect
         {
             get { return _instrumentAutoConnect; }
@@ -133,6 +138,7 @@ namespace UI.Settings
         }
 
         #region GDTProfile Properties
+        [JsonProperty]
         public bool InstrumentConnectOnFileOpen
         {
             get { return _instrumentConnectOnFileOpen; }
@@ -149,6 +155,7 @@ namespace UI.Settings
         }
         #endregion
 
+        [JsonProperty]
         public SafeObservableCollection<string> RecentInstruments
         {
             // Created lazily, so callers never receive null even when the file lacked the list.
