@@ -22,7 +22,7 @@ namespace UI.Settings.SettingsModels
         }
 
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
-        public void GetObjectData(SerializationInfo info, StreamingContext context)
+        public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("_radialOffset", _radialOffset);
             info.AddValue("_planarOffset", _planarOffset);
@@ -199,6 +199,14 @@ namespace UI.Settings.SettingsModels
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         protected RetroProbeToolingType(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+            info.GetValue("_retroProbe", ref _retroProbe);
+        }
+
+        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("_retroProbe", _retroProbe);
         }
 
         public RetroProbeToolingType(double radialOffset, double planarOffset) : base(
@@ -208,6 +216,7 @@ namespace UI.Settings.SettingsModels
 
         public RetroProbeToolingType(RetroProbeToolingType other) : base(other)
         {
+            RetroProbe = other.RetroProbe;
         }
 
         public RetroProbe RetroProbe
