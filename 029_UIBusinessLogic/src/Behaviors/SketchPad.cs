@@ -63,9 +63,9 @@ namespace UI.BusinessLogic.Behaviors
                 _graphicsPane.UpdateGraphicsForObjects(_viewModels);
             }
 
-            // Removal happens after the update, so an object that is in both the old and new sets
-            // gets its graphics removed; prevVms is null on the first call.
-            _graphicsPane.RemoveGraphicsForObjects(prevVms);
+            // Removal happens after the update and skips objects that are also in the new set;
+            // prevVms is null on the first call.
+            _graphicsPane.RemoveGraphicsForObjects(prevVms?.Except(_viewModels).ToList());
         }
 
         public void Dispose()
