@@ -86,7 +86,7 @@ namespace UI.BusinessLogic.Bindables
                             MaxValue = 0.1,
                             CommandWhenChanged = (value) => new SetViewModelPropertyCommand(
                                 _facade,
-                                this.GetPropOrField(nameof(CloudToyViewModel.CloudPointSize)),
+                                ViewModel.GetPropOrField(nameof(CloudToyViewModel.CloudPointSize)),
                                 Toy(),
                                 toyVm => (object) toyVm,
                                 value),
