@@ -194,12 +194,12 @@ namespace UI.BusinessLogic.Bindables
         {
             get
             {
-                // The message shows whenever AreStopsInOrder is true, because VisibilityCheck is
-                // bound to it directly and not negated.
+                // The message shows whenever AreStopsInOrder is false, because VisibilityCheck is
+                // bound to its negation.
                 return _warningMessage ?? (_warningMessage = new TextValue(() => _facade, () => "InvalidColorBar", DisplayPropertyTooltip.None, true)
                 {
                     DataSource = () => Strings.Stop_values_out_of_order_,
-                    VisibilityCheck = () => AreStopsInOrder
+                    VisibilityCheck = () => !AreStopsInOrder
                 });
             }
         }
