@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.Bindables.Components
 
             // Only constructions whose settings carry a non-empty datum label get a wrapper.
             // Otherwise the factory returns null.
-            if (!string.IsNullOrEmpty(((GeometryConstructionBehaviorSettings)geometryConstruction.TypedBehavior.Settings)?.DatumLabel))
+            if (!string.IsNullOrEmpty((geometryConstruction.TypedBehavior.Settings as GeometryConstructionBehaviorSettings)?.DatumLabel))
                 return new DatumWrapperObject(geometryConstruction);
 
             return null;
