@@ -215,7 +215,7 @@ namespace UI.BusinessLogic.Bindables.Components
                                                (_usingOverallWeight = new BoolValue(() => Strings.Using_Overall_Weight, DisplayPropertyTooltip.None)
                                                {
                                                    DataSource = () => WeightToy.OverallWeight > 0,
-                                                   OnUserChanged = () => new InsertOrUpdateWeightCommand(_facade, WeightToy, NominalCubby, NominalCubby.GetToy(), nameof(WeightToy.OverallWeight), UsingOverallWeight.BuildingValue ? 1.0 : 0.0)
+                                                   OnUserChanged = () => NominalCubby == null ? null : new InsertOrUpdateWeightCommand(_facade, WeightToy, NominalCubby, NominalCubby.GetToy(), nameof(WeightToy.OverallWeight), UsingOverallWeight.BuildingValue ? 1.0 : 0.0)
                                                });
     }
 }
