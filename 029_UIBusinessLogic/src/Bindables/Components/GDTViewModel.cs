@@ -230,7 +230,7 @@ namespace UI.BusinessLogic.Bindables.Components
                                 // Lookup errors are logged and swallowed, so one bad notification
                                 // does not stop the rest of the batch.
                                 logger.Error($"error: {ex}");
-                                Debugger.Break();
+                                if (Debugger.IsAttached) Debugger.Break();
                             }
 
                             break;
