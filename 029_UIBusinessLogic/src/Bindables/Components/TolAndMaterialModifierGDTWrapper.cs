@@ -118,9 +118,10 @@ namespace UI.BusinessLogic.Bindables.Components
                     _zoneSelector = new SelectableValue<ZoneTypeWrapperItem>(true, () => ZoneOptions,
                         () => SelectedZoneType, () => Strings.Zone_Type, DisplayPropertyTooltip.None, null, null,
                         (item, wrapperItem) => item != null && wrapperItem != null && item.MergedZoneTypeForUi == wrapperItem.MergedZoneTypeForUi);
-                    // Value is read without a check; the "multiple" entry has no value and must
-                    // not reach this command.
-                    _zoneSelector.OnUserChanged = () => new SetGDTZoneTypeCommand(Facade, CheckToysBase, _zoneSelector.CurrentSelection.MergedZoneTypeForUi.Value);
+                    // The "multiple" entry has no value, so selecting it builds no command.
+                    _zoneSelector.OnUserChanged = () => _zoneSelector.CurrentSelection?.MergedZoneTypeForUi is MergedZoneTypeForUi zone
+                        ? new SetGDTZoneTypeCommand(Facade, CheckToysBase, zone)
+                        : null;
                     _zoneSelector.NamerFunc = type => type.MergedZoneTypeForUi?.GetLocalizationKey().Translate();
                     // Hidden unless every selected check has a zone type, since SetZoneType throws
                     // for checks without one.
