@@ -213,8 +213,8 @@ namespace UI.BusinessLogic.Bindables
         #region Functions
         protected bool IsOutsideTolerance(double val)
         {
-            // Throws when no tolerance is set, since MaxErrorTolerance is then null.
-            return MaxErrorTolerance.IsOutsideTolerance(val);
+            // No value is outside when no tolerance is set, since MaxErrorTolerance is then null.
+            return MaxErrorTolerance?.IsOutsideTolerance(val) ?? false;
         }
 
 
