@@ -530,9 +530,8 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     textValue.OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, _connectionParameter, "id", _value.BuildingValue);
                     textValue.ValidChange = val =>
                     {
-                        // The stored parameter is checked, not val, so the result reflects the ID
-                        // before the new text is written.
-                        return _connectionParameter.IsValid() ? null : string.Format(I18N.Not_a_valid__0__address, Label);
+                        // The typed text is checked, not the stored ID.
+                        return new IDStringConnectionParameter(_connectionParameter.label, val).IsValid() ? null : string.Format(I18N.Not_a_valid__0__address, Label);
                     };
                     _value = textValue;
                 }
