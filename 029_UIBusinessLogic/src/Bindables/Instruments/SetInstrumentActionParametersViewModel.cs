@@ -99,9 +99,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
         public bool PresetSelectorEnabled => InstrumentActionOptions.Any();
 
         /// <summary>
-        /// True when at least one wrapped parameter is valid, not only when all of them are.
+        /// True only when every wrapped parameter is valid.
         /// </summary>
-        public bool ValidParameters => InstrumentActionVm.WrappedParameters.Any(w => w.IsValid);
+        public bool ValidParameters => InstrumentActionVm.WrappedParameters.All(w => w.IsValid);
 
         public void SyncOptions()
         {
