@@ -99,9 +99,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     return true;
                 }
 
-                // This is reference equality, so only the exact instance held as ActiveTooling
-                // reads as active. An equal-valued copy does not.
-                return ReferenceEquals(LiveInstrumentVm?.ActiveTooling, ToolingDefinition);
+                // Uses equality on ToolingDefinition, as CurrentTooling does, so an equal-valued
+                // copy of the profile held as ActiveTooling also reads as active.
+                return LiveInstrumentVm?.ActiveTooling == ToolingDefinition;
             }
         }
 
