@@ -600,7 +600,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 var displayValue = WatchWindowManager.GetCurrentDeltaInDisplayButWithoutOffsets(Toy, component);
                 if (displayValue != null)
                 {
-                    building = Facade.Building.Converter.ToBuilding(new DisplayLength(displayValue.Value, Facade.Settings.UnitsProfile));
+                    building = component == WatchWindowComponent.Theta
+                        ? Facade.Building.Converter.ToBuilding(new DisplayAngle(displayValue.Value, Facade.Settings.UnitsProfile))
+                        : Facade.Building.Converter.ToBuilding(new DisplayLength(displayValue.Value, Facade.Settings.UnitsProfile));
                 }
             }
 
@@ -957,6 +959,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 // new pack instances.
                 Coordinate1DataContext.Tolerance = AxisDisplay.BuildingValue == CoordinateSystem.Cartesian ? XTol : RTol;
                 if (Coordinate1DataContext.RowTooltip != coordinate1Tooltip) Coordinate1DataContext.RowTooltip = coordinate1Tooltip;
+                Coordinate1DataContext.ShowRow = AxisDisplay.BuildingValue == CoordinateSystem.Cartesian ? ShowDxValue : ShowDrValue;
 
                 RaisePropertyChanged(nameof(Coordinate1DataContext));
             }
@@ -995,6 +998,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
                 if (Coordinate2DataContext.ZeroValue != coordinate2ZeroValue) Coordinate2DataContext.ZeroValue = coordinate2ZeroValue;
                 Coordinate2DataContext.Tolerance = AxisDisplay.BuildingValue == CoordinateSystem.Cartesian ? YTol : ThetaTol;
                 if (Coordinate2DataContext.RowTooltip != coordinate2Tooltip) Coordinate2DataContext.RowTooltip = coordinate2Tooltip;
+                Coordinate2DataContext.ShowRow = AxisDisplay.BuildingValue == CoordinateSystem.Cartesian ? ShowDyValue : ShowThetaValue;
 
                 RaisePropertyChanged(nameof(Coordinate2DataContext));
             }
