@@ -276,7 +276,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 
                 _isOpen = value;
                 RaisePropertyChanged();
-                LiveInstrumentInterface.ReadAndUpdateWeather();
+                LiveInstrumentInterface?.ReadAndUpdateWeather();
             }
         }
 
