@@ -173,8 +173,8 @@ namespace UI.BusinessLogic.Bindables
 
         public override int GetHashCode()
         {
-            // Throws when the cut is null, while Equals treats two null cuts as equal.
-            return SectionCut.GetHashCode();
+            // Zero when the cut is null, matching Equals, which treats two null cuts as equal.
+            return SectionCut?.GetHashCode() ?? 0;
         }
 
         #endregion
