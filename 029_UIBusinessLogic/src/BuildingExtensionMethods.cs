@@ -477,7 +477,7 @@ namespace UI.BusinessLogic
                 // the new value reaches the toy only through that shared instance. A construction
                 // whose criteria hold no Tolerance entry gives null here.
                 var tolerance = toy.GetToleranceFromToy();
-                tolerance.Set(newTolerance);
+                tolerance?.Set(newTolerance);
             }
             else
             {
