@@ -46,11 +46,11 @@ namespace UI.BusinessLogic
 
             lock (current.GetLockObject())
             {
-                // Iterates the original target rather than the de-duplicated list, so a duplicate
-                // in target is moved again to its later index instead of being inserted twice.
-                for (int i = 0; i < target.Count; i++)
+                // Iterates the de-duplicated list, so a duplicate in target occupies only its
+                // first index.
+                for (int i = 0; i < targetList.Count; i++)
                 {
-                    var item = target[i];
+                    var item = (T)targetList[i];
 
                     // If this current doesn't contain this item, insert it
                     var currentIndex = current.IndexOf(item);
@@ -126,9 +126,9 @@ namespace UI.BusinessLogic
                 int currentIndex = -1;
                 for (int r = i; r < current.Count; r++)
                 {
-                    // Compares with ==, which on object is reference identity, so boxed value
-                    // types and value-equal copies never match and are reinserted.
-                    if (current[r]==item)
+                    // Compares with object.Equals, so boxed value types and value-equal copies
+                    // match the existing entry.
+                    if (Equals(current[r], item))
                     {
                         currentIndex = r;
                         break;
@@ -255,7 +255,7 @@ namespace UI.BusinessLogic
             {
                 // First throws if the proxy raises a name that is not a property of the instance.
                 var prop = instance.GetProperties().First(p => p.Name == args.EventArgs.PropertyName);
-                if (prop.CanWrite)
+                if (prop.CanWrite && !(proxy[prop.Name] is GarsaliaExpandoObject))
                 {
                     prop.SetValue(instance, proxy[prop.Name]);
                 }
@@ -280,6 +280,10 @@ namespace UI.BusinessLogic
                     {
                         proxy[prop.Name] = propValue;
                     }
+                    else if (typeof(IEnumerable).IsAssignableFrom(prop.PropertyType))
+                    {
+                        proxy[prop.Name] = propValue;
+                    }
                     else if (propValue is INotifyPropertyChanged)
                     {
                         // The new nested proxy is built before the old one's subscriptions are
@@ -296,7 +300,8 @@ namespace UI.BusinessLogic
                     }
                     else
                     {
-                        propValue.CreateUnsyncedExpandoProxy(out var innerExpandoObject, ref localTokens);
+                        GarsaliaExpandoObject innerExpandoObject = null;
+                        propValue?.CreateUnsyncedExpandoProxy(out innerExpandoObject, ref localTokens);
                         var expando = proxy[prop.Name] as GarsaliaExpandoObject;
                         if (expando != null && localTokens.ContainsKey(expando))
                         {
@@ -339,8 +344,9 @@ namespace UI.BusinessLogic
                 }
                 else
                 {
-                    // Recursion on a null reference value is not guarded here.
-                    propValue.CreateUnsyncedExpandoProxy(out var value, ref tokens);
+                    // A null reference value is stored as null without recursion.
+                    GarsaliaExpandoObject value = null;
+                    propValue?.CreateUnsyncedExpandoProxy(out value, ref tokens);
                     proxy[prop.Name] = value;
                     continue;
                 }
