@@ -48,6 +48,7 @@ namespace UI.BusinessLogic.Commands
             // instrument back.
             _instrumentTransformBeforeAlignmentAdded = AlignInstrument?.InstTrans.MakeCopy();
 
+            bool instrumentHadNoAlignments = AlignInstrument != null && !Facade.Building.GetAlignmentsForInstrument(AlignInstrument).Any();
             Cubby alignment = AddNewAlignment();
             AlignmentToy = alignment?.GetToy() as Alignment;
 
@@ -56,9 +57,9 @@ namespace UI.BusinessLogic.Commands
             _getOrAddGroupCmd = new GetOrAddNamedGroupCommand(Facade, Facade.Building.Root, GroupNodeName.AlignmentsNode, alignment);
             await DoNestedCommand(_getOrAddGroupCmd);
 
-            // This check runs after the new alignment was added, so it is true only when the new
-            // alignment is not yet counted for the instrument.
-            if (AlignInstrument != null && !Facade.Building.GetAlignmentsForInstrument(AlignInstrument).Any())
+            // The instrument's alignments were counted before the new alignment was added, so this
+            // is true only when the new alignment is the instrument's first.
+            if (instrumentHadNoAlignments)
             {
                 //We didn't toggle active on the alignment if that instrument was already aligned by another
                 await DoNestedCommand(new SetAlignmentActiveCommand(Facade, AlignmentToy, true));
