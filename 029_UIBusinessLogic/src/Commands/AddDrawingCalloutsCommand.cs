@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.Commands
 
                     // Position and size are set up only after both the anchor and the new callout
                     // have view models.
-                    Facade.OnToyWrapped(GraphicAnchor, (graphicsItemToy) =>
+                    Facade.OnToyWrapped(GraphicAnchor ?? graphicalView, (graphicsItemToy) =>
                     {
                         Facade.OnToyWrapped(newDrawingItem, (tvm) =>
                         {
