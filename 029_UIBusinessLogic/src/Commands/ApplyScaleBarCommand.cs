@@ -74,7 +74,7 @@ namespace UI.BusinessLogic.Commands
         /// </summary>
         public override async Task Undo()
         {
-            for (int i=0;i< _instruments.Count;i++)
+            for (int i=_instruments.Count-1;i>=0;i--)
             {
                 Building.SetInstrumentScale(_instruments[i],_oldScales[i]);
             }
