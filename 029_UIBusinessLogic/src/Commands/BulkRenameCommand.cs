@@ -42,9 +42,9 @@ namespace UI.BusinessLogic.Commands
             _nameIterator = new NameIterator(info);
 
             var originalNames = GetSiblingNames(ToysToRename);
-            // Every target gets a temporary GUID name first, so the uniqueness check does not see
-            // the old names of the toys being renamed.
-            RenameToysToGuids(ToysToRename);
+            // Every target held by a cubby gets a temporary GUID name first, so the uniqueness check
+            // does not see the old names of the toys being renamed.
+            RenameToysToGuids(ToysToRename.Where(t => originalNames.ContainsKey(t)).ToList());
             _cmds = new List<ICommandBase>();
             foreach (var toy in ToysToRename)
             {
@@ -74,7 +74,7 @@ namespace UI.BusinessLogic.Commands
                 
             }
             // Siblings that were not renamed still hold their original names; this loop writes
-            // those names back, and it also undoes the GUID names of any skipped toys.
+            // those names back.
             foreach (var kvp in originalNames)
             {
                 kvp.Key.Name = kvp.Value;
