@@ -86,6 +86,8 @@ public class ConnectInstrumentCommand : CommandBase {
                     try {
                         result = vm.Connect(out _, out statusChangedEventArgs);
                     } catch {
+                        vm.ConnectionInProgress = false;
+                        _done = false;
                         throw new CommandFailureException(Strings.Connection_Failure__Check_Configuration_);
                     }
 
