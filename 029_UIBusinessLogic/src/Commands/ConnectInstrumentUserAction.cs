@@ -149,11 +149,11 @@ namespace UI.BusinessLogic.Commands
                             }
                             loader.UnLoadAddIn();
 
-                            // With no discoverable parameters the method returns at once, skipping
-                            // remaining instruments and leaving ConnectionInProgress unchanged.
+                            // With no discoverable parameters this instrument is skipped and the
+                            // remaining instruments are still processed.
                             if (!connectionParams.Any())
                             {
-                                return;
+                                continue;
                             }
 
                             var vm = new SwapInstrumentDialogViewModel(connectionParams, instrument);
