@@ -15,7 +15,7 @@ namespace UI.BusinessLogic.Commands
     /// </summary>
     public class DeletingItemWithCadMarkerCommand : CommandBase
     {
-        private Dictionary<Toy, LocationOnCADMarker> _items;
+        private List<LocationOnCADMarker> _items;
         public IEnumerable<IToyViewModel> ToysToBeDeleted { get; }
         
         public DeletingItemWithCadMarkerCommand(IFacade facade, IEnumerable<IToyViewModel> toysToBeDeleted)
@@ -27,18 +27,18 @@ namespace UI.BusinessLogic.Commands
         public override async Task Do()
         {
             // Only construction view models with a temporary CAD marker count. Distinct drops a
-            // view model listed twice, which ToDictionary below would otherwise reject.
+            // view model listed twice.
             var vms = ToysToBeDeleted
                 .OfType<IConstructionToyVmBase>()
                 .Where(vm => vm.TemporaryCadMarker != null)
                 .Distinct();
 
-            // Keyed by toy, so two distinct view models that return the same toy make ToDictionary
-            // throw. The map is rebuilt on every Do.
-            _items = vms.ToDictionary(c => c.GetToy(), c => c.TemporaryCadMarker);
-            foreach (var toyCadmarkerPair in _items)
+            // Every marker is kept, also when two distinct view models return the same toy. The
+            // list is rebuilt on every Do.
+            _items = vms.Select(c => c.TemporaryCadMarker).Distinct().ToList();
+            foreach (var cadMarker in _items)
             {
-                Facade.CadHelper.RemoveTarget(toyCadmarkerPair.Value.CadInfo.ComponentInfo);
+                Facade.CadHelper.RemoveTarget(cadMarker.CadInfo.ComponentInfo);
             }
         }
 
@@ -47,9 +47,9 @@ namespace UI.BusinessLogic.Commands
         /// </summary>
         public override async Task Undo()
         {
-            foreach (var toyCadmarkerPair in _items)
+            foreach (var cadMarker in _items)
             {
-                Facade.CadHelper.AddTargetToCad(toyCadmarkerPair.Value);
+                Facade.CadHelper.AddTargetToCad(cadMarker);
             }
         }
 
