@@ -39,8 +39,8 @@ namespace UI.BusinessLogic.Commands
         public Alignment NewAlignment { get; private set; }
 
         /// <summary>
-        /// Returns without running any nested command when no drift check was given, so Undo would
-        /// then call members of a null _addAlignmentCmd.
+        /// Returns without running any nested command when no drift check was given, so Undo then
+        /// has no nested command to undo.
         /// </summary>
         public async override Task Do()
         {
@@ -76,8 +76,15 @@ namespace UI.BusinessLogic.Commands
         {
             // Undoes in reverse order of Do, removing the alignment before the jump that created
             // its instrument.
-            await _addAlignmentCmd.Undo();
-            await _jumpInstCmd.Undo();
+            if (_addAlignmentCmd != null)
+            {
+                await _addAlignmentCmd.Undo();
+            }
+
+            if (_jumpInstCmd != null)
+            {
+                await _jumpInstCmd.Undo();
+            }
         }
 
         public async override Task Redo()
