@@ -42,8 +42,8 @@ namespace UI.BusinessLogic.Commands
         {
             var cadExporter = IoC.Current.Container.GetInstance<ICADExporter>();
             var allExtensions = cadExporter?.GetSupportedCADExportFormats().Select(fmt => fmt.DefaultExtension);
-            // If no exporter is registered, allExtensions is null and ToList throws.
-            return allExtensions.ToList();
+            // If no exporter is registered, allExtensions is null and an empty list is returned.
+            return allExtensions?.ToList() ?? new List<String>();
         }
 
         /// <summary>
