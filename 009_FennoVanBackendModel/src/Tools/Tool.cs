@@ -201,9 +201,13 @@ namespace FennoVan.Backend.Model.Tools
                     _calibrateRz = (bool) newValue;
                     break;
                 case nameof(CalibrationParameters):
-                    // The value arrives as a key; an unknown or null key leaves the current
-                    // parameters unchanged.
-                    if (ModelManager.TryResolve(newValue as BfKey, out ToolCalibrationParameters ctp))
+                    // The value arrives as a key; a null key clears the parameters and an unknown
+                    // key leaves them unchanged.
+                    if (newValue == null)
+                    {
+                        _calibrationParameters.Set((ToolCalibrationParameters)null);
+                    }
+                    else if (ModelManager.TryResolve(newValue as BfKey, out ToolCalibrationParameters ctp))
                     {
                         _calibrationParameters.Set(ctp);
                     }

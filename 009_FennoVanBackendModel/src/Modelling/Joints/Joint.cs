@@ -377,10 +377,13 @@ namespace FennoVan.Backend.Model.Modelling.Joints
                     _backlash = (double)newValue;
                     break;
 
-                // If the key is null or cannot be resolved, the current parameters stay unchanged.
+                // A null key clears the parameters; a key that cannot be resolved leaves them
+                // unchanged.
                 case nameof(CalibrationParameters):
                     JointCalibrationParameters pars;
-                    if (ModelManager.TryResolve(newValue as BfKey, out pars))
+                    if (newValue == null)
+                        _calibrationParameters.Set((JointCalibrationParameters)null);
+                    else if (ModelManager.TryResolve(newValue as BfKey, out pars))
                         _calibrationParameters.Set(pars);
                     break;
 

@@ -87,10 +87,12 @@ namespace FennoVan.Backend.Model.Modelling.Joints.Couplings
         {
             switch (propertyName)
             {
-                // The parameters change only if the key resolves. Otherwise the old set is kept.
+                // A null key clears the parameters. An unresolved key keeps the old set.
                 case nameof (CalibrationParameters):
                     CouplingCalibrationParameters pars;
-                    if (ModelManager.TryResolve(newValue as BfKey, out pars))
+                    if (newValue == null)
+                        _calibrationParameters.Set((CouplingCalibrationParameters)null);
+                    else if (ModelManager.TryResolve(newValue as BfKey, out pars))
                         _calibrationParameters.Set(pars);
                     break;
 
