@@ -695,6 +695,7 @@ namespace GARSALIA.Data.Metrology
 			ReverseDirection = false;
 
 			CloudExtractionSettings = new CylinderCloudExtractionSettings();
+			Radial = new GeometryRadialSettings();
 
 			DesiredFitAlgorithm = CylinderFit.FitType.LeastSquares;
 		}

@@ -390,6 +390,7 @@ namespace GARSALIA.Data.Metrology
         protected void SetDefaults(StreamingContext c = default)
         {
             base.SetDefaults(c);
+            Radial = new GeometryRadialSettings();
         }
 
         #endregion SERIALIZATION AND COPY FUNCTIONS

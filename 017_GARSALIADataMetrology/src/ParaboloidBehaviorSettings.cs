@@ -50,12 +50,13 @@ namespace GARSALIA.Data.Metrology
 
         /// <summary>
         /// Runs before the fields are restored on deserialization, so values missing from the
-        /// stream keep the base defaults. Radial is not reset here.
+        /// stream keep the base defaults and a new Radial.
         /// </summary>
         [System.Runtime.Serialization.OnDeserializing]
         protected void SetDefaults(System.Runtime.Serialization.StreamingContext c = default(System.Runtime.Serialization.StreamingContext))
         {
             base.SetDefaults(c);
+            Radial = new GeometryRadialSettings();
         }
     }
 }

@@ -615,6 +615,7 @@ namespace GARSALIA.Data.Metrology
             base.SetDefaults(c);
             SlotType = Slot.TypeOfSlot.Slot;
             CloudExtractionSettings = new SlotCloudExtractionSettings();
+            Radial = new GeometryRadialSettings();
         }
     }
 

@@ -75,6 +75,7 @@ namespace GARSALIA.Data.Metrology.Constructions
         {
             base.SetDefaults(c);
             CloudExtractionSettings = new CircleCloudExtractionSettings();
+            Radial = new GeometryRadialSettings();
             UseNominalCircleForSinglePointCircleProjectionPlane = false;
             DesiredFitAlgorithm = CircleFit.FitType.LeastSquares;
             MakeVectorGroupForNominalAxisToActualCenter = MakeVectorGroupForNominalCenterToActualCenter = false;
