@@ -1878,6 +1878,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     return;
                 }
             }
+            if (_probing is AlrinorTrackerProbing iProbe) iProbe.isStablePtMeasuring = false;
             ((AlrinorTrackerProbing)_probing)?.Measure();
             return;
         }

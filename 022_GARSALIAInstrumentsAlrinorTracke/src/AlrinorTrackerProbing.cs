@@ -1150,6 +1150,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // _lastCommandWasDrive.
             bool prevCommandWasDrive = parent._lastCommandWasDrive;
 
+            bool wasStablePtMeasuring = isStablePtMeasuring;
             if (!SetCurrentAcquisitionProfile(acquisitionName)) return false;
 
             InstrumentAction profile = acProfiles.GetActionByName(acquisitionName);
@@ -1223,7 +1224,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
             // stopped.
             if (acquisitionName == "Stable Points")
             {
-                if (!isStablePtMeasuring)
+                if (!wasStablePtMeasuring)
                 {
                     isStablePtMeasuring = true;
                     parent.BeginWaitForStableAndRestartMeas();

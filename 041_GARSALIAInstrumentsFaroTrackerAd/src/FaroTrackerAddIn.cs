@@ -1920,6 +1920,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             FaroTrackerProbing iProbe = _probing as FaroTrackerProbing;
             if (iProbe != null)
             {
+                iProbe.isStablePtMeasuring = false;
                 iProbe.Measure(iProbe.GetCurrentAcquisitionProfile());
             }
             

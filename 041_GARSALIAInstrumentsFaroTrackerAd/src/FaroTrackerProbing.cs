@@ -356,6 +356,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
         public override bool Measure(string acquisitionName)
         {
+            bool wasStablePtMeasuring = isStablePtMeasuring;
             if (!SetCurrentAcquisitionProfile(acquisitionName)) return false;
             InstrumentAction profile = acProfiles.GetActionByName(acquisitionName);
             if (profile == null) return false;
@@ -391,7 +392,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             // second call while the flag is set stops measuring.
             if (profile.ActionType == InstrumentAction.AcType.StablePt)
             {
-                if (!isStablePtMeasuring)
+                if (!wasStablePtMeasuring)
                 {
                     isStablePtMeasuring = true;
                     parent.BeginWaitForStableAndRestartMeas();

@@ -1395,6 +1395,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     return;
                 }
             }
+            if (_probing is AlrinorATScannerProbing iProbe) iProbe.isStablePtMeasuring = false;
             ((AlrinorATScannerProbing)(_probing))?.Measure();  // since we couldn't discern the stable 
             // condition before now, we try to measure once again
         }

@@ -1453,6 +1453,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // _lastCommandWasDrive.
             bool prevCommandWasDrive = parent._lastCommandWasDrive;
 
+            bool wasStablePtMeasuring = isStablePtMeasuring;
             if (!SetCurrentAcquisitionProfile(acquisitionName)) return false;
 
             InstrumentAction profile = acProfiles.GetActionByName(acquisitionName);
@@ -1526,7 +1527,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             // stopped.
             if (acquisitionName == "Stable Points")
             {
-                if (!isStablePtMeasuring)
+                if (!wasStablePtMeasuring)
                 {
                     isStablePtMeasuring = true;
                     parent.BeginWaitForStableAndRestartMeas();

@@ -1381,7 +1381,7 @@ namespace GARSALIA.Instruments.BralaZa
 
             MELLENEXProbing apiProbing = _probing as MELLENEXProbing;
 
-            if (apiProbing != null) { apiProbing.Measure(apiProbing.GetCurrentAcquisitionProfile()); }
+            if (apiProbing != null) { apiProbing.isStablePtMeasuring = false; apiProbing.Measure(apiProbing.GetCurrentAcquisitionProfile()); }
         }
 
         /// <summary>

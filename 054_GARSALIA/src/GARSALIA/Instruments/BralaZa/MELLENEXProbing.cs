@@ -390,6 +390,7 @@ namespace GARSALIA.Instruments.BralaZa
 		/*************************************************************************/
 		public override bool Measure(string acquisitionName)
 		{
+			bool wasStablePtMeasuring = isStablePtMeasuring;
 			if (!SetCurrentAcquisitionProfile(acquisitionName))
 				return false;
 
@@ -442,7 +443,7 @@ namespace GARSALIA.Instruments.BralaZa
 			{
 				// A second Measure while the stable-point wait is still in progress cancels it, so
 				// the same button both starts and stops it.
-				if (!isStablePtMeasuring)
+				if (!wasStablePtMeasuring)
 				{	
 					isStablePtMeasuring = true;
 					parent.BeginWaitForStableAndRestartMeas();
