@@ -266,7 +266,7 @@ namespace UI.Scripting.Shapers
             // such as numbers are written unquoted.
             if (type.IsClass)
                 return startingString + FormatString(value.ToString());
-            return startingString + value.ToString();
+            return startingString + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace UI.Scripting.Shapers
             }
             if (type.IsClass)
                 return startingString + FormatString(value.ToString());
-            return startingString + value.ToString();
+            return startingString + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string FormatMethod(string script, bool recording, bool haveMore, object value, Type argType)
