@@ -216,7 +216,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       }
 
       NTransform RotMat = new NTransform(0, 0, ThetaStart);
-      for (int i = 0; i < EndPoint; i++)
+      for (int i = 0; i <= EndPoint; i++)
       {
         _points[i] = RotMat * _points[i];
         _normals[i] = new NUnitVector(RotMat.MultiplyRot(_normals[i]));
