@@ -241,11 +241,14 @@ namespace UI.BusinessLogic.Commands
                 throw new CommandFailureException(Localization.Strings.Geometry_Extraction_Failed_);
             }
 
-            // Every collected result is built, including any unsuccessful ones when at least one
-            // other result succeeded.
+            // Every successful collected result is built. Unsuccessful ones are skipped.
             foreach (var res in geomResults)
             {
                 CancelToken?.Token.ThrowIfCancellationRequested();
+                if (!(res?.Successful ?? false))
+                {
+                    continue;
+                }
 
                 var geometry = res.GeometryResult;
                 var filterGeometry = MetrologyBuilding.MakePhysicalToyFromGeometryBase(geometry);
