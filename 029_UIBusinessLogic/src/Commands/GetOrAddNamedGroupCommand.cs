@@ -106,15 +106,15 @@ namespace UI.BusinessLogic.Commands
       
         /// <summary>
         /// The new group is inserted at the smallest sibling index of the grouped cubbies, but only
-        /// when NewCubby is set; otherwise -1 is passed as the insert index.
+        /// when NewCubby is set and cubbies were collected; otherwise -1 is passed as the insert index.
         /// </summary>
         private async Task CreateGroupNode(string groupNodeName, List<Cubby> cubbiesToGroup)
         {
             int insertIndex=-1;
-            if(NewCubby!=null)
+            if(NewCubby!=null && cubbiesToGroup.Any())
             {
-                // Min throws on an empty list, so NewCubby with a drawings or report template
-                // group fails here.
+                // Drawings and report templates collect no cubbies, so they keep the -1
+                // insert index.
                 insertIndex = cubbiesToGroup.Min(c => c.IndexInParent() );
             }
 
