@@ -72,11 +72,15 @@ namespace UI.BusinessLogic.Commands
             if (lanroVelScanLineImporter.ImportPSLFile(FilePath))
             {
                 var name = Path.GetFileName(FilePath);
+                // The extents are in file units; they are scaled to millimetres like the points below.
+                var extents = lanroVelScanLineImporter.ExtentsOfData;
+                if (!extents.IsEmpty())
+                    extents = new BoundingBox(extents.Min * sf, extents.Max * sf);
                 var newCloud = new CloudBundle(OverwriteSettingsProfile<ApplicationSettings>.Instance
                         .VoxelizeNewClouds)
                 { 
                 Name = name, 
-                VoxelCloudVoxelSize = GARSALIA.Data.Metrology.Import.CloudImportService.ComputeVoxelSize(lanroVelScanLineImporter.ExtentsOfData) 
+                VoxelCloudVoxelSize = GARSALIA.Data.Metrology.Import.CloudImportService.ComputeVoxelSize(extents)
                     
                 };
 
