@@ -87,9 +87,8 @@ namespace UI.BusinessLogic.Commands
 
         protected override bool Undoable
         {
-            // The group can be undone if any one member can; members that cannot are still asked
-            // to undo.
-            get { return Commands.Any(cmd => cmd.CanUndo); }
+            // The group can be undone only if it has members and every member can.
+            get { return Commands.Any() && Commands.All(cmd => cmd.CanUndo); }
         }
 
         /// <summary>
