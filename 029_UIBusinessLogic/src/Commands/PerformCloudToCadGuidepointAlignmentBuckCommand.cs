@@ -91,7 +91,7 @@ namespace UI.BusinessLogic.Commands
 
             // compute the transform that was applied (via guidepoint, etc.)
             var newInstrumentPosition = _instrument.InstTrans.MakeCopy();
-            // Delta = new * inverse(original), so Redo can reapply it as original * delta.
+            // Delta = new * inverse(original), so Redo can reapply it as delta * original.
             AppliedDeltaTransform = newInstrumentPosition * !_originalInstrumentPosition;
         }
 
@@ -109,7 +109,7 @@ namespace UI.BusinessLogic.Commands
             await _createConstructionCommand.Redo();
             // Reapplies the recorded delta to the original position instead of rerunning the
             // alignment.
-            Building.MoveInstrument(_instrument, _originalInstrumentPosition * AppliedDeltaTransform);
+            Building.MoveInstrument(_instrument, AppliedDeltaTransform * _originalInstrumentPosition);
             base.RequestDirtSweep();
         }
 
