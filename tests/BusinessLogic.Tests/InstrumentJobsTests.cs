@@ -176,6 +176,23 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task Pointing_again_and_undoing_drives_the_instrument_back_to_the_point_before()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker");
+            var live = ((InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument)).LiveInstrumentVM.LiveInstrument;
+            await new PointInstrumentCommand(facade, instrument, new NVector(20, 30, 40)).Run();
+            Assert.True(live.GetLastDrivenPoint(out var first));
+
+            var again = new PointInstrumentCommand(facade, instrument, new NVector(50, 10, 5));
+            await again.Run();
+            Assert.True((bool)again.LastResult);
+            await facade.Undo();
+            Assert.True(live.GetLastDrivenPoint(out var back));
+            Assert.True(back.IsEqualWithinTolerance(first, 1e-9), back.ToString());
+        }
+
+        [Fact]
         public async Task Tooling_must_fit_the_selected_probe_and_its_radius_edit_undoes()
         {
             var facade = await InstrumentStart.NewFacade();

@@ -30,6 +30,8 @@ namespace UI.BusinessLogic.Commands
 
 		private bool _canUndo = true;
 
+		private NVector _prevDriven;
+
 		public override string Description { get; set; } = Strings.Point_Instrument;
 
 		public PointInstrumentCommand(IFacade facade, GARSALIA.Data.Metrology.Instrument instrument, NVector point)
@@ -71,6 +73,7 @@ namespace UI.BusinessLogic.Commands
 
 			// Read the last driven point before we update it, if we don't have one, disable undo.
 			LiveInstrument.GetLastDrivenPoint(out var prevDriven);
+			_prevDriven = prevDriven;
 			if (prevDriven == null)
 			{
 				_canUndo = false;
@@ -84,11 +87,11 @@ namespace UI.BusinessLogic.Commands
 
 		public override async Task Undo()
 		{
-			// Undo drives back to whatever point the instrument reports as last driven, already in
+			// Undo drives back to the point the instrument reported as last driven before Do, already in
 			// instrument coordinates, so no mapping is applied.
-			if (LiveInstrument.GetLastDrivenPoint(out var lastPoint))
+			if (_prevDriven != null)
 			{
-				if (!DriveToInstPoint(LiveInstrument, lastPoint))
+				if (!DriveToInstPoint(LiveInstrument, _prevDriven))
 				{
 					throw new CommandFailureException(Strings.Failed_driving_to_point_);
 				}
