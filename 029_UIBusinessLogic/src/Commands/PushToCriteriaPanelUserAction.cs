@@ -140,9 +140,9 @@ namespace UI.BusinessLogic.Commands
             {
                 Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyMap);
             }
-            // Unlike the combined action, this has no null guard after OpenPanel, so it assumes
-            // the panel view model exists once opened.
-            Facade.PropertyPanelViewModel.LoadItems(ContextToyViewModels);
+            // As in the combined action, the null-conditional matters after OpenPanel, because
+            // opening the pane may not create the view model synchronously.
+            Facade.PropertyPanelViewModel?.LoadItems(ContextToyViewModels);
         }
 
         public override int Priority => 10;
