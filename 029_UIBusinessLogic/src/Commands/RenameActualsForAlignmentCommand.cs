@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.Commands
             {
                 // Nominals may sit among the actual's siblings; dropping them here keeps the
                 // temporary rename below from touching nominals.
-                if (_originalNames.ContainsKey(pair.nominalToy))
+                if (pair.nominalToy != null && _originalNames.ContainsKey(pair.nominalToy))
                 {
                     _originalNames.Remove(pair.nominalToy);
                 }
