@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.Commands
             _instrument = instrument;
             // The previous instrument is captured at construction, so Undo restores whatever was
             // primary when the command was built, not when Do ran.
-            _previousActive = Facade.InstManager.PrimaryHudModel.Toy;
+            _previousActive = Facade.InstManager.PrimaryHudModel?.Toy;
         }
 
 
