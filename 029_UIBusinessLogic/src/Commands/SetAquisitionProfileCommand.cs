@@ -37,9 +37,9 @@ namespace UI.BusinessLogic.Commands
         {
             _instrument = instrument;
             _newProfile = newProfile;
-            // The previous profile is read at construction, which dereferences LiveInst directly,
-            // unlike Do and Undo that tolerate a missing live view model.
-            _prevProfile = LiveInst.CurrentProfile;
+            // The previous profile is read at construction; like Do and Undo, this tolerates
+            // a missing live view model.
+            _prevProfile = LiveInst?.CurrentProfile;
         }
 
         public override async Task Do()
