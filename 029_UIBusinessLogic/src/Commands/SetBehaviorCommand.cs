@@ -163,6 +163,10 @@ namespace UI.BusinessLogic.Commands
             {
                 await _setProjectionPlane.Undo();
             }
+            if (_deletingReferencedProjectionPlane != null)
+            {
+                await _deletingReferencedProjectionPlane.Undo();
+            }
 
             Facade.InstManager.OnMeasurementLimitChanged(Construction);
             RequestDirtSweep();
@@ -176,9 +180,12 @@ namespace UI.BusinessLogic.Commands
             }
             if (_setProjectionSettings.NotNullAndNotEmpty())
             {
-                // The async lambda passed to ForEach is not awaited, so these redos are not
-                // sequenced with the following bake.
-                _setProjectionSettings.ForEach(async cmd => await cmd.Redo());
+                // Each redo is awaited in turn, so these redos are sequenced before the
+                // following bake.
+                foreach (var cmd in _setProjectionSettings)
+                {
+                    await cmd.Redo();
+                }
             }
             await _bakeBehaviorCmd.Redo();
             if (_setToleranceCmd != null)
