@@ -89,6 +89,22 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task ColorizerStopUndoGivesTheStopBackItsKindOfValue()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var colorizer = ((IProvideColorizationSettingsViewModel)facade.WaitForToyToBeWrapped(feature)).ToleranceSettingsBindable.Colorizer;
+            await facade.CommandRunner.Run(new SetColorizerStyleCommand(facade, new List<Toy> { feature }, ColorizerStyleType.TolerancedGoNoGo));
+            var kind = colorizer.GetStopFromStopType(ColorizerStopType.HighTolerance).ValType;
+            Assert.NotEqual(StopValDataType.Custom, kind);
+
+            // A typed stop value is a custom number; undo gives the stop back its earlier kind.
+            await facade.CommandRunner.Run(new SetColorizerStopCommand(facade, new List<Toy> { feature }, ColorizerStopType.HighTolerance, 0.01));
+            Assert.Equal(StopValDataType.Custom, colorizer.GetStopFromStopType(ColorizerStopType.HighTolerance).ValType);
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(kind, colorizer.GetStopFromStopType(ColorizerStopType.HighTolerance).ValType);
+        }
+
+        [Fact]
         public async Task ColorizationSelectorNamesTheStyleWithWarningsAndPickingItGivesItsStops()
         {
             var (facade, feature) = await FacadeWithFeature();

@@ -18,6 +18,7 @@ namespace UI.BusinessLogic.Commands
         readonly StopValDataType _valType = StopValDataType.Custom;
 
         readonly Dictionary<Toy, double> _previousValues = new Dictionary<Toy, double>();
+        readonly Dictionary<Toy, StopValDataType> _previousValTypes = new Dictionary<Toy, StopValDataType>();
 
         public SetColorizerStopCommand(IFacade facade, List<Toy> toys, ColorizerStopType stopType, double newValue) : base(facade)
         {
@@ -31,6 +32,7 @@ namespace UI.BusinessLogic.Commands
             // Cleared so a repeated Do records fresh previous values; a toy listed twice would
             // make Add throw.
             _previousValues.Clear();
+            _previousValTypes.Clear();
             var dirty = false;
             foreach (var toy in Toys)
             {
@@ -39,8 +41,9 @@ namespace UI.BusinessLogic.Commands
                 if (stop != null)
                 {
                     _previousValues.Add(toy, stop.Val);
-                    // The stop is forced to a plain number type, and undo restores only the
-                    // number, not the earlier value type.
+                    _previousValTypes.Add(toy, stop.ValType);
+                    // The stop is forced to a plain number type, and undo restores both the
+                    // number and the earlier value type.
                     stop.ValType = _valType;
                     stop.Val = NewValue;
                     if (ComputedHelper.OnThingChangeToDescendants(Facade, vm))
@@ -62,7 +65,7 @@ namespace UI.BusinessLogic.Commands
                 var stop = vm.ToleranceSettingsBindable.Colorizer.GetStopFromStopType(StopType);
                 if (stop != null)
                 {
-                    stop.ValType = _valType;
+                    stop.ValType = _previousValTypes[kvp.Key];
                     stop.Val = kvp.Value;
                     if (ComputedHelper.OnThingChangeToDescendants(Facade, vm))
                         dirty = true;
@@ -70,6 +73,7 @@ namespace UI.BusinessLogic.Commands
             }
             // Cleared after undo so a second undo without a Do does nothing.
             _previousValues.Clear();
+            _previousValTypes.Clear();
             if (dirty)
                 RequestDirtSweep();
         }
