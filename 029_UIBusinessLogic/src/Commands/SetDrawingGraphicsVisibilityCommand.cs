@@ -53,13 +53,13 @@ namespace UI.BusinessLogic.Commands
         public override async Task Undo()
         {
             // Previous states are restored first, then the nested bucket commands are undone in
-            // the order they were done.
+            // reverse of the order they were done.
             foreach (var kp in _previousValues)
             {
                 kp.Key.VisibilityState = kp.Value;
             }
 
-            foreach (var cmd in _cmds)
+            foreach (var cmd in Enumerable.Reverse(_cmds))
             {
                 await cmd.Undo();
             }
@@ -240,13 +240,16 @@ namespace UI.BusinessLogic.Commands
 
             if (desiredState == VisibilityState.Visible)
             {
-                // Assumes a matching hidden-bucket entry exists; FirstOrDefault yields null when
-                // it does not.
+                // A matching hidden-bucket entry may not exist; FirstOrDefault yields null when
+                // it does not, and nothing is deleted then.
                 var existing = _drawingGraphicalBaseToyViewModel.HiddenInputBucket.Children.OfType<Cubby>().FirstOrDefault(c =>
                         c.GetToy() == vmToSet.GetToy());
-                var delCmd = new DeleteCommand(Facade, existing.Yield(), DeletionMode.DeleteInstance);
-                await DoNestedCommand(delCmd);
-                _cmds.Add(delCmd);
+                if (existing != null)
+                {
+                    var delCmd = new DeleteCommand(Facade, existing.Yield(), DeletionMode.DeleteInstance);
+                    await DoNestedCommand(delCmd);
+                    _cmds.Add(delCmd);
+                }
             }
         }
 
