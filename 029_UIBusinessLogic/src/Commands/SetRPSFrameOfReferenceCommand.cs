@@ -66,6 +66,7 @@ namespace UI.BusinessLogic.Commands
 						// Degrees of freedom depend on the frame, so each input's weights are
 						// recomputed against the frame just set.
 						input.InnerWeight.ComponentWeights = RpsAlignmentViewModel.EvaluateDegreesOfFreedom(newFrame, input.WeightCubbyVm.GetToy() as Construction);
+						PostChangesToToy(input.InnerWeight, false, true);
 					}
 				}
 				alignment.OnThingChangedAutoCancel();
