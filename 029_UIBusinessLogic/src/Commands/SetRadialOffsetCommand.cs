@@ -85,6 +85,7 @@ namespace UI.BusinessLogic.Commands
 			if (_oldValue == null)
 			{
 				_targetToy.SetTargetOffsets(new TargetOffsets());
+				PostChangesToToy(_targetToy);
 			}
 			else
 			{
