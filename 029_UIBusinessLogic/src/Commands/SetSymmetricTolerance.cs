@@ -81,6 +81,8 @@ namespace UI.BusinessLogic.Commands
 
 		public override async Task Undo()
 		{
+			if (_oldCriteriaSet == null)
+				return;
 			// Undo points the accessor at the saved copy; a later Do would then save and edit that
 			// copy, not the original criteria.
 			_criteriaToSet = () => _oldCriteriaSet;
