@@ -40,7 +40,7 @@ namespace UI.BusinessLogic.Commands
             Instrument = instrument;
             _newTooling = newTooling;
             // The previous tooling is captured at construction; null means tooling was off.
-            _prevTooling = LiveInstrumentVm.CurrentTooling?.ToolingDefinition;
+            _prevTooling = LiveInstrumentVm?.CurrentTooling?.ToolingDefinition;
         }
 
         private void SetToolingSettings(ToolingDefinition tooling)
