@@ -159,9 +159,9 @@ namespace UI.BusinessLogic.Commands
 					var parent = toy.GetParent().GetToy();
 					if (parent is RootToy == false)
 					{
-						if (parent.GetViewModel(Facade) == null && !ToyViewModelFactory.ShouldWrapToy(parent))
-							return;
-						var parentTvm = Facade.WaitForToyToBeWrapped(parent);
+						var parentTvm = (parent.GetViewModel(Facade) == null && !ToyViewModelFactory.ShouldWrapToy(parent))
+							? null
+							: Facade.WaitForToyToBeWrapped(parent);
 						if (parentTvm != null && parentTvm.VisibilityState != VisibilityState.NotApplicable && parentTvm.VisibilityState != VisibilityState.Visible)
 						{
 							newState = VisibilityState.AncestorHidden;
