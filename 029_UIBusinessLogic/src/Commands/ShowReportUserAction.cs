@@ -68,10 +68,10 @@ namespace UI.BusinessLogic.Commands
             command.SaveOnly = true;
 
             // Prompts for a name when none is given, or when the file exists and must not be
-            // overwritten. The overwrite prompt is shown only when overwriting is allowed.
+            // overwritten. The overwrite prompt is always shown.
             if (string.IsNullOrWhiteSpace(reportFileName) || !overwriteExisting && File.Exists(reportFileName))
             {
-                reportFileName = GenerateReportFileName(reportFileName, overwriteExisting);
+                reportFileName = GenerateReportFileName(reportFileName, true);
             }
 
             command.ReportFileName = reportFileName;
