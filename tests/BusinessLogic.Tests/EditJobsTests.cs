@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
+using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Commands.Base;
 using UI.Interfaces.Data;
@@ -69,6 +70,24 @@ namespace BusinessLogic.Tests
             Assert.DoesNotContain("C", facade.Names());
             await facade.Undo();
             Assert.Contains("C", facade.Names());
+        }
+
+        [Fact]
+        public async Task UngroupingPutsTheChildrenWhereTheGroupStood()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            var a = bld.AddPoint(bld.Root, "A", new NVector(1, 0, 0));
+            bld.AddPoint(bld.Root, "B", new NVector(2, 0, 0));
+            bld.AddPoint(bld.Root, "C", new NVector(3, 0, 0));
+            await facade.Settle();
+            string[] Order() => bld.Root.GetToy().Children.OfType<Cubby>().Select(c => c.GetToy().Name).Where(n => n.Length == 1).ToArray();
+
+            // As the group action does it: the group takes the first grouped item's place.
+            var group = new CreateGroupCommand(facade, bld.Root, new List<Cubby> { a }, a.IndexInParent());
+            await group.Run();
+            await new UngroupCommand(facade, new List<Cubby> { group.FirstNewCubbyCreated }).Run();
+            Assert.Equal(new[] { "A", "B", "C" }, Order());
         }
     }
 }

@@ -69,11 +69,10 @@ namespace UI.BusinessLogic.Commands
                     // before the empty node is deleted.
                     var directParent = node.FirstTreeNodeParent();
                     var children = ((Thing) node.Data).Children.OfType<Cubby>().ToList();
-                    var parentParent = directParent.FirstTreeNodeParent();
 
                     var moveCmd = new MoveCommand(Facade, children,
                         directParent?.Data as Toy, false,
-                        parentParent?.Children.IndexOf(parentParent) ?? -1);
+                        node.IndexInParent());
 
                     // Each move runs and is kept in order so Undo can reverse it.
                     await moveCmd.Do();
