@@ -96,7 +96,7 @@ namespace UI.BusinessLogic.DisplayProperties
             }
         }
 
-        public override double RawDisplayValue => DisplayValue.Value.GetValueOrDefault();
+        public override double RawDisplayValue => (DisplayValue?.Value).GetValueOrDefault();
 
         public override string BindableText
         {
