@@ -56,7 +56,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesX = value;
                 RaisePropertyChanged(nameof(RepresentsDifferentValuesX));
                 RaisePropertyChanged(nameof(BindableText));
-                // Only the X setter announces the combined flag.
+                // Each component setter announces the combined flag.
                 RaisePropertyChanged(nameof(RepresentsDifferentValues));
             }
         }
@@ -73,6 +73,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesY = value;
                 RaisePropertyChanged(nameof(RepresentsDifferentValuesY));
                 RaisePropertyChanged(nameof(BindableText2));
+                RaisePropertyChanged(nameof(RepresentsDifferentValues));
             }
         }
 
@@ -88,6 +89,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesZ = value;
                 RaisePropertyChanged(nameof(RepresentsDifferentValuesZ));
                 RaisePropertyChanged(nameof(BindableText3));
+                RaisePropertyChanged(nameof(RepresentsDifferentValues));
             }
         }
 
