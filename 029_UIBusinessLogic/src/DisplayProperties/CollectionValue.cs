@@ -116,6 +116,14 @@ namespace UI.BusinessLogic.DisplayProperties
             //Not a cheap function, so might as well only call it once
             var dataList = (_backingFunctionForListDataSource?.Invoke()?.ToList() ?? new List<TOption>()) ?? new List<TOption>();
 
+            var storedSelection = _backingFunctionForCurrentItem != null ? _backingFunctionForCurrentItem() : _currentSelection;
+            if (!EqualityComparer<TOption>.Default.Equals(_currentSelection, storedSelection))
+            {
+                _currentSelection = storedSelection;
+                RaisePropertyChanged(nameof(CurrentSelection));
+                RaisePropertyChanged(nameof(SelectedItem));
+            }
+
             // An empty source clears the items and returns before the IsVisible, IsEnabled and
             // IsEmpty notifications are raised.
             if (!dataList.Any())
