@@ -126,6 +126,7 @@ namespace UI.BusinessLogic.DisplayProperties
             {
                 // Either conversion failure or a null result is reported with the generic invalid
                 // message. This replaces any more specific text set by ValidateEnteredTextAsInt.
+                bool wasInvalid = DisplayValueIsInvalid;
                 if (!ValidateEnteredTextAsInt(false, value, out int? validValue, this.DisplayValue) || !validValue.HasValue)
                 {
                     _proposedValue = value;
@@ -136,7 +137,7 @@ namespace UI.BusinessLogic.DisplayProperties
 
                 // An unchanged value is ignored only when no error is showing. Otherwise it passes
                 // through to clear the error.
-                if (!DisplayValueIsInvalid && validValue == this.DisplayValue)
+                if (!wasInvalid && validValue == this.DisplayValue)
                 {
                     // we've not changed the value
                     return;
