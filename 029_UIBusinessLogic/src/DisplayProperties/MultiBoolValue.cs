@@ -85,9 +85,14 @@ namespace UI.BusinessLogic.DisplayProperties
             {
                 CommandWhenChanged = val =>
                 {
-                    Panel().SuppressMultiEditRefreshes();
-
                     var cmds = commandsWhenChanged.Select(c => c(val)).Where(c => c != null).ToList();
+
+                    if (!cmds.Any())
+                    {
+                        return null;
+                    }
+
+                    Panel().SuppressMultiEditRefreshes();
 
                     return new MultiPropertyPanelCommand(facade, cmds, panel(),null) { Runner = cmds.First().Runner };
                 };
