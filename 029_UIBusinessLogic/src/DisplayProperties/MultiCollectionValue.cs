@@ -48,8 +48,6 @@ namespace UI.BusinessLogic.DisplayProperties
                 return first.NonGenericDataSource.ToList();
             };
 
-            // The current item is captured once, when the editor is built.
-            var curObj = first.SelectedItem;
             ListItemNamer = first.GetName;
 
             ListItemSourceTemplate = GarsaliaLightVmBase.Injector.GetInstance<IResourceFinder>()?.TryFindResource("CollectionValueWithNamer");
@@ -60,9 +58,9 @@ namespace UI.BusinessLogic.DisplayProperties
 
                 foreach (var v in Values)
                 {
-                    // Any value whose selection differs from the captured item makes the shown
-                    // selection null.
-                    if (!Values.First().AreEqual(v.SelectedItem, curObj))
+                    // Any value whose selection differs from the first value's current item makes
+                    // the shown selection null.
+                    if (!Values.First().AreEqual(v.SelectedItem, Values.First().SelectedItem))
                     {
                         res = null;
                     }
