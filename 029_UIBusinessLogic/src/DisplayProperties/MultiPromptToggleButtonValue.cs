@@ -106,13 +106,18 @@ namespace UI.BusinessLogic.DisplayProperties
             first.Data = () => allData;
 
             var workflow = Workflow?.Invoke();
+            if (workflow == null || InRefresh || !_state)
+            {
+                first.Data = origData;
+            }
+
             // Bring us into prompt mode
             if (!InRefresh && _state)
             {
                 if (workflow == null)
                 {
                     // With no workflow, the toggle is switched back off, and the first item's data
-                    // stays replaced.
+                    // is already restored.
                     State = false;
                     return;
                 }
