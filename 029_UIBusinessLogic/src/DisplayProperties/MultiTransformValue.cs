@@ -127,7 +127,7 @@ namespace UI.BusinessLogic.DisplayProperties
 				// Writes only Y, to this value and to each item, leaving the other components per
 				// item.
 				DisplayValue.Value.SetTranslationY(yExtends);
-				_values.ForEach(p => p.DisplayValue.Value.SetTranslationY(yExtends));
+				_values.ForEach(p => p.DisplayValue?.Value.SetTranslationY(yExtends));
 
 				RepresentsDifferentValues2 = false;
 				var command = OnUserChanged();
@@ -176,7 +176,7 @@ namespace UI.BusinessLogic.DisplayProperties
 				// Writes only Z, to this value and to each item, leaving the other components per
 				// item.
 				DisplayValue.Value.SetTranslationZ(zExtens);
-				_values.ForEach(p => p.DisplayValue.Value.SetTranslationZ(zExtens));
+				_values.ForEach(p => p.DisplayValue?.Value.SetTranslationZ(zExtens));
 
 				RepresentsDifferentValues3 = false;
 				var command = OnUserChanged();
