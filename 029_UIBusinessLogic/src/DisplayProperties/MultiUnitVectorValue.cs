@@ -116,7 +116,7 @@ namespace UI.BusinessLogic.DisplayProperties
 					{
 						// Only the edited axis takes the new text; the other two keep each child's
 						// own values, so children that differed on them stay different.
-						var displayValue = new DisplayUnitVector(new NUnitVector(new NVector(double.Parse(value), double.Parse(child.BindableText2), double.Parse(child.BindableText3))), Facade().Settings.UnitsProfile);
+						var displayValue = new DisplayUnitVector(new NUnitVector(new NVector(double.Parse(x), double.Parse(child.BindableText2), double.Parse(child.BindableText3))), Facade().Settings.UnitsProfile);
 						NUnitVector bldg = Converter.ToBuilding(displayValue);
 						child.DisplayValue.Value = bldg;
 					}
@@ -141,7 +141,7 @@ namespace UI.BusinessLogic.DisplayProperties
 				{
 					foreach (var child in _values)
 					{
-						var displayValue = new DisplayUnitVector(new NUnitVector(new NVector(double.Parse(child.BindableText), double.Parse(value), double.Parse(child.BindableText3))), Facade().Settings.UnitsProfile);
+						var displayValue = new DisplayUnitVector(new NUnitVector(new NVector(double.Parse(child.BindableText), double.Parse(x), double.Parse(child.BindableText3))), Facade().Settings.UnitsProfile);
 						NUnitVector bldg = Converter.ToBuilding(displayValue);
 						child.DisplayValue.Value = bldg;
 					}
@@ -165,7 +165,7 @@ namespace UI.BusinessLogic.DisplayProperties
 				{
 					foreach (var child in _values)
 					{
-						var displayValue = new DisplayUnitVector(new NUnitVector(new NVector(double.Parse(child.BindableText), double.Parse(child.BindableText2), double.Parse(value))), Facade().Settings.UnitsProfile);
+						var displayValue = new DisplayUnitVector(new NUnitVector(new NVector(double.Parse(child.BindableText), double.Parse(child.BindableText2), double.Parse(x))), Facade().Settings.UnitsProfile);
 						NUnitVector bldg = Converter.ToBuilding(displayValue);
 						child.DisplayValue.Value = bldg;
 					}
