@@ -122,6 +122,22 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task PercentOfToleranceTypedPastItsLimitIsStoredAtTheLimit()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var settings = ((IProvideColorizationSettingsViewModel)facade.WaitForToyToBeWrapped(feature)).ToleranceSettingsBindable;
+            var percent = ((ColorizerBindable)settings.ColorizerBindable).HighLimitWrapper.PercentOfTolerance;
+            facade.RequestRefresh(percent);
+            await facade.WaitForRefreshesToComplete();
+
+            // The field takes 0 to 1000 percent; more is brought down to 1000.
+            percent.BindableText = "1500";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+
+            Assert.Equal(1000, settings.Colorizer.PercentOfHighTolerance, 9);
+        }
+
+        [Fact]
         public async Task ColourBarIsShownForAFeatureAndHiddenOnUndo()
         {
             var (facade, feature) = await FacadeWithFeature();

@@ -79,8 +79,9 @@ namespace UI.BusinessLogic.DisplayProperties
 				{
 					newValue = new DisplayPercentage(MaxValue, DisplayFormatter);
 				}
+				b = Converter.ToBuilding(newValue);
 				
-				// The validator is given the unclamped value b, not the clamped one.
+				// The validator is given the clamped building value b.
 				InvalidValueText = ValidChange?.Invoke(b);
 				if (InvalidValueText != null)
 				{
