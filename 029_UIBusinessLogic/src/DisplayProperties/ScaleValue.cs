@@ -48,7 +48,7 @@ namespace UI.BusinessLogic.DisplayProperties
 		/// <summary>
 		/// Reads zero when there is no value, so it is never null for bindings.
 		/// </summary>
-		public override double RawDisplayValue => DisplayValue.Value.GetValueOrDefault();
+		public override double RawDisplayValue => (DisplayValue?.Value).GetValueOrDefault();
 
 		public override DisplayScale DisplayValue
 		{
