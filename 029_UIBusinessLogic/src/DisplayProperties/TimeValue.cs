@@ -39,7 +39,7 @@ namespace UI.BusinessLogic.DisplayProperties
             }
         }
 
-        public override double RawDisplayValue => DisplayValue.Value.GetValueOrDefault(0);
+        public override double RawDisplayValue => DisplayValue?.Value.GetValueOrDefault(0) ?? 0;
 
         public override double BuildingValue => DisplayValue != null ? GetDataSourceValue(DisplayValue) : 0d;
 
