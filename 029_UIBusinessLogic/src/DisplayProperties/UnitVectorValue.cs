@@ -433,8 +433,8 @@ namespace UI.BusinessLogic.DisplayProperties
 
 		/// <summary>
 		/// Returns the value as current-culture text, or null when it equals the committed
-		/// component within tolerance and no field is invalid; the comparison is against the
-		/// committed value, not earlier typed text.
+		/// component within tolerance, no field is invalid and no edits are pending; the
+		/// comparison is against the committed value, not earlier typed text.
 		/// </summary>
 		private string CheckForValidEntry(double parsedValue, NVector.Component component)
 		{
@@ -457,6 +457,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			}
 
 			if (!DisplayValueIsInvalid && !DisplayValueIsInvalid2 && !DisplayValueIsInvalid3
+				&& !HasUncommittedChanges
 				&& parsedValue.IsEqualWithinTolerance(aboutToBeOverwrittenValue))
 			{
 				return null;
