@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Facade
             }
 
             Facade.OnToyWrapped(CalloutToyViewModel.DataToy
-                , (dataVm) => { _actualExpansionState = CalloutToyViewModel.DataVM.CalloutInfo.HasCalloutData == true ? CalloutExpansionState.Normal : CalloutExpansionState.LabelOnly; }
+                , (dataVm) => { _actualExpansionState = CalloutToyViewModel.DataVM?.CalloutInfo?.HasCalloutData == false ? CalloutExpansionState.LabelOnly : CalloutExpansionState.Normal; }
             );
         }
 
