@@ -93,8 +93,7 @@ namespace UI.BusinessLogic.Facade
 
         /// <summary>
         /// Redoes every entry from the top of the stack down to and including item, in order. If
-        /// item is not on the stack, this keeps popping until Pop runs out, because the loop checks
-        /// only for item.
+        /// item is not on the stack, nothing is redone.
         /// </summary>
         public IAsyncCommand<UndoRedoStackItem> Redo =>
             _redoCmd ??
@@ -111,9 +110,9 @@ namespace UI.BusinessLogic.Facade
 
                 try
                 {
-                    // A null item or an empty stack does nothing; whenDone in finally still
+                    // A null item or an item not on the stack does nothing; whenDone in finally still
                     // releases the operation.
-                    if (item == null || !_redos.Any())
+                    if (item == null || !_redos.Contains(item))
                     {
                         return;
                     }
