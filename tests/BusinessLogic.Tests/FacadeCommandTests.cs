@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using DryIoc;
 using GARSALIA.Core;
@@ -47,6 +48,42 @@ namespace BusinessLogic.Tests
 
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(oldName, toy.Name);
+
+            facade.Dispose();
+        }
+
+        [Fact]
+        public async Task UndoOfAHistoryEntryAlreadyUndoneLeavesUndoWorking()
+        {
+            StartServices();
+
+            var facade = new UI.BusinessLogic.Facade.Facade(new MetrologyBuilding(), false);
+            facade.SetRootCubby();
+            facade.Initialize();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            var toy = facade.Building.AddPoint(facade.Building.Root, "P1", new NVector(1, 2, 3)).GetToy();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            var oldName = toy.Name;
+            var undoer = facade.CommandRunner.Undoer;
+            await facade.CommandRunner.Run(new RenameToyCommand(facade, toy, "First", true, false));
+            await facade.CommandRunner.Run(new RenameToyCommand(facade, toy, "Second", true, false));
+
+            // Undo and redo are funnelled one at a time as in the program (unit-test mode lets every one through).
+            Globals.InUnitTest = false;
+            try
+            {
+                // The entry picked from the history was undone just before, so it is no longer on the stack.
+                var second = undoer.Undos.First();
+                await undoer.UndoLast.ExecuteAsync();
+                await undoer.Undo.ExecuteAsync(second);
+
+                Assert.Equal("First", toy.Name);
+                Assert.True(undoer.CanUndo);
+                await undoer.UndoLast.ExecuteAsync();
+                Assert.Equal(oldName, toy.Name);
+            }
+            finally { Globals.InUnitTest = true; }
 
             facade.Dispose();
         }

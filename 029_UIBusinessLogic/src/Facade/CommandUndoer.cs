@@ -158,10 +158,16 @@ namespace UI.BusinessLogic.Facade
                         async item =>
                         {
                             var (processCommand, whenDone) = UiFunneler.StartOperation();
-                            // The early return happens before the try block, so whenDone is not
-                            // called on this path even when processCommand was granted.
-                            if (!processCommand || !_undos.Contains(item))
+                            // The early return for an ungranted operation happens before the try
+                            // block, so whenDone is not called on that path.
+                            if (!processCommand)
                             {
+                                return;
+                            }
+
+                            if (!_undos.Contains(item))
+                            {
+                                whenDone();
                                 return;
                             }
 
