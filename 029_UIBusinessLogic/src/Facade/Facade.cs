@@ -564,9 +564,12 @@ namespace UI.BusinessLogic.Facade
                     // AddReportItemCommand at their former index.
                     var tracker = Building.PrepareToDelete(new DeletionTrackerSettings(), cubbiesToRemove);
                     Building.PerformDeletion(tracker);
-                    // ForEach with an async lambda does not wait for the commands, so they may
-                    // still be running when PostDeserialize continues.
-                    commands.ForEach(async cmd => await cmd.Do());
+                    // Each command is awaited in turn, so all have finished before
+                    // PostDeserialize continues.
+                    foreach (var cmd in commands)
+                    {
+                        await cmd.Do();
+                    }
                 }
             }
 
