@@ -85,8 +85,15 @@ namespace UI.BusinessLogic.Facade
         // Only dirty projects that already have a file on disk are saved.
         if (currentFacade.DocumentIsDirty && System.IO.File.Exists(currentFacade.FilePath))
         {
-          var asyncCommand = new SaveProjectFileCommand(currentFacade, currentFacade.FilePath, true);
-          await asyncCommand.Run();
+          try
+          {
+            var asyncCommand = new SaveProjectFileCommand(currentFacade, currentFacade.FilePath, true);
+            await asyncCommand.Run();
+          }
+          catch (Exception ex)
+          {
+            logger.Debug($"AutoSaveTimerOnElapsed() save failed: {ex}");
+          }
         }
 
         lock (this)
@@ -109,6 +116,7 @@ namespace UI.BusinessLogic.Facade
         {
           _autosavetimer.Stop();
           _autosavetimer.Dispose();
+          _autosavetimer = null;
         }
       }
 
