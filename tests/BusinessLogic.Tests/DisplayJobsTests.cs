@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
@@ -9,11 +12,14 @@ using GARSALIA.Graphics;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Data.Data;
 using UI.Interfaces.Data;
 using UI.Localization;
+using UI.Settings;
+using UI.Settings.Base;
 using Xunit;
 using Strings = UI.Localization.Strings;
 
@@ -65,6 +71,24 @@ namespace BusinessLogic.Tests
             await facade.CommandRunner.Run(new SetWorkingLengthUnitCommand(facade, UnitOfLength.UnitType.Millimeter));
             await facade.WaitForRefreshesToComplete();
             Assert.Equal(25.4, radius.DisplayValue.Value.Value, 9);
+        }
+
+        [Fact]
+        public async Task ProjectUnitsSavedWithoutDecimalPlacesOpenWithTheApplicationDecimalPlaces()
+        {
+            await StartForJobs.NewFacade();
+            // Units kept by a project saved before its decimal places were kept.
+            var info = new SerializationInfo(typeof(FacadeUnitsProfile), new FormatterConverter());
+            info.AddValue("LengthUnits", UnitOfLength.UnitType.Millimeter);
+
+            var profile = (FacadeUnitsProfile)Activator.CreateInstance(typeof(FacadeUnitsProfile), BindingFlags.Instance | BindingFlags.NonPublic,
+                null, new object[] { info, new StreamingContext(StreamingContextStates.File) }, null);
+
+            var app = OverwriteSettingsProfile<ApplicationSettings>.Instance;
+            Assert.Equal(UnitOfLength.UnitType.Millimeter, profile.LengthUnits);
+            Assert.Equal(app.LengthDecimalsDisplayed, profile.LengthDecimalsDisplayed);
+            Assert.Equal(app.AngleDecimalsDisplayed, profile.AngleDecimalsDisplayed);
+            Assert.Equal(app.UnitlessDecimalsDisplayed, profile.UnitlessDecimalsDisplayed);
         }
 
         [Fact]

@@ -48,29 +48,28 @@ namespace UI.BusinessLogic.Facade
       if (info.GetValue("TempUnits", out UnitOfTemperature.UnitType tempUnits))
         UnitsProfile.TemperatureUnits = tempUnits;
 
-      // The empty bodies are intended: GetValue writes straight into the field when the key is
-      // found.
-      if (info.GetValue("RoundingMode", out _roundingMode))
-      { }
+      // Each field is written only when its key is found, so a missing key keeps the default.
+      if (info.GetValue("RoundingMode", out MidpointRounding roundingMode))
+        _roundingMode = roundingMode;
 
-      if (info.GetValue("TempDecimals", out _temperatureDecimalsDisplayed))
-      { }
+      if (info.GetValue("TempDecimals", out int tempDecimals))
+        _temperatureDecimalsDisplayed = tempDecimals;
 
-      if (info.GetValue("LengthDecimals", out _lengthDecimalsDisplayed))
-      { }
+      if (info.GetValue("LengthDecimals", out int lengthDecimals))
+        _lengthDecimalsDisplayed = lengthDecimals;
 
-      if (info.GetValue("AngleDecimals", out _angleDecimalsDisplayed))
-      { }
+      if (info.GetValue("AngleDecimals", out int angleDecimals))
+        _angleDecimalsDisplayed = angleDecimals;
 
-      if (info.GetValue("PressureDecimals", out _pressureDecimalsDisplayed))
-      { }
+      if (info.GetValue("PressureDecimals", out int pressureDecimals))
+        _pressureDecimalsDisplayed = pressureDecimals;
 
-      if (info.GetValue("ScaleDecimals", out _scaleDecimalsDisplayed))
-      { }
+      if (info.GetValue("ScaleDecimals", out int scaleDecimals))
+        _scaleDecimalsDisplayed = scaleDecimals;
 
       // Time decimals are not serialized and always load as 3.
-      if (info.GetValue("UnitlessDecimals", out _unitlessDecimalsDisplayed))
-      { }
+      if (info.GetValue("UnitlessDecimals", out int unitlessDecimals))
+        _unitlessDecimalsDisplayed = unitlessDecimals;
 
       // Now that we've filled in our properties, let UiFormatter know
       EventManager.Fire(UnitsEvents.UnitsChanged);
