@@ -149,7 +149,7 @@ namespace UI.BusinessLogic.Helpers
                     logger.Error("Failed to load user " + dwgType + " default...loading application default instead.");
                 }
             }
-            else
+            if (template == null)
             {
                 // system default.
                 var resStream = IoC.GetInstance<IResourceFinder>()
