@@ -189,19 +189,21 @@ namespace UI.BusinessLogic.Helpers
             {
                 if (_garsaliaTypes == null)
                 {
-                    _garsaliaTypes = new Dictionary<string, Type>();
-                    GarsaliaSlimTypeNames = new Dictionary<string, Type>();
+                    var types = new Dictionary<string, Type>();
+                    var slimTypeNames = new Dictionary<string, Type>();
                     foreach (var assembly in GarsaliaAssemblies)
                     {
                         foreach (var type in assembly.GetTypes())
                         {
-                            if (!_garsaliaTypes.ContainsKey(type.Name))
+                            if (!types.ContainsKey(type.Name))
                             {
-                                _garsaliaTypes.Add(type.Name, type);
-                                GarsaliaSlimTypeNames.Add(type.Name.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries).Last(), type);
+                                types.Add(type.Name, type);
+                                slimTypeNames.Add(type.Name.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries).Last(), type);
                             }
                         }
                     }
+                    GarsaliaSlimTypeNames = slimTypeNames;
+                    _garsaliaTypes = types;
                 }
 
                 return _garsaliaTypes;
