@@ -5,6 +5,7 @@ using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using Xunit;
@@ -81,6 +82,18 @@ namespace BusinessLogic.Tests
             var slot = (SlotToyViewModel)facade.WaitForToyToBeWrapped(cmd.NewToy.GetActual());
             Assert.Equal("RoundSlotIcon", slot.IconResource);
             Assert.NotEmpty(slot.SlotType.NamerFunc(slot.SlotType.CurrentSelection));
+        }
+
+        [Fact]
+        public async Task A_taken_next_feature_name_without_a_number_gets_one()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            bld.AddPoint(bld.Root, "Datum", new NVector(0, 0, 0));
+            var manager = new MeasurementManager(facade) { NextFeatureName = "Datum" };
+            var next = Task.Run(() => manager.GetNextUniqueFeatureName());
+            Assert.True(next.Wait(10000), "Naming the next feature did not finish");
+            Assert.Equal("Datum1", next.Result);
         }
     }
 }

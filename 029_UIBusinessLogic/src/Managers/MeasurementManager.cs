@@ -100,8 +100,9 @@ namespace UI.BusinessLogic.Managers
             while (!IsFeatureNameUnique(NextFeatureName))
             {
                 // IncrementName only changes names that follow the standard pattern, so a name it
-                // cannot increment would make this loop spin forever while that name is taken.
-                NextFeatureName = NextFeatureName.IncrementName();  //Will auto-increment if "standard" e.g. "Pin1"
+                // cannot increment is given a trailing "1" to start that pattern.
+                string incremented = NextFeatureName.IncrementName();  //Will auto-increment if "standard" e.g. "Pin1"
+                NextFeatureName = incremented == NextFeatureName ? NextFeatureName + "1" : incremented;
             }
 
             string next = NextFeatureName;
