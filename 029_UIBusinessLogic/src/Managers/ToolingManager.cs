@@ -83,8 +83,15 @@ namespace UI.BusinessLogic.Managers
         {
             // Only disposes tooling if the list was ever built; reading DefinedTooling here would
             // build it just to dispose it.
-            _definedTooling?.ForEach(t => t?.Dispose());
+            _definedTooling?.Where(t => !IsHeldByOtherInstrument(t)).ToList().ForEach(t => t?.Dispose());
             base.OnDispose();
+        }
+
+        private bool IsHeldByOtherInstrument(ToolingDefinitionBindable tooling)
+        {
+            return _facade.InstManager.ConnectedInstruments.OfType<InstrumentToyViewModel>()
+                .Select(vm => vm.LiveInstrumentVM.ToolingManager)
+                .Any(m => m != null && m != this && m._definedTooling != null && m._definedTooling.Contains(tooling));
         }
     }
 }
