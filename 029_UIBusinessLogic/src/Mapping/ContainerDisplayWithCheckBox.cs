@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -53,10 +55,20 @@ namespace UI.BusinessLogic.Mapping
                     IsEnabled = false;
                     Task.Run(async () =>
                     {
-                        await cmd.Run();
-                        // Runs on the thread-pool thread after the command completes; it is
-                        // reached only if Run does not throw.
-                        IsEnabled = true;
+                        try
+                        {
+                            await cmd.Run();
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceError(ex.ToString());
+                        }
+                        finally
+                        {
+                            // Runs on the thread-pool thread after the command completes,
+                            // whether or not Run throws.
+                            IsEnabled = true;
+                        }
                     });
                 }
                 // Raised even when there are no details, so the view re-reads the combined value
