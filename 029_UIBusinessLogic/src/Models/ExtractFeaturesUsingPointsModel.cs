@@ -129,7 +129,8 @@ namespace UI.BusinessLogic.Models
                 {
                     var payload = new ExclamationShowToastPayload(Strings.UnableToFitToCurrentPoints, ToastSeverity.Error);
                     IoC.Current?.Container.GetInstance<IEventAggregator>().GetEvent<ShowToastEvent>().Publish(payload);
-                    // Returning skips the graphics update after a failed fit.
+                    // The points are still drawn after a failed fit.
+                    UpdateGraphics(facade);
                     return;
                 }
             }
