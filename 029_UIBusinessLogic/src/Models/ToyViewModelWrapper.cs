@@ -102,8 +102,8 @@ namespace UI.BusinessLogic.Models
 
 		public HashSet<IToyViewModel> GraphicItemsIAffect( RecursionSafety safety = null )
 		{
-			// The safety argument is not passed on; the target is called with its default.
-			return TargetToyViewModel.GraphicItemsIAffect();
+			// The safety argument is passed on to the target.
+			return TargetToyViewModel.GraphicItemsIAffect( safety );
 		}
 
 		public bool IsComputing
