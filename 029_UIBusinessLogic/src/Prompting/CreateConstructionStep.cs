@@ -33,9 +33,9 @@ namespace UI.BusinessLogic.Prompting
 
         protected override IPromptStep OnMakeCopy()
         {
-            // The copy is built without _parent, so it creates the construction with a null
-            // parent.
-            var copy = new CreateConstructionStep(Holder, _createPlayToy);
+            // The copy is built with the same _parent, so it creates the construction under the
+            // same parent.
+            var copy = new CreateConstructionStep(Holder, _createPlayToy, _parent);
             return copy;
         }
 
