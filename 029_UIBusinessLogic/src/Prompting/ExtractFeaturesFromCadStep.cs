@@ -234,10 +234,10 @@ namespace UI.BusinessLogic.Prompting
 
                 if (toy != null)
                 {
-                    // The toy is read again from the model after CleanUp, not from the local copy
-                    // taken before it.
+                    // The local copy taken before CleanUp is used, not the model's toy read
+                    // after it.
                     var cmd = new CreateConstructionFromPhysicalToyCommand(Facade, Facade.Root.Cubby,
-                        _extractFeaturesUsingPointsModel.ProxyPhysicalToy);
+                        toy);
                     await cmd.Run();
                     ToysToExcludeFromGhosting.AddRange(
                         cmd.NewCubbiesCreated.Select(c => c.Data).OfType<Construction>().Select(cons => cons.GetNominal()));
