@@ -108,5 +108,39 @@ namespace BusinessLogic.Tests
             await facade.Undo();
             Assert.Empty(bld.Root.GetToy().GetSpecificChildToysAndDrillContainers<Construction>());
         }
+
+        [Fact]
+        public async Task APromptAfterACanceledOneStillChecksToysAddedWhileItRuns()
+        {
+            var facade = await ManagedFacade.New(c =>
+            {
+                c.RegisterInstance(new Mock<ICursorManager>().Object, IfAlreadyRegistered.Replace);
+                c.RegisterInstance(new Mock<IKeyboardHelper>().Object, IfAlreadyRegistered.Replace);
+            });
+            var graphics = new Mock<IMainGraphicsViewModel> { DefaultValue = DefaultValue.Mock };
+            graphics.Setup(g => g.GraphicsPaneViewModel.EventManager).Returns(new EventManagerWithParameter<GraphicsPaneEvent>(GraphicsPaneEvent.Dispose));
+            facade.MainGraphicsViewModel = graphics.Object;
+            facade.ToolsViewModel = new Mock<IToolsViewModel>().Object;
+            facade.PropertyPanelViewModel = new Mock<IPropertyMap>().Object;
+            var bld = facade.Building;
+
+            await facade.UserActions.AddLinearDimensionUserAction.ExecuteAsync();
+            await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+            await facade.PromptingManager.CancelPrompt();
+            await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+            Assert.False(facade.PromptingManager.PromptingActive);
+
+            await facade.UserActions.AddLinearDimensionUserAction.ExecuteAsync();
+            await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+            Assert.True(facade.PromptingManager.PromptingActive);
+            // The pick takes points and directions, so an instrument added while it runs is not offered.
+            var tracker = bld.AddInstrument(bld.Root, "Tracker", new Instrument());
+            var trackerVm = facade.WaitForToyToBeWrapped(tracker.GetToy());
+            await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+            Assert.False(trackerVm.IsSelectable);
+
+            await facade.PromptingManager.CancelPrompt();
+            await facade.PromptingManager.WaitForPromptQueueToCatchUp();
+        }
     }
 }

@@ -255,11 +255,17 @@ namespace UI.BusinessLogic.Prompting
                         }
                         else if (packet is CancelPromptPacket)
                         {
-                            // The flag is set before canceling and is never reset here, so later
-                            // added view models are never queued for selectability checks once a
-                            // cancel was seen.
+                            // The flag is set while canceling, so view models added meanwhile are
+                            // not queued for selectability checks.
                             IsPromptCanceling = true;
-                            await HandleCancelPrompt();
+                            try
+                            {
+                                await HandleCancelPrompt();
+                            }
+                            finally
+                            {
+                                IsPromptCanceling = false;
+                            }
                         }
                         else if (packet is MouseEnterPacket hEnter)
                         {
