@@ -34,10 +34,10 @@ namespace UI.BusinessLogic.Prompting
         public override async Task<IEnumerable<IPromptStep>> PromptConfirmedWithNoSelection()
         {
             // When selection is optional, Enter runs the command with a null instrument, so the
-            // command must accept null. When selection is forced, nothing runs and the step ends.
+            // command must accept null. When selection is forced, nothing runs and the prompt repeats.
             if (!_forceSelection)
                 await GetCommandFromSelectedObjects(null).Run();
-            return null;
+            return _forceSelection ? MakeCopy().Yield() : null;
         }
 
         protected override IPromptStep OnMakeCopy()
