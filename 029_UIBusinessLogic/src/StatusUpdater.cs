@@ -9,6 +9,7 @@ namespace UI.BusinessLogic
         private string _message;
 
         public StatusUpdater()
+            : this(null, null, null, null, null)
         { }
 
         /// <summary>
