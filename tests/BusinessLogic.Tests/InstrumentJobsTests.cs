@@ -124,6 +124,24 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task Getting_started_adds_no_instrument_while_none_is_picked()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            // An instrument picked earlier in the add-instrument dialog is the last selected one.
+            var dialog = new AddInstrumentViewModel(false);
+            dialog.Manufacturers.CurrentSelection = dialog.Manufacturers.AvailableOptionsList.Cast<IInstrumentOem>().First(m => m.Name == "Simulator");
+            Assert.NotNull(dialog.CurrentInstrument);
+
+            // Getting started opens on the None manufacturer: nothing is chosen, so nothing can be saved or added.
+            var gettingStarted = new AddInstrumentViewModel(true);
+            Assert.False(gettingStarted.ValidManufacturerIsSelected);
+            Assert.Null(gettingStarted.CurrentInstrument);
+            Assert.False(gettingStarted.OnSave.CanExecute(null));
+            await gettingStarted.FinishAddInstrumentDialog(false);
+            Assert.Empty(facade.Building.Root.GetSpecificDescendentToys<Instrument>());
+        }
+
+        [Fact]
         public async Task Trackers_scanners_and_arms_take_their_kind_from_the_catalogue_class()
         {
             var facade = await InstrumentStart.NewFacade();

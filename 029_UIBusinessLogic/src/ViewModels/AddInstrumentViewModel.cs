@@ -65,7 +65,8 @@ namespace UI.BusinessLogic.ViewModels
                 .SelectMany(m => m?.AvailableAddinInfo.Where(toke => toke != null && toke.ShowInList).Select(t => t)).ToList();
             // Restores the last chosen instrument, which also loads its connection parameters
             // through the CurrentInstrument setter.
-            CurrentInstrument = OverwriteSettingsProfile<InstrumentAppDefaultSettings>.Instance.LastSelectedInstrument;
+            if (!_usedByGettingStarted)
+                CurrentInstrument = OverwriteSettingsProfile<InstrumentAppDefaultSettings>.Instance.LastSelectedInstrument;
         }
 
         private void SetupManufacturers()
