@@ -152,6 +152,8 @@ namespace UI.BusinessLogic.ViewModels.Base
 				_showRequested = new ManualResetEventSlim(false);
 			}
 
+			try
+			{
 			PreviewShow?.Invoke();
 
 			// If they have sent in window parameters,
@@ -205,9 +207,13 @@ namespace UI.BusinessLogic.ViewModels.Base
 					await RegionManager.EmptyAndAddToRegion(_regionName, ()=> _view);
 				});
 			}
-			// With neither window parameters nor a region, this is reached at once and nothing is
-			// displayed.
-			_showRequested.Set();
+			}
+			finally
+			{
+				// With neither window parameters nor a region, this is reached at once and nothing is
+				// displayed.
+				_showRequested.Set();
+			}
 		}
 
 		private IView GetView()
