@@ -100,7 +100,7 @@ namespace UI.BusinessLogic.ViewModels.Base
 
 			// We only need to watch unit changed events
 			// on properties in the facade
-			if (_reactToUnitChangeEvent && facade != null)
+			if (_reactToUnitChangeEvent && Facade != null)
 			{
 				// Facade?. covers the facade being cleared later while this registration is still
 				// alive.
