@@ -368,8 +368,12 @@ namespace UI.BusinessLogic.ViewModels.Criteria
             // Removal handlers from the previous multi-item build are released before new ones are
             // registered. Without this, a removed item would keep queueing rebuilds against a
             // stale list.
-            _refreshTokens.ForEach(refToken => refToken?.Dispose());
-            _refreshTokens.Clear();
+            var refreshOnly = Items.Count > 1 && !_previousCriteria.FindMismatchedElements(Items.ToList()).Any() && CriteriaItemForDisplay != null;
+            if (!refreshOnly)
+            {
+                _refreshTokens.ForEach(refToken => refToken?.Dispose());
+                _refreshTokens.Clear();
+            }
 
             var existingVm = CriteriaItemForDisplay;
             //  no data available to show, so just wipe out the spreadsheet
@@ -388,7 +392,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
                     CriteriaItemForDisplay?.CriteriaItems.ForEach(item => item.ItemNameColumnVisible = false);
                 }
             }
-            else if (!_previousCriteria.FindMismatchedElements(Items.ToList()).Any() && CriteriaItemForDisplay != null)
+            else if (refreshOnly)
             {
                 //  no issue here, force a refresh
                 Facade.RequestRefresh(CriteriaItemForDisplay);
