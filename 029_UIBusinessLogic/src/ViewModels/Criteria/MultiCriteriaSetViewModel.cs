@@ -160,6 +160,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 				// Removal runs before adding, so an item equal to a new one is kept rather than
 				// replaced.
 				CriteriaItems.Remove(currentCritDetail);
+				(currentCritDetail as IMultiCriteriaDetail)?.Dispose();
 			}
 
 			// Add new items
@@ -168,6 +169,10 @@ namespace UI.BusinessLogic.ViewModels.Criteria
 				if (!CriteriaItems.Any(oldItem => oldItem.Equals(newCritDetail)))
 				{
 					CriteriaItems.Add(newCritDetail);
+				}
+				else
+				{
+					(newCritDetail as IMultiCriteriaDetail)?.Dispose();
 				}
 			}
 		}
