@@ -563,7 +563,7 @@ namespace UI.BusinessLogic.ViewModels
                 if (ProbeRadius >= MaxRedProbeRadius &&
                     CurrentTip != null)
                 {
-                    var converter = Facade?.Building.Converter;
+                    var converter = Facade?.Building?.Converter;
                     if (converter != null)
                     {
                         if (CurrentTooling != null)
@@ -597,7 +597,7 @@ namespace UI.BusinessLogic.ViewModels
                 if (ProbeRadius >= MaxRedProbeRadius &&
                     CurrentTip != null)
                 {
-                    var converter = Facade?.Building.Converter;
+                    var converter = Facade?.Building?.Converter;
                     if (converter != null)
                     {
                         if (CurrentTooling != null)
