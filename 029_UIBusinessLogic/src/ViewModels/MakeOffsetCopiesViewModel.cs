@@ -67,7 +67,7 @@ namespace UI.BusinessLogic.ViewModels
         {
             // The dialog works on the copy returned by MakeCopy. Every preview and the Apply
             // command are built from it, not from the caller's toy.
-            _prototypeToy = prototypeToy.MakeCopy();
+            _prototypeToy = prototypeToy?.MakeCopy();
 
             UpdateCopies();
             // Apply can run only once a prototype is set, so its can-execute state must be raised
