@@ -142,6 +142,36 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task Custom_CTE_entered_per_display_degree_is_kept_per_building_degree()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var add = new AddInstrumentCommand(facade, "Fake_Tracker");
+            await add.Run();
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(add.NewToy);
+            // Temperatures shown in Celsius; the building keeps them in Fahrenheit.
+            facade.Settings.UnitsProfile.TemperatureUnits = UnitOfTemperature.UnitType.Celsius;
+
+            // The scale-from-CTE dialog: a custom material of 0.0000117 per degree Celsius, applied.
+            var dialog = new ScaleCTEViewModel(facade, vm);
+            Assert.NotNull(dialog.ScaleFactorDisplay);
+            // An entry made while the dialog refreshes is taken as the refresh's own, so each waits for the refreshes.
+            await facade.WaitForRefreshesToComplete();
+            dialog.MaterialsDisplayDisplay.CurrentSelection = Materials.Custom;
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            await facade.WaitForRefreshesToComplete();
+            dialog.SelectedMaterialCTE.BindableText = "0.0000117";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            await facade.WaitForRefreshesToComplete();
+            dialog.OnApply.Execute(null);
+            for (var i = 0; i < 100 && vm.CalculatorSetting.CustomCte == 0; i++)
+                await Task.Delay(50);
+
+            // Kept per degree Fahrenheit (5/9 of it), so the dialog opened again shows what was entered.
+            Assert.Equal(0.0000065, vm.CalculatorSetting.CustomCte, 12);
+            Assert.Equal(0.0000117, new ScaleCTEViewModel(facade, vm).SelectedMaterialCTE.DisplayValue.Value.Value, 12);
+        }
+
+        [Fact]
         public async Task Trackers_scanners_and_arms_take_their_kind_from_the_catalogue_class()
         {
             var facade = await InstrumentStart.NewFacade();

@@ -280,7 +280,7 @@ namespace UI.BusinessLogic.ViewModels
             _vm.CalculatorSetting.ReferenceTemperature = _referenceTemperature;
             _vm.CalculatorSetting.ActualTemperature = _actualTemperature;
             if (_selectedMaterial == Materials.Custom)
-                _vm.CalculatorSetting.CustomCte = _selectedMaterialCTE.BuildingValue;
+                _vm.CalculatorSetting.CustomCte = _customCte;
             await _operationGrouper.Accept();
             ForceClose();
         });
