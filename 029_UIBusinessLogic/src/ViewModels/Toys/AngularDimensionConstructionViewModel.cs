@@ -337,7 +337,8 @@ namespace UI.BusinessLogic.ViewModels.Toys
                             if (typedSettings == null)
                             {
                                 typedSettings = new DimensionBehaviorAngleSettings();
-                                (Toy.Behavior as DimensionBehaviorAngle)?.TypedSettings.Set(typedSettings);
+                                var angleBehavior = Toy.Behavior as DimensionBehaviorAngle;
+                                if (angleBehavior != null) angleBehavior.Settings = typedSettings;
                             }
 
                             return new SetPropertyOrFieldCommand(
