@@ -54,10 +54,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
             {
                 if (_textValue == null)
                 {
-                    // Built lazily once; the data source reads the cached value and a user edit
-                    // becomes an undoable edit command.
+                    // Built lazily once; the data source reads the field, keeping the cached value in
+                    // step, and a user edit becomes an undoable edit command.
                     _textValue = new TextValue(() => _facade, () => Strings.Data_Field, DisplayPropertyTooltip.None, false);
-                    _textValue.DataSource = () => _value;
+                    _textValue.DataSource = () => _value = Field.Value;
                     _textValue.OnUserChanged = () => new EditDataFieldCommand(_facade, _toy, Field, _textValue.BuildingValue);
                 }
                 return _textValue;
