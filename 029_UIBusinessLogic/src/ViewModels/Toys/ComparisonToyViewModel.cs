@@ -103,7 +103,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public IVectorGroupBindable VectorGroupBindable => _vectorGroupBindable ?? (_vectorGroupBindable = _vectorGroupBindable = new VectorGroupBindable(Facade, this));
         
         [Property(Group.CloudSettings, PreferedTemplate = "ComparisonCloudSettingsTemplate")]
-        public CloudToyViewModel CloudToyVm => Toy.GetOutputToy().GetViewModel(Facade) as CloudToyViewModel;
+        public CloudToyViewModel CloudToyVm => Toy.GetOutputToy()?.GetViewModel(Facade) as CloudToyViewModel;
 
         /// <summary>
         /// Frozen is the inverse of Toy.ActivelyComputed. The display reads the negation, and a
