@@ -343,7 +343,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public virtual CreateNominalBindable CreateNominalBindable => _createNominalBindable ?? (_createNominalBindable = new CreateNominalBindable(Toy, Facade));
 
 		[Drillable(Group.Nominal)]
-        public virtual IToyViewModel NominalToy => Toy.GetNominal().GetViewModel();
+        public virtual IToyViewModel NominalToy => Toy.GetNominal()?.GetViewModel();
 
 		[Drillable(Group.Actual)]
 		public virtual IToyViewModel ActualToy => Toy.GetActualPhysicalToy()?.GetViewModel();
