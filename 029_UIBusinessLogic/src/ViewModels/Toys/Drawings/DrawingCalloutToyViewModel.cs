@@ -145,9 +145,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
 
         public override void OnLoadedToView()
         {
-            // Throws if the callout has no graphical view; UpdateManager may be null, in which
+            // The callout may have no graphical view and UpdateManager may be null; in either
             // case no subscription is kept.
-            _graphicsUpdateToken = GraphicalViewToyViewModel.UpdateManager
+            _graphicsUpdateToken = GraphicalViewToyViewModel?.UpdateManager
              ?.Register(DrawingGraphicsEvent.PositionChanged, SetAnchors);
         }
 
