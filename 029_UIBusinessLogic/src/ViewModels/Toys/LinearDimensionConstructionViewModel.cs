@@ -192,14 +192,15 @@ namespace UI.BusinessLogic.ViewModels.Toys
                                 // When no settings exist, a default instance is stored before the
                                 // command targets the settings object.
                                 settings = new DimensionBehaviorLengthSettings();
-                                ((DimensionBehaviorLength)Toy?.Behavior)?.TypedSettings.Set(settings);
+                                var lengthBehavior = (DimensionBehaviorLength)Toy?.Behavior;
+                                if (lengthBehavior != null) lengthBehavior.Settings = settings;
                             }
 
                             // The change goes through a command rather than a direct assignment,
                             // so it is applied the same way as other property edits.
                             return new SetPropertyOrFieldCommand(
                                 Facade,
-                                ((DimensionBehaviorLength)Toy?.Behavior)?.TypedSettings,
+                                settings,
                                 nameof(DimensionBehaviorLengthSettings
                                     .ThicknessDimension),
                                 _dimensionThickness.BuildingValue,
