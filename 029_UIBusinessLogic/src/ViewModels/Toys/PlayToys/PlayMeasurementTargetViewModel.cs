@@ -46,10 +46,9 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         public IMeasurementTarget MeasurementTarget => Toy?.GetMeasurementTarget();
 
         /// <summary>
-        /// Throws if MeasurementTarget is non-null but not a Toy, or if it is null, since
-        /// GetViewModel is then called on null.
+        /// Null if MeasurementTarget is null or not a Toy.
         /// </summary>
-        public IToyViewModel MeasurementTargetVm => (MeasurementTarget as Toy).GetViewModel(Facade);
+        public IToyViewModel MeasurementTargetVm => (MeasurementTarget as Toy)?.GetViewModel(Facade);
 
         protected override Func<ICommandBase> Play
         {
