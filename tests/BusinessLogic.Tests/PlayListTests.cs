@@ -1,12 +1,16 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Data.Metrology.Play_Toys;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.PlayToys;
+using UI.Injection;
+using UI.Interfaces.Data;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -85,6 +89,34 @@ namespace BusinessLogic.Tests
                 Assert.Single(InstrumentStart.Points(point));
             }
             Assert.Same(message.NewToy, manager.ActivePlayToy);
+        }
+
+        /// <summary>
+        /// A save-report step set to save under its own name without overwriting keeps those choices in the saved
+        /// project.
+        /// </summary>
+        [Fact]
+        public async Task Save_report_step_keeps_its_file_choices_when_saved_and_reopened()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var add = new AddPlayToyCommand<PlaySaveReport>(facade, "Save report", facade.PlayToysManager.ActivePlayList, "Add save report step");
+            await add.Run();
+            var step = (PlaySaveReportViewModel)facade.WaitForToyToBeWrapped(add.NewToy);
+            // As in its property panel: prompting for a file name off, overwriting off.
+            await facade.WaitForRefreshesToComplete();
+            step.PromptForFilename.DisplayValue = false;
+            step.OverwritePromptDisplay.DisplayValue = false;
+            await facade.Settle();
+            var path = Path.Combine(Path.GetTempPath(), "playlist-" + System.Guid.NewGuid() + ".sai");
+            await facade.Save(path);
+
+            await FacadelessRunner.RunNewFile();
+            await new OpenFileUserAction(IoC.GetInstance<IFacade>(), path).ExecuteAsync();
+            var opened = IoC.GetInstance<IFacade>();
+            var reopened = (PlaySaveReportViewModel)opened.WaitForToyToBeWrapped(opened.Building.Root.GetSpecificDescendentToys<PlaySaveReport>().Single());
+            Assert.False(reopened.PromptForFilename.DataSource());
+            Assert.False(reopened.OverwritePromptDisplay.DataSource());
+            File.Delete(path);
         }
     }
 }

@@ -32,12 +32,31 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         protected PlaySaveReportViewModel(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
+            // Older saved steps may not carry these values; the field defaults are kept for them.
+            foreach (SerializationEntry entry in info)
+            {
+                switch (entry.Name)
+                {
+                    case "PromptForFilename":
+                        _promptForFilename = (bool)entry.Value;
+                        break;
+                    case "ReportFileName":
+                        _reportFileName = entry.Value as string ?? string.Empty;
+                        break;
+                    case "OverwriteExisting":
+                        _overwriteExisting = (bool)entry.Value;
+                        break;
+                }
+            }
         }
 
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
+            info.AddValue("PromptForFilename", _promptForFilename);
+            info.AddValue("ReportFileName", _reportFileName);
+            info.AddValue("OverwriteExisting", _overwriteExisting);
         }
 
         public PlaySaveReportViewModel(PlaySaveReport toy, UI.Interfaces.Data.IFacade facade) : base(toy, facade)
