@@ -954,6 +954,11 @@ namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions
         {
             base.RestoreContext(toy, facade);
             CommonInit();
+            if (_oldFileStartNewPageSetting.HasValue)
+            {
+                SetReportOption((int)Options.StartNewPage, _oldFileStartNewPageSetting.Value);
+                _oldFileStartNewPageSetting = null;
+            }
         }
 
         #endregion Methods 
