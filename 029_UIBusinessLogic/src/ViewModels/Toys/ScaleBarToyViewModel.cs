@@ -75,8 +75,8 @@ namespace UI.BusinessLogic.ViewModels.Toys
             // This view model is pushed only around the call into the inputs, and popped after it,
             // so sibling branches may still visit it.
             safety.Push(this);
-            // Called without the safety object, so a fresh one starts inside the inputs' own walk.
-            results.UnionWith(inputsVm.GraphicItemsIAffect());
+            // Called with the same safety object, so the inputs' own walk sees this view model.
+            results.UnionWith(inputsVm.GraphicItemsIAffect(safety));
             safety.Pop();
             return results;
         }
