@@ -426,7 +426,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 result.Add(new ExportPointsUserAction(Facade));
             }
 
-            if (this is IFreezable)
+            if (Toy is IFreezable)
             {
                 result.Add(new AddPlayFrozenStateUserAction(Facade, null, true));
             }
