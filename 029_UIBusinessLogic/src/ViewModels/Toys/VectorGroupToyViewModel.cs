@@ -123,7 +123,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         {
             // Falls back to the inherited settings only when no construction makes this group; if
             // neither exists the inherited lookup can be null.
-            get { return GetToleranceForVectorGroup(Toy) ?? ToleranceSettingsBindable.Tolerance; }
+            get { return GetToleranceForVectorGroup(Toy) ?? ToleranceSettingsBindable?.Tolerance; }
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         {
             // Copies the new values into the existing tolerance object instead of replacing it, so
             // its other holders see the change.
-            GetToleranceDouble.Set(newTolerance);
+            GetToleranceDouble?.Set(newTolerance);
         }
 
         public static ToleranceDouble GetToleranceForVectorGroup(VectorGroupToy vectorGroupToy)
@@ -235,7 +235,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public StatisticsBindable SummaryStatisticsBindable => _summaryStatisticsBindable ??
                                                                (_summaryStatisticsBindable = new StatisticsBindable(Facade,
                                                                    () => new StatisticsDouble(Toy?.GetSignedMagnitudes()),
-                                                                   val => ToleranceSettingsBindable.SettingsProvider.GetToleranceDouble.IsOutsideTolerance(val)));
+                                                                   val => ToleranceSettingsBindable?.SettingsProvider.GetToleranceDouble?.IsOutsideTolerance(val) ?? false));
 
         #region Callout
 
