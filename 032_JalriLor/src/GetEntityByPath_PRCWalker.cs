@@ -41,8 +41,8 @@ partial class GetEntityByPath_PRCWalker : PRCWalker
     }
 
     /// <summary>
-    /// Annotation, View, RepItem, TopoShell and TopoFace are not overridden, so those entities are
-    /// never checked against the path.
+    /// Every entity visit below, including Annotation, View, RepItem, TopoShell and TopoFace, is
+    /// checked against the path.
     /// </summary>
     unsafe public override void VisitModelFile(void* pModelFile, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
     {
@@ -82,6 +82,31 @@ partial class GetEntityByPath_PRCWalker : PRCWalker
     unsafe public override void VisitTopoEdge(void* pTopoEdge, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
     {
         CheckEntityPath(pTopoEdge, ctxM, ctx, indent, keepWalking, visitMyChildren);
+    }
+
+    unsafe public override void VisitAnnotation(void* pAnnotation, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
+    {
+        CheckEntityPath(pAnnotation, ctxM, ctx, indent, keepWalking, visitMyChildren);
+    }
+
+    unsafe public override void VisitView(void* pView, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
+    {
+        CheckEntityPath(pView, ctxM, ctx, indent, keepWalking, visitMyChildren);
+    }
+
+    unsafe public override void VisitRepItem(void* pRepItem, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
+    {
+        CheckEntityPath(pRepItem, ctxM, ctx, indent, keepWalking, visitMyChildren);
+    }
+
+    unsafe public override void VisitTopoShell(void* pTopoShell, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
+    {
+        CheckEntityPath(pTopoShell, ctxM, ctx, indent, keepWalking, visitMyChildren);
+    }
+
+    unsafe public override void VisitTopoFace(void* pTopoFace, PRCWalkContextM ctxM, PRCWalkContext* ctx, string indent, bool* keepWalking, bool* visitMyChildren)
+    {
+        CheckEntityPath(pTopoFace, ctxM, ctx, indent, keepWalking, visitMyChildren);
     }
 
     public GetEntityByPath_PRCWalker() : base()
