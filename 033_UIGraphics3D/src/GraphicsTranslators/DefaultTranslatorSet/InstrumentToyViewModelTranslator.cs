@@ -114,13 +114,11 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             var lastInstModelId = gfxSet.GetObject<string>((int)EntityID.LastRenderedInstModelId);
 
             // Entities are rebuilt only when the model id differs from the one last rendered. The
-            // id is stored first, so if an inactive-translator return cuts this pass short, the
-            // next update does not rebuild the lists again.
-            if (lastInstModelId == null || lastInstModelId != vm.Graphics.InstModel.ModelId)
+            // id is stored only after all lists are rebuilt, so if an inactive-translator return
+            // cuts this pass short, the next update rebuilds the lists again.
+            if (vm.Graphics.InstModel != null && (lastInstModelId == null || lastInstModelId != vm.Graphics.InstModel.ModelId))
             {
                 {
-                    gfxSet.SetObject((int)EntityID.LastRenderedInstModelId, vm.Graphics.InstModel.ModelId);
-
                     foreach (var e in nbxMeshEntities) e.Remove();
                     nbxMeshEntities.Clear();
                     foreach (var e in cadModelEntities) e.Remove();
@@ -169,6 +167,8 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                         sceneObUpdateCount++;
                     }
+
+                    gfxSet.SetObject((int)EntityID.LastRenderedInstModelId, vm.Graphics.InstModel.ModelId);
                 }
             }
 
@@ -296,18 +296,19 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                         pointProbe?.Remove();
 
-                        // The sphere's radius and color are set only when it is created. If the
-                        // probe radius later changes to another nonzero value, the existing sphere
-                        // keeps its first size and color. Probes of at least 0.249 are drawn gray,
-                        // and smaller ones translucent dark red.
+                        // The sphere's radius and color are set on every update, so a change of
+                        // the probe radius to another nonzero value resizes and recolors it.
+                        // Probes of at least 0.249 are drawn gray, and smaller ones translucent
+                        // dark red.
                         if (sphereProbe == null)
                         {
                             sphereProbe = gPro.AddSphere();
                             gfxSet.SetEntity((int)EntityID.Probe, sphereProbe);
-                            sphereProbe.Radius = radius;
-                            sphereProbe.DisplayColor = radius >= 0.249 ? Color.FromArgb(128, 128, 128, 128) : Color.FromArgb(128, 139, 0, 0);
                             sphereProbe.Overlay = true;
                         }
+
+                        sphereProbe.Radius = radius;
+                        sphereProbe.DisplayColor = radius >= 0.249 ? Color.FromArgb(128, 128, 128, 128) : Color.FromArgb(128, 139, 0, 0);
 
                         drawer = sphereProbe;
                     }
@@ -407,7 +408,8 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             }
             else
             {
-                // The entity is removed here, but its slot in the set is not cleared.
+                // The entity is removed here but keeps its slot; the next Update puts it back
+                // in the scene.
                 ptCloud?.Remove();
             }
 
