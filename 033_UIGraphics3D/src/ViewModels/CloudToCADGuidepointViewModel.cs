@@ -122,7 +122,7 @@ namespace UI.Graphics3D.ViewModels
             SelectedCloudPoints.RemoveAt(SelectedCloudPoints.Count - 1);
             CloudPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(this.Yield().ToList()); //For a Single object/Scene
             CloudPaneViewModel.GraphicsPane.WaitForQueueToCatchUp();
-            // This pause has no matching resume in this method.
+            // This pause is matched by the resume once the camera has been moved back.
             Facade.GraphicsPaneMgr.PauseGraphicalUpdates();
 
             CameraState cloudCamera = CloudPaneViewModel.GraphicsPane.GetCameraState();
@@ -130,6 +130,7 @@ namespace UI.Graphics3D.ViewModels
 
             CloudPaneViewModel.GraphicsPane.SetCameraState(CameraState.GetRepositionedCamera(cloudCamera, cloudCorrectionalTransform.GetTranslation(),
                 cloudCorrectionalTransform.GetXAxis(), cloudCorrectionalTransform.GetYAxis()));
+            Facade.GraphicsPaneMgr.ResumeGraphicalUpdates();
 
             // After a cloud point is removed, the next pick goes back to the cloud pane.
             CADPaneActive = false;
