@@ -167,9 +167,9 @@ namespace UI.Graphics3D.ViewModels
         private List<BestFitPoint> MakBestFitPoints()
         {
             var points = new List<BestFitPoint>();
-            // Uses the first list's count, so an unpaired last fixed pick makes
-            // Cloud2SelectedPoints[i] throw; only the first world point of each selection is used.
-            for (int i = 0; i < Cloud1SelectedPoints.Count; i++)
+            // Uses only complete pairs, so an unpaired last fixed pick is ignored;
+            // only the first world point of each selection is used.
+            for (int i = 0; i < Cloud1SelectedPoints.Count && i < Cloud2SelectedPoints.Count; i++)
             {
                 points.Add(new BestFitPoint(Cloud1SelectedPoints[i].SelectedPointsInWorld[0].ToNVector(), Cloud2SelectedPoints[i].SelectedPointsInWorld[0].ToNVector()));
             }
