@@ -409,8 +409,8 @@ namespace UI.Graphics3D.ViewModels
         double GetHighlightedVectorMagnitude()
         {
             // Falls back to -1 when nothing is highlighted or there is no vector group view model.
-            var i = CutToyVm.VectorGroupToyViewModel?.VectorHighlightList.FirstOrDefault() ?? -1;
-            if (i > 0 && CrossSectionCutToy.GetVectorGroup().Vectors.TryGet(i, out var item))
+            var i = CutToyVm.VectorGroupToyViewModel?.VectorHighlightList.DefaultIfEmpty(-1).First() ?? -1;
+            if (i >= 0 && CrossSectionCutToy.GetVectorGroup().Vectors.TryGet(i, out var item))
                 return item.GetSignedMagnitude();
 
             // Returns -1 when no highlighted vector is found.
