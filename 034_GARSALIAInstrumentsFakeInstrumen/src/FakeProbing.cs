@@ -547,7 +547,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         {
             this.EndFakeScan();
             logger.Debug("Send and clear...\\n");
-            this.SendPtScanData(true);
+            this.SendPtScanData(true).GetAwaiter().GetResult();
             OnPointScanStopped();
             parent.SendHUDStatusMsg(hudStatusType.ready);
             OnProbingStopped();
@@ -675,7 +675,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                         this.ptScanMeas.pointData.Clear();
                     }
                 }
-            });
+            }).ConfigureAwait(false);
         }
         #endregion
 
