@@ -40,7 +40,7 @@ namespace UI.Reporting.Wpf.Helpers
         /// <summary>
         /// The seletion changed token.
         /// </summary>
-        private readonly IDisposable _seletionChangedToken;
+        private IDisposable _seletionChangedToken;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DrawingSelectionManager"/> class.
@@ -83,9 +83,11 @@ namespace UI.Reporting.Wpf.Helpers
 
             set
             {
-                // Replacing the collection does not move the subscription. Changes to a collection
-                // assigned here never reach SelectionChanged or the event manager.
+                // Replacing the collection moves the subscription to the new collection, so its
+                // changes reach SelectionChanged and the event manager.
+                this._seletionChangedToken?.Dispose();
                 this._selectedItems = value;
+                this._seletionChangedToken = value?.ObserveCollectionChanged().Subscribe(this.SelectionChanged);
             }
         }
 
