@@ -133,15 +133,16 @@ namespace UI.Reporting.Wpf.Helpers
          var rad = RtfFormatter.Import( tb.TextSource );
          var editorTemp = new RadDocumentEditor( rad );
 
+         var added = new HashSet<string>();
          foreach ( var t in editorTemp.Document.EnumerateChildrenOfType<FieldRangeStart>() )
          {
             // The list is rebuilt on every pass. A field registered earlier in the loop is still
-            // not in it, because the commands that would add it have not run, so a field that
-            // appears twice yields two commands.
+            // not in it, because the commands that would add it have not run, so the type names
+            // that already have a command are tracked separately.
             var all = GetAllCustomFields( facade );
             var field = t.Field;
             // The Cast throws if any facade custom field is not an RtbCustomUserField.
-            if ( field is RtbCustomUserField custField && all.Cast<RtbCustomUserField>().Select( f => f.FieldTypeName ).Contains( custField.FieldTypeName ) == false )
+            if ( field is RtbCustomUserField custField && all.Cast<RtbCustomUserField>().Select( f => f.FieldTypeName ).Contains( custField.FieldTypeName ) == false && added.Add( custField.FieldTypeName ) )
             {
                var rtbCustomUserField = new RtbCustomUserField
                {
@@ -292,7 +293,7 @@ namespace UI.Reporting.Wpf.Helpers
          var rad = RtfFormatter.Import( tb.TextSource );
          var editor = new RadDocumentEditor( rad );
 
-         var children = editor.Document.EnumerateChildrenOfType<FieldRangeStart>();
+         var children = editor.Document.EnumerateChildrenOfType<FieldRangeStart>().ToList();
          bool wasUpdated = false;
 
          foreach ( var t in children )
