@@ -160,18 +160,12 @@ namespace UI.Reporting.Wpf.Helpers
                 layer.Add(adorner);
                 if (ShowDecorator)
                 {
-                    if (!IsLocked)
-                    {
-                        adorner.Visibility = Visibility.Visible;
-                    }
+                    adorner.Visibility = IsLocked ? Visibility.Hidden : Visibility.Visible;
                 }
                 else
                 {
-                    // While locked, a new adorner keeps its default visibility in both branches.
-                    if (!IsLocked)
-                    {
-                        adorner.Visibility = Visibility.Hidden;
-                    }
+                    // A new adorner starts hidden while the decorator is off, locked or not.
+                    adorner.Visibility = Visibility.Hidden;
                 }
             }
         }
