@@ -53,8 +53,8 @@ namespace UI.Reporting.Wpf.Reports
 
             if (vgVM != null)
             {
-                // Colours are indexed like the full vector list; the i < colors.Count check guards
-                // the lookup when the list was replaced by the subset.
+                // Colours are indexed like the full vector list, so each row looks up the position
+                // of its item in that list.
                 colors = vgVM.GetColors(vgVM.GetValuesForColor());
 
                 toleranceDouble = vgVM.ToleranceSettingsBindable?.Tolerance;
@@ -95,9 +95,10 @@ namespace UI.Reporting.Wpf.Reports
 
                 AddRow(ref gridTable, currentRow.ToArray());
 
-                if (colors != null && i < colors.Count)
+                int colorIndex = colors != null ? vectorGroupToy.Vectors.IndexOf(item) : -1;
+                if (colorIndex >= 0 && colorIndex < colors.Count)
                 {
-                    System.Drawing.Color c = colors[i];
+                    System.Drawing.Color c = colors[colorIndex];
                     SetCellBkgndColor(gridTable,
                                       System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B),
                                       10, -1);
