@@ -32,7 +32,10 @@ namespace UI.Reporting.Wpf.Reports
       }
 
       Grid firstTable = SetupNewTable(TableTitle(), ColumnFormats.StatisticValueLowTolHighTolAmtOut, ToyVmToReport.IconResource);
-      ReportSummaryStatistics(ref firstTable, (VectorGroupToyViewModel)ToyVmToReport);
+      if (ToyVmToReport is VectorGroupToyViewModel vecGrpVm)
+      {
+        ReportSummaryStatistics(ref firstTable, vecGrpVm);
+      }
       AddReportingFrameToTable(ref firstTable);
       FinalizeAndAddTable(firstTable);
 
