@@ -70,9 +70,9 @@ namespace UI.Reporting.Wpf.Thumbs
                     if (!shiftDown)
                     {
                         shiftDown = true;
-                        // Reruns the resize at the current mouse position so the ratio lock takes
+                        // Reruns the resize with no movement so the ratio lock takes
                         // effect at once, without waiting for the mouse to move.
-                        OnDragDelta(Mouse.GetPosition(this));
+                        OnDragDelta(new Point(0, 0));
                     }
                 }
             }
@@ -89,8 +89,8 @@ namespace UI.Reporting.Wpf.Thumbs
                     if (shiftDown)
                     {
                         shiftDown = false;
-                        // Reruns the resize so releasing Shift frees the ratio straight away.
-                        OnDragDelta(Mouse.GetPosition(this));
+                        // Reruns the resize with no movement so releasing Shift frees the ratio straight away.
+                        OnDragDelta(new Point(0, 0));
                     }
                 }
             }
