@@ -42,8 +42,8 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         private static readonly ILogIt logger = LogItFactory.Instance.GetLogger( "AlrinorMS50TotalStationAddIn" );
 
         /// <summary>
-        /// A single device object lives for the add-in's lifetime; every Connect subscribes its
-        /// events again, so repeated connects add duplicate handlers.
+        /// A single device object lives for the add-in's lifetime; every Connect removes and
+        /// re-adds its event handlers, so each handler is subscribed once.
         /// </summary>
         private AlrinorMS50 _device = new AlrinorMS50();
 
@@ -119,6 +119,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             connectedConnectionAttributes = null;
 
             // Handle events from Alrinor device
+            _device.MeasurementArrived -= MeasurementArrived;
+            _device.ModelUpdate -= ModelUpdate;
+            _device.ErrorCallback -= ErrorCallback;
+            _device.ConnectCallBack -= ConnectCallback;
             _device.MeasurementArrived += MeasurementArrived;
             _device.ModelUpdate += ModelUpdate;
             _device.ErrorCallback += ErrorCallback;
@@ -169,8 +173,9 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 // The first battery read comes 1 s after connecting; OnDeviceTimedEvent then
                 // switches to a 60 s repeating interval.
                 _deviceTimer.Interval = 1000; // Arbitrary time for first poll
-                // Each successful Connect adds another Elapsed handler, so after a reconnect every
-                // tick reads the battery once per connect.
+                // The Elapsed handler is removed before it is added, so after a reconnect every
+                // tick still reads the battery once.
+                _deviceTimer.Elapsed -= OnDeviceTimedEvent;
                 _deviceTimer.Elapsed += OnDeviceTimedEvent;
                 _deviceTimer.AutoReset = false;  // Reset interval on first call
                 _deviceTimer.Start();

@@ -67,6 +67,33 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
+        public void Measures_a_point_once_when_connected_after_a_failed_attempt()
+        {
+            var view = Pipeline.Load("Alrinor MS50/60");
+            var noAddress = view.GetConnectionParameters("MS50");
+            noAddress.parameters.Clear();
+            noAddress.parameters.Add(new SelectableConnectionParameter<IPAddressConnectionParameter>(new IPAddressConnectionParameter("")) { selected = true });
+            Assert.False(view.Connect(noAddress, out _, out _));
+
+            var statuses = new Statuses();
+            view.RegisterConnectionEventHandler(statuses);
+            Assert.True(view.Connect(ThisMachine(view), out _, out var status));
+            Assert.Equal(hudStatusType.connected, status.hudStat);
+            Assert.True(Pipeline.WaitFor(statuses.Received, s => s.hudStat == hudStatusType.connected));
+            var probe = view.GetProbingInterface();
+            var events = new ProbeEvents();
+            probe.RegisterProbeEventHandler(events);
+            Assert.Contains(probe.GetAcquisitionProfiles().acs, a => a.name == "Single Point");
+
+            Assert.True(probe.Measure("Single Point"));
+
+            Assert.True(Pipeline.WaitFor(events.Measurements, m => m.pointData?.Count > 0));
+            System.Threading.Thread.Sleep(500);
+            Assert.Single(events.Measurements, m => m.pointData?.Count > 0);
+            view.Disconnect();
+        }
+
+        [Fact]
         public void Scans_a_region_of_the_wall_into_a_cloud()
         {
             var view = Connected(out _);
