@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -58,9 +59,9 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                                 var nextVals = xyzAndIntensity;
 
                                 // A value that fails to parse becomes 0.
-                                Double.TryParse( nextVals[0], out nextPoint.x );
-                                Double.TryParse( nextVals[1], out nextPoint.y );
-                                Double.TryParse( nextVals[2], out nextPoint.z );
+                                Double.TryParse( nextVals[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out nextPoint.x );
+                                Double.TryParse( nextVals[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out nextPoint.y );
+                                Double.TryParse( nextVals[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out nextPoint.z );
 
                                 var transformedPoint = new NPoint();
                                 tform.Multiply( nextPoint, transformedPoint );
