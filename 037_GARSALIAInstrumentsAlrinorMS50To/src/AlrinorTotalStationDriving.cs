@@ -465,6 +465,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         public bool ProcessPowerSearchWindow(InstrumentAction region)
         {
+            if (!(region.GetParameterByName("HzLeft") is ActionParamDoubleWithRange) || !(region.GetParameterByName("HzRight") is ActionParamDoubleWithRange)
+                || !(region.GetParameterByName("VUpper") is ActionParamDoubleWithRange) || !(region.GetParameterByName("VLower") is ActionParamDoubleWithRange)
+                || !(region.GetParameterByName("Enable") is ActionParamBool))
+                return false;
             double hzLeft = (region.GetParameterByName("HzLeft") as ActionParamDoubleWithRange).value;
             double hzRight = (region.GetParameterByName("HzRight") as ActionParamDoubleWithRange).value;
             double vUp = (region.GetParameterByName("VUpper") as ActionParamDoubleWithRange).value;
