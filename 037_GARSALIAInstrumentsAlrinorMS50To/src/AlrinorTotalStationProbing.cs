@@ -521,6 +521,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 // and the loop ends. That gives at most two measurements.
                 do // Need to measure multiple times if doFrontBack (but abort target lock here.)
                 {
+                    reverseFaceResult = false;
                     success = parent.GetDrivingInterface().DoTargetSearch(null);
                     if (success)
                     {
