@@ -17,5 +17,15 @@ namespace FennoVan.Tests
             Assert.Equal(2.5, joint.GearRatio);
             Assert.Equal(0.1, joint.Backlash);
         }
+
+        [Fact]
+        public void FanucConfigurationsWithOtherTurnsDiffer()
+        {
+            var a = new Data.Machines.Configurations.FanucConfiguration { TurnJt1 = 5, TurnJt4 = -5 };
+            var b = new Data.Machines.Configurations.FanucConfiguration { TurnJt1 = -5, TurnJt4 = -4 };
+
+            Assert.NotEqual(a.GetUniqueCode(), b.GetUniqueCode());
+            Assert.False(a.Equals(b));
+        }
     }
 }

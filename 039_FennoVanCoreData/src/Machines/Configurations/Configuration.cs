@@ -64,13 +64,13 @@ namespace FennoVan.Core.Data.Machines.Configurations
                 // entries occupy the lowest digits.
                 number += (int)BfMath.Pow(10, positionalWeight) * value;
 
-                // Calculate how many digits it takes to represent the number of variations.
-                // Base=10, hence the 10 in log function call.
-                positionalWeight += BfMath.Max(1, (int)BfMath.Log(maxValue + 1, 10));
+                // Calculate how many digits it takes to represent the largest value.
+                // Base=10, hence the base-10 log function call.
+                positionalWeight += BfMath.Max(1, (int)System.Math.Log10(BfMath.Max(1, maxValue)) + 1);
             }
 
             // Example for Fanuc with flags 0, 0, 0 and turns 0, 0, 0: the shifted turns 5, 5, 5
-            // sit at offsets 3, 4 and 5, giving 555000.
+            // sit at offsets 3, 5 and 7, giving 50505000.
             return number;
         }
 
