@@ -31,5 +31,16 @@ namespace FennoVan.Tests
 
             Assert.False(Transform.Create(0, 0, 0, 0, 0.4, 0).TryGetDhModified(out _, out _, out _, out _));
         }
+
+        [Fact]
+        public void DhLinkTakesItsValuesFromTheLinkTransform()
+        {
+            var link = new FennoVan.Core.Data.Machines.DhTables.DhLink();
+            link.SetTransform(Transform.CreateFromModifiedDh(0.5, 100, 20, -0.7));
+            Assert.Equal(100, link.A, 9);
+            Assert.Equal(0.5, link.Alpha, 9);
+            Assert.Equal(20, link.D, 9);
+            Assert.Equal(-0.7, link.Theta, 9);
+        }
     }
 }

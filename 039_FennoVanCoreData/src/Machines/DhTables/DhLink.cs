@@ -40,8 +40,8 @@ namespace FennoVan.Core.Data.Machines.DhTables
             if (transform.TryGetDhModified(out double a, out double d, out double alpha, out double theta))
             {
                 A = a;
-                Alpha = d;
-                D = alpha;
+                Alpha = alpha;
+                D = d;
                 Theta = theta;
             }
         }
