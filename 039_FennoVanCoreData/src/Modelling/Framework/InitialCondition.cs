@@ -14,6 +14,7 @@ public class InitialCondition
     public InitialCondition(JointSet jointSet)
     {
         _jointSet = jointSet;
+        Values = jointSet;
     }
 
     public JointSet Values { get; internal set; } 
