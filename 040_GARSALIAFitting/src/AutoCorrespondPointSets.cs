@@ -287,7 +287,7 @@ namespace GARSALIA.Fitting
                     }
 
                     if (foundMatch)
-                        break;  //and move on to next b
+                        continue;  //and move on to next b
                 }
             }
 

@@ -65,6 +65,19 @@ namespace Fitting.Tests
             Assert.Null(fit.GetStatistics());
         }
 
+        [Fact]
+        public void InterPointDistancesMatchEveryPointOfAMovedAndReorderedSet()
+        {
+            var order = new[] { 3, 0, 5, 1, 4, 2 };
+            var setB = order.Select(i => Actuals()[i]).ToList();
+
+            var matchup = new AutoCorrespondPointSets(nominals, setB).MatchByInterPointDistance();
+
+            Assert.Equal(nominals.Length, matchup.Count);
+            foreach (var m in matchup)
+                Assert.Equal(m.Item1, order[m.Item2]);
+        }
+
         /// <summary>Three faces of a box corner: the planes x = 0, y = 0 and z = 0.</summary>
         class Corner : IProjectionTarget
         {
