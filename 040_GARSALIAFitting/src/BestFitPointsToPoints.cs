@@ -190,12 +190,11 @@ namespace GARSALIA.Fitting
             if (!IgnoreWeights)
             {
                 // Slots still empty are filled with partly weighted points, preferring those with
-                // two weighted axes over those with one. A point already chosen above may be
-                // picked again.
+                // two weighted axes over those with one. Each point is chosen at most once.
                 for (int j = 0; j < points.Count && i < 3; j++)
                 {
                     var pt = points[j];
-                    if (pt.weight.GetNumNonZeroComponents() >= 2)
+                    if (pt.weight.GetNumNonZeroComponents() == 2)
                     {
                         nomPts[i] = pt.nominal;
                         actPts[i++] = pt.actual;
@@ -204,7 +203,7 @@ namespace GARSALIA.Fitting
                 for (int j = 0; j < points.Count && i < 3; j++)
                 {
                     var pt = points[j];
-                    if (pt.weight.GetNumNonZeroComponents() >= 1)
+                    if (pt.weight.GetNumNonZeroComponents() == 1)
                     {
                         nomPts[i] = pt.nominal;
                         actPts[i++] = pt.actual;

@@ -54,6 +54,20 @@ namespace Fitting.Tests
         }
 
         [Fact]
+        public void GuessFillsTheFrameWithPartlyWeightedPointsNotChosenYet()
+        {
+            var fit = new BestFitPointsToPoints();
+            var actuals = Actuals();
+            fit.points.Add(new BestFitPoint("P0", nominals[0], actuals[0]));
+            fit.points.Add(new BestFitPoint("P1", nominals[1], actuals[1]) { weight = new NVector(1, 1, 0) });
+            fit.points.Add(new BestFitPoint("P2", nominals[2], actuals[2]) { weight = new NVector(0, 1, 1) });
+
+            Assert.True(fit.Guess());
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(0.0, ((NTransform)fit.trans * actuals[i]).Distance(nominals[i]), 6);
+        }
+
+        [Fact]
         public void BestFitStopsWhenCancelled()
         {
             var fit = new BestFitPointsToPoints();
