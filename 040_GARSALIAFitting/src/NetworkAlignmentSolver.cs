@@ -298,6 +298,14 @@ namespace GARSALIA.Fitting
 				}
 			}
 
+			// Instrument 0 is the fixed reference, so if it was fitted to the group, every
+			// instrument and group point is moved back by the inverse of its fit.
+			var toReference = !Instruments[0].DeltaTrans;
+			foreach (var inst in Instruments)
+				inst.DeltaTrans = toReference * inst.DeltaTrans;
+			foreach (var networkAlignmentPoint in compPoints)
+				networkAlignmentPoint.ComputedPointInWorld = toReference * networkAlignmentPoint.ComputedPointInWorld;
+
 			return true;
 		}
 
