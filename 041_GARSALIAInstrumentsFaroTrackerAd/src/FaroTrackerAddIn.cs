@@ -467,7 +467,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                         double diameter = smrTarg.getDiameter(); //in meters
                         // Diameter is in meters and the name is in inches. Example: 0.0381 m gives
                         // 1.5 in. SetActiveTarget and the change listener match the name exactly.
-                        selTarg.name = "SMR " + ((diameter * 1000 / 25.4).ToString()) + " in";
+                        selTarg.name = "SMR " + ((diameter * 1000 / 25.4).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)) + " in";
                         selTarg.radialOffset = diameter / 2;
                         selTarg.planarOffset = diameter / 2;
                         selTarg.lastSelected = false;
@@ -1082,7 +1082,17 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             
             SendHUDStatusMsgwGenStatStrg(hudStatusType.warning, "Wait. Getting Info From 6Probe");
 
-            double probeRad = tkr.probe().getDiameter() / 2;
+            double probeRad = 0d;
+            try
+            {
+                probeRad = tkr.probe().getDiameter() / 2;
+            }
+            catch (Exception except)
+            {
+                logger.Debug(except.Message);
+                probeMgmntUIRunning = false;
+                return;
+            }
             SendHUDStatusMsg(hudStatusType.waitingForStable);
             logger.Info("PROBE RADIUS = " + probeRad.ToString());
             
@@ -1950,8 +1960,14 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 					StopMeasuring();
 
 				tkr.setBlocking(true);
-				tkr.home(false);
-				tkr.setBlocking(false);
+				try
+				{
+					tkr.home(false);
+				}
+				finally
+				{
+					tkr.setBlocking(false);
+				}
 				
 				if (isMeasuringSomething)
 				{
@@ -2549,6 +2565,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                                                 {
                                                     parent.firstPosForLoop = pos.GetCartesian();
                                                     parent.firstLoopPosSet = true;
+                                                    parent.loopPtsTaken = 0;
                                                 }
                                                 else
                                                 {

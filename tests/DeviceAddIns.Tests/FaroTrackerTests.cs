@@ -50,6 +50,21 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
+        public void Names_its_SMRs_the_way_its_default_target_is_named()
+        {
+            var view = Pipeline.Connect("Faro Tracker", Attributes(), new Statuses(), out var connected);
+            Assert.True(connected);
+            var probe = view.GetProbingInterface();
+
+            var names = probe.GetSelectableTargets().targets.Select(t => t.name).ToList();
+            Assert.Equal(new[] { "SMR 1.500 in", "SMR 0.875 in", "SMR 0.500 in", "SMM" }, names);
+            Assert.True(probe.GetCurrentTarget(out var radius, out var name, out _, out _));
+            Assert.Equal("SMR 1.500 in", name);
+            Assert.Equal(0.01905, radius, 9);
+            view.Disconnect();
+        }
+
+        [Fact]
         public void Measures_the_point_it_was_driven_to()
         {
             var view = Pipeline.Connect("Faro Tracker", Attributes(), new Statuses(), out var connected);
