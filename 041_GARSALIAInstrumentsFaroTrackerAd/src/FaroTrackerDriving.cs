@@ -177,11 +177,17 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
                     // Blocking is on only for the move call itself. It is switched off again so
                     // that later search and abort calls return at once.
                     FaroTrackerAddIn.tkr.setBlocking(true);
-                    logger.Info("Drive To: r=" + drivePoint.r + " theta=" + drivePoint.theta + " phi=" + drivePoint.phi);
-                    // The tracker takes its arguments in the order angle, angle, distance, not r
-                    // first.
-                    FaroTrackerAddIn.tkr.move(drivePoint.theta, drivePoint.phi, drivePoint.r, false);
-                    FaroTrackerAddIn.tkr.setBlocking(false);
+                    try
+                    {
+                        logger.Info("Drive To: r=" + drivePoint.r + " theta=" + drivePoint.theta + " phi=" + drivePoint.phi);
+                        // The tracker takes its arguments in the order angle, angle, distance, not r
+                        // first.
+                        FaroTrackerAddIn.tkr.move(drivePoint.theta, drivePoint.phi, drivePoint.r, false);
+                    }
+                    finally
+                    {
+                        FaroTrackerAddIn.tkr.setBlocking(false);
+                    }
                 }
             }
             catch (FARO.DeviceInterface.TrackerException exc)
