@@ -107,11 +107,17 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             FARO.DeviceInterface.LevelData mirrorOut;
             try
             {
-                // Blocking is switched on so that measureLevel returns with the data. If
-                // measureLevel throws, blocking is not switched off again here.
+                // Blocking is switched on so that measureLevel returns with the data. Blocking
+                // is switched off again whether or not measureLevel throws.
                 FaroTrackerAddIn.tkr.setBlocking(true);
-                mirrorOut = FaroTrackerAddIn.tkr.measureLevel();
-                FaroTrackerAddIn.tkr.setBlocking(false);
+                try
+                {
+                    mirrorOut = FaroTrackerAddIn.tkr.measureLevel();
+                }
+                finally
+                {
+                    FaroTrackerAddIn.tkr.setBlocking(false);
+                }
             }
             catch (FARO.DeviceInterface.TrackerException exc)
             {
