@@ -107,16 +107,18 @@ namespace LanreFen.FennoVan.Core.Framework
 
 		public void AddRange(IEnumerable<T> source)
 		{
-			// Locks both lists so the source cannot change while its inner list is copied. Two
-			// lists adding each other at the same time take the locks in opposite order.
+			// Copies the source under its own lock, then adds the copy under this lock, so the
+			// two locks are never held at the same time.
 			if (source is IThreadSafeList<T> threadSafeList)  // could use a template, but then ICollection inherits IThreadSafeList as well
 			{
-				lock(this)
+				List<T> items;
+				lock (threadSafeList.GetLock())
 				{
-					lock (threadSafeList.GetLock())
-					{
-						_inner.AddRange(threadSafeList.UnsafeGetInner());
-					}
+					items = threadSafeList.UnsafeGetInner().ToList();
+				}
+				lock (this)
+				{
+					_inner.AddRange(items);
 				}
 			}
 			else
@@ -155,19 +157,18 @@ namespace LanreFen.FennoVan.Core.Framework
 
 		public IEnumerable<TR> Select<TR>(Func<T, TR> selector)
 		{
-			// The LINQ query is deferred, so it runs over the inner list after the lock is
-			// released, not inside it.
-			lock (this) { return _inner.Select(selector); }
+			// The LINQ query is run to a list inside the lock, so the result is a snapshot.
+			lock (this) { return _inner.Select(selector).ToList(); }
 		}
 
 		public IEnumerable<T> Where(Func<T, bool> predicate)
 		{
-			lock (this) { return _inner.Where(predicate); }
+			lock (this) { return _inner.Where(predicate).ToList(); }
 		}
 
 		public IEnumerable<TC> OfType<TC>()
 		{
-			lock (this) { return _inner.OfType<TC>(); }
+			lock (this) { return _inner.OfType<TC>().ToList(); }
 		}
 
 		public T First()
