@@ -42,6 +42,11 @@ namespace LanreFen.FennoVan.Core.Framework
 
 		private bool _wasDisposed;
 
+		/// <summary>
+		/// Count of ForceConsumption requests, guarded by lock (this).
+		/// </summary>
+		private long _forceRequests;
+
 
 		/// <param name="queue">Queue from which the processor will process</param>
 		/// <param name="processor">The processor</param>
@@ -74,6 +79,7 @@ namespace LanreFen.FennoVan.Core.Framework
 				// Reset before signalling the queue, so the consumer's next Set after this point
 				// releases the waiting caller.
 				_awaitForcedConsumptionEvent.Reset();
+				_forceRequests++;
 				_queue.ForceConsumption();
 			}
 
@@ -117,9 +123,17 @@ namespace LanreFen.FennoVan.Core.Framework
 			// waiter. Both signalled returns the lowest index, so killing wins.
 			while( WaitHandle.WaitAny(events) == 1 )
 			{
+				long requestsSeen = -1;
 				try
 				{
-					var data = _queue.DequeueAll();
+					List<T> data;
+					// Counted together with the dequeue, so a request counted here has its items
+					// in this batch, and a later one wakes the queue for another pass.
+					lock (this)
+					{
+						requestsSeen = _forceRequests;
+						data = _queue.DequeueAll();
+					}
 					// The processor may receive an empty list after a forced consumption.
 					_processor.ProcessData(data);
 				}
@@ -132,10 +146,10 @@ namespace LanreFen.FennoVan.Core.Framework
 				finally
 				{
 					// Runs even after a failure, so a caller blocked in ForceConsumption is always
-					// released after the next pass.
+					// released after a pass that began after its request.
 					lock (this)
 					{
-						if (_awaitForcedConsumptionEvent.IsSet == false)
+						if (_awaitForcedConsumptionEvent.IsSet == false && requestsSeen == _forceRequests)
 							_awaitForcedConsumptionEvent.Set();
 					}
 				}
