@@ -21,7 +21,7 @@ namespace LanreFen.FennoVan.Core.Framework
 			_delegateType = callback.GetType();
 		}
 
-		public bool IsAlive => _weakReference.IsAlive;
+		public bool IsAlive => _method.IsStatic || _weakReference.IsAlive;
 
 		private Delegate TryGetDelegate()
 		{
