@@ -23,7 +23,7 @@ namespace LanreFen.FennoVan.Core.Math {
             // Every component is divided by the length. For (3,0,4) the length is 5, which gives
             // (0.6,0,0.8).
             var lenSq = (x * x) + (y * y) + (z * z);
-            if(lenSq < 0) {
+            if(lenSq <= 0) {
                 return;
             }
             var len = BfMath.Sqrt(lenSq);
