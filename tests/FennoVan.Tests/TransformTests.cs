@@ -42,5 +42,15 @@ namespace FennoVan.Tests
             Assert.Equal(20, link.D, 9);
             Assert.Equal(-0.7, link.Theta, 9);
         }
+
+        [Fact]
+        public void ClosestPointsOfParallelLinesLieAcrossFromEachOther()
+        {
+            var axis = new NormalVector(1, 0, 0);
+            var pair = Point.ClosestPointsBetweenLines(new Point(0, 0, 0), axis, new Point(10, 5, 0), axis);
+
+            Assert.Equal(0, pair[0].DistanceToPoint(new Point(0, 0, 0)), 9);
+            Assert.Equal(0, pair[1].DistanceToPoint(new Point(0, 5, 0)), 9);
+        }
     }
 }

@@ -689,9 +689,9 @@ namespace LanreFen.FennoVan.Core.Math
             {
                 // The lines are parallel
                 pnt1 = p1;
-                // For parallel lines the pair is anchored at p1. t2 comes from DistanceAlongLine,
-                // which is unsigned, so pnt2 always lies on the +axis2 side of p2.
-                t2 = pnt1.DistanceAlongLine(p2, axis2);
+                // For parallel lines the pair is anchored at p1. t2 is the signed position of
+                // p1's projection along axis2, measured from p2.
+                t2 = (double)((pnt1 - p2) * axis2);
             } 
             else
             {
@@ -1110,8 +1110,8 @@ namespace LanreFen.FennoVan.Core.Math
         /// <returns>Returns a new point instance.</returns>
         public static Point operator -(double a, Point b)
         {
-            // The result is b minus a, taken per component, not a minus b.
-            return new Point(b._x - a, b._y - a, b._z - a);
+            // The result is a minus b, taken per component.
+            return new Point(a - b._x, a - b._y, a - b._z);
         }
 
         /// <summary>
