@@ -124,7 +124,7 @@ namespace UI.Navigation.Wpf.Views.Tree
 				if (item == null) return;
 				GridViewRow row = (GridViewRow)TreeView.ItemContainerGenerator.ContainerFromItem(item);
 				if (row == null) return;
-				newCell = (GridViewCell)row.Cells.First();
+				newCell = (GridViewCell)row.Cells.FirstOrDefault();
 				if (newCell == null) return;
 			}
 
@@ -158,7 +158,8 @@ namespace UI.Navigation.Wpf.Views.Tree
 		{
 			// Clicks that hit no row, and are not Ctrl-clicks or made while a context menu holds a
 			// selection context, finish the edit and clear the selection.
-			if (VisualTreeHelper.HitTest(this, e.GetPosition(this))?.VisualHit.GetType() != typeof(TreeListViewRow) && _viewModel.Facade != null)
+			DependencyObject hit = VisualTreeHelper.HitTest(this, e.GetPosition(this))?.VisualHit;
+			if (!(hit is TreeListViewRow) && hit?.ParentOfType<TreeListViewRow>() == null && _viewModel.Facade != null)
 			{
 				if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
 					return;
