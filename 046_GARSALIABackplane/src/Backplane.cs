@@ -544,7 +544,7 @@ namespace GARSALIA.Backplane
 
             // An empty or missing line list clears the last scan line instead of keeping a stale
             // one.
-            var lastScan = pak?.data?.cloudData?.Lines?.Last();
+            var lastScan = pak?.data?.cloudData?.Lines?.LastOrDefault();
             if (lastScan == null)
             {
                 inst.LastScanLine = null;
@@ -694,7 +694,7 @@ namespace GARSALIA.Backplane
 
         private static bool UpdateScan(InstrumentConnector connector, Measurement data)
         {
-            var lastline = data?.cloudData?.Lines?.Last();
+            var lastline = data?.cloudData?.Lines?.LastOrDefault();
             var newScanFrame = lastline?.scannerFrame;
             var inst = connector?.BuildingInstrument;
             if (lastline == null || newScanFrame == null || inst == null) return false;
