@@ -36,8 +36,8 @@ namespace GARSALIA.Meshing.Reshaper
             return true;
         }
         /// <summary>
-        /// The result is built into a local object, and the projected argument is left unchanged;
-        /// only the bool reaches the caller.
+        /// The result is written into the projected argument; the bool reports whether a point
+        /// was placed on the mesh.
         /// </summary>
         public bool MeshProjectPoint(NVector point, PointAndNormal projected,CancellationTokenSource cancelToken = null)
         {
@@ -67,7 +67,7 @@ namespace GARSALIA.Meshing.Reshaper
             {
                 return false;
             }
-            PointAndNormal pointAndNormal = new PointAndNormal();
+            PointAndNormal pointAndNormal = projected;
             pointAndNormal.point = new NVector(proj[0].X, proj[0].Y, proj[0].Z);
             pointAndNormal.normal = new NUnitVector(proNm[0].X, proNm[0].Y, proNm[0].Z);
             return true;
