@@ -653,7 +653,7 @@ namespace GARSALIA.Meshing.Reshaper
 
                     // Roundslot chooses both the fitting call and the SlotType recorded on the
                     // result below.
-                    if (Roundslot == false)
+                    if (Roundslot == true)
                     {
                         try
                         {
