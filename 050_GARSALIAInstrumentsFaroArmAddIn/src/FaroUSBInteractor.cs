@@ -189,9 +189,8 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                     // A unit scale of 25.4 is set on the arm; 25.4 is the number of millimetres
                     // per inch.
                     faroArm.SetUnitScale(deviceHandle, 25.4);
-                    // The getter argument is DOF itself, so DOF stays at 7 unless it is changed
-                    // elsewhere.
-                    faroArm.GetNumberOfJoints(DOF);
+                    // DOF is read from the arm before the model lookup below uses it.
+                    DOF = faroArm.GetNumberOfJoints(deviceHandle);
                     modelStr = GetArmModelFromSerial(sn);
                     // The arm's reference dialog is enabled with option 2.
                     faroArm.EnableReferenceDlg(deviceHandle, 2);
