@@ -43,6 +43,8 @@ namespace LanreFen.A2M.API.Model
             if(feature == null)
                 return;
 
+            _isValid = feature.IsValid;
+
             foreach (Primitive primitive in feature.Primitives)
             {
                 MetrologyItem nominalPrimitive;
