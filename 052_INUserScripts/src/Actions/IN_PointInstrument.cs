@@ -50,7 +50,8 @@ namespace IN_UserScripts.Actions
             var inst = Instrument?.Object?.GetToy() as Instrument;
             if (inst == null) return null;
 
-            // Point is not checked here, so a null Point reaches GetNVector unguarded.
+            // An unset Point also yields no command.
+            if (this.Point == null) return null;
             return new PointInstrumentCommand(this.Facade, inst, this.Point.GetNVector());
         }
     }
