@@ -28,9 +28,9 @@ namespace IN_UserScripts.Actions
         static ObjectFactory()
         {
             Type generic = typeof(IN_DataTyped<>);
-            // Behavior wrappers match only this one closed generic form, so its first argument is
-            // always GenericConstructionBehaviorViewModel.
-            Type behGeneric = typeof(IN_BehaviorTyped<GenericConstructionBehaviorViewModel,IConstructionBehaviorSettingsViewModel>);
+            // Behavior wrappers derive from this generic definition; its first argument is the
+            // behavior view model type.
+            Type behGeneric = typeof(IN_BehaviorTyped<,>);
 
             var types = from type in Assembly.GetAssembly(typeof(IN_Data)).GetTypes()
                         where !type.IsAbstract
@@ -57,7 +57,7 @@ namespace IN_UserScripts.Actions
         static Type IsSubclassOfRawGeneric(Type generic, Type toCheck)
         {
             // Walks up the base chain and returns the first closed type built from the given
-            // definition, or null. A closed definition, like behGeneric, never matches, because
+            // definition, or null. A closed definition never matches, because
             // GetGenericTypeDefinition returns an open type.
             while (toCheck != null)
             {
@@ -113,8 +113,11 @@ namespace IN_UserScripts.Actions
         {
             if (toWrap != null)
             {
-                if (_dataObjectsLookup.TryGetValue(toWrap.GetType(), out var type))
-                    return Activator.CreateInstance(type, toWrap) as IN_ConstructionBehavior<TConstructionBehaviorSettingsVm>;
+                // A wrapper typed for other settings (e.g. IN_LineBehavior asked for as the general
+                // settings type) does not fit, so the generic wrapper is used then.
+                if (_dataObjectsLookup.TryGetValue(toWrap.GetType(), out var type) &&
+                    Activator.CreateInstance(type, toWrap) is IN_ConstructionBehavior<TConstructionBehaviorSettingsVm> typed)
+                    return typed;
                 else
                     return new IN_ConstructionBehavior<TConstructionBehaviorSettingsVm>(toWrap, Activator.CreateInstance(toWrap.ConstructionBehavior.GetType()) as GARSALIA.Data.Metrology.ConstructionBehavior);
             }
