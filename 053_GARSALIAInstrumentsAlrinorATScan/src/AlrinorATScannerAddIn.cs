@@ -303,6 +303,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 inputConnectionAttributes.Serialize();
                 SavedConnectionAttributes.SetEqualTo(inputConnectionAttributes);  // save connection attributes
             }
+            else
+            {
+                conStatus.hudStat = hudStatusType.warning;
+                conStatus.generalStatusMsg = "Invalid IP address";
+                return false;
+            }
             // model check
             string ds = new string(inputConnectionAttributes.modelID.Where(char.IsDigit).ToArray());
             string ds2 = new string(AlrinorMF.Tkr.ProductName.Where(char.IsDigit).ToArray());
@@ -2327,6 +2333,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
         public void StartAutoStopTimer()
         {
             minMotionDistance = 50.0;
+            autoStopTimer.Elapsed -= new ElapsedEventHandler(OnAutoStopTimer);
             autoStopTimer.Elapsed += new ElapsedEventHandler(OnAutoStopTimer);
             autoStopTimer.Interval = 2500;//  2.5 seconds=2500 milliseconds, 
             autoStopTimer.Enabled = true;

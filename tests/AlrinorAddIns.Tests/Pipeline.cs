@@ -57,6 +57,19 @@ namespace GARSALIA.Instruments.Tests
             return view;
         }
 
+        /// <summary>Connects a tracker add-in to the IP address typed in, the way the host does.</summary>
+        internal static bool ConnectAt(string addInName, string modelId, string ip, out StatusChangedEventArgs status)
+        {
+            MonoDispatcherShim.Ensure();
+            var view = Pipeline.Load(addInName);
+            HostAddInWrapper.EstablishIsolationSafeguards(view, MafIsolation.InAppDomain, Pipeline.Root, Pipeline.Root);
+            view.RegisterConnectionEventHandler(new Statuses());
+            view.InitializeAddInToHostCommunication(n => { });
+            var attributes = view.GetConnectionParameters(modelId);
+            ((IPAddressConnectionParameter)attributes.parameters[0]).ipAddress = ip;
+            return view.Connect(attributes, out _, out status);
+        }
+
         public override void OnPowerSourceInfo(PowerSource ps) { }
         public override void OnConnectionAttributesChanged(ConnectionAttributes attributes) { }
         public override void OnPopUIwithOkButton(InstrumentAction contents, string okButtonLabel) { }

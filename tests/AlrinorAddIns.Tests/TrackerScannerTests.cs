@@ -30,6 +30,13 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
+        public void Refuses_an_address_that_does_not_parse()
+        {
+            Assert.False(Statuses.ConnectAt("Alrinor ATS600", "Alrinor ATS600", "192.168.0.", out var status));
+            Assert.Equal("Invalid IP address", status.generalStatusMsg);
+        }
+
+        [Fact]
         public void Measures_the_reflector_the_beam_is_locked_on()
         {
             var view = Statuses.ConnectSimulator("Alrinor ATS600", "Alrinor ATS600", out _);
