@@ -685,7 +685,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
             eSearchWaiting = procWaitStatus.pw_waiting;
             try
             {
-                RunTkrFindTarget();
+                if (!RunTkrFindTarget())
+                {
+                    eSearchWaiting = procWaitStatus.pw_donefail;
+                    _hostEventHandler.OnTargetSearchCompleted(false);
+                    return false;
+                }
             }
             catch (Exception)
             {
