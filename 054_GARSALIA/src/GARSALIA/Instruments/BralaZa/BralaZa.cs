@@ -287,6 +287,8 @@ namespace GARSALIA.Instruments.BralaZa
 
             // A return of 0 only means the connect task was accepted; its result arrives later
             // through taskDelegateMethod.
+            connectTaskIdReceived = false;
+            ResetAPITaskID();
             retVal = dev.ConnectFunc(delObj);
 
             if (retVal == 0)
@@ -295,7 +297,6 @@ namespace GARSALIA.Instruments.BralaZa
                 // Possibly wait to get connection task ID.
                 if (connectTaskIdReceived == false)
                 {
-                    ResetAPITaskID();
                     WaitForAPITaskID(retVal, BrivoRio.APIDEVICE_TASK.APIDEVICE_CONNECT);
                 }
 
@@ -331,6 +332,8 @@ namespace GARSALIA.Instruments.BralaZa
 
                 // The 100 ms poll begins only after a successful connect. It runs on a thread-pool
                 // thread, not the UI thread.
+                rtdTimer.Dispose();
+                rtdTimer = new System.Timers.Timer();
                 rtdTimer.Elapsed += OnRTDTimedEvent;
                 rtdTimer.Interval = 100;
                 rtdTimer.Start();
