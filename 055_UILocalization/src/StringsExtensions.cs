@@ -17,7 +17,7 @@ namespace UI.Localization {
         {
             //Generate a list of all our string resources, so that we can do reverse lookup.
             //IOW - to allow asking for our string resources, either by their key or their value.
-            var rs = Strings.ResourceManager?.GetResourceSet(CultureInfo.InvariantCulture, Globals.InUnitTest, true);
+            var rs = Strings.ResourceManager?.GetResourceSet(CultureInfo.InvariantCulture, !Globals.InUnitTest, true);
             if (rs != null) //Might be null in some unit tests, if we never have the need to translate any strings.
             {
                 // Each entry maps a resource key to its invariant-culture text; the map is
