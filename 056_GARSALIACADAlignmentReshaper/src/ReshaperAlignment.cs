@@ -514,7 +514,7 @@ namespace GARSALIA.CADAlignment.Reshaper
         }
 
         /// <summary>
-        /// Unlike the other fits, this method does not dispose its scan clouds, and it needs
+        /// This method disposes its scan clouds before returning, and it needs
         /// residuals to be at least four times the scan count.
         /// </summary>
         public bool DoMultiScanAlignment(List<NPoint>[] scans, List<NScalingTransform> trans, double offSurfaceFilterForPreciseAlign, double[] residuals, CancellationTokenSource cancelToken)
@@ -526,6 +526,7 @@ namespace GARSALIA.CADAlignment.Reshaper
             {
                 if (cloud == null)
                 {
+                    DisposeScanClouds(clouds);
                     return false;
                 }
             }
@@ -561,12 +562,14 @@ namespace GARSALIA.CADAlignment.Reshaper
             }
             catch(Exception ex) {
                 logger.Error(string.Format("CAUGHT: DoMultiScanAlignment: {0} ", ex) );
+                DisposeScanClouds(clouds);
                 return false;
             }
 
             if (ret != 0)
             {
                 logger.Debug("Precise Scan Registration Failed");
+                DisposeScanClouds(clouds);
                 return false;
             }
 
@@ -579,6 +582,7 @@ namespace GARSALIA.CADAlignment.Reshaper
             // Convert all the matrices
             if (matrices.Count() != clouds.Count)
             {
+                DisposeScanClouds(clouds);
                 return false;
             }
 
@@ -608,8 +612,23 @@ namespace GARSALIA.CADAlignment.Reshaper
                 trans.Add(!newTrans);
             }
 
+            DisposeScanClouds(clouds);
             return true;
 
+        }
+
+        /// <summary>
+        /// Releases the kernel clouds created for each scan.
+        /// </summary>
+        private static void DisposeScanClouds(List<MGCloud> clouds)
+        {
+            foreach (MGCloud cloud in clouds)
+            {
+                if (cloud != null)
+                {
+                    cloud.Dispose();
+                }
+            }
         }
 
 #region IDisposable Members
