@@ -104,6 +104,8 @@ namespace GARSALIA.Fitting.Geometry
             double radius = this.typedNominal.Radius;
             if (projectionPlaneInWorld == null)
                 radius = radius + this.radialOffset + this.radialBandWidth;
+            else
+                radius = radius + this.radialTol;
             // Radius 10 gives a half height of 1 + 3 = 4, covering the depth bands above and
             // below.
             double halfHeight = depthOffset + depthBandWidth;
