@@ -133,7 +133,7 @@ namespace GARSALIA.Fitting.Geometry
                 double mean = axialError.Average();
                 foreach (double err in axialError)
                 {
-                    if (Math.Abs(err - mean) < limitErr)
+                    if (Math.Abs(err - mean) <= limitErr)
                     {
                         if (axMax < err) { axMax = err; }
                         if (axMin > err) { axMin = err; }
@@ -300,12 +300,15 @@ namespace GARSALIA.Fitting.Geometry
                 }
 
                 UnitsProfile convertUnits = new UnitsProfile();
-                // Zeroes each point's radial offset in place, so later fits on the same points see
-                // no offset even if the setting changes back.
+                // Zeroes each point's radial offset in place for the provider fits; the saved values
+                // are put back once the provider fits are done.
+                List<double> savedOffsets = null;
                 if (IgnoreOffset == true)
                 {
+                    savedOffsets = new List<double>();
                     foreach (FitPoint vdp in points)
                     {
+                        savedOffsets.Add(vdp.offsetRadial);
                         vdp.offsetRadial = 0;
                     }
                 }
@@ -338,6 +341,7 @@ namespace GARSALIA.Fitting.Geometry
                         }
                         if (FitSuccessful == false || outputGeom == null)
                         {
+                            RestoreRadialOffsets(savedOffsets);
                             return false;
                         }
                         measuredOutsideFlipped = true;
@@ -345,6 +349,7 @@ namespace GARSALIA.Fitting.Geometry
                     }
                     else
                     {
+                        RestoreRadialOffsets(savedOffsets);
                         return FitSuccessful;
                     }
                 }
@@ -362,6 +367,7 @@ namespace GARSALIA.Fitting.Geometry
                         SetParamsFromGeometry(outputGeom);
                     }
                 }
+                RestoreRadialOffsets(savedOffsets);
 
                 // flip the normal if we don't like it.
                 NUnitVector desiredPlaneDirection = GetDesiredPlaneDirection(this.normal);
@@ -444,6 +450,19 @@ namespace GARSALIA.Fitting.Geometry
             }
             // Fallback for values outside the enum.
             return CircleFitMethod.LeastSquares;
+        }
+
+        private void RestoreRadialOffsets(List<double> savedOffsets)
+        {
+            if (savedOffsets == null)
+            {
+                return;
+            }
+            int i = 0;
+            foreach (FitPoint vdp in points)
+            {
+                vdp.offsetRadial = savedOffsets[i++];
+            }
         }
 
         public override void SetParamsFromGeometry(GeometryBase geomIn)
