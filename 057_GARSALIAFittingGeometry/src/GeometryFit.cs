@@ -397,10 +397,12 @@ namespace GARSALIA.Fitting.Geometry
 
             if (FitSuccessful)
             {
-                // A second validation after any flips; failure returns false but leaves
-                // FitSuccessful true and the statistics from a previous run untouched.
+                // A second validation after any flips; failure marks the fit and its
+                // statistics as not valid and returns false.
                 if (ValidateGeometry() == false)
                 {
+                    FitSuccessful = false;
+                    StatisticsValid = false;
                     return false;
                 }
 
