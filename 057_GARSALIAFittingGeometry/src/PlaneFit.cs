@@ -80,7 +80,7 @@ namespace GARSALIA.Fitting.Geometry
             var reverseNormal = ReverseFinalPlaneNormal;
             // Errors are compared in the reported sign convention, so a reversed normal swaps
             // which point counts as minimum or maximum.
-            var pointErrors = points.Select(p => reverseNormal ? -p.error : p.error).ToList();
+            var pointErrors = points.Select(p => p.error).ToList();
 
             var minError = pointErrors.Min();
             var maxError = pointErrors.Max();
@@ -88,7 +88,7 @@ namespace GARSALIA.Fitting.Geometry
 
             // Subtracting the extreme error moves the plane onto that point. For example, errors
             // of -0.02..0.05 with MaxPoint give localD -= 0.05, leaving errors from -0.07 to 0.
-            localD -= extremeError;
+            localD -= reverseNormal ? -extremeError : extremeError;
             var e = new double[points.Count];
             // Re-evaluate so per-point errors, probe compensation and statistics match the shifted
             // plane.
