@@ -31,7 +31,7 @@ namespace GARSALIA.Fitting.Geometry
         #region Extraction Parameters
         /// <summary>
         /// When set, the plane fit is skipped and this plane supplies the slot normal, and the
-        /// bounding box gets no XY margin.
+        /// bounding box gets only a radialTol XY margin.
         /// </summary>
         public Plane projectionPlaneInWorld;
         public double radialOffset = 0.1;
@@ -75,6 +75,13 @@ namespace GARSALIA.Fitting.Geometry
                 double xyMargin = radialOffset + radialBandWidth;
                 xHalfSize += xyMargin;
                 yHalfSize += xyMargin;
+            }
+            else
+            {
+                // Edge points up to radialTol outside the nominal outline are still needed by the
+                // edge fit.
+                xHalfSize += radialTol;
+                yHalfSize += radialTol;
             }
             // Depth covers the deepest edge band used by the thick fit, offset plus band on each
             // side of the slot plane.
