@@ -96,9 +96,9 @@ namespace GARSALIA.Fitting.Geometry
             }
 
             FitSuccessful = gfp.DoSlotFit(geom, geom.SlotType, !MeasuredOutside, points, SlotFitMethod.LeastSquares, SlotFitType.Slot2D, units, out var slot);
-            if (FitSuccessful && slot != null)
+            if (FitSuccessful)
             {
-                if (!slot.ValidateGeometry())
+                if (slot == null || !slot.ValidateGeometry())
                     FitSuccessful = false;
             }
 
@@ -138,7 +138,9 @@ namespace GARSALIA.Fitting.Geometry
             if (!auto && AutoSetMeasuredOutsideIfNeeded())
             {
                 slotGeom.InwardPositiveNormals = !MeasuredOutside;
-                FitSuccessful = gfp.DoSlotFit(slotGeom, slotGeom.SlotType, !MeasuredOutside, points, SlotFitMethod.LeastSquares, SlotFitType.Slot2D, units, out slot);
+                // The first slot was fitted for the other side, so a failed re-fit fails the fit.
+                var rerunSuccessful = gfp.DoSlotFit(slotGeom, slotGeom.SlotType, !MeasuredOutside, points, SlotFitMethod.LeastSquares, SlotFitType.Slot2D, units, out slot);
+                FitSuccessful = rerunSuccessful && slot != null && slot.ValidateGeometry();
                 if (FitSuccessful)
                     slotGeom.Set(slot);
             }
