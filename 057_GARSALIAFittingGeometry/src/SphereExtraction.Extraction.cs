@@ -22,9 +22,9 @@ namespace GARSALIA.Fitting.Geometry
 
         protected override BoundingBox GetBoundingBoxInNominal()
         {
-            // A cube of side twice the nominal radius around the centre; points beyond one radius
-            // on any axis are dropped.
-            double margin = typedNominal.Radius;
+            // A cube of side twice the nominal radius plus tolerance around the centre; points beyond
+            // one radius plus the extraction tolerance on any axis are dropped.
+            double margin = typedNominal.Radius + Math.Abs(ExtractionTolerance);
             NVector boundingMax = new NVector(margin, margin, margin);
             var boundingMin = new NVector(boundingMax);
             boundingMin.Reverse();
