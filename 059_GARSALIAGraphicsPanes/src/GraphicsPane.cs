@@ -339,6 +339,7 @@ namespace GARSALIA.GraphicsPanes
 				(_filteredObjects.Count > 0))
 			{
 				object foundOb = null;
+				var obsToDrop = new List<object>();
 
 				foreach (var obToRemove in obs)
 				{
@@ -353,12 +354,12 @@ namespace GARSALIA.GraphicsPanes
 					}
 
 					//
-					//  if we found the matching object by reference compare, break out of this loop.
+					//  if we found the matching object by reference compare, mark it to be dropped.
 					//
 					if (foundOb != null)
 					{
-						_filteredObjects.Remove(foundOb);
-						break;
+						obsToDrop.Add(foundOb);
+						foundOb = null;
 					}
 				}
 
@@ -369,7 +370,8 @@ namespace GARSALIA.GraphicsPanes
 				var newFilteredObjects = new List<object>();
 				foreach (var ob in _filteredObjects)
 				{
-					newFilteredObjects.Add(ob);
+					if (!obsToDrop.Contains(ob))
+						newFilteredObjects.Add(ob);
 				}
 				SetObjectFilter(newFilteredObjects);
 			}
@@ -385,7 +387,7 @@ namespace GARSALIA.GraphicsPanes
 			//
 			//  return a copy rather than the original object, so it can't be modified.
 			//
-			return new HashSet<object>(_filteredObjects);
+			return (_filteredObjects == null) ? null : new HashSet<object>(_filteredObjects);
 		}
 
 
@@ -487,7 +489,7 @@ namespace GARSALIA.GraphicsPanes
 			//  make a copy of the data so that if the user does further processing on their
 			//  dataset we don't get hosed.
 			//
-			var validObs = objs.Where(o => o != null);
+			var validObs = objs.Where(o => o != null).ToList();
 			if (!validObs.Any())
 				return;
 
@@ -504,7 +506,7 @@ namespace GARSALIA.GraphicsPanes
 			//  make a copy of the data so that if the user does further processing on their
 			//  dataset we don't get hosed.
 			//
-			var validObs = objs.Where(o => o != null);
+			var validObs = objs.Where(o => o != null).ToList();
 			if (!validObs.Any())
 				return;
 
@@ -1428,7 +1430,7 @@ namespace GARSALIA.GraphicsPanes
 		{
 			if (obs != null)
 			{
-				var objs = obs.Where(o => o != null);
+				var objs = obs.Where(o => o != null).ToList();
 				if (objs.Any())
 				{
 					obs = objs;
@@ -1441,7 +1443,7 @@ namespace GARSALIA.GraphicsPanes
 
 			if (spheres != null)
 			{
-				var objs = spheres.Where(o => o != null);
+				var objs = spheres.Where(o => o != null).ToList();
 				if (objs.Any())
 				{
 					spheres = objs;
@@ -1492,7 +1494,7 @@ namespace GARSALIA.GraphicsPanes
 		{
 			SubmitRequest(new SetClippingPlanesRequest(this)
 			{
-				ClippingPlanes = clippingPlanes.Where(o => o != null)
+				ClippingPlanes = clippingPlanes.Where(o => o != null).ToList()
 			});
 		}
 

@@ -199,5 +199,21 @@ namespace Graphics3D.Tests
             Assert.True(Called("SetCameraState", fitted));
             facade.Dispose();
         }
+
+        [Fact]
+        public async Task EveryObjectTakenOffTheFilterLeavesIt()
+        {
+            var facade = await NewFacade();
+            var paneVm = new GraphicsPaneViewModel(facade, true, GraphicViewRole.CrossSection, CrossSectionCutToyViewModel.DefaultCrossSectionGraphicSettings());
+            var (_, factory, _) = RecordingProvider();
+            var pane = AddPane(facade, paneVm, factory);
+            object a = new object(), b = new object(), c = new object();
+            pane.SetObjectFilter(new[] { a, b, c });
+
+            pane.RemoveFromObjectFilter(new[] { a, b });
+
+            Assert.Equal(new[] { c }, pane.GetObjectFilter());
+            facade.Dispose();
+        }
     }
 }
