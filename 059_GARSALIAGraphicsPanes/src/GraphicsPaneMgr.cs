@@ -58,9 +58,12 @@ namespace GARSALIA.GraphicsPanes
 
         public IEnumerable<IGraphicsPane> GetPanes()
         {
-            // Returns the live set without copying it or taking the lock, so callers see later
-            // adds and removes.
-            return _panes;
+            // Returns a copy of the set taken under the lock, so callers can enumerate it while
+            // panes are added or removed.
+            lock (_panes)
+            {
+                return _panes.ToList();
+            }
         }
 
         public void Accept(IGraphicsPane graphicsPane, IGraphicsPaneMgr currentOwner)
