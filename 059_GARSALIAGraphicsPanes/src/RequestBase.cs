@@ -81,9 +81,12 @@ namespace GARSALIA.GraphicsPanes
 						}
 					} // (end if autoscale lookup)
 					else {
-						// This path calls GetAllEntities on the tracked set directly, so the pane
-						// must return a set for every object passed in.
-						ogEntsList.AddRange( this.Pane.GetTrackedGraphicsEntitiesForObject(il).GetAllEntities().ToList() );
+						// This path calls GetAllEntities on the tracked set directly, skipping
+						// objects the pane has no tracked graphics for.
+						var tges = this.Pane.GetTrackedGraphicsEntitiesForObject(il);
+						if (tges != null) {
+							ogEntsList.AddRange( tges.GetAllEntities().ToList() );
+						}
 					} // (end else normal lookup)
 				} // (end foreach ob id)
 			} // (end if obs != null)
