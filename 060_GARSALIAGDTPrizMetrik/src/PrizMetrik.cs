@@ -416,9 +416,8 @@ namespace GARSALIA.GDT.PrizMetrik
 					lines.Add("// ERROR: " + sub);
 			}
 
-			// Throws if SetEvalResults was never called, because _evalResults stays null while the
-			// earlier lines guard it with ?. only.
-			string gdtResultsStr = _evalResults.ToString();
+			// Empty if SetEvalResults was never called, because _evalResults then stays null.
+			string gdtResultsStr = _evalResults?.ToString() ?? string.Empty;
 			// Puts each transform part on its own commented line so the generated .cs file still
 			// compiles when the multi-line text is pasted in.
 			gdtResultsStr = gdtResultsStr.Replace("EvalTransform: ", "\n// EvalTransform:          ");
