@@ -35,7 +35,7 @@ namespace UI.BusinessLogic.Prompting
         {
             IEnumerable<Toy> theToys = toys();
             // The panel view model exists only after the properties pane is opened, so it is
-            // opened first; LoadItems below relies on it being set by then.
+            // opened first; opening may not create it at once, hence the null-conditional below.
             if (Facade.PropertyPanelViewModel == null)
             {
                 GarsaliaLightVmBase.Injector.GetInstance<IWorkspaceManager>().OpenPanel(PaneType.PropertyMap);
@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.Prompting
             // Toys that have no wrapping view model are dropped rather than passed to the panel as
             // null.
             var vms = theToys.Select(toy => Facade.WaitForToyToBeWrapped(toy)).Where(vm => vm != null).ToList();
-            Facade.PropertyPanelViewModel.LoadItems(vms);
+            Facade.PropertyPanelViewModel?.LoadItems(vms);
         }
     }
 }
