@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.Commands
                 // Runs once the new toy has a view model, which may be after this method returns.
                 Facade.OnToyWrapped(createMeshCommand.NewToy, vm =>
                 {
-                    Facade.PropertyPanelViewModel.LoadItems(vm.Yield());
+                    Facade.PropertyPanelViewModel?.LoadItems(vm.Yield());
                 });
             }
             else
