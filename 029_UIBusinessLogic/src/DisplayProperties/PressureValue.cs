@@ -46,7 +46,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			}
 		}
 
-		public override double RawDisplayValue => DisplayValue.Value.GetValueOrDefault();
+		public override double RawDisplayValue => (DisplayValue?.Value).GetValueOrDefault();
 
 		public override double BuildingValue => DisplayValue != null ? GetDataSourceValue(DisplayValue) : 0;
 
