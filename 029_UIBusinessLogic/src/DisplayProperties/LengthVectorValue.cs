@@ -59,8 +59,8 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesX = value;
                 RaisePropertyChanged("RepresentsDifferentValuesX");
                 RaisePropertyChanged(nameof(BindableText));
-                // Only the X flag raises RepresentsDifferentValues, even though Y and Z also feed
-                // that combined getter. Bindings to it are not refreshed when only Y or Z changes.
+                // Each component flag raises RepresentsDifferentValues, since all three feed that
+                // combined getter.
                 RaisePropertyChanged("RepresentsDifferentValues");
             }
         }
@@ -79,6 +79,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesY = value;
                 RaisePropertyChanged("RepresentsDifferentValuesY");
                 RaisePropertyChanged(nameof(BindableText2));
+                RaisePropertyChanged("RepresentsDifferentValues");
             }
         }
 
@@ -96,6 +97,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesZ = value;
                 RaisePropertyChanged("RepresentsDifferentValuesZ");
                 RaisePropertyChanged(nameof(BindableText3));
+                RaisePropertyChanged("RepresentsDifferentValues");
             }
         }
 
