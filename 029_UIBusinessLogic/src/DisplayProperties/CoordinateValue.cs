@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.DisplayProperties
             {
                 _representsDifferentValuesX = value;
                 RaisePropertyChanged(nameof(RepresentsDifferentValuesX));
-                // Only the X setter raises RepresentsDifferentValues; Y and Z changes do not.
+                // Each component setter raises RepresentsDifferentValues.
                 RaisePropertyChanged(nameof(BindableText));
                 RaisePropertyChanged(nameof(RepresentsDifferentValues));
             }
@@ -56,6 +56,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesY = value;
                 RaisePropertyChanged(nameof(RepresentsDifferentValuesY));
                 RaisePropertyChanged(nameof(BindableText2));
+                RaisePropertyChanged(nameof(RepresentsDifferentValues));
             }
         }
 
@@ -67,6 +68,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 _representsDifferentValuesZ = value;
                 RaisePropertyChanged(nameof(RepresentsDifferentValuesZ));
                 RaisePropertyChanged(nameof(BindableText3));
+                RaisePropertyChanged(nameof(RepresentsDifferentValues));
             }
         }
         public override bool HasFocus
