@@ -241,7 +241,8 @@ namespace UI.BusinessLogic.DisplayProperties
 					throw new ArgumentException();
 			}
 			// Note that the text returned is the parsed number rather than the raw expression.
-			return num1.Value.IsEqualWithinTolerance(rhsValue) ? null : num1.ToString();
+			// With edits pending, an entry equal to the committed value still replaces them.
+			return !HasUncommittedChanges && num1.Value.IsEqualWithinTolerance(rhsValue) ? null : num1.ToString();
 		}
 
 		public Func<IMultiPanel> Panel { get; }
