@@ -119,11 +119,11 @@ namespace UI.BusinessLogic.ViewModels.Toys
             if (internalConstruction != null)
                 uhh.Add(internalConstruction);
 
-            // The bucket is asked without the guard, so it starts its own walk, and this
-            // construction is no longer on that walk's path.
+            // The bucket is asked with the same guard, so its walk sees this construction on
+            // the path.
             var bucket = Facade.ViewModelForToy(Toy.GetInputBucket());
             if (bucket != null)
-                uhh.UnionWith(bucket.GraphicItemsIAffect());
+                uhh.UnionWith(bucket.GraphicItemsIAffect(safety));
 
             // Pop must match the Push above on every path that gets past the cycle check, or later
             // walks see this node as still being visited.
