@@ -167,8 +167,9 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
                 _LastGeoComResult = 0;
                 _deviceInitTimer.Interval = 100;
-                // The handler is attached on each successful Connect, so connecting again on the
-                // same instance adds it once more.
+                // The handler is removed before it is attached, so connecting again on the same
+                // instance still runs it once.
+                _deviceInitTimer.Elapsed -= new ElapsedEventHandler(OnDeviceClassTimedEvent);
                 _deviceInitTimer.Elapsed += new ElapsedEventHandler(OnDeviceClassTimedEvent);
                 _deviceInitTimer.AutoReset = false;
                 _deviceInitTimer.Start();
