@@ -152,7 +152,7 @@ namespace UI.WpfCore.Controls
             {
                 var row = ReportItems.Items.OfType<ICubbyViewModel>().FirstOrDefault(c => c.Equals((CubbyViewModel) value));
                 if (row == null) return;
-                var cell = (ReportItems.ItemContainerGenerator.ContainerFromItem(row) as GridViewRow)?.Cells.First() as GridViewCell;
+                var cell = (ReportItems.ItemContainerGenerator.ContainerFromItem(row) as GridViewRow)?.Cells.FirstOrDefault() as GridViewCell;
                 if (cell == null) return;
                 cell.IsInEditMode = true;
             }
