@@ -1631,10 +1631,10 @@ namespace GARSALIA.Instruments.BralaZa
                             if (firstLoopPosSet == false)
                             { 
                                 // The loop closes when a later point comes within loopIncSpace of
-                                // the first one, after more than two points. loopPtsTaken is not
-                                // reset here.
+                                // the first one, after more than two points.
                                 firstPosForLoop = tempVec;
                                 firstLoopPosSet = true;
+                                loopPtsTaken = 0;
                             }
                             else
                             {
