@@ -1464,6 +1464,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 							{
 								firstPosForLoop = lastPos;
 								firstLoopPosSet = true;
+								loopPtsTaken = 0;
 							}
 							else if (loopPtsTaken > 2 && (lastPos - firstPosForLoop).Length() <= loopCloseDistance)
 							{
