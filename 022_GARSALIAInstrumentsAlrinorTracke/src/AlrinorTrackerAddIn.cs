@@ -550,6 +550,12 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     SavedConnectionAttributes.SetEqualTo(inputConnectionAttributes);
                 }
             }
+            else
+            {
+                conStatus.hudStat = hudStatusType.error;
+                conStatus.generalStatusMsg = "Invalid IP address";
+                return false;
+            }
             // Only the digits of both names are compared. Example: "Alrinor AT960 Laser Tracker"
             // gives 960, which must equal the digits of ProductName. If either name has no digits
             // the parse fails, and the substring check below is used instead.
@@ -2604,13 +2610,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 logger.Debug("WaitForNextMeasPacketSendAndSendProbingStopped Exception..." + ex.Message);
             }
         }
-        /// <summary>
-        /// Each call adds OnAutoStopTimer to Elapsed again, so the handler runs once for every time
-        /// the timer has been started.
-        /// </summary>
         public void StartAutoStopTimer()
         {
             minMotionDistance = 50.0;
+            autoStopTimer.Elapsed -= OnAutoStopTimer;
             autoStopTimer.Elapsed += OnAutoStopTimer;
             autoStopTimer.Interval = 2500; //miliseconds
             autoStopTimer.Enabled = true;

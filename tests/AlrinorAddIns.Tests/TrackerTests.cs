@@ -29,6 +29,13 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
+        public void Refuses_an_address_that_does_not_parse()
+        {
+            Assert.False(Statuses.ConnectAt(AddIn, "Alrinor AT960", "192.168.0.", out var status));
+            Assert.Equal("Invalid IP address", status.generalStatusMsg);
+        }
+
+        [Fact]
         public void Measures_the_reflector_the_beam_is_locked_on()
         {
             var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
