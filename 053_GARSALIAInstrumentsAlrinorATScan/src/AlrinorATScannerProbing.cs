@@ -566,7 +566,7 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                                 sTarg.planarOffset = bp.TipCompensation.BallRadius.Value;
                                 sTarg.lastSelected = false;
                             }
-                            if (AlrinorMF.Tkr.Targets.Selected.ToString().Equals(sTarg.name))
+                            if (null != AlrinorMF.Tkr.Targets.Selected && AlrinorMF.Tkr.Targets.Selected.ToString().Equals(sTarg.name))
                             {
                                 sTarg.lastSelected = true;
                                 foundLastSelected = true;
