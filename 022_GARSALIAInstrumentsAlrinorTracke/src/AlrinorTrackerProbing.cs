@@ -564,7 +564,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                                 sTarg.planarOffset = bp.TipCompensation.BallRadius.Value;
                                 sTarg.lastSelected = false;
                             }
-                            if (AlrinorMF.Tkr.Targets.Selected.ToString().Equals(sTarg.name))
+                            if (null != AlrinorMF.Tkr.Targets.Selected && AlrinorMF.Tkr.Targets.Selected.ToString().Equals(sTarg.name))
                             {
                                 sTarg.lastSelected = true;
                                 foundLastSelected = true;

@@ -36,6 +36,15 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
+        public void Lists_the_targets_while_the_beam_is_broken()
+        {
+            var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
+            LMF.Tracker.Connection.Open.Last().BreakBeamByHand();
+            Assert.Contains("B-ProbeB-Probe", view.GetProbingInterface().GetSelectableTargets().targets.Select(t => t.name));
+            view.Disconnect();
+        }
+
+        [Fact]
         public void Measures_the_reflector_the_beam_is_locked_on()
         {
             var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
