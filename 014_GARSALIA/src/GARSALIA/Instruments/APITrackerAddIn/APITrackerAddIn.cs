@@ -262,6 +262,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 
             SendHUDStatusMsgwGenStatStrg(hudStatusType.information, "Connecting and Performing Accessory Search...");
             int ret = -1;
+            ResetAPITaskID();
             OnMainThread(() =>
             {
                 return ret = dev.ConnectFunc(delObj);
@@ -299,6 +300,8 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 }
 				// should be ready to go here.
 
+				rtdTimer.Dispose();
+				rtdTimer = new System.Timers.Timer();
 				rtdTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnRTDTimedEvent);
 				rtdTimer.Interval = 100; // update every 100 milliseconds
 				rtdTimer.Start();
@@ -468,8 +471,7 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 				if (missedConsecutiveRTInfoIterations > 100)
 				{
 					rtdTimer.Stop();
-					// After Dispose the timer cannot be restarted, so a later Connect on this same
-					// instance would need a new timer.
+					// After Dispose the timer cannot be restarted; a later Connect makes a new one.
 					rtdTimer.Dispose();
 					missedConsecutiveRTInfoIterations = 0;
 					SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Tracker Connection Lost!");
