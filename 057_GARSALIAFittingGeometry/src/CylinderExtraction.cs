@@ -40,7 +40,7 @@ namespace GARSALIA.Fitting.Geometry
 
         protected override BoundingBox GetBoundingBoxInNominal()
         {
-            double radius = typedNominal.Radius;
+            double radius = typedNominal.Radius + this.ExtractionTolerance;
             return new BoundingBox(new NPoint(-radius, -radius, edgeLinearOffset),
                                    new NPoint(radius, radius, typedNominal.Length - edgeLinearOffset));
         }
