@@ -37,7 +37,7 @@ namespace GARSALIA.Fitting.Geometry
         {
             // Radius taken at the far end of the trimmed range, where it is largest, assuming the
             // cone widens away from the vertex.
-            double radius = this.typedNominal.GetRadiusAtDistanceFromVertex(typedNominal.Length - edgeLinearOffset);
+            double radius = this.typedNominal.GetRadiusAtDistanceFromVertex(typedNominal.Length - edgeLinearOffset) + this.ExtractionTolerance;
             return new BoundingBox(new NPoint(-radius, -radius, this.edgeLinearOffset),
                                    new NPoint(radius, radius, typedNominal.Length - this.edgeLinearOffset));
         }
