@@ -337,10 +337,10 @@ namespace GARSALIA.Fitting.Geometry
 
             UnitsProfile profile = new UnitsProfile();
 
+            // The offsets are zeroed on the points only for the provider fits and put back after.
+            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
             if (IgnoreOffset)
             {
-                // This clears offsetRadial on the point objects themselves, so the zero persists
-                // after this fit.
                 foreach (var pnt in points)
                 {
                     pnt.offsetRadial = 0.0;
@@ -369,6 +369,8 @@ namespace GARSALIA.Fitting.Geometry
                     SetParamsFromGeometry(result);
                 }
             }
+            for (int i = 0; i < savedOffsets?.Count; i++)
+                points[i].offsetRadial = savedOffsets[i];
 
             if (FitSuccessful)
             {
