@@ -70,6 +70,8 @@ namespace GARSALIA.Fitting.Geometry
             hint.InwardPositiveNormals = !MeasuredOutside;
 
             UnitsProfile convertUnits = new UnitsProfile();
+            // The offsets are zeroed on the points only for the provider fits and put back after.
+            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
             if (IgnoreOffset == true)
             {
                 foreach (FitPoint vdp in points)
@@ -86,6 +88,8 @@ namespace GARSALIA.Fitting.Geometry
                                                out outputGeom);
             if (FitSuccessful == false)
             {
+                for (int i = 0; i < savedOffsets?.Count; i++)
+                    points[i].offsetRadial = savedOffsets[i];
                 return FitSuccessful;
             }
             coneGeom.Set(outputGeom);
@@ -106,6 +110,8 @@ namespace GARSALIA.Fitting.Geometry
                     coneGeom.Set(outputGeom);
                 }
             }
+            for (int i = 0; i < savedOffsets?.Count; i++)
+                points[i].offsetRadial = savedOffsets[i];
 
             if (FitSuccessful == true)
             {
