@@ -67,8 +67,8 @@ namespace GARSALIA.Fitting.Geometry
             UnitsProfile unitsProfile = new UnitsProfile();
             Ellipse e;
             NUnitVector norm;
-            // Zeroing offsetRadial changes the points themselves, so the offsets stay zero for any
-            // later fit on the same points.
+            // The offsets are zeroed on the points only for the provider fits and put back after.
+            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
             if (IgnoreOffset)
             {
                 //just kill any offset.  
@@ -79,7 +79,11 @@ namespace GARSALIA.Fitting.Geometry
             FitSuccessful = provider.DoEllipseFit(buildOn, !MeasuredOutside, points, EllipseFitMethod.LeastSquares,
                 unitsProfile, out e);
             if (!FitSuccessful)
+            {
+                for (int i = 0; i < savedOffsets?.Count; i++)
+                    points[i].offsetRadial = savedOffsets[i];
                 return FitSuccessful;
+            }
             this.ellipseGeom.Set(e);
 
 
@@ -93,6 +97,8 @@ namespace GARSALIA.Fitting.Geometry
                 if (FitSuccessful)
                 { ellipseGeom.Set(e); }
             }
+            for (int i = 0; i < savedOffsets?.Count; i++)
+                points[i].offsetRadial = savedOffsets[i];
             //-----------------------------------
 
             normal = ellipseGeom.GetDirection();
