@@ -85,8 +85,8 @@ namespace GARSALIA.Fitting.Geometry
             var geom = new Slot(slotGeom) { InwardPositiveNormals = !MeasuredOutside };
             var units = new UnitsProfile();
 
-            // Zeroing offsetRadial changes the shared point data, so it stays zero for any later
-            // fit on these points.
+            // The offsets are zeroed on the points only for the provider fits and put back after.
+            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
             if (IgnoreOffset)
             {
                 //The customer did not apply offset when it made the original measurements (likely the DMIS logic didn't account for
@@ -121,13 +121,19 @@ namespace GARSALIA.Fitting.Geometry
                     }
 
                     if (!FitSuccessful || slot == null)
+                    {
+                        for (int i = 0; i < savedOffsets?.Count; i++)
+                            points[i].offsetRadial = savedOffsets[i];
                         return false;
+                    }
 
                     auto = true;
                     logger.Info($"Automatically switched in/out offset to avoid slot fit failure. MeasOutside = {MeasuredOutside}");
                 }
                 else
                 {
+                    for (int i = 0; i < savedOffsets?.Count; i++)
+                        points[i].offsetRadial = savedOffsets[i];
                     return FitSuccessful;
                 }
             }
@@ -144,6 +150,8 @@ namespace GARSALIA.Fitting.Geometry
                 if (FitSuccessful)
                     slotGeom.Set(slot);
             }
+            for (int i = 0; i < savedOffsets?.Count; i++)
+                points[i].offsetRadial = savedOffsets[i];
 
             // Match the slot normal to the requested direction, flipping the frame and the cached
             // normal together.
