@@ -65,6 +65,8 @@ namespace GARSALIA.Fitting.Geometry
             var gOrigin = new Torus(torusGeom) { InwardPositiveNormals = !MeasuredOutside };
             var units = new UnitsProfile();
 
+            // The offsets are zeroed on the points only for the provider fits and put back after.
+            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
             if (IgnoreOffset)
             {
                 //The customer did not apply offset when it made the original measurements (likely the DMIS logic didn't account for
@@ -78,7 +80,11 @@ namespace GARSALIA.Fitting.Geometry
 
             //once we run the algorythm, should verify that the measured way is on the correct side of the torus
             if (!FitSuccessful)
+            {
+                for (int i = 0; i < savedOffsets?.Count; i++)
+                    points[i].offsetRadial = savedOffsets[i];
                 return FitSuccessful;
+            }
 
             torusGeom.Set(torus);
 
@@ -92,6 +98,8 @@ namespace GARSALIA.Fitting.Geometry
                 if (FitSuccessful)
                     torusGeom.Set(torus);
             }
+            for (int i = 0; i < savedOffsets?.Count; i++)
+                points[i].offsetRadial = savedOffsets[i];
 
             if (FitSuccessful)
             {
