@@ -239,7 +239,9 @@ namespace UI.BusinessLogic.Bindables.Instruments
             var nextProfileName = Strings.New_Tooling;
             while (toolingDefinitions.Select(t => t.ToolingDefinition.ProfileName).Contains(nextProfileName))
             {
-                nextProfileName = nextProfileName.IncrementName();
+                // A name IncrementName cannot increment is given a trailing "1" to start that pattern.
+                string incremented = nextProfileName.IncrementName();
+                nextProfileName = incremented == nextProfileName ? nextProfileName + "1" : incremented;
             }
 
             return nextProfileName;
