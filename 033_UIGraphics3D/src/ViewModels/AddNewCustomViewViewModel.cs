@@ -29,7 +29,11 @@ namespace UI.Graphics3D.ViewModels
             // Appends suffixes via IncrementName until the name is free, so the dialog opens with
             // a default that already passes the name validation.
             while (IsNameInUse(_viewName))
-                _viewName = _viewName.IncrementName();
+            {
+                // A name IncrementName cannot increment is given a trailing "1" to start that pattern.
+                string incremented = _viewName.IncrementName();
+                _viewName = incremented == _viewName ? _viewName + "1" : incremented;
+            }
         }
 
         private bool IsNameInUse(string proposedName)
