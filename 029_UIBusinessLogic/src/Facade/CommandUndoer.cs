@@ -165,17 +165,11 @@ namespace UI.BusinessLogic.Facade
                                 return;
                             }
 
-                            if (!_undos.Contains(item))
-                            {
-                                whenDone();
-                                return;
-                            }
-
                             RaiseChanges();
 
                             try
                             {
-                                if (item == null || !_undos.Any())
+                                if (item == null || !_undos.Contains(item))
                                 {
                                     return;
                                 }
