@@ -54,13 +54,14 @@ namespace UI.BusinessLogic.DisplayProperties
 
             _backingFunctionForCurrentItem = () =>
             {
-                var res = Values.First().SelectedItem;
+                var current = Values.First().SelectedItem;
+                var res = current;
 
                 foreach (var v in Values)
                 {
                     // Any value whose selection differs from the first value's current item makes
                     // the shown selection null.
-                    if (!Values.First().AreEqual(v.SelectedItem, Values.First().SelectedItem))
+                    if (!Values.First().AreEqual(v.SelectedItem, current))
                     {
                         res = null;
                     }
