@@ -63,6 +63,16 @@ namespace GARSALIA.Core
             return name;
         }
 
+        /// <summary>
+        /// The name with its trailing number increased by one, or with "1" appended when it ends with
+        /// no number, so a loop that skips taken names always moves on.
+        /// </summary>
+        public static string IncrementOrStartNumbering(this string name)
+        {
+            string incremented = name.IncrementName();
+            return incremented == name ? name + "1" : incremented;
+        }
+
         /// <summary>The words of a TitleCase name: "ShadedWithEdges" gives Shaded, With, Edges.</summary>
         public static IEnumerable<string> SplitTitleCase(this string text)
         {

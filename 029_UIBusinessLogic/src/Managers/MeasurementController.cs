@@ -729,7 +729,7 @@ namespace UI.BusinessLogic.Managers
 			// so a point never shares a name with a sibling.
 			while (CurrentTargetMeasurementNamesInUse.Contains(NextMeasurementName.ToUpper()))
 			{
-				NextMeasurementName = IncrementOrStartNumbering(NextMeasurementName);
+				NextMeasurementName = NextMeasurementName.IncrementOrStartNumbering();
 			}
 			name = NextMeasurementName;
 			parent = MeasurementParent;
@@ -868,15 +868,7 @@ namespace UI.BusinessLogic.Managers
 				NextMeasurementName = _measurementTarget is CloudBundle ? FirstScanPassName : FirstPointName;
 				return;
 			}
-			while (CurrentTargetMeasurementNamesInUse.Contains(NextMeasurementName.ToUpper())) NextMeasurementName = IncrementOrStartNumbering(NextMeasurementName);
-		}
-
-		// IncrementName leaves a name without a trailing number unchanged, so such a name is given
-		// a trailing "1" to start that pattern; otherwise a taken name would loop forever.
-		private static string IncrementOrStartNumbering(string name)
-		{
-			string incremented = name.IncrementName();
-			return incremented == name ? name + "1" : incremented;
+			while (CurrentTargetMeasurementNamesInUse.Contains(NextMeasurementName.ToUpper())) NextMeasurementName = NextMeasurementName.IncrementOrStartNumbering();
 		}
 
 		void MakeNewFeatureAndSetAsMeasurementTarget()

@@ -101,8 +101,7 @@ namespace UI.BusinessLogic.Managers
             {
                 // IncrementName only changes names that follow the standard pattern, so a name it
                 // cannot increment is given a trailing "1" to start that pattern.
-                string incremented = NextFeatureName.IncrementName();  //Will auto-increment if "standard" e.g. "Pin1"
-                NextFeatureName = incremented == NextFeatureName ? NextFeatureName + "1" : incremented;
+                NextFeatureName = NextFeatureName.IncrementOrStartNumbering();  //Will auto-increment if "standard" e.g. "Pin1"
             }
 
             string next = NextFeatureName;

@@ -29,11 +29,7 @@ namespace UI.Graphics3D.ViewModels
             // Appends suffixes via IncrementName until the name is free, so the dialog opens with
             // a default that already passes the name validation.
             while (IsNameInUse(_viewName))
-            {
-                // A name IncrementName cannot increment is given a trailing "1" to start that pattern.
-                string incremented = _viewName.IncrementName();
-                _viewName = incremented == _viewName ? _viewName + "1" : incremented;
-            }
+                _viewName = _viewName.IncrementOrStartNumbering();
         }
 
         private bool IsNameInUse(string proposedName)

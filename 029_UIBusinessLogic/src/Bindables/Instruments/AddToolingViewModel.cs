@@ -239,9 +239,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
             var nextProfileName = Strings.New_Tooling;
             while (toolingDefinitions.Select(t => t.ToolingDefinition.ProfileName).Contains(nextProfileName))
             {
-                // A name IncrementName cannot increment is given a trailing "1" to start that pattern.
-                string incremented = nextProfileName.IncrementName();
-                nextProfileName = incremented == nextProfileName ? nextProfileName + "1" : incremented;
+                nextProfileName = nextProfileName.IncrementOrStartNumbering();
             }
 
             return nextProfileName;
