@@ -452,19 +452,6 @@ namespace GARSALIA.Fitting.Geometry
             return CircleFitMethod.LeastSquares;
         }
 
-        private void RestoreRadialOffsets(List<double> savedOffsets)
-        {
-            if (savedOffsets == null)
-            {
-                return;
-            }
-            int i = 0;
-            foreach (FitPoint vdp in points)
-            {
-                vdp.offsetRadial = savedOffsets[i++];
-            }
-        }
-
         public override void SetParamsFromGeometry(GeometryBase geomIn)
         {
             ComputeDataCentroidIfNeeded();

@@ -88,8 +88,7 @@ namespace GARSALIA.Fitting.Geometry
                                                out outputGeom);
             if (FitSuccessful == false)
             {
-                for (int i = 0; i < savedOffsets?.Count; i++)
-                    points[i].offsetRadial = savedOffsets[i];
+                RestoreRadialOffsets(savedOffsets);
                 return FitSuccessful;
             }
             coneGeom.Set(outputGeom);
@@ -110,8 +109,7 @@ namespace GARSALIA.Fitting.Geometry
                     coneGeom.Set(outputGeom);
                 }
             }
-            for (int i = 0; i < savedOffsets?.Count; i++)
-                points[i].offsetRadial = savedOffsets[i];
+            RestoreRadialOffsets(savedOffsets);
 
             if (FitSuccessful == true)
             {

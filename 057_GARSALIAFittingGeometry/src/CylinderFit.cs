@@ -369,8 +369,7 @@ namespace GARSALIA.Fitting.Geometry
                     SetParamsFromGeometry(result);
                 }
             }
-            for (int i = 0; i < savedOffsets?.Count; i++)
-                points[i].offsetRadial = savedOffsets[i];
+            RestoreRadialOffsets(savedOffsets);
 
             if (FitSuccessful)
             {

@@ -80,8 +80,7 @@ namespace GARSALIA.Fitting.Geometry
                 unitsProfile, out e);
             if (!FitSuccessful)
             {
-                for (int i = 0; i < savedOffsets?.Count; i++)
-                    points[i].offsetRadial = savedOffsets[i];
+                RestoreRadialOffsets(savedOffsets);
                 return FitSuccessful;
             }
             this.ellipseGeom.Set(e);
@@ -97,8 +96,7 @@ namespace GARSALIA.Fitting.Geometry
                 if (FitSuccessful)
                 { ellipseGeom.Set(e); }
             }
-            for (int i = 0; i < savedOffsets?.Count; i++)
-                points[i].offsetRadial = savedOffsets[i];
+            RestoreRadialOffsets(savedOffsets);
             //-----------------------------------
 
             normal = ellipseGeom.GetDirection();

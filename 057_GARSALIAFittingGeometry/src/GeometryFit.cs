@@ -113,6 +113,19 @@ namespace GARSALIA.Fitting.Geometry
         /// </summary>
         public List<FitPoint> points = new List<FitPoint>();
 
+        /// <summary>Puts back the radial offsets saved before a fit zeroed them for IgnoreOffset; null does nothing.</summary>
+        protected void RestoreRadialOffsets(List<double> savedOffsets)
+        {
+            if (savedOffsets == null)
+            {
+                return;
+            }
+            int i = 0;
+            foreach (FitPoint vdp in points)
+            {
+                vdp.offsetRadial = savedOffsets[i++];
+            }
+        }
 
         /// <summary>
         /// Was the geometry fit successful?

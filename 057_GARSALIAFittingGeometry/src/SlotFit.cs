@@ -122,8 +122,7 @@ namespace GARSALIA.Fitting.Geometry
 
                     if (!FitSuccessful || slot == null)
                     {
-                        for (int i = 0; i < savedOffsets?.Count; i++)
-                            points[i].offsetRadial = savedOffsets[i];
+                        RestoreRadialOffsets(savedOffsets);
                         return false;
                     }
 
@@ -132,8 +131,7 @@ namespace GARSALIA.Fitting.Geometry
                 }
                 else
                 {
-                    for (int i = 0; i < savedOffsets?.Count; i++)
-                        points[i].offsetRadial = savedOffsets[i];
+                    RestoreRadialOffsets(savedOffsets);
                     return FitSuccessful;
                 }
             }
@@ -150,8 +148,7 @@ namespace GARSALIA.Fitting.Geometry
                 if (FitSuccessful)
                     slotGeom.Set(slot);
             }
-            for (int i = 0; i < savedOffsets?.Count; i++)
-                points[i].offsetRadial = savedOffsets[i];
+            RestoreRadialOffsets(savedOffsets);
 
             // Match the slot normal to the requested direction, flipping the frame and the cached
             // normal together.

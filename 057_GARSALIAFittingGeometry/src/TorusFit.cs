@@ -81,8 +81,7 @@ namespace GARSALIA.Fitting.Geometry
             //once we run the algorythm, should verify that the measured way is on the correct side of the torus
             if (!FitSuccessful)
             {
-                for (int i = 0; i < savedOffsets?.Count; i++)
-                    points[i].offsetRadial = savedOffsets[i];
+                RestoreRadialOffsets(savedOffsets);
                 return FitSuccessful;
             }
 
@@ -98,8 +97,7 @@ namespace GARSALIA.Fitting.Geometry
                 if (FitSuccessful)
                     torusGeom.Set(torus);
             }
-            for (int i = 0; i < savedOffsets?.Count; i++)
-                points[i].offsetRadial = savedOffsets[i];
+            RestoreRadialOffsets(savedOffsets);
 
             if (FitSuccessful)
             {
