@@ -16,7 +16,7 @@ namespace UI.Shell.Tests
 		[Fact]
 		public void EveryCursorHasACaseAndEveryCursorFileIsInTheProgramsResources()
 		{
-			var source = File.ReadAllText(Path.Combine(Path.GetDirectoryName(ThisFile()), "..", "..", "020_UI", "src", "WpfCore", "Controls", "CursorManager.xaml.cs"));
+			var source = File.ReadAllText(Path.Combine(Path.GetDirectoryName(ThisFile()), "..", "..", "UI.WpfCore", "src", "WpfCore", "Controls", "CursorManager.xaml.cs"));
 
 			// GetCursor throws for a value it has no case for; the callers can pass any member
 			var cases = Regex.Matches(source, @"case SaCursors\.(\w+):").Cast<Match>().Select(m => m.Groups[1].Value);
