@@ -291,8 +291,8 @@ namespace GARSALIA.CAD.HOOPSExchange
                         logger.Info($"ImportCADFile: file units={units}");
 
                         var hpscadModel = importNotifier.GetCADModel();
-                        var units2 = UnitsFromString(units);
-                        if (units2 == CADModelUnits.Unknown)
+                        var modelUnits = UnitsFromString(units);
+                        if (modelUnits == CADModelUnits.Unknown)
                         {
                             wasUnknownType = true;
                             try
@@ -301,7 +301,7 @@ namespace GARSALIA.CAD.HOOPSExchange
                                 // A null callback throws here and falls into the millimeter
                                 // default below.
                                 var unitsPrompt = preferredCadModelUnitsInUnitTypeUnknown.Invoke();
-                                units2 = unitsPrompt.Units;
+                                modelUnits = unitsPrompt.Units;
                                 if (unitsPrompt.Canceled)
                                 {
                                     logger.Trace($"ImportCADFile: user canceled the CAD import during the unitless prompt");
@@ -317,13 +317,13 @@ namespace GARSALIA.CAD.HOOPSExchange
                                 logger.Error($"ImportCADFile: exception while invoking callback to get unknown units preference, {ex.Message}", ex);
                                 // Without a prompt result the model is still created, in
                                 // millimeters.
-                                units2 = CADModelUnits.Millimeter; // backup default
-                                logger.Warn($"ImportCADFile: unable to ask for unknown units, will default to {units2}");
+                                modelUnits = CADModelUnits.Millimeter; // backup default
+                                logger.Warn($"ImportCADFile: unable to ask for unknown units, will default to {modelUnits}");
                             }
 
 
                         }
-                        cadModel = new HOOPSCADModel(fileName, units2, hpscadModel);
+                        cadModel = new HOOPSCADModel(fileName, modelUnits, hpscadModel);
                     }
                 }
 

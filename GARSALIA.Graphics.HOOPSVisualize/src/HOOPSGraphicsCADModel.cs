@@ -290,8 +290,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             }            
 
             // Copies the view's visibility settings onto this segment.
-            _graphicsProvider.ViewKey.ShowVisibility(out VisibilityKit obj);
-            SegKey.SetVisibility(obj);
+            _graphicsProvider.ViewKey.ShowVisibility(out VisibilityKit visibilityKit);
+            SegKey.SetVisibility(visibilityKit);
 
             try
             {
@@ -381,24 +381,24 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             {
                 foreach (StyleKey styleSrcKey in styles!)
                 {
-                    string[]? array = null;
+                    string[]? styleConditions = null;
                     if (styleSrcKey.ShowSource(out Style.Type type, out SegmentKey info, out string s))
                     {
                         if (type == Style.Type.Segment)
                         {
-                            info.ShowConditions(out array);
+                            info.ShowConditions(out styleConditions);
                         }
                         else
                         {
                             if (_importedView.GetSegmentKey()!.GetPortfolioControl()!.ShowTop(out PortfolioKey style) && style.ShowNamedStyleDefinition(s, out NamedStyleDefinition definition))
                             {
-                                definition.GetSource()!.ShowConditions(out array);
+                                definition.GetSource()!.ShowConditions(out styleConditions);
                             }
                         }
                     }
-                    if (array != null)
+                    if (styleConditions != null)
                     {
-                        foreach (string item in array)
+                        foreach (string item in styleConditions)
                         {
                             conditions.Add(item);
                         }

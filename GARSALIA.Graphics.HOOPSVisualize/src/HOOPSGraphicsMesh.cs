@@ -96,19 +96,19 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             // back.
             if (Specular == SpecularType.Low)
             {
-                segKey.GetMaterialMappingControl().ShowFrontFaceMaterial(out var type, out var kit, out var num);
+                segKey.GetMaterialMappingControl().ShowFrontFaceMaterial(out var type, out var kit, out var value);
                 kit.SetSpecular(new RGBAColor(0f, 0f, 0f, 1f));
                 segKey.GetMaterialMappingControl().SetFrontFaceMaterial(kit);
-                segKey.GetMaterialMappingControl().ShowBackFaceMaterial(out type, out kit, out num);
+                segKey.GetMaterialMappingControl().ShowBackFaceMaterial(out type, out kit, out value);
                 kit.SetSpecular(new RGBAColor(0f, 0f, 0f, 1f));
                 segKey.GetMaterialMappingControl().SetBackFaceMaterial(kit);
             }
             else if (Specular == SpecularType.Default)
             {
-                segKey.GetMaterialMappingControl().ShowFrontFaceMaterial(out var type, out var kit, out var num);
+                segKey.GetMaterialMappingControl().ShowFrontFaceMaterial(out var type, out var kit, out var value);
                 kit.SetSpecular(new RGBAColor(0.35f, 0.35f, 0.35f, 1f));
                 segKey.GetMaterialMappingControl().SetFrontFaceMaterial(kit);
-                segKey.GetMaterialMappingControl().ShowBackFaceMaterial(out type, out kit, out num);
+                segKey.GetMaterialMappingControl().ShowBackFaceMaterial(out type, out kit, out value);
                 kit.SetSpecular(new RGBAColor(0.35f, 0.35f, 0.35f, 1f));
                 segKey.GetMaterialMappingControl().SetBackFaceMaterial(kit);
             }
@@ -175,14 +175,14 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             {
                 return 0;
             }
-            int num = 0;
+            int faceCount = 0;
             // Each face is stored as a count followed by that many indices. For example,
             // [3,0,1,2,3,2,3,0] holds 2 faces, with i taking the values 0 and 4.
             for (int i = 0; i < mesh.Faces.Count; i += mesh.Faces[i] + 1)
             {
-                num++;
+                faceCount++;
             }
-            return num;
+            return faceCount;
         }
 
         /// <summary>

@@ -241,10 +241,10 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
             // Drag length is scaled by 100 over the display scale so the turn speed is the same on
             // high-DPI screens.
-            float num = 100 / (float)_graphicsProvider.GetContainer().DisplayScaleFactor;
+            float dragScale = 100 / (float)_graphicsProvider.GetContainer().DisplayScaleFactor;
             Vector diff = endPoint - startPoint;
 
-            float length = (float)diff.Length() * num;
+            float length = (float)diff.Length() * dragScale;
 
             // A zero cross product means the two sphere points are parallel and there is no axis
             // to turn about.

@@ -288,9 +288,9 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Multiplies the transforms on the stack, outermost first, into a (identity for an empty stack).
+    /// Multiplies the transforms on the stack, outermost first, into result (identity for an empty stack).
     /// </summary>
-    internal static void GetCombinedTransform(A3DMatrix4x4* a, List<A3DMatrix4x4> transformStack)
+    internal static void GetCombinedTransform(A3DMatrix4x4* result, List<A3DMatrix4x4> transformStack)
     {
         var r = new double[16];
         r[0] = r[5] = r[10] = r[15] = 1.0;
@@ -305,7 +305,7 @@ internal unsafe partial class Module1
         }
         for (int i = 0; i < 16; i++)
         {
-            a->m_adM[i] = r[i];
+            result->m_adM[i] = r[i];
         }
     }
 }

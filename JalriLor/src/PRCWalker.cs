@@ -57,10 +57,10 @@ partial class PRCWalker : IDisposable
     /// returns that same pointer. Only meaningful during a walk, while the stack holds the
     /// ancestors.
     /// </summary>
-    unsafe public A3DMatrix4x4* GetEffectiveTransform(A3DMatrix4x4* a)
+    unsafe public A3DMatrix4x4* GetEffectiveTransform(A3DMatrix4x4* result)
     {
-        Module1.GetCombinedTransform(a, this.transformStack);
-        return a;
+        Module1.GetCombinedTransform(result, this.transformStack);
+        return result;
     }
 
     /// <summary>
