@@ -127,8 +127,7 @@ namespace GARSALIA.CAD
             }
             tmpIDs.Sort();
             var mstr = string.Join(",", tmpIDs.ToArray());
-            var retVal = base.ToString() + " Feature IDs: " + mstr;
-            return retVal;
+            return base.ToString() + " Feature IDs: " + mstr;
         }
 
 

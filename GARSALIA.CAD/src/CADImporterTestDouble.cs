@@ -37,8 +37,7 @@ namespace GARSALIA.CAD
         public Task ImportFile(string fileName)
         {
             // An already completed task, so awaiting callers continue at once.
-            var task = Task.FromResult(0);
-            return task;
+            return Task.FromResult(0);
         }
 
         #endregion

@@ -108,8 +108,7 @@ namespace GARSALIA.CAD
             // The reciprocal of the CAD-to-profile factor. A zero factor would give infinity. For
             // example, an inch model read in a millimetre profile gives 25.4 from CAD to profile
             // and 1/25.4 back.
-            var retVal = 1 / GetScaleFromCADToUnitsProfile(fromUnits);
-            return retVal;
+            return 1 / GetScaleFromCADToUnitsProfile(fromUnits);
         }
 
         /// <summary>
@@ -119,8 +118,7 @@ namespace GARSALIA.CAD
         {
             // Depends on Units, so Unknown converts as if it were millimetres.
             var cadUnits = GetCADUnitsProfile();
-            var retVal = GARSALIA.Core.UnitOfLength.GetConversionFactor(cadUnits, toUnits);
-            return retVal;
+            return GARSALIA.Core.UnitOfLength.GetConversionFactor(cadUnits, toUnits);
         }
 
         /// <summary>

@@ -146,8 +146,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
     {
       _points.Add(pt);
       _normals.Add(norm);
-      int n = _points.Count() - 1;
-      return n;
+      return _points.Count() - 1;
     }
 
     int AddFacet(int p0, int p1, int p2, int p3)
@@ -158,8 +157,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
       tmpList.Add(p2);
       tmpList.Add(p3);
       _facets.Add(tmpList);
-      int n = _facets.Count() - 1;
-      return n;
+      return _facets.Count() - 1;
     }
 
     void MultiplyBlob()

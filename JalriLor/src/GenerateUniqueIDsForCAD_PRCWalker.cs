@@ -32,8 +32,7 @@ partial class GenerateUniqueIDsForCAD_PRCWalker : PRCWalker
     /// </summary>
     unsafe private string FormatEntityDetails(void* pEntity)
     {
-        var a = "";
-        return a;
+        return "";
     }
 
     /// <summary>
