@@ -68,7 +68,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 Vector size = lc.max - lc.min;
                 // Minimum field diagonal is 0.02% of the scene diagonal; a diagonal of 1000 gives
                 // 0.2.
-                _zoomLimit = (float)size.Length() * 2e-4f;
+                _zoomLimit = size.Length() * 2e-4f;
             }
             else
             {

@@ -52,7 +52,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
             out_vec = new Vector(in_pt);
 
-            float LengthFromScreenToCenter = (float)out_vec.Length();
+            float LengthFromScreenToCenter = out_vec.Length();
 
             // Check if we are on the "sphere".
             if (LengthFromScreenToCenter > radius)
@@ -244,7 +244,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             float dragScale = 100 / (float)_graphicsProvider.GetContainer().DisplayScaleFactor;
             Vector diff = endPoint - startPoint;
 
-            float length = (float)diff.Length() * dragScale;
+            float length = diff.Length() * dragScale;
 
             // A zero cross product means the two sphere points are parallel and there is no axis
             // to turn about.

@@ -65,8 +65,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             HPS.Vector vec1 = outRight - outLeft;
             HPS.Vector vec2 = outUp - outDown;
 
-            outWidth = (float)vec1.Length();
-            outHeight = (float)vec2.Length();
+            outWidth = vec1.Length();
+            outHeight = vec2.Length();
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             lastCamera.ShowHeight(out _zoomStartFieldHeight);
             lastCamera.ShowWidth(out _zoomStartFieldWidth);
             Vector look = _zoomStartCameraTarget - position;
-            _focalLength = (float)look.Length();
+            _focalLength = look.Length();
             look.Normalize(false, 1e-20f);
             _zoomStartCameraLook = new Point(look);
         }
