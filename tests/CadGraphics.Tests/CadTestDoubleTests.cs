@@ -7,7 +7,7 @@ namespace CadGraphics.Tests
 {
     public class CadTestDoubleTests
     {
-        // The job: 017 imports through the default importer, converts between model and building units
+        // The job: GARSALIA.Data.Metrology imports through the default importer, converts between model and building units
         // and projects points; the doubles answer with a model and empty, unsuccessful projections.
         [Fact]
         public void DefaultProvidersAnswerTheMetrologyCalls()

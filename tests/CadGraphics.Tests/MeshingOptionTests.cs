@@ -5,7 +5,7 @@ namespace CadGraphics.Tests
 {
     public class MeshingOptionTests
     {
-        // The job: 017's mesh maker builds grid settings and hands them to the (default) accumulator;
+        // The job: GARSALIA.Data.Metrology's mesh maker builds grid settings and hands them to the (default) accumulator;
         // the accumulator reuses its work according to how the new settings compare to the old.
         [Fact]
         public void GridSettingsCompareReportsFirstDifferenceInPriorityOrder()
