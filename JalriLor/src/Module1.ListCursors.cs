@@ -100,7 +100,7 @@ internal partial class Module1
     internal static unsafe void ClearStorage(Record16Bytes32* a) => ReleaseStorage((StorageBase*)a);
     internal static unsafe void** IdentityVoidPointer(void** _Val) => _Val;
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool CursorsEqual(Record8Bytes29* a, Record8Bytes29* _Right) => (*(long*)a == *(long*)_Right ? 1 : 0) == 0;
+    internal static unsafe bool CursorsDiffer(Record8Bytes29* a, Record8Bytes29* _Right) => (*(long*)a == *(long*)_Right ? 1 : 0) == 0;
     /// <summary>
     /// Yields the address 32 bytes into the 40-byte node the cursor holds. For example, a node at
     /// 0x1000 gives 0x1020.

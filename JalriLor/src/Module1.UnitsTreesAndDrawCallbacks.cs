@@ -78,11 +78,11 @@ internal unsafe partial class Module1
     internal static unsafe A3DMatrix4x4* ReadPointerValue(Block8_16* a) => *(A3DMatrix4x4**)a;
 
     /// <summary>
-    /// Despite the name, this returns true when the two stored pointers differ. IsSameHm is the
+    /// This returns true when the two stored pointers differ. IsSameHm is the
     /// equality test.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsEqualHm(Block8_03* a, Block8_03* _Right) => *(void**)a != *(void**)_Right;
+    internal static unsafe bool IsNotEqualHm(Block8_03* a, Block8_03* _Right) => *(void**)a != *(void**)_Right;
 
     internal static unsafe Block8_16* CopyPointerToHl(Block24_108* a, Block8_16* b)
     {
@@ -100,7 +100,7 @@ internal unsafe partial class Module1
     /// This returns true when the pointers differ. IsSameHs returns true when they match.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsEqualHs(ShapeNodeIterator* a, ShapeNodeIterator* _Right) => *(void**)a != *(void**)_Right;
+    internal static unsafe bool IsNotEqualHs(ShapeNodeIterator* a, ShapeNodeIterator* _Right) => *(void**)a != *(void**)_Right;
 
     internal static unsafe Block16_96* HeadNodeHu(Record8Bytes12* a) => (Block16_96*)(*(byte**)a + 32L);
 
@@ -108,7 +108,7 @@ internal unsafe partial class Module1
     /// This returns true when the pointers differ. IsSameHw returns true when they match.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsEqualHw(HandleNodeIterator* a, HandleNodeIterator* _Right) => *(void**)a != *(void**)_Right;
+    internal static unsafe bool IsNotEqualHw(HandleNodeIterator* a, HandleNodeIterator* _Right) => *(void**)a != *(void**)_Right;
 
     /// <summary>
     /// Stores the node pointer returned by ijx into b and returns b so calls can be chained.
@@ -731,7 +731,7 @@ internal unsafe partial class Module1
     /// This returns true when the pointers differ. IsEqualMhAlt returns true when they match.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsEqualMh(Block8_11* a, Block8_11* _Right) => *(void**)a != *(void**)_Right;
+    internal static unsafe bool IsNotEqualMh(Block8_11* a, Block8_11* _Right) => *(void**)a != *(void**)_Right;
 
     /// <summary>
     /// The 8-byte step is one A3DPMITextEntry pointer.
