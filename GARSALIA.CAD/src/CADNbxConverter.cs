@@ -166,20 +166,20 @@ namespace GARSALIA.CAD
                             // These are normal-less points that I use default normal, so it needs a unique point
                             if (numPolyPoints == 4)
                             {
-                                // Despite the name, this counts corners without a normal.
-                                int numNormals = 0;
+                                // Counts corners without a normal.
+                                int numMissingNormals = 0;
                                 foreach (int pix in pIndex)
                                 {
                                     if (normals[pix] == null)
                                     {
-                                        numNormals++;
+                                        numMissingNormals++;
                                     }
                                 }
 
                                 NVector howToNormal = new NVector();
 
                                 // Generate a default normal manually, we don't have the needed final normals
-                                if (numNormals == pIndex.Count)
+                                if (numMissingNormals == pIndex.Count)
                                 {
                                     NVector normal = new NVector();
                                     List<int> start = new List<int>()
