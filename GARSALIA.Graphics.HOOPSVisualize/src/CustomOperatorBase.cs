@@ -1347,10 +1347,9 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 										}
 										var compName = string.Join("/", componentDescriptionList);
 
-										// Although named winPos, this is the selection position in
-										// world space.
-										selItem.ShowSelectionPosition(out WorldPoint winPos);
-										var selWindow = winPos.GetNVector();
+										// The selection position in world space.
+										selItem.ShowSelectionPosition(out WorldPoint worldPos);
+										var selPointWorld = worldPos.GetNVector();
 										NUnitVector closestNormalCad = null;
 
 										if (isPart && selIKey is ShellKey)
@@ -1427,11 +1426,11 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 												// Extraction is skipped for a NaN or infinite
 												// position, but the entity is still rebuilt with
 												// null results.
-												if (!double.IsNaN(winPos.x) && !double.IsNaN(winPos.y) && !double.IsNaN(winPos.z) &&
-													!double.IsInfinity(winPos.x) && !double.IsInfinity(winPos.y) && !double.IsInfinity(winPos.z)
+												if (!double.IsNaN(worldPos.x) && !double.IsNaN(worldPos.y) && !double.IsNaN(worldPos.z) &&
+													!double.IsInfinity(worldPos.x) && !double.IsInfinity(worldPos.y) && !double.IsInfinity(worldPos.z)
 												)
 												{
-													extractResults = supermodel.CADModel.ExtractGeometryFromCAD(_graphicsProvider.GraphicsUnitsProfile, winPos.GetNVector(), compName, selectionModeFeatures.GeomExtractSlotSearch);
+													extractResults = supermodel.CADModel.ExtractGeometryFromCAD(_graphicsProvider.GraphicsUnitsProfile, worldPos.GetNVector(), compName, selectionModeFeatures.GeomExtractSlotSearch);
 												}
 												hoCADEntity.EntityInModel = new CADModelEntity(supermodel.CADModel, compName, entityType, extractResults);
 												if (extractResults?.GotGeometry == true && hoCADEntity.OverrideEntity == null)
@@ -1475,7 +1474,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 										CADEdgePoint featureEdgePoint = null;
 										if (isPart && selectionModeFeatures.OnFaceSelectionExtractClosestEdgePoint)
 										{
-											featureEdgePoint = supermodel.CADModel.ExtractClosestEdgePointFromCADFaceSelection(_graphicsProvider.GraphicsUnitsProfile, winPos.GetNVector(), compName);
+											featureEdgePoint = supermodel.CADModel.ExtractClosestEdgePointFromCADFaceSelection(_graphicsProvider.GraphicsUnitsProfile, worldPos.GetNVector(), compName);
 											if (featureEdgePoint != null)
 											{
 												featureEdgePoint = new CADEdgePoint(featureEdgePoint);
@@ -1486,7 +1485,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 										NUnitVector exactNormal = null;
 										if (selectionModeFeatures.SelectedPointAndNormalOnCADModelUseExactGeometry)
 										{
-											var approxExactPointNormal = supermodel.CADModel.GetExactPointAndNormalOnCADFeatureFromApproximation(_graphicsProvider.GraphicsUnitsProfile, winPos.GetNVector(), compName);
+											var approxExactPointNormal = supermodel.CADModel.GetExactPointAndNormalOnCADFeatureFromApproximation(_graphicsProvider.GraphicsUnitsProfile, worldPos.GetNVector(), compName);
 											if (approxExactPointNormal != null)
 											{
 												exactPoint = approxExactPointNormal.Item1;
@@ -1498,7 +1497,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 										// position and normal.
 										if(exactPoint is not null)
 										{
-											selWindow = new NVector(exactPoint);
+											selPointWorld = new NVector(exactPoint);
 										}
 										if (exactNormal is not null)
 										{
@@ -1509,7 +1508,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 										{
 											Entity = supermodel,
 											SubEntity = hoCADEntity,
-											SelectedPointOnModel = selWindow,
+											SelectedPointOnModel = selPointWorld,
 											SelectedNormalOnModel = closestNormalCad,
 											EdgePoint = featureEdgePoint
 										};
