@@ -26,15 +26,15 @@ namespace GARSALIA.CAD
             
             
             var objSpere = lhs as Sphere;
-            var pt = rhs as Sphere;
+            var rhsSphere = rhs as Sphere;
 
             // Spheres match when both the centre distance and the radius difference are below
             // lengthTol.
-            if ((objSpere != null) && (pt != null))
+            if ((objSpere != null) && (rhsSphere != null))
             {
                 retVal = true;
-                var distance = (pt.Frame.GetTranslation() - objSpere.Frame.GetTranslation()).Length();
-                var sizeDelta = Math.Abs(pt.Radius - objSpere.Radius);
+                var distance = (rhsSphere.Frame.GetTranslation() - objSpere.Frame.GetTranslation()).Length();
+                var sizeDelta = Math.Abs(rhsSphere.Radius - objSpere.Radius);
                 // Strict comparison, so a zero tolerance never matches.
                 var isSamePos = distance < lengthTol;
                 var isSameSize = sizeDelta < lengthTol;
