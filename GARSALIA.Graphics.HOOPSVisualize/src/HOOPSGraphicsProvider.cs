@@ -3144,7 +3144,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			}
 
 			var ret = new List<NPoint>();
-			var wStuff = ConvertWorldToWindow(worldPts);
+			var windowPts = ConvertWorldToWindow(worldPts);
 			if (layoutWidth == 0.0 && layoutHeight == 0.0)
 			{
 				// use the hoops drawing area's width and height as the screen space dimension
@@ -3152,7 +3152,7 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 				layoutHeight = Convert.ToSingle(_attachPoint.ActualHeight);
 			}
 
-			foreach (var item in wStuff)
+			foreach (var item in windowPts)
 			{
 				var np = new NPoint();
 				var halfWidth = layoutWidth / 2.0;
