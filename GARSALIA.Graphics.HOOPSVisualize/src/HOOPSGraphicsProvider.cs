@@ -2746,10 +2746,9 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 					// The normal is reversed because the caller's plane normal points into the
 					// half-space that is kept, which is the opposite of HOOPS's sense.
 					n.Reverse(); // we use clip planes in GIS-oriented sense, that the normal points INTO the half space, not OUT...
-					var nn = n;
 					var hpsPl = new HPS.Plane[]
 					{
-						new HPS.Plane(o.GetHPSPoint(), nn.GetHPSVector())
+						new HPS.Plane(o.GetHPSPoint(), n.GetHPSVector())
 					};
 					var cs = new CuttingSectionKit();
 					cs.SetPlanes(hpsPl);
