@@ -1396,12 +1396,10 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 
 		private List<Key> GetRootKeys()
 		{
-			var ret = new List<Key>
+			return new List<Key>
 			{
 				// nothing for now...
 			};
-
-			return ret;
 		}
 
 		public void Init(bool visualEffectsEnabled, UnitsProfile graphicsUnitsProfile)
@@ -2094,9 +2092,8 @@ namespace GARSALIA.Graphics.HOOPSVisualize
 			camKit.ShowTarget(out var tar);
 			camKit.ShowUpVector(out var up);
 			camKit.ShowProjection(out var projType);
-			var retVal = new HOOPSCameraState(width, height, nearLim, pos.GetNVector(), tar.GetNVector(),
+			return new HOOPSCameraState(width, height, nearLim, pos.GetNVector(), tar.GetNVector(),
 				up.GetNUnitVector());
-			return retVal;
 		}
 
 		public CameraState GetCameraState()

@@ -354,7 +354,7 @@ namespace GARSALIA.Graphics
                                                     double nearLimit, NVector position,
                                                     NVector target, NUnitVector upVector)
     {
-      var retVal = new CameraState
+      return new CameraState
         {
           _fieldWidth = fieldWidth,
           _fieldHeight = fieldHeight,
@@ -363,8 +363,6 @@ namespace GARSALIA.Graphics
           _target = new NVector(target),
           _upVector = new NUnitVector(upVector)
         };
-
-      return retVal;
     }
 
     /// <summary>
@@ -402,11 +400,9 @@ namespace GARSALIA.Graphics
 
       //Now override the computed target, and near limit with the value we computed above. Note that despite the name "AsDirect"
       //the free-look calculation is still applied, so some differences may exist between these values.
-      var retVal = new CameraState(
+      return new CameraState(
         InnerGetCameraDirect(fw, fh, nearLimit, outStateTemp.Position, outStateTemp.Target, outStateTemp.UpVector)
         );
-
-      return retVal;
     }
   }
 }
