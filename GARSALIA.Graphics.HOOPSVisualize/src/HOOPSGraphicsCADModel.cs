@@ -382,15 +382,15 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 foreach (StyleKey styleSrcKey in styles!)
                 {
                     string[]? styleConditions = null;
-                    if (styleSrcKey.ShowSource(out Style.Type type, out SegmentKey info, out string s))
+                    if (styleSrcKey.ShowSource(out Style.Type type, out SegmentKey sourceSegment, out string styleName))
                     {
                         if (type == Style.Type.Segment)
                         {
-                            info.ShowConditions(out styleConditions);
+                            sourceSegment.ShowConditions(out styleConditions);
                         }
                         else
                         {
-                            if (_importedView.GetSegmentKey()!.GetPortfolioControl()!.ShowTop(out PortfolioKey style) && style.ShowNamedStyleDefinition(s, out NamedStyleDefinition definition))
+                            if (_importedView.GetSegmentKey()!.GetPortfolioControl()!.ShowTop(out PortfolioKey style) && style.ShowNamedStyleDefinition(styleName, out NamedStyleDefinition definition))
                             {
                                 definition.GetSource()!.ShowConditions(out styleConditions);
                             }
