@@ -334,7 +334,7 @@ namespace UI.BusinessLogic.Commands
             }
 
             // Add the toy to a building - if there's no parent toy supplied, add directly to the root.
-            var allAddedCubby = Building.AddCADModel(ParentToy == null ? (Thing)((Building)Building).Root : ParentToy.GetFirstHolderOfMe(), NewCadToy.Name, NewCadToy);
+            var allAddedCubby = Building.AddCADModel(ParentToy == null ? (Thing)Building.Root : ParentToy.GetFirstHolderOfMe(), NewCadToy.Name, NewCadToy);
             logger.Trace("added CAD to building");
 
             logger.Trace("status: ready");

@@ -66,7 +66,7 @@ namespace UI.BusinessLogic.Commands
                 // The first step creates a group named "<Callouts>1" under the root; its holder
                 // passes the group on to the callout step.
                 var attachPrompt = new AddToyStep<Node>(
-                    () => new CreateGroupCommand(Facade, ((Building)Facade.Building).Root, groupName: $"{Strings.Callouts}1"),
+                    () => new CreateGroupCommand(Facade, Facade.Building.Root, groupName: $"{Strings.Callouts}1"),
                     groupHolder);
 
                 var promptSteps = new System.Collections.Generic.List<IPromptStep> { attachPrompt, new AddCalloutStep(groupHolder) };

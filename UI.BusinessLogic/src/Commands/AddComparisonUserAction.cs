@@ -35,7 +35,7 @@ namespace UI.BusinessLogic.Commands
             Func<List<Toy>> getToys = (() =>
             {
                 // The cast assumes the input bucket is a Thing; any other type throws here.
-                Thing input = (Thing)holder.Toy.GetInputBucket();
+                Thing input = holder.Toy.GetInputBucket();
                 var clouds = input.GetSpecificChildToysAndDrillContainers<CloudToy>();
                 var bundles = input.GetSpecificChildToysAndDrillContainers<CloudBundle>();
                 var toys = new List<Toy>();

@@ -49,7 +49,7 @@ namespace UI.BusinessLogic.Commands
 
                     // The building change queue must catch up before the new item can be wrapped
                     // in a view model and given its bitmap.
-                    await ((IBuildingChangeManager)Facade).WaitForBuildingChangeQueueToCatchUp();
+                    await Facade.WaitForBuildingChangeQueueToCatchUp();
                     // update the new image with the one we created
                     var newImageVm = Facade.WaitForToyToBeWrapped(newDrawingItem) as DrawingAnnotationToyViewModel;
                     var newImageAnnotation = newImageVm?.AnnotationVm as ImageAnnotationViewModel;

@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.Commands
             await DoNestedCommand(copy);
 
             //Add InstView into Actual Bucket
-            var instCmd = new SetMeasurementTargetCommand(Facade, ((IInstrumentToyViewModelBase)(Facade.InstManager.PrimaryHudModel)).Toy, newToy.GetInputBucket(), true, true);
+            var instCmd = new SetMeasurementTargetCommand(Facade, Facade.InstManager.PrimaryHudModel.Toy, newToy.GetInputBucket(), true, true);
             await DoNestedCommand(instCmd);
             
             RequestDirtSweep();

@@ -100,7 +100,7 @@ public class ConnectInstrumentCommand : CommandBase {
                         var mode = pSettings?.SelectedProjectionMode;
                         if (mode != null) {
                             var plane = pSettings?.ProjectionPlane;
-                            ((IHaveProjectionSettings)vm.MeasurementController).SetProjectionSettings(mode.Value, plane);
+                            vm.MeasurementController.SetProjectionSettings(mode.Value, plane);
                         }
 
                         _setMeasurementTargets.Add(new SetMeasurementTargetCommand(Facade, instrument, null, false, false));

@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Commands
             // With no custom name the mesh is called the localized mesh name plus "1", whatever
             // meshes already exist.
             var name = _customName ?? string.Format("{0}{1}", Strings.Mesh, 1);
-            var cubby = (Cubby)Building.AddMeshMaker(Building.Root, name);
+            var cubby = Building.AddMeshMaker(Building.Root, name);
             AddToUndo(cubby);
             var mesh = (MeshMaker)cubby.Data;
 

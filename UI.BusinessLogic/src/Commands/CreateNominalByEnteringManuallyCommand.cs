@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.Commands
                 var nominal = construction.GetNominal();
                 if (nominal != null)
                 {
-                    var holder = ((Toy)nominal).GetFirstHolderOfMe();
+                    var holder = nominal.GetFirstHolderOfMe();
                     cubbies.Add(holder);
                 }
             }

@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.Commands
                     else nominalToy.Transform.Quantize(rounding);
                 }
                 else geo.Quantize(rounding);
-                var setNominalCmd = new SetNominalCommand(Facade, new[] { (Construction)toy }, nominalToy);
+                var setNominalCmd = new SetNominalCommand(Facade, new[] { toy }, nominalToy);
                 await DoNestedCommand(setNominalCmd);
                 _setNominalCmd.Add(setNominalCmd);
             }

@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Commands
 			Facade.ViewModelsAwaitingRestore.Clear();
 			Facade.AddViewModelsToFossilizedLookup( _viewModelsDeleted );
 
-			Building building = (Building)Facade.Building;
+			Building building = Facade.Building;
 			building.UndoDeletion( _deletionTracker );
 
 			await Facade.WaitForBuildingChangeQueueToCatchUp();
@@ -205,7 +205,7 @@ namespace UI.BusinessLogic.Commands
 				await this.DoNestedCommand(this._prepareViewModelsForDeletion);
 			}
 
-			Building building = (Building)this.Facade.Building;
+			Building building = this.Facade.Building;
 			building.PerformDeletion( _deletionTracker );
 
 			UpdateMeasurementCounts();
@@ -438,7 +438,7 @@ namespace UI.BusinessLogic.Commands
 					blockDeletionOfIComputableOutputsInInputList = false
 				};
 
-			DeletionTracker deletionTracker = ((Building)facade.Building).PrepareToDelete( settingsWithoutBlockOption, final );
+			DeletionTracker deletionTracker = facade.Building.PrepareToDelete( settingsWithoutBlockOption, final );
 
 			if ( deletionTracker.cubbiesWhereDeletionWasBlocked.Any() )
 			{
@@ -456,7 +456,7 @@ namespace UI.BusinessLogic.Commands
 			// input node, which was undesirable.  We are going to prevent the top level node, which includes the "master" node
 			// and other additive blocks, from being removed, but we want to allow removal of other hierarchical folders of
 			// the inputlist.  This pruning formula has been designed to deal with this specific use case.
-			List<List<Thing>> allPaths = ((Building)facade.Building).Root.GetSpecificDescendentToys<WorldFrameToy>().First().GetFirstHolderOfMe().GetAllPathsToRoot().ToList();
+			List<List<Thing>> allPaths = facade.Building.Root.GetSpecificDescendentToys<WorldFrameToy>().First().GetFirstHolderOfMe().GetAllPathsToRoot().ToList();
 			// Walks every path from the world frame's first holder up to the root, from the far
 			// end back. Each path stops at its first cubby that is not the first holder of its
 			// toy, so only the unbroken chain of master holders above the world frame is pruned;

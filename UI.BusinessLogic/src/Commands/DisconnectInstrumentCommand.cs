@@ -93,8 +93,8 @@ namespace UI.BusinessLogic.Commands {
                         // and that is what Undo restores.
                         _previousProjPlane = Facade.MeasurementManager.ProjectionSettings.ProjectionPlane;
                         _previousMode = Facade.MeasurementManager.ProjectionSettings.SelectedProjectionMode;
-                        var plane = ((IHaveProjectionSettings)instVm.MeasurementController).ProjectionSettings.ProjectionPlane;
-                        var mode = ((IHaveProjectionSettings)instVm.MeasurementController).ProjectionSettings.SelectedProjectionMode;
+                        var plane = instVm.MeasurementController.ProjectionSettings.ProjectionPlane;
+                        var mode = instVm.MeasurementController.ProjectionSettings.SelectedProjectionMode;
                         Facade.MeasurementManager.SetProjectionSettings(mode, plane);
                     }
                 }

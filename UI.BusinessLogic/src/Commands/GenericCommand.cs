@@ -52,7 +52,7 @@ namespace UI.BusinessLogic.Commands
         /// This cast assumes that every nested command also implements IStatusMessage.
         /// </summary>
         public override int? ProgressIndicatorDelay => GetNestedCommand() != null ?
-            ((IStatusMessage)GetNestedCommand()).ProgressIndicatorDelay :
+            GetNestedCommand().ProgressIndicatorDelay :
             base.ProgressIndicatorDelay;
 
         public override IUpdateProgress ProgressUpdater => GetNestedCommand()?.ProgressUpdater ?? base.ProgressUpdater;

@@ -76,7 +76,7 @@ namespace UI.BusinessLogic.Commands
             // text.
             foreach (string file in filePaths)
             {
-                if (!((ICanImportFiles)ProviderStubHub.CADImporter).FileIsSupported(file))
+                if (!ProviderStubHub.CADImporter.FileIsSupported(file))
                 {
                     var ext = Path.GetExtension(file);
                     if (String.Compare(ext, ".psl", StringComparison.OrdinalIgnoreCase) == 0)

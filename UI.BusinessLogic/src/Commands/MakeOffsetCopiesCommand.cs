@@ -101,7 +101,7 @@ namespace UI.BusinessLogic.Commands
             {
                 // The loop indexes copies by NumberOfCopies, so the list must hold that many
                 // items; a count of zero fails at copies[0] above.
-                var cubby = this.Facade.Building.AddToy(firstNewCubby, name, (MetrologyBuildingToy)copies[i]);
+                var cubby = this.Facade.Building.AddToy(firstNewCubby, name, copies[i]);
                 AddToUndo(cubby);
             }
 

@@ -29,7 +29,7 @@ namespace UI.BusinessLogic.Commands
             {
                 // The cast assumes every computable item is a Thing; the dirt sweep runs only
                 // after every item has been notified.
-                toys.ForEach(t => ((Thing)t).OnThingChangedAutoCancel());
+                toys.ForEach(t => t.OnThingChangedAutoCancel());
                 await Facade.DemandDirtSweep();
                 // Over 10 items the toast says "more than ten"; otherwise it lists the names
                 // joined with the culture's list separator, e.g. "A, B" when the separator is ",".

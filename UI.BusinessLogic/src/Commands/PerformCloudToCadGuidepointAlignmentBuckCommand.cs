@@ -82,7 +82,7 @@ namespace UI.BusinessLogic.Commands
             await DoNestedCommand(setVisibilityCommand);
 
             // add the point to the cloud bundle
-            var bestPointInInstrument = ((NTransform)!_instrument.InstTrans) * bestPointInWorld.GetNVector();
+            var bestPointInInstrument = (!_instrument.InstTrans) * bestPointInWorld.GetNVector();
             this.Facade.Building.AddMeasurement(newConstruction.GetInputBucket(), Strings.Pt1,
                 new ObservationXyz() { Measurement = bestPointInInstrument }, _instrument);
 

@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands
                 // The constructions fed by each cloud are found so that their input buckets can be
                 // reported as changed and recomputed. Clouds with no construction are skipped.
                 var constructions = from sel in this._cloudSelection
-                                    select (((MetrologyBuildingToy)sel.CloudToy).GetMyConstruction(true, false)) into cons
+                                    select (sel.CloudToy.GetMyConstruction(true, false)) into cons
                                     where cons != null select cons;
                 var inputBuckets = constructions.Select(cons => cons.GetInputBucket());
                 this.Facade.InstManager.OnContainerContentsChanged(inputBuckets);
@@ -57,7 +57,7 @@ namespace UI.BusinessLogic.Commands
                 this.Facade.SelectionManager.ClearComponentSelection(false);
                 this.Building.UndoRemoveCloudPoints(this.tracker);
                 var constructions = from sel in this._cloudSelection
-                                    select (((MetrologyBuildingToy)sel.CloudToy).GetMyConstruction(true, false)) into cons
+                                    select (sel.CloudToy.GetMyConstruction(true, false)) into cons
                                     where cons != null select cons;
                 var inputBuckets = constructions.Select(cons => cons.GetInputBucket());
                 this.Facade.InstManager.OnContainerContentsChanged(inputBuckets);

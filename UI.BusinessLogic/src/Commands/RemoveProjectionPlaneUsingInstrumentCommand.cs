@@ -50,10 +50,10 @@ namespace UI.BusinessLogic.Commands
                 {
                     // The current mode is passed with a null plane, so the selected mode is kept
                     // and only the plane is cleared.
-                    var mode = ((IHaveProjectionSettings)this.Facade.ProjectionPlaneSelector.DataContext).ProjectionSettings
+                    var mode = this.Facade.ProjectionPlaneSelector.DataContext.ProjectionSettings
                         .SelectedProjectionMode;
                     _setProjectionSettings = new SetProjectionModeSettingsCommand(this.Facade, mode,
-                        null, ((IHaveProjectionSettings)this.Facade.ProjectionPlaneSelector.DataContext).ProjectionSettings);
+                        null, this.Facade.ProjectionPlaneSelector.DataContext.ProjectionSettings);
                     await _setProjectionSettings.Do();                    
                     instrumentVm.SoundManager.OnInstrumentRemovedLastProjectionPlane();
                 }

@@ -45,7 +45,7 @@ namespace UI.BusinessLogic.Commands
             PostChangesToToy(toy);
             // The cast assumes every supported toy is a MetrologyBuildingToy; the owning
             // construction gets a cosmetic refresh after the change.
-            Facade.Building.OnToyCosmeticChange(((MetrologyBuildingToy)toy).GetConstructionForWhichIAmTheNominalOrActual());
+            Facade.Building.OnToyCosmeticChange(toy.GetConstructionForWhichIAmTheNominalOrActual());
         }
 
         public override string Description

@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Commands
         {
             foreach(var toy in toyToRequestCosmeticChange ?? Enumerable.Empty<GARSALIA.Data.Framework.Toy>())
             {
-                ((GARSALIA.Data.Framework.Building)Facade.Building).OnToyCosmeticChange(toy);
+                Facade.Building.OnToyCosmeticChange(toy);
             }
         }
     }

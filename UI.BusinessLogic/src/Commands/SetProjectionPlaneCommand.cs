@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.Commands
             var toysAsList = toys as IList<Construction> ?? toys.ToList();
             // Null constructions are rejected up front, because every later step dereferences each
             // entry.
-            this.Assert(toysAsList.All(t => (object)t != null));
+            this.Assert(toysAsList.All(t => t != null));
 
             _toys = toysAsList;
             _newProjectionPlane = new ConstructionHelper<PlaneToy>(newProjectionPlane);

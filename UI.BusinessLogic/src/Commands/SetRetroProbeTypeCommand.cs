@@ -42,7 +42,7 @@ namespace UI.BusinessLogic.Commands
           _probeToolingType.RetroProbe = _otherValue;
           // The replaced probe is kept for the reverse swap.
           _otherValue = tempOffset;
-          var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(_instrument))?.LiveInstrumentVM as LiveInstrumentViewModel;
+          var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(_instrument))?.LiveInstrumentVM;
           if (vm != null)
               Facade.RequestRefresh(vm);
           

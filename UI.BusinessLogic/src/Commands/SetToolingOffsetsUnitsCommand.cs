@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands
             _otherUnit = tempUnit;
             // The view refresh is skipped when the instrument has no view model. The optional
             // refresh callback runs either way.
-            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM as LiveInstrumentViewModel;
+            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM;
             if (vm != null)
                 Facade.RequestRefresh(vm);
             

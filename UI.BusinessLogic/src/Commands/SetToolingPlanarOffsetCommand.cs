@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.Commands
             _otherValue = tempOffset;
             // The live refresh only happens when the instrument has a view model. The refresh
             // action is invoked regardless.
-            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM as LiveInstrumentViewModel;
+            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM;
             if (vm != null)
                 Facade.RequestRefresh(vm);
             

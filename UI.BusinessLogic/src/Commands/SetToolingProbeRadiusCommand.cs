@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands
             _otherRadius = tempOffset;
             // A missing instrument view model just skips the live refresh. The caller's refresh
             // action still runs.
-            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM as LiveInstrumentViewModel;
+            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM;
             if (vm != null)
                 Facade.RequestRefresh(vm);
             

@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands
             // After the swap this field holds the old offset for the reverse swap.
             _otherRadialOffset = tempOffset;
             // With no instrument view model, only the caller's refresh action reflects the change.
-            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM as LiveInstrumentViewModel;
+            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM;
             if (vm != null)
                 Facade.RequestRefresh(vm);
             

@@ -41,7 +41,7 @@ namespace UI.BusinessLogic.Commands
             _otherValue = temp;
             // The live view is refreshed only when a view model exists. The callback always runs
             // when it is given.
-            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM as LiveInstrumentViewModel;
+            var vm = ((InstrumentToyViewModel)Facade.ViewModelForToy(Instrument))?.LiveInstrumentVM;
             if (vm != null)
                 Facade.RequestRefresh(vm);
             

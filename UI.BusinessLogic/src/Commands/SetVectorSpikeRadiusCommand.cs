@@ -53,7 +53,7 @@ namespace UI.BusinessLogic.Commands
             // Raising the cosmetic change after the write lets the building redraw the toy with
             // its new radius.
             parentWithSettings.GetViewModel<IVectorGroupSettingsProvider>(null).VectorGroupSettings.SpikeRadius = newVal;
-            ((Building)facade.Building).OnToyCosmeticChange(parentWithSettings);
+            facade.Building.OnToyCosmeticChange(parentWithSettings);
         }
 
         public override string Description { get; set; } = string.Format(Strings.Set__0_, Strings.Spike_Radius);

@@ -62,7 +62,7 @@ namespace UI.BusinessLogic.Commands
 
             // Each toy gets its cosmetic-change notice only after all values are set, so observers
             // see the final state.
-            ToysWithVms.ForEach(t => ((Building)Facade.Building).OnToyCosmeticChange(t));
+            ToysWithVms.ForEach(t => Facade.Building.OnToyCosmeticChange(t));
             ExtraRefreshAction?.Invoke();
         }
 
@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.Commands
                     PropField.SetValue(instanceContainingPropField, keyvalpair.Value, true);
                 }
 
-                ToysWithVms.ForEach(t => ((Building)Facade.Building).OnToyCosmeticChange(t));
+                ToysWithVms.ForEach(t => Facade.Building.OnToyCosmeticChange(t));
                 ExtraRefreshAction?.Invoke();
             }
         }

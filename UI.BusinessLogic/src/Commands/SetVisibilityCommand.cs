@@ -201,7 +201,7 @@ namespace UI.BusinessLogic.Commands
 
 
 				// by default, do the recursive  hiding, with severe recursion protection.
-				foreach (var cubby in ((Toy)toy).GetCubbiesWhoHoldMe())
+				foreach (var cubby in toy.GetCubbiesWhoHoldMe())
 				{
 					var holder = cubby.Data;
 					var children = holder?.Children.OfType<Cubby>() ?? new List<Cubby>();

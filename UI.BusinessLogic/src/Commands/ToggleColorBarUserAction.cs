@@ -31,13 +31,13 @@ namespace UI.BusinessLogic.Commands
             switch (activeView)
             {
                 case IDrawingWindow iDwTab:
-                    var currentDrawingColorbars = ((Thing) iDwTab.DrawingToy).GetDirectChildToys()
+                    var currentDrawingColorbars = iDwTab.DrawingToy.GetDirectChildToys()
                         .OfType<DrawingColorBar>();
                     // When not every provider has a bar, bars are added for the missing ones;
                     // otherwise all matching bars are removed.
                     if (!IsChecked)
                     {
-                        var drawingItemWithItems = ((Thing) iDwTab.DrawingToy).GetDirectChildToys()
+                        var drawingItemWithItems = iDwTab.DrawingToy.GetDirectChildToys()
                             .OfType<DrawingGraphicalBase>()
                             .Select(dcb => (DrawingGraphicalBaseToyViewModel) Facade.WaitForToyToBeWrapped(dcb))
                             .FirstOrDefault(di => di?.InEditMode == true);
@@ -57,7 +57,7 @@ namespace UI.BusinessLogic.Commands
                     else
                     {
                         var colorBarItemsToRemove = currentDrawingColorbars
-                            .Where(dcb => SettingProviders.Contains((Toy) dcb.GetItemsToy())).Select(dcb => dcb.GetFirstHolderOfMe());
+                            .Where(dcb => SettingProviders.Contains(dcb.GetItemsToy())).Select(dcb => dcb.GetFirstHolderOfMe());
                         var cmd = new DeleteCommand(Facade, colorBarItemsToRemove);
                         await cmd.Run();
                     }
@@ -102,7 +102,7 @@ namespace UI.BusinessLogic.Commands
                 if (activeView is IDrawingWindow drawingWindow)
                 {
                     return SettingProviders.All(sp =>
-                        ((Thing) drawingWindow.DrawingToy).GetDirectChildToys().OfType<DrawingColorBar>().Any(
+                        drawingWindow.DrawingToy.GetDirectChildToys().OfType<DrawingColorBar>().Any(
                             dcb => dcb.GetItemsToy() == sp));
                 }
                 else

@@ -68,10 +68,10 @@ namespace UI.BusinessLogic.Commands
                     // Children move into the node's own parent, so they take the node's place
                     // before the empty node is deleted.
                     var directParent = node.FirstTreeNodeParent();
-                    var children = ((Thing) node.Data).Children.OfType<Cubby>().ToList();
+                    var children = node.Data.Children.OfType<Cubby>().ToList();
 
                     var moveCmd = new MoveCommand(Facade, children,
-                        directParent?.Data as Toy, false,
+                        directParent?.Data, false,
                         node.IndexInParent());
 
                     // Each move runs and is kept in order so Undo can reverse it.

@@ -48,7 +48,7 @@ namespace UI.BusinessLogic.ViewModels
         selectedCubbyVms.Select(cvm => cvm.ToyViewModel).FirstOrDefault(),
         SelectionSource.ActiveSelection,
         AmbiguityResolutionBehavior.ProvideConstructionOutputsOnlyAsOptions,
-        tvm => ((IExposeToy)tvm).GetToy() is FrameToy))?.GetToy() as FrameToy;
+        tvm => tvm.GetToy() is FrameToy))?.GetToy() as FrameToy;
 
       // An empty selection or a non-frame result closes the dialog with no change.
       if (newFrame != null)

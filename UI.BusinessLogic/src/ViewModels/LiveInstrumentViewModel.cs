@@ -1548,7 +1548,7 @@ namespace UI.BusinessLogic.ViewModels
 
             InstToyVM = newInst;
             LiveInstrument?.AcceptJumpInstrument(newInst.Toy);
-            LiveInstrument?.SetIMeasurementPlacement((IMeasurementPlacement)newInst.MeasurementController);
+            LiveInstrument?.SetIMeasurementPlacement(newInst.MeasurementController);
 
             _interfaceProcessor.DeactivateQueueShield();
             LiveInstrument?.InterfaceConnector.InstrumentInterfaceChangeQueueOut.DeactivateShield();

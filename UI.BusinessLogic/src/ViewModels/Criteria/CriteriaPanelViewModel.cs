@@ -425,7 +425,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
             // branch only refreshed it in place.
             if (existingVm is MultiCriteriaSetViewModel && !ReferenceEquals(CriteriaItemForDisplay, existingVm))
             {
-                ((IDisposable)existingVm).Dispose();
+                existingVm.Dispose();
 
                 //  force a rebuild of visibilty and pass through screen logic for button enabling
                 CriteriaSelectionManager.SelectionChanged(null, null, true);

@@ -215,7 +215,7 @@ namespace UI.BusinessLogic.ViewModels.Criteria
             {
                 IViewBoss viewBoss = null;
                 // Builds one edit helper per selected criterion, so the dialog edits all of them.
-                List<EditToleranceHelper> editToleranceHelpers = SourceCritDetails.Select(crit => EditToleranceHelper.GetCriteriaEditToleranceHelper((ITolerancedCriteriaSet)((IExposeToy)crit.CriteriaSourceViewModel).GetToy(), crit.Tag)).ToList();
+                List<EditToleranceHelper> editToleranceHelpers = SourceCritDetails.Select(crit => EditToleranceHelper.GetCriteriaEditToleranceHelper((ITolerancedCriteriaSet)crit.CriteriaSourceViewModel.GetToy(), crit.Tag)).ToList();
 
                 // The editor type is picked from the first item only, which assumes every selected
                 // item uses the same value kind. Anything other than LengthValue opens the angle

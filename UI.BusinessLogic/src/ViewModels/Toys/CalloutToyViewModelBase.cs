@@ -213,7 +213,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		public abstract MetrologyBuildingToy DataToy { get; } // each subclass defines which toy it expects
 
-		protected UI.Data.Data.ICalloutOverlayViewModel MainGraphicsCalloutOverlay => Facade.MainGraphicsViewModel?.CalloutOverlayViewModel as UI.Data.Data.ICalloutOverlayViewModel;
+		protected UI.Data.Data.ICalloutOverlayViewModel MainGraphicsCalloutOverlay => Facade.MainGraphicsViewModel?.CalloutOverlayViewModel;
 
 		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "SelectableValueLabelLeft")]
         public SelectableValue<CalloutExpansionState> ExpansionState => ((CalloutCubbyViewModel)Facade.ViewModelForCubby(Toy.GetFirstHolderOfMe())).ExpansionState;

@@ -131,7 +131,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 return _sourceInstrument ?? (_sourceInstrument = new TextValue(() => Facade,
                            () => Strings.Measured_By, DisplayPropertyTooltip.None, true)
                        {
-                           DataSource = () => ((MetrologyBuildingToy)Toy).GetSoleInstrument()?.Name
+                           DataSource = () => Toy.GetSoleInstrument()?.Name
                        });
             }
         }
@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 return _sourceInstrumentIconResource ?? (_sourceInstrumentIconResource = new TextValue(() => Facade,
                            () => Strings.Measured_By, DisplayPropertyTooltip.None, true)
                        {
-                           DataSource = () => Facade.ViewModelForToy(((MetrologyBuildingToy)Toy).GetSoleInstrument()) ?.IconResource
+                           DataSource = () => Facade.ViewModelForToy(Toy.GetSoleInstrument()) ?.IconResource
                        });
             }
         }
@@ -158,7 +158,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
                                                              DataSource = () => !Toy.ActivelyComputed,
 
                                                              OnUserChanged = () => new SetPropertyOrFieldCommand(Facade,
-                                                                 (object)Toy, nameof(Toy.ActivelyComputed),
+                                                                 Toy, nameof(Toy.ActivelyComputed),
                                                                  !_isFrozen.BuildingValue, Toy)
                                                          });
 

@@ -305,7 +305,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             // requested.
             var outputViewModel = Facade.ViewModelForToy(Toy.GetOutputToy());
             if (outputViewModel != null)
-                ((IRefreshManager)Facade).RequestRefresh(outputViewModel);
+                Facade.RequestRefresh(outputViewModel);
         }
     }
 }

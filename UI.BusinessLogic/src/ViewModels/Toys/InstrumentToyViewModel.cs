@@ -849,7 +849,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
                     if (newPrimary != null)
                     {
-                        var toy = ((IExposeToy)newPrimary).GetToy();
+                        var toy = newPrimary.GetToy();
                         Toy.GetBuilding()?.OnToyCosmeticChange(toy);
                     }
                 }

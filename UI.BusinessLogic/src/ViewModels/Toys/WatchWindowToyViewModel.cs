@@ -447,7 +447,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// </summary>
         public ICommand RemoveWindow => new AsyncDelegateCommand<object>(async _ =>
         {
-            DeleteCommand deleteCommand = new DeleteCommand(Facade, ((Toy)Toy).GetFirstHolderOfMe().Yield(), DeletionMode.DeleteAll);
+            DeleteCommand deleteCommand = new DeleteCommand(Facade, Toy.GetFirstHolderOfMe().Yield(), DeletionMode.DeleteAll);
             await deleteCommand.Run();
         });
 

@@ -69,8 +69,8 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     {
                         DataSource = () => Behavior.TypedSettings.OffsetLineInProjectionPlane,
                         EnabledCheck = () => Toy.GetSingleInputPlane()?.toy is PlaneToy,
-                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineBehaviorSettings.OffsetLineInProjectionPlane), val, Toy),
-                        VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector)
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), Behavior.Settings, nameof(LineBehaviorSettings.OffsetLineInProjectionPlane), val, Toy),
+                        VisibilityCheck = () => Behavior.EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector)
                     };
                 }
 
@@ -91,10 +91,10 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     // settings object that the command writes.
                     _reverseProjectionOffset = new BoolValue(() => Strings.Reverse_Projection_Offset, DisplayPropertyTooltip.None)
                     {
-                        DataSource = () => ((LineBehavior)Behavior).TypedSettings.ReverseOffsetDirectionOfLineInProjectionPlane,
+                        DataSource = () => Behavior.TypedSettings.ReverseOffsetDirectionOfLineInProjectionPlane,
                         EnabledCheck = () => Toy.GetSingleInputPlane()?.toy is PlaneToy,
-                        VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector),
-                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), ((ConstructionBehavior)Behavior).Settings, nameof(LineBehaviorSettings.ReverseOffsetDirectionOfLineInProjectionPlane), val, Toy)
+                        VisibilityCheck = () => Behavior.EvaluatesToMethod(ConstructionMethod.ProjectedLineAlongProbingVector),
+                        CommandWhenChanged = val => new SetPropertyOrFieldCommand(Toy.GetFacade(), Behavior.Settings, nameof(LineBehaviorSettings.ReverseOffsetDirectionOfLineInProjectionPlane), val, Toy)
                     };
                 }
 

@@ -83,7 +83,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     {
                         DataSource = GetPlaneOffset,
                         OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, (Toy.GetActualBehavior() as PlaneBehavior).TypedSettings, nameof(PlaneBehaviorSettings.PlaneOffset), _constructedPlaneOffset.BuildingValue, Toy),
-                        VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.Geometric_BestFitPlaneFromPoints_Box_Cylinder_Ellipse__ExtractedPlaneOffsetFromCone)
+                        VisibilityCheck = () => Behavior.EvaluatesToMethod(ConstructionMethod.Geometric_BestFitPlaneFromPoints_Box_Cylinder_Ellipse__ExtractedPlaneOffsetFromCone)
                     };
                 }
 
@@ -106,7 +106,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
                     {
                         DataSource = GetOppositeBisectorPlane,
                         OnUserChanged = () => new SetPropertyOrFieldCommand(_facade, (Toy.GetActualBehavior() as PlaneBehavior).TypedSettings, nameof(PlaneBehaviorSettings.OppositeBisectorPlane), _oppositeBisectorPlane.BuildingValue, Toy),
-                        VisibilityCheck = () => ((ConstructionBehavior)Behavior).EvaluatesToMethod(ConstructionMethod.Geometric_BestFitPlaneBetweenIntersectingPlanes)
+                        VisibilityCheck = () => Behavior.EvaluatesToMethod(ConstructionMethod.Geometric_BestFitPlaneBetweenIntersectingPlanes)
                     };
                 }
 

@@ -107,7 +107,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
                 Toy,
                 FitDetailsBindable,
                 SettingsBindable,
-                () => ((Alignment)AlignmentNetwork).LastFitResults,
+                () => AlignmentNetwork.LastFitResults,
                 val => GetToleranceDouble.IsOutsideTolerance(val)));
 
         #endregion

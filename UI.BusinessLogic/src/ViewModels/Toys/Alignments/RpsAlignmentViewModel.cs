@@ -117,7 +117,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 			    // The label falls back to the first world frame under the root when the alignment
 			    // has no frame of reference; First throws if the building has none.
 			    return _referenceFrameButton ?? (_referenceFrameButton = new PromptToggleButtonValue(() => Facade.PromptingManager, () => Strings.Reference_Frame,
-			               () => (((FrameToy) Toy.GetFrameOfReference())?.Name
+			               () => (Toy.GetFrameOfReference()?.Name
 			                      ?? Facade.Building.Root.GetSpecificDescendentToys<WorldFrameToy>()
 			                          .First().Name), DisplayPropertyTooltip.None, HorizontalAlignment.Left) {Workflow = () => new PromptWorkflow(Facade, new SelectRpsAlignmentReferenceFrameStep(() => Toy), () => Strings.SetAlignmentFrameText)});
 			}
@@ -277,7 +277,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 	        }
 
 	        // Determine dominant component and return constraints
-	        var dominantComponent = ((NVector) refDir).GetDominantComponent(20);
+	        var dominantComponent = refDir.GetDominantComponent(20);
             // When no single component dominates, the mask falls back to all three axes.
             if (dominantComponent == NVector.Component.All)
                 return new NVector(1, 1, 1);

@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          // The drawing view model is captured once here, so the handlers refresh the drawing that
          // owned the table at registration time.
          var drawVM = GetDrawingToyViewModel();
-         var vm = Facade.ViewModelForToy((TypedToy.GetItemsToy() as ReportItemToy)?.GetItemToReport() as Toy);
+         var vm = Facade.ViewModelForToy((TypedToy.GetItemsToy() as ReportItemToy)?.GetItemToReport());
          if (vm != null)
          {
             // Any change to the reported item marks the table stale and asks the owning drawing to

@@ -165,7 +165,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public UlongValue FaceCount =>
             _faceCount ?? (_faceCount = new UlongValue(() => Facade, () => UI.Localization.Strings.Faces, DisplayPropertyTooltip.None, true)
             {
-                DataSource = () => (ulong)Toy.GetFaceCount()
+                DataSource = () => Toy.GetFaceCount()
             });
 
         UlongValue _vertexCount;
@@ -173,7 +173,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public UlongValue VertexCount =>
             _vertexCount ?? (_vertexCount = new UlongValue(() => Facade, () => UI.Localization.Strings.Vertices, DisplayPropertyTooltip.None, true)
             {
-                DataSource = () => (ulong)Toy.GetVertexCount()
+                DataSource = () => Toy.GetVertexCount()
             });
 
         #endregion
@@ -208,11 +208,11 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// Both tolerance members assume a provider exists; for meshes without regional values the
         /// cast yields null and the call throws.
         /// </summary>
-        public ToleranceDouble GetToleranceDouble => ((IHaveLinearToleranceValue)GetColorizationSettingsProvider()).GetToleranceDouble;
+        public ToleranceDouble GetToleranceDouble => GetColorizationSettingsProvider().GetToleranceDouble;
 
         public void SetToleranceDouble(ToleranceDouble newTolerance)
         {
-            ((IHaveLinearToleranceValue)GetColorizationSettingsProvider()).SetToleranceDouble(newTolerance);
+            GetColorizationSettingsProvider().SetToleranceDouble(newTolerance);
         }
         #endregion
     }

@@ -66,7 +66,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
                 {
                     _pickReport = new UI.BusinessLogic.DisplayProperties.PromptToggleButtonValue(() => Facade?.PromptingManager,
                         () => Strings.Report,
-                        () =>  ((ReportToy)Toy.GetData())?.Name ?? Strings.Pick,
+                        () =>  Toy.GetData()?.Name ?? Strings.Pick,
                         DisplayPropertyTooltip.None,
                         DisplayProperties.HorizontalAlignment.Center)
                     {

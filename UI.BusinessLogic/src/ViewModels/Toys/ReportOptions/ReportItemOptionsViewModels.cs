@@ -136,7 +136,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.ReportOptions
                         DataSource = () => _showHighLowPoints
                         , CommandWhenChanged = (value) => new SetViewModelPropertyCommand(
                             Facade, this.GetPropOrField("_showHighLowPoints")
-                            , ((GARSALIA.Data.Framework.Toy)Toy).YieldList<GARSALIA.Data.Framework.Toy>(), toyVm => toyVm , value, null)
+                            , Toy.YieldList<GARSALIA.Data.Framework.Toy>(), toyVm => toyVm , value, null)
                     };
                 }
 
