@@ -160,8 +160,7 @@ namespace UI.BusinessLogic.Commands
             {
                 GetSettings(alignment).MakeColoredCloud = newValue;
                 var behavior = GetCloudToCadBeh(alignment);
-                var toysToBeDeleted = behavior.OnCreateColoredCloudSettingChanged(alignment, false);
-                return toysToBeDeleted;
+                return behavior.OnCreateColoredCloudSettingChanged(alignment, false);
             }
         }
     }

@@ -85,8 +85,7 @@ namespace UI.BusinessLogic.Commands
                 index = idx.Value;
             }
 
-            var createGroupCommand = new CreateGroupCommand(facade, parentCubby, inputs, index, groupName);
-            return createGroupCommand;
+            return new CreateGroupCommand(facade, parentCubby, inputs, index, groupName);
         }
 
         /// <summary>

@@ -233,8 +233,7 @@ namespace UI.BusinessLogic.Commands
 
             if (makeVectorGroup == false)
             {
-                var vg = _getouputVectorGroupFunc(construction);
-                return vg;
+                return _getouputVectorGroupFunc(construction);
             }
 
             return null;

@@ -140,8 +140,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         public List<GARSALIA.Data.Metrology.Criteria.Type> CriteriaTypesToHide()
         {
-            var retVal = new List<GARSALIA.Data.Metrology.Criteria.Type>();
-            return retVal;
+            return new List<GARSALIA.Data.Metrology.Criteria.Type>();
         }
 
         public ITolerancedCriteriaSet CriteriaSource => Toy;

@@ -169,8 +169,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 				// The colour is taken from the tolerance colorizer of the data view model,
 				// evaluated at the error value.
-				var col = vm.ToleranceSettingsBindable.Colorizer.GetColor(error.Value);
-				return col;
+				return vm.ToleranceSettingsBindable.Colorizer.GetColor(error.Value);
 			}
 		});
 

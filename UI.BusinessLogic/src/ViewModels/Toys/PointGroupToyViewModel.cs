@@ -200,7 +200,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 				throw new InvalidOperationException("Only should be called with point groups!");
 			}
 
-			var inputsWrapper = new PromptInputsWrapper
+			return new PromptInputsWrapper
 			(
 				Facade,
 				pointGroups,
@@ -211,8 +211,6 @@ namespace UI.BusinessLogic.ViewModels.Toys
 				() => Strings.PointsFeaturesText,
 				() => GARSALIA.Data.Metrology.Strings.Input
 			);
-
-			return inputsWrapper;
 		}
 
 		private PromptInputsWrapper _inputs;

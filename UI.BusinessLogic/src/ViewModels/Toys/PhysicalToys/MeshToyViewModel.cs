@@ -96,8 +96,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             if (!Toy.CanHaveRegionalValues()) return null;
             var provider = Toy.GetMyIComputable(false, true);
             var providerVm = Facade.ViewModelForToy(provider as Toy);
-            var returnThis = providerVm as IProvideColorizationSettingsViewModel;
-            return returnThis;
+            return providerVm as IProvideColorizationSettingsViewModel;
         }
 
         /// <summary>
