@@ -138,7 +138,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		private FitSummaryBindable _fitResultsBindable;
 		[Refreshable]
-		public FitSummaryBindable ErrorStatistics => _fitResultsBindable ?? (_fitResultsBindable = new FitSummaryBindable(Facade, cru,
+		public FitSummaryBindable ErrorStatistics => _fitResultsBindable ?? (_fitResultsBindable = new FitSummaryBindable(Facade, GetToyErrorStatistics,
 													val => DataToy.GetViewModel<IHaveLinearToleranceValue>()?.GetToleranceDouble
 
 
@@ -148,7 +148,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		/// This returns null when the toy is not a CalloutRegionalValueToy or when no statistics
 		/// exist.
 		/// </summary>
-		private FitResults cru() => (Toy as CalloutRegionalValueToy)?.GetErrorStatistics();
+		private FitResults GetToyErrorStatistics() => (Toy as CalloutRegionalValueToy)?.GetErrorStatistics();
 
 		private ColorValue _errorColor;
 

@@ -105,31 +105,31 @@ namespace UI.BusinessLogic.ViewModels.Toys
                 return new HashSet<IToyViewModel>();
 
             safety.Push(this);
-            var uhh = base.GraphicItemsIAffect(safety);
+            var affected = base.GraphicItemsIAffect(safety);
 
             var internalConstruction = Facade.ViewModelForToy(Toy.GetActual());
             if (internalConstruction != null)
-                uhh.Add(internalConstruction);
+                affected.Add(internalConstruction);
 
             internalConstruction = Facade.ViewModelForToy(Toy.GetNominal());
             if (internalConstruction != null)
-                uhh.Add(internalConstruction);
+                affected.Add(internalConstruction);
 
             internalConstruction = Facade.ViewModelForToy(Toy.GetComputedNominal());
             if (internalConstruction != null)
-                uhh.Add(internalConstruction);
+                affected.Add(internalConstruction);
 
             // The bucket is asked with the same guard, so its walk sees this construction on
             // the path.
             var bucket = Facade.ViewModelForToy(Toy.GetInputBucket());
             if (bucket != null)
-                uhh.UnionWith(bucket.GraphicItemsIAffect(safety));
+                affected.UnionWith(bucket.GraphicItemsIAffect(safety));
 
             // Pop must match the Push above on every path that gets past the cycle check, or later
             // walks see this node as still being visited.
             safety.Pop();
 
-            return uhh;
+            return affected;
         }
         
         /// <summary>

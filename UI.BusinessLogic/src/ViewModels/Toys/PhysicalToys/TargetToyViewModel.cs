@@ -128,7 +128,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public TextValue Timestamp =>
             _timestamp ?? (_timestamp = new TextValue(() => Facade, () => Strings.Measurement_Time, None)
             {
-                DataSource = doc
+                DataSource = GetLatestObservationTime
             });
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public LengthValue Rms =>
             _rms ?? (_rms = new LengthValue(() => Facade, () => Strings.RMS, None)
             {
-                VisibilityCheck = doe,
+                VisibilityCheck = LatestObservationHasRms,
                 DataSource = () => (Toy as TargetToy)?.GetObservations()?.LastOrDefault()?.SamplingRms
             });
 
@@ -147,7 +147,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// Returns null when there is no observation, leaving the timestamp blank instead of
         /// formatting a default date.
         /// </summary>
-        private string doc()
+        private string GetLatestObservationTime()
         {
             var obs = (Toy as TargetToy)?.GetObservations()?.LastOrDefault();
             if (obs == null)
@@ -160,7 +160,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// <summary>
         /// Visibility check for Rms: false when there is no observation or its SamplingRms is null.
         /// </summary>
-        private bool doe()
+        private bool LatestObservationHasRms()
         {
             var obs = (Toy as TargetToy)?.GetObservations()?.LastOrDefault();
             if (obs == null)
