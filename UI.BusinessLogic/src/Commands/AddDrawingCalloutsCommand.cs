@@ -56,7 +56,7 @@ namespace UI.BusinessLogic.Commands
                     {
                         // Child 13 is used as the new callout's cubby for the expansion-state
                         // copy, which runs only once both view models are wrapped.
-                        Facade.OnCubbyWrapped(newDrawingItem.GetPrescribedChild(13), (newCubbyVm) =>
+                        Facade.OnCubbyWrapped(newDrawingItem.GetPrescribedChild((int)StockChildIds.Data), (newCubbyVm) =>
                         {
                             ((CalloutCubbyViewModel)newCubbyVm).SetViewExpanded(((CalloutCubbyViewModel)sourceCubbyVm).ActualExpansionState);
                         });

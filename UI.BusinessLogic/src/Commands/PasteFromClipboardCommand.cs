@@ -156,10 +156,10 @@ namespace UI.BusinessLogic.Commands {
                     children = new List<Toy>();
                     // For the frame wizard the paste targets are fixed prescribed slots of child
                     // 1, rather than the visible inputs.
-                    var trf = c.GetPrescribedChildsToy(1);
-                    children.Add(trf.GetPrescribedChildsToy(9));
-                    children.Add(trf.GetPrescribedChildsToy(10));
-                    children.Add(trf.GetPrescribedChildsToy(11));
+                    var trf = c.GetPrescribedChildsToy(NoSaveConstants.HolderIDInputBucket);
+                    children.Add(trf.GetPrescribedChildsToy((int)FrameWizardContainerIndex.PrimaryAxis));
+                    children.Add(trf.GetPrescribedChildsToy((int)FrameWizardContainerIndex.SecondaryAxis));
+                    children.Add(trf.GetPrescribedChildsToy((int)FrameWizardContainerIndex.Origin));
                 }
                 else {
                     // get the prescribed inputs, convert to toys

@@ -86,9 +86,9 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// Child slots 9, 10 and 11 of the input bucket hold the primary, secondary and origin
         /// features. Any missing link in the chain gives null rather than an exception.
         /// </summary>
-        public Toy OriginBucket => Toy?.GetInputBucket()?.GetPrescribedChild(11)?.GetToy();
-        public Toy PrimaryBucket => Toy?.GetInputBucket()?.GetPrescribedChild(9)?.GetToy();
-        public Toy SecondaryBucket => Toy?.GetInputBucket()?.GetPrescribedChild(10)?.GetToy();
+        public Toy OriginBucket => Toy?.GetInputBucket()?.GetPrescribedChild((int)FrameWizardContainerIndex.Origin)?.GetToy();
+        public Toy PrimaryBucket => Toy?.GetInputBucket()?.GetPrescribedChild((int)FrameWizardContainerIndex.PrimaryAxis)?.GetToy();
+        public Toy SecondaryBucket => Toy?.GetInputBucket()?.GetPrescribedChild((int)FrameWizardContainerIndex.SecondaryAxis)?.GetToy();
         
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
         /// <summary>
         /// The callout's settings live in the prescribed child at slot 13 of the callout toy.
         /// </summary>
-        public CalloutCubbyViewModel CalloutCubbyVm => (CalloutCubbyViewModel) Facade.ViewModelForCubby(((DrawingCallout)Toy).GetPrescribedChild(13));
+        public CalloutCubbyViewModel CalloutCubbyVm => (CalloutCubbyViewModel) Facade.ViewModelForCubby(((DrawingCallout)Toy).GetPrescribedChild((int)StockChildIds.Data));
 
         [Property(Group.None, true, 1000, PreferedTemplate = "SelectableValueLabelLeft")]
         public SelectableValue<CalloutExpansionState> ExpansionState => CalloutCubbyVm?.ExpansionState;
