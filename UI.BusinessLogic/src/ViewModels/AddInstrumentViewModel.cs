@@ -62,7 +62,7 @@ namespace UI.BusinessLogic.ViewModels
             // SelectMany.
             _instrumentsForManufacturer = _availableManufacturers
                 .Where(m => !(m is DummyNoneOption))
-                .SelectMany(m => m?.AvailableAddinInfo.Where(toke => toke != null && toke.ShowInList).Select(t => t)).ToList();
+                .SelectMany(m => m?.AvailableAddinInfo.Where(info => info != null && info.ShowInList).Select(t => t)).ToList();
             // Restores the last chosen instrument, which also loads its connection parameters
             // through the CurrentInstrument setter.
             if (!_usedByGettingStarted)
