@@ -34,21 +34,21 @@ namespace UI.BusinessLogic.Commands
 
         public override async Task Do()
         {
-            var skipped = new Dictionary<Construction, double>();
+            var changed = new Dictionary<Construction, double>();
             foreach(var construction in _changedValues.Keys)
             {
                 var constructionViewModel = (GeometryConstructionToyViewModel)Facade.WaitForToyToBeWrapped(construction);
                 var constructionSettings = (PointBehaviorSettingsViewModel)constructionViewModel.ConstructionBehaviorViewModel.Settings;
                 var newGuidance = _changedValues[construction];
-                // Despite its name, this keeps only the constructions whose value differs within
+                // This keeps only the constructions whose value differs within
                 // tolerance; equal ones are left out so undo cannot change them.
                 if (!constructionSettings.GuidanceValue.IsEqualWithinTolerance(newGuidance))
                 {
-                    skipped.Add(construction, newGuidance);
+                    changed.Add(construction, newGuidance);
                 }
             }
             
-            _changedValues = skipped;
+            _changedValues = changed;
             ChangeValues();
         }
 
