@@ -105,7 +105,7 @@ namespace UI.BusinessLogic.Commands
                 {
                     // Waits until the new toy has a view model, since the bounds can only be set
                     // on that wrapper.
-                    var dgvtvm = (DrawingGraphicalViewToyViewModel)(object)this.Facade.WaitForToyToBeWrapped(agvCmd.NewToy);
+                    var dgvtvm = (DrawingGraphicalViewToyViewModel)this.Facade.WaitForToyToBeWrapped(agvCmd.NewToy);
                     // We have info about the content region, we should apply it to the graphical view we just made
                     dgvtvm.Top = dcrvm.Top;
                     dgvtvm.Left = dcrvm.Left;
