@@ -14,8 +14,7 @@ namespace GARSALIA.Data.Framework {
 		/// Compares by reference, so two pairs with equal but distinct objects are not equal.
 		/// </summary>
 		public bool IsEqual(CubbyToyPair otherPair) {
-			bool areEqual = toy == otherPair.toy && cubby == otherPair.cubby;
-			return areEqual;
+			return toy == otherPair.toy && cubby == otherPair.cubby;
 		}
 	}
 }

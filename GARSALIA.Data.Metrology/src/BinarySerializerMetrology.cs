@@ -88,8 +88,7 @@ namespace GARSALIA.Data.Metrology
             var formatter = new BinaryFormatter();
             formatter.SurrogateSelector = new SurrogateSelectorBase();
             formatter.Binder = new DeserializationBinderMetrology(FindType);
-            TType restored = formatter.Deserialize(stream) as TType;
-            return restored;
+            return formatter.Deserialize(stream) as TType;
         }
     }
 

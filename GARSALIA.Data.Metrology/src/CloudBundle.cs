@@ -185,8 +185,7 @@ namespace GARSALIA.Data.Metrology
 
 		public InputBucket GetScanBucket()
 		{
-			var ibucket = GetPrescribedChildsToy((int)ECubbyIndices.ScanBucketCloudBundle) as InputBucket;
-			return ibucket;
+			return GetPrescribedChildsToy((int)ECubbyIndices.ScanBucketCloudBundle) as InputBucket;
 		}
 
 		public CloudToy GetVoxelReducedCloud()
@@ -206,20 +205,17 @@ namespace GARSALIA.Data.Metrology
 
 		public InputBucket GetClippingPlaneBucket()
 		{
-			var ibucket = GetPrescribedChildsToy((int)ECubbyIndices.ClippingBucketCloudBundle) as InputBucket;
-			return ibucket;
+			return GetPrescribedChildsToy((int)ECubbyIndices.ClippingBucketCloudBundle) as InputBucket;
 		}
 
 		public InputBucket GetClippingPlaneBucketOrAdd()
 		{
-			var ibucket = GetPrescribedChildsToyOrAdd((int)ECubbyIndices.ClippingBucketCloudBundle) as InputBucket;
-			return ibucket;
+			return GetPrescribedChildsToyOrAdd((int)ECubbyIndices.ClippingBucketCloudBundle) as InputBucket;
 		}
 
 		public InputBucket GetScanBucketOrAdd()
 		{
-			var ibucket = GetPrescribedChildsToyOrAdd((int)ECubbyIndices.ScanBucketCloudBundle) as InputBucket;
-			return ibucket;
+			return GetPrescribedChildsToyOrAdd((int)ECubbyIndices.ScanBucketCloudBundle) as InputBucket;
 		}
 
 		public List<Plane> GetClippingPlanes()

@@ -631,8 +631,7 @@ namespace GARSALIA.Data.Metrology
             var actOffset = actual.GetAppropriateOffset(offset);
             // The sign of the distance comes from the geometry's side convention after the probe
             // offset matching this actual is applied.
-            var result = actGeom.ProjectPointToPrimitiveAndGetSignedDistance(ptCheck, actOffset, out signedProximity);
-            return result;
+            return actGeom.ProjectPointToPrimitiveAndGetSignedDistance(ptCheck, actOffset, out signedProximity);
         }
 
         public double? GetProximityToNominalFeature(TargetToy tgt)

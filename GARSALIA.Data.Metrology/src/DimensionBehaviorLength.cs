@@ -390,9 +390,7 @@ namespace GARSALIA.Data.Metrology
             else
                 return null;
 
-            var dim = new LinearDimensionToy { LineGeom = lineGeom };
-
-            return dim;
+            return new LinearDimensionToy { LineGeom = lineGeom };
         }
 
         public override void PostDeserialize()

@@ -80,8 +80,7 @@ namespace GARSALIA.Data.Metrology
         public override Ray GetRay()
         {
             // Ray from the frame origin along the frame Z axis.
-            var frameRay = new Ray(GetNVector(), GetDirection(), null);
-            return frameRay;
+            return new Ray(GetNVector(), GetDirection(), null);
         }
 
         public override NTransform Transform

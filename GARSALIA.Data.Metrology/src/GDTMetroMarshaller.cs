@@ -207,20 +207,17 @@ namespace GARSALIA.Data.Metrology
             {
                 // The size tolerance is copied, so later edits on the check do not change the toy;
                 // a null tolerance stays null.
-                GDTCheckDiameter res = new GDTCheckDiameter() { Tolerance = db.Tolerance?.MakeCopy() };
-                return res;
+                return new GDTCheckDiameter() { Tolerance = db.Tolerance?.MakeCopy() };
             }
 
             if (checkToy is GDTCheckRadiusToy rc)
             {
-                GDTCheckRadius res = new GDTCheckRadius() { Tolerance = rc.Tolerance?.MakeCopy() };
-                return res;
+                return new GDTCheckRadius() { Tolerance = rc.Tolerance?.MakeCopy() };
             }
 
             if (checkToy is GDTCheckWidthToy wd)
             {
-                GDTCheckWidth res = new GDTCheckWidth() { Tolerance = wd.Tolerance?.MakeCopy() };
-                return res;
+                return new GDTCheckWidth() { Tolerance = wd.Tolerance?.MakeCopy() };
             }
 
             if (checkToy is GDTCheckCompositeTruePositionToy ctp)

@@ -51,9 +51,7 @@ namespace GARSALIA.Data.Metrology
             if (!errorValue.Any())
                 return null;
 
-            FitResults res = new FitResults() { Count = errorValue.Count, Avg = errorValue.Avg(), Max = errorValue.MaxAbs(), Rms = errorValue.RMS() };
-
-            return res;
+            return new FitResults() { Count = errorValue.Count, Avg = errorValue.Avg(), Max = errorValue.MaxAbs(), Rms = errorValue.RMS() };
         }
 
         /// <summary>

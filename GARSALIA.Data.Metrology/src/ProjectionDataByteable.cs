@@ -51,8 +51,7 @@ namespace GARSALIA.Data.Metrology
                 projectionResults = new PointAndNormal() { point = projectedPoint, normal = projectedNormal, edgeProjection = edgeProjection }
             };
 
-            var newBundle = new ProbeOffsetCompensationBundle(probeCompInput, new ProbeOffsetCompensationResult { signedDistance = signedDistance });
-            return newBundle;
+            return new ProbeOffsetCompensationBundle(probeCompInput, new ProbeOffsetCompensationResult { signedDistance = signedDistance });
         }
 
         public byte[] GetAsBytes()

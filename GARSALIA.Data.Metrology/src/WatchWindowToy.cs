@@ -33,9 +33,7 @@ namespace GARSALIA.Data.Metrology
             //--------------------------------------------
             var lNoSubProTargets = lProjectionTargets == null? null : Building.RemoveChildToysWithAncestorInList(lProjectionTargets);
             //--------------------------------------------
-            var lReturnList = lNoSubProTargets?.OfType<IProjectionTarget>().ToList();
-
-            return lReturnList;
+            return lNoSubProTargets?.OfType<IProjectionTarget>().ToList();
         }   //--------------------------------------------
         public List<IProjectionTarget> FilterValidProjectionTargets(IList<IProjectionTarget> allTargets)
         {  //----------------------------------------------------------
