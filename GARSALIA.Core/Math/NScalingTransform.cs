@@ -46,8 +46,8 @@ namespace GARSALIA.Core
         }
 
         public static NScalingTransform operator *(NScalingTransform a, NScalingTransform b) => new NScalingTransform((NTransform)a * (NTransform)b);
-        public static NScalingTransform operator *(NScalingTransform a, NTransform b) => new NScalingTransform((NTransform)a * (NTransform)b);
-        public static NScalingTransform operator *(NTransform a, NScalingTransform b) => new NScalingTransform((NTransform)a * (NTransform)b);
+        public static NScalingTransform operator *(NScalingTransform a, NTransform b) => new NScalingTransform((NTransform)a * b);
+        public static NScalingTransform operator *(NTransform a, NScalingTransform b) => new NScalingTransform(a * (NTransform)b);
         public static NScalingTransform operator !(NScalingTransform t) => new NScalingTransform(t.Inverse());
     }
 }

@@ -378,7 +378,7 @@ namespace GARSALIA.Core
         /// <summary>Sets this transform to a * b (either may be this one).</summary>
         public void Multiply(NTransform a, NTransform b)
         {
-            Set((NTransform)a * (NTransform)b);
+            Set(a * b);
         }
 
         public NTransform Inverse()

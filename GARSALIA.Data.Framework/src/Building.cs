@@ -1331,7 +1331,7 @@ namespace GARSALIA.Data.Framework
 
         public void AddChangesToQueue(IEnumerable<BuildingChangeNotification> changes)
         {
-            buildingChangeQueue?.Enqueue((IEnumerable<object>)changes);
+            buildingChangeQueue?.Enqueue(changes);
         }
 
         public void AddNotificationToQueue(BuildingChangeNotification pak)

@@ -192,7 +192,7 @@ namespace GARSALIA.Data.Metrology
 											// adds 0.5 to z.
 											if( nptt.Normal != null && tolOffset != 0 )
 											{
-												nominalPt += (NVector) nptt.Normal * tolOffset;
+												nominalPt += nptt.Normal * tolOffset;
 												logger.Info( "Applied OFFSET to nominal point: " + featureConstruction.Name );
 											}
 										}

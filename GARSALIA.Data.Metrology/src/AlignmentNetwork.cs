@@ -256,7 +256,7 @@ namespace GARSALIA.Data.Metrology
                 var errItem = new ErrorItemWithItems()
                 {
                     Name = pt.Name,
-                    SourceEntity = (List<object>)pt.GetSourceObjects()
+                    SourceEntity = pt.GetSourceObjects()
                 };
                 // Points without ComponentErrors still get an entry, with no value and no
                 // sub-items.
@@ -344,7 +344,7 @@ namespace GARSALIA.Data.Metrology
             {
                 // The cast to NTransform applies the nominal alignment as a rigid transform to
                 // each composite point.
-                var aug = new PointToy { Name = pt.Name, Point = nominalAlignTrans == null ? pt.Point : (NTransform)nominalAlignTrans * pt.Point };
+                var aug = new PointToy { Name = pt.Name, Point = nominalAlignTrans == null ? pt.Point : nominalAlignTrans * pt.Point };
                 pointsGroup.AddChildAugmentToyNameIfNeeded(new Cubby(aug));
             }
         }

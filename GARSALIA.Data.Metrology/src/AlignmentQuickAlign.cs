@@ -114,7 +114,7 @@ namespace GARSALIA.Data.Metrology
 							// Nominal (10,0,0), normal (0,0,1) and offset 2 give (10,0,2).
 							if (actualPointToy.GetTargetOffset() > 0 && nominalPointToy.Normal != null)
 							{
-								nomPt += (NVector)nominalPointToy.Normal * actualPointToy.GetTargetOffset();
+								nomPt += nominalPointToy.Normal * actualPointToy.GetTargetOffset();
 							}
 							var bp = new BestFitPoint()
 							{

@@ -36,8 +36,8 @@ namespace GARSALIA.Data.Metrology
 
             // Casting to a free vector means only rotation and scaling act on the direction, with
             // no translation; re-normalizing removes any length change from scaling.
-            NUnitVector vector0 = ((NVector)(extractionToMeasurement * (NFreeVector)Vector0)).ToUnitVector();
-            NUnitVector vector1 = ((NVector)(extractionToMeasurement * (NFreeVector)Vector1)).ToUnitVector();
+            NUnitVector vector0 = (extractionToMeasurement * (NFreeVector)Vector0).ToUnitVector();
+            NUnitVector vector1 = (extractionToMeasurement * (NFreeVector)Vector1).ToUnitVector();
 
             NProjectedAngles projectedAngles = new NProjectedAngles(vector0,  vector1);
             // When angleRepresentation360 is false, the angles are unwrapped to the other

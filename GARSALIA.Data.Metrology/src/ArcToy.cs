@@ -32,7 +32,7 @@ namespace GARSALIA.Data.Metrology
         }
         public ArcToy(ArcToy source)
         {
-            Set((Toy) source);
+            Set(source);
         }
 
         public override void SetPhysicalProperties(PhysicalToy source)
@@ -49,8 +49,8 @@ namespace GARSALIA.Data.Metrology
 
         public double Radius
         {
-            get => ((Circle) ArcGeom).Radius;
-            set => ((Circle) ArcGeom).Radius = value;
+            get => ArcGeom.Radius;
+            set => ArcGeom.Radius = value;
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace GARSALIA.Data.Metrology
         public CADFeatureToy(CADFeatureToy source)
         {
             // underlying PhysicalToy doesn't deep clone, so.
-            this.Set((Toy) source);
+            this.Set(source);
         }
 
         public override void Set(Toy source)

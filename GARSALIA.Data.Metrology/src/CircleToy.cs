@@ -39,7 +39,7 @@ namespace GARSALIA.Data.Metrology
 
         public CircleToy(CircleToy source)
         {
-            Set((Toy) source);
+            Set(source);
         }
 
         public override void SetPhysicalProperties(PhysicalToy source)

@@ -685,7 +685,7 @@ namespace GARSALIA.Data.Metrology
 
 				BuildClipList(null, clipDictionary);
 
-				var pickCount = (ulong) (allRawScans?.Aggregate<CloudToy, ulong>(0, (current, measCloud) => current + (measCloud?.ComputePointCount() ?? 0)) ?? 0);
+				var pickCount = allRawScans?.Aggregate<CloudToy, ulong>(0, (current, measCloud) => current + (measCloud?.ComputePointCount() ?? 0)) ?? 0;
 				PointCount = pickCount;
 			}
 
@@ -1125,7 +1125,7 @@ namespace GARSALIA.Data.Metrology
 			}
 
 			ret.passesDeletionTracker = building.PrepareToDelete(new DeletionTrackerSettings(), rawScans);
-			building.PerformDeletion((DeletionTracker)ret.passesDeletionTracker);
+			building.PerformDeletion(ret.passesDeletionTracker);
 
 			ActivelyComputed = wasActive;
 			CreateVoxelizedCloud = false;

@@ -248,7 +248,7 @@ namespace GARSALIA.Data.Metrology
 				if (avgInCoFrame == null)
 					return null;
 
-				return ((NVector)((NTransform)GetCloudToWorldOrIdentity() * (NFreeVector)avgInCoFrame)).ToUnitVector();
+				return (GetCloudToWorldOrIdentity() * (NFreeVector)avgInCoFrame).ToUnitVector();
 			}
 		}
 
@@ -347,7 +347,7 @@ namespace GARSALIA.Data.Metrology
 			{
 				// Planes are modified in place; this relies on GetClippingPlanes handing back
 				// planes the caller may change.
-				plane.Frame = (NTransform)(transform * plane.Frame);
+				plane.Frame = transform * plane.Frame;
 			}
 
 			return planes;
@@ -382,7 +382,7 @@ namespace GARSALIA.Data.Metrology
 			var inputBucket = parentThing as InputBucket;
 			if (inputBucket != null) // anything in a scan pass will live here
 			{
-				parentThing = (Thing)inputBucket.GetParent();
+				parentThing = inputBucket.GetParent();
 				return parentThing as CloudBundle;
 			}
 
@@ -399,7 +399,7 @@ namespace GARSALIA.Data.Metrology
 			var inputBucket = parentThing as InputBucket;
 			if (inputBucket != null) // anything in a scan pass will live here
 			{
-				parentThing = (Thing)inputBucket.GetParent();
+				parentThing = inputBucket.GetParent();
 				return (parentThing as CloudBundle);
 			}
 
@@ -508,7 +508,7 @@ namespace GARSALIA.Data.Metrology
 			// Clipping tests untransformed cloud-frame points, before the wedge is applied.
 			var returnList = allPointsInWedgeFrame
 							 .Where(pt => (clipper == null) || !clipper.IsPointClipped(pt))
-							 .Select(pt => (cloudToWedge == null) ? pt : (NTransform)cloudToWedge * pt)
+							 .Select(pt => (cloudToWedge == null) ? pt : cloudToWedge * pt)
 							 .ToList();
 
 			return returnList;
@@ -529,7 +529,7 @@ namespace GARSALIA.Data.Metrology
 			}
 			var returnList = allPointsInCloudFrame
 				.Where(pt => (clipper == null) || !clipper.IsPointClipped(pt))
-				.Select(pt => (cloudToWorld == null) ? pt : (NTransform)cloudToWorld * pt)
+				.Select(pt => (cloudToWorld == null) ? pt : cloudToWorld * pt)
 				.ToList();
 
 			return returnList;
@@ -633,7 +633,7 @@ namespace GARSALIA.Data.Metrology
             // Clipping is done in the cloud frame; survivors are then mapped to world.
             var returnList = pointsInBoundingBox
                 .Where(nPoint => (clipper == null) || !clipper.IsPointClipped(nPoint))
-                .Select(nPoint => (transform == null) ? nPoint : (NTransform)transform * nPoint)
+                .Select(nPoint => (transform == null) ? nPoint : transform * nPoint)
                 .ToList();
 
 			return returnList;
@@ -664,7 +664,7 @@ namespace GARSALIA.Data.Metrology
 			// Drops the cached index so queries cannot see stale points.
 			spatiallyQueryableCloud = null;
 			System.Threading.Interlocked.Increment(ref _revisionLevel);
-			((ICalloutTarget)this).ClearMyCalloutsCaches();
+			this.ClearMyCalloutsCaches();
 		}
 
 		private long _revisionLevel = 1;

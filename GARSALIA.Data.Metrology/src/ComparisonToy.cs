@@ -398,7 +398,7 @@ namespace GARSALIA.Data.Metrology
 
             // Statistics cover every error that survived rejection, not the capped MaxVectorCount
             // subset that is shown.
-            VectorErrorStatistics stats = new VectorErrorStatistics((IList<double>)this.SignedErrorList);
+            VectorErrorStatistics stats = new VectorErrorStatistics(this.SignedErrorList);
             this.Statistics = stats;
 
             logger.Info(stats.ToString());

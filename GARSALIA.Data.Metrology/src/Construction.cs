@@ -358,7 +358,7 @@ namespace GARSALIA.Data.Metrology
         {
             // An auto behavior delegates to whichever concrete behavior it picked, so nominals are
             // built from the selected shape type rather than from the wrapper.
-            var toReturn = (ConstructionBehavior)Behavior;
+            var toReturn = Behavior;
             if (toReturn is AutoFeatureBehavior)
             {
                 toReturn = ((AutoFeatureBehavior)toReturn).SelectedBehavior;

@@ -223,7 +223,7 @@ namespace GARSALIA.Data.Metrology
             // Projects the second nominal point onto the first point's normal axis, so the nominal
             // line runs along nv1 from np1. Example: np1 at origin, nv1 = (0,0,1), np2 = (5,0,3)
             // gives a length of 3, not the 5.83 between the points.
-            var p1prime = np1 + (NVector)nv1*(np2.DistanceAlongAxisToPoint(np1, nv1));
+            var p1prime = np1 + nv1*(np2.DistanceAlongAxisToPoint(np1, nv1));
 
             line.Set(np1, p1prime);
 
@@ -258,7 +258,7 @@ namespace GARSALIA.Data.Metrology
 
             // The actual line uses the nominal normal nv1, not a measured one, so nominal and
             // actual are read along the same axis.
-            var ap1prime = ap1+ (NVector)nv1 * (ap2ref.DistanceAlongAxisToPoint(ap1, nv1));
+            var ap1prime = ap1+ nv1 * (ap2ref.DistanceAlongAxisToPoint(ap1, nv1));
 
             actLine.Set(ap1ref, ap1prime);
 
@@ -283,7 +283,7 @@ namespace GARSALIA.Data.Metrology
                     double dist = p1.BoundedPlaneGeom.EvaluatePoint(p2.GetPosition());
                     var dim = new LinearDimensionToy();
                     var st = p1.BoundedPlaneGeom.GetOrigin();
-                    dim.LineGeom.Set(st, st + (NVector)p1.BoundedPlaneGeom.GetDirection() * dist);
+                    dim.LineGeom.Set(st, st + p1.BoundedPlaneGeom.GetDirection() * dist);
 
                     return dim;
                 }
@@ -374,7 +374,7 @@ namespace GARSALIA.Data.Metrology
                         // The point is shifted along the plane direction by its target offset, so
                         // the distance is measured from the offset surface; non-point inputs use
                         // an offset of zero.
-                        refedPoint = refedPoint + (NVector) (plane.GetDirection()) * targetOffset;
+                        refedPoint = refedPoint + plane.GetDirection() * targetOffset;
                     }
 
                     didThickness = true;

@@ -421,7 +421,7 @@ namespace GARSALIA.Data.Metrology
             var linearFactor = UnitOfLength.GetConversionFactor(this.BuildingUnits, this.DisplayFormatter.UnitsProfile);
             // Applying the frame to a free vector only rotates it, with no translation; the scale
             // follows, as for positions.
-            var displayPos = ((NVector)((!buildingframeOfRef) * buildingFreeVector)) * linearFactor;
+            var displayPos = ((!buildingframeOfRef) * buildingFreeVector) * linearFactor;
             return new DisplayFreeVector(new NFreeVector(displayPos), this.DisplayFormatter);
         }
 
@@ -429,7 +429,7 @@ namespace GARSALIA.Data.Metrology
         {
             var linearFactor = UnitOfLength.GetConversionFactor(this.DisplayFormatter.UnitsProfile, this.BuildingUnits);
 
-            var freeVector = (((NVector)displayFreeVector.Value)*linearFactor).ToFreeVector();
+            var freeVector = (displayFreeVector.Value*linearFactor).ToFreeVector();
             // The vector is rescaled before the frame is applied; either order gives the same
             // result for a pure rotation, but this keeps it symmetric with the position path.
             return this.WorkingFrameRef * freeVector;
@@ -461,12 +461,12 @@ namespace GARSALIA.Data.Metrology
         {
             // Unit vectors are rotated but never scaled, since direction has no length unit;
             // re-wrapping in NUnitVector keeps the unit-vector type.
-            return buildingUnitVector == null ? new DisplayUnitVector(this.DisplayFormatter) : new DisplayUnitVector(new NUnitVector((NVector)((!buildingframeOfRef) * (NFreeVector)buildingUnitVector)), this.DisplayFormatter);
+            return buildingUnitVector == null ? new DisplayUnitVector(this.DisplayFormatter) : new DisplayUnitVector(new NUnitVector((!buildingframeOfRef) * (NFreeVector)buildingUnitVector), this.DisplayFormatter);
         }
 
         public NUnitVector ToBuilding(DisplayUnitVector displayUnitVector)
         {
-            return new NUnitVector((NVector)(this.WorkingFrameRef * (NFreeVector)displayUnitVector.Value));
+            return new NUnitVector(this.WorkingFrameRef * (NFreeVector)displayUnitVector.Value);
         }
         #endregion
 
@@ -484,7 +484,7 @@ namespace GARSALIA.Data.Metrology
             // The direction is put into frame-local axes before its angles are taken, so the
             // angles depend on the working frame.
             var buildingAngles = new NProjectedAngles(!buildingframeOfRef * buildingDirection, false);
-            ((NAngleVector)buildingAngles).Convert(this.BuildingUnits, this.DisplayFormatter.UnitsProfile);
+            buildingAngles.Convert(this.BuildingUnits, this.DisplayFormatter.UnitsProfile);
             return new DisplayProjectedAngles(buildingAngles, this.DisplayFormatter);
         }
         #endregion NProjectedAngles

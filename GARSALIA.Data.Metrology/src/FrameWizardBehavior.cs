@@ -363,7 +363,7 @@ namespace GARSALIA.Data.Metrology
                 }
 
                 if ( PointFactory.MakePoint( new Plane( primaryVec.axis ), new Plane( secondaryVec.axis ),
-                    ( GARSALIA.Geometry.Plane ) planes[ 0 ].BoundedPlaneGeom, out var pPoint, out var errorMessage ) )
+                    planes[ 0 ].BoundedPlaneGeom, out var pPoint, out var errorMessage ) )
                 {
                     results.origin = pPoint;
                     return results;

@@ -351,11 +351,11 @@ namespace GARSALIA.Data.Metrology
             Ray2D enlargedA = aRay.MakeCopy();
             // Each leader is moved back by one margin along its normal and lengthened by one
             // margin, so crossings near the nominal boundary also count.
-            enlargedA.startPoint -= (NVector2D) enlargedA.normal * Margin;
+            enlargedA.startPoint -= enlargedA.normal * Margin;
             enlargedA.length += Margin;
 
             Ray2D enlargedB = bRay.MakeCopy();
-            enlargedB.startPoint -= (NVector2D) enlargedB.normal * Margin;
+            enlargedB.startPoint -= enlargedB.normal * Margin;
             enlargedB.length += Margin;
 
             //We will not tolerate an intersection for either the extended leader lines nor the actual leader lines

@@ -28,7 +28,7 @@ namespace GARSALIA.Data.Metrology
             public int nb_scan_lines;
             public int scanner_id;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)14)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 14)]
             public int[] reserved;
         };
 
@@ -47,7 +47,7 @@ namespace GARSALIA.Data.Metrology
             public int nb_passes;
             public int digitizing_vector_flag;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)92)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 92)]
             public int[] reserved;
         };
 
@@ -63,7 +63,7 @@ namespace GARSALIA.Data.Metrology
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public float[] ijk;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)12)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)]
             public int[] reserved;
         };
 

@@ -56,7 +56,7 @@ namespace GARSALIA.Data.Metrology
 			// Only the first feature of a datum is turned into a construction.
 			if (!gdtDatum.Features.HasElements()) return null;
 
-			var datToyName = (gdtDatum as GDTBase).Name;
+			var datToyName = gdtDatum.Name;
 			var physicalToy = MetrologyBuilding.MakePhysicalToyFromGeometryBase(gdtDatum.Features.First().Nominal);
 			var nominalGeot = physicalToy.GetGeometry();
 			if(null != nominalGeot)
@@ -81,7 +81,7 @@ namespace GARSALIA.Data.Metrology
 			// this construction.
 			reuseMgr.RegisterDatumToy(gdtDatum, featToy);
 
-			var m = _reDatumLabel.Match((gdtDatum as GDTBase).Name);
+			var m = _reDatumLabel.Match(gdtDatum.Name);
 			// Two groups means the whole match plus the captured label.
 			if (m.Success && m.Groups.Count == 2)
 			{

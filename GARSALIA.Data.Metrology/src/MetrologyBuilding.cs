@@ -1401,8 +1401,8 @@ namespace GARSALIA.Data.Metrology
 
             if (allSetting == 0)
             {
-                List<NPoint> refClouds = (List<NPoint>)refBundle.GetCloudPointsInWorld().GetLimitedSubset(maxPoints);
-                List<NPoint> movingClouds = (List<NPoint>)movingBundle.GetCloudPointsInWorld().GetLimitedSubset(maxPoints);
+                List<NPoint> refClouds = refBundle.GetCloudPointsInWorld().GetLimitedSubset(maxPoints);
+                List<NPoint> movingClouds = movingBundle.GetCloudPointsInWorld().GetLimitedSubset(maxPoints);
 
                 logger.Info($"Doing Cloud to cad alignment with {refClouds.Count} reference points and {movingClouds.Count} moving points.");
 

@@ -803,7 +803,7 @@ namespace GARSALIA.Data.Metrology
 			// The measured point sits 0.25 along the nominal normal, which matches the target
 			// offset passed below. With projection allowed, the residual should be about zero. For
 			// example, (1, 1, 1) is measured as (1, 1, 1.25).
-			var z1Meas = z1Nom.MakeCopy() + (z1Normal as NVector) * projectionDisplacement;
+			var z1Meas = z1Nom.MakeCopy() + z1Normal * projectionDisplacement;
 			var z1PointCubby = bld.AddConstruction(quickAlignMeasurement, $"Z plane 1", new PointBehavior());
 			var z1PointConstruction = z1PointCubby.GetToy() as Construction;
 			AddTestTarget(bld, z1PointConstruction.GetMeasurementTarget(), "Pt", z1Meas, quickAlignInst, projectionDisplacement);
@@ -818,7 +818,7 @@ namespace GARSALIA.Data.Metrology
 			#region Z plane 2
 			var z2Nom = new NVector(0, 1, 1);
 			var z2Normal = new NUnitVector(0, 0, 1);
-			var z2Meas = z2Nom.MakeCopy() + (z2Normal as NVector) * projectionDisplacement;
+			var z2Meas = z2Nom.MakeCopy() + z2Normal * projectionDisplacement;
 			var z2PointCubby = bld.AddConstruction(quickAlignMeasurement, $"Z plane 2", new PointBehavior());
 			var z2PointConstruction = z2PointCubby.GetToy() as Construction;
 			AddTestTarget(bld, z2PointConstruction.GetMeasurementTarget(), "Pt", z2Meas, quickAlignInst, projectionDisplacement);
@@ -833,7 +833,7 @@ namespace GARSALIA.Data.Metrology
 			#region Z plane 3
 			var z3Nom = new NVector(1, 0, 1);
 			var z3Normal = new NUnitVector(0, 0, 1);
-			var z3Meas = z3Nom.MakeCopy() + (z3Normal as NVector) * projectionDisplacement;
+			var z3Meas = z3Nom.MakeCopy() + z3Normal * projectionDisplacement;
 			var z3PointCubby = bld.AddConstruction(quickAlignMeasurement, $"Z plane 3", new PointBehavior());
 			var z3PointConstruction = z3PointCubby.GetToy() as Construction;
 			AddTestTarget(bld, z3PointConstruction.GetMeasurementTarget(), "Pt", z3Meas, quickAlignInst, projectionDisplacement);
@@ -850,7 +850,7 @@ namespace GARSALIA.Data.Metrology
 			// all six degrees of freedom.
 			var x1Nom = new NVector(1, 1, -1);
 			var x1Normal = new NUnitVector(1, 0, 0);
-			var x1Meas = x1Nom.MakeCopy() + (x1Normal as NVector) * projectionDisplacement;
+			var x1Meas = x1Nom.MakeCopy() + x1Normal * projectionDisplacement;
 			var x1PointCubby = bld.AddConstruction(quickAlignMeasurement, $"X plane 1", new PointBehavior());
 			var x1PointConstruction = x1PointCubby.GetToy() as Construction;
 			AddTestTarget(bld, x1PointConstruction.GetMeasurementTarget(), "Pt", x1Meas, quickAlignInst, projectionDisplacement);
@@ -865,7 +865,7 @@ namespace GARSALIA.Data.Metrology
 			#region X plane 2
 			var x2Nom = new NVector(1, -1, -1);
 			var x2Normal = new NUnitVector(1, 0, 0);
-			var x2Meas = x2Nom.MakeCopy() + (x2Normal as NVector) * projectionDisplacement;
+			var x2Meas = x2Nom.MakeCopy() + x2Normal * projectionDisplacement;
 			var x2PointCubby = bld.AddConstruction(quickAlignMeasurement, $"X plane 2", new PointBehavior());
 			var x2PointConstruction = x2PointCubby.GetToy() as Construction;
 			AddTestTarget(bld, x2PointConstruction.GetMeasurementTarget(), "Pt", x2Meas, quickAlignInst, projectionDisplacement);
@@ -880,7 +880,7 @@ namespace GARSALIA.Data.Metrology
 			#region Y plane 1
 			var y1Nom = new NVector(-1, 1, 1);
 			var y1Normal = new NUnitVector(0, 1, 0);
-			var y1Meas = y1Nom.MakeCopy() + (y1Normal as NVector) * projectionDisplacement;
+			var y1Meas = y1Nom.MakeCopy() + y1Normal * projectionDisplacement;
 			var y1PointCubby = bld.AddConstruction(quickAlignMeasurement, $"Y plane 1", new PointBehavior());
 			var y1PointConstruction = y1PointCubby.GetToy() as Construction;
 			AddTestTarget(bld, y1PointConstruction.GetMeasurementTarget(), "Pt", y1Meas, quickAlignInst, projectionDisplacement);

@@ -222,8 +222,8 @@ namespace GARSALIA.Data.Metrology
 
                         // Example: radius 2 puts the two points 2 either side of the centre along
                         // the frame X axis, a diameter of 4.
-                        rPtA = ctr + (NVector)((GetGeometry().Frame).GetXAxis()) * radius;
-                        rPtB = ctr - (NVector)(GetGeometry().Frame).GetXAxis() * radius;
+                        rPtA = ctr + (GetGeometry().Frame).GetXAxis() * radius;
+                        rPtB = ctr - (GetGeometry().Frame).GetXAxis() * radius;
 
                         result.Add(new DimensionableCharacteristicLength() { ID = DimensionableCharacteristicID.Diameter, ptA = rPtA, ptB = rPtB });
                     }

@@ -82,7 +82,7 @@ namespace GARSALIA.Data.Metrology
                             // The nearest nominal is searched over the whole list, so a cloud
                             // point is credited only to the nominal it is closest to, never to the
                             // current one just because it is within range.
-                            var closestIndex = (touchStonePts as IEnumerable<INVector>).FindClosestPoint(lPoint.GetNVector(), out double lDistance);
+                            var closestIndex = touchStonePts.FindClosestPoint(lPoint.GetNVector(), out double lDistance);
                             if (closestIndex == i)
                             {
                                 PointToy ptClosestInCycle = touchStonePts[closestIndex];

@@ -156,7 +156,7 @@ namespace GARSALIA.Data.Metrology
 
         public override IList<PointAndNormal> ProjectPoints( IList<NVector> measuredPts, System.Threading.CancellationTokenSource cancelToken = null )
         {
-            return ( (IProjectionTarget)this ).ProjectPointsUsingSingle( measuredPts, cancelToken );
+            return this.ProjectPointsUsingSingle( measuredPts, cancelToken );
         }
 
         public override double? GetProximityToFeature( TargetToy target, bool useRadialOffset )

@@ -159,7 +159,7 @@ namespace GARSALIA.Data.Metrology
 
         public VectorErrorStatistics ComputeStatistics()
         {
-            return new VectorErrorStatistics((IList<double>)GetSignedMagnitudes());
+            return new VectorErrorStatistics(GetSignedMagnitudes());
         }
 
         /// <summary>
