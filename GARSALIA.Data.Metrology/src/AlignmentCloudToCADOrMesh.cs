@@ -244,7 +244,7 @@ namespace GARSALIA.Data.Metrology
 				this.lastAlignmentProjectionTargets = targets.MakeCopy();
 
 				MakeColoredCloud( align, lastAlignmentPointsInWorld, lastAlignmentProjectionTargets, cancelToken );
-				return (toTransform: motion, success: true);
+				return (motion, true);
 			}
 
 			align.ReasonComputationIsInvalid = Strings.GetKey( () => Strings.Failed_to_compute_alignment );
