@@ -470,12 +470,12 @@ namespace GARSALIA.Data.Metrology
         {
             var all = inputToys.OfType<PhysicalToy>().ToList();
             var planes = all.OfType<PlaneToy>().ToList();
-            var all2 = all.Except(planes);
-            var pts = all2.OfType<IPointReducible>().OfType<PhysicalToy>();
-            all2 = all2.Except(pts);
-            var clouds = all2.OfType<PointGroupToy>();
-            all2 = all2.Except(clouds);
-            if (all2.Any())
+            var remaining = all.Except(planes);
+            var pts = remaining.OfType<IPointReducible>().OfType<PhysicalToy>();
+            remaining = remaining.Except(pts);
+            var clouds = remaining.OfType<PointGroupToy>();
+            remaining = remaining.Except(clouds);
+            if (remaining.Any())
             {
                 logger.Warn("feature polluted - auto feature blocked");
                 return true;

@@ -788,7 +788,7 @@ namespace GARSALIA.Data.Metrology
 				}
 
 				
-				Stopwatch oswa = Stopwatch.StartNew();
+				Stopwatch totalStopwatch = Stopwatch.StartNew();
 
 				var voxelsToAdd = new NVoxelCloud[cloudsToAdd.Count];
 
@@ -827,14 +827,14 @@ namespace GARSALIA.Data.Metrology
 						workingCloud = ClipPointListIfNeeded(workingCloud, clipSet);
 					}
 
-					var oswa2 = Stopwatch.StartNew();
+					var cloudStopwatch = Stopwatch.StartNew();
 					var nvx = new NVoxelCloud(VoxelCloudVoxelSize);
 
 					nvx.AddPointsParallel(workingCloud);
 
 					voxelsToAdd[i] = nvx;
 
-					logger.Trace($"   Added cloud {ct.Name} to voxel cloud. Pts = {workingCloud.Count},  Time = {oswa2.Elapsed}");
+					logger.Trace($"   Added cloud {ct.Name} to voxel cloud. Pts = {workingCloud.Count},  Time = {cloudStopwatch.Elapsed}");
 				});
 
 
@@ -882,7 +882,7 @@ namespace GARSALIA.Data.Metrology
 
 				voxelCloudTracker.OnCloudsAdded(cloudsToAdd);
 
-				logger.Trace($"  Total time for all Clouds = {oswa.Elapsed}");
+				logger.Trace($"  Total time for all Clouds = {totalStopwatch.Elapsed}");
 				OnToyRecomputed(building, voxToy);
 			}
 
@@ -1317,14 +1317,14 @@ namespace GARSALIA.Data.Metrology
 			}
 
 
-			var retCt = GetRawScanPasses();
+			var rawScans = GetRawScanPasses();
 			var allPts = new List<NPoint>();
-			foreach (var ct in retCt)
+			foreach (var ct in rawScans)
 			{
-				var retCt2 = ct.GetPointsForExport();
-				if ((retCt2.cloudPointList?.Any()) == true)
+				var exported = ct.GetPointsForExport();
+				if ((exported.cloudPointList?.Any()) == true)
 				{
-					allPts.AddRange(retCt2.cloudPointList);
+					allPts.AddRange(exported.cloudPointList);
 				}
 			}
 

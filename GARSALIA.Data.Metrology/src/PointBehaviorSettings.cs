@@ -67,12 +67,12 @@ namespace GARSALIA.Data.Metrology
         {
             base.ApplyToExtractionClassParameters(extractor);
 
-            var extractor2 = extractor as PointExtraction;
-            if (extractor2 != null && !Automatic)
+            var pointExtraction = extractor as PointExtraction;
+            if (pointExtraction != null && !Automatic)
             {
-                extractor2.cylindricZone = ExtractionMode == ExtractionMethods.Cylindric;
-                extractor2.captureLength = ExtractionLength;
-                extractor2.captureRadius = ExtractionRadius;
+                pointExtraction.cylindricZone = ExtractionMode == ExtractionMethods.Cylindric;
+                pointExtraction.captureLength = ExtractionLength;
+                pointExtraction.captureRadius = ExtractionRadius;
             }
         }
 

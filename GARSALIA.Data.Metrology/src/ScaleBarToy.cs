@@ -173,9 +173,9 @@ namespace GARSALIA.Data.Metrology
             // later blocks the scale correction.
             SoleInputInstrument = MetrologyBuildingToy.GetSoleInstrument(measuredFrom);
 
-            var first1 = points[0].GetReduciblePoint();
-            var second1 = points[1].GetReduciblePoint();
-            MeasuredLength = first1.Distance(second1);
+            var firstPoint = points[0].GetReduciblePoint();
+            var secondPoint = points[1].GetReduciblePoint();
+            MeasuredLength = firstPoint.Distance(secondPoint);
             // Guards against division by zero. An unset nominal gives a ratio of 0, which
             // GetScaleToApplyToInstrument rejects.
             RatioMeasuredToNominal = NominalLength == 0 ? 0 : MeasuredLength / NominalLength;
@@ -185,7 +185,7 @@ namespace GARSALIA.Data.Metrology
             var lt = GetActualOrAdd() as LineToy;
             if (lt != null)
             {
-                lt.LineGeom.Set(first1, second1);
+                lt.LineGeom.Set(firstPoint, secondPoint);
                 lt.ShowDimensions = true;
             }
             return true;

@@ -630,21 +630,21 @@ namespace GARSALIA.Data.Metrology
         {
             base.ApplyToExtractionClassParameters(extractor);
 
-            var extractor2 = extractor as SlotExtraction;
-            if (extractor2 != null)
+            var slotExtraction = extractor as SlotExtraction;
+            if (slotExtraction != null)
             {
-                extractor2.desiredExtractionMethod = DesiredExtractionMethod;
+                slotExtraction.desiredExtractionMethod = DesiredExtractionMethod;
 
                 if (Automatic)
                 {
-                    extractor2.desiredExtractionMethod = SlotExtraction.SlotExtractionMethod.Auto;
+                    slotExtraction.desiredExtractionMethod = SlotExtraction.SlotExtractionMethod.Auto;
                 }
                 else
                 {
-                    extractor2.radialOffset = RadialOffset;
-                    extractor2.radialBandWidth = RadialBandwith;
-                    extractor2.depthOffset = DepthOffset;
-                    extractor2.depthBandWidth = DepthBandwith;
+                    slotExtraction.radialOffset = RadialOffset;
+                    slotExtraction.radialBandWidth = RadialBandwith;
+                    slotExtraction.depthOffset = DepthOffset;
+                    slotExtraction.depthBandWidth = DepthBandwith;
                 }
             }
         }
