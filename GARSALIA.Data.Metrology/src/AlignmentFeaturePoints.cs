@@ -353,8 +353,8 @@ namespace GARSALIA.Data.Metrology
 		}
 		public override void MakeInputContainers( Alignment align )
 		{
-			// Prepares three prescribed child containers for the feature inputs.
-			align.GetPrescribedChildsToyOrAdd( 3 );
+			// Prepares the measured-targets container for the feature inputs.
+			align.GetPrescribedChildsToyOrAdd( def.PrescChildTypeIds.MeasuredTargets );
 		}
 		public override void PostDeserialize( Alignment align )
 		{

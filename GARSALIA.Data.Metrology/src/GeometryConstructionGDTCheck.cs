@@ -46,35 +46,35 @@ namespace GARSALIA.Data.Metrology
             // Ids 22, 23, 24 and 27 are the ones MakePrescribedChild handles for primary,
             // secondary, tertiary datums and direction features; the plain getters may return
             // null, the OrAdd variants create the bucket.
-            return GetPrescribedChildsToy(22) as Node;
+            return GetPrescribedChildsToy((int)PrescribedChild.PrimaryDatums) as Node;
         }
         public Node GetDatumBucketPrimaryOrAdd()
         {
-            return GetPrescribedChildsToyOrAdd(22) as Node;
+            return GetPrescribedChildsToyOrAdd((int)PrescribedChild.PrimaryDatums) as Node;
         }
         public Node GetDatumBucketSecondary()
         {
-            return GetPrescribedChildsToy(23) as Node;
+            return GetPrescribedChildsToy((int)PrescribedChild.SecondaryDatums) as Node;
         }
         public Node GetDatumBucketSecondaryOrAdd()
         {
-            return GetPrescribedChildsToyOrAdd(23) as Node;
+            return GetPrescribedChildsToyOrAdd((int)PrescribedChild.SecondaryDatums) as Node;
         }
         public Node GetDatumBucketTertiary()
         {
-            return GetPrescribedChildsToy(24) as Node;
+            return GetPrescribedChildsToy((int)PrescribedChild.TertiaryDatums) as Node;
         }
         public Node GetDatumBucketTertiaryOrAdd()
         {
-            return GetPrescribedChildsToyOrAdd(24) as Node;
+            return GetPrescribedChildsToyOrAdd((int)PrescribedChild.TertiaryDatums) as Node;
         }
         public Node GetDirectionFeaturesBucket()
         {
-            return GetPrescribedChildsToy(27) as Node;
+            return GetPrescribedChildsToy((int)PrescribedChild.DirectionFeatures) as Node;
         }
         public Node GetDirectionFeaturesBucketOrAdd()
         {
-            return GetPrescribedChildsToyOrAdd(27) as Node;
+            return GetPrescribedChildsToyOrAdd((int)PrescribedChild.DirectionFeatures) as Node;
         }
         public override Cubby MakePrescribedChild(int id)
         {

@@ -211,12 +211,12 @@ namespace GARSALIA.Data.Metrology
 
             tempTargetToy.Name = "POSITION UPDATE for " + sourceInstrument.Name;
             Cubby tempCubby = new Cubby(tempTargetToy, 0);
-            Toy measuredContainer = tempTargetToy.GetPrescribedChildsToyOrAdd(5);
+            Toy measuredContainer = tempTargetToy.GetPrescribedChildsToyOrAdd((int)TargetReservedCubbyType.OBSERVATIONS);
 
             // For reporting, we need the observation to have the same name as the TargetToy
             measurement.Name = tempTargetToy.Name;
             measuredContainer.AddChildWithoutToy(new Cubby(measurement, 0));
-            measurement.GetPrescribedChildOrAdd(4).Data = sourceInstrument;
+            measurement.GetPrescribedChildOrAdd((int)Observation.Ids.ChildInstrument).Data = sourceInstrument;
 
             // Compute the sphere position
             var changes = new List<SpawnedChange>();
@@ -2212,7 +2212,7 @@ namespace GARSALIA.Data.Metrology
                 // number of parallel datum, we are here at a time when we can assume the global UUID for the Common
                 // Parallel Datum have valid UUIDs on toys ... in this case we cannot assume the UUID of the CSA analysis
                 // is valid, because those are still in the process of being deserialized
-                var parCreatedDatum = Root.GetSpecificChildToysAndDrillContainers<IGDTBucket>().Select(bucket => ((Toy)bucket).GetPrescribedChild(29)).Where(b => b != null).SelectMany(bucket=>bucket.Data.Children).OfType<Cubby>().Select(c => c.Data).OfType<GDTCheckToy>();
+                var parCreatedDatum = Root.GetSpecificChildToysAndDrillContainers<IGDTBucket>().Select(bucket => ((Toy)bucket).GetPrescribedChild((int)PrescribedChild.GdtBucket)).Where(b => b != null).SelectMany(bucket=>bucket.Data.Children).OfType<Cubby>().Select(c => c.Data).OfType<GDTCheckToy>();
                 // We add these to an array now, because we want to make sure that 
                 // earlier trees (that could potentially have more than one child of the same UUID inside the IGDTBucket
                 // of each object (this is fixed in this schema to prevent the bug)

@@ -25,12 +25,12 @@ namespace GARSALIA.Data.Metrology
 
         public GeometryConstructionGDTBucket GetGDTBucket()
         {
-            return GetPrescribedChildsToy(29) as GeometryConstructionGDTBucket;
+            return GetPrescribedChildsToy((int)PrescribedChild.GdtBucket) as GeometryConstructionGDTBucket;
         }
 
         public GeometryConstructionGDTBucket GetGDTBucketOrAdd()
         {
-            return GetPrescribedChildsToyOrAdd(29) as GeometryConstructionGDTBucket;
+            return GetPrescribedChildsToyOrAdd((int)PrescribedChild.GdtBucket) as GeometryConstructionGDTBucket;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace GARSALIA.Data.Metrology
             Cubby retval = null;
             // Id 29 creates the GD&T check bucket and id 20 the features input bucket; anything
             // else goes to the base class.
-            if (id == 29)
+            if (id == (int)PrescribedChild.GdtBucket)
             {
                 retval = new Cubby(new GeometryConstructionGDTBucket { Name = Strings.GDT_Checks }, id);
                 AddChild(retval);
