@@ -7,7 +7,7 @@ namespace GARSALIA.Data.Metrology
 {
     /// <summary>
     /// SettingsRepository holds all configuration settings related to GARSALIA data. E.g. Data to TBS converters, Settings required to perform thickness measurement,
-    /// UI settings for Metrology options and so on. see M0043578 for details
+    /// UI settings for Metrology options and so on.
     /// </summary>
     [Serializable]
     public class SettingsRepository
@@ -20,7 +20,7 @@ namespace GARSALIA.Data.Metrology
         private bool autoExtractNominalGeometryForMeasuredFeatures = true;
         private GDTEvaluationMethods _gdtEvaluationMethod;
 
-        //M0072125 - when importing voxel cloud - scan data need to be voxelized after an option in the settings is set
+        // When importing voxel cloud - scan data need to be voxelized after an option in the settings is set
         private bool voxelizeRawScanData = false;
         /// <summary>
         /// Left at zero until set, and is not checked against VoxelizeRawScanData.
@@ -70,9 +70,6 @@ namespace GARSALIA.Data.Metrology
 
         // ****************************************PROPERTIES***********************************************
 
-        /// <summary>
-        /// Please refer to M0043578 for the application of this flag in TrueInspect
-        /// </summary>
         public bool AutoExtractNominalGeometryForMeasuredFeatures
         {
             get { return autoExtractNominalGeometryForMeasuredFeatures; }

@@ -91,10 +91,10 @@ namespace GARSALIA.Data.Metrology
         public static string Minor_Axis { get { return GetString(); } }
 
         public static string GDT_Checks { get { return GetString(); } }
-        public static string Primary_Datums { get { return GetString(); } }  //M0038975_Checks_Need_Datums
-        public static string Secondary_Datums { get { return GetString(); } }  //M0038975_Checks_Need_Datums
-        public static string Tertiary_Datums { get { return GetString(); } }  //M0038975_Checks_Need_Datums
-        public static string Direction_Features { get { return GetString(); } }  //M0038975_Checks_Need_Datums
+        public static string Primary_Datums { get { return GetString(); } }
+        public static string Secondary_Datums { get { return GetString(); } }
+        public static string Tertiary_Datums { get { return GetString(); } }
+        public static string Direction_Features { get { return GetString(); } }
         public static string Paraboloid { get { return GetString(); } }
         public static string Focal_Point { get { return GetString(); } }
         public static string Focal_Length { get { return GetString(); } }
@@ -159,11 +159,11 @@ namespace GARSALIA.Data.Metrology
         public static string Unknown { get { return GetString(); } }
         public static string Level_Frame { get { return GetString(); } }
 
-        public static string Guide_Point { get { return GetString(); } } //M0032054
+        public static string Guide_Point { get { return GetString(); } }
 
-        public static string Dimension { get { return GetString(); } } //M#0034620
+        public static string Dimension { get { return GetString(); } }
 
-        public static string Dimensions { get { return GetString(); } } //M#0034823
+        public static string Dimensions { get { return GetString(); } }
         public static string Line_Profile { get { return GetString(); } }
         public static string Parallelism { get { return GetString(); } }
         public static string Perpendicularity { get { return GetString(); } }
@@ -203,7 +203,7 @@ namespace GARSALIA.Data.Metrology
 
         public static string Surface { get { return GetString(); } }
 
-        public static string Max { get { return GetString(); } }  //M0026969
+        public static string Max { get { return GetString(); } }
         public static string Min { get { return GetString(); } }
         public static string RMS { get { return GetString(); } }
         public static string Distance_To_Axis { get { return GetString(); } }
@@ -215,7 +215,7 @@ namespace GARSALIA.Data.Metrology
         /// The key is the property name exactly, underscores included.
         /// </summary>
         public static string _0__Nominal { get { return GetString(); } }
-        public static string Options { get { return GetString(); } } //M0018833
+        public static string Options { get { return GetString(); } }
 
         public static string Group_Name { get { return GetString(); } }
         public static string View { get { return GetString(); } }
@@ -235,7 +235,7 @@ namespace GARSALIA.Data.Metrology
         public static string Nominal_to_Actual_1 { get { return GetString(); } }
         public static string Nominal_to_Actual_2 { get { return GetString(); } }
         public static string Nominal_Axis_to_Actual_Center { get { return GetString(); } }
-        public static string Nominal_Center_to_Actual_Center { get { return GetString(); } } //C-Stage DAR 0105935 Msg
+        public static string Nominal_Center_to_Actual_Center { get { return GetString(); } }
 
 
         public static string Insufficient_Data { get { return GetString(); } }
@@ -250,7 +250,7 @@ namespace GARSALIA.Data.Metrology
         public static string Point_to_plane_distance_exceeds_probe_radius { get { return GetString(); } }
         public static string Missing_a_single_plane { get { return GetString(); } }
         public static string Missing_a_single_cylinder { get { return GetString(); } }
-        public static string Intersection_not_found { get { return GetString(); } } //M0027655
+        public static string Intersection_not_found { get { return GetString(); } }
         public static string Missing_a_single_cone { get { return GetString(); } }
         public static string Requires_2_planes { get { return GetString(); } }
         public static string Requires_2_linear_objects { get { return GetString(); } }
@@ -259,7 +259,7 @@ namespace GARSALIA.Data.Metrology
         public static string Missing_a_linear_object { get { return GetString(); } }
         public static string Missing_a_single_object { get { return GetString(); } }
         public static string Too_many_planes_given { get { return GetString(); } }
-        public static string Missing_3_planes { get { return GetString(); } } //M0034424
+        public static string Missing_3_planes { get { return GetString(); } }
         public static string Nominal_direction_required_for_cylindric_extraction_region { get { return GetString(); } }
         public static string Reference_input_invalid { get { return GetString(); } }
         public static string Nothing_to_project_to { get { return GetString(); } }
@@ -270,9 +270,9 @@ namespace GARSALIA.Data.Metrology
         public static string Measurements_from_different_instruments_are_not_allowed { get { return GetString(); } }
         public static string Nominal_data_contains_measurements_from_the_instrument { get { return GetString(); } }
         public static string Unable_to_find_matching_points { get { return GetString(); } }
-        public static string Fit_error_too_large { get { return GetString(); } } //M0029630
-        public static string Invalid_nominal_data { get { return GetString(); } } //M0029632
-        public static string Failed_to_compute_alignment { get { return GetString(); } } //M0029636
+        public static string Fit_error_too_large { get { return GetString(); } }
+        public static string Invalid_nominal_data { get { return GetString(); } }
+        public static string Failed_to_compute_alignment { get { return GetString(); } }
         public static string Missing_features { get { return GetString(); } }
         public static string Missing_actual_frame { get { return GetString(); } }
         public static string Missing_instruments { get { return GetString(); } }
@@ -282,19 +282,19 @@ namespace GARSALIA.Data.Metrology
 
         public static string Thickness_measurement_not_possible_with_the_given_data { get { return GetString(); } }
 
-        public static string Secondary_axis_not_allowed_for_selected_method { get { return GetString(); } } //M0033064_Sec_Axis_Not_Allowed
-        public static string Missing_valid_primary_axis_object { get { return GetString(); } } //M0033064_Sec_Axis_Not_Allowed
-        public static string Missing_valid_secondary_axis_object { get { return GetString(); } } //M0033064_Sec_Axis_Not_Allowed
-        public static string Missing_valid_origin_object { get { return GetString(); } } //M0033064_Sec_Axis_Not_Allowed
-        public static string Missing_data_to_define_actual_frame { get { return GetString(); } } //M0033064_Sec_Axis_Not_Allowed
-        public static string Invalid_frame_definition { get { return GetString(); } } //M0033064_Sec_Axis_Not_Allowed
+        public static string Secondary_axis_not_allowed_for_selected_method { get { return GetString(); } }
+        public static string Missing_valid_primary_axis_object { get { return GetString(); } }
+        public static string Missing_valid_secondary_axis_object { get { return GetString(); } }
+        public static string Missing_valid_origin_object { get { return GetString(); } }
+        public static string Missing_data_to_define_actual_frame { get { return GetString(); } }
+        public static string Invalid_frame_definition { get { return GetString(); } }
         public static string Method_requires_scan_data_with_scanner_direction { get { return GetString(); } }
 
         public static string Mesh_algorithm_failed { get { return GetString(); } }
 
         public static string License_does_not_include_cloud_operations { get { return GetString(); } }
 
-        public static string Import_Instrument { get { return GetString(); } } //M0074754 - Passthrough for Command Line Scanning - Need Instrument Creator
+        public static string Import_Instrument { get { return GetString(); } } // Passthrough for Command Line Scanning - Need Instrument Creator
         public static string Points { get { return GetString(); } }
 
         // **************************UTILITY METHODS************************************
