@@ -672,7 +672,7 @@ namespace GARSALIA.Data.Metrology
 
         private static List<FeatureGuessSet> InventoryGuessableFeatureComponents(IList<IResiduals> features)
         {
-            var rrr = new List<FeatureGuessSet>();
+            var guessSets = new List<FeatureGuessSet>();
             foreach (var feature in features)
             {
                 var inv = new FeatureGuessSet();
@@ -681,24 +681,24 @@ namespace GARSALIA.Data.Metrology
                 // fitted but give no starting data.
                 if (feature is Construction cns)
                 {
-                    var pt1 = cns.GetNominal();
-                    var pt2 = cns.GetActualPhysicalToy();
-                    if (pt1 != null && pt2 != null)
+                    var nominalToy = cns.GetNominal();
+                    var actualToy = cns.GetActualPhysicalToy();
+                    if (nominalToy != null && actualToy != null)
                     {
                         // Both the nominal and the actual toy must report Valid, or the feature is
                         // left out of guessing.
-                        if (pt1?.Valid == true && pt2?.Valid == true)
+                        if (nominalToy?.Valid == true && actualToy?.Valid == true)
                         {
-                            inv.nominal.Set(pt1);
-                            inv.actual.Set(pt2);
-                            rrr.Add(inv);
+                            inv.nominal.Set(nominalToy);
+                            inv.actual.Set(actualToy);
+                            guessSets.Add(inv);
                         }
                         else
                             logger.Warn($"Skipping feature '{cns}' because a part of it is invalid.");
                     }
                 }
             }
-            return rrr;
+            return guessSets;
         }
 
         //----
