@@ -83,13 +83,13 @@ namespace GARSALIA.Data.Metrology
 
 			// Prescribed slots 9, 10 and 11 of the frame wizard input are its first segment, its
 			// secondary axis line and its drop point group, as the variable names show.
-			var segOne = fcBucket.GetPrescribedChildsToy(9);
-			var secAxLine = fcBucket.GetPrescribedChildsToy(10);
-			var dropPtGrp = fcBucket.GetPrescribedChildsToy(11);
+			var segOne = fcBucket.GetPrescribedChildsToy((int)FrameWizardContainerIndex.PrimaryAxis);
+			var secAxLine = fcBucket.GetPrescribedChildsToy((int)FrameWizardContainerIndex.SecondaryAxis);
+			var dropPtGrp = fcBucket.GetPrescribedChildsToy((int)FrameWizardContainerIndex.Origin);
 			#endregion
 
 			#region add measured extra point used to pick seg one direction
-			var path1 = pfToy.GetPrescribedChildsToy(3);
+			var path1 = pfToy.GetPrescribedChildsToy(NoSaveConstants.HolderIDActualObject);
 			segOne.AddChild(new Cubby(path1));
 			#endregion
 
@@ -109,8 +109,8 @@ namespace GARSALIA.Data.Metrology
 			#region add alignment to frame
 			var alToy = bld.AddAlignment(bld.Root.GetToy(), "Alignment Frame Wizard", inst, new AlignmentFrameToFrame()).GetToy() as Alignment;
 			bld.SetAlignmentActive(alToy, true);
-			var alMeasFrameData = alToy.GetPrescribedChildsToy(3);
-			var fcFrameData = fcToy.GetPrescribedChildsToy(3);
+			var alMeasFrameData = alToy.GetPrescribedChildsToy(def.PrescChildTypeIds.MeasuredTargets);
+			var fcFrameData = fcToy.GetPrescribedChildsToy(NoSaveConstants.HolderIDActualObject);
 			// The frame construction's output at slot 3 can be null. The link to the alignment is
 			// then skipped instead of throwing.
 			if (fcFrameData != null) alMeasFrameData.AddChild(new Cubby(fcFrameData));
@@ -119,7 +119,7 @@ namespace GARSALIA.Data.Metrology
 			#region add Ellipse
 			AddAllGeometries(bld.Root.GetToy());
 			var ellToy = bld.AddConstruction(bld.Root.GetToy(), "Ellipse", new EllipseBehavior()).GetToy();
-			var ellToyData = ellToy.GetPrescribedChildsToyOrAdd(1);
+			var ellToyData = ellToy.GetPrescribedChildsToyOrAdd(NoSaveConstants.HolderIDInputBucket);
 			for (int i = 0; i < 6; ++i)
 			{
 				var pt = new NVector();
@@ -130,7 +130,7 @@ namespace GARSALIA.Data.Metrology
 
 			#region add cone
 			var coneToy = bld.AddConstruction(bld.Root.GetToy(), "Cone", new ConeBehavior()).GetToy();
-			var coneDataBucket = coneToy.GetPrescribedChildsToyOrAdd(1);
+			var coneDataBucket = coneToy.GetPrescribedChildsToyOrAdd(NoSaveConstants.HolderIDInputBucket);
 			for (int i = 0; i < 12; ++i)
 			{
 				var pt = new NVector();
@@ -141,7 +141,7 @@ namespace GARSALIA.Data.Metrology
 
 			#region add point
 			var pointToy = bld.AddConstruction(bld.Root, "Point Feature", new PointBehavior() { DesiredConstructionMethod = ConstructionMethod.FitToPoints }).GetToy();
-			var pointToyData = pointToy.GetPrescribedChildsToyOrAdd(1);
+			var pointToyData = pointToy.GetPrescribedChildsToyOrAdd(NoSaveConstants.HolderIDInputBucket);
 			for (int i = 0; i < 6; ++i)
 			{
 				var pt = new NVector();
@@ -152,7 +152,7 @@ namespace GARSALIA.Data.Metrology
 
 			#region add line
 			var lineToy = bld.AddConstruction(bld.Root, "Line Feature", new LineBehavior()).GetToy();
-			var lineBucket = lineToy.GetPrescribedChildsToyOrAdd(1);
+			var lineBucket = lineToy.GetPrescribedChildsToyOrAdd(NoSaveConstants.HolderIDInputBucket);
 			for (int i = 0; i < 6; ++i)
 			{
 				var pt = new NVector();
@@ -494,8 +494,8 @@ namespace GARSALIA.Data.Metrology
 			bld.SetAlignmentActive(laserAlignment, true);
 
 			// Slot 3 receives the measured group and slot 2 the nominal group.
-			var constructionData = laserAlignment.GetPrescribedChildsToyOrAdd(3);
-			var lAlignInToy = laserAlignment.GetPrescribedChildsToyOrAdd(2);
+			var constructionData = laserAlignment.GetPrescribedChildsToyOrAdd(def.PrescChildTypeIds.MeasuredTargets);
+			var lAlignInToy = laserAlignment.GetPrescribedChildsToyOrAdd(def.PrescChildTypeIds.NominalTargets);
 			lAlignInToy.AddChild(new Cubby(nomToy));
 			constructionData.AddChild(new Cubby(featDatum));
 
@@ -601,7 +601,7 @@ namespace GARSALIA.Data.Metrology
 					// The children at prescribed slot 5 hold the target's observations. The
 					// observation is set to the target point itself, so the measurement matches
 					// the nominal exactly.
-					var measureMlb = mpd.GetPrescribedChildsToyOrAdd(5);
+					var measureMlb = mpd.GetPrescribedChildsToyOrAdd((int)TargetReservedCubbyType.OBSERVATIONS);
 					var observation = new ObservationXyz() { Name = "meas" + i.ToString() };
 					observation.Measurement.Set(mpd.Point);
 					measureMlb.AddChild(new Cubby(observation));
@@ -975,7 +975,7 @@ namespace GARSALIA.Data.Metrology
 			bld.SetAlignmentActive(alignToy, true);
 
 			// Slot 32 holds the alignment's relationship inputs.
-			var alignmentData = alignToy.GetPrescribedChildsToy(32);
+			var alignmentData = alignToy.GetPrescribedChildsToy(def.PrescChildTypeIds.Relationships);
 
 			// ComparisonToy 1 
 			ComparisonToy comparison1 = new ComparisonToy();
@@ -1042,7 +1042,7 @@ namespace GARSALIA.Data.Metrology
 			alignToy = cubby.GetToy() as Alignment;
 			bld.SetAlignmentActive(alignToy, true);
 
-			var alignmentData = alignToy.GetPrescribedChildsToy(32);
+			var alignmentData = alignToy.GetPrescribedChildsToy(def.PrescChildTypeIds.Relationships);
 
 			// ComparisonToy 1 
 			var comparison1 = new ComparisonToy();
