@@ -191,8 +191,7 @@ namespace GARSALIA.Core
             NVector v = (!frame).MultiplyRot(this);
             if (ignoreDirection && v.z < 0)
                 v.Reverse();
-            double toRad = 180.0 / System.Math.PI;
-            return (-System.Math.Atan2(v.y, v.z) * toRad, System.Math.Atan2(v.x, v.z) * toRad);
+            return (-System.Math.Atan2(v.y, v.z) * NumConst.RtoD, System.Math.Atan2(v.x, v.z) * NumConst.RtoD);
         }
 
         public bool IsZero(double tol = 0.0) => System.Math.Abs(x) <= tol && System.Math.Abs(y) <= tol && System.Math.Abs(z) <= tol;

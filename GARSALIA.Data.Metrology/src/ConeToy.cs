@@ -78,7 +78,7 @@ namespace GARSALIA.Data.Metrology
 
 			// Holds the tangent of the half angle, not an angle. E.g. 60 degrees and length 10:
 			// tan(30) about 0.577, radius about 5.77.
-			double halfIncludedAngleRadian = System.Math.Tan(System.Math.PI / 180.0 * (geometry.IncludedAngle / 2.0));
+			double halfIncludedAngleRadian = System.Math.Tan(NumConst.DtoR * (geometry.IncludedAngle / 2.0));
 			// Radius at the far end (z = Length); the apex is at the frame origin, where radius is
 			// zero.
 			var radiusAtApex = halfIncludedAngleRadian * geometry.Length;
@@ -150,8 +150,8 @@ namespace GARSALIA.Data.Metrology
 
 			double horizOffset = maxRadialDim * 0.05 * 2.0;
 
-			double sinHalfIncludedAngleRad = System.Math.Sin(System.Math.PI / 180.0 * (geometry.IncludedAngle / 2.0));
-			double cosHalfIncludedAngleRad = System.Math.Cos(System.Math.PI / 180.0 * (geometry.IncludedAngle / 2.0));
+			double sinHalfIncludedAngleRad = System.Math.Sin(NumConst.DtoR * (geometry.IncludedAngle / 2.0));
+			double cosHalfIncludedAngleRad = System.Math.Cos(NumConst.DtoR * (geometry.IncludedAngle / 2.0));
 			// Slant length from the apex to the far rim: radius / sin(half angle). E.g. 5.77 / 0.5
 			// = 11.55.
 			var baseDimOffset = radiusAtApex/sinHalfIncludedAngleRad;
