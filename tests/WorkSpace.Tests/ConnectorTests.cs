@@ -29,7 +29,7 @@ using Xunit;
 namespace WorkSpace.Tests
 {
 	/// <summary>
-	/// The workspace connector (013) against the stand-in backend over the ZeroMQ bus on free
+	/// The workspace connector (WorkSpace.FennoVan) against the stand-in backend over the ZeroMQ bus on free
 	/// loopback ports. The connector takes the bus from its process's command line, so it runs in
 	/// WorkSpace.TestHost (or the program, UI.Shell). The stand-in holds no licence: past the pong
 	/// the connector shuts down, so what it wires behind that gate is tested through the integrator
