@@ -63,7 +63,7 @@ namespace GARSALIA.Data.Metrology
 
 		public override string DescriptiveName => Strings.Point_Projector;
 
-		public override HashSet<ConstructionMethod> SelectableConstructionMethods => AvailableConstructionMethods; //2021-03-31 - COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		public override HashSet<ConstructionMethod> SelectableConstructionMethods => AvailableConstructionMethods; //2021-03-31 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 
 		public override bool BuildIt(InputBucket data, Construction construction, List<SpawnedChange> spawnedChanges)
 		{
@@ -72,7 +72,7 @@ namespace GARSALIA.Data.Metrology
 			// be reused.
 			sourceToDestDictionary = null; //Reset to force search through existing inputs
 
-			//2021-03-31 - COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+			//2021-03-31 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 			LastConstructionMethod = ConstructionMethod.Unknown;
 
 			//Dig inputs

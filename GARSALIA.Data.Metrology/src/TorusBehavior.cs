@@ -27,10 +27,10 @@ namespace GARSALIA.Data.Metrology
 
 		private static readonly ILogIt logger = LogItFactory.Instance.GetLogger("TorusBehavior");
 		[NonSerialized]
-		private const int FileSchema = 1;      //2021-03-26 COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		private const int FileSchema = 1;      //2021-03-26 Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 													//Files with schema ver < 1 did not include _schema so they will initially show as 0
 
-		//2021-03-31 - COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		//2021-03-31 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 		//2021-04-22 - DO NOT MODIFY HISTORIC ENUM VALUES, see comments in GeometryBehavior.cs
 		private enum TorusConstructionMethod
 		{
@@ -42,7 +42,7 @@ namespace GARSALIA.Data.Metrology
 			FitToCloud = 3,
 		}
 
-		//2021-03-26 COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		//2021-03-26 Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 		private TorusConstructionMethod lastConstructionMethod;
 
 		public override string DescriptiveName => Strings.Torus;
@@ -52,7 +52,7 @@ namespace GARSALIA.Data.Metrology
 		// At 2021-03-31, this is the only non-obsolete-legacy value that is serialized by us separate from the standard settings serialization.
 		// If more fields are added to this class, then converting legacy values will get much harder due to how things are initialized, several later.
 		// We also may have to reconsider the schema number assigning convention, because MemoryStream to disk versions and BinaryFormatter use separate counts.
-		[OptionalField(VersionAdded = 1)] //2021-03-26 COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		[OptionalField(VersionAdded = 1)] //2021-03-26 Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 				//Files with schema ver < 1 did not include _schema so the value will initially be set to 0 (and then changed to 1)
 		private int _schema = FileSchema;
 
@@ -70,10 +70,10 @@ namespace GARSALIA.Data.Metrology
 
 		public override bool CanUseTargets => true;
 		public override bool CanUseClouds => true;
-		public override HashSet<ConstructionMethod> SelectableConstructionMethods //2021-03-31 - COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		public override HashSet<ConstructionMethod> SelectableConstructionMethods //2021-03-31 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 			=> AvailableConstructionMethods;
 
-		//2021-01-25 - COMP-664 Make sure FitTorus misbehavior is fixed, move from toy to behavior, clean
+		//2021-01-25 - Make sure FitTorus misbehavior is fixed, move from toy to behavior, clean
 		public override bool BuildIt(InputBucket data, Construction construction, List<SpawnedChange> spawnedChanges)
 		{
 			// Cleared first so that any early return leaves the last method as unknown, not the
@@ -179,7 +179,7 @@ namespace GARSALIA.Data.Metrology
 				parentConstruction.MakeVectorGroupForFitToPointsIfNeeded(fit.points);
 			}
 
-			//2021-03-31 - COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+			//2021-03-31 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 			LastConstructionMethod = method;
 			TorusToy theTorusToy = construction.GetActualPhysicalToyOrAdd() as TorusToy;
 			if (theTorusToy != null)
@@ -352,7 +352,7 @@ namespace GARSALIA.Data.Metrology
 			return toleranceSet.Any() ? toleranceSet : null;
 		}
 
-		public override void PostDeserialize() //2021-03-26 COMP-1043 - Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
+		public override void PostDeserialize() //2021-03-26 Converting ConstructionMethod from an attribute on each behavior to a generic behavior feature
 		{
 			base.PostDeserialize();
 
@@ -389,7 +389,7 @@ namespace GARSALIA.Data.Metrology
 			Set(source);
 		}
 
-		public override void Set(ConstructionBehaviorSettings source) //COMP-4461
+		public override void Set(ConstructionBehaviorSettings source)
 		{
 			base.Set(source);
 			var sourceTypedSettings = source as TorusBehaviorSettings;
