@@ -259,11 +259,11 @@ namespace GARSALIA.Data.Metrology
             if (lastPointCount >= maxPointsForAutoSense && lastSuccessfulBehavior != null)
             {
                 //Check if input is still valid for last toy?
-                var nominalGeom = construction.GetActualPhysicalToy()?.GetGeometry();
+                var actualGeom = construction.GetActualPhysicalToy()?.GetGeometry();
                 // With no actual geometry there is nothing to test against, so the last result is
                 // kept.
-                if (nominalGeom == null) return lastSuccessfulBehavior;
-                var basisData = new ProjectionBundle(new[] { nominalGeom });
+                if (actualGeom == null) return lastSuccessfulBehavior;
+                var basisData = new ProjectionBundle(new[] { actualGeom });
                 bool shouldReEvaluate = false;
                 foreach (var point in points)
                 {
