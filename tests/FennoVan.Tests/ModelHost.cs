@@ -18,7 +18,7 @@ using Data = FennoVan.Core.Data;
 namespace FennoVan.Tests
 {
     /// <summary>
-    /// The caller's part of 009 (see FennoVan.Backend.Model/README.md): the backend hands the
+    /// The caller's part (see FennoVan.Backend.Model/README.md): the backend hands the
     /// model an IModelManager that builds items through their internal constructors, keeps them
     /// by key and sends every change out on the bus.
     /// </summary>

@@ -23,7 +23,7 @@ using Xunit;
 namespace FennoVanClient.Tests
 {
     /// <summary>
-    /// The metrology client (051) against the stand-in backend, over the ZeroMQ bus on free
+    /// The metrology client (LanreFen.A2M.API) against the stand-in backend, over the ZeroMQ bus on free
     /// loopback ports. One collection: the client keeps its publisher and item map in statics.
     /// </summary>
     [Collection("FennoVan client")]
