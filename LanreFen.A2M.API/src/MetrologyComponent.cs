@@ -284,9 +284,9 @@ namespace LanreFen.A2M.API
             OnSwitchContext?.Invoke(this, e.ChangeToContext);
         }
 
-        private void OnMeasurementCloudEvent(MeasurementCloudEvent obj)
+        private void OnMeasurementCloudEvent(MeasurementCloudEvent e)
         {
-            Measurements.FireMeasurementPoints(obj.Info, obj.Points);
+            Measurements.FireMeasurementPoints(e.Info, e.Points);
         }
 
         private void OnMeasurementCloudLine(MeasurementCloudLineEvent e)
@@ -294,14 +294,14 @@ namespace LanreFen.A2M.API
             Measurements.FireMeasurementLines(new MeasurementLinesEventArgs(e.Info, e.Lines));
         }
 
-        private void OnMeasurementPointGroupEvent(MeasurementPointGroupEvent obj)
+        private void OnMeasurementPointGroupEvent(MeasurementPointGroupEvent e)
         {
-            Measurements.FireMeasurementStreamPoints(obj.Info, obj.Points);
+            Measurements.FireMeasurementStreamPoints(e.Info, e.Points);
         }
 
-        private void OnMeasurementPointEvent(MeasurementPointEvent obj)
+        private void OnMeasurementPointEvent(MeasurementPointEvent e)
         {
-            Measurements.FireMeasurementPoint(obj.Info, obj.Point);
+            Measurements.FireMeasurementPoint(e.Info, e.Point);
         }
 
         public SenderComponent Component => SenderComponent.Metrology;
@@ -317,7 +317,7 @@ namespace LanreFen.A2M.API
                 return;
             }
 
-            if (Bf2Metrology.TryGetValue(createdMsg.ItemId, out var old))
+            if (Bf2Metrology.TryGetValue(createdMsg.ItemId, out _))
             {
                 return;
             }
@@ -452,15 +452,15 @@ namespace LanreFen.A2M.API
                     }
                 }
                 else if (listChangedMsg is ListRangeAddedEvent rangeAdded
-                         && Bf2Metrology.TryGetValue(rangeAdded.ItemId, out var tmp))
+                         && Bf2Metrology.TryGetValue(rangeAdded.ItemId, out var owner))
                 {
                     foreach (var i in rangeAdded.Items)
                     {
-                        if (Bf2Metrology.TryGetValue(i, out var up))
+                        if (Bf2Metrology.TryGetValue(i, out var addedItem))
                         {
-                            if (tmp is MetrologyProject project)
+                            if (owner is MetrologyProject project)
                             {
-                                if (up is MetrologyCadPrimitive cad)
+                                if (addedItem is MetrologyCadPrimitive cad)
                                 {
                                     project.Cads.AddCadInternal(cad);
                                 }

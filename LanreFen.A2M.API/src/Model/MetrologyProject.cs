@@ -71,9 +71,9 @@ namespace LanreFen.A2M.API.Model
                 }
             }
 
-            foreach (global::FennoVan.Core.Data.Item item2 in part.Features)
+            foreach (global::FennoVan.Core.Data.Item featureItem in part.Features)
             {
-                if (converter.TryConvert(item2, out var nominalItem))
+                if (converter.TryConvert(featureItem, out var nominalItem))
                 {
                     if (nominalItem is MetrologyFeature metrologyItem)
                     {
