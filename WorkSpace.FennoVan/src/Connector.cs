@@ -229,8 +229,8 @@ namespace WorkSpace.FennoVan
 
 			// Create a FennoVan file name .sai analog to e.Filename
 			var directory = System.IO.Path.GetDirectoryName(e.Filename);
-			var text = System.IO.Path.GetFileNameWithoutExtension(e.Filename);
-			var saiFilename = System.IO.Path.Combine(directory, text + ".sai");
+			var baseName = System.IO.Path.GetFileNameWithoutExtension(e.Filename);
+			var saiFilename = System.IO.Path.Combine(directory, baseName + ".sai");
 
 			// The .sai file must exist for Inspire to read and open
 			if (string.IsNullOrEmpty(saiFilename) || !System.IO.File.Exists(saiFilename))
@@ -260,8 +260,8 @@ namespace WorkSpace.FennoVan
 			{
 				// Create an Inspire file name .sai analog to e.Filename
 				var directory = System.IO.Path.GetDirectoryName(e.Filename);
-				var text = System.IO.Path.GetFileNameWithoutExtension(e.Filename);
-				var saiFilename = System.IO.Path.Combine(directory, text + ".sai");
+				var baseName = System.IO.Path.GetFileNameWithoutExtension(e.Filename);
+				var saiFilename = System.IO.Path.Combine(directory, baseName + ".sai");
 
 				var save = new SaveProjectFileCommand(_integrator.ActiveFacade, saiFilename, false);
 				// This blocks the event handler until the Inspire save finishes, so FennoVan's
@@ -712,17 +712,17 @@ namespace WorkSpace.FennoVan
 			foreach (var notification in payload.Notifications)
 			{
 				// If any GeometryConstruction entities have computed they need to avail collection to FennoVan
-				var notif1 = notification as BuildingComputationsFinished;
-				if (notif1 != null)
+				var computationsFinished = notification as BuildingComputationsFinished;
+				if (computationsFinished != null)
 				{
-					foreach (var item in notif1.thingsThatComputed)
+					foreach (var item in computationsFinished.thingsThatComputed)
 					{
 						// should only be a GeometryConstruction despite the collection object type
-						var ctoy = item as GeometryConstruction;
-						if (ctoy != null)
+						var construction = item as GeometryConstruction;
+						if (construction != null)
 						{
-							_logger.Info("OnThingsChangedEvent for GeometryConstruction " + ctoy.Name);
-							var bfItem = _integrator.AddOrUpdateFennoVanGeometryConstruction(ctoy);
+							_logger.Info("OnThingsChangedEvent for GeometryConstruction " + construction.Name);
+							var bfItem = _integrator.AddOrUpdateFennoVanGeometryConstruction(construction);
 							if (bfItem != null)
 							{
 								// Create 1 and only Metrology Project
@@ -771,10 +771,10 @@ namespace WorkSpace.FennoVan
 					continue;
 				}
 
-				var notif2 = notification as BuildingOnThingChangedCalled;
-				if (notif2 != null)
+				var thingChanged = notification as BuildingOnThingChangedCalled;
+				if (thingChanged != null)
 				{
-					var ctoy = notif2.thingInOnThingChanged as CADToy;
+					var ctoy = thingChanged.thingInOnThingChanged as CADToy;
 					if (ctoy != null)
 					{
 						// Create 1 and only Metrology Project
@@ -785,12 +785,12 @@ namespace WorkSpace.FennoVan
 					continue;
 				}
 
-				var notif3 = notification as BuildingToyDetachedFromCubby;
-				if (notif3 != null)
+				var toyDetached = notification as BuildingToyDetachedFromCubby;
+				if (toyDetached != null)
 				{
 					_logger.Debug("OnThingsChangedEvent BuildingToyDetachedFromCubby");
 					// first notification is that a toy is detached from a Cubby
-					var removedToy = notif3.detachedToy;
+					var removedToy = toyDetached.detachedToy;
 					RemoveToy(removedToy);
 				}
 			}
