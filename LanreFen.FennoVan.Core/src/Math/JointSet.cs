@@ -32,7 +32,7 @@ namespace LanreFen.FennoVan.Core.Math
             return this;
         }
 
-        public JointSet Clone() => new JointSet((IEnumerable<double>)this);
+        public JointSet Clone() => new JointSet(this);
 
         public override string ToString() => string.Join(", ", this);
     }

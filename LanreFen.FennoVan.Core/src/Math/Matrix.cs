@@ -159,7 +159,7 @@ namespace LanreFen.FennoVan.Core.Math {
                 for(var r = 0; r < this.RowCount; r++) {
                     sumCols += BfMath.Pow(BfMath.Abs(this[r, c]), p);
                 }
-                sum += BfMath.Pow(sumCols, (double) q / (double) p);
+                sum += BfMath.Pow(sumCols, (double) q / p);
             }
             return BfMath.Pow(sum, 1.0 / q);
         }

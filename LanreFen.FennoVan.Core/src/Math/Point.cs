@@ -452,7 +452,7 @@ namespace LanreFen.FennoVan.Core.Math
         /// <returns>Returns a vector which when added to point <paramref name="b">b</paramref> will give this point instance.</returns>
         public Vector DeviationFromPoint(Point b)
         {
-            return (Vector)(this - b);
+            return this - b;
         }
 
         /// <summary>
@@ -496,7 +496,7 @@ namespace LanreFen.FennoVan.Core.Math
             if (pfrompt.DistanceToPoint(start) + pfrompt.DistanceToPoint(end) - start.DistanceToPoint(end) < 1.0e-6)
             {
                 // Element is onto the line
-                return (Vector)(this - pfrompt);
+                return this - pfrompt;
             }
             else
             {
@@ -517,7 +517,7 @@ namespace LanreFen.FennoVan.Core.Math
         /// <returns>Returns a vector describing the normal vector between this point and the closest point on the defined line.</returns>
         public Vector DeviationFromLine(Point origin, NormalVector direction)
         {
-            return (Vector)(this - ProjectOnLine(origin, direction));
+            return this - ProjectOnLine(origin, direction);
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace LanreFen.FennoVan.Core.Math
             // (diff * planeNormal) is the signed height above the plane. Subtracting that many
             // unit normals drops the point onto the plane. This needs planeNormal to be of unit
             // length.
-            return (Point)(this - diff * planeNormal * planeNormal);
+            return this - diff * planeNormal * planeNormal;
         }
 
         /// <summary>
@@ -556,7 +556,7 @@ namespace LanreFen.FennoVan.Core.Math
         {
             // This keeps the component of (this - origin) along the unit direction. Example: with
             // origin (0,0,0), direction UnitX and this (3,4,0), the result is (3,0,0).
-            return (Point)(origin + (this - origin) * direction * direction);
+            return origin + (this - origin) * direction * direction;
         }
 
         /// <summary>
@@ -567,7 +567,7 @@ namespace LanreFen.FennoVan.Core.Math
         /// <returns>Returns the point on the line defined by <paramref name="origin">origin</paramref> and a vector from origin to <paramref name="end">end</paramref> which is closest to this point.</returns>
         public Point ProjectOnLine(Point origin, Point end)
         {
-            return (Point)ProjectOnLine(origin, (end - origin).ToNormal());
+            return ProjectOnLine(origin, (end - origin).ToNormal());
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace LanreFen.FennoVan.Core.Math
         /// <returns>Returns a point which is midway between the two input points.</returns>
         public static Point CalculateMidPoint(Point p1, Point p2)
         {
-            return (Point)((p1 + p2).ToPoint() * 0.5);
+            return (p1 + p2).ToPoint() * 0.5;
         }
 
         /// <summary>
@@ -609,7 +609,7 @@ namespace LanreFen.FennoVan.Core.Math
             // Parallel line and plane make the denominator zero. No guard is applied, so the
             // result then follows from dividing by zero.
             double d = (double)(((ptOnPlane - ptOnLine) * planeNormal) / ((double)(lineDirection * planeNormal)));
-            return (Point)(ptOnLine + d * lineDirection);
+            return ptOnLine + d * lineDirection;
         }
 
         /// <summary>
@@ -746,7 +746,7 @@ namespace LanreFen.FennoVan.Core.Math
             Point[] vect = ClosestPointsBetweenLines(p1, axis1, p2, axis2);
             // The midpoint of the closest pair is returned even when the lines are skew and do not
             // meet. No check is made that they actually intersect.
-            return (Point)((vect[0] + vect[1]) * 0.5).ToPoint();
+            return ((vect[0] + vect[1]) * 0.5).ToPoint();
         }
 
         /// <summary>
@@ -1045,7 +1045,7 @@ namespace LanreFen.FennoVan.Core.Math
         /// <returns>Returns the result of start + amount * (end - start).</returns>
         public static Point Lerp(Point start, Point end, double amount)
         {
-            return (Point)(start + amount * (end - start));
+            return start + amount * (end - start);
         }
 
         /// <summary>
