@@ -243,7 +243,7 @@ public class Model : Item
     {
         // The new root arrives as a key and is resolved through the model manager. The field is
         // set directly to avoid going through the private setter again.
-        if (propertyName is nameof(Root) && ((IModelResolver)ModelManager).TryResolve(newValue as BfKey, out Link link))
+        if (propertyName is nameof(Root) && ModelManager.TryResolve(newValue as BfKey, out Link link))
         {
             _root = link;
 

@@ -95,7 +95,7 @@ namespace FennoVan.Backend.Model.Primitives
             // publication, then tell both direct and feature dependees.
             set => this.SetNoEvent(ref this._transform, value, (oldValue, newValue) =>
                 {
-                    ((IModelPublisher)this.ModelManager).PublishTransformChanged(this, oldValue, newValue);
+                    this.ModelManager.PublishTransformChanged(this, oldValue, newValue);
                     this.DependencyManager.NotifyDependeesOnChange();
                     this.NotifyFeatureDependees();
                 });
@@ -216,7 +216,7 @@ namespace FennoVan.Backend.Model.Primitives
         public override void Unassign(bool saveTransform = true)
         {
             // Unassign moves this primitive into a new cell item of the same name.
-            CellItem cellItem = ((IModelFactory)this.ModelManager).Create<CellItem>();
+            CellItem cellItem = this.ModelManager.Create<CellItem>();
             cellItem.Initialize(true);
             cellItem.Primitives.Add(this);
             cellItem.Name = this.Name;
@@ -254,7 +254,7 @@ namespace FennoVan.Backend.Model.Primitives
             // The field is updated before publishing, so listeners already see the new value.
             T oldValue = field;
             field = value;
-            ((IModelPublisher)this.ModelManager).PublishPropertyChanged(this, propertyName, oldValue, value);
+            this.ModelManager.PublishPropertyChanged(this, propertyName, oldValue, value);
             this.NotifyFeatureDependees();
             return true;
         }
@@ -283,7 +283,7 @@ namespace FennoVan.Backend.Model.Primitives
 
             T oldValue = field;
             field = value;
-            ((IModelPublisher)this.ModelManager).PublishPropertyChanged(this, propertyName, oldValue, value);
+            this.ModelManager.PublishPropertyChanged(this, propertyName, oldValue, value);
             this.NotifyFeatureDependees();
             return true;
         }

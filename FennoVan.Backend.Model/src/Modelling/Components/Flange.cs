@@ -183,7 +183,7 @@ public class Flange : Link
     {
         // The tool key is resolved straight into the field, so the setter's detach of the old tool
         // does not run here.
-        if (propertyName is nameof(Tool) && ((IModelResolver)ModelManager).TryResolve(newValue as BfKey, out _tool) && _tool is not null)
+        if (propertyName is nameof(Tool) && ModelManager.TryResolve(newValue as BfKey, out _tool) && _tool is not null)
         {
             _tool.PhysicalParent = this;
         }

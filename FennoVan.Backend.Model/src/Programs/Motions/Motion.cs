@@ -369,7 +369,7 @@ namespace FennoVan.Backend.Model.Programs.Motions
                 // Rotational joints are expressed as angles; every other joint kind is treated as
                 // a length.
                 IUnitValue jointValue = joint is RotationalJoint
-                                            ? (IUnitValue)new Angle(JointTarget[i], unitSystem)
+                                            ? new Angle(JointTarget[i], unitSystem)
                                             : new Length(JointTarget[i], unitSystem);
 
                 // Every joint goes into the full target, and also into either the external or the

@@ -21,7 +21,7 @@ namespace FennoVan.Backend.Model.Tools.Tracker
         internal Face(IModelManager modelManager)
             : base(modelManager)
         {
-            Reflector = ((IModelFactory)modelManager).Create<FaceReflector>();
+            Reflector = modelManager.Create<FaceReflector>();
 
             Leds = new ObservableCollection(this, "Leds", ModelManager);
         }
