@@ -24,7 +24,7 @@ namespace FennoVan.API.Common
                 return null;
             }
 
-            IBus bus = null;
+            IBus bus;
 
             string busType = args[0];
             // The match on the type name is exact and case-sensitive.
