@@ -129,7 +129,7 @@ namespace LanreFen.FennoVan.Core.Math
             theta = BfMath.Atan2(-_m[1], _m[0]);
             double sa = BfMath.Sin(alpha), ca = BfMath.Cos(alpha);
             d = -sa * _m[7] + ca * _m[11];
-            return BfMath.IsZero(_m[2], 1e-9) && BfMath.IsZero(ca * _m[7] + sa * _m[11], 1e-9);
+            return BfMath.IsZero(_m[2], BfMath.Tolerance) && BfMath.IsZero(ca * _m[7] + sa * _m[11], BfMath.Tolerance);
         }
 
         public void SetFromColMajorArray(double[] array)
