@@ -233,7 +233,7 @@ namespace WorkSpace.FennoVan
                     PlaneToy planeToy = tPhys as PlaneToy;
                     // A copy is taken, so reading the bounding points cannot alter the plane on
                     // the Inspire toy.
-                    BoundedPlane bndPlane = planeToy.BoundedPlaneGeom.MakeCopy() as BoundedPlane;
+                    BoundedPlane bndPlane = planeToy.BoundedPlaneGeom.MakeCopy();
                     // Clears the points before adding, so a reused primitive never keeps outline
                     // points from an earlier update.
                     fennoVanPlane.Points.Clear();   // May be fennovan primative we are updating or brand new
@@ -779,7 +779,7 @@ namespace WorkSpace.FennoVan
 
             // Get Geometry
             PlaneToy toy = (plane.GetNominal() as PlaneToy);
-            BoundedPlane bndPlane = toy.BoundedPlaneGeom.MakeCopy() as BoundedPlane;
+            BoundedPlane bndPlane = toy.BoundedPlaneGeom.MakeCopy();
 
             // Create the Primitive
             MetrologyPlane bfPlane = new MetrologyPlane(toy.SerialNumber);
