@@ -16,7 +16,7 @@ public class CleanUpEvent
 
         public override void Accept(IWatchdogServiceEventVisitor visitor)
         {
-            ((IServiceEventVisitor)visitor).Visit(this);
+            visitor.Visit(this);
         }
     }
 }

@@ -27,7 +27,7 @@ public class ExitEvent
 
         public override void Accept(IWatchdogServiceEventVisitor visitor)
         {
-            ((IServiceEventVisitor)visitor).Visit(this);
+            visitor.Visit(this);
         }
     }
 }

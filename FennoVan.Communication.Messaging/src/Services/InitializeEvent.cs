@@ -27,7 +27,7 @@ public class InitializeEvent
         /// </summary>
         public override void Accept(IWatchdogServiceEventVisitor visitor)
         {
-            ((IServiceEventVisitor)visitor).Visit(this);
+            visitor.Visit(this);
         }
     }
 }

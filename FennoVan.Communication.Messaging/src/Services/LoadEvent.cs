@@ -31,7 +31,7 @@ public class LoadEvent
 
         public override void Accept(IWatchdogServiceEventVisitor visitor)
         {
-            ((IServiceEventVisitor)visitor).Visit(this);
+            visitor.Visit(this);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ public class ServiceEvent : Event
         /// </summary>
         public virtual void Accept(IWatchdogServiceEventVisitor visitor)
         {
-            ((IServiceEventVisitor)visitor).Visit(this);
+            visitor.Visit(this);
         }
 
         public override string ToString ()
