@@ -283,9 +283,8 @@ namespace FennoVan.Backend.Model.Tools.Tracker.Alrinor
             ret.IsEditable = false;
             ret.Name = "Face 3";
 
-            // Half turn written as the literal 3.141592653589793, which equals System.Math.PI as a
-            // double.
-            ret.Transform = Transform.Create(0, -48.537, -301.552, 0, 3.141592653589793, 0);
+            // Face 3 is a half turn (PI) on the second axis.
+            ret.Transform = Transform.Create(0, -48.537, -301.552, 0, System.Math.PI, 0);
 
             ret.Reflector.Radius = _reflectorRadius;
             ret.Reflector.Transform = Transform.Identity;
