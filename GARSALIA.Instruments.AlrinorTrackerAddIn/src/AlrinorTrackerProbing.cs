@@ -1,4 +1,4 @@
-// The probing interface of the tracker add-in: written after AlrinorATScannerProbing (053), which drives the same
+// The probing interface of the tracker add-in: written after AlrinorATScannerProbing, which drives the same
 // LMF tracker the same way; the ATS600 area-scan parts (regions, perimeters, overview-camera editing) are left out,
 // since the trackers this add-in serves have no area scan.
 using LMF.Tracker;

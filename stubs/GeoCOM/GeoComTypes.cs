@@ -1,5 +1,5 @@
 // Stand-in for the GeoCOM client SDK's type library (GeoComClient.GeoComTypes): the enums, structs and return codes
-// the MS50 add-in (037) names. Values are this stand-in's own; only the names come from the callers.
+// the MS50 add-in names. Values are this stand-in's own; only the names come from the callers.
 using System;
 
 namespace GeoComClient.GeoComTypes

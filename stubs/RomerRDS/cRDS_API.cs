@@ -1,5 +1,5 @@
 // Stand-in for the Romer RDS API (Romer.RDS_API.cRDS_API): the client of the RDS server that brokers an arm (Absolute
-// arm, 031) or, on a tracker, the LAS line scanner ("Phoenix" wrist, 022). No server runs: Start() connects the client
+// arm) or, on a tracker, the LAS line scanner ("Phoenix" wrist). No server runs: Start() connects the client
 // to an in-memory RdsServer, which reports its device, probe and pose through the client's callbacks and streams the
 // pose while the client is started. A scan is made when the scanner's trigger is pulled (RdsServer.PullTrigger: lines
 // over the plane in front of it) or an area scanner takes a tile (RdsServer.ScanTile).

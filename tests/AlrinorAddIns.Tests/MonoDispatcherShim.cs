@@ -9,7 +9,7 @@ namespace GARSALIA.Instruments.Tests
 {
     /// <summary>
     /// Mono's WindowsBase has DispatcherSynchronizationContext but every member throws NotImplementedException. The
-    /// tracker add-ins (022, 053) install one in Connect so that LMF raises its events on the add-in's dispatcher.
+    /// tracker add-ins (AlrinorTrackerAddIn, AlrinorATScannerAddIn) install one in Connect so that LMF raises its events on the add-in's dispatcher.
     /// Under Mono the members are filled in here as on .NET Framework: posts go to the dispatcher. On .NET Framework
     /// nothing is patched.
     /// </summary>

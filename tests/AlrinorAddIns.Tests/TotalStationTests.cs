@@ -6,7 +6,7 @@ using Xunit;
 namespace GARSALIA.Instruments.Tests
 {
     /// <summary>
-    /// The MS50/60 total station add-in (037) through the pipeline, on the GeoCOM stand-in: the station stands before
+    /// The MS50/60 total station add-in through the pipeline, on the GeoCOM stand-in: the station stands before
     /// a wall 10 m to the north, so every distance it gives is the slope distance to that wall.
     /// </summary>
     public class TotalStationTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace GARSALIA.Instruments.Tests
 {
     /// <summary>
-    /// The ATS600 tracker-scanner add-in (053) through the pipeline, on the LMF stand-in's ATS600 simulator: its beam
+    /// The ATS600 tracker-scanner add-in through the pipeline, on the LMF stand-in's ATS600 simulator: its beam
     /// starts locked on a 1.5in reflector 3 m ahead; area scans sample the plane through the region's corners.
     /// </summary>
     public class TrackerScannerTests

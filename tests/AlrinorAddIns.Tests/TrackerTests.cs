@@ -6,7 +6,7 @@ using Xunit;
 namespace GARSALIA.Instruments.Tests
 {
     /// <summary>
-    /// The AT930/960 tracker add-in (022) through the pipeline, on the LMF stand-in (beam locked on a 1.5in reflector
+    /// The AT930/960 tracker add-in through the pipeline, on the LMF stand-in (beam locked on a 1.5in reflector
     /// 3 m ahead) and, for line scans, the RDS stand-in's LAS scanner.
     /// </summary>
     public class TrackerTests
