@@ -107,7 +107,6 @@ namespace GARSALIA.Instruments.Interface {
       remoteGui = AddIn.GetRemoteGuiInterface();
     }
 
-    //1/14/20 Ticket #3625
     public void ResetScanningInterface() {
       scanning = AddIn.GetScanningInterface();
       scanning?.RegisterScannerEventHandler(scanningEventHandlers);
@@ -135,7 +134,6 @@ namespace GARSALIA.Instruments.Interface {
       return rvBool;
     }
 
-    //3/17/20 Ticket #3625
     public void PrepareProcessIsolationEvents() {
       AddInController aic = AddInController.GetAddInController(AddIn);
       ProcessId = aic.AddInEnvironment.Process.ProcessId;
@@ -146,7 +144,6 @@ namespace GARSALIA.Instruments.Interface {
       logger.Debug("PrepareProcessIsolationEvents for ProcessID " + ProcessId.ToString());
     }
 
-    //1/14/20 Ticket #3625
     public void AttemptAddInKill() {
       if (AddIn == null)
         return;
@@ -336,7 +333,6 @@ namespace GARSALIA.Instruments.Interface {
       logger.Info("OnDisconnect Called");
     }
 
-    //3/17/20 Ticket #3625
     private void ActualProcessOnExited(object sender, EventArgs eventArgs) {
       logger.Info("ActualProcessOnExited Called");
 
@@ -722,7 +718,6 @@ namespace GARSALIA.Instruments.Interface {
       return scanning?.SetScanRegion(region) ?? false;
     }
 
-    //Ticket #3453
     public void ChangeSettings() {
       scanning?.ChangeSettings();
     }
