@@ -345,8 +345,7 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         {
             // Reads the InclinedToGravity flag straight from the sensor. An SDK exception here is
             // not caught and reaches the caller.
-            bool levelComp = AlrinorMF.Tkr.InclinationSensor.InclinedToGravity.Value;
-            return levelComp;
+            return AlrinorMF.Tkr.InclinationSensor.InclinedToGravity.Value;
         }
 
         public override bool ToggleLevelCompensation(bool on)

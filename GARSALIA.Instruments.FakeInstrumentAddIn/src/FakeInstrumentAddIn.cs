@@ -321,8 +321,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
         public override ImageTransferWrapper GetBitmap()
         {
-            ImageTransferWrapper wrapper = new ImageTransferWrapper(Properties.Resources.fake_arm);
-            return wrapper;
+            return new ImageTransferWrapper(Properties.Resources.fake_arm);
         }
         public override ProbeAddInView GetProbingInterface()
         {
@@ -356,8 +355,7 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
         }
         public override FrameworkElement GetAddInUI()
         {
-            FakeInstrumentControl uc = new FakeInstrumentControl(this);
-            return uc;
+            return new FakeInstrumentControl(this);
         }
 
         public void OnTipChange(TargetAttributes targAtt)

@@ -1122,8 +1122,7 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
             localTransfX.SetRotation(localPt);
             NTransform globTransfX = new NTransform(0, 0, 90);
             NTransform cleanedUpTransfX = globTransfX * localTransfX;
-            NAngleVector retAngles = cleanedUpTransfX.GetRotation();
-            return retAngles;
+            return cleanedUpTransfX.GetRotation();
         }
 
         public void BeginWaitForStableAndRestartMeas()

@@ -68,8 +68,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
 
         public override SelectableTargets GetSelectableTargets()
         {
-            SelectableTargets selTargets = new SelectableTargets();
-            return selTargets;
+            return new SelectableTargets();
         }
 
         public override Boolean SelectTarget(string name)

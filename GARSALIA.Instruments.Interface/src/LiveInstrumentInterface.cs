@@ -97,8 +97,7 @@ namespace GARSALIA.Instruments.Interface
 
         public ConnectionAttributes GetConnectionParameters(string forThisModelID)
         {
-            var connAttrs = DeviceConduit?.GetConnectionParams(forThisModelID);
-            return connAttrs;
+            return DeviceConduit?.GetConnectionParams(forThisModelID);
         }
 
         public bool Connect(ConnectionAttributes inputConnectionAttributes,
