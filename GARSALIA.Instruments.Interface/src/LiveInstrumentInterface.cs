@@ -435,7 +435,7 @@ namespace GARSALIA.Instruments.Interface
             // timeOut of 5000 gives 5000 + 120000 = 125000 ms; with no profile or no "timeOut"
             // parameter it is 120000 ms.
             var srchTime = ((TargetSearchProfile?.GetParameterByName("timeOut") as ActionParamDoubleWithRange)?.value ?? 0) +
-                           1000 * 120.0;
+                           MaxDriveTimeMs;
             // AutoReset is false so the timer fires at most once; if it fires, it releases the
             // waiter with a failed result.
             var timer = new System.Timers.Timer
@@ -497,12 +497,12 @@ namespace GARSALIA.Instruments.Interface
 
         public bool TakeMeasurement()
         {
-            // The 120000 ms limit here is a literal, while the log message in the handler reports
-            // MaxMeasureTimeSinglePtMs. Both must change together to stay consistent.
+            // The limit is MaxMeasureTimeSinglePtMs, the same value the log message in the handler
+            // reports.
             var timer = new System.Timers.Timer
             {
                 AutoReset = false,
-                Interval = 120000 // actual max measure timeout in Live is 60s....keep this method timeout long enough to handle several measurements
+                Interval = MaxMeasureTimeSinglePtMs // actual max measure timeout in Live is 60s....keep this method timeout long enough to handle several measurements
             };
             timer.Elapsed += (sender, args) =>
             {
