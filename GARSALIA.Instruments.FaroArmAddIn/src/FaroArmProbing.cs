@@ -323,7 +323,7 @@ namespace GARSALIA.Instruments.FaroArmAddIn
                 scanAction.name = "Spatial Scan";
                 // The point spacing defaults to 3, limited to the range 0.1 to 200 distance units.
                 InstrumentActionParameter param = new ActionParamDoubleWithRange
-                    ("Increment", (double)3, (double)0.1, (double)200, InstrumentActionParameter.UnitType.length);
+                    ("Increment", 3, 0.1, 200, InstrumentActionParameter.UnitType.length);
                 scanAction.parameters.Add(param);
                 acProfiles.acs.Add(scanAction);
             }

@@ -175,7 +175,7 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 InstrumentAction ac = new InstrumentAction(InstrumentAction.AcType.AutoScan);
                 ac.name = "Spatial Scan";
                 // Increment defaults to 3 within a range of 0.1 to 200, as a distance.
-                ActionParamDoubleWithRange param1 = new ActionParamDoubleWithRange("Increment", (double)3, (double)0.1, (double)200, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange param1 = new ActionParamDoubleWithRange("Increment", 3, 0.1, 200, InstrumentActionParameter.UnitType.length);
                 ac.parameters.Add(param1);
                 acProfiles.acs.Add(ac);
             }
