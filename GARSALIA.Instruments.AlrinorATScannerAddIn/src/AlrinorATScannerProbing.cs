@@ -783,15 +783,15 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 {
                     InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                     action.name = "Stationary";
-                    ActionParamStringList lme = new ActionParamStringList("Accuracy", "Fast");
-                    lme.AddMode("Fast", true);
-                    lme.AddMode("Standard", false);
-                    lme.AddMode("Precise", false);
+                    ActionParamStringList accuracy = new ActionParamStringList("Accuracy", "Fast");
+                    accuracy.AddMode("Fast", true);
+                    accuracy.AddMode("Standard", false);
+                    accuracy.AddMode("Precise", false);
                     StationaryMeasurementProfile profile = lfmProfiles[i] as StationaryMeasurementProfile;
                     // Shows the tracker's current accuracy. The enum's ToString is expected to
                     // match one of the mode names added above.
-                    lme.SelectParam(profile.Accuracy.Value.ToString());
-                    action.parameters.Add(lme);
+                    accuracy.SelectParam(profile.Accuracy.Value.ToString());
+                    action.parameters.Add(accuracy);
                     acProfiles.acs.Add(action);
                 }
             }
@@ -803,10 +803,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                 actionStable.name = "Stable Points";
                 // Stable Space defaults to 0.1 within 0.01..1000 length units. Stable Time
                 // defaults to 1.0 within 0.01..100 time units.
-                ActionParamDoubleWithRange lmeSS = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
-                ActionParamDoubleWithRange lmeST = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
-                actionStable.parameters.Add(lmeSS);
-                actionStable.parameters.Add(lmeST);
+                ActionParamDoubleWithRange stableSpace = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange stableTime = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
+                actionStable.parameters.Add(stableSpace);
+                actionStable.parameters.Add(stableTime);
                 acProfiles.acs.Add(actionStable);
             }
             for (int i = 0; i < lfmProfiles.Count; i++)
@@ -820,19 +820,19 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         ContinuousDistanceProfile profile = lfmProfiles[i] as ContinuousDistanceProfile;
                         // Value and limits are copied from the tracker profile as it is at this
                         // moment. Later limit changes on the tracker side are not reflected.
-                        ActionParamDoubleWithRange lme = new ActionParamDoubleWithRange("Separation",
+                        ActionParamDoubleWithRange separation = new ActionParamDoubleWithRange("Separation",
                             profile.DistanceSeparation.Value,
                             profile.DistanceSeparation.MinValue, profile.DistanceSeparation.MaxValue,
                             InstrumentActionParameter.UnitType.length);
                         // These SMR flags exist only on the host side. Measure reads them by these
                         // exact names.
-                        ActionParamBool lme2 = new ActionParamBool("Stable Start for SMR", true);
-                        ActionParamBool lme3 = new ActionParamBool("Loop to Iterate for SMR", false);
-                        ActionParamBool lme4 = new ActionParamBool("Stable to Iterate for SMR", false);
-                        action.parameters.Add(lme);
-                        action.parameters.Add(lme2);
-                        action.parameters.Add(lme3);
-                        action.parameters.Add(lme4);
+                        ActionParamBool stableStartForSMR = new ActionParamBool("Stable Start for SMR", true);
+                        ActionParamBool loopToIterateForSMR = new ActionParamBool("Loop to Iterate for SMR", false);
+                        ActionParamBool stableToIterateForSMR = new ActionParamBool("Stable to Iterate for SMR", false);
+                        action.parameters.Add(separation);
+                        action.parameters.Add(stableStartForSMR);
+                        action.parameters.Add(loopToIterateForSMR);
+                        action.parameters.Add(stableToIterateForSMR);
                         acProfiles.acs.Add(action);
                     }
                 }
@@ -844,13 +844,13 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.TemporalScan);
                         action.name = "Continuous Time";
                         ContinuousTimeProfile profile = lfmProfiles[i] as ContinuousTimeProfile;
-                        ActionParamDoubleWithRange lme = new ActionParamDoubleWithRange("Time Separation",
+                        ActionParamDoubleWithRange timeSeparation = new ActionParamDoubleWithRange("Time Separation",
                             profile.TimeSeparation.Value,
                             profile.TimeSeparation.MinValue, profile.TimeSeparation.MaxValue,
                             InstrumentActionParameter.UnitType.time_milliSec);
-                        ActionParamBool lme2 = new ActionParamBool("Stable Start for SMR", true);
-                        action.parameters.Add(lme);
-                        action.parameters.Add(lme2);
+                        ActionParamBool stableStartForSMR = new ActionParamBool("Stable Start for SMR", true);
+                        action.parameters.Add(timeSeparation);
+                        action.parameters.Add(stableStartForSMR);
                         acProfiles.acs.Add(action);
                     }
                 }
@@ -861,47 +861,47 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                         InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SurfaceScan);
                         action.name = "Area Scan";
                         AreaScanProfile profile = lfmProfiles[i] as AreaScanProfile;
-                        ActionParamStringList lme = new ActionParamStringList("Accuracy", "Fast");
-                        lme.AddMode("Fast", true);
-                        lme.AddMode("Standard", false);
-                        lme.AddMode("Precise", false);
+                        ActionParamStringList accuracy = new ActionParamStringList("Accuracy", "Fast");
+                        accuracy.AddMode("Fast", true);
+                        accuracy.AddMode("Standard", false);
+                        accuracy.AddMode("Precise", false);
 
-                        ActionParamStringList lme5 = new ActionParamStringList("Scan Mode", "Continuous");
-                        lme5.AddMode("None", false);
-                        lme5.AddMode("StopAndGo", false);
-                        lme5.AddMode("Continuous", true);
+                        ActionParamStringList scanMode = new ActionParamStringList("Scan Mode", "Continuous");
+                        scanMode.AddMode("None", false);
+                        scanMode.AddMode("StopAndGo", false);
+                        scanMode.AddMode("Continuous", true);
                         // Parameters with showMe false are kept for the sync code but hidden from
                         // the host's editor.
-                        lme5.showMe = false;
+                        scanMode.showMe = false;
 
                         ActionParamBool sendAsCloud = new ActionParamBool("Send as Cloud", true);
                         sendAsCloud.showMe = true;
-                        ActionParamDoubleWithRange lme4 = new ActionParamDoubleWithRange("Intensity, Reject Below",
+                        ActionParamDoubleWithRange intensityRejectBelow = new ActionParamDoubleWithRange("Intensity, Reject Below",
                             0, 0, 100, InstrumentActionParameter.UnitType.percent);
-                        lme4.showMe = true;
-                        ActionParamStringList lme6 = new ActionParamStringList("Quality Filter", "Medium");
-                        lme6.AddMode("Off", false);
-                        lme6.AddMode("Low", false);
-                        lme6.AddMode("Medium", true);
-                        lme6.AddMode("High", false);
-                        lme6.showMe = true;
+                        intensityRejectBelow.showMe = true;
+                        ActionParamStringList qualityFilter = new ActionParamStringList("Quality Filter", "Medium");
+                        qualityFilter.AddMode("Off", false);
+                        qualityFilter.AddMode("Low", false);
+                        qualityFilter.AddMode("Medium", true);
+                        qualityFilter.AddMode("High", false);
+                        qualityFilter.showMe = true;
                         ActionParamBool newFeaturePerRegion = new ActionParamBool("New Feature Per Region", true);
                         newFeaturePerRegion.showMe = false;
                         ActionParamButton actionScanDefRegionsButton = new ActionParamButton("Define Regions");
                         ActionParamTimeSpan estimatedScanTime = new ActionParamTimeSpan(profile.EstimatedScanTime.Label,
                             profile.EstimatedScanTime.Value);
                         estimatedScanTime.isReadOnly = true;
-                        ActionParamRegions lme2 = new ActionParamRegions("Scan Regions");
-                        lme2.showMe = false;
-                        action.parameters.Add(lme);
-                        action.parameters.Add(lme5);
+                        ActionParamRegions scanRegions = new ActionParamRegions("Scan Regions");
+                        scanRegions.showMe = false;
+                        action.parameters.Add(accuracy);
+                        action.parameters.Add(scanMode);
                         action.parameters.Add(sendAsCloud);
-                        action.parameters.Add(lme4);
-                        action.parameters.Add(lme6);
+                        action.parameters.Add(intensityRejectBelow);
+                        action.parameters.Add(qualityFilter);
                         action.parameters.Add(newFeaturePerRegion);
                         action.parameters.Add(actionScanDefRegionsButton);
                         action.parameters.Add(estimatedScanTime);
-                        action.parameters.Add(lme2);
+                        action.parameters.Add(scanRegions);
                         // Fills accuracy, estimated time and regions from the tracker before the
                         // action is stored.
                         SetOurAreaScanFromLeicas(action);
@@ -948,16 +948,16 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             if (lfmProfiles[i].Name == "Stationary")
                             {
                                 StationaryMeasurementProfile profile = lfmProfiles[i] as StationaryMeasurementProfile;
-                                ActionParamString lme = (action.GetParameterByName("Accuracy") as ActionParamStringList).GetSelected();
-                                if (lme.value == "Fast")
+                                ActionParamString accuracy = (action.GetParameterByName("Accuracy") as ActionParamStringList).GetSelected();
+                                if (accuracy.value == "Fast")
                                 {
                                     profile.Accuracy.Value = EAccuracy.Fast;
                                 }
-                                else if (lme.value == "Standard")
+                                else if (accuracy.value == "Standard")
                                 {
                                     profile.Accuracy.Value = EAccuracy.Standard;
                                 }
-                                else if (lme.value == "Precise")
+                                else if (accuracy.value == "Precise")
                                 {
                                     profile.Accuracy.Value = EAccuracy.Precise;
                                 }
@@ -968,14 +968,14 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                             else if (lfmProfiles[i].Name == "Continuous Time")
                             {
                                 ContinuousTimeProfile profile = lfmProfiles[i] as ContinuousTimeProfile;
-                                ActionParamDoubleWithRange lme = action.GetParameterByName("Time Separation") as ActionParamDoubleWithRange;
-                                profile.TimeSeparation.Value = lme.value;
+                                ActionParamDoubleWithRange timeSeparation = action.GetParameterByName("Time Separation") as ActionParamDoubleWithRange;
+                                profile.TimeSeparation.Value = timeSeparation.value;
                             }
                             else if (lfmProfiles[i].Name == "Continuous Distance")
                             {
                                 ContinuousDistanceProfile profile = lfmProfiles[i] as ContinuousDistanceProfile;
-                                ActionParamDoubleWithRange lme = action.GetParameterByName("Separation") as ActionParamDoubleWithRange;
-                                profile.DistanceSeparation.Value = lme.value;
+                                ActionParamDoubleWithRange separation = action.GetParameterByName("Separation") as ActionParamDoubleWithRange;
+                                profile.DistanceSeparation.Value = separation.value;
                             }
                             else if (lfmProfiles[i].Name == "Area Scan")
                             {
@@ -1058,10 +1058,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     {
                         // Two Face comes from our Stationary action. When that action has no Two
                         // Face parameter, Two Face is turned off.
-                        ActionParamBool lmeDbl = acProfiles.GetActionByName("Stationary").GetParameterByName("Two Face") as ActionParamBool;
+                        ActionParamBool twoFace = acProfiles.GetActionByName("Stationary").GetParameterByName("Two Face") as ActionParamBool;
                         var profile = lfmProfiles[i] as StationaryMeasurementProfile;
                         if (null != profile)
-                            profile.TwoFace.Value = (null == lmeDbl) ? false : lmeDbl.value;
+                            profile.TwoFace.Value = (null == twoFace) ? false : twoFace.value;
                     }
                 }
             }
@@ -1086,13 +1086,13 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
 
             if (acProfileName.Contains("Stationary"))
             {
-                ActionParamString lme = (acProfiles.GetActionByName("Stationary").GetParameterByName("Accuracy") as ActionParamStringList)?.GetSelected();
+                ActionParamString accuracy = (acProfiles.GetActionByName("Stationary").GetParameterByName("Accuracy") as ActionParamStringList)?.GetSelected();
                 //A neet hack to make alrinor's two profiles (stationary and outdoor) have a single button on our screen
                 //We make it so when we select "Outdoor" both profiles are "Outdoor" and when we switch back, both profiles are "Stationary"
                 //
                 //So OUR concept of a stationary profile INCLUDES the logic to flip to their outdoor profile if desired
                 //
-                if ((null != lme) && (lme.value == "Outdoor"))
+                if ((null != accuracy) && (accuracy.value == "Outdoor"))
                 {
                     MeasurementProfile outdoorProfile = AlrinorMF.Tkr.Measurement.Profiles.FirstOrDefault(t => t.Name.Equals("Outdoor"));
                     if (null != outdoorProfile && outdoorProfile.Name != AlrinorMF.Tkr.Measurement.Profiles.Selected.Name)

@@ -781,15 +781,15 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 {
                     InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                     action.name = "Stationary";
-                    ActionParamStringList lme = new ActionParamStringList("Accuracy", "Fast");
-                    lme.AddMode("Fast", true);
-                    lme.AddMode("Standard", false);
-                    lme.AddMode("Precise", false);
+                    ActionParamStringList accuracy = new ActionParamStringList("Accuracy", "Fast");
+                    accuracy.AddMode("Fast", true);
+                    accuracy.AddMode("Standard", false);
+                    accuracy.AddMode("Precise", false);
                     StationaryMeasurementProfile profile = lfmProfiles[i] as StationaryMeasurementProfile;
                     // Shows the tracker's current accuracy. The enum's ToString is expected to
                     // match one of the mode names added above.
-                    lme.SelectParam(profile.Accuracy.Value.ToString());
-                    action.parameters.Add(lme);
+                    accuracy.SelectParam(profile.Accuracy.Value.ToString());
+                    action.parameters.Add(accuracy);
                     acProfiles.acs.Add(action);
                 }
             }
@@ -801,10 +801,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                 actionStable.name = "Stable Points";
                 // Stable Space defaults to 0.1 within 0.01..1000 length units. Stable Time
                 // defaults to 1.0 within 0.01..100 time units.
-                ActionParamDoubleWithRange lmeSS = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
-                ActionParamDoubleWithRange lmeST = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
-                actionStable.parameters.Add(lmeSS);
-                actionStable.parameters.Add(lmeST);
+                ActionParamDoubleWithRange stableSpace = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange stableTime = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
+                actionStable.parameters.Add(stableSpace);
+                actionStable.parameters.Add(stableTime);
                 acProfiles.acs.Add(actionStable);
             }
             for (int i = 0; i < lfmProfiles.Count; i++)
@@ -818,19 +818,19 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         ContinuousDistanceProfile profile = lfmProfiles[i] as ContinuousDistanceProfile;
                         // Value and limits are copied from the tracker profile as it is at this
                         // moment. Later limit changes on the tracker side are not reflected.
-                        ActionParamDoubleWithRange lme = new ActionParamDoubleWithRange("Separation",
+                        ActionParamDoubleWithRange separation = new ActionParamDoubleWithRange("Separation",
                             profile.DistanceSeparation.Value,
                             profile.DistanceSeparation.MinValue, profile.DistanceSeparation.MaxValue,
                             InstrumentActionParameter.UnitType.length);
                         // These SMR flags exist only on the host side. Measure reads them by these
                         // exact names.
-                        ActionParamBool lme2 = new ActionParamBool("Stable Start for SMR", true);
-                        ActionParamBool lme3 = new ActionParamBool("Loop to Iterate for SMR", false);
-                        ActionParamBool lme4 = new ActionParamBool("Stable to Iterate for SMR", false);
-                        action.parameters.Add(lme);
-                        action.parameters.Add(lme2);
-                        action.parameters.Add(lme3);
-                        action.parameters.Add(lme4);
+                        ActionParamBool stableStartForSMR = new ActionParamBool("Stable Start for SMR", true);
+                        ActionParamBool loopToIterateForSMR = new ActionParamBool("Loop to Iterate for SMR", false);
+                        ActionParamBool stableToIterateForSMR = new ActionParamBool("Stable to Iterate for SMR", false);
+                        action.parameters.Add(separation);
+                        action.parameters.Add(stableStartForSMR);
+                        action.parameters.Add(loopToIterateForSMR);
+                        action.parameters.Add(stableToIterateForSMR);
                         acProfiles.acs.Add(action);
                     }
                 }
@@ -842,13 +842,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                         InstrumentAction action = new InstrumentAction(InstrumentAction.AcType.TemporalScan);
                         action.name = "Continuous Time";
                         ContinuousTimeProfile profile = lfmProfiles[i] as ContinuousTimeProfile;
-                        ActionParamDoubleWithRange lme = new ActionParamDoubleWithRange("Time Separation",
+                        ActionParamDoubleWithRange timeSeparation = new ActionParamDoubleWithRange("Time Separation",
                             profile.TimeSeparation.Value,
                             profile.TimeSeparation.MinValue, profile.TimeSeparation.MaxValue,
                             InstrumentActionParameter.UnitType.time_milliSec);
-                        ActionParamBool lme2 = new ActionParamBool("Stable Start for SMR", true);
-                        action.parameters.Add(lme);
-                        action.parameters.Add(lme2);
+                        ActionParamBool stableStartForSMR = new ActionParamBool("Stable Start for SMR", true);
+                        action.parameters.Add(timeSeparation);
+                        action.parameters.Add(stableStartForSMR);
                         acProfiles.acs.Add(action);
                     }
                 }
@@ -892,16 +892,16 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             if (lfmProfiles[i].Name == "Stationary")
                             {
                                 StationaryMeasurementProfile profile = lfmProfiles[i] as StationaryMeasurementProfile;
-                                ActionParamString lme = (action.GetParameterByName("Accuracy") as ActionParamStringList).GetSelected();
-                                if (lme.value == "Fast")
+                                ActionParamString accuracy = (action.GetParameterByName("Accuracy") as ActionParamStringList).GetSelected();
+                                if (accuracy.value == "Fast")
                                 {
                                     profile.Accuracy.Value = EAccuracy.Fast;
                                 }
-                                else if (lme.value == "Standard")
+                                else if (accuracy.value == "Standard")
                                 {
                                     profile.Accuracy.Value = EAccuracy.Standard;
                                 }
-                                else if (lme.value == "Precise")
+                                else if (accuracy.value == "Precise")
                                 {
                                     profile.Accuracy.Value = EAccuracy.Precise;
                                 }
@@ -912,14 +912,14 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                             else if (lfmProfiles[i].Name == "Continuous Time")
                             {
                                 ContinuousTimeProfile profile = lfmProfiles[i] as ContinuousTimeProfile;
-                                ActionParamDoubleWithRange lme = action.GetParameterByName("Time Separation") as ActionParamDoubleWithRange;
-                                profile.TimeSeparation.Value = lme.value;
+                                ActionParamDoubleWithRange timeSeparation = action.GetParameterByName("Time Separation") as ActionParamDoubleWithRange;
+                                profile.TimeSeparation.Value = timeSeparation.value;
                             }
                             else if (lfmProfiles[i].Name == "Continuous Distance")
                             {
                                 ContinuousDistanceProfile profile = lfmProfiles[i] as ContinuousDistanceProfile;
-                                ActionParamDoubleWithRange lme = action.GetParameterByName("Separation") as ActionParamDoubleWithRange;
-                                profile.DistanceSeparation.Value = lme.value;
+                                ActionParamDoubleWithRange separation = action.GetParameterByName("Separation") as ActionParamDoubleWithRange;
+                                profile.DistanceSeparation.Value = separation.value;
                             }
                         }
                         //also here we set the outdoor profile if necessary
@@ -998,10 +998,10 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     {
                         // Two Face comes from our Stationary action. When that action has no Two
                         // Face parameter, Two Face is turned off.
-                        ActionParamBool lmeDbl = acProfiles.GetActionByName("Stationary").GetParameterByName("Two Face") as ActionParamBool;
+                        ActionParamBool twoFace = acProfiles.GetActionByName("Stationary").GetParameterByName("Two Face") as ActionParamBool;
                         var profile = lfmProfiles[i] as StationaryMeasurementProfile;
                         if (null != profile)
-                            profile.TwoFace.Value = (null == lmeDbl) ? false : lmeDbl.value;
+                            profile.TwoFace.Value = (null == twoFace) ? false : twoFace.value;
                     }
                 }
             }
@@ -1026,13 +1026,13 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
 
             if (acProfileName.Contains("Stationary"))
             {
-                ActionParamString lme = (acProfiles.GetActionByName("Stationary").GetParameterByName("Accuracy") as ActionParamStringList)?.GetSelected();
+                ActionParamString accuracy = (acProfiles.GetActionByName("Stationary").GetParameterByName("Accuracy") as ActionParamStringList)?.GetSelected();
                 //A neet hack to make alrinor's two profiles (stationary and outdoor) have a single button on our screen
                 //We make it so when we select "Outdoor" both profiles are "Outdoor" and when we switch back, both profiles are "Stationary"
                 //
                 //So OUR concept of a stationary profile INCLUDES the logic to flip to their outdoor profile if desired
                 //
-                if ((null != lme) && (lme.value == "Outdoor"))
+                if ((null != accuracy) && (accuracy.value == "Outdoor"))
                 {
                     MeasurementProfile outdoorProfile = AlrinorMF.Tkr.Measurement.Profiles.FirstOrDefault(t => t.Name.Equals("Outdoor"));
                     if (null != outdoorProfile && outdoorProfile.Name != AlrinorMF.Tkr.Measurement.Profiles.Selected.Name)
