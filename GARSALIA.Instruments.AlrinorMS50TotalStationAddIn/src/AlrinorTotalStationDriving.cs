@@ -77,8 +77,8 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
                 if (parent.Device.HasAtr())
                 {
-                    var ad0 = new ActionParamBool("Fine Adjust", true);
-                    driveToPoint.parameters.Add(ad0);
+                    var fineAdjustParam = new ActionParamBool("Fine Adjust", true);
+                    driveToPoint.parameters.Add(fineAdjustParam);
                 }
             }
         }
@@ -225,11 +225,11 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 hzWindow = UnitOfAngle.Convert(hzWindow, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
                 vtWindow = UnitOfAngle.Convert(vtWindow, UnitOfAngle.UnitType.Radian, UnitOfAngle.UnitType.Degree);
 
-                var ad = new ActionParamDoubleWithRange("ATR Hz Search", hzWindow, 5, 60, InstrumentActionParameter.UnitType.angle);
-                var ad0 = new ActionParamDoubleWithRange("ATR Vert Search", vtWindow, 5, 60, InstrumentActionParameter.UnitType.angle);
+                var atrHzSearchParam = new ActionParamDoubleWithRange("ATR Hz Search", hzWindow, 5, 60, InstrumentActionParameter.UnitType.angle);
+                var atrVertSearchParam = new ActionParamDoubleWithRange("ATR Vert Search", vtWindow, 5, 60, InstrumentActionParameter.UnitType.angle);
 
-                targetSearch.parameters.Add(ad);
-                targetSearch.parameters.Add(ad0);
+                targetSearch.parameters.Add(atrHzSearchParam);
+                targetSearch.parameters.Add(atrVertSearchParam);
 
                 // The power search window controls are only added when the probing interface is a
                 // AlrinorTotalStationProbing.
@@ -438,25 +438,25 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
                 double vLow = (searchArea.dCenterV + searchArea.dRangeV / 2);
 
-                var ad = region.GetParameterByName("Enable") as ActionParamBool;
-                if(ad!=null)
-                    ad.value = searchArea.bEnabled;
+                var enableParam = region.GetParameterByName("Enable") as ActionParamBool;
+                if(enableParam!=null)
+                    enableParam.value = searchArea.bEnabled;
 
-                var ad0 = region.GetParameterByName("HzLeft") as ActionParamDoubleWithRange;
-                if (ad0 != null)
-                    ad0.value = hzLeft;
+                var hzLeftParam = region.GetParameterByName("HzLeft") as ActionParamDoubleWithRange;
+                if (hzLeftParam != null)
+                    hzLeftParam.value = hzLeft;
 
-                var ad1 = region.GetParameterByName("VUpper") as ActionParamDoubleWithRange;
-                if (ad1 != null)
-                    ad1.value = vUp;
+                var vUpperParam = region.GetParameterByName("VUpper") as ActionParamDoubleWithRange;
+                if (vUpperParam != null)
+                    vUpperParam.value = vUp;
 
-                var ad2 = region.GetParameterByName("HzRight") as ActionParamDoubleWithRange;
-                if (ad2 != null)
-                    ad2.value = hzRight;
+                var hzRightParam = region.GetParameterByName("HzRight") as ActionParamDoubleWithRange;
+                if (hzRightParam != null)
+                    hzRightParam.value = hzRight;
 
-                var ad3 = region.GetParameterByName("VLower") as ActionParamDoubleWithRange;
-                if (ad3 != null)
-                    ad3.value = vLow;
+                var vLowerParam = region.GetParameterByName("VLower") as ActionParamDoubleWithRange;
+                if (vLowerParam != null)
+                    vLowerParam.value = vLow;
 
                 bRet = true;
             }

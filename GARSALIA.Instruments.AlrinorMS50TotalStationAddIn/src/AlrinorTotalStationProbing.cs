@@ -253,16 +253,16 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 InstrumentAction.AcType type = InstrumentAction.AcType.SinglePt;
                 InstrumentAction profile = new InstrumentAction(type);
                 profile.name = "Single Point";
-                ActionParamStringList param = new ActionParamStringList("Accuracy", "Standard");
-                param.AddMode("Fast", false);
-                param.AddMode("Standard", true);
-                param.AddMode("Precise", false);
-                param.SelectParam("Standard");
-                ActionParamBool param2 = new ActionParamBool("Two Face", false);
-                ActionParamBool param3 = new ActionParamBool("ATR", true);
-                profile.parameters.Add(param);
-                profile.parameters.Add(param2);
-                profile.parameters.Add(param3);
+                ActionParamStringList accuracyParam = new ActionParamStringList("Accuracy", "Standard");
+                accuracyParam.AddMode("Fast", false);
+                accuracyParam.AddMode("Standard", true);
+                accuracyParam.AddMode("Precise", false);
+                accuracyParam.SelectParam("Standard");
+                ActionParamBool twoFaceParam = new ActionParamBool("Two Face", false);
+                ActionParamBool atrParam = new ActionParamBool("ATR", true);
+                profile.parameters.Add(accuracyParam);
+                profile.parameters.Add(twoFaceParam);
+                profile.parameters.Add(atrParam);
                 acProfiles.acs.Add(profile);
                 activeProfile = profile.name;
             }
@@ -271,26 +271,26 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 InstrumentAction.AcType type = InstrumentAction.AcType.SpatialScan;
                 InstrumentAction profile = new InstrumentAction(type);
                 profile.name = "SpatialTracking";
-                ActionParamStringList param = new ActionParamStringList("Tracking", "Measure");
-                param.AddMode("Measure", true);
-                param.AddMode("SendUpdates", false);
-                profile.parameters.Add(param);
+                ActionParamStringList trackingParam = new ActionParamStringList("Tracking", "Measure");
+                trackingParam.AddMode("Measure", true);
+                trackingParam.AddMode("SendUpdates", false);
+                profile.parameters.Add(trackingParam);
                 // The arguments are name, default, minimum, maximum. Here that is 0.005 m, within
                 // the range 0.0001 to 0.025 m.
-                ActionParamDoubleWithRange param2 = new ActionParamDoubleWithRange("Separation", 0.005, 0.0001, 0.025, InstrumentActionParameter.UnitType.length);
-                ActionParamInt param3 = new ActionParamInt("Points Per Packet", 10);
-                profile.parameters.Add(param2);
-                profile.parameters.Add(param3);
+                ActionParamDoubleWithRange separationParam = new ActionParamDoubleWithRange("Separation", 0.005, 0.0001, 0.025, InstrumentActionParameter.UnitType.length);
+                ActionParamInt pointsPerPacketParam = new ActionParamInt("Points Per Packet", 10);
+                profile.parameters.Add(separationParam);
+                profile.parameters.Add(pointsPerPacketParam);
                 acProfiles.acs.Add(profile);
             }
             if (!acProfiles.HasActionByName("Stable Points"))
             {
                 InstrumentAction.AcType type = InstrumentAction.AcType.StablePt;
                 InstrumentAction profile = new InstrumentAction(type) { name = "Stable Points" };
-                ActionParamDoubleWithRange param = new ActionParamDoubleWithRange("Stable Space", 0.005, 0.001, 1.0, InstrumentActionParameter.UnitType.length);
-                ActionParamDoubleWithRange param2 = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
-                profile.parameters.Add(param);
-                profile.parameters.Add(param2);
+                ActionParamDoubleWithRange stableSpaceParam = new ActionParamDoubleWithRange("Stable Space", 0.005, 0.001, 1.0, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange stableTimeParam = new ActionParamDoubleWithRange("Stable Time", 1.0, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
+                profile.parameters.Add(stableSpaceParam);
+                profile.parameters.Add(stableTimeParam);
                 acProfiles.acs.Add(profile);
 
             }
@@ -303,32 +303,32 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 {
                     name = "AutoScan"
                 };
-                ActionParamStringList param = new ActionParamStringList("MemoryType", "SDCard");
-                param.AddMode("Internal", false);
-                param.AddMode("SDCard", true);
-                profile.parameters.Add(param);
-                ActionParamStringList param2 = new ActionParamStringList("Frequency", "Full");
-                param2.AddMode("Full", true);
-                param2.AddMode("Middle", false);
-                param2.AddMode("Low", false);
-                param2.AddMode("Adaptive", false);
-                profile.parameters.Add(param2);
-                ActionParamDoubleWithRange param3 = new ActionParamDoubleWithRange("HzResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.length);
-                profile.parameters.Add(param3);
-                ActionParamDoubleWithRange param4 = new ActionParamDoubleWithRange("VResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.length);
-                profile.parameters.Add(param4);
-                ActionParamDoubleWithRange param5 = new ActionParamDoubleWithRange("MinDistance", 0, 0, 500, InstrumentActionParameter.UnitType.length);
-                profile.parameters.Add(param5);
-                ActionParamDoubleWithRange param6 = new ActionParamDoubleWithRange("MaxDistance", 0, 0, 500, InstrumentActionParameter.UnitType.length);
-                profile.parameters.Add(param6);
+                ActionParamStringList memoryTypeParam = new ActionParamStringList("MemoryType", "SDCard");
+                memoryTypeParam.AddMode("Internal", false);
+                memoryTypeParam.AddMode("SDCard", true);
+                profile.parameters.Add(memoryTypeParam);
+                ActionParamStringList frequencyParam = new ActionParamStringList("Frequency", "Full");
+                frequencyParam.AddMode("Full", true);
+                frequencyParam.AddMode("Middle", false);
+                frequencyParam.AddMode("Low", false);
+                frequencyParam.AddMode("Adaptive", false);
+                profile.parameters.Add(frequencyParam);
+                ActionParamDoubleWithRange hzResolutionParam = new ActionParamDoubleWithRange("HzResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.length);
+                profile.parameters.Add(hzResolutionParam);
+                ActionParamDoubleWithRange vResolutionParam = new ActionParamDoubleWithRange("VResolution", 0.0127, 0.00254, 0.5, InstrumentActionParameter.UnitType.length);
+                profile.parameters.Add(vResolutionParam);
+                ActionParamDoubleWithRange minDistanceParam = new ActionParamDoubleWithRange("MinDistance", 0, 0, 500, InstrumentActionParameter.UnitType.length);
+                profile.parameters.Add(minDistanceParam);
+                ActionParamDoubleWithRange maxDistanceParam = new ActionParamDoubleWithRange("MaxDistance", 0, 0, 500, InstrumentActionParameter.UnitType.length);
+                profile.parameters.Add(maxDistanceParam);
 
                 if (parent.GetScanningInterface() is AlrinorTotalStationScanning scanInterface)
                 {
-                    ActionParamString param7 = new ActionParamString(string.Empty, false)
+                    ActionParamString defineScanRegionParam = new ActionParamString(string.Empty, false)
                     {
                         name = "DefineScanRegion"
                     };
-                    profile.parameters.Add(param7);
+                    profile.parameters.Add(defineScanRegionParam);
                     // Now add the ability to define a scanning region
                     scanInterface.DefineScanRegion(out var defRegion);
                     profile.parameters.AddRange(defRegion.parameters);
@@ -497,16 +497,16 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                         parent.Device.SetDefaultUserMeasPrg(BAP_USER_MEASPRG.BAP_SINGLE_REF_PRECISE);
                 }
                 bool doFrontBack = false;
-                ActionParamBool param3 = profile.GetParameterByName("Two Face") as ActionParamBool;
-                if (param3 != null)
+                ActionParamBool twoFaceParam = profile.GetParameterByName("Two Face") as ActionParamBool;
+                if (twoFaceParam != null)
                 {
-                    doFrontBack = param3.value;
+                    doFrontBack = twoFaceParam.value;
                     parent.Device.SetFrontBackMeasure(doFrontBack);
                 }
-                ActionParamBool param4 = profile.GetParameterByName("ATR") as ActionParamBool;
-                if (param4 != null)
+                ActionParamBool atrParam = profile.GetParameterByName("ATR") as ActionParamBool;
+                if (atrParam != null)
                 {
-                    bool value = param4.value;
+                    bool value = atrParam.value;
                     // ATR is changed only when reflectorless is not active; in reflectorless mode
                     // the ATR flag is ignored.
                     if (!parent.Device.IsReflectorlessActive())
@@ -566,11 +566,11 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
                     parent.SendHUDStatusMsg(hudStatusType.measuring);
                     bool success = parent.Device.SetAutoTrackingMode(true, trackingMode);
-                    ActionParamDoubleWithRange param3 = profile.GetParameterByName("Separation") as ActionParamDoubleWithRange;
-                    ActionParamInt param4 = profile.GetParameterByName("Points Per Packet") as ActionParamInt;
+                    ActionParamDoubleWithRange separationParam = profile.GetParameterByName("Separation") as ActionParamDoubleWithRange;
+                    ActionParamInt pointsPerPacketParam = profile.GetParameterByName("Points Per Packet") as ActionParamInt;
                     // This is called whether or not SetAutoTrackingMode succeeded. Points per
                     // packet and separation in meters are passed in that order.
-                    parent.Device.PrepareTracking(param4.value, param3.value);
+                    parent.Device.PrepareTracking(pointsPerPacketParam.value, separationParam.value);
                     if (success)
                     {
                         OnProbingStarted();
@@ -598,10 +598,10 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             else if (profile.ActionType == InstrumentAction.AcType.StablePt)
             {
                 // Start up hardware tracking and wait for stable points within parameters
-                ActionParamDoubleWithRange param = profile.GetParameterByName("Stable Space") as ActionParamDoubleWithRange;
-                _stableSpacing = param.value;
-                ActionParamDoubleWithRange param2 = profile.GetParameterByName("Stable Time") as ActionParamDoubleWithRange;
-                _stableTiming = param2.value;
+                ActionParamDoubleWithRange stableSpaceParam = profile.GetParameterByName("Stable Space") as ActionParamDoubleWithRange;
+                _stableSpacing = stableSpaceParam.value;
+                ActionParamDoubleWithRange stableTimeParam = profile.GetParameterByName("Stable Time") as ActionParamDoubleWithRange;
+                _stableTiming = stableTimeParam.value;
                 parent.Device.SetStablePointParams(_stableSpacing, _stableTiming);
 
                 bool success = false;
@@ -665,17 +665,17 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 double MinHz;
                 double MaxHz;
 
-                ActionParamDoubleWithRange param3 = profile.GetParameterByName("HzResolution") as ActionParamDoubleWithRange;
-                Hstep = param3.value;
-                ActionParamDoubleWithRange param4 = profile.GetParameterByName("VResolution") as ActionParamDoubleWithRange;
-                Vstep = param4.value;
+                ActionParamDoubleWithRange hzResolutionParam = profile.GetParameterByName("HzResolution") as ActionParamDoubleWithRange;
+                Hstep = hzResolutionParam.value;
+                ActionParamDoubleWithRange vResolutionParam = profile.GetParameterByName("VResolution") as ActionParamDoubleWithRange;
+                Vstep = vResolutionParam.value;
 
-                ActionParamDoubleWithRange param5 = profile.GetParameterByName("MinDistance") as ActionParamDoubleWithRange;
-                ActionParamDoubleWithRange param6 = profile.GetParameterByName("MaxDistance") as ActionParamDoubleWithRange;
+                ActionParamDoubleWithRange minDistanceParam = profile.GetParameterByName("MinDistance") as ActionParamDoubleWithRange;
+                ActionParamDoubleWithRange maxDistanceParam = profile.GetParameterByName("MaxDistance") as ActionParamDoubleWithRange;
                 // These locals hold the MinDistance and MaxDistance values in meters, despite the
                 // Hz names. They are passed on as the distance limits of the scan.
-                MinHz = param5.value;
-                MaxHz = param6.value;
+                MinHz = minDistanceParam.value;
+                MaxHz = maxDistanceParam.value;
 
                 var scanInterface = parent.GetScanningInterface() as AlrinorTotalStationScanning;
                 scanInterface?.SetScanOptions(scanMemType, scanFreq, Hstep, Vstep, MinHz, MaxHz);

@@ -57,9 +57,9 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
                 // Default 40, range 40 to 100 percent. DoFakeScan reads this value by name as the
                 // simulated line width.
-                var ap = new ActionParamDoubleWithRange("Line Width",40,40,100,InstrumentActionParameter.UnitType.percent);
-                ap.SetID(16);
-                GARSALIALineScanFilter.parameters.Add(ap);
+                var lineWidthParam = new ActionParamDoubleWithRange("Line Width",40,40,100,InstrumentActionParameter.UnitType.percent);
+                lineWidthParam.SetID(16);
+                GARSALIALineScanFilter.parameters.Add(lineWidthParam);
             }
             return GARSALIALineScanFilter;
         }
@@ -304,11 +304,11 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
 
                             double lineWidthSim = 1.0;
                             //Look for specialized GARSALIA filter that this device uses
-                            var ap = GARSALIALineScanFilter.GetParameterByName("Line Width");
-                            if (ap is ActionParamDoubleWithRange apScalar)
+                            var lineWidthParam = GARSALIALineScanFilter.GetParameterByName("Line Width");
+                            if (lineWidthParam is ActionParamDoubleWithRange apScalar)
                             {
                                 var v1 = apScalar.value;
-                                if (ap is ActionParamDoubleWithRange aps)
+                                if (lineWidthParam is ActionParamDoubleWithRange aps)
                                 {
                                     // Non-positive widths keep the 1.0 fallback.
                                     if (aps.value > 0)

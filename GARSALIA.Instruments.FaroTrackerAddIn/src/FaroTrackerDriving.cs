@@ -334,19 +334,19 @@ namespace GARSALIA.Instruments.FaroTrackerAddIn
 
                 // The default approximate distance is 3.048 (10 ft expressed in m). Allowed range
                 // is 0.1 to 80.
-                var p1 = new ActionParamDoubleWithRange("approxDist", 3.048, 0.1, 80.0, InstrumentActionParameter.UnitType.length);
+                var approxDistParam = new ActionParamDoubleWithRange("approxDist", 3.048, 0.1, 80.0, InstrumentActionParameter.UnitType.length);
                 // The default search radius is 0.1 × 0.508 = 0.0508 (2 in expressed in m). Allowed
                 // range is 0.001 to 0.5.
-                var p2 = new ActionParamDoubleWithRange("searchRad", 0.1 * 0.508, 0.001, 0.5, InstrumentActionParameter.UnitType.length);
+                var searchRadParam = new ActionParamDoubleWithRange("searchRad", 0.1 * 0.508, 0.001, 0.5, InstrumentActionParameter.UnitType.length);
                 // The timeout is in seconds, from 0 to 600. DoTargetSearch turns it into 10 ms
                 // polling passes.
-                var p3 = new ActionParamDoubleWithRange("timeOut", 30.0, 0, 600.0, InstrumentActionParameter.UnitType.time_sec);
-                var p4 = new ActionParamBool("UseCamera", true);
+                var timeOutParam = new ActionParamDoubleWithRange("timeOut", 30.0, 0, 600.0, InstrumentActionParameter.UnitType.time_sec);
+                var useCameraParam = new ActionParamBool("UseCamera", true);
 
-                targetSearch.parameters.Add(p1);
-                targetSearch.parameters.Add(p2);
-                targetSearch.parameters.Add(p3);
-                targetSearch.parameters.Add(p4);
+                targetSearch.parameters.Add(approxDistParam);
+                targetSearch.parameters.Add(searchRadParam);
+                targetSearch.parameters.Add(timeOutParam);
+                targetSearch.parameters.Add(useCameraParam);
             }
         }
 

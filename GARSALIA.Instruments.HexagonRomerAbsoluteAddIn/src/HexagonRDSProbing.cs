@@ -175,8 +175,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                 InstrumentAction ac = new InstrumentAction(InstrumentAction.AcType.AutoScan);
                 ac.name = "Spatial Scan";
                 // Increment defaults to 3 within a range of 0.1 to 200, as a distance.
-                ActionParamDoubleWithRange param1 = new ActionParamDoubleWithRange("Increment", 3, 0.1, 200, InstrumentActionParameter.UnitType.length);
-                ac.parameters.Add(param1);
+                ActionParamDoubleWithRange incrementParam = new ActionParamDoubleWithRange("Increment", 3, 0.1, 200, InstrumentActionParameter.UnitType.length);
+                ac.parameters.Add(incrementParam);
                 acProfiles.acs.Add(ac);
             }
             return acProfiles;

@@ -61,8 +61,8 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 return;
             driveToPoint = new InstrumentAction(InstrumentAction.AcType.DriveToPoint);
             driveToPoint.name = "API Drive";
-            ActionParamBool ap0 = new ActionParamBool("Find Target",true);
-            driveToPoint.parameters.Add(ap0);
+            ActionParamBool findTargetParam = new ActionParamBool("Find Target",true);
+            driveToPoint.parameters.Add(findTargetParam);
         }
         public override bool CanDriveToPoint(out InstrumentAction driveToPointParams)
         {
@@ -247,10 +247,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             targetSearch.name = "Target Search";
             // Default 2000 len units, range 1 to 50000; the timeout defaults to 15000 ms, range
             // 100 to 120000.
-            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("approxDist", 2000, 1, 50000, InstrumentActionParameter.UnitType.length);
-            ActionParamDoubleWithRange ap1 = new ActionParamDoubleWithRange("timeOut", 15000, 100, 120000, InstrumentActionParameter.UnitType.time_milliSec);
-            targetSearch.parameters.Add(ap0);
-            targetSearch.parameters.Add(ap1);
+            ActionParamDoubleWithRange approxDistParam = new ActionParamDoubleWithRange("approxDist", 2000, 1, 50000, InstrumentActionParameter.UnitType.length);
+            ActionParamDoubleWithRange timeOutParam = new ActionParamDoubleWithRange("timeOut", 15000, 100, 120000, InstrumentActionParameter.UnitType.time_milliSec);
+            targetSearch.parameters.Add(approxDistParam);
+            targetSearch.parameters.Add(timeOutParam);
         }
         public override bool CanDoTargetSearch(out InstrumentAction targetSearchParams)
         {

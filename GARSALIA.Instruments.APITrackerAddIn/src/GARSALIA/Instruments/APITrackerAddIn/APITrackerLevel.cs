@@ -45,10 +45,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             measureLevel.name = "API Level Measurement Parameters";
             // Dwell 5 s by default (1 to 60) before sampling; Samples defaults to 50 readings
             // taken 100 ms apart.
-            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("DwellTime", 5, 1, 60, InstrumentActionParameter.UnitType.time_sec);
-            measureLevel.parameters.Add(ap0);
-            ActionParamInt ap1 = new ActionParamInt("Samples", 50);
-            measureLevel.parameters.Add(ap1);
+            ActionParamDoubleWithRange dwellTimeParam = new ActionParamDoubleWithRange("DwellTime", 5, 1, 60, InstrumentActionParameter.UnitType.time_sec);
+            measureLevel.parameters.Add(dwellTimeParam);
+            ActionParamInt samplesParam = new ActionParamInt("Samples", 50);
+            measureLevel.parameters.Add(samplesParam);
         }
         public override bool CanMeasureLevel(out InstrumentAction LevelMeasureParams)
         {
@@ -211,10 +211,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 return;
             monitorLevel = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
             monitorLevel.name = "API Level Monitor Monitor Parameters";
-            ActionParamDoubleWithRange ap0 = new ActionParamDoubleWithRange("IntervalMS", 120000, 1, 600000, InstrumentActionParameter.UnitType.time_milliSec);
-            monitorLevel.parameters.Add(ap0);
-            ActionParamDoubleWithRange ap1 = new ActionParamDoubleWithRange("ThresholdDeg", 0.01, 0.00001, 45, InstrumentActionParameter.UnitType.angle);
-            monitorLevel.parameters.Add(ap1);
+            ActionParamDoubleWithRange intervalMSParam = new ActionParamDoubleWithRange("IntervalMS", 120000, 1, 600000, InstrumentActionParameter.UnitType.time_milliSec);
+            monitorLevel.parameters.Add(intervalMSParam);
+            ActionParamDoubleWithRange thresholdDegParam = new ActionParamDoubleWithRange("ThresholdDeg", 0.01, 0.00001, 45, InstrumentActionParameter.UnitType.angle);
+            monitorLevel.parameters.Add(thresholdDegParam);
         }
         public override bool CanMonitorLevel(out InstrumentAction LevelMonitorParams)
         {

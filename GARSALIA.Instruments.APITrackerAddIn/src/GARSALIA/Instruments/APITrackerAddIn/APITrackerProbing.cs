@@ -170,10 +170,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             {
                 InstrumentAction ip = new InstrumentAction(InstrumentAction.AcType.SinglePt);
                 ip.name = "Single Point";
-                ActionParamDoubleWithRange p0 = new ActionParamDoubleWithRange("MeasTime Sec", 1, 0.1, 60, InstrumentActionParameter.UnitType.time_sec);
-                ActionParamInt p1 = new ActionParamInt("Sigma", 2);
-                ip.parameters.Add(p0);
-                ip.parameters.Add(p1);
+                ActionParamDoubleWithRange measTimeSecParam = new ActionParamDoubleWithRange("MeasTime Sec", 1, 0.1, 60, InstrumentActionParameter.UnitType.time_sec);
+                ActionParamInt sigmaParam = new ActionParamInt("Sigma", 2);
+                ip.parameters.Add(measTimeSecParam);
+                ip.parameters.Add(sigmaParam);
                 acProfiles.acs.Add(ip);
                 activeProfile = ip.name;
             }
@@ -183,10 +183,10 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             {
                 InstrumentAction isp = new InstrumentAction(InstrumentAction.AcType.StablePt);
                 isp.name = "Stable Points";
-                ActionParamDoubleWithRange psp0 = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
-                ActionParamDoubleWithRange psp1 = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
-                isp.parameters.Add(psp0);
-                isp.parameters.Add(psp1);
+                ActionParamDoubleWithRange stableSpaceParam = new ActionParamDoubleWithRange("Stable Space", 0.1, 0.01, 1000, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange stableTimeParam = new ActionParamDoubleWithRange("Stable Time", 1, 0.01, 100, InstrumentActionParameter.UnitType.time_sec);
+                isp.parameters.Add(stableSpaceParam);
+                isp.parameters.Add(stableTimeParam);
                 acProfiles.acs.Add(isp);
             }
             //Continuous Distance Profile
@@ -194,11 +194,11 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             {
                 InstrumentAction ipcd = new InstrumentAction(InstrumentAction.AcType.SpatialScan);
                 ipcd.name = "Continuous Distance";
-                ActionParamDoubleWithRange pcd0 = new ActionParamDoubleWithRange("Increment", 5, 0.1, 200, InstrumentActionParameter.UnitType.length);
+                ActionParamDoubleWithRange incrementParam = new ActionParamDoubleWithRange("Increment", 5, 0.1, 200, InstrumentActionParameter.UnitType.length);
                 ActionParamBool bValOne = new ActionParamBool("Stable Start for SMR", true);
                 ActionParamBool bValTwo = new ActionParamBool("Loop to Iterate for SMR", false);
                 ActionParamBool bValThree = new ActionParamBool("Stable to Iterate for SMR", false);
-                ipcd.parameters.Add(pcd0);
+                ipcd.parameters.Add(incrementParam);
                 ipcd.parameters.Add(bValOne);
                 ipcd.parameters.Add(bValTwo);
                 ipcd.parameters.Add(bValThree);
@@ -212,9 +212,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
                 // Default 300 Hz, range 0.5 to 350; External Trigger uses the same default but a
                 // floor of 50.
                 ActionParamDoubleWithRange pct = new ActionParamDoubleWithRange("Frequency", 300, 0.5, 350, InstrumentActionParameter.UnitType.frequency);
-                ActionParamBool bVal0 = new ActionParamBool("Stable Start for SMR", true);
+                ActionParamBool stableStartForSMRParam = new ActionParamBool("Stable Start for SMR", true);
                 ipct.parameters.Add(pct);
-                ipct.parameters.Add(bVal0);
+                ipct.parameters.Add(stableStartForSMRParam);
                 acProfiles.acs.Add(ipct);
             }
 
