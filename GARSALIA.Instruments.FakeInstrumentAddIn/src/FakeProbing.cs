@@ -592,12 +592,12 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
             double rRoot = 10.0;
             double thetaRoot = 20.0;
             var s = this.acProfiles.GetActionByName("Spatial Scan");
-            var temp = s.GetParameterByName("Separation") as ActionParamDoubleWithRange;
+            var separationParam = s.GetParameterByName("Separation") as ActionParamDoubleWithRange;
             if (s != null)
             {
-                if (temp.value >= temp.min && temp.value <= temp.max)
+                if (separationParam.value >= separationParam.min && separationParam.value <= separationParam.max)
                 {
-                    ptScanSpatialIncMM = temp.value;
+                    ptScanSpatialIncMM = separationParam.value;
                 }
             }
 

@@ -80,11 +80,11 @@ namespace GARSALIA.Instruments.HostSideAdapter
             {
                 // The host-side handler is wrapped in a contract adapter so the add-in can call
                 // back across the isolation boundary.
-                HostModelViewToContractHostAdapter tmp = new HostModelViewToContractHostAdapter(handler);
+                HostModelViewToContractHostAdapter adapter = new HostModelViewToContractHostAdapter(handler);
 
                 // If the contract is lost, registration is skipped without an error, because
                 // OnLostContract has already sent the notice.
-                ContractAccess?.RegisterModelEventHandler(tmp);
+                ContractAccess?.RegisterModelEventHandler(adapter);
             }
             catch (Exception ex)
             {
