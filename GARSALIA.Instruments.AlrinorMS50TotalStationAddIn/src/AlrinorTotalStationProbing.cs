@@ -436,30 +436,30 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                             // two corners of the region.
                             if (buttonParam.name == "ReadAndSetLeft")
                             {
-                                ActionParamDoubleWithRange param1 = updatedProfile.GetParameterByName("HzLeft") as ActionParamDoubleWithRange;
+                                ActionParamDoubleWithRange profileParam = updatedProfile.GetParameterByName("HzLeft") as ActionParamDoubleWithRange;
                                 ActionParamDoubleWithRange posParam = posParameters.GetParameterByName("Hz") as ActionParamDoubleWithRange;
-                                param1.value = posParam.value;
-                                param1 = updatedProfile.GetParameterByName("VUpper") as ActionParamDoubleWithRange;
+                                profileParam.value = posParam.value;
+                                profileParam = updatedProfile.GetParameterByName("VUpper") as ActionParamDoubleWithRange;
                                 posParam = posParameters.GetParameterByName("V") as ActionParamDoubleWithRange;
-                                param1.value = posParam.value;
+                                profileParam.value = posParam.value;
                             }
                             else if (buttonParam.name == "ReadAndSetRight")
                             {
-                                ActionParamDoubleWithRange param1 = updatedProfile.GetParameterByName("HzRight") as ActionParamDoubleWithRange;
+                                ActionParamDoubleWithRange profileParam = updatedProfile.GetParameterByName("HzRight") as ActionParamDoubleWithRange;
                                 ActionParamDoubleWithRange posParam = posParameters.GetParameterByName("Hz") as ActionParamDoubleWithRange;
-                                param1.value = posParam.value;
-                                param1 = updatedProfile.GetParameterByName("VLower") as ActionParamDoubleWithRange;
+                                profileParam.value = posParam.value;
+                                profileParam = updatedProfile.GetParameterByName("VLower") as ActionParamDoubleWithRange;
                                 posParam = posParameters.GetParameterByName("V") as ActionParamDoubleWithRange;
-                                param1.value = posParam.value;
+                                profileParam.value = posParam.value;
                             }
                             else if (buttonParam.name == "ReadDistance")
                             {
-                                ActionParamDoubleWithRange param1 = updatedProfile.GetParameterByName("Distance") as ActionParamDoubleWithRange;
+                                ActionParamDoubleWithRange profileParam = updatedProfile.GetParameterByName("Distance") as ActionParamDoubleWithRange;
                                 if (parent.Device.GetValues(false))
                                 {
-                                    parent.Device.GetCurrentDistanceInInches(out param1.value);
+                                    parent.Device.GetCurrentDistanceInInches(out profileParam.value);
                                     // convert to meters
-                                    param1.value = param1.value.Convert(UnitOfLength.UnitType.Inch, UnitOfLength.UnitType.Meter);
+                                    profileParam.value = profileParam.value.Convert(UnitOfLength.UnitType.Inch, UnitOfLength.UnitType.Meter);
                                 }
 
                             }
@@ -485,15 +485,15 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             InstrumentAction profile = acProfiles.GetActionByName(acquisitionName);
             if (profile.ActionType == InstrumentAction.AcType.SinglePt)
             {
-                ActionParamStringList param = profile.GetParameterByName("Accuracy") as ActionParamStringList;
-                ActionParamString param2 = param?.GetSelected();
-                if (param2 != null)
+                ActionParamStringList listParam = profile.GetParameterByName("Accuracy") as ActionParamStringList;
+                ActionParamString selectedParam = listParam?.GetSelected();
+                if (selectedParam != null)
                 {
-                    if (param2.value == "Fast")
+                    if (selectedParam.value == "Fast")
                         parent.Device.SetDefaultUserMeasPrg(BAP_USER_MEASPRG.BAP_SINGLE_REF_FAST);
-                    else if (param2.value == "Standard")
+                    else if (selectedParam.value == "Standard")
                         parent.Device.SetDefaultUserMeasPrg(BAP_USER_MEASPRG.BAP_SINGLE_REF_STANDARD);
-                    else if (param2.value == "Precise")
+                    else if (selectedParam.value == "Precise")
                         parent.Device.SetDefaultUserMeasPrg(BAP_USER_MEASPRG.BAP_SINGLE_REF_PRECISE);
                 }
                 bool doFrontBack = false;
@@ -549,19 +549,19 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             }
             else if (profile.ActionType == InstrumentAction.AcType.SpatialScan)
             {
-                ActionParamStringList param = profile.GetParameterByName("Tracking") as ActionParamStringList;
+                ActionParamStringList listParam = profile.GetParameterByName("Tracking") as ActionParamStringList;
                 // thinking ahead: if TrackOnly, then also need a callback to send exactly how many points... not needed for now.
-                ActionParamString param2 = param?.GetSelected();
-                if (param2 != null)
+                ActionParamString selectedParam = listParam?.GetSelected();
+                if (selectedParam != null)
                 {
                     // Any string that does not match keeps mode 0. The default Tracking list
                     // offers only Measure (2) and SendUpdates (1).
                     int trackingMode = 0;
-                    if (param2.value == "TrackOnly")
+                    if (selectedParam.value == "TrackOnly")
                         trackingMode = 0;
-                    else if (param2.value == "SendUpdates")
+                    else if (selectedParam.value == "SendUpdates")
                         trackingMode = 1;
-                    else if (param2.value == "Measure")
+                    else if (selectedParam.value == "Measure")
                         trackingMode = 2;
 
                     parent.SendHUDStatusMsg(hudStatusType.measuring);
@@ -637,27 +637,27 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             else if (profile.ActionType == InstrumentAction.AcType.ScanWindow)
             {
                 SCN_MEMORY_TYPE scanMemType = SCN_MEMORY_TYPE.SCN_SDCARD;
-                ActionParamStringList param = profile.GetParameterByName("MemoryType") as ActionParamStringList;
-                ActionParamString param2 = param?.GetSelected();
-                if (param2 != null)
+                ActionParamStringList listParam = profile.GetParameterByName("MemoryType") as ActionParamStringList;
+                ActionParamString selectedParam = listParam?.GetSelected();
+                if (selectedParam != null)
                 {
-                    if (param2.value == "Internal")
+                    if (selectedParam.value == "Internal")
                         scanMemType = SCN_MEMORY_TYPE.SCN_INTMEMORY;
-                    if (param2.value == "SDCard")
+                    if (selectedParam.value == "SDCard")
                         scanMemType = SCN_MEMORY_TYPE.SCN_SDCARD;
                 }
                 SCN_SCAN_RATE_TYPE scanFreq = SCN_SCAN_RATE_TYPE.SCANRATE_1_000_800;
-                param = profile.GetParameterByName("Frequency") as ActionParamStringList;
-                param2 = param?.GetSelected();
-                if (param2 != null)
+                listParam = profile.GetParameterByName("Frequency") as ActionParamStringList;
+                selectedParam = listParam?.GetSelected();
+                if (selectedParam != null)
                 {
-                    if (param2.value == "Full")
+                    if (selectedParam.value == "Full")
                         scanFreq = SCN_SCAN_RATE_TYPE.SCANRATE_1_000_800;
-                    if (param2.value == "Middle")
+                    if (selectedParam.value == "Middle")
                         scanFreq = SCN_SCAN_RATE_TYPE.SCANRATE_1_400;
-                    if (param2.value == "Low")
+                    if (selectedParam.value == "Low")
                         scanFreq = SCN_SCAN_RATE_TYPE.SCANRATE_1_200;
-                    if (param2.value == "Adaptive")
+                    if (selectedParam.value == "Adaptive")
                         scanFreq = SCN_SCAN_RATE_TYPE.SCANRATE_ADAPTIVE;
                 }
                 double Hstep;
