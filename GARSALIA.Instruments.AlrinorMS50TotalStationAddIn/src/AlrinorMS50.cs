@@ -1145,7 +1145,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
             long tempTicks = (DateTime.Now).Ticks - _stablePointStartTimeTicks;
             // Ticks are 100 ns, so one second is 10,000,000 ticks; the default 2.0 s becomes
             // 20,000,000 ticks. The product is cast to int, which holds values up to about 214 s.
-            double dsec = stabletime * 10000000; // seconds to ticks
+            double dsec = stabletime * TimeSpan.TicksPerSecond; // seconds to ticks
             int tempTime = (int)dsec;
             // The point must stay within the space tolerance for the whole time window, measured
             // from when the reference was taken, before it counts as stable.

@@ -176,11 +176,11 @@ namespace GARSALIA.Instruments
                 wasStable = false;
                 return false;
             }
-            else if (wasStable && deltaTicks < (stableTime * 10000000))
+            else if (wasStable && deltaTicks < (stableTime * TimeSpan.TicksPerSecond))
             {
                 return true;
             }
-            else if (deltaTicks >= (stableTime * 10000000))
+            else if (deltaTicks >= (stableTime * TimeSpan.TicksPerSecond))
             {
                 // The timer restarts when the state becomes stable, and it is not restarted again
                 // while stable.
