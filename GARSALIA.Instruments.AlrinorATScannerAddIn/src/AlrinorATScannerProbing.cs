@@ -1514,10 +1514,10 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     if (parent.waitForLockAfterDriveToPoint == true)
                     {
                         //this is where we make sure that two face is off for SMR
-                        StationaryMeasurementProfile profile2 = AlrinorMF.Tkr.Measurement.Profiles.Selected as StationaryMeasurementProfile;
+                        StationaryMeasurementProfile selectedProfile = AlrinorMF.Tkr.Measurement.Profiles.Selected as StationaryMeasurementProfile;
                         // After a drive that waited for lock, Two Face is turned off on the
                         // selected Stationary profile before measuring.
-                        if (profile2?.TwoFace.Value == true) profile2.TwoFace.Value = false;
+                        if (selectedProfile?.TwoFace.Value == true) selectedProfile.TwoFace.Value = false;
                     }
                 }
             }

@@ -24,12 +24,12 @@ namespace GARSALIA.Instruments.Interface
         {
             // Non-InstInterfacePak objects are still queued, just without a back-reference to the
             // connector.
-            InstInterfacePak pak2 = pak as InstInterfacePak;    
-            if(pak2 != null)
+            InstInterfacePak interfacePak = pak as InstInterfacePak;    
+            if(interfacePak != null)
             {
                 // The back-reference lets a consumer of the packet reach the connector it came
                 // from.
-                pak2.Connector = this;
+                interfacePak.Connector = this;
             }
             this.InstrumentInterfaceChangeQueueOut.Enqueue(pak);
         }

@@ -84,16 +84,16 @@ namespace GARSALIA.Instruments
             // never drives two functions.
             if (functions.ContainsValue(buttonIDandType))
             {
-                string functionName2 = null;
+                string previousFunctionName = null;
                 foreach (KeyValuePair<string, ProgrammableButton> function in functions)
                 {
-                    if (function.Value == buttonIDandType) { functionName2 = function.Key; }
+                    if (function.Value == buttonIDandType) { previousFunctionName = function.Key; }
                 }
-                if (functionName2 != null)
+                if (previousFunctionName != null)
                 {
                     // Only buttonNum is zeroed; hitType is kept. The object may be shared with the
                     // buttons dictionary, so this can change that entry too.
-                    functions[functionName2].buttonNum = (int)ProgrammableButton.eButtonHitType.shortClick; // zero
+                    functions[previousFunctionName].buttonNum = (int)ProgrammableButton.eButtonHitType.shortClick; // zero
                 }                
             }
             
