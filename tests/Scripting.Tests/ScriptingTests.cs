@@ -33,7 +33,7 @@ namespace Scripting.Tests
     {
         /// <summary>
         /// What the start registers (UI.Shell), this part's [Export]s among them, plus the two
-        /// services the WPF editor (015) brings: a breakpoint service and completion items.
+        /// services the WPF editor (UI.Scripting.Wpf) brings: a breakpoint service and completion items.
         /// </summary>
         private static void StartServices()
         {

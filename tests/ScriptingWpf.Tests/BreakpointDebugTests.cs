@@ -23,7 +23,7 @@ namespace ScriptingWpf.Tests
 {
     /// <summary>
     /// The editor's breakpoint service behind the scripting view model, as MainScriptingView wires
-    /// it (the document handed to the service), with no window. The start's registrations: 016's
+    /// it (the document handed to the service), with no window. The start's registrations: UI.Scripting's
     /// exports and the services they need.
     /// </summary>
     public class BreakpointDebugTests
