@@ -206,8 +206,7 @@ namespace UI.BusinessLogic.DisplayProperties
                     return null;
                 }
 
-                var angle = Converter.ToBuilding(DisplayValue);
-                return angle;
+                return Converter.ToBuilding(DisplayValue);
             }
         }
 

@@ -298,8 +298,7 @@ public class SelectionHolder : GarsaliaLightVmBase, ISelectionHolder
 
     public SelectionHolder MakeCopy()
     {
-        var retVal = new SelectionHolder(_selection.ToList());
-        return retVal;
+        return new SelectionHolder(_selection.ToList());
     }
     public bool IsSelected(IDataTreeNode node)
     {

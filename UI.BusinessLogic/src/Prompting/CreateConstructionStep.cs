@@ -35,8 +35,7 @@ namespace UI.BusinessLogic.Prompting
         {
             // The copy is built with the same _parent, so it creates the construction under the
             // same parent.
-            var copy = new CreateConstructionStep(Holder, _createPlayToy, _parent);
-            return copy;
+            return new CreateConstructionStep(Holder, _createPlayToy, _parent);
         }
 
         protected override async Task OnBegin()

@@ -33,8 +33,7 @@ namespace UI.BusinessLogic.Prompting
 
         protected override IPromptStep OnMakeCopy()
         {
-            var copy = new CreateNominalFromCadStep(_constructions, _extractMode, _extractFeaturesUsingPointsModel);
-            return copy;
+            return new CreateNominalFromCadStep(_constructions, _extractMode, _extractFeaturesUsingPointsModel);
         }
 
         protected override async Task<System.Collections.Generic.IEnumerable<IPromptStep>> OnSelected(System.Collections.Generic.List<object> selectedObjects, SelectionSource selectionSource)

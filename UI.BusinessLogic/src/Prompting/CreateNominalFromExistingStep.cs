@@ -28,8 +28,7 @@ namespace UI.BusinessLogic.Prompting
 
         protected override IPromptStep OnMakeCopy()
         {
-            var copy = new CreateNominalFromExistingStep(_constructions);
-            return copy;
+            return new CreateNominalFromExistingStep(_constructions);
         }
 
         public override SelectionManager.SelectionModes AllowedSelectionModes => SelectionManager.SelectionModes.Object;

@@ -25,8 +25,7 @@ namespace UI.BusinessLogic.Prompting
 
         protected override IPromptStep OnMakeCopy()
         {
-            var copy = new ExportToCadStep(_toyHolder);
-            return copy;
+            return new ExportToCadStep(_toyHolder);
         }
 
         protected override async Task OnBegin()

@@ -32,8 +32,7 @@ namespace UI.BusinessLogic.Prompting
 
         protected override IPromptStep OnMakeCopy()
         {
-            var copy = new ExtractFeaturesFromCadStep(_extractMode, _extractFeaturesUsingPointsModel);
-            return copy;
+            return new ExtractFeaturesFromCadStep(_extractMode, _extractFeaturesUsingPointsModel);
         }
 
         public override SelectionManager.SelectionModes AllowedSelectionModes => SelectionManager.SelectionModes.CADComponent;
@@ -303,8 +302,7 @@ namespace UI.BusinessLogic.Prompting
         }
         protected override IPromptStep OnMakeCopy()
         {
-            var copy = new ExtractFromCADFeatureOfType<TToy>(_toyExtracted);
-            return copy;
+            return new ExtractFromCADFeatureOfType<TToy>(_toyExtracted);
         }
 
         protected override bool RepeatAfterSelection => false;

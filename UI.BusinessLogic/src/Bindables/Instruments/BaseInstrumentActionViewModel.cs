@@ -244,8 +244,7 @@ namespace UI.BusinessLogic.Bindables.Instruments
 
         private InstrumentAction GetCurrentWorkingInstrumentAction()
         {
-            var tmpAction = InstrumentAction.MakeCopy();
-            return tmpAction;
+            return InstrumentAction.MakeCopy();
         }
 
         /// <summary>

@@ -91,13 +91,11 @@ namespace UI.BusinessLogic.Bindables.Instruments
                     if (radius.GetType() != typeof(RadiusWithUnits))
                         return "";
 
-                    var ru = radius;
-                    double diameter = ru.Radius * 2;
-                    String unitType = EnumHelper.GetLocalizationKey(ru.Unit).Translate();
+                    double diameter = radius.Radius * 2;
+                    String unitType = EnumHelper.GetLocalizationKey(radius.Unit).Translate();
                     // Radius 0.4375 is shown as diameter 0.875, quantized to 0.001, followed by
                     // the translated unit name.
-                    String diamString = (diameter.Quantize(0.001) + " " + unitType);
-                    return diamString;
+                    return diameter.Quantize(0.001) + " " + unitType;
                 }
             };
         }
