@@ -88,7 +88,7 @@ namespace UI.BusinessLogic.Bindables
                                 _facade,
                                 ViewModel.GetPropOrField(nameof(CloudToyViewModel.CloudPointSize)),
                                 Toy(),
-                                toyVm => (object) toyVm,
+                                toyVm => toyVm,
                                 value),
                             VisibilityCheck = () => ViewModel != null
                         },

@@ -82,9 +82,9 @@ namespace UI.BusinessLogic.Bindables
             {
                 return this._usingComponent ?? (this._usingComponent = new BoolValue(() => Strings.Component_Weight, DisplayPropertyTooltip.None)
                 {
-                    DataSource = (Func<bool?>)(() => new bool?(this.UsingComponentDataSource)),
-                    OnUserChanged = (Func<ICommandBase>)(() => this.GetCommandForNewValue(this._usingComponent.BuildingValue ? 1.0 : 0.0)),
-                    EnabledCheck = (Func<bool>)(() => !this.Weight.OverallWeight.IsEqualWithinTolerance(0.0, 1E-14))
+                    DataSource = () => new bool?(this.UsingComponentDataSource),
+                    OnUserChanged = () => this.GetCommandForNewValue(this._usingComponent.BuildingValue ? 1.0 : 0.0),
+                    EnabledCheck = () => !this.Weight.OverallWeight.IsEqualWithinTolerance(0.0, 1E-14)
                 });
             }
         }
@@ -97,9 +97,9 @@ namespace UI.BusinessLogic.Bindables
                 return this._componentValue ?? (this._componentValue = new UnitlessValue(() => this._facade, () => Strings.Component_Weight, DisplayPropertyTooltip.None, false, -1)
                 {
                     MinValue = 0.0,
-                    DataSource = (Func<double?>)(() => new double?(this.ComponentValueDataSource)),
-                    OnUserChanged = (Func<ICommandBase>)(() => this.GetCommandForNewValue(this._componentValue.BuildingValue)),
-                    EnabledCheck = (Func<bool>)(() => !this.Weight.OverallWeight.IsEqualWithinTolerance(0.0, 1E-14) && !this.ComponentValueDataSource.IsEqualWithinTolerance(0.0, 1E-14))
+                    DataSource = () => new double?(this.ComponentValueDataSource),
+                    OnUserChanged = () => this.GetCommandForNewValue(this._componentValue.BuildingValue),
+                    EnabledCheck = () => !this.Weight.OverallWeight.IsEqualWithinTolerance(0.0, 1E-14) && !this.ComponentValueDataSource.IsEqualWithinTolerance(0.0, 1E-14)
                 });
             }
         }
@@ -112,30 +112,30 @@ namespace UI.BusinessLogic.Bindables
                 case ComponentDirection.X:
                     // Replaces the whole vector, copying the other two components, so only the
                     // edited axis changes.
-                    return (ICommandBase)new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), (object)this.Weight, "ComponentWeights", (object)new NVector()
+                    return new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), this.Weight, "ComponentWeights", new NVector()
                     {
                         x = newValue,
                         y = this.Weight.ComponentWeights.y,
                         z = this.Weight.ComponentWeights.z
-                    }, (Thing)this.Weight);
+                    }, this.Weight);
                 case ComponentDirection.Y:
-                    return (ICommandBase)new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), (object)this.Weight, "ComponentWeights", (object)new NVector()
+                    return new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), this.Weight, "ComponentWeights", new NVector()
                     {
                         x = this.Weight.ComponentWeights.x,
                         y = newValue,
                         z = this.Weight.ComponentWeights.z
-                    }, (Thing)this.Weight);
+                    }, this.Weight);
                 case ComponentDirection.Z:
-                    return (ICommandBase)new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), (object)this.Weight, "ComponentWeights", (object)new NVector()
+                    return new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), this.Weight, "ComponentWeights", new NVector()
                     {
                         x = this.Weight.ComponentWeights.x,
                         y = this.Weight.ComponentWeights.y,
                         z = newValue
-                    }, (Thing)this.Weight);
+                    }, this.Weight);
                 // Overall has no case here, so editing the overall direction through this wrapper
                 // produces a null command.
                 default:
-                    return (ICommandBase)null;
+                    return null;
             }
         }
     }

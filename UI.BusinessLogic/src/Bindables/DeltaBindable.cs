@@ -34,16 +34,16 @@ namespace UI.BusinessLogic.Bindables
             this._usedInFit = usedInFit;
         }
 
-        private double? GetDisplayX => ((NVector)this.DeltaDisplay.Value)?.X;
+        private double? GetDisplayX => this.DeltaDisplay.Value?.X;
 
-        private double? GetDisplayY => ((NVector)this.DeltaDisplay.Value)?.Y;
+        private double? GetDisplayY => this.DeltaDisplay.Value?.Y;
 
-        private double? GetDisplayZ => ((NVector)this.DeltaDisplay.Value)?.Z;
+        private double? GetDisplayZ => this.DeltaDisplay.Value?.Z;
 
         /// <summary>
         /// The magnitude is the length of the display vector, e.g. (3, 4, 0) gives 5.
         /// </summary>
-        private double? GetDisplayMag => ((NVector)this.DeltaDisplay.Value)?.Length();
+        private double? GetDisplayMag => this.DeltaDisplay.Value?.Length();
 
         private string GetDisplayXString => this.DeltaDisplay.DisplayValueX;
 
@@ -75,7 +75,7 @@ namespace UI.BusinessLogic.Bindables
             {
                 // Each wrapper gets both the display value and the raw delta component, and reads
                 // them lazily so refreshed data shows without recreating the wrapper.
-                return this._deltaX ?? (this._deltaX = new DeltaWrapper((Func<double?>)(() => this.GetDisplayX), (Func<string>)(() => this.GetDisplayXString), (Func<double?>)(() => ((NVector)this._getDelta())?.X), new Func<double, bool>(this.OutsideTolerance), (Func<bool>)(() => this.UsedInFit)));
+                return this._deltaX ?? (this._deltaX = new DeltaWrapper(() => this.GetDisplayX, () => this.GetDisplayXString, () => this._getDelta()?.X, this.OutsideTolerance, () => this.UsedInFit));
             }
         }
 
@@ -84,7 +84,7 @@ namespace UI.BusinessLogic.Bindables
         {
             get
             {
-                return this._deltaY ?? (this._deltaY = new DeltaWrapper((Func<double?>)(() => this.GetDisplayY), (Func<string>)(() => this.GetDisplayYString), (Func<double?>)(() => ((NVector)this._getDelta())?.Y), new Func<double, bool>(this.OutsideTolerance), (Func<bool>)(() => this.UsedInFit)));
+                return this._deltaY ?? (this._deltaY = new DeltaWrapper(() => this.GetDisplayY, () => this.GetDisplayYString, () => this._getDelta()?.Y, this.OutsideTolerance, () => this.UsedInFit));
             }
         }
 
@@ -93,7 +93,7 @@ namespace UI.BusinessLogic.Bindables
         {
             get
             {
-                return this._deltaZ ?? (this._deltaZ = new DeltaWrapper((Func<double?>)(() => this.GetDisplayZ), (Func<string>)(() => this.GetDisplayZString), (Func<double?>)(() => ((NVector)this._getDelta())?.Z), new Func<double, bool>(this.OutsideTolerance), (Func<bool>)(() => this.UsedInFit)));
+                return this._deltaZ ?? (this._deltaZ = new DeltaWrapper(() => this.GetDisplayZ, () => this.GetDisplayZString, () => this._getDelta()?.Z, this.OutsideTolerance, () => this.UsedInFit));
             }
         }
 
@@ -102,7 +102,7 @@ namespace UI.BusinessLogic.Bindables
         {
             get
             {
-                return this._deltaMag ?? (this._deltaMag = new DeltaWrapper((Func<double?>)(() => this.GetDisplayMag), (Func<string>)(() => this.GetDisplayMagString), (Func<double?>)(() => ((NVector)this._getDelta())?.Length()), new Func<double, bool>(this.OutsideTolerance), (Func<bool>)(() => this.UsedInFit)));
+                return this._deltaMag ?? (this._deltaMag = new DeltaWrapper(() => this.GetDisplayMag, () => this.GetDisplayMagString, () => this._getDelta()?.Length(), this.OutsideTolerance, () => this.UsedInFit));
             }
         }
 
@@ -110,7 +110,7 @@ namespace UI.BusinessLogic.Bindables
         {
             // Cleared before the base refresh so the wrappers refreshed there see a display vector
             // rebuilt from the current delta.
-            this._deltaDisplay = (DisplayVectorBase<TVector>)null;
+            this._deltaDisplay = null;
             base.ProcessorRefresh();
         }
     }

@@ -56,15 +56,15 @@ namespace UI.BusinessLogic.Bindables
                     // Built once on first access; the lambdas re-read the facade, the name and the
                     // constructions each time, so the cached instance keeps tracking the current
                     // state.
-                    this.selectProjectionPlane = new PromptToggleButtonValue(() => this._facade.PromptingManager, (Func<string>)(() => Strings.ProjectionPlane), (Func<string>)(() => this.ProjectionPlaneNameForPropertiesPanel.BindableText), DisplayPropertyTooltip.None, HorizontalAlignment.Left)
+                    this.selectProjectionPlane = new PromptToggleButtonValue(() => this._facade.PromptingManager, () => Strings.ProjectionPlane, () => this.ProjectionPlaneNameForPropertiesPanel.BindableText, DisplayPropertyTooltip.None, HorizontalAlignment.Left)
                     {
                         // Picking a plane is disabled while any nominal construction uses its
                         // nominal circle for the single-point projection plane; the Cast throws if
                         // such a behavior's settings are not CircleBehaviorSettings.
-                        Workflow = (Func<IPromptWorkflow>)(() => this.GetProjectionPlanePrompt()),
-                        VisibilityCheck = (Func<bool>)(() => this.IsVisible),
-                        EnabledCheck = (Func<bool>)(() => this.Toys.Select(t => t.Behavior).Where(t => t.EvaluatesToMethod(GARSALIA.Data.Metrology.ConstructionMethod.Nominal)).Select(t => t.Settings).Cast<CircleBehaviorSettings>().ToList().All(stg => !stg.UseNominalCircleForSinglePointCircleProjectionPlane)),
-                        Data = (Func<IEnumerable<object>>)(() => (IEnumerable<object>)this.Toys)
+                        Workflow = () => this.GetProjectionPlanePrompt(),
+                        VisibilityCheck = () => this.IsVisible,
+                        EnabledCheck = () => this.Toys.Select(t => t.Behavior).Where(t => t.EvaluatesToMethod(GARSALIA.Data.Metrology.ConstructionMethod.Nominal)).Select(t => t.Settings).Cast<CircleBehaviorSettings>().ToList().All(stg => !stg.UseNominalCircleForSinglePointCircleProjectionPlane),
+                        Data = () => this.Toys
                     };
                 }
                 return this.selectProjectionPlane;
@@ -86,15 +86,15 @@ namespace UI.BusinessLogic.Bindables
                 // With several constructions whose planes differ, ProjectionPlane is null even
                 // though some of them have a plane, so the multiple-values watermark is shown
                 // instead of "none".
-                if (this.Toys.Count > 1 && this.ProjectionPlane == null && Enumerable.Any<Construction>(this.Toys, (Func<Construction, bool>)(t => t.GetSingleInputPlane() != null)))
-                    return (ITextValue)new TextValue(() => this._facade, (Func<string>)(() => Strings.Pick), DisplayPropertyTooltip.None, false)
+                if (this.Toys.Count > 1 && this.ProjectionPlane == null && Enumerable.Any<Construction>(this.Toys, t => t.GetSingleInputPlane() != null))
+                    return new TextValue(() => this._facade, () => Strings.Pick, DisplayPropertyTooltip.None, false)
                     {
-                        DataSource = (Func<string>)(() => DisplayProperty.MultipleWatermark)
+                        DataSource = () => DisplayProperty.MultipleWatermark
                     };
                 else
-                    return this.ProjectionPlaneName ?? (ITextValue)new TextValue(() => this._facade, (Func<string>)(() => Strings.Pick), DisplayPropertyTooltip.None, false)
+                    return this.ProjectionPlaneName ?? new TextValue(() => this._facade, () => Strings.Pick, DisplayPropertyTooltip.None, false)
                     {
-                        DataSource = (Func<string>)(() => Strings._none_)
+                        DataSource = () => Strings._none_
                     };
             }
         }
@@ -115,7 +115,7 @@ namespace UI.BusinessLogic.Bindables
                 // the "assign" tooltip.
                 if (this.ProjectionPlaneName == null)
                     return Strings.Click_to_assign_a_projection_plane_;
-                return string.Format(Strings.Projection_Plane___0___Click_to_change_, (object)this.ProjectionPlaneName.BindableText);
+                return string.Format(Strings.Projection_Plane___0___Click_to_change_, this.ProjectionPlaneName.BindableText);
             }
         }
 
@@ -164,10 +164,10 @@ namespace UI.BusinessLogic.Bindables
             // current plane again clears it rather than setting it twice.
             List<IPromptStep> list = new List<IPromptStep>()
       {
-        (IPromptStep) new SelectProjectionPlaneStep((Func<List<Construction>>) (() => this.SelectProjectionPlane.Data().OfType<Construction>().ToList<Construction>())),
-        (IPromptStep) new RemoveProjectionPlaneStep((Func<bool>) (() => this.ProjectionPlane == planeAtStart), (Func<ICommandBase>) (() => (ICommandBase) new SetProjectionPlaneCommand(this._facade, null, this.SelectProjectionPlane.Data().OfType<Construction>().ToList<Construction>())))
+        new SelectProjectionPlaneStep(() => this.SelectProjectionPlane.Data().OfType<Construction>().ToList<Construction>()),
+        new RemoveProjectionPlaneStep(() => this.ProjectionPlane == planeAtStart, () => new SetProjectionPlaneCommand(this._facade, null, this.SelectProjectionPlane.Data().OfType<Construction>().ToList<Construction>()))
       };
-            return new PromptWorkflow(this._facade, (IEnumerable<IPromptStep>)list, (Func<string>)(() => Strings.Set_Projection_Plane));
+            return new PromptWorkflow(this._facade, list, () => Strings.Set_Projection_Plane);
         }
 
         /// <summary>

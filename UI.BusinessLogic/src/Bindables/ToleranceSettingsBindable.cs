@@ -56,7 +56,7 @@ namespace UI.BusinessLogic.Bindables
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            info.AddValue(ColorizerKey, (object)this.Colorizer);
+            info.AddValue(ColorizerKey, this.Colorizer);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace UI.BusinessLogic.Bindables
                 return _colorizerBindable ?? (_colorizerBindable = new ColorizerBindable(this._facade, new List<IProvideColorizationSettingsViewModel>()
         {
           this._settingsProvider
-        }, (Func<GARSALIA.Core.Colorizer>)(() => this.Colorizer)));
+        }, () => this.Colorizer));
             }
         }
 
@@ -151,14 +151,14 @@ namespace UI.BusinessLogic.Bindables
                     foreach (Toy target in toy.GetComputedDependents().OfType<Toy>())
                     {
                         colorViewModelsToUpdate.Add(this._facade.ViewModelForToy(target));
-                        colorViewModelsToUpdate.AddRange((IEnumerable<IToyViewModel>)target.GetUniqueDescendentToys().Select<Toy, IToyViewModel>((Func<Toy, IToyViewModel>)(t => this._facade.ViewModelForToy(t))));
+                        colorViewModelsToUpdate.AddRange(target.GetUniqueDescendentToys().Select<Toy, IToyViewModel>(t => this._facade.ViewModelForToy(t)));
                     }
                 }
-                this._facade.RequestGraphicsUpdateForObjects((IEnumerable<object>)colorViewModelsToUpdate);
+                this._facade.RequestGraphicsUpdateForObjects(colorViewModelsToUpdate);
             }
             // Regional-value callouts show colours from this tolerance, so each is queued for
             // refresh even when no output view model exists.
-            this._facade.AllToyViewModelsOfType<CalloutRegionalValueToyViewModel>().ForEach<CalloutRegionalValueToyViewModel>((Action<CalloutRegionalValueToyViewModel>)(c => this._facade.RequestRefresh((IRefreshable)c)));
+            this._facade.AllToyViewModelsOfType<CalloutRegionalValueToyViewModel>().ForEach<CalloutRegionalValueToyViewModel>(c => this._facade.RequestRefresh(c));
         }
     }
 }

@@ -51,7 +51,7 @@ namespace UI.BusinessLogic.Prompting
 				var cmd = new ExtractFeatureFromCrossSectionCommand( Facade, cutToy, selectedIndex );
 				await cmd.Run();
 				// Assumes the command created at least one Construction; First throws otherwise.
-				var newFeature = (Construction)(object)cmd.NewCubbiesCreated.Select( cub => cub.GetToy() ).First( t => t is Construction ); 
+				var newFeature = (Construction)cmd.NewCubbiesCreated.Select( cub => cub.GetToy() ).First( t => t is Construction ); 
 				PhysicalToy nominal = newFeature.GetNominal();
 				ToysToExcludeFromGhosting.Add( nominal );
 			}
