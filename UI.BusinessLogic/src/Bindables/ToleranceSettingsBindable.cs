@@ -137,16 +137,16 @@ namespace UI.BusinessLogic.Bindables
             // the new colour ranges.
             this.Colorizer.UpdateStops();
             base.ProcessorRefresh();
-            IColorizedToyVm colorizedToyVm1 = this.ColorizedOutputToyVm;
-            if (colorizedToyVm1 != null)
+            IColorizedToyVm colorizedToyVm = this.ColorizedOutputToyVm;
+            if (colorizedToyVm != null)
             {
                 List<IToyViewModel> colorViewModelsToUpdate = new List<IToyViewModel>()
         {
-          (IToyViewModel) colorizedToyVm1
+          (IToyViewModel) colorizedToyVm
         };
                 // Computed dependents and their descendants are redrawn too, since they show
                 // colours derived from this output.
-                if (colorizedToyVm1.GetToy() is IComputable toy)
+                if (colorizedToyVm.GetToy() is IComputable toy)
                 {
                     foreach (Toy target in toy.GetComputedDependents().OfType<Toy>())
                     {

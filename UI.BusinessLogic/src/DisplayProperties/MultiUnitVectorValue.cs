@@ -216,9 +216,9 @@ namespace UI.BusinessLogic.DisplayProperties
 		/// </summary>
 		private string CheckForValidEntry(string sourceText, NVector.Component component, UnitVectorValue value = null)
 		{
-			double? num1 = ArithmeticParser.ParseExpression(sourceText, out var errorMessage, UnitType.Unitless, Facade().Settings.UnitsProfile.UnitsProfile);
+			double? parsedValue = ArithmeticParser.ParseExpression(sourceText, out var errorMessage, UnitType.Unitless, Facade().Settings.UnitsProfile.UnitsProfile);
 
-			if (!num1.HasValue)
+			if (!parsedValue.HasValue)
 			{
 				DisplayValueIsInvalid = true;
 				InvalidValueText = errorMessage;
@@ -242,7 +242,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			}
 			// Note that the text returned is the parsed number rather than the raw expression.
 			// With edits pending, an entry equal to the committed value still replaces them.
-			return !HasUncommittedChanges && num1.Value.IsEqualWithinTolerance(rhsValue) ? null : num1.ToString();
+			return !HasUncommittedChanges && parsedValue.Value.IsEqualWithinTolerance(rhsValue) ? null : parsedValue.ToString();
 		}
 
 		public Func<IMultiPanel> Panel { get; }

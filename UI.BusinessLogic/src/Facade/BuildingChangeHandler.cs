@@ -172,10 +172,10 @@ namespace UI.BusinessLogic.Facade
                             var firstTimeSeeingItem = remainingHolders.FirstOrDefault();
                             foreach (var remainingHolder in remainingHolders)
                             {
-                                var cubby2 = _facade.ViewModelForCubby(remainingHolder);
-                                if (cubby2 != null)
+                                var remainingHolderVm = _facade.ViewModelForCubby(remainingHolder);
+                                if (remainingHolderVm != null)
                                 {
-                                    cubby2.IsReference = remainingHolder != firstTimeSeeingItem;
+                                    remainingHolderVm.IsReference = remainingHolder != firstTimeSeeingItem;
                                 }
                             }
                         }
@@ -429,11 +429,11 @@ namespace UI.BusinessLogic.Facade
                     case MetrologyBuildingTargetObservationReplaced replaceObs:
                         OnMetrologyBuildingTargetObservationReplaced(replaceObs);
                         break;
-                    case OnToyWrappedPacket wrappedPacket:
-                        _facade.HandleToyWrapped(wrappedPacket.Toy, wrappedPacket.ViewModelAction);
+                    case OnToyWrappedPacket toyWrappedPacket:
+                        _facade.HandleToyWrapped(toyWrappedPacket.Toy, toyWrappedPacket.ViewModelAction);
                         break;
-                    case OnCubbyWrappedPacket wrappedPacket2:
-                        _facade.HandleCubbyWrapped(wrappedPacket2.Cubby, wrappedPacket2.ViewModelAction);
+                    case OnCubbyWrappedPacket cubbyWrappedPacket:
+                        _facade.HandleCubbyWrapped(cubbyWrappedPacket.Cubby, cubbyWrappedPacket.ViewModelAction);
                         break;
                     //We dont do anything for these currently.
                     case BuildingToysRemoved _:

@@ -529,12 +529,12 @@ namespace UI.BusinessLogic.Facade
                     var realParent = realCubby.Parent;
                     foreach (var pcubby in realParent.GetToy().WhoHoldsMe)
                     {
-                        var i3 = pcubby.Data.Children.IndexOf(realCubby);
-                        if (i3 == -1) continue;
+                        var cubbyIndex = pcubby.Data.Children.IndexOf(realCubby);
+                        if (cubbyIndex == -1) continue;
                         var parentVm = ViewModelForCubby(pcubby);
-                        var i2 = parentVm.Children.IndexOf(calloutCubVm);
-                        if (i2 == -1) continue;
-                        parentVm.Children[i2] = newCal;
+                        var vmIndex = parentVm.Children.IndexOf(calloutCubVm);
+                        if (vmIndex == -1) continue;
+                        parentVm.Children[vmIndex] = newCal;
                         break;
                     }
                 }
