@@ -26,7 +26,7 @@ namespace UI.BusinessLogic.Bindables
 
             // Edits to the "*" name return no command, so renaming the placeholder has no effect
             // on data.
-            wildCard.Name.OnUserChanged = () => (ICommandBase) null;
+            wildCard.Name.OnUserChanged = () => null;
         }
     }
 }

@@ -72,7 +72,7 @@ namespace UI.BusinessLogic.DisplayProperties
                 NVector firstValue = first.DataSource();
                 // The first item's value is the reference; if it is null, the field shows nothing
                 // even when other items have values.
-                if (firstValue == null) return (NVector)null;
+                if (firstValue == null) return null;
 
                 double fx = firstValue.X;
                 double fy = firstValue.Y;
@@ -118,7 +118,7 @@ namespace UI.BusinessLogic.DisplayProperties
                     return n;
                 }
                 else
-                    return (NVector)null;
+                    return null;
             };
 
             Func<ICommandBase> changed = () =>
@@ -132,7 +132,7 @@ namespace UI.BusinessLogic.DisplayProperties
                         commands.Add(c);
                 }
 
-                if (!commands.Any()) return (ICommandBase)null;
+                if (!commands.Any()) return null;
 
                 // Refreshes are held back before the combined command is returned, so updates from
                 // the individual commands do not rebuild the panel in the middle of the edit.

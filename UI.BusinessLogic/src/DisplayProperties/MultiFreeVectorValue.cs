@@ -48,7 +48,7 @@ namespace UI.BusinessLogic.DisplayProperties
                         commands.Add(temp);
                 }
 
-                if (!commands.Any()) return (ICommandBase)null;
+                if (!commands.Any()) return null;
 
                 this.Panel().SuppressMultiEditRefreshes();
                 return new MultiPropertyPanelCommand(commands[0].Facade, commands, panel());
