@@ -36,7 +36,7 @@ namespace UI.BusinessLogic.Bindables
         /// backs ReferenceInputs.
         /// </summary>
         private PromptInputsWrapper _actualInputs;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Order = 0, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplate")]
         public PromptInputsWrapper ReferenceInputs
         {
@@ -63,7 +63,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private PromptInputsWrapper _referenceInputs;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Order = 10, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplate")]
         public PromptInputsWrapper ActualInputs
         {
@@ -89,7 +89,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private ButtonValue _syncActualNamesWithNominals;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Order = 20, PreferedTemplate = "ButtonNoLabel")]
         public ButtonValue SyncActualNamesWithNominals
         {

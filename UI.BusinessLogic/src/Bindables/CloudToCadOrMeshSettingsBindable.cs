@@ -30,7 +30,7 @@ namespace UI.BusinessLogic.Bindables
 		{
 		}
 
-		[Property(Group.FitSettings, true, 1000, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
+		[Property(Group.FitSettings, true, MappingConstants.DefaultPriority, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
 		public IntIterator RepeatAlignmentCount
 		{
 			get
@@ -67,7 +67,7 @@ namespace UI.BusinessLogic.Bindables
 		[Property(Hide = true)]
 		public override ButtonValue ResetScale => base.ResetScale;
 
-		[Property(Group.FitSettings, true, 1000, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
+		[Property(Group.FitSettings, true, MappingConstants.DefaultPriority, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
 		public BoolValue RejectOutliers
 		{
 			get
@@ -89,7 +89,7 @@ namespace UI.BusinessLogic.Bindables
 			}
 		}
 
-		[Property(Group.FitSettings, true, 1000, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
+		[Property(Group.FitSettings, true, MappingConstants.DefaultPriority, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
 		public LengthValue OutlierTolerance
 		{
 			get
@@ -109,7 +109,7 @@ namespace UI.BusinessLogic.Bindables
 			}
 		}
 
-		[Property(Group.FitSettings, true, 1000, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
+		[Property(Group.FitSettings, true, MappingConstants.DefaultPriority, Composite = CompositeGroup.CloudToCadOrMeshSettings)]
 		public IntValue MaxPointCount
 		{
 			get

@@ -45,16 +45,16 @@ namespace UI.BusinessLogic.Bindables
             };
         }
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.Direction)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.Direction)]
         public UnitVectorValue Direction { get; }
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.Direction)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.Direction)]
         public ButtonValue EditDirectionButtonValue
         {
             get;
         }
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.Direction)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.Direction)]
         public ButtonValue ReverseDirectionButtonValue
         {
             get;

@@ -44,7 +44,7 @@ namespace UI.BusinessLogic.Bindables
         public bool IsVisible => BuildingExtensionMethods.GetConstructionBehaviorSettingsViewModel(Construction, _facade)?.CloudExtractionSettings != null
                                  && (BuildingExtensionMethods.GetConstructionBehaviorViewModel(Construction, _facade)?.ShowCloudExtractionSettings ?? false);
 
-        [Property(Group.Inputs_CloudExtraction, true, 1000, null, CompositeGroup.GeometryConstructionCloudExtractionSettingsAutoAdvanced)]
+        [Property(Group.Inputs_CloudExtraction, true, MappingConstants.DefaultPriority, null, CompositeGroup.GeometryConstructionCloudExtractionSettingsAutoAdvanced)]
         public BoolValue InAutoMode
         {
             get
@@ -74,7 +74,7 @@ namespace UI.BusinessLogic.Bindables
             || PointGeometryConstructionCloudExtractionSettingsBindable != null
             || SlotGeometryConstructionCloudExtractionSettingsBindable != null;
 
-        [Property(Group.Inputs_CloudExtraction, true, 1000, null, CompositeGroup.GeometryConstructionCloudExtractionSettingsAutoAdvanced)]
+        [Property(Group.Inputs_CloudExtraction, true, MappingConstants.DefaultPriority, null, CompositeGroup.GeometryConstructionCloudExtractionSettingsAutoAdvanced)]
         public BoolValue InAdvancedMode
         {
             get
@@ -92,7 +92,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Inputs_CloudExtraction, true, 1000, null, CompositeGroup.GeometryConstructionCloudExtractionSettingsAutoAdvanced)]
+        [Property(Group.Inputs_CloudExtraction, true, MappingConstants.DefaultPriority, null, CompositeGroup.GeometryConstructionCloudExtractionSettingsAutoAdvanced)]
         public LengthValue ExtractionTolerance
         {
             get
@@ -246,7 +246,7 @@ namespace UI.BusinessLogic.Bindables
         {
         }
 
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public BoolValue UseThickAlgorithm
         {
             get
@@ -264,7 +264,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public BoolValue UseThinAlgorithm
         {
             get
@@ -281,7 +281,7 @@ namespace UI.BusinessLogic.Bindables
             }
 
         }
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public BoolValue UseSectionCutAlgorithm
         {
             get
@@ -298,7 +298,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public LengthValue RadialOffset
         {
             get
@@ -316,7 +316,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public LengthValue RadialBandwidth
         {
             get
@@ -331,7 +331,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public LengthValue DepthOffset
         {
             get
@@ -349,7 +349,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Property(Group.Inputs_CloudExtraction_Advanced, true, 1000, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
+        [Property(Group.Inputs_CloudExtraction_Advanced, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, Composite = CompositeGroup.CircleCloudExtractionSettings)]
         public LengthValue DepthBandwidth
         {
             get

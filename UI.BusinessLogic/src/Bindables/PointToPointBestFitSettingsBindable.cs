@@ -28,7 +28,7 @@ namespace UI.BusinessLogic.Bindables
 
 
 
-		[Property(Group.Advanced, true, 1000, Order = 30,
+		[Property(Group.Advanced, true, MappingConstants.DefaultPriority, Order = 30,
 			PreferedTemplate = "TextEntryLabelLeft")]
 		public LengthValue AutoCorrespondMatchTolerance
 		{

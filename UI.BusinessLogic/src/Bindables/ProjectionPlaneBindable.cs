@@ -46,7 +46,7 @@ namespace UI.BusinessLogic.Bindables
         /// </summary>
         public bool IsVisible => this.Toys.Define(t => t.GetActualBehavior() is ISingleInputPlanable, false);
 
-        [Mapping.Property(Mapping.Group.None, true, 1000, "CapsuleToggleLabelLeft", Mapping.CompositeGroup.None, false, Order = 50)]
+        [Mapping.Property(Mapping.Group.None, true, Mapping.MappingConstants.DefaultPriority, "CapsuleToggleLabelLeft", Mapping.CompositeGroup.None, false, Order = 50)]
         public PromptToggleButtonValue SelectProjectionPlane
         {
             get

@@ -117,7 +117,7 @@ namespace UI.BusinessLogic.Bindables
         public PlaneToy ResultPlane => _resultItem.SectionPlane;
         public CrossSectionCutToy SectionCut => _resultItem?.SectionCut;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false,
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false,
             Order = 3,
             Intersectable = true,
             PreferedTemplate = "BoolEntryLabelLeft")]

@@ -47,7 +47,7 @@ namespace UI.BusinessLogic.Bindables
         /// All entries in the comparison summary share Order 0, so their relative placement is left
         /// to the mapping layer.
         /// </summary>
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Composite = CompositeGroup.ComparisonSummary,
             Order = 0)]
         public LengthValue MinMagnitude
@@ -70,7 +70,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private LengthValue _maxMagnitude;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Composite = CompositeGroup.ComparisonSummary,
             Order = 0)]
         public LengthValue MaxMagnitude
@@ -95,7 +95,7 @@ namespace UI.BusinessLogic.Bindables
 
 
         private LengthValue _maxAbsMagnitude;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Composite = CompositeGroup.ComparisonSummary,
             Order = 0)]
         public LengthValue MaxAbsMagnitude
@@ -145,7 +145,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private LengthValue _rmsMagnitude;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Composite = CompositeGroup.ComparisonSummary,
             Order = 0)]
         public LengthValue RmsMagnitude
@@ -168,7 +168,7 @@ namespace UI.BusinessLogic.Bindables
         }
 
         private IntValue _count;
-        [Mapping.Property(Group.None, true, 1000, null,
+        [Mapping.Property(Group.None, true, Mapping.MappingConstants.DefaultPriority, null,
             Composite = CompositeGroup.ComparisonSummary,
             Order = 0)]
         public IntValue Count

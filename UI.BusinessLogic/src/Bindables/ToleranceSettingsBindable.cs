@@ -107,7 +107,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        [Mapping.Property(Mapping.Group.None, true, 1000, null, Mapping.CompositeGroup.None, false, PreferedTemplate = "ColorizerTemplate", Order = 10)]
+        [Mapping.Property(Mapping.Group.None, true, Mapping.MappingConstants.DefaultPriority, null, Mapping.CompositeGroup.None, false, PreferedTemplate = "ColorizerTemplate", Order = 10)]
         public IColorizerBindable ColorizerBindable
         {
             get

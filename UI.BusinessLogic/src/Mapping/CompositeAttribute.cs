@@ -18,7 +18,7 @@ namespace UI.BusinessLogic.Mapping
 		#endregion
 
 		public CompositeAttribute( CompositeGroup group = CompositeGroup.None, string overriddenTemplate = null,
-			int order = 1000, bool intersectable = true)
+			int order = MappingConstants.DefaultPriority, bool intersectable = true)
 		{
 			Group = group;
 			// An explicit template wins; otherwise the Template attribute key on the group enum

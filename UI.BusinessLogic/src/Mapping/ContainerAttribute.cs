@@ -11,7 +11,7 @@ namespace UI.BusinessLogic.Mapping
 	public class ContainerAttribute : Attribute, IEquatable<ContainerAttribute>
 	{
 		public ContainerAttribute( Group self, Group parent = Group.None,
-			int order = 1000, string preferedTemplate = null, bool noExpander = false )
+			int order = MappingConstants.DefaultPriority, string preferedTemplate = null, bool noExpander = false )
 		{
 			Self = self;
 			Parent = parent;

@@ -240,9 +240,9 @@ namespace UI.BusinessLogic.Mapping
                 {
                     if (RootContainerWithNoGroup == null)
                     {
-                        // Created once and shared by all ungrouped properties; the 1000 is passed
+                        // Created once and shared by all ungrouped properties; the default priority is passed
                         // as is to ContainerAttribute.
-                        RootContainerWithNoGroup = new ContainerDisplay(item, prop, new ContainerAttribute(Group.None, Group.None, 1000, null, false));
+                        RootContainerWithNoGroup = new ContainerDisplay(item, prop, new ContainerAttribute(Group.None, Group.None, MappingConstants.DefaultPriority, null, false));
                     }
                     RootContainerWithNoGroup.InsertProperty(new PropertyDisplay(prop, property, item, compositeTemplate));
                 }

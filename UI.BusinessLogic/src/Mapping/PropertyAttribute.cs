@@ -14,7 +14,7 @@ namespace UI.BusinessLogic.Mapping
 		/// <summary>
 		/// Order defaults to 1000, so members with a smaller order sort ahead of unordered ones.
 		/// </summary>
-		public PropertyAttribute( Group group = Group.None, bool intersectable = true, int order = 1000,
+		public PropertyAttribute( Group group = Group.None, bool intersectable = true, int order = MappingConstants.DefaultPriority,
 			[Localizable( false )] string template = null, CompositeGroup compositeGroup = CompositeGroup.None, bool hide = false)
 		{
 			Order = order;
