@@ -35,7 +35,7 @@ namespace UI.BusinessLogic.Prompting
 
         protected async override Task OnBegin()
         {
-            var refGroup = _holder.Toy.GetPrescribedChildsToyOrAdd(2);
+            var refGroup = _holder.Toy.GetPrescribedChildsToyOrAdd(def.PrescChildTypeIds.NominalTargets);
             // A group that already has children is left alone, so rerunning the step does not copy
             // the points twice.
             if (refGroup.Children.Any())
