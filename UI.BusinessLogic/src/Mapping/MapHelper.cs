@@ -78,7 +78,7 @@ namespace UI.BusinessLogic.Mapping
 				{
 					foreach (var prop in propProperties.Properties //flatten the dictionaries to make the final process cleaner
 								.Select(p => new { p, attr = p.Value as PropertyAttribute }) //pair each entry with its PropertyAttribute
-								.Select(a => new { a, shouldHaveTemplate = a.attr.Composite != 0 }) //determine if the attribute demands a template
+								.Select(a => new { a, shouldHaveTemplate = a.attr.Composite != CompositeGroup.None }) //determine if the attribute demands a template
 								.Select(a => new { a, matchedCompositeAttribute = parentCompositeAttrs?.FirstOrDefault(c => c.Group == a.a.attr.Composite) ?? typeCompositeAttrs.FirstOrDefault(i => i.Group == a.a.attr.Composite) }) //Find any composite attribute for given attribute defined on parent or on type if not defined on parent
 								.Select(a => new { a, template = a.matchedCompositeAttribute?.Template })
 								.Select(a => new { a, hasTemplate = a.a.a.shouldHaveTemplate && !string.IsNullOrWhiteSpace(a.template) })
