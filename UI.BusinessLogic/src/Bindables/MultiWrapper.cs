@@ -189,9 +189,8 @@ namespace UI.BusinessLogic.Bindables
       {
         // Cast throws if any selected item is not an IToyViewModel.
         var toys = data.Cast<IToyViewModel>().Select(t => t.GetToy());
-        var b = new MultiCriteriaButtonValue(facade, toys, null, () => Strings.Criteria, DisplayPropertyTooltip.None,
+        return new MultiCriteriaButtonValue(facade, toys, null, () => Strings.Criteria, DisplayPropertyTooltip.None,
           HorizontalAlignment.Center);
-        return b;
       }
       return GetInstance<ButtonValue, MultiButtonValue>(facade, prop, data, panel);
     }
