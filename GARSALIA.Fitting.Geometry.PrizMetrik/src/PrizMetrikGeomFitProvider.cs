@@ -10,7 +10,7 @@ using PrizMetrik.GdtAnalysis;
 namespace GARSALIA.Fitting.Geometry.PrizMetrik
 {
     /// <summary>
-    /// Fits the shapes 057 hands off (cone, ellipse, slot, torus, and the circle, cylinder and plane methods it does not
+    /// Fits the shapes GARSALIA.Fitting.Geometry hands off (cone, ellipse, slot, torus, and the circle, cylinder and plane methods it does not
     /// do itself) with PrizMetrik features. Points are converted to PrizMetrik units (mm, radians) and the results back.
     /// The fit runs on the probe centres; the mean radial probe offset is then taken off the size on the measured side
     /// (inward positive normals = measured inside, so the surface lies beyond the centres).

@@ -1,6 +1,6 @@
 // Stand-in for PrizMetrik.GdtAnalysis (the PrizMetrik GD&T engine), which is not served: probe points, messages,
 // features and their fits. Only the members GARSALIA calls, plus the fit-method/slot/torus members the
-// GARSALIA fit provider (010) uses. Features fit their compensated points here (lengths in mm, angles in radians).
+// GARSALIA fit provider (GARSALIA.Fitting.Geometry.PrizMetrik) uses. Features fit their compensated points here (lengths in mm, angles in radians).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

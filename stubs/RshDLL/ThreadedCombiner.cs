@@ -1,6 +1,6 @@
 // Stand-in for RshDLL.ThreadedCombiner (a native companion of the Reshaper kernel, not served): reduces a set of
 // items to one with a caller-given worker. Each worker thread loops: TakeBatch(n) items, combine them, PushResult
-// the combined item, until TakeBatch hands back null. Written from its callers (049 GridMeshPassAccumulator).
+// the combined item, until TakeBatch hands back null. Written from its callers (GARSALIA.Meshing.Reshaper's GridMeshPassAccumulator).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -22,7 +22,7 @@ namespace PrizMetrik.Tests
             return t.GetXAxis() * Math.Cos(angle) + t.GetYAxis() * Math.Sin(angle);
         }
 
-        // The job: 057's cone fit, handed to the provider, finds apex, axis and angle of points on a tilted 40 degree cone.
+        // The job: GARSALIA.Fitting.Geometry's cone fit, handed to the provider, finds apex, axis and angle of points on a tilted 40 degree cone.
         [Fact]
         public void ConeFitReachesProvider()
         {
@@ -44,7 +44,7 @@ namespace PrizMetrik.Tests
             Assert.True(fit.GetFitResults().Max < 1e-6);
         }
 
-        // The job: 057's slot fit, handed to the provider, finds a 30 by 8 slot turned in its tilted plane.
+        // The job: GARSALIA.Fitting.Geometry's slot fit, handed to the provider, finds a 30 by 8 slot turned in its tilted plane.
         [Fact]
         public void SlotFitReachesProvider()
         {
