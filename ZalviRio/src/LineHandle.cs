@@ -15,7 +15,7 @@ public sealed partial class LineHandle : IDisposable
   /// </summary>
   private volatile bool isDisposed;
 
-  public unsafe LineHandle(NoInit cls_NoInit)
+  public unsafe LineHandle(NoInit noInit)
   {
     // Starts disposed, so there is nothing to free.
     this.isDisposed = true;
@@ -67,9 +67,9 @@ public sealed partial class LineHandle : IDisposable
   /// also called from gc dispose. see comments here: https://msdn.microsoft.com/en-us/library/498928w2(v=vs.110).aspx
   /// </summary>
   [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-  protected void Dispose([MarshalAs(UnmanagedType.U1)] bool param)
+  protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
-    if (param)
+    if (disposing)
     {
       Dispose2();
     }

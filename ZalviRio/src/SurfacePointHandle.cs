@@ -16,7 +16,7 @@ public sealed class SurfacePointHandle : IDisposable
   /// </summary>
   private volatile bool isDisposed;
 
-  public unsafe SurfacePointHandle(NoInit cls_NoInit)
+  public unsafe SurfacePointHandle(NoInit noInit)
   {
     // A NoInit handle begins already disposed with no pointer, so Dispose never frees anything for
     // it.
@@ -79,9 +79,9 @@ public sealed class SurfacePointHandle : IDisposable
   /// also called from gc dispose. see comments here: https://msdn.microsoft.com/en-us/library/498928w2(v=vs.110).aspx
   /// </summary>
   [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-  protected void Dispose([MarshalAs(UnmanagedType.U1)] bool param)
+  protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
-    if (param)
+    if (disposing)
     {
       Dispose2();
     }

@@ -161,11 +161,11 @@ namespace ZalviRio.Math
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
       // The native handle is disposed only on an explicit Dispose; a call with false leaves it to
       // the handle's own cleanup.
-      if (A_0)
+      if (disposing)
       {
         try
         {
