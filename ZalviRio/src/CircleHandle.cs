@@ -107,30 +107,30 @@ public sealed partial class CircleHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested for the circle, and the free below must use the same size.
-    var num = (global::ZalviRio.Feature.FCircle*)global::Module1.bnf(216uL);
-    var flag = false;
+    var memory = (global::ZalviRio.Feature.FCircle*)global::Module1.bnf(216uL);
+    var constructed = false;
     global::ZalviRio.Feature.FCircle* gcInnerNativeThis;
     try
     {
-      if (num != null)
+      if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bmz(num);
+        gcInnerNativeThis = global::Module1.bmz(memory);
         // Set only once construction has succeeded, so the finally frees the block only if
         // construction threw.
-        flag = true;
+        constructed = true;
       }
       else
       {
         // A failed allocation leaves a null pointer and no exception.
         gcInnerNativeThis = null;
-        flag = true;
+        constructed = true;
       }
     }
     finally
     {
-      if (!flag)
+      if (!constructed)
       {
-        global::Module1.FreeBlockSized(num, 216uL);
+        global::Module1.FreeBlockSized(memory, 216uL);
       }
     }
     this.nativePointer = gcInnerNativeThis;

@@ -107,30 +107,30 @@ public sealed partial class CylinderHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested, and the free below must use the same size.
-    var num = (global::ZalviRio.Feature.FCylinder*)global::Module1.bnf(216uL);
-    var flag = false;
+    var memory = (global::ZalviRio.Feature.FCylinder*)global::Module1.bnf(216uL);
+    var constructed = false;
     global::ZalviRio.Feature.FCylinder* gcInnerNativeThis;
     try
     {
-      if (num != null)
+      if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bnr(num);
+        gcInnerNativeThis = global::Module1.bnr(memory);
         // Set only after the native constructor succeeds, so the block is freed only if that
         // constructor threw.
-        flag = true;
+        constructed = true;
       }
       else
       {
         // Allocation failure leaves a null pointer rather than throwing.
         gcInnerNativeThis = null;
-        flag = true;
+        constructed = true;
       }
     }
     finally
     {
-      if (!flag)
+      if (!constructed)
       {
-        global::Module1.FreeBlockSized(num, 216uL);
+        global::Module1.FreeBlockSized(memory, 216uL);
       }
     }
     this.nativePointer = gcInnerNativeThis;

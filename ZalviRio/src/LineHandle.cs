@@ -106,29 +106,29 @@ public sealed partial class LineHandle : IDisposable
   {
     this.isDisposed = false;
     // 208 bytes are requested, and the free below must use the same size.
-    var num = (global::ZalviRio.Feature.FLine*)global::Module1.bnf(208uL);
-    var flag = false;
+    var memory = (global::ZalviRio.Feature.FLine*)global::Module1.bnf(208uL);
+    var constructed = false;
     global::ZalviRio.Feature.FLine* gcInnerNativeThis;
     try
     {
-      if (num != null)
+      if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bnu(num);
+        gcInnerNativeThis = global::Module1.bnu(memory);
         // Set only on success, so the block is freed only if the constructor threw.
-        flag = true;
+        constructed = true;
       }
       else
       {
         // Allocation failure leaves a null pointer rather than throwing.
         gcInnerNativeThis = null;
-        flag = true;
+        constructed = true;
       }
     }
     finally
     {
-      if (!flag)
+      if (!constructed)
       {
-        global::Module1.FreeBlockSized(num, 208uL);
+        global::Module1.FreeBlockSized(memory, 208uL);
       }
     }
     this.nativePointer = gcInnerNativeThis;

@@ -106,30 +106,30 @@ public sealed partial class RegularPolygonHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested for the polygon, and the free below must use the same size.
-    var num = (global::ZalviRio.Feature.FRegularPolygon*)global::Module1.bnf(216uL);
-    var flag = false;
+    var memory = (global::ZalviRio.Feature.FRegularPolygon*)global::Module1.bnf(216uL);
+    var constructed = false;
     global::ZalviRio.Feature.FRegularPolygon* gcInnerNativeThis;
     try
     {
-      if (num != null)
+      if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bnw(num);
+        gcInnerNativeThis = global::Module1.bnw(memory);
         // Set only once the native constructor returns, so the block is freed only if that
         // constructor threw.
-        flag = true;
+        constructed = true;
       }
       else
       {
         // Allocation failure leaves a null pointer and IsDisposed true, with no exception.
         gcInnerNativeThis = null;
-        flag = true;
+        constructed = true;
       }
     }
     finally
     {
-      if (!flag)
+      if (!constructed)
       {
-        global::Module1.FreeBlockSized(num, 216uL);
+        global::Module1.FreeBlockSized(memory, 216uL);
       }
     }
     this.nativePointer = gcInnerNativeThis;

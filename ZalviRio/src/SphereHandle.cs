@@ -106,29 +106,29 @@ public sealed partial class SphereHandle : IDisposable
   {
     this.isDisposed = false;
     // 208 bytes are requested, and the free below must use the same size.
-    var num = (global::ZalviRio.Feature.FSphere*)global::Module1.bnf(208uL);
-    var flag = false;
+    var memory = (global::ZalviRio.Feature.FSphere*)global::Module1.bnf(208uL);
+    var constructed = false;
     global::ZalviRio.Feature.FSphere* gcInnerNativeThis;
     try
     {
-      if (num != null)
+      if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bod(num);
+        gcInnerNativeThis = global::Module1.bod(memory);
         // Set only on success, so the block is freed only if the constructor threw.
-        flag = true;
+        constructed = true;
       }
       else
       {
         // Allocation failure leaves a null pointer and no exception.
         gcInnerNativeThis = null;
-        flag = true;
+        constructed = true;
       }
     }
     finally
     {
-      if (!flag)
+      if (!constructed)
       {
-        global::Module1.FreeBlockSized(num, 208uL);
+        global::Module1.FreeBlockSized(memory, 208uL);
       }
     }
     this.nativePointer = gcInnerNativeThis;

@@ -119,31 +119,31 @@ public sealed class SurfacePointHandle : IDisposable
     this.isDisposed = false;
     // 224 bytes are requested for the native surface point, and the cleanup below frees the same
     // size, so the two numbers must stay equal.
-    var num = (global::ZalviRio.Feature.MF_SurfacePoint*)global::Module1.bnf(224uL);
-    var flag = false;
+    var memory = (global::ZalviRio.Feature.MF_SurfacePoint*)global::Module1.bnf(224uL);
+    var constructed = false;
     global::ZalviRio.Feature.MF_SurfacePoint* gcInnerNativeThis;
     try
     {
-      if (num != null)
+      if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.cfd(num);
+        gcInnerNativeThis = global::Module1.cfd(memory);
         // The flag is set only after the native constructor returns, so if that constructor
         // throws, the finally frees the raw block.
-        flag = true;
+        constructed = true;
       }
       else
       {
         // If the allocation fails, the handle keeps a null pointer and IsDisposed reports true
         // instead of an exception being thrown.
         gcInnerNativeThis = null;
-        flag = true;
+        constructed = true;
       }
     }
     finally
     {
-      if (!flag)
+      if (!constructed)
       {
-        global::Module1.FreeBlockSized(num, 224uL);
+        global::Module1.FreeBlockSized(memory, 224uL);
       }
     }
     this.nativePointer = gcInnerNativeThis;

@@ -44,31 +44,31 @@ namespace ZalviRio.Feature
       if (fSurfacePoint != null)
       {
         // 208 bytes are allocated for a copy; the same size must be used in the free below.
-        var num = (FSurfacePoint*)global::Module1.bnf(208uL);
-        var flag = false;
+        var memory = (FSurfacePoint*)global::Module1.bnf(208uL);
+        var constructed = false;
         FSurfacePoint* gcInnerNativeThis;
         try
         {
-          if (num != null)
+          if (memory != null)
           {
             // The data is copied into a new block so that the returned wrapper owns it and can
             // free it without touching the object that produced it.
-            gcInnerNativeThis = global::Module1.boi(num, fSurfacePoint);
-            flag = true;
+            gcInnerNativeThis = global::Module1.boi(memory, fSurfacePoint);
+            constructed = true;
           }
           else
           {
             gcInnerNativeThis = null;
-            flag = true;
+            constructed = true;
           }
         }
         finally
         {
-          if (!flag)
+          if (!constructed)
           {
             // Runs only if the copy constructor threw, so a failed copy does not leak the
             // allocated block.
-            global::Module1.FreeBlockSized(num, 208uL);
+            global::Module1.FreeBlockSized(memory, 208uL);
           }
         }
         // If the allocation failed, the wrapper is built around a null pointer and reports itself
@@ -93,27 +93,27 @@ namespace ZalviRio.Feature
       IMFSurfacePoint result;
       if (fSurfacePoint != null)
       {
-        var num = (FSurfacePoint*)global::Module1.bnf(208uL);
-        var flag = false;
+        var memory = (FSurfacePoint*)global::Module1.bnf(208uL);
+        var constructed = false;
         FSurfacePoint* gcInnerNativeThis;
         try
         {
-          if (num != null)
+          if (memory != null)
           {
-            gcInnerNativeThis = global::Module1.boi(num, fSurfacePoint);
-            flag = true;
+            gcInnerNativeThis = global::Module1.boi(memory, fSurfacePoint);
+            constructed = true;
           }
           else
           {
             gcInnerNativeThis = null;
-            flag = true;
+            constructed = true;
           }
         }
         finally
         {
-          if (!flag)
+          if (!constructed)
           {
-            global::Module1.FreeBlockSized(num, 208uL);
+            global::Module1.FreeBlockSized(memory, 208uL);
           }
         }
         result = new MFSurfacePoint(gcInnerNativeThis);
