@@ -101,16 +101,16 @@ public sealed partial class CFSurfacePoint : IDisposable
     public unsafe CFSurfacePoint()
     {
         this.isDisposed = false;
-        // 208 bytes is the size handed to both bnf and FreeBlockSized, so these two values must
+        // 208 bytes is the size handed to both AllocateBlock and FreeBlockSized, so these two values must
         // stay equal.
-        FSurfacePoint* nativePointer = ((FSurfacePoint*)(Module1.bnf(208UL)));
+        FSurfacePoint* nativePointer = ((FSurfacePoint*)(Module1.AllocateBlock(208UL)));
         bool constructed = false;
         FSurfacePoint* result;
         try
         {
             if ((((void*)nativePointer) != ((void*)0)))
             {
-                result = Module1.boi(nativePointer);
+                result = Module1.FSurfacePoint_Construct(nativePointer);
                 constructed = true;
             }
             else
@@ -123,7 +123,7 @@ public sealed partial class CFSurfacePoint : IDisposable
         }
         finally
         {
-            // constructed is false only when boi throws, and then the raw block is returned before
+            // constructed is false only when FSurfacePoint_Construct throws, and then the raw block is returned before
             // the exception propagates.
             if ((constructed == false))
             {

@@ -107,14 +107,14 @@ public sealed partial class CircleHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested for the circle, and the free below must use the same size.
-    var memory = (global::ZalviRio.Feature.FCircle*)global::Module1.bnf(216uL);
+    var memory = (global::ZalviRio.Feature.FCircle*)global::Module1.AllocateBlock(216uL);
     var constructed = false;
     global::ZalviRio.Feature.FCircle* gcInnerNativeThis;
     try
     {
       if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bmz(memory);
+        gcInnerNativeThis = global::Module1.FCircle_Construct(memory);
         // Set only once construction has succeeded, so the finally frees the block only if
         // construction threw.
         constructed = true;

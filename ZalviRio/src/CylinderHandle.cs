@@ -107,14 +107,14 @@ public sealed partial class CylinderHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested, and the free below must use the same size.
-    var memory = (global::ZalviRio.Feature.FCylinder*)global::Module1.bnf(216uL);
+    var memory = (global::ZalviRio.Feature.FCylinder*)global::Module1.AllocateBlock(216uL);
     var constructed = false;
     global::ZalviRio.Feature.FCylinder* gcInnerNativeThis;
     try
     {
       if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bnr(memory);
+        gcInnerNativeThis = global::Module1.FCylinder_Construct(memory);
         // Set only after the native constructor succeeds, so the block is freed only if that
         // constructor threw.
         constructed = true;

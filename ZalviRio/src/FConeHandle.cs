@@ -98,15 +98,15 @@ public sealed partial class FConeHandle : IDisposable
     public unsafe FConeHandle()
     {
         this.isDisposed = false;
-        // 224 bytes is used both for bnf and for FreeBlockSized, so the two values must match.
-        FCone* nativePointer = ((FCone*)(Module1.bnf(224UL)));
+        // 224 bytes is used both for AllocateBlock and for FreeBlockSized, so the two values must match.
+        FCone* nativePointer = ((FCone*)(Module1.AllocateBlock(224UL)));
         bool constructed = false;
         FCone* result;
         try
         {
             if ((((void*)nativePointer) != ((void*)0)))
             {
-                result = Module1.bni(nativePointer);
+                result = Module1.FCone_Construct(nativePointer);
                 constructed = true;
             }
             else
@@ -117,7 +117,7 @@ public sealed partial class FConeHandle : IDisposable
         }
         finally
         {
-            // This runs only when bni throws, and it frees the uninitialised block so it does not
+            // This runs only when FCone_Construct throws, and it frees the uninitialised block so it does not
             // leak.
             if ((constructed == false))
             {

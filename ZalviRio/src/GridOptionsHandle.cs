@@ -24,7 +24,7 @@ public sealed class GridOptionsHandle : IDisposable
     public unsafe GridOptionsHandle()
     {
         this.isDisposed = false;
-        // It allocates with @new and frees with delete, unlike the bnf/FreeBlockSized pairs used
+        // It allocates with @new and frees with delete, unlike the AllocateBlock/FreeBlockSized pairs used
         // by the other handles.
         GridOptions* nativePointer = ((GridOptions*)(Module1.@new(48UL)));
         bool constructed = false;
@@ -33,7 +33,7 @@ public sealed class GridOptionsHandle : IDisposable
         {
             if ((((void*)nativePointer) != ((void*)0)))
             {
-                result = Module1.axy(nativePointer);
+                result = Module1.GridOptions_Construct(nativePointer);
                 constructed = true;
             }
             else
@@ -44,7 +44,7 @@ public sealed class GridOptionsHandle : IDisposable
         }
         finally
         {
-            // This is reached only when axy throws, and it returns the 48-byte block.
+            // This is reached only when GridOptions_Construct throws, and it returns the 48-byte block.
             if ((constructed == false))
             {
                 Module1.delete(((void*)(nativePointer)), 48UL);

@@ -80,7 +80,7 @@ public sealed partial class CloudHandle : IDisposable
 	public unsafe CloudHandle()
 	{
 		isDisposed = false;
-		GCloud* memory = (GCloud*)Module1.bnf(440uL);
+		GCloud* memory = (GCloud*)Module1.AllocateBlock(440uL);
 		bool constructed = false;
 		GCloud* cloud;
 		try
@@ -89,7 +89,7 @@ public sealed partial class CloudHandle : IDisposable
 			// IsDisposed before use.
 			if (memory != null)
 			{
-				cloud = Module1.bok(memory, 0, 0, 0uL, true, null);
+				cloud = Module1.GCloud_Construct(memory, 0, 0, 0uL, true, null);
 				// Set only after construction returns, so the finally frees memory only when
 				// construction threw.
 				constructed = true;

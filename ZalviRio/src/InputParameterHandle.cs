@@ -24,14 +24,14 @@ public sealed class InputParameterHandle : IDisposable
     {
         this.isDisposed = false;
         // 48 bytes must match the size passed to FreeBlockSized below.
-        InputParameter* nativePointer = ((InputParameter*)(Module1.bnf(48UL)));
+        InputParameter* nativePointer = ((InputParameter*)(Module1.AllocateBlock(48UL)));
         bool constructed = false;
         InputParameter* result;
         try
         {
             if ((((void*)nativePointer) != ((void*)0)))
             {
-                result = Module1.bua(nativePointer);
+                result = Module1.InputParameter_Construct(nativePointer);
                 constructed = true;
             }
             else
@@ -42,7 +42,7 @@ public sealed class InputParameterHandle : IDisposable
         }
         finally
         {
-            // This is reached only when bua throws, and it frees the raw block.
+            // This is reached only when InputParameter_Construct throws, and it frees the raw block.
             if ((constructed == false))
             {
                 Module1.FreeBlockSized(((void*)(nativePointer)), 48UL);
@@ -65,7 +65,7 @@ public sealed class InputParameterHandle : IDisposable
     }
 
     /// <summary>
-    /// It checks for null before calling btz and then bne, so it is a no-op after release or a
+    /// It checks for null before calling DestroyInputParameter and then ReleaseBlock, so it is a no-op after release or a
     /// failed allocation.
     /// </summary>
     private unsafe void DeleteNative()
@@ -73,10 +73,10 @@ public sealed class InputParameterHandle : IDisposable
         InputParameter* nativePointer = this.nativePointer;
         if ((((void*)nativePointer) != ((void*)0)))
         {
-            // btz runs before bne releases the memory, so the object is used only while its memory
+            // DestroyInputParameter runs before ReleaseBlock releases the memory, so the object is used only while its memory
             // is still allocated.
-            Module1.btz(nativePointer);
-            Module1.bne(((void*)(nativePointer)));
+            Module1.DestroyInputParameter(nativePointer);
+            Module1.ReleaseBlock(((void*)(nativePointer)));
         }
         this.nativePointer = ((InputParameter*)0);
     }
@@ -88,7 +88,7 @@ public sealed class InputParameterHandle : IDisposable
         if (!isDisposed)
         {
             isDisposed = true;
-            // The pointer is cleared without calling btz or bne, so the caller takes over
+            // The pointer is cleared without calling DestroyInputParameter or ReleaseBlock, so the caller takes over
             // ownership.
             this.nativePointer = ((InputParameter*)0);
         }

@@ -106,14 +106,14 @@ public sealed partial class LineHandle : IDisposable
   {
     this.isDisposed = false;
     // 208 bytes are requested, and the free below must use the same size.
-    var memory = (global::ZalviRio.Feature.FLine*)global::Module1.bnf(208uL);
+    var memory = (global::ZalviRio.Feature.FLine*)global::Module1.AllocateBlock(208uL);
     var constructed = false;
     global::ZalviRio.Feature.FLine* gcInnerNativeThis;
     try
     {
       if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bnu(memory);
+        gcInnerNativeThis = global::Module1.FLine_Construct(memory);
         // Set only on success, so the block is freed only if the constructor threw.
         constructed = true;
       }

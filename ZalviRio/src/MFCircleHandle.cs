@@ -27,14 +27,14 @@ public sealed partial class MFCircleHandle : IDisposable
     {
         this.isDisposed = false;
         // 264 bytes must match the size passed to FreeBlockSized below.
-        MF_Circle* nativePointer = ((MF_Circle*)Module1.bnf(264UL));
+        MF_Circle* nativePointer = ((MF_Circle*)Module1.AllocateBlock(264UL));
         bool constructed = false;
         MF_Circle* result;
         try
         {
             if ((((void*)nativePointer) != ((void*)0)))
             {
-                result = Module1.cep(nativePointer);
+                result = Module1.MF_Circle_Construct(nativePointer);
                 constructed = true;
             }
             else
@@ -45,7 +45,7 @@ public sealed partial class MFCircleHandle : IDisposable
         }
         finally
         {
-            // This is reached only when cep throws, and it returns the raw block.
+            // This is reached only when MF_Circle_Construct throws, and it returns the raw block.
             if ((constructed == false))
             {
                 Module1.FreeBlockSized(((void*)(nativePointer)), 264UL);

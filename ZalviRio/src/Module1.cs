@@ -47,13 +47,13 @@ internal unsafe partial class Module1
 		{
 			// The decrement and the zero test happen as one interlocked step, so only one caller
 			// ever sees itself as the last.
-			bool isLast = (byte)((System.Threading.Interlocked.Decrement(ref anx) == 0) ? 1 : 0) != 0;
+			bool isLast = (byte)((System.Threading.Interlocked.Decrement(ref ModuleLoadCount) == 0) ? 1 : 0) != 0;
 			// The callback runs for every caller, not just the last, so it must tolerate being
 			// called more than once.
 			RunAppExitCallback();
 			if (isLast)
 			{
-				bly();
+				RunFinalCleanup();
 			}
 		}
 		catch (Exception ex)
@@ -103,10 +103,10 @@ internal unsafe partial class Module1
 			}
 			finally
 			{
-				System.Threading.Interlocked.Increment(ref anx);
+				System.Threading.Interlocked.Increment(ref ModuleLoadCount);
 				counted = true;
 			}
-			blv(languageSupport);
+			InitializeLanguageSupport(languageSupport);
 		}
 		catch (Exception ex)
 		{
@@ -199,7 +199,7 @@ internal unsafe partial class Module1
 	internal static void SetModuleValue(object value)
 	{
 		ModuleStateHandle = null;
-		bml(value);
+		SetLockObject(value);
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
@@ -207,7 +207,7 @@ internal unsafe partial class Module1
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	internal static bool IsLockInitialized()
 	{
-		return (byte)((bmm() != null) ? 1 : 0) != 0;
+		return (byte)((GetLockObject() != null) ? 1 : 0) != 0;
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
@@ -233,7 +233,7 @@ internal unsafe partial class Module1
 		InitCounter--;
 		if (InitCounter == 0)
 		{
-			bmn();
+			ClearLockObject();
 		}
 	}
 
@@ -241,14 +241,14 @@ internal unsafe partial class Module1
 	[System.Security.SecurityCritical]
 	internal static void EnterLock()
 	{
-		System.Threading.Monitor.Enter(bmm());
+		System.Threading.Monitor.Enter(GetLockObject());
 	}
 
 	[System.Security.SecurityCritical]
 	[System.Diagnostics.DebuggerStepThrough]
 	internal static void ExitLock()
 	{
-		System.Threading.Monitor.Exit(bmm());
+		System.Threading.Monitor.Exit(GetLockObject());
 	}
 
 	/// <summary>
@@ -313,9 +313,9 @@ internal unsafe partial class Module1
 			// below.
 			nint intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
 			// The list start is stored encoded; begin and end start equal, meaning an empty list.
-			aqd = (delegate*<void>*)EncodePointer(((System.IntPtr)intPtr).ToPointer());
-			aqh = aqd;
-			aqe = 32uL;
+			__onexitbegin_m = (delegate*<void>*)EncodePointer(((System.IntPtr)intPtr).ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32uL;
 			result = 1;
 		}
 		return result;

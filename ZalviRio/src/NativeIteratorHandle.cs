@@ -36,7 +36,7 @@ using ZalviRio.Cloud;
             if (handlePointer != null)
             {
                 // Class Gcloud.Iterator
-                Module1.cin(handlePointer);
+                Module1.DestroyCloudIterator(handlePointer);
                 // The size passed here must match the size of the block that holds the iterator.
                 // Change both together if the native layout changes.
                 Module1.delete((void *)handlePointer, 136ul);

@@ -5,7 +5,7 @@ using ZalviRio.Math;
 
 
     /// <summary>
-    /// Owns one native Matrix3x3. Dispose hands it to bne once, and releasePtr gives ownership back
+    /// Owns one native Matrix3x3. Dispose hands it to ReleaseBlock once, and releasePtr gives ownership back
     /// to the caller.
     /// </summary>
     public sealed unsafe class NativeMatrix3x3Handle : IDisposable
@@ -28,7 +28,7 @@ using ZalviRio.Math;
             if (isDisposed)
                 return;
 
-            // Raised before the release so that a repeated Dispose does not call bne again.
+            // Raised before the release so that a repeated Dispose does not call ReleaseBlock again.
             isDisposed = true;
             ReleaseNative();
         }
@@ -37,7 +37,7 @@ using ZalviRio.Math;
         {
             // Unlike the iterator handle, this release does not check for a null pointer before
             // the native call.
-            Module1.bne((void *)nativePointer);
+            Module1.ReleaseBlock((void *)nativePointer);
             nativePointer = null;
         }
 

@@ -5,7 +5,7 @@ using ZalviRio.Math;
 
 
     /// <summary>
-    /// Owns one native Matrix3x4, released once through bne or handed back by releasePtr.
+    /// Owns one native Matrix3x4, released once through ReleaseBlock or handed back by releasePtr.
     /// </summary>
     public sealed unsafe class NativeMatrix3x4Handle : IDisposable
     {
@@ -27,15 +27,15 @@ using ZalviRio.Math;
             if (isDisposed)
                 return;
 
-            // Raised first so that bne is not called again on a repeated Dispose.
+            // Raised first so that ReleaseBlock is not called again on a repeated Dispose.
             isDisposed = true;
             ReleaseNative();
         }
 
         private void ReleaseNative()
         {
-            // The pointer is passed to bne without a null check.
-            Module1.bne((void *)nativePointer);
+            // The pointer is passed to ReleaseBlock without a null check.
+            Module1.ReleaseBlock((void *)nativePointer);
             nativePointer = null;
         }
 
@@ -95,16 +95,16 @@ using ZalviRio.Math;
         public NativeMatrix3x4Handle()
         {
             isDisposed = false;
-            // A 96-byte block is obtained and then built in place by axq.
-            var alloc = (Matrix3x4 *)Module1.bnf(96ul);
-            // Stays false only if axq throws, and only then is the block given back.
+            // A 96-byte block is obtained and then built in place by Matrix3x4_Construct.
+            var alloc = (Matrix3x4 *)Module1.AllocateBlock(96ul);
+            // Stays false only if Matrix3x4_Construct throws, and only then is the block given back.
             var preAllocs = false;
             try
             {
                 if (alloc != null)
                 {
-                    // The pointer from axq, not the raw block, becomes the owned pointer.
-                    nativePointer = Module1.axq(alloc);
+                    // The pointer from Matrix3x4_Construct, not the raw block, becomes the owned pointer.
+                    nativePointer = Module1.Matrix3x4_Construct(alloc);
                     preAllocs = true;
                     return;
                 }

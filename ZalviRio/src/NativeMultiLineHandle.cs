@@ -90,17 +90,17 @@ using ZalviRio.PolyLine;
         public NativeMultiLineHandle()
         {
             isDisposed = false;
-            // A 128-byte block is obtained and then built in place by bvg.
-            var alloc = (GMultiLine *)Module1.bnf(128ul);
-            // Stays false only if bvg throws, and only then does the finally block give the raw
+            // A 128-byte block is obtained and then built in place by GMultiLine_Construct.
+            var alloc = (GMultiLine *)Module1.AllocateBlock(128ul);
+            // Stays false only if GMultiLine_Construct throws, and only then does the finally block give the raw
             // block back.
             var preAllocs = false;
             try
             {
                 if (alloc != null)
                 {
-                    // The pointer bvg returns, not the raw block, becomes the owned pointer.
-                    nativePointer = Module1.bvg(alloc);
+                    // The pointer GMultiLine_Construct returns, not the raw block, becomes the owned pointer.
+                    nativePointer = Module1.GMultiLine_Construct(alloc);
                     preAllocs = true;
                     return;
                 }

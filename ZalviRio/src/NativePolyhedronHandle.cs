@@ -86,16 +86,16 @@ using ZalviRio.Mesh;
         public NativePolyhedronHandle()
         {
             isDisposed = false;
-            // A 320-byte block is obtained and then built in place by bxl.
-            var alloc = (GPolyhedron *)Module1.bnf(320ul);
-            // Stays false only if bxl throws, and only then is the raw block given back.
+            // A 320-byte block is obtained and then built in place by GPolyhedron_Construct.
+            var alloc = (GPolyhedron *)Module1.AllocateBlock(320ul);
+            // Stays false only if GPolyhedron_Construct throws, and only then is the raw block given back.
             var preAllocs = false;
             try
             {
                 if (alloc != null)
                 {
-                    // The pointer from bxl is the one the handle keeps.
-                    nativePointer = Module1.bxl(alloc);
+                    // The pointer from GPolyhedron_Construct is the one the handle keeps.
+                    nativePointer = Module1.GPolyhedron_Construct(alloc);
                     preAllocs = true;
                     return;
                 }

@@ -106,14 +106,14 @@ public sealed partial class RegularPolygonHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested for the polygon, and the free below must use the same size.
-    var memory = (global::ZalviRio.Feature.FRegularPolygon*)global::Module1.bnf(216uL);
+    var memory = (global::ZalviRio.Feature.FRegularPolygon*)global::Module1.AllocateBlock(216uL);
     var constructed = false;
     global::ZalviRio.Feature.FRegularPolygon* gcInnerNativeThis;
     try
     {
       if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bnw(memory);
+        gcInnerNativeThis = global::Module1.FRegularPolygon_Construct(memory);
         // Set only once the native constructor returns, so the block is freed only if that
         // constructor threw.
         constructed = true;

@@ -96,15 +96,15 @@ public sealed partial class SensorDataHandle : IDisposable
     {
         this.isDisposed = false;
         // 72 bytes must match the size passed to FreeBlockSized further down.
-        SensorData* nativePointer = ((SensorData*)(Module1.bnf(72UL)));
+        SensorData* nativePointer = ((SensorData*)(Module1.AllocateBlock(72UL)));
         bool constructed = false;
         SensorData* result;
         try
         {
             if ((((void*)nativePointer) != ((void*)0)))
             {
-                // bcx is initialised with two zero long arguments.
-                result = Module1.bcx(nativePointer, ((long)(0)), ((long)(0)));
+                // SensorData_Construct is initialised with two zero long arguments.
+                result = Module1.SensorData_Construct(nativePointer, ((long)(0)), ((long)(0)));
                 constructed = true;
             }
             else
@@ -115,7 +115,7 @@ public sealed partial class SensorDataHandle : IDisposable
         }
         finally
         {
-            // This is reached only when bcx throws, and it returns the raw 72-byte block.
+            // This is reached only when SensorData_Construct throws, and it returns the raw 72-byte block.
             if ((constructed == false))
             {
                 Module1.FreeBlockSized(((void*)(nativePointer)), 72UL);

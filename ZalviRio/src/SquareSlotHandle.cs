@@ -106,14 +106,14 @@ public sealed partial class SquareSlotHandle : IDisposable
   {
     this.isDisposed = false;
     // 216 bytes are requested, and the free below must use the same size.
-    var memory = (global::ZalviRio.Feature.FSquareSlot*)global::Module1.bnf(216uL);
+    var memory = (global::ZalviRio.Feature.FSquareSlot*)global::Module1.AllocateBlock(216uL);
     var constructed = false;
     global::ZalviRio.Feature.FSquareSlot* gcInnerNativeThis;
     try
     {
       if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.bof(memory);
+        gcInnerNativeThis = global::Module1.FSquareSlot_Construct(memory);
         // Set only on success, so the block is freed only if the constructor threw.
         constructed = true;
       }

@@ -119,14 +119,14 @@ public sealed class SurfacePointHandle : IDisposable
     this.isDisposed = false;
     // 224 bytes are requested for the native surface point, and the cleanup below frees the same
     // size, so the two numbers must stay equal.
-    var memory = (global::ZalviRio.Feature.MF_SurfacePoint*)global::Module1.bnf(224uL);
+    var memory = (global::ZalviRio.Feature.MF_SurfacePoint*)global::Module1.AllocateBlock(224uL);
     var constructed = false;
     global::ZalviRio.Feature.MF_SurfacePoint* gcInnerNativeThis;
     try
     {
       if (memory != null)
       {
-        gcInnerNativeThis = global::Module1.cfd(memory);
+        gcInnerNativeThis = global::Module1.MF_SurfacePoint_Construct(memory);
         // The flag is set only after the native constructor returns, so if that constructor
         // throws, the finally frees the raw block.
         constructed = true;

@@ -336,7 +336,7 @@ namespace ZalviRio.Scanner
         /// <summary>Makes a new native object (256 bytes) owned by this wrapper.</summary>
         public unsafe MStripeData() : base(new NoInit())
         {
-            m_StripeData = new global::StripeDataHandle((StripeData*)Module1.bnf(256uL));
+            m_StripeData = new global::StripeDataHandle((StripeData*)Module1.AllocateBlock(256uL));
         }
 
         public unsafe MStripeData(StripeData* pNative) : base(new NoInit())
@@ -392,7 +392,7 @@ namespace ZalviRio.Math
         /// <summary>Makes a new native object (72 bytes) owned by this wrapper.</summary>
         public unsafe MMatrix3x3()
         {
-            m_Matrix3x3 = new global::NativeMatrix3x3Handle((Matrix3x3*)Module1.bnf(72uL));
+            m_Matrix3x3 = new global::NativeMatrix3x3Handle((Matrix3x3*)Module1.AllocateBlock(72uL));
         }
 
         public unsafe MMatrix3x3(Matrix3x3* pNative)
@@ -445,7 +445,7 @@ namespace ZalviRio.Cloud
         public unsafe MGCloudIterator(IMGCloud iCloud, global::ZalviRio.MULongIndex iPointIndex, bool iScanDirection = false)
         {
             // 136 bytes, the size the handle frees the iterator with.
-            GCloud.Iterator* iterator = (GCloud.Iterator*)Module1.bnf(136uL);
+            GCloud.Iterator* iterator = (GCloud.Iterator*)Module1.AllocateBlock(136uL);
             Module1.InitCloudIterator(iterator, (GCloud*)((global::ZalviRio.IWrapper)iCloud).get(), (ulong)iPointIndex, iScanDirection);
             m_NativeIterator = new global::NativeIteratorHandle(iterator);
         }

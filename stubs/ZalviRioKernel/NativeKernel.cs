@@ -85,14 +85,13 @@ internal unsafe partial class Module1
     }
 
     // ---- memory ----
-    internal static void* bnf(ulong size) { return Alloc(size); }
     internal static void* AllocateBlock(ulong size) { return Alloc(size); }
     internal static void* @new(ulong size) { return Alloc(size); }
     internal static void* MemoryAlloc(ulong size) { return Alloc(size); }
     internal static void MemoryFree(void* block) { Free(block); }
     internal static void delete(void* block, ulong size) { Free(block); }
     internal static void delete(ZalviRio.Feature.MF_SurfacePoint* block) { Free(block); }
-    internal static void bne(void* block) { Free(block); }
+    internal static void ReleaseBlock(void* block) { Free(block); }
 
     /// <summary>C++ delete of a kernel object: destructor, then its memory.</summary>
     internal static void DestroyObject(void* obj) { Free(obj); }
@@ -113,18 +112,18 @@ internal unsafe partial class Module1
     internal static int bvd() { return 0; }
 
     // ---- C++ runtime start-up pieces ----
-    internal static int anx;
-    internal static delegate*<void>* aqd;
-    internal static delegate*<void>* aqh;
-    internal static ulong aqe;
+    internal static int ModuleLoadCount;
+    internal static delegate*<void>* __onexitbegin_m;
+    internal static delegate*<void>* __onexitend_m;
+    internal static ulong __exit_list_size_m;
     private static object moduleLockObject;
 
-    internal static void blv(d.LanguageSupport* languageSupport) { }
-    internal static void bly() { }
+    internal static void InitializeLanguageSupport(d.LanguageSupport* languageSupport) { }
+    internal static void RunFinalCleanup() { }
     internal static void RunAppExitCallback() { }
-    internal static void bml(object value) { moduleLockObject = value; }
-    internal static object bmm() { return moduleLockObject; }
-    internal static void bmn() { moduleLockObject = null; }
+    internal static void SetLockObject(object value) { moduleLockObject = value; }
+    internal static object GetLockObject() { return moduleLockObject; }
+    internal static void ClearLockObject() { moduleLockObject = null; }
 
     internal static void ThrowNestedLoadError(Exception loadError, Exception cleanupError)
     {
@@ -271,11 +270,11 @@ internal unsafe partial class Module1
     }
 
 
-    internal static bool bti(ZalviRio.Cloud.GCloud.Iterator* iterator, ulong index) { return MoveIterator(iterator, _ => index); }
-    internal static bool bth(ZalviRio.Cloud.GCloud.Iterator* iterator) { return MoveIterator(iterator, i => i + 1); }
-    internal static bool bth(ZalviRio.Cloud.GCloud.Iterator* iterator, ulong step) { return MoveIterator(iterator, i => i + step); }
+    internal static bool IteratorReset(ZalviRio.Cloud.GCloud.Iterator* iterator, ulong index) { return MoveIterator(iterator, _ => index); }
+    internal static bool IteratorIncrement(ZalviRio.Cloud.GCloud.Iterator* iterator) { return MoveIterator(iterator, i => i + 1); }
+    internal static bool IteratorIncrement(ZalviRio.Cloud.GCloud.Iterator* iterator, ulong step) { return MoveIterator(iterator, i => i + step); }
 
-    internal static ulong bta(ZalviRio.Cloud.GCloud.Iterator* iterator)
+    internal static ulong IteratorGetCurrentIndex(ZalviRio.Cloud.GCloud.Iterator* iterator)
     {
         lock (kernelLock)
         {
@@ -301,7 +300,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Empties a cloud (the wrapper's Empty).</summary>
-    internal static void bsl(ZalviRio.Cloud.GCloud* cloud)
+    internal static void CloudEmpty(ZalviRio.Cloud.GCloud* cloud)
     {
         lock (kernelLock)
         {
@@ -386,25 +385,25 @@ internal unsafe partial class Module1
     }
 
     // Matrices: the values sit in the matrix's own block.
-    internal static void cby(ZalviRio.Math.Matrix3x3* matrix) { SetIdentity((double*)matrix, false); }
-    internal static void cbw(ZalviRio.Math.Matrix3x3* matrix) { Clear((double*)matrix, 9); }
-    internal static bool cbx(ZalviRio.Math.Matrix3x3* matrix) { return AllZero((double*)matrix, 9); }
-    internal static bool ccb(ZalviRio.Math.Matrix3x3* matrix, ZalviRio.Math.Matrix3x3* other) { return SameValues((double*)matrix, (double*)other, 9); }
-    internal static bool cca(ZalviRio.Math.Matrix3x3* matrix, ZalviRio.Math.Matrix3x3* other) { return !SameValues((double*)matrix, (double*)other, 9); }
-    internal static void ccw(ZalviRio.Math.Matrix3x4* matrix) { SetIdentity((double*)matrix, true); }
-    internal static bool bbr(ZalviRio.Math.Matrix3x4* matrix)
+    internal static void Matrix33InitIdentity(ZalviRio.Math.Matrix3x3* matrix) { SetIdentity((double*)matrix, false); }
+    internal static void Matrix33InitNull(ZalviRio.Math.Matrix3x3* matrix) { Clear((double*)matrix, 9); }
+    internal static bool Matrix33IsNull(ZalviRio.Math.Matrix3x3* matrix) { return AllZero((double*)matrix, 9); }
+    internal static bool Matrix33IsEqual(ZalviRio.Math.Matrix3x3* matrix, ZalviRio.Math.Matrix3x3* other) { return SameValues((double*)matrix, (double*)other, 9); }
+    internal static bool Matrix33IsNotEqual(ZalviRio.Math.Matrix3x3* matrix, ZalviRio.Math.Matrix3x3* other) { return !SameValues((double*)matrix, (double*)other, 9); }
+    internal static void Matrix34InitIdentity(ZalviRio.Math.Matrix3x4* matrix) { SetIdentity((double*)matrix, true); }
+    internal static bool Matrix34IsIdentity(ZalviRio.Math.Matrix3x4* matrix)
     {
         double* identity = stackalloc double[12];
         SetIdentity(identity, true);
         return SameValues((double*)matrix, identity, 12);
     }
 
-    internal static bool cce(ZalviRio.Math.Matrix3x4* matrix) { return AllZero((double*)matrix, 12); }
-    internal static bool ccy(ZalviRio.Math.Matrix3x4* matrix, ZalviRio.Math.Matrix3x4* other) { return SameValues((double*)matrix, (double*)other, 12); }
-    internal static bool ccx(ZalviRio.Math.Matrix3x4* matrix, ZalviRio.Math.Matrix3x4* other) { return !SameValues((double*)matrix, (double*)other, 12); }
+    internal static bool Matrix34IsNull(ZalviRio.Math.Matrix3x4* matrix) { return AllZero((double*)matrix, 12); }
+    internal static bool Matrix34IsEqual(ZalviRio.Math.Matrix3x4* matrix, ZalviRio.Math.Matrix3x4* other) { return SameValues((double*)matrix, (double*)other, 12); }
+    internal static bool Matrix34IsNotEqual(ZalviRio.Math.Matrix3x4* matrix, ZalviRio.Math.Matrix3x4* other) { return !SameValues((double*)matrix, (double*)other, 12); }
 
     /// <summary>A new 3x4 matrix is the identity.</summary>
-    internal static ZalviRio.Math.Matrix3x4* axq(ZalviRio.Math.Matrix3x4* matrix) { SetIdentity((double*)matrix, true); return matrix; }
+    internal static ZalviRio.Math.Matrix3x4* Matrix3x4_Construct(ZalviRio.Math.Matrix3x4* matrix) { SetIdentity((double*)matrix, true); return matrix; }
 
     /// <summary>A new 3x4 matrix is the identity.</summary>
 
@@ -506,11 +505,11 @@ internal unsafe partial class Module1
     internal static ZalviRio.Feature.FSquareSlot* MF_SquareSlot_GetNominal(ZalviRio.Feature.MF_SquareSlot* p0) { return (ZalviRio.Feature.FSquareSlot*)Part(p0, "MF_SquareSlot_GetNominal"); }
     internal static ZalviRio.Feature.FSquareSlot* MF_SquareSlot_GetResult(ZalviRio.Feature.MF_SquareSlot* p0) { return (ZalviRio.Feature.FSquareSlot*)Part(p0, "MF_SquareSlot_GetResult"); }
     internal static ZalviRio.Feature.FSquareSlot* FSquareSlot_CopyConstruct(ZalviRio.Feature.FSquareSlot* p0, ZalviRio.Feature.FSquareSlot* p1) { return p0; }
-    internal static ZalviRio.Feature.FSurfacePoint* boi(ZalviRio.Feature.FSurfacePoint* p0) { return p0; }
-    internal static ZalviRio.Feature.FCircle* bmz(ZalviRio.Feature.FCircle* p0) { return p0; }
+    internal static ZalviRio.Feature.FSurfacePoint* FSurfacePoint_Construct(ZalviRio.Feature.FSurfacePoint* p0) { return p0; }
+    internal static ZalviRio.Feature.FCircle* FCircle_Construct(ZalviRio.Feature.FCircle* p0) { return p0; }
     internal static ZalviRio.Feature.MF_RegularPolygon* MF_RegularPolygon_Construct(ZalviRio.Feature.MF_RegularPolygon* p0) { return p0; }
     internal static ZalviRio.Feature.MF_RoundSlot* MF_RoundSlot_Construct(ZalviRio.Feature.MF_RoundSlot* p0) { return p0; }
-    internal static ZalviRio.PolyLine.GMultiLine* bvg(ZalviRio.PolyLine.GMultiLine* p0) { return p0; }
+    internal static ZalviRio.PolyLine.GMultiLine* GMultiLine_Construct(ZalviRio.PolyLine.GMultiLine* p0) { return p0; }
     internal static ZalviRio.Feature.MF_Sphere* MF_Sphere_Construct(ZalviRio.Feature.MF_Sphere* p0) { return p0; }
     internal static void DestroyThermometer(ZalviRio.General.Thermometer* p0) { }
     internal static sbyte* AssignCString(ZalviRio.General.ZalroRo* p0, ushort* p1, int p2) { return null; }
@@ -521,83 +520,83 @@ internal unsafe partial class Module1
     internal static void FillFloatStorage(rsh.Collection.FloatSpan.Storage* p0, float* p1, long p2) { }
     internal static void FillPointViewStorage(rsh.Collection.PointView.Storage* p0, ZalviRio.Point.GPointDouble* p1, long p2) { }
     internal static void FillPointSpanStorage(rsh.Collection.PointSpan.Storage* p0, ZalviRio.Point.GPointDouble* p1, long p2) { }
-    internal static void cin(ZalviRio.Cloud.GCloud.Iterator* p0) { }
-    internal static ZalviRio.Scanner.SensorData* bcx(ZalviRio.Scanner.SensorData* p0, long p1, long p2) { return p0; }
-    internal static ZalviRio.Feature.FRoundSlot* boa(ZalviRio.Feature.FRoundSlot* p0) { return p0; }
-    internal static ZalviRio.Feature.FCone* bni(ZalviRio.Feature.FCone* p0) { return p0; }
-    internal static ZalviRio.Feature.MF_Circle* cep(ZalviRio.Feature.MF_Circle* p0) { return p0; }
-    internal static ZalviRio.Feature.VWMM.InputParameter* bua(ZalviRio.Feature.VWMM.InputParameter* p0) { return p0; }
-    internal static void btz(ZalviRio.Feature.VWMM.InputParameter* p0) { }
+    internal static void DestroyCloudIterator(ZalviRio.Cloud.GCloud.Iterator* p0) { }
+    internal static ZalviRio.Scanner.SensorData* SensorData_Construct(ZalviRio.Scanner.SensorData* p0, long p1, long p2) { return p0; }
+    internal static ZalviRio.Feature.FRoundSlot* FRoundSlot_Construct(ZalviRio.Feature.FRoundSlot* p0) { return p0; }
+    internal static ZalviRio.Feature.FCone* FCone_Construct(ZalviRio.Feature.FCone* p0) { return p0; }
+    internal static ZalviRio.Feature.MF_Circle* MF_Circle_Construct(ZalviRio.Feature.MF_Circle* p0) { return p0; }
+    internal static ZalviRio.Feature.VWMM.InputParameter* InputParameter_Construct(ZalviRio.Feature.VWMM.InputParameter* p0) { return p0; }
+    internal static void DestroyInputParameter(ZalviRio.Feature.VWMM.InputParameter* p0) { }
     internal static ZalviRio.Feature.MF_Cone* MF_Cone_Construct(ZalviRio.Feature.MF_Cone* p0) { return p0; }
-    internal static ZalviRio.Scanner.GridOptions* axy(ZalviRio.Scanner.GridOptions* p0) { return p0; }
-    internal static ZalviRio.Feature.FRegularPolygon* bnw(ZalviRio.Feature.FRegularPolygon* p0) { return p0; }
-    internal static ZalviRio.Cloud.GCloud* bok(ZalviRio.Cloud.GCloud* p0, int p1, int p2, ulong p3, bool p4, void* p5) { return p0; }
+    internal static ZalviRio.Scanner.GridOptions* GridOptions_Construct(ZalviRio.Scanner.GridOptions* p0) { return p0; }
+    internal static ZalviRio.Feature.FRegularPolygon* FRegularPolygon_Construct(ZalviRio.Feature.FRegularPolygon* p0) { return p0; }
+    internal static ZalviRio.Cloud.GCloud* GCloud_Construct(ZalviRio.Cloud.GCloud* p0, int p1, int p2, ulong p3, bool p4, void* p5) { return p0; }
     internal static ZalviRio.Feature.MF_ExtendedSurfacePoint* MF_ExtendedSurfacePoint_Construct(ZalviRio.Feature.MF_ExtendedSurfacePoint* p0) { return p0; }
     internal static ZalviRio.Feature.MF_Cylinder* MF_Cylinder_Construct(ZalviRio.Feature.MF_Cylinder* p0) { return p0; }
-    internal static ZalviRio.Feature.MF_SurfacePoint* cfd(ZalviRio.Feature.MF_SurfacePoint* p0) { return p0; }
-    internal static ZalviRio.Feature.FLine* bnu(ZalviRio.Feature.FLine* p0) { return p0; }
-    internal static ZalviRio.Feature.FSphere* bod(ZalviRio.Feature.FSphere* p0) { return p0; }
-    internal static ZalviRio.Feature.FSquareSlot* bof(ZalviRio.Feature.FSquareSlot* p0) { return p0; }
-    internal static ZalviRio.Feature.FCylinder* bnr(ZalviRio.Feature.FCylinder* p0) { return p0; }
-    internal static ZalviRio.Mesh.GPolyhedron* bxl(ZalviRio.Mesh.GPolyhedron* p0) { return p0; }
-    internal static void bsy(ZalviRio.General.ZalroRo* p0, ZalviRio.General.ZalroRo* p1) { }
-    internal static void bsz(ZalviRio.General.ZalroRo* p0) { }
-    internal static double cao(ZalviRio.Mesh.GPolyhedron* p0) { return default(double); }
-    internal static int cak(ZalviRio.Mesh.GPolyhedron* p0) { return default(int); }
-    internal static double cai(ZalviRio.Mesh.GPolyhedron* p0) { return default(double); }
-    internal static int cah(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return default(int); }
-    internal static double cag(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return default(double); }
-    internal static int cae(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return KernelRefused; }
-    internal static void cad(ZalviRio.Mesh.GPolyhedron* p0, short p1) { }
-    internal static void cac(ZalviRio.Mesh.GPolyhedron* p0) { }
-    internal static void caa(ZalviRio.Mesh.GPolyhedron* p0, int p1) { }
-    internal static uint bzz(ZalviRio.Mesh.GPolyhedron* p0, short p1) { return default(uint); }
-    internal static void bzy(ZalviRio.Mesh.GPolyhedron* p0) { }
-    internal static int bzx(ZalviRio.Mesh.GPolyhedron* p0, float p1, float p2) { return default(int); }
-    internal static void bzw(ZalviRio.Mesh.GPolyhedron* p0, int p1) { }
-    internal static void bzv(ZalviRio.Mesh.GPolyhedron* p0, int p1, int p2, void* p3) { }
-    internal static int bzs(ZalviRio.Mesh.GPolyhedron* p0, ZalviRio.PolyLine.GMultiLine* p1, float p2) { return KernelRefused; }
-    internal static int byg(ZalviRio.Mesh.GPolyhedron* p0, float p1) { return KernelRefused; }
-    internal static int byc(ZalviRio.Mesh.GPolyhedron* p0, float p1, bool p2) { return KernelRefused; }
-    internal static void bya(ZalviRio.Mesh.GPolyhedron* p0) { }
-    internal static void bxz(ZalviRio.Mesh.GPolyhedron* p0) { }
-    internal static uint bxy(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return default(uint); }
-    internal static void bxw(ZalviRio.Mesh.GPolyhedron* p0) { }
-    internal static uint bxv(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
-    internal static uint bxu(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
-    internal static bool bxt(ZalviRio.Mesh.GPolyhedron* p0) { return default(bool); }
-    internal static void bxs(ZalviRio.Mesh.GPolyhedron* p0, float p1, float p2) { }
-    internal static void bxr(ZalviRio.Mesh.GPolyhedron* p0, ushort p1, bool p2) { }
-    internal static void bxq(ZalviRio.Mesh.GPolyhedron* p0, ushort p1, ushort p2) { }
-    internal static uint bxo(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
-    internal static uint bxn(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
-    internal static void cbi(ZalviRio.Mesh.GPolyhedron* p0, ZalviRio.Mesh.GPolyhedron* p1) { }
-    internal static void ccd(ZalviRio.Math.Matrix3x4* p0, double p1, ZalviRio.Math.Matrix3x4* p2, ZalviRio.Math.Matrix3x4* p3) { }
-    internal static void cbv(ZalviRio.Math.Matrix3x3* p0, double p1) { }
-    internal static void cbu(ZalviRio.Math.Matrix3x3* p0, double p1) { }
-    internal static void cbt(ZalviRio.Math.Matrix3x3* p0, double p1) { }
-    internal static int cbs(ZalviRio.Math.Matrix3x3* p0, double p1, double p2, double p3, short p4, short p5) { return KernelRefused; }
-    internal static void cbo(ZalviRio.Math.Matrix3x3* p0, ZalviRio.Math.Matrix3x3* p1, ZalviRio.Math.Matrix3x3* p2, ZalviRio.Math.Matrix3x3* p3) { }
-    internal static void cbn(ZalviRio.Math.Matrix3x3* p0, ZalviRio.Math.Matrix3x3* p1) { }
-    internal static void cbm(ZalviRio.Math.Matrix3x3* p0, double p1, ZalviRio.Math.Matrix3x3* p2, ZalviRio.Math.Matrix3x3* p3) { }
-    internal static int cem(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MComputationMethod p1, ZalviRio.Feature.VWMM.InputParameter* p2, ZalviRio.Feature.VWMM.OutputInformation* p3, ZalviRio.General.GComp* p4) { return KernelRefused; }
-    internal static void cel(ZalviRio.Feature.MFeature* p0) { }
-    internal static void cek(ZalviRio.Feature.MFeature* p0) { }
-    internal static void cej(ZalviRio.Feature.MFeature* p0, ZalviRio.General.GComp* p1) { }
-    internal static bool ceh(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MMF_ELEMENT p1) { return default(bool); }
-    internal static void cec(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MMF_ELEMENT p1) { }
-    internal static void cdy(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MMF_ELEMENT p1, float p2, ZalviRio.PolyLine.GMultiLine* p3) { }
-    internal static ZalviRio.Feature.MComputationMethod cdv(ZalviRio.Feature.MFeature* p0) { return default(ZalviRio.Feature.MComputationMethod); }
-    internal static uint cdu(ZalviRio.Feature.MFeature* p0) { return default(uint); }
-    internal static void cdt(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MComputationMethod p1, uint p2) { }
-    internal static uint cdq(ZalviRio.Feature.MFeature* p0) { return default(uint); }
-    internal static void cdo(ZalviRio.Feature.MFeature* p0) { }
-    internal static uint cdh(ZalviRio.Feature.MFeature* p0) { return default(uint); }
-    internal static uint cdb(ZalviRio.Feature.MFeature* p0) { return default(uint); }
-    internal static void bnb(ZalviRio.Feature.FCircle* p0, double p1) { }
-    internal static double bnc(ZalviRio.Feature.FCircle* p0) { return default(double); }
-    internal static int boc(ZalviRio.Feature.FRoundSlot* p0, ZalviRio.Cloud.GCloud* p1, ZalviRio.Feature.MMF_CreateMethod_RoundSlot p2, ZalviRio.Cloud.GCloud* p3, ZalviRio.Cloud.GCloud* p4) { return KernelRefused; }
-    internal static bool btx() { return default(bool); }
+    internal static ZalviRio.Feature.MF_SurfacePoint* MF_SurfacePoint_Construct(ZalviRio.Feature.MF_SurfacePoint* p0) { return p0; }
+    internal static ZalviRio.Feature.FLine* FLine_Construct(ZalviRio.Feature.FLine* p0) { return p0; }
+    internal static ZalviRio.Feature.FSphere* FSphere_Construct(ZalviRio.Feature.FSphere* p0) { return p0; }
+    internal static ZalviRio.Feature.FSquareSlot* FSquareSlot_Construct(ZalviRio.Feature.FSquareSlot* p0) { return p0; }
+    internal static ZalviRio.Feature.FCylinder* FCylinder_Construct(ZalviRio.Feature.FCylinder* p0) { return p0; }
+    internal static ZalviRio.Mesh.GPolyhedron* GPolyhedron_Construct(ZalviRio.Mesh.GPolyhedron* p0) { return p0; }
+    internal static void CopyZalroRo(ZalviRio.General.ZalroRo* p0, ZalviRio.General.ZalroRo* p1) { }
+    internal static void DestroyZalroRo(ZalviRio.General.ZalroRo* p0) { }
+    internal static double PolyhedronGetMaxDimension(ZalviRio.Mesh.GPolyhedron* p0) { return default(double); }
+    internal static int PolyhedronIsClosed(ZalviRio.Mesh.GPolyhedron* p0) { return default(int); }
+    internal static double PolyhedronGetSignature(ZalviRio.Mesh.GPolyhedron* p0) { return default(double); }
+    internal static int PolyhedronGetNumberOfPieces(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return default(int); }
+    internal static double PolyhedronAverageEdgeLength(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return default(double); }
+    internal static int PolyhedronDetectDoublePrecision(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return KernelRefused; }
+    internal static void PolyhedronInvert(ZalviRio.Mesh.GPolyhedron* p0, short p1) { }
+    internal static void PolyhedronClear(ZalviRio.Mesh.GPolyhedron* p0) { }
+    internal static void PolyhedronNormalCompressedUpdate(ZalviRio.Mesh.GPolyhedron* p0, int p1) { }
+    internal static uint PolyhedronUpdateTriUsing(ZalviRio.Mesh.GPolyhedron* p0, short p1) { return default(uint); }
+    internal static void PolyhedronSetAttribFreeEdge(ZalviRio.Mesh.GPolyhedron* p0) { }
+    internal static int PolyhedronSetGradientRange(ZalviRio.Mesh.GPolyhedron* p0, float p1, float p2) { return default(int); }
+    internal static void PolyhedronSetType(ZalviRio.Mesh.GPolyhedron* p0, int p1) { }
+    internal static void PolyhedronOptimStruct(ZalviRio.Mesh.GPolyhedron* p0, int p1, int p2, void* p3) { }
+    internal static int PolyhedronDeleteTrianglesOnBorder(ZalviRio.Mesh.GPolyhedron* p0, ZalviRio.PolyLine.GMultiLine* p1, float p2) { return KernelRefused; }
+    internal static int PolyhedronReplacePart(ZalviRio.Mesh.GPolyhedron* p0, float p1) { return KernelRefused; }
+    internal static int PolyhedronFlatTriangleRepair(ZalviRio.Mesh.GPolyhedron* p0, float p1, bool p2) { return KernelRefused; }
+    internal static void PolyhedronRemoveDuplicatedVertex(ZalviRio.Mesh.GPolyhedron* p0) { }
+    internal static void PolyhedronRemoveInfCoordinate(ZalviRio.Mesh.GPolyhedron* p0) { }
+    internal static uint PolyhedronBadLinkRepair(ZalviRio.Mesh.GPolyhedron* p0, bool p1) { return default(uint); }
+    internal static void PolyhedronClearTextures(ZalviRio.Mesh.GPolyhedron* p0) { }
+    internal static uint PolyhedronGetNumberOfStaticTextures(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
+    internal static uint PolyhedronGetNumberOfTextureMaps(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
+    internal static bool PolyhedronHasProjectedTextures(ZalviRio.Mesh.GPolyhedron* p0) { return default(bool); }
+    internal static void PolyhedronTextureMove(ZalviRio.Mesh.GPolyhedron* p0, float p1, float p2) { }
+    internal static void PolyhedronTextureNumberSet(ZalviRio.Mesh.GPolyhedron* p0, ushort p1, bool p2) { }
+    internal static void PolyhedronTextureNumberUpdate(ZalviRio.Mesh.GPolyhedron* p0, ushort p1, ushort p2) { }
+    internal static uint PolyhedronGetSplitEDataPartNumber(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
+    internal static uint PolyhedronGetSplitEDataColorTypes(ZalviRio.Mesh.GPolyhedron* p0) { return default(uint); }
+    internal static void PolyhedronSwap(ZalviRio.Mesh.GPolyhedron* p0, ZalviRio.Mesh.GPolyhedron* p1) { }
+    internal static void Matrix34Interpolate(ZalviRio.Math.Matrix3x4* p0, double p1, ZalviRio.Math.Matrix3x4* p2, ZalviRio.Math.Matrix3x4* p3) { }
+    internal static void Matrix33InitRotOx(ZalviRio.Math.Matrix3x3* p0, double p1) { }
+    internal static void Matrix33InitRotOy(ZalviRio.Math.Matrix3x3* p0, double p1) { }
+    internal static void Matrix33InitRotOz(ZalviRio.Math.Matrix3x3* p0, double p1) { }
+    internal static int Matrix33InitRot(ZalviRio.Math.Matrix3x3* p0, double p1, double p2, double p3, short p4, short p5) { return KernelRefused; }
+    internal static void Matrix33ComputeSVD(ZalviRio.Math.Matrix3x3* p0, ZalviRio.Math.Matrix3x3* p1, ZalviRio.Math.Matrix3x3* p2, ZalviRio.Math.Matrix3x3* p3) { }
+    internal static void Matrix33ComputeGramSchmidtOrtho(ZalviRio.Math.Matrix3x3* p0, ZalviRio.Math.Matrix3x3* p1) { }
+    internal static void Matrix33Interpolate(ZalviRio.Math.Matrix3x3* p0, double p1, ZalviRio.Math.Matrix3x3* p2, ZalviRio.Math.Matrix3x3* p3) { }
+    internal static int MFeature_SpecificCompute(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MComputationMethod p1, ZalviRio.Feature.VWMM.InputParameter* p2, ZalviRio.Feature.VWMM.OutputInformation* p3, ZalviRio.General.GComp* p4) { return KernelRefused; }
+    internal static void MFeature_ClearNominalTable(ZalviRio.Feature.MFeature* p0) { }
+    internal static void MFeature_ClearMeasuredOnTable(ZalviRio.Feature.MFeature* p0) { }
+    internal static void MFeature_SetMeasuredOn(ZalviRio.Feature.MFeature* p0, ZalviRio.General.GComp* p1) { }
+    internal static bool MFeature_IsInitialized(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MMF_ELEMENT p1) { return default(bool); }
+    internal static void MFeature_DeleteFeature(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MMF_ELEMENT p1) { }
+    internal static void MFeature_Discretize(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MMF_ELEMENT p1, float p2, ZalviRio.PolyLine.GMultiLine* p3) { }
+    internal static ZalviRio.Feature.MComputationMethod MFeature_GetComputationMethod(ZalviRio.Feature.MFeature* p0) { return default(ZalviRio.Feature.MComputationMethod); }
+    internal static uint MFeature_GetFeatureType(ZalviRio.Feature.MFeature* p0) { return default(uint); }
+    internal static void MFeature_SetFeatureType(ZalviRio.Feature.MFeature* p0, ZalviRio.Feature.MComputationMethod p1, uint p2) { }
+    internal static uint MFeature_GetNumberOfComments(ZalviRio.Feature.MFeature* p0) { return default(uint); }
+    internal static void MFeature_RemoveAllComments(ZalviRio.Feature.MFeature* p0) { }
+    internal static uint MFeature_GetNumberOfSettings(ZalviRio.Feature.MFeature* p0) { return default(uint); }
+    internal static uint MFeature_GetNumberOfStrategies(ZalviRio.Feature.MFeature* p0) { return default(uint); }
+    internal static void FCircle_SetRadius(ZalviRio.Feature.FCircle* p0, double p1) { }
+    internal static double FCircle_GetCircumference(ZalviRio.Feature.FCircle* p0) { return default(double); }
+    internal static int FRoundSlot_InitBest(ZalviRio.Feature.FRoundSlot* p0, ZalviRio.Cloud.GCloud* p1, ZalviRio.Feature.MMF_CreateMethod_RoundSlot p2, ZalviRio.Cloud.GCloud* p3, ZalviRio.Cloud.GCloud* p4) { return KernelRefused; }
+    internal static bool FeatureExtractorDllLoaded() { return default(bool); }
     internal static int MF_RoundSlot_SetNominal(ZalviRio.Feature.MF_RoundSlot* p0, ZalviRio.Feature.FRoundSlot* p1) { return default(int); }
     internal static ZalviRio.Feature.FRoundSlot* MF_RoundSlot_GetNominal(ZalviRio.Feature.MF_RoundSlot* p0) { return (ZalviRio.Feature.FRoundSlot*)Part(p0, "MF_RoundSlot_GetNominal"); }
     internal static ZalviRio.Feature.FRoundSlot* MF_RoundSlot_GetResult(ZalviRio.Feature.MF_RoundSlot* p0) { return (ZalviRio.Feature.FRoundSlot*)Part(p0, "MF_RoundSlot_GetResult"); }
@@ -606,13 +605,13 @@ internal unsafe partial class Module1
     internal static ZalviRio.Feature.FCircle* MF_Circle_GetNominal(ZalviRio.Feature.MF_Circle* p0) { return (ZalviRio.Feature.FCircle*)Part(p0, "MF_Circle_GetNominal"); }
     internal static ZalviRio.Feature.FCircle* MF_Circle_GetResult(ZalviRio.Feature.MF_Circle* p0) { return (ZalviRio.Feature.FCircle*)Part(p0, "MF_Circle_GetResult"); }
     internal static ZalviRio.Feature.FCircle* FCircle_CopyConstruct(ZalviRio.Feature.FCircle* p0, ZalviRio.Feature.FCircle* p1) { return p0; }
-    internal static void btw(ZalviRio.Feature.GFeature* p0, ZalviRio.Feature.GFeature* p1) { }
-    internal static bool btt(ZalviRio.Feature.GFeature* p0) { return default(bool); }
-    internal static void bnv(ZalviRio.Feature.FLine* p0, ZalviRio.PolyLine.GMultiLine* p1) { }
-    internal static int cfy(ZalviRio.Feature.MF_SurfacePoint* p0, ZalviRio.Feature.FSurfacePoint* p1) { return default(int); }
-    internal static ZalviRio.Feature.FSurfacePoint* cfx(ZalviRio.Feature.MF_SurfacePoint* p0) { return (ZalviRio.Feature.FSurfacePoint*)Part(p0, "cfx"); }
-    internal static ZalviRio.Feature.FSurfacePoint* boi(ZalviRio.Feature.FSurfacePoint* p0, ZalviRio.Feature.FSurfacePoint* p1) { return p0; }
-    internal static ZalviRio.Feature.FSurfacePoint* cfw(ZalviRio.Feature.MF_SurfacePoint* p0) { return (ZalviRio.Feature.FSurfacePoint*)Part(p0, "cfw"); }
+    internal static void GFeature_CopyFeature(ZalviRio.Feature.GFeature* p0, ZalviRio.Feature.GFeature* p1) { }
+    internal static bool GFeature_IsInitialized(ZalviRio.Feature.GFeature* p0) { return default(bool); }
+    internal static void FLine_Init(ZalviRio.Feature.FLine* p0, ZalviRio.PolyLine.GMultiLine* p1) { }
+    internal static int MF_SurfacePoint_SetNominal(ZalviRio.Feature.MF_SurfacePoint* p0, ZalviRio.Feature.FSurfacePoint* p1) { return default(int); }
+    internal static ZalviRio.Feature.FSurfacePoint* MF_SurfacePoint_GetNominal(ZalviRio.Feature.MF_SurfacePoint* p0) { return (ZalviRio.Feature.FSurfacePoint*)Part(p0, "MF_SurfacePoint_GetNominal"); }
+    internal static ZalviRio.Feature.FSurfacePoint* FSurfacePoint_Construct(ZalviRio.Feature.FSurfacePoint* p0, ZalviRio.Feature.FSurfacePoint* p1) { return p0; }
+    internal static ZalviRio.Feature.FSurfacePoint* MF_SurfacePoint_GetResult(ZalviRio.Feature.MF_SurfacePoint* p0) { return (ZalviRio.Feature.FSurfacePoint*)Part(p0, "MF_SurfacePoint_GetResult"); }
     internal static int MF_Cylinder_SetNominal(ZalviRio.Feature.MF_Cylinder* p0, ZalviRio.Feature.FCylinder* p1) { return default(int); }
     internal static ZalviRio.Feature.FCylinder* MF_Cylinder_GetNominal(ZalviRio.Feature.MF_Cylinder* p0) { return (ZalviRio.Feature.FCylinder*)Part(p0, "MF_Cylinder_GetNominal"); }
     internal static ZalviRio.Feature.FCylinder* MF_Cylinder_GetResult(ZalviRio.Feature.MF_Cylinder* p0) { return (ZalviRio.Feature.FCylinder*)Part(p0, "MF_Cylinder_GetResult"); }
@@ -624,82 +623,82 @@ internal unsafe partial class Module1
     internal static ZalviRio.Feature.FRegularPolygon* MF_RegularPolygon_GetNominal(ZalviRio.Feature.MF_RegularPolygon* p0) { return (ZalviRio.Feature.FRegularPolygon*)Part(p0, "MF_RegularPolygon_GetNominal"); }
     internal static ZalviRio.Feature.FRegularPolygon* MF_RegularPolygon_GetResult(ZalviRio.Feature.MF_RegularPolygon* p0) { return (ZalviRio.Feature.FRegularPolygon*)Part(p0, "MF_RegularPolygon_GetResult"); }
     internal static ZalviRio.Feature.FRegularPolygon* FRegularPolygon_CopyConstruct(ZalviRio.Feature.FRegularPolygon* p0, ZalviRio.Feature.FRegularPolygon* p1) { return p0; }
-    internal static double atr(ZalviRio.Feature.FRegularPolygon* p0) { return default(double); }
-    internal static ZalviRio.Scanner.IGridTable* bty(double p0) { return (ZalviRio.Scanner.IGridTable*)Alloc(64); }
-    internal static ZalviRio.Scanner.IGridTable* bty(double p0, ZalviRio.Scanner.GridOptions p1) { return (ZalviRio.Scanner.IGridTable*)Alloc(64); }
-    internal static void axz(ZalviRio.Scanner.GridOptions* p0, ZalviRio.Scanner.MGridOptionFlags p1) { }
-    internal static void cgk(ZalviRio.Scanner.StripeData* p0, uint p1) { }
-    internal static void cgi(ZalviRio.Scanner.StripeData* p0, double p1) { }
-    internal static void cgg(ZalviRio.Scanner.StripeData* p0) { }
-    internal static bool btd(ZalviRio.Cloud.GCloud.Iterator* p0) { return default(bool); }
-    internal static int btq(ZalviRio.Cloud.GCloud* p0, ZalviRio.Cloud.GCloud* p1) { return KernelRefused; }
-    internal static void bsw(ZalviRio.Cloud.GCloud* p0) { }
-    internal static void bsv(ZalviRio.Cloud.GCloud* p0) { }
-    internal static float bsr(ZalviRio.Cloud.GCloud* p0) { return default(float); }
-    internal static double bsn(ZalviRio.Cloud.GCloud* p0) { return default(double); }
-    internal static float bsj(ZalviRio.Cloud.GCloud* p0) { return default(float); }
-    internal static float bsi(ZalviRio.Cloud.GCloud* p0) { return default(float); }
-    internal static bool bse(ZalviRio.Cloud.GCloud* p0) { return default(bool); }
-    internal static void bsc(ZalviRio.Cloud.GCloud* p0, float p1, float p2, float p3, bool p4) { }
-    internal static void brz(ZalviRio.Cloud.GCloud* p0) { }
-    internal static void bry(ZalviRio.Cloud.GCloud* p0) { }
-    internal static void brv(ZalviRio.Cloud.GCloud* p0, ZalviRio.Feature.GFeature* p1) { }
-    internal static double brr(ZalviRio.Cloud.GCloud* p0, ZalviRio.Feature.FCone* p1) { return default(double); }
-    internal static uint bqv(ZalviRio.Cloud.GCloud* p0) { return default(uint); }
-    internal static uint bqu(ZalviRio.Cloud.GCloud* p0) { return default(uint); }
-    internal static int bqn(ZalviRio.Cloud.GCloud* p0, ZalviRio.Feature.GFeature* p1, double p2, ZalviRio.Cloud.GCloud* p3, ZalviRio.Cloud.GCloud* p4) { return KernelRefused; }
-    internal static int bqc(ZalviRio.Cloud.GCloud* p0) { return default(int); }
-    internal static bool bqa(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(bool); }
-    internal static void bpy(ZalviRio.Cloud.GCloud* p0) { }
-    internal static int bpx(ZalviRio.Cloud.GCloud* p0) { return default(int); }
-    internal static double bpu(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(double); }
-    internal static void bpt(ZalviRio.Cloud.GCloud* p0) { }
-    internal static void bps(ZalviRio.Cloud.GCloud* p0) { }
-    internal static int bpq(ZalviRio.Cloud.GCloud* p0, ZalviRio.Cloud.GCloud* p1) { return KernelRefused; }
-    internal static int bpo(ZalviRio.Cloud.GCloud* p0, uint p1, ZalviRio.Cloud.GCloud* p2, ZalviRio.Cloud.GCloud* p3) { return KernelRefused; }
-    internal static bool boo(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(bool); }
-    internal static bool bon(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(bool); }
-    internal static bool bwy(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1, float p2) { return default(bool); }
-    internal static void bwx(ZalviRio.PolyLine.GMultiLine* p0) { }
-    internal static void bwv(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1) { }
-    internal static void bws(ZalviRio.PolyLine.GMultiLine* p0) { }
-    internal static void bwr(ZalviRio.PolyLine.GMultiLine* p0) { }
-    internal static void bwq(ZalviRio.PolyLine.GMultiLine* p0) { }
-    internal static bool bwp(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1) { return default(bool); }
-    internal static bool bwp(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.Feature.GFeature* p1) { return default(bool); }
-    internal static int bwn(ZalviRio.PolyLine.GMultiLine* p0) { return default(int); }
-    internal static void bwl(ZalviRio.PolyLine.GMultiLine* p0) { }
-    internal static double bwg(ZalviRio.PolyLine.GMultiLine* p0) { return default(double); }
-    internal static double bwf(ZalviRio.PolyLine.GMultiLine* p0) { return default(double); }
-    internal static void bwc(ZalviRio.PolyLine.GMultiLine* p0, uint p1) { }
-    internal static int bvx(ZalviRio.PolyLine.GMultiLine* p0, uint p1) { return KernelRefused; }
-    internal static int bvt(ZalviRio.PolyLine.GMultiLine* p0, uint p1, bool p2) { return KernelRefused; }
-    internal static int bvs(ZalviRio.PolyLine.GMultiLine* p0, float p1) { return KernelRefused; }
-    internal static int bvr(ZalviRio.PolyLine.GMultiLine* p0, uint p1) { return KernelRefused; }
-    internal static uint bvp(ZalviRio.PolyLine.GMultiLine* p0) { return default(uint); }
-    internal static int bvn(ZalviRio.PolyLine.GMultiLine* p0, float p1, float p2) { return KernelRefused; }
-    internal static int bvm(ZalviRio.PolyLine.GMultiLine* p0, float p1) { return KernelRefused; }
-    internal static int bvl(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.Feature.FSquareSlot* p1) { return KernelRefused; }
-    internal static int bvk(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1, float p2) { return KernelRefused; }
-    internal static int bvj(ZalviRio.PolyLine.GMultiLine* p0, float p1) { return KernelRefused; }
-    internal static void cgf(sbyte* p0) { }
-    internal static void buz(ZalviRio.Feature.VWMM.InputParameter* p0) { }
-    internal static void buy(ZalviRio.Feature.VWMM.InputParameter* p0) { }
-    internal static void bux(ZalviRio.Feature.VWMM.InputParameter* p0) { }
-    internal static void buq(ZalviRio.Feature.VWMM.InputParameter* p0, bool p1) { }
-    internal static bool bup(ZalviRio.Feature.VWMM.InputParameter* p0) { return default(bool); }
-    internal static bool buo(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(bool); }
-    internal static bool bun(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(bool); }
-    internal static void bum(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MProcessingName p1) { }
-    internal static void bul(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Cloud.GCloud* p1) { }
-    internal static void buk(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, double p2) { }
-    internal static void buk(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, int p2) { }
-    internal static void buk(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, bool p2) { }
-    internal static void buj(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { }
-    internal static void bui(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, bool p2) { }
-    internal static void buh(ZalviRio.Feature.VWMM.InputParameter* p0) { }
-    internal static ZalviRio.Feature.VWMM.MProcessingName bug(ZalviRio.Feature.VWMM.InputParameter* p0) { return default(ZalviRio.Feature.VWMM.MProcessingName); }
-    internal static bool buf(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(bool); }
-    internal static int bue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(int); }
-    internal static double bud(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(double); }
+    internal static double FRegularPolygon_GetOuterDiameter(ZalviRio.Feature.FRegularPolygon* p0) { return default(double); }
+    internal static ZalviRio.Scanner.IGridTable* CreateGridTable(double p0) { return (ZalviRio.Scanner.IGridTable*)Alloc(64); }
+    internal static ZalviRio.Scanner.IGridTable* CreateGridTable(double p0, ZalviRio.Scanner.GridOptions p1) { return (ZalviRio.Scanner.IGridTable*)Alloc(64); }
+    internal static void GridOptionsSetOptionFlags(ZalviRio.Scanner.GridOptions* p0, ZalviRio.Scanner.MGridOptionFlags p1) { }
+    internal static void StripeReSize(ZalviRio.Scanner.StripeData* p0, uint p1) { }
+    internal static void StripeReduce(ZalviRio.Scanner.StripeData* p0, double p1) { }
+    internal static void StripeReverse(ZalviRio.Scanner.StripeData* p0) { }
+    internal static bool IteratorIteratesOnScanDir(ZalviRio.Cloud.GCloud.Iterator* p0) { return default(bool); }
+    internal static int CloudSwap(ZalviRio.Cloud.GCloud* p0, ZalviRio.Cloud.GCloud* p1) { return KernelRefused; }
+    internal static void CloudOpenFile(ZalviRio.Cloud.GCloud* p0) { }
+    internal static void CloudCloseFile(ZalviRio.Cloud.GCloud* p0) { }
+    internal static float CloudGetMeanDistance(ZalviRio.Cloud.GCloud* p0) { return default(float); }
+    internal static double CloudGetMaxDimension(ZalviRio.Cloud.GCloud* p0) { return default(double); }
+    internal static float CloudGetValMin(ZalviRio.Cloud.GCloud* p0) { return default(float); }
+    internal static float CloudGetValMax(ZalviRio.Cloud.GCloud* p0) { return default(float); }
+    internal static bool CloudIsScanningDirectionDefinedOnAllPoints(ZalviRio.Cloud.GCloud* p0) { return default(bool); }
+    internal static void CloudSetColor(ZalviRio.Cloud.GCloud* p0, float p1, float p2, float p3, bool p4) { }
+    internal static void CloudSetThreadSafe(ZalviRio.Cloud.GCloud* p0) { }
+    internal static void CloudSort(ZalviRio.Cloud.GCloud* p0) { }
+    internal static void CloudComputeDeviationsToFeature(ZalviRio.Cloud.GCloud* p0, ZalviRio.Feature.GFeature* p1) { }
+    internal static double CloudGetMeanDist2Cone(ZalviRio.Cloud.GCloud* p0, ZalviRio.Feature.FCone* p1) { return default(double); }
+    internal static uint CloudGetSplitEDataPartNumber(ZalviRio.Cloud.GCloud* p0) { return default(uint); }
+    internal static uint CloudGetSplitEDataColorTypes(ZalviRio.Cloud.GCloud* p0) { return default(uint); }
+    internal static int CloudAddPointsInOutFeature(ZalviRio.Cloud.GCloud* p0, ZalviRio.Feature.GFeature* p1, double p2, ZalviRio.Cloud.GCloud* p3, ZalviRio.Cloud.GCloud* p4) { return KernelRefused; }
+    internal static int CloudPurge(ZalviRio.Cloud.GCloud* p0) { return default(int); }
+    internal static bool CloudCompact(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(bool); }
+    internal static void CloudOptimStructDisable(ZalviRio.Cloud.GCloud* p0) { }
+    internal static int CloudGetOptimStructState(ZalviRio.Cloud.GCloud* p0) { return default(int); }
+    internal static double CloudNormalTableGetSize(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(double); }
+    internal static void CloudNormalTableOrient(ZalviRio.Cloud.GCloud* p0) { }
+    internal static void CloudNormalTableReset(ZalviRio.Cloud.GCloud* p0) { }
+    internal static int CloudNormalTableGetCloud(ZalviRio.Cloud.GCloud* p0, ZalviRio.Cloud.GCloud* p1) { return KernelRefused; }
+    internal static int CloudNoiseReductionSplit(ZalviRio.Cloud.GCloud* p0, uint p1, ZalviRio.Cloud.GCloud* p2, ZalviRio.Cloud.GCloud* p3) { return KernelRefused; }
+    internal static bool CloudIsScanningDirectionDefinedInPatch(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(bool); }
+    internal static bool CloudIsScanningPositionDefinedInPatch(ZalviRio.Cloud.GCloud* p0, bool p1) { return default(bool); }
+    internal static bool MultiLineIsEqual(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1, float p2) { return default(bool); }
+    internal static void MultiLineClear(ZalviRio.PolyLine.GMultiLine* p0) { }
+    internal static void MultiLineSwap(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1) { }
+    internal static void MultiLineRemoveLast(ZalviRio.PolyLine.GMultiLine* p0) { }
+    internal static void MultiLineRemoveFirst(ZalviRio.PolyLine.GMultiLine* p0) { }
+    internal static void MultiLineClose(ZalviRio.PolyLine.GMultiLine* p0) { }
+    internal static bool MultiLineInSamePlane(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1) { return default(bool); }
+    internal static bool MultiLineInSamePlane(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.Feature.GFeature* p1) { return default(bool); }
+    internal static int MultiLineIsPlanar(ZalviRio.PolyLine.GMultiLine* p0) { return default(int); }
+    internal static void MultiLineReverse(ZalviRio.PolyLine.GMultiLine* p0) { }
+    internal static double MultiLineGetPerimeter(ZalviRio.PolyLine.GMultiLine* p0) { return default(double); }
+    internal static double MultiLineGetPerim2D(ZalviRio.PolyLine.GMultiLine* p0) { return default(double); }
+    internal static void MultiLineChangeStart(ZalviRio.PolyLine.GMultiLine* p0, uint p1) { }
+    internal static int MultiLineVectorDetach(ZalviRio.PolyLine.GMultiLine* p0, uint p1) { return KernelRefused; }
+    internal static int MultiLineReSample(ZalviRio.PolyLine.GMultiLine* p0, uint p1, bool p2) { return KernelRefused; }
+    internal static int MultiLineReSampleMaxLength(ZalviRio.PolyLine.GMultiLine* p0, float p1) { return KernelRefused; }
+    internal static int MultiLineRemovePoint(ZalviRio.PolyLine.GMultiLine* p0, uint p1) { return KernelRefused; }
+    internal static uint MultiLineRemoveNullSegments(ZalviRio.PolyLine.GMultiLine* p0) { return default(uint); }
+    internal static int MultiLineFilter(ZalviRio.PolyLine.GMultiLine* p0, float p1, float p2) { return KernelRefused; }
+    internal static int MultiLineStraighten90(ZalviRio.PolyLine.GMultiLine* p0, float p1) { return KernelRefused; }
+    internal static int MultiLineBestRectangle(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.Feature.FSquareSlot* p1) { return KernelRefused; }
+    internal static int MultiLineAdaptNumberOfPoint(ZalviRio.PolyLine.GMultiLine* p0, ZalviRio.PolyLine.GMultiLine* p1, float p2) { return KernelRefused; }
+    internal static int MultiLineFilterRadius(ZalviRio.PolyLine.GMultiLine* p0, float p1) { return KernelRefused; }
+    internal static void FreeNativeBuffer(sbyte* p0) { }
+    internal static void InputParameterLogParameters(ZalviRio.Feature.VWMM.InputParameter* p0) { }
+    internal static void InputParameterDefineForDebug(ZalviRio.Feature.VWMM.InputParameter* p0) { }
+    internal static void InputParameterUseDefaultOutputDir(ZalviRio.Feature.VWMM.InputParameter* p0) { }
+    internal static void InputParameterSetDefaultValues(ZalviRio.Feature.VWMM.InputParameter* p0, bool p1) { }
+    internal static bool InputParameterAreMandatoryParametersAvailable(ZalviRio.Feature.VWMM.InputParameter* p0) { return default(bool); }
+    internal static bool InputParameterIsParameterMissing(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(bool); }
+    internal static bool InputParameterIsParameterDefined(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(bool); }
+    internal static void InputParameterSetProcessingName(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MProcessingName p1) { }
+    internal static void InputParameterSetAdditionalData(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Cloud.GCloud* p1) { }
+    internal static void InputParameterSetValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, double p2) { }
+    internal static void InputParameterSetValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, int p2) { }
+    internal static void InputParameterSetValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, bool p2) { }
+    internal static void InputParameterUnSetValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { }
+    internal static void InputParameterSetValueIfMissing(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1, bool p2) { }
+    internal static void InputParameterUnSetAdditionalData(ZalviRio.Feature.VWMM.InputParameter* p0) { }
+    internal static ZalviRio.Feature.VWMM.MProcessingName InputParameterGetProcessingName(ZalviRio.Feature.VWMM.InputParameter* p0) { return default(ZalviRio.Feature.VWMM.MProcessingName); }
+    internal static bool InputParameterGetBooleanValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(bool); }
+    internal static int InputParameterGetIntValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(int); }
+    internal static double InputParameterGetDoubleValue(ZalviRio.Feature.VWMM.InputParameter* p0, ZalviRio.Feature.VWMM.MInputParameterId p1) { return default(double); }
 }

@@ -18,61 +18,61 @@ public partial class MGCloud : MGComp, IMGCloud
 
 	public virtual unsafe void OpenCloudFile()
 	{
-		Module1.bsw(getGCloud());
+		Module1.CloudOpenFile(getGCloud());
 	}
 
 	public virtual unsafe void CloseCloudFile()
 	{
-		Module1.bsv(getGCloud());
+		Module1.CloudCloseFile(getGCloud());
 	}
 
 	public virtual unsafe float GetMeanDistance()
 	{
-		float result = Module1.bsr(getGCloud());
+		float result = Module1.CloudGetMeanDistance(getGCloud());
 		return result;
 	}
 
 	public virtual unsafe double GetMaxDimension()
 	{
-		return Module1.bsn(getGCloud());
+		return Module1.CloudGetMaxDimension(getGCloud());
 	}
 
 	public virtual unsafe void Empty()
 	{
-		Module1.bsl(getGCloud());
+		Module1.CloudEmpty(getGCloud());
 	}
 
 	public virtual unsafe float GetValMin()
 	{
-		float result = Module1.bsj(getGCloud());
+		float result = Module1.CloudGetValMin(getGCloud());
 		return result;
 	}
 
 	public virtual unsafe float GetValMax()
 	{
-		float result = Module1.bsi(getGCloud());
+		float result = Module1.CloudGetValMax(getGCloud());
 		return result;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsScanningDirectionDefinedOnAllPoints()
 	{
-		return Module1.bse(getGCloud());
+		return Module1.CloudIsScanningDirectionDefinedOnAllPoints(getGCloud());
 	}
 
 	public virtual unsafe void SetColor(float iRed, float iGreen, float iBlue, [MarshalAs(UnmanagedType.U1)] bool iOverWrite)
 	{
-		Module1.bsc(getGCloud(), iRed, iGreen, iBlue, iOverWrite);
+		Module1.CloudSetColor(getGCloud(), iRed, iGreen, iBlue, iOverWrite);
 	}
 
 	public virtual unsafe void SetThreadSafe()
 	{
-		Module1.brz(getGCloud());
+		Module1.CloudSetThreadSafe(getGCloud());
 	}
 
 	public virtual unsafe void Sort()
 	{
-		Module1.bry(getGCloud());
+		Module1.CloudSort(getGCloud());
 	}
 
 	/// <summary>
@@ -81,22 +81,22 @@ public partial class MGCloud : MGComp, IMGCloud
 	public virtual unsafe void ComputeDeviationsToFeature(IMGFeature iFeature)
 	{
 		GFeature* feature = (GFeature*)((IWrapper)iFeature).@get();
-		Module1.brv(getGCloud(), feature);
+		Module1.CloudComputeDeviationsToFeature(getGCloud(), feature);
 	}
 
 	public virtual unsafe double GetMeanDist2Cone(IMFCone iCone)
 	{
-		return Module1.brr(getGCloud(), (FCone*)((IWrapper)iCone).@get());
+		return Module1.CloudGetMeanDist2Cone(getGCloud(), (FCone*)((IWrapper)iCone).@get());
 	}
 
 	public virtual unsafe uint GetSplitEDataPartNumber()
 	{
-		return Module1.bqv(getGCloud());
+		return Module1.CloudGetSplitEDataPartNumber(getGCloud());
 	}
 
 	public virtual unsafe uint GetSplitEDataColorTypes()
 	{
-		return Module1.bqu(getGCloud());
+		return Module1.CloudGetSplitEDataColorTypes(getGCloud());
 	}
 
 	/// <summary>
@@ -115,48 +115,48 @@ public partial class MGCloud : MGComp, IMGCloud
 		{
 			outsideCloud = (GCloud*)((IWrapper)oOutsidePoints).@get();
 		}
-		return Module1.bqn(getGCloud(), feature, iTolerance, insideCloud, outsideCloud);
+		return Module1.CloudAddPointsInOutFeature(getGCloud(), feature, iTolerance, insideCloud, outsideCloud);
 	}
 
 	public virtual unsafe int Purge()
 	{
-		return Module1.bqc(getGCloud());
+		return Module1.CloudPurge(getGCloud());
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool Compact([MarshalAs(UnmanagedType.U1)] bool iIgnoreMemoryGain)
 	{
-		return Module1.bqa(getGCloud(), iIgnoreMemoryGain);
+		return Module1.CloudCompact(getGCloud(), iIgnoreMemoryGain);
 	}
 
 	public virtual unsafe void OptimStructDisable()
 	{
-		Module1.bpy(getGCloud());
+		Module1.CloudOptimStructDisable(getGCloud());
 	}
 
 	public virtual unsafe int GetOptimStructState()
 	{
-		return Module1.bpx(getGCloud());
+		return Module1.CloudGetOptimStructState(getGCloud());
 	}
 
 	public virtual unsafe double NormalTableGetSize([MarshalAs(UnmanagedType.U1)] bool iOption)
 	{
-		return Module1.bpu(getGCloud(), iOption);
+		return Module1.CloudNormalTableGetSize(getGCloud(), iOption);
 	}
 
 	public virtual unsafe void NormalTableOrient()
 	{
-		Module1.bpt(getGCloud());
+		Module1.CloudNormalTableOrient(getGCloud());
 	}
 
 	public virtual unsafe void NormalTableReset()
 	{
-		Module1.bps(getGCloud());
+		Module1.CloudNormalTableReset(getGCloud());
 	}
 
 	public virtual unsafe int NormalTableGetCloud(IMGCloud outCloud)
 	{
-		return Module1.bpq(getGCloud(), (GCloud*)((IWrapper)outCloud).@get());
+		return Module1.CloudNormalTableGetCloud(getGCloud(), (GCloud*)((IWrapper)outCloud).@get());
 	}
 
 	/// <summary>
@@ -166,19 +166,19 @@ public partial class MGCloud : MGComp, IMGCloud
 	{
 		GCloud* goodCloud = (GCloud*)((IWrapper)GoodPoints).@get();
 		GCloud* iBadCloud = (GCloud*)((IWrapper)BadPoints).@get();
-		return Module1.bpo(getGCloud(), Threshold, goodCloud, iBadCloud);
+		return Module1.CloudNoiseReductionSplit(getGCloud(), Threshold, goodCloud, iBadCloud);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsScanningDirectionDefinedInPatch([MarshalAs(UnmanagedType.U1)] bool iDefinedOnAllPatches)
 	{
-		return Module1.boo(getGCloud(), iDefinedOnAllPatches);
+		return Module1.CloudIsScanningDirectionDefinedInPatch(getGCloud(), iDefinedOnAllPatches);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsScanningPositionDefinedInPatch([MarshalAs(UnmanagedType.U1)] bool iDefinedOnAllPatches)
 	{
-		return Module1.bon(getGCloud(), iDefinedOnAllPatches);
+		return Module1.CloudIsScanningPositionDefinedInPatch(getGCloud(), iDefinedOnAllPatches);
 	}
 
 	public override unsafe void* GetPointer()

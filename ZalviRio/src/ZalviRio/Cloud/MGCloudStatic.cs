@@ -13,6 +13,6 @@ public partial class MGCloudStatic : IMGCloudStatic
 	{
 		void* first = ((IWrapper)Cloud1).@get();
 		GCloud* second = (GCloud*)((IWrapper)Cloud2).@get();
-		return Module1.btq((GCloud*)first, second);
+		return Module1.CloudSwap((GCloud*)first, second);
 	}
 }

@@ -50,7 +50,7 @@ namespace ZalviRio.Cloud
             // null.
             var __0 = m_NativeIterator.op_MemberSelection();
             // The index is narrowed to the native UInt64 index type before the call.
-            var __return__ = Module1.bti(__0, (TIndex)iPointIndex);
+            var __return__ = Module1.IteratorReset(__0, (TIndex)iPointIndex);
             return __return__;
         }
 
@@ -63,7 +63,7 @@ namespace ZalviRio.Cloud
             // The bool returned comes straight from the native step. Callers use it to learn
             // whether a point is still available.
             var __0 = m_NativeIterator.op_MemberSelection();
-            var __return__ = Module1.bth(__0);
+            var __return__ = Module1.IteratorIncrement(__0);
             return __return__;
         }
 
@@ -79,7 +79,7 @@ namespace ZalviRio.Cloud
             var __0 = m_NativeIterator.op_MemberSelection();
             // Adds iIncrement to the index in one native call instead of stepping one point at a
             // time.
-            var __return__ = Module1.bth(__0, (TIndex)iIncrement);
+            var __return__ = Module1.IteratorIncrement(__0, (TIndex)iIncrement);
             return __return__;
         }
 
@@ -91,7 +91,7 @@ namespace ZalviRio.Cloud
         {
             // The answer depends on how the native cloud is laid out, not on the current position.
             var __0 = m_NativeIterator.op_MemberSelection();
-            var __return__ = Module1.btd(__0);
+            var __return__ = Module1.IteratorIteratesOnScanDir(__0);
             return __return__;
         }
 
@@ -102,7 +102,7 @@ namespace ZalviRio.Cloud
         {
             var __0 = m_NativeIterator.op_MemberSelection();
             // The native UInt64 index is converted back to MULongIndex for callers.
-            var __return__ = (global::ZalviRio.MULongIndex)Module1.bta(__0);
+            var __return__ = (global::ZalviRio.MULongIndex)Module1.IteratorGetCurrentIndex(__0);
             return __return__;
         }
 

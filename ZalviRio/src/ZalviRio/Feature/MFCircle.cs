@@ -27,13 +27,13 @@ namespace ZalviRio.Feature
     {
       // The radius goes to native code unchecked, so zero or negative values are not rejected
       // here.
-      global::Module1.bnb(this.getFCircle(), iRadius);
+      global::Module1.FCircle_SetRadius(this.getFCircle(), iRadius);
     }
 
     public virtual unsafe double GetCircumference()
     {
       // Computed natively from the current circle data.
-      var ret = global::Module1.bnc(this.getFCircle());
+      var ret = global::Module1.FCircle_GetCircumference(this.getFCircle());
       return ret;
     }
 

@@ -28,7 +28,7 @@ namespace ZalviRio.Feature
       // must still be live.
       var pMultiLine = (GMultiLine*)iMultiLine.get();
       // Fills this line from the multiline in native code.
-      global::Module1.bnv(this.getFLine(), pMultiLine);
+      global::Module1.FLine_Init(this.getFLine(), pMultiLine);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace ZalviRio.Feature
         {
             // Reads through getFRegularPolygon, so the native call receives a null pointer once
             // the handle is released or disposed.
-            return Module1.atr(this.getFRegularPolygon());
+            return Module1.FRegularPolygon_GetOuterDiameter(this.getFRegularPolygon());
         }
         
         public override unsafe void* GetPointer()

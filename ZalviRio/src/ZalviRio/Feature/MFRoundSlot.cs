@@ -53,7 +53,7 @@ namespace ZalviRio.Feature
         pBest = null;
       }
       // The int status comes straight from native code and is not interpreted here.
-      var ret = global::Module1.boc(this.getFRoundSlot(), pCloud, iMethod, pWorst, pBest);
+      var ret = global::Module1.FRoundSlot_InitBest(this.getFRoundSlot(), pCloud, iMethod, pWorst, pBest);
       return ret;
     }
 

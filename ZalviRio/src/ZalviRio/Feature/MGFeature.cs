@@ -30,13 +30,13 @@ public abstract partial class MGFeature : MGComp, IMGFeature
 	{
 		// The argument must also wrap a native feature; a null argument fails at this cast.
 		GFeature* source = (GFeature*)((IWrapper)ObjToCopy).@get();
-		Module1.btw((GFeature*)GetPointer(), source);
+		Module1.GFeature_CopyFeature((GFeature*)GetPointer(), source);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsInitialized()
 	{
-		return Module1.btt((GFeature*)GetPointer());
+		return Module1.GFeature_IsInitialized((GFeature*)GetPointer());
 	}
 
 	public unsafe GFeature* getGFeature()

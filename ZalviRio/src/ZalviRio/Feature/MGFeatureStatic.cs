@@ -12,8 +12,8 @@ namespace ZalviRio.Feature
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         public virtual bool FeatureExtractorDll_Loaded()
         {
-            // This is a diagnostic; it returns whatever btx reports about the loaded library.
-            return Module1.btx();
+            // This is a diagnostic; it returns whatever FeatureExtractorDllLoaded reports about the loaded library.
+            return Module1.FeatureExtractorDllLoaded();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace ZalviRio.Feature
       // The nominal feature is passed by raw pointer, so it must be live for the call. The int
       // result comes straight from native code.
       var pNominal = (FSurfacePoint*)iNominalFeature.get();
-      var ret = global::Module1.cfy(this.getMF_SurfacePoint(), pNominal);
+      var ret = global::Module1.MF_SurfacePoint_SetNominal(this.getMF_SurfacePoint(), pNominal);
       return ret;
     }
 
@@ -39,12 +39,12 @@ namespace ZalviRio.Feature
     {
       // A null result from native code means there is no nominal, and null is returned to the
       // caller.
-      var fSurfacePoint = global::Module1.cfx(this.getMF_SurfacePoint());
+      var fSurfacePoint = global::Module1.MF_SurfacePoint_GetNominal(this.getMF_SurfacePoint());
       IMFSurfacePoint result;
       if (fSurfacePoint != null)
       {
         // 208 bytes are allocated for a copy; the same size must be used in the free below.
-        var memory = (FSurfacePoint*)global::Module1.bnf(208uL);
+        var memory = (FSurfacePoint*)global::Module1.AllocateBlock(208uL);
         var constructed = false;
         FSurfacePoint* gcInnerNativeThis;
         try
@@ -53,7 +53,7 @@ namespace ZalviRio.Feature
           {
             // The data is copied into a new block so that the returned wrapper owns it and can
             // free it without touching the object that produced it.
-            gcInnerNativeThis = global::Module1.boi(memory, fSurfacePoint);
+            gcInnerNativeThis = global::Module1.FSurfacePoint_Construct(memory, fSurfacePoint);
             constructed = true;
           }
           else
@@ -89,18 +89,18 @@ namespace ZalviRio.Feature
     {
       // Built the same way as getNominal. Each call makes a fresh copy, so changing the returned
       // result does not change this feature.
-      var fSurfacePoint = global::Module1.cfw(this.getMF_SurfacePoint());
+      var fSurfacePoint = global::Module1.MF_SurfacePoint_GetResult(this.getMF_SurfacePoint());
       IMFSurfacePoint result;
       if (fSurfacePoint != null)
       {
-        var memory = (FSurfacePoint*)global::Module1.bnf(208uL);
+        var memory = (FSurfacePoint*)global::Module1.AllocateBlock(208uL);
         var constructed = false;
         FSurfacePoint* gcInnerNativeThis;
         try
         {
           if (memory != null)
           {
-            gcInnerNativeThis = global::Module1.boi(memory, fSurfacePoint);
+            gcInnerNativeThis = global::Module1.FSurfacePoint_Construct(memory, fSurfacePoint);
             constructed = true;
           }
           else

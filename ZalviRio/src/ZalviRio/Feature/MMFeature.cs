@@ -48,17 +48,17 @@ public abstract partial class MMFeature : MGComp, IMMFeature
 		{
 			comp = (GComp*)((IWrapper)iComp).@get();
 		}
-		return Module1.cem((MFeature*)GetPointer(), iComputationMethod, inputParameter, outputInfo, comp);
+		return Module1.MFeature_SpecificCompute((MFeature*)GetPointer(), iComputationMethod, inputParameter, outputInfo, comp);
 	}
 
 	public virtual unsafe void ClearNominalTable()
 	{
-		Module1.cel((MFeature*)GetPointer());
+		Module1.MFeature_ClearNominalTable((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe void ClearMeasuredOnTable()
 	{
-		Module1.cek((MFeature*)GetPointer());
+		Module1.MFeature_ClearMeasuredOnTable((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe void SetMeasuredOn(IMGComp iComp)
@@ -68,18 +68,18 @@ public abstract partial class MMFeature : MGComp, IMMFeature
 		{
 			comp = (GComp*)((IWrapper)iComp).@get();
 		}
-		Module1.cej((MFeature*)GetPointer(), comp);
+		Module1.MFeature_SetMeasuredOn((MFeature*)GetPointer(), comp);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public virtual unsafe bool IsInitialized(MMF_ELEMENT WhichElement)
 	{
-		return Module1.ceh((MFeature*)GetPointer(), WhichElement);
+		return Module1.MFeature_IsInitialized((MFeature*)GetPointer(), WhichElement);
 	}
 
 	public virtual unsafe void DeleteFeature(MMF_ELEMENT WhichElement)
 	{
-		Module1.cec((MFeature*)GetPointer(), WhichElement);
+		Module1.MFeature_DeleteFeature((MFeature*)GetPointer(), WhichElement);
 	}
 
 	public virtual unsafe void Discretize(MMF_ELEMENT WhichElement, float DiscValue, IMGMultiLine DiscretCurve)
@@ -87,42 +87,42 @@ public abstract partial class MMFeature : MGComp, IMMFeature
 		// DiscretCurve is required; unlike the optional arguments in SpecificCompute it has no
 		// null check and fails at the cast if null.
 		GMultiLine* multiLine = (GMultiLine*)((IWrapper)DiscretCurve).@get();
-		Module1.cdy((MFeature*)GetPointer(), WhichElement, DiscValue, multiLine);
+		Module1.MFeature_Discretize((MFeature*)GetPointer(), WhichElement, DiscValue, multiLine);
 	}
 
 	public virtual unsafe MComputationMethod GetComputationMethod()
 	{
-		return Module1.cdv((MFeature*)GetPointer());
+		return Module1.MFeature_GetComputationMethod((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe uint GetFeatureType()
 	{
-		return Module1.cdu((MFeature*)GetPointer());
+		return Module1.MFeature_GetFeatureType((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe void SetFeatureType(MComputationMethod iComputationMethod, uint iFeatureType)
 	{
-		Module1.cdt((MFeature*)GetPointer(), iComputationMethod, iFeatureType);
+		Module1.MFeature_SetFeatureType((MFeature*)GetPointer(), iComputationMethod, iFeatureType);
 	}
 
 	public virtual unsafe uint GetNumberOfComments()
 	{
-		return Module1.cdq((MFeature*)GetPointer());
+		return Module1.MFeature_GetNumberOfComments((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe void RemoveAllComments()
 	{
-		Module1.cdo((MFeature*)GetPointer());
+		Module1.MFeature_RemoveAllComments((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe uint GetNumberOfSettings()
 	{
-		return Module1.cdh((MFeature*)GetPointer());
+		return Module1.MFeature_GetNumberOfSettings((MFeature*)GetPointer());
 	}
 
 	public virtual unsafe uint GetNumberOfStrategies()
 	{
-		return Module1.cdb((MFeature*)GetPointer());
+		return Module1.MFeature_GetNumberOfStrategies((MFeature*)GetPointer());
 	}
 
 	public unsafe MFeature* getMFeature()

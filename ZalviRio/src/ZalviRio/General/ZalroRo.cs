@@ -16,15 +16,15 @@ namespace ZalviRio.General
         public static unsafe void
         /* System.Void */ CopyFrom(ZalroRo* target, ZalroRo* source)
         {
-            // Copying must go through bsy; a plain struct copy would only duplicate the raw bytes.
-            Module1.bsy(target, source);
+            // Copying must go through CopyZalroRo; a plain struct copy would only duplicate the raw bytes.
+            Module1.CopyZalroRo(target, source);
         }
         
         [SpecialName()]
         public static unsafe void
         /* System.Void */ Destroy(ZalroRo* target)
         {
-            Module1.bsz(target);
+            Module1.DestroyZalroRo(target);
         }
     }
 }

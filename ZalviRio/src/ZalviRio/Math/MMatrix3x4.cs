@@ -29,7 +29,7 @@ namespace ZalviRio.Math
       var pOther = (Matrix3x4*)MatrixToCompare.get();
       // The comparison itself happens in native code; this wrapper only passes the two pointers
       // through.
-      var ret = global::Module1.ccy(this.getMatrix3x4(), pOther);
+      var ret = global::Module1.Matrix34IsEqual(this.getMatrix3x4(), pOther);
       return ret;
     }
 
@@ -44,7 +44,7 @@ namespace ZalviRio.Math
       var pOther = (Matrix3x4*)MatrixToCompare.get();
       // IsNotEqual calls its own native routine instead of negating IsEqual, so the two results
       // are only complementary if the native side keeps them so.
-      var ret = global::Module1.ccx(this.getMatrix3x4(), pOther);
+      var ret = global::Module1.Matrix34IsNotEqual(this.getMatrix3x4(), pOther);
       return ret;
     }
 
@@ -55,7 +55,7 @@ namespace ZalviRio.Math
     {
       // Overwrites the native matrix in place; every other wrapper holding this same native
       // pointer sees the change.
-      global::Module1.ccw(this.getMatrix3x4());
+      global::Module1.Matrix34InitIdentity(this.getMatrix3x4());
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ namespace ZalviRio.Math
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual unsafe bool IsIdentity()
     {
-      var ret = global::Module1.bbr(this.getMatrix3x4());
+      var ret = global::Module1.Matrix34IsIdentity(this.getMatrix3x4());
       return ret;
     }
 
@@ -79,7 +79,7 @@ namespace ZalviRio.Math
     {
       // The result reflects the native data only; a disposed or released wrapper is reported by
       // IsDisposed, not here.
-      var ret = global::Module1.cce(this.getMatrix3x4());
+      var ret = global::Module1.Matrix34IsNull(this.getMatrix3x4());
       return ret;
     }
 
@@ -98,7 +98,7 @@ namespace ZalviRio.Math
       var pMat1 = (Matrix3x4*)iMat1.get();
       // Example: with iParam 0.25 the result is 0.75 times iMat0 plus 0.25 times iMat1. The
       // parameter is passed on unchecked, so values outside 0 to 1 go to native code as they are.
-      global::Module1.ccd(this.getMatrix3x4(), iParam, pMat0, pMat1);
+      global::Module1.Matrix34Interpolate(this.getMatrix3x4(), iParam, pMat0, pMat1);
     }
 
     /// <summary>

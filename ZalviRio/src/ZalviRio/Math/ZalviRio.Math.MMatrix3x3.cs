@@ -55,7 +55,7 @@ namespace ZalviRio.Math
             // MatrixToCompare must wrap a Matrix3x3, because the cast is not checked.
             var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
             var __0 = this.getMatrix3x3();
-            var __return__ = Module1.ccb(__0, MatrixToCompare_);
+            var __return__ = Module1.Matrix33IsEqual(__0, MatrixToCompare_);
             return __return__;
         }
 
@@ -71,7 +71,7 @@ namespace ZalviRio.Math
             var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
             // This is a separate native call, not the negation of IsEqual.
             var __0 = this.getMatrix3x3();
-            var __return__ = Module1.cca(__0, MatrixToCompare_);
+            var __return__ = Module1.Matrix33IsNotEqual(__0, MatrixToCompare_);
             return __return__;
         }
 
@@ -81,7 +81,7 @@ namespace ZalviRio.Math
         public virtual void InitIdentity()
         {
             var __0 = this.getMatrix3x3();
-            Module1.cby(__0);
+            Module1.Matrix33InitIdentity(__0);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace ZalviRio.Math
         {
             // Tests whether every entry is zero.
             var __0 = this.getMatrix3x3();
-            var __return__ = Module1.cbx(__0);
+            var __return__ = Module1.Matrix33IsNull(__0);
             return __return__;
         }
 
@@ -102,7 +102,7 @@ namespace ZalviRio.Math
         public virtual void InitNull()
         {
             var __0 = this.getMatrix3x3();
-            Module1.cbw(__0);
+            Module1.Matrix33InitNull(__0);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace ZalviRio.Math
             var __0 = this.getMatrix3x3();
             // The angle is in radians and turns about X. The other InitRot methods turn about Y
             // and Z.
-            Module1.cbv(__0, Rotation_angle_in_radian);
+            Module1.Matrix33InitRotOx(__0, Rotation_angle_in_radian);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace ZalviRio.Math
         public virtual void InitRotOy(double Rotation_angle_in_radian)
         {
             var __0 = this.getMatrix3x3();
-            Module1.cbu(__0, Rotation_angle_in_radian);
+            Module1.Matrix33InitRotOy(__0, Rotation_angle_in_radian);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace ZalviRio.Math
         public virtual void InitRotOz(double Rotation_angle_in_radian)
         {
             var __0 = this.getMatrix3x3();
-            Module1.cbt(__0, Rotation_angle_in_radian);
+            Module1.Matrix33InitRotOz(__0, Rotation_angle_in_radian);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace ZalviRio.Math
             var __0 = this.getMatrix3x3();
             // Unit 0 means degrees and 1 means radians. iSequence sets the order in which the
             // three axes are applied. A return of -1 means an error.
-            var __return__ = Module1.cbs(__0, AngX, AngY, AngZ, Unit, iSequence);
+            var __return__ = Module1.Matrix33InitRot(__0, AngX, AngY, AngZ, Unit, iSequence);
             return __return__;
         }
 
@@ -179,7 +179,7 @@ namespace ZalviRio.Math
             var S_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)S).get();
             var Vt_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)Vt).get();
             var __0 = this.getMatrix3x3();
-            Module1.cbo(__0, U_, S_, Vt_);
+            Module1.Matrix33ComputeSVD(__0, U_, S_, Vt_);
         }
 
         public virtual void ComputeGramSchmidtOrtho(global::ZalviRio.Math.IMMatrix3x3 ortho)
@@ -187,7 +187,7 @@ namespace ZalviRio.Math
             // The result goes into ortho, and this matrix is passed as the input.
             var ortho_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)ortho).get();
             var __0 = this.getMatrix3x3();
-            Module1.cbn(__0, ortho_);
+            Module1.Matrix33ComputeGramSchmidtOrtho(__0, ortho_);
         }
 
         public virtual void Interpolate(double iParam, global::ZalviRio.Math.IMMatrix3x3 iMat0, global::ZalviRio.Math.IMMatrix3x3 iMat1)
@@ -196,7 +196,7 @@ namespace ZalviRio.Math
             var iMat0_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)iMat0).get();
             var iMat1_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)iMat1).get();
             var __0 = this.getMatrix3x3();
-            Module1.cbm(__0, iParam, iMat0_, iMat1_);
+            Module1.Matrix33Interpolate(__0, iParam, iMat0_, iMat1_);
         }
 
         public void NoOperation()

@@ -51,7 +51,7 @@ namespace ZalviRio.Mesh
             // Returns the sum of the three box sides, not the largest one. For a 1×2×3 box the
             // result is 6.
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.cao(__0);
+            var __return__ = Module1.PolyhedronGetMaxDimension(__0);
             return __return__;
         }
 
@@ -69,7 +69,7 @@ namespace ZalviRio.Mesh
             var __0 = this.getGPolyhedron();
             // The encoded value is returned unchanged. Values above 10000000 mean there are free
             // edges.
-            var __return__ = Module1.cak(__0);
+            var __return__ = Module1.PolyhedronIsClosed(__0);
             return __return__;
         }
 
@@ -79,7 +79,7 @@ namespace ZalviRio.Mesh
         public virtual double GetSignature()
         {
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.cai(__0);
+            var __return__ = Module1.PolyhedronGetSignature(__0);
             return __return__;
         }
 
@@ -97,7 +97,7 @@ namespace ZalviRio.Mesh
             var __0 = this.getGPolyhedron();
             // When isForceUpdate is true, the native side recomputes the pieces instead of reusing
             // a stored count.
-            var __return__ = Module1.cah(__0, isForceUpdate);
+            var __return__ = Module1.PolyhedronGetNumberOfPieces(__0, isForceUpdate);
             return __return__;
         }
 
@@ -114,7 +114,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // The flag decides whether free edges count toward the average.
-            var __return__ = Module1.cag(__0, iTakeIntoAccountFreeEdges);
+            var __return__ = Module1.PolyhedronAverageEdgeLength(__0, iTakeIntoAccountFreeEdges);
             return __return__;
         }
 
@@ -134,7 +134,7 @@ namespace ZalviRio.Mesh
             var __0 = this.getGPolyhedron();
             // The status is narrowed to short. K_P_NO_DEL means nothing was removed, which is not
             // a failure.
-            var __return__ = Module1.cae(__0, isCallFlatTriangleRepair);
+            var __return__ = Module1.PolyhedronDetectDoublePrecision(__0, isCallFlatTriangleRepair);
             return (short)__return__;
         }
 
@@ -148,7 +148,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // VectorBitMask decides how vertex normals are flipped along with the triangle order.
-            Module1.cad(__0, VectorBitMask);
+            Module1.PolyhedronInvert(__0, VectorBitMask);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace ZalviRio.Mesh
             var __0 = this.getGPolyhedron();
             // Leaves the polyhedron in the E_NEED_CREATE state, so later updates that need a built
             // polyhedron will not run.
-            Module1.cac(__0);
+            Module1.PolyhedronClear(__0);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace ZalviRio.Mesh
             var __0 = this.getGPolyhedron();
             // Option is the angle in degrees, between 0 and 180 exclusive, under which normals are
             // merged.
-            Module1.caa(__0, Option);
+            Module1.PolyhedronNormalCompressedUpdate(__0, Option);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // Has no effect while the type is E_NEED_CREATE. The updated count is returned.
-            var __return__ = Module1.bzz(__0, iOption);
+            var __return__ = Module1.PolyhedronUpdateTriUsing(__0, iOption);
             return __return__;
         }
 
@@ -208,7 +208,7 @@ namespace ZalviRio.Mesh
         public virtual void SetAttribFreeEdge()
         {
             var __0 = this.getGPolyhedron();
-            Module1.bzy(__0);
+            Module1.PolyhedronSetAttribFreeEdge(__0);
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // The native status code is returned unchanged.
-            var __return__ = Module1.bzx(__0, ValMin, ValMax);
+            var __return__ = Module1.PolyhedronSetGradientRange(__0, ValMin, ValMax);
             return __return__;
         }
 
@@ -238,7 +238,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // The native side ORs E_NEED_UPDATE into the value, whatever Type is passed.
-            Module1.bzw(__0, Type);
+            Module1.PolyhedronSetType(__0, Type);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace ZalviRio.Mesh
             var __0 = this.getGPolyhedron();
             // The two extra arguments are fixed at 1 and null, so callers can only choose the
             // Create value from -2 to 2.
-            Module1.bzv(__0, Create, 1, null);
+            Module1.PolyhedronOptimStruct(__0, Create, 1, null);
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace ZalviRio.Mesh
             // are removed.
             var iBorder_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iBorder).get();
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.bzs(__0, iBorder_, iDist);
+            var __return__ = Module1.PolyhedronDeleteTrianglesOnBorder(__0, iBorder_, iDist);
             return __return__;
         }
 
@@ -292,7 +292,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // The status is narrowed to short: K_P_OK or K_P_FAILURE.
-            var __return__ = Module1.byg(__0, Tension);
+            var __return__ = Module1.PolyhedronReplacePart(__0, Tension);
             return (short)__return__;
         }
 
@@ -312,7 +312,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // A return of 0 means no error and at least one triangle was changed.
-            var __return__ = Module1.byc(__0, iAccuracy, isProcessOnlyFreeEdges);
+            var __return__ = Module1.PolyhedronFlatTriangleRepair(__0, iAccuracy, isProcessOnlyFreeEdges);
             return __return__;
         }
 
@@ -322,16 +322,16 @@ namespace ZalviRio.Mesh
         public virtual void RemoveDuplicatedVertex()
         {
             var __0 = this.getGPolyhedron();
-            Module1.bya(__0);
+            Module1.PolyhedronRemoveDuplicatedVertex(__0);
         }
 
         /// <summary>
-        /// Passes the polyhedron to bxz with no arguments and nothing returned.
+        /// Passes the polyhedron to PolyhedronRemoveInfCoordinate with no arguments and nothing returned.
         /// </summary>
         public virtual void RemoveInfCoordinate()
         {
             var __0 = this.getGPolyhedron();
-            Module1.bxz(__0);
+            Module1.PolyhedronRemoveInfCoordinate(__0);
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // Returns the native count as uint.
-            var __return__ = Module1.bxy(__0, IsRecreateLinkOnFreeEdges);
+            var __return__ = Module1.PolyhedronBadLinkRepair(__0, IsRecreateLinkOnFreeEdges);
             return __return__;
         }
 
@@ -357,7 +357,7 @@ namespace ZalviRio.Mesh
         public virtual void ClearTextures()
         {
             var __0 = this.getGPolyhedron();
-            Module1.bxw(__0);
+            Module1.PolyhedronClearTextures(__0);
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // The same native call as HasStaticTextures.
-            var __return__ = Module1.bxv(__0);
+            var __return__ = Module1.PolyhedronGetNumberOfStaticTextures(__0);
             return __return__;
         }
 
@@ -383,7 +383,7 @@ namespace ZalviRio.Mesh
         public virtual uint GetNumberOfTextureMaps()
         {
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.bxu(__0);
+            var __return__ = Module1.PolyhedronGetNumberOfTextureMaps(__0);
             return __return__;
         }
 
@@ -398,7 +398,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // True when the native static-texture count is not zero.
-            var __return__ = (Module1.bxv(__0) != 0);
+            var __return__ = (Module1.PolyhedronGetNumberOfStaticTextures(__0) != 0);
             return __return__;
         }
 
@@ -413,7 +413,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // True when the native texture-map count is not zero.
-            var __return__ = (Module1.bxu(__0) != 0);
+            var __return__ = (Module1.PolyhedronGetNumberOfTextureMaps(__0) != 0);
             return __return__;
         }
 
@@ -427,7 +427,7 @@ namespace ZalviRio.Mesh
         public virtual bool HasProjectedTextures()
         {
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.bxt(__0);
+            var __return__ = Module1.PolyhedronHasProjectedTextures(__0);
             return __return__;
         }
 
@@ -438,7 +438,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // Both offsets are passed to the native side as floats.
-            Module1.bxs(__0, xMove, yMove);
+            Module1.PolyhedronTextureMove(__0, xMove, yMove);
         }
 
         /// <summary>
@@ -454,7 +454,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // Without iForce, the native side may leave an existing texture number in place.
-            Module1.bxr(__0, iTexNum, iForce);
+            Module1.PolyhedronTextureNumberSet(__0, iTexNum, iForce);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace ZalviRio.Mesh
         {
             var __0 = this.getGPolyhedron();
             // Only triangles that use oldTexNum are renumbered to newTexNum.
-            Module1.bxq(__0, oldTexNum, newTexNum);
+            Module1.PolyhedronTextureNumberUpdate(__0, oldTexNum, newTexNum);
         }
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace ZalviRio.Mesh
         public virtual uint GetSplitEDataPartNumber()
         {
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.bxo(__0);
+            var __return__ = Module1.PolyhedronGetSplitEDataPartNumber(__0);
             return __return__;
         }
 
@@ -489,7 +489,7 @@ namespace ZalviRio.Mesh
         public virtual uint GetSplitEDataColorTypes()
         {
             var __0 = this.getGPolyhedron();
-            var __return__ = Module1.bxn(__0);
+            var __return__ = Module1.PolyhedronGetSplitEDataColorTypes(__0);
             return __return__;
         }
 

@@ -23,7 +23,7 @@ namespace ZalviRio.Mesh
             var ioPoly2_ = (global::ZalviRio.Mesh.GPolyhedron*)((IWrapper)ioPoly2).get();
             // Only the native contents are exchanged. Each wrapper keeps its own pointer and
             // ownership.
-            Module1.cbi(ioPoly1_, ioPoly2_);
+            Module1.PolyhedronSwap(ioPoly1_, ioPoly2_);
         }
 
         #endregion Public Methods

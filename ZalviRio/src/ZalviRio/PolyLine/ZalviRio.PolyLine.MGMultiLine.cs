@@ -53,7 +53,7 @@ namespace ZalviRio.PolyLine
             // getGMultiLine does no disposed check, so after Dispose the native call receives a
             // null pointer.
             var __0 = this.getGMultiLine();
-            Module1.bwx(__0);
+            Module1.MultiLineClear(__0);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace ZalviRio.PolyLine
             var GMultiLine = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)GMultiLineToSwap).get();
             var __0 = this.getGMultiLine();
             // Swaps only the native contents. Each wrapper keeps ownership of its own pointer.
-            Module1.bwv(__0, GMultiLine);
+            Module1.MultiLineSwap(__0, GMultiLine);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace ZalviRio.PolyLine
             // Callers must make sure the polyline is not empty, because this wrapper does no
             // check.
             var __0 = this.getGMultiLine();
-            Module1.bws(__0);
+            Module1.MultiLineRemoveLast(__0);
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace ZalviRio.PolyLine
         public virtual void RemoveFirst()
         {
             var __0 = this.getGMultiLine();
-            Module1.bwr(__0);
+            Module1.MultiLineRemoveFirst(__0);
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace ZalviRio.PolyLine
         public virtual void Close()
         {
             var __0 = this.getGMultiLine();
-            Module1.bwq(__0);
+            Module1.MultiLineClose(__0);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ZalviRio.PolyLine
             // iLine must wrap a GMultiLine. Its pointer is read without a disposed check.
             var iLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iLine).get();
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bwp(__0, iLine_);
+            var __return__ = Module1.MultiLineInSamePlane(__0, iLine_);
             return __return__;
         }
 
@@ -136,7 +136,7 @@ namespace ZalviRio.PolyLine
             // native side supports give a meaningful answer.
             var other_ = (global::ZalviRio.Feature.GFeature*)((IWrapper)other).get();
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bwp(__0, other_);
+            var __return__ = Module1.MultiLineInSamePlane(__0, other_);
             return __return__;
         }
 
@@ -150,7 +150,7 @@ namespace ZalviRio.PolyLine
         public virtual short IsPlanar()
         {
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bwn(__0);
+            var __return__ = Module1.MultiLineIsPlanar(__0);
             // The native result is narrowed to short: 0 means planar and -1 means not planar.
             return (short)__return__;
         }
@@ -161,7 +161,7 @@ namespace ZalviRio.PolyLine
         public virtual void Reverse()
         {
             var __0 = this.getGMultiLine();
-            Module1.bwl(__0);
+            Module1.MultiLineReverse(__0);
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace ZalviRio.PolyLine
             // GetPerimeter and GetLength call the same native function and always return the same
             // value.
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bwg(__0);
+            var __return__ = Module1.MultiLineGetPerimeter(__0);
             return __return__;
         }
 
@@ -187,7 +187,7 @@ namespace ZalviRio.PolyLine
             // Same call as GetPerimeter. The 3D length of a closed line includes its closing
             // segment only if the native side counts it.
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bwg(__0);
+            var __return__ = Module1.MultiLineGetPerimeter(__0);
             return __return__;
         }
 
@@ -198,7 +198,7 @@ namespace ZalviRio.PolyLine
         {
             // Only meaningful for a 2D polyline, and no check is made here.
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bwf(__0);
+            var __return__ = Module1.MultiLineGetPerim2D(__0);
             return __return__;
         }
 
@@ -209,7 +209,7 @@ namespace ZalviRio.PolyLine
         {
             var __0 = this.getGMultiLine();
             // The index is passed on unchanged as uint.
-            Module1.bwc(__0, IndexNumber);
+            Module1.MultiLineChangeStart(__0, IndexNumber);
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace ZalviRio.PolyLine
             var __0 = this.getGMultiLine();
             // Returns -1 instead of removing a point when the line would be left with fewer than
             // two separate points.
-            var __return__ = Module1.bvx(__0, Ind);
+            var __return__ = Module1.MultiLineVectorDetach(__0, Ind);
             return __return__;
         }
 
@@ -250,7 +250,7 @@ namespace ZalviRio.PolyLine
         {
             var __0 = this.getGMultiLine();
             // A return of 0 means success. Other values come from the native side unchanged.
-            var __return__ = Module1.bvt(__0, NbPoint, iMustSmooth);
+            var __return__ = Module1.MultiLineReSample(__0, NbPoint, iMustSmooth);
             return __return__;
         }
 
@@ -265,7 +265,7 @@ namespace ZalviRio.PolyLine
             var __0 = this.getGMultiLine();
             // MaxLength is a float that sets the segment length limit. The point count follows
             // from the perimeter.
-            var __return__ = Module1.bvs(__0, MaxLength);
+            var __return__ = Module1.MultiLineReSampleMaxLength(__0, MaxLength);
             return __return__;
         }
 
@@ -282,7 +282,7 @@ namespace ZalviRio.PolyLine
         public virtual short RemovePoint(uint iIndex)
         {
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bvr(__0, iIndex);
+            var __return__ = Module1.MultiLineRemovePoint(__0, iIndex);
             // The native error code is narrowed to short. It fails when fewer than 3 points
             // remain.
             return (short)__return__;
@@ -298,7 +298,7 @@ namespace ZalviRio.PolyLine
         {
             var __0 = this.getGMultiLine();
             // The count of removed points is returned, and 0 means there were no null segments.
-            var __return__ = Module1.bvp(__0);
+            var __return__ = Module1.MultiLineRemoveNullSegments(__0);
             return __return__;
         }
 
@@ -319,7 +319,7 @@ namespace ZalviRio.PolyLine
             var __0 = this.getGMultiLine();
             // A zero iSegmentMaxLength selects the default of 1000 units. iCordalError must not be
             // negative. A return of 2 means the line was left unchanged.
-            var __return__ = Module1.bvn(__0, iSegmentMaxLength, iCordalError);
+            var __return__ = Module1.MultiLineFilter(__0, iSegmentMaxLength, iCordalError);
             return __return__;
         }
 
@@ -337,7 +337,7 @@ namespace ZalviRio.PolyLine
             var __0 = this.getGMultiLine();
             // A zero threshold selects 10 degrees. Angles are kept close to multiples of 90
             // degrees.
-            var __return__ = Module1.bvm(__0, iThreshold);
+            var __return__ = Module1.MultiLineStraighten90(__0, iThreshold);
             return __return__;
         }
 
@@ -357,7 +357,7 @@ namespace ZalviRio.PolyLine
             // live FSquareSlot wrapper.
             var oBestRectangle_ = (global::ZalviRio.Feature.FSquareSlot*)((IWrapper)oBestRectangle).get();
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bvl(__0, oBestRectangle_);
+            var __return__ = Module1.MultiLineBestRectangle(__0, oBestRectangle_);
             return __return__;
         }
 
@@ -376,7 +376,7 @@ namespace ZalviRio.PolyLine
             // which lines count as close.
             var iSecondLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iSecondLine).get();
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bvk(__0, iSecondLine_, iMinDistance);
+            var __return__ = Module1.MultiLineAdaptNumberOfPoint(__0, iSecondLine_, iMinDistance);
             return __return__;
         }
 
@@ -386,7 +386,7 @@ namespace ZalviRio.PolyLine
         public virtual int FilterRadius(float Radius)
         {
             var __0 = this.getGMultiLine();
-            var __return__ = Module1.bvj(__0, Radius);
+            var __return__ = Module1.MultiLineFilterRadius(__0, Radius);
             return __return__;
         }
 

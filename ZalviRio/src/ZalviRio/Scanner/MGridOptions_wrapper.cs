@@ -24,7 +24,7 @@ namespace ZalviRio.Scanner
         public virtual unsafe void SetOptionFlags(MGridOptionFlags iFlag)
         {
             // It receives a null pointer if the handle is already released or disposed.
-            Module1.axz(this.getGridOptions(), iFlag);
+            Module1.GridOptionsSetOptionFlags(this.getGridOptions(), iFlag);
         }
         
         public virtual unsafe void* GetNativePointer()

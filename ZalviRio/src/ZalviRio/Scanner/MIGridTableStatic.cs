@@ -11,7 +11,7 @@ namespace ZalviRio.Scanner
         /* IMIGridTable   */ Create(/* System.Double */double
         /* System.Double  */ iGridSize)
         {
-            return (new MIGridTable(Module1.bty(iGridSize)));
+            return (new MIGridTable(Module1.CreateGridTable(iGridSize)));
         }
         
         public virtual unsafe IMIGridTable
@@ -23,7 +23,7 @@ namespace ZalviRio.Scanner
             GridOptions* gridOptions = ((GridOptions*)(((global::ZalviRio.IWrapper)(iGridOptions)).get()));
             // The native options are dereferenced and passed by value, so a null pointer from a
             // disposed wrapper is not guarded.
-            return (new MIGridTable(Module1.bty(iGridSize, (*gridOptions))));
+            return (new MIGridTable(Module1.CreateGridTable(iGridSize, (*gridOptions))));
         }
     }
 }

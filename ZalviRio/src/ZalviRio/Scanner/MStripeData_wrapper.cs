@@ -23,9 +23,9 @@ namespace ZalviRio.Scanner
         /* System.Void    */ ReSize(/* System.UInt32 */uint
         /* System.UInt32  */ NumberOfPointsToStore)
         {
-            // The call uses getStripeData, so it passes null to cgk once the handle is released or
+            // The call uses getStripeData, so it passes null to StripeReSize once the handle is released or
             // disposed.
-            Module1.cgk(this.getStripeData(), NumberOfPointsToStore);
+            Module1.StripeReSize(this.getStripeData(), NumberOfPointsToStore);
         }
         
         public virtual unsafe void
@@ -34,13 +34,13 @@ namespace ZalviRio.Scanner
         {
             // The pointer comes from the stripe handle, and no disposed check is made before the
             // call.
-            Module1.cgi(this.getStripeData(), DistanceBetweenPoints);
+            Module1.StripeReduce(this.getStripeData(), DistanceBetweenPoints);
         }
         
         public virtual unsafe void
         /* System.Void    */ Reverse()
         {
-            Module1.cgg(this.getStripeData());
+            Module1.StripeReverse(this.getStripeData());
         }
         
         /// <summary>

@@ -20,7 +20,7 @@ namespace ZalviRio.Scanner
 
         public MStripeFilter()
         {
-            nativePointer = (StripeFilter*)Module1.bnf(64uL);
+            nativePointer = (StripeFilter*)Module1.AllocateBlock(64uL);
         }
 
         ~MStripeFilter()

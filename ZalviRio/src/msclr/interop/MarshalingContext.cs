@@ -54,12 +54,12 @@ internal class NativeBuffer : context_node_base, IDisposable
 
 	private unsafe void Destroy()
 	{
-		global::Module1.cgf(_ptr);
+		global::Module1.FreeNativeBuffer(_ptr);
 	}
 
 	private unsafe void Release()
 	{
-		global::Module1.cgf(_ptr);
+		global::Module1.FreeNativeBuffer(_ptr);
 	}
 
 	[HandleProcessCorruptedStateExceptions]
@@ -71,7 +71,7 @@ internal class NativeBuffer : context_node_base, IDisposable
 		}
 		else
 		{
-			global::Module1.cgf(_ptr);
+			global::Module1.FreeNativeBuffer(_ptr);
 		}
 	}
 

@@ -23,19 +23,19 @@ namespace ZalviRio.Feature.VWMM
         {
             // Like every accessor here, it forwards getInputParameter unchecked, so after release
             // or dispose the native call gets null.
-            Module1.buz(this.getInputParameter());
+            Module1.InputParameterLogParameters(this.getInputParameter());
         }
         
         public virtual unsafe void
         /* System.Void    */ DefineForDebug()
         {
-            Module1.buy(this.getInputParameter());
+            Module1.InputParameterDefineForDebug(this.getInputParameter());
         }
         
         public virtual unsafe void
         /* System.Void    */ UseDefaultOutputDir()
         {
-            Module1.bux(this.getInputParameter());
+            Module1.InputParameterUseDefaultOutputDir(this.getInputParameter());
         }
         
         public virtual unsafe void
@@ -43,15 +43,15 @@ namespace ZalviRio.Feature.VWMM
         /* System.Boolean */ bool
         /* System.Boolean */ iNeedToKeepAdditionalDataIfPresent)
         {
-            // The flag is passed unchanged to buq.
-            Module1.buq(this.getInputParameter(), iNeedToKeepAdditionalDataIfPresent);
+            // The flag is passed unchanged to InputParameterSetDefaultValues.
+            Module1.InputParameterSetDefaultValues(this.getInputParameter(), iNeedToKeepAdditionalDataIfPresent);
         }
         
         [return: MarshalAsAttribute(UnmanagedType.U1)]
         public virtual unsafe bool
         /* System.Boolean */ AreMandatoryParametersAvailable()
         {
-            return Module1.bup(this.getInputParameter());
+            return Module1.InputParameterAreMandatoryParametersAvailable(this.getInputParameter());
         }
         
         [return: MarshalAsAttribute(UnmanagedType.U1)]
@@ -59,9 +59,9 @@ namespace ZalviRio.Feature.VWMM
         /* System.Boolean */ IsParameterMissing(/* ZalviRio.Feature.VWMM.MInputParameterId */MInputParameterId
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iInputParameterId)
         {
-            // IsParameterMissing and IsParameterDefined call different native functions, buo and
-            // bun.
-            return Module1.buo(this.getInputParameter(), iInputParameterId);
+            // IsParameterMissing and IsParameterDefined call different native functions, InputParameterIsParameterMissing and
+            // InputParameterIsParameterDefined.
+            return Module1.InputParameterIsParameterMissing(this.getInputParameter(), iInputParameterId);
         }
         
         [return: MarshalAsAttribute(UnmanagedType.U1)]
@@ -69,14 +69,14 @@ namespace ZalviRio.Feature.VWMM
         /* System.Boolean */ IsParameterDefined(/* ZalviRio.Feature.VWMM.MInputParameterId */MInputParameterId
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iInputParameterId)
         {
-            return Module1.bun(this.getInputParameter(), iInputParameterId);
+            return Module1.InputParameterIsParameterDefined(this.getInputParameter(), iInputParameterId);
         }
         
         public virtual unsafe void
         /* System.Void    */ SetProcessingName(/* ZalviRio.Feature.VWMM.MProcessingName */MProcessingName
         /* ZalviRio.Feature.VWMM.MProcessingName */ iProcessingName)
         {
-            Module1.bum(this.getInputParameter(), iProcessingName);
+            Module1.InputParameterSetProcessingName(this.getInputParameter(), iProcessingName);
         }
         
         public virtual unsafe void
@@ -87,7 +87,7 @@ namespace ZalviRio.Feature.VWMM
             ZalviRio.Cloud.GCloud* additionalData = ((ZalviRio.Cloud.GCloud*)(((global::ZalviRio.IWrapper)(iAdditionalData)).get()));
             // Only the raw cloud pointer is passed, so the cloud wrapper must outlive any native
             // use of it.
-            Module1.bul(this.getInputParameter(), additionalData);
+            Module1.InputParameterSetAdditionalData(this.getInputParameter(), additionalData);
         }
         
         public virtual unsafe void
@@ -95,9 +95,9 @@ namespace ZalviRio.Feature.VWMM
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iKey, /* System.Double */double
         /* System.Double  */ iValue)
         {
-            // The three SetValue overloads all call buk, and the overload is chosen by the type of
+            // The three SetValue overloads all call InputParameterSetValue, and the overload is chosen by the type of
             // iValue: double, int or bool.
-            Module1.buk(this.getInputParameter(), iKey, iValue);
+            Module1.InputParameterSetValue(this.getInputParameter(), iKey, iValue);
         }
         
         public virtual unsafe void
@@ -107,7 +107,7 @@ namespace ZalviRio.Feature.VWMM
         {
             // An int argument selects this overload; a literal such as 1 never reaches the double
             // version.
-            Module1.buk(this.getInputParameter(), iKey, iValue);
+            Module1.InputParameterSetValue(this.getInputParameter(), iKey, iValue);
         }
         
         public virtual unsafe void
@@ -117,14 +117,14 @@ namespace ZalviRio.Feature.VWMM
         /* System.Boolean */ iValue)
         {
             // The bool value is marshalled as a single byte.
-            Module1.buk(this.getInputParameter(), iKey, iValue);
+            Module1.InputParameterSetValue(this.getInputParameter(), iKey, iValue);
         }
         
         public virtual unsafe void
         /* System.Void    */ UnSetValue(/* ZalviRio.Feature.VWMM.MInputParameterId */MInputParameterId
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iKey)
         {
-            Module1.buj(this.getInputParameter(), iKey);
+            Module1.InputParameterUnSetValue(this.getInputParameter(), iKey);
         }
         
         public virtual unsafe void
@@ -134,19 +134,19 @@ namespace ZalviRio.Feature.VWMM
         /* System.Boolean */ iValue)
         {
             // Only a bool overload exists for this method.
-            Module1.bui(this.getInputParameter(), iKey, iValue);
+            Module1.InputParameterSetValueIfMissing(this.getInputParameter(), iKey, iValue);
         }
         
         public virtual unsafe void
         /* System.Void    */ UnSetAdditionalData()
         {
-            Module1.buh(this.getInputParameter());
+            Module1.InputParameterUnSetAdditionalData(this.getInputParameter());
         }
         
         public virtual unsafe MProcessingName
         /* ZalviRio.Feature.VWMM.MProcessingName */ GetProcessingName()
         {
-            return (Module1.bug(this.getInputParameter()));
+            return (Module1.InputParameterGetProcessingName(this.getInputParameter()));
         }
         
         [return: MarshalAsAttribute(UnmanagedType.U1)]
@@ -155,21 +155,21 @@ namespace ZalviRio.Feature.VWMM
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iParameterId)
         {
             // The getter must match the type the value was stored with: bool, int or double.
-            return Module1.buf(this.getInputParameter(), iParameterId);
+            return Module1.InputParameterGetBooleanValue(this.getInputParameter(), iParameterId);
         }
         
         public virtual unsafe int
         /* System.Int32   */ GetIntValue(/* ZalviRio.Feature.VWMM.MInputParameterId */MInputParameterId
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iParameterId)
         {
-            return Module1.bue(this.getInputParameter(), iParameterId);
+            return Module1.InputParameterGetIntValue(this.getInputParameter(), iParameterId);
         }
         
         public virtual unsafe double
         /* System.Double  */ GetDoubleValue(/* ZalviRio.Feature.VWMM.MInputParameterId */MInputParameterId
         /* ZalviRio.Feature.VWMM.MInputParameterId */ iParameterId)
         {
-            return Module1.bud(this.getInputParameter(), iParameterId);
+            return Module1.InputParameterGetDoubleValue(this.getInputParameter(), iParameterId);
         }
         
         public virtual unsafe void* GetNativePointer()

@@ -12,7 +12,7 @@ namespace ZalviRio.Feature.VWMM
 
         public MOutputInformation()
         {
-            nativePointer = (OutputInformation*)Module1.bnf(64uL);
+            nativePointer = (OutputInformation*)Module1.AllocateBlock(64uL);
         }
 
         ~MOutputInformation()
