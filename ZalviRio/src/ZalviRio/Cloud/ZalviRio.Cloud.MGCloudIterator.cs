@@ -48,9 +48,9 @@ namespace ZalviRio.Cloud
         {
             // Throws ObjectDisposedException if the handle was disposed, released or built with
             // null.
-            var __0 = m_NativeIterator.op_MemberSelection();
+            var iterator = m_NativeIterator.op_MemberSelection();
             // The index is narrowed to the native UInt64 index type before the call.
-            var __return__ = Module1.IteratorReset(__0, (TIndex)iPointIndex);
+            var __return__ = Module1.IteratorReset(iterator, (TIndex)iPointIndex);
             return __return__;
         }
 
@@ -62,8 +62,8 @@ namespace ZalviRio.Cloud
         {
             // The bool returned comes straight from the native step. Callers use it to learn
             // whether a point is still available.
-            var __0 = m_NativeIterator.op_MemberSelection();
-            var __return__ = Module1.IteratorIncrement(__0);
+            var iterator = m_NativeIterator.op_MemberSelection();
+            var __return__ = Module1.IteratorIncrement(iterator);
             return __return__;
         }
 
@@ -76,10 +76,10 @@ namespace ZalviRio.Cloud
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool Increment(global::ZalviRio.MULongIndex iIncrement)
         {
-            var __0 = m_NativeIterator.op_MemberSelection();
+            var iterator = m_NativeIterator.op_MemberSelection();
             // Adds iIncrement to the index in one native call instead of stepping one point at a
             // time.
-            var __return__ = Module1.IteratorIncrement(__0, (TIndex)iIncrement);
+            var __return__ = Module1.IteratorIncrement(iterator, (TIndex)iIncrement);
             return __return__;
         }
 
@@ -90,8 +90,8 @@ namespace ZalviRio.Cloud
         public virtual bool IteratesOnScanDir()
         {
             // The answer depends on how the native cloud is laid out, not on the current position.
-            var __0 = m_NativeIterator.op_MemberSelection();
-            var __return__ = Module1.IteratorIteratesOnScanDir(__0);
+            var iterator = m_NativeIterator.op_MemberSelection();
+            var __return__ = Module1.IteratorIteratesOnScanDir(iterator);
             return __return__;
         }
 
@@ -100,9 +100,9 @@ namespace ZalviRio.Cloud
         /// </summary>
         public virtual global::ZalviRio.MULongIndex GetCurrentIndex()
         {
-            var __0 = m_NativeIterator.op_MemberSelection();
+            var iterator = m_NativeIterator.op_MemberSelection();
             // The native UInt64 index is converted back to MULongIndex for callers.
-            var __return__ = (global::ZalviRio.MULongIndex)Module1.IteratorGetCurrentIndex(__0);
+            var __return__ = (global::ZalviRio.MULongIndex)Module1.IteratorGetCurrentIndex(iterator);
             return __return__;
         }
 

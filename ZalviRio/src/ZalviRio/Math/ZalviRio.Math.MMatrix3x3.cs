@@ -54,8 +54,8 @@ namespace ZalviRio.Math
         {
             // MatrixToCompare must wrap a Matrix3x3, because the cast is not checked.
             var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
-            var __0 = this.getMatrix3x3();
-            var __return__ = Module1.Matrix33IsEqual(__0, MatrixToCompare_);
+            var matrix = this.getMatrix3x3();
+            var __return__ = Module1.Matrix33IsEqual(matrix, MatrixToCompare_);
             return __return__;
         }
 
@@ -70,8 +70,8 @@ namespace ZalviRio.Math
         {
             var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
             // This is a separate native call, not the negation of IsEqual.
-            var __0 = this.getMatrix3x3();
-            var __return__ = Module1.Matrix33IsNotEqual(__0, MatrixToCompare_);
+            var matrix = this.getMatrix3x3();
+            var __return__ = Module1.Matrix33IsNotEqual(matrix, MatrixToCompare_);
             return __return__;
         }
 
@@ -80,8 +80,8 @@ namespace ZalviRio.Math
         /// </summary>
         public virtual void InitIdentity()
         {
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33InitIdentity(__0);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33InitIdentity(matrix);
         }
 
         /// <summary>
@@ -91,8 +91,8 @@ namespace ZalviRio.Math
         public virtual bool IsNull()
         {
             // Tests whether every entry is zero.
-            var __0 = this.getMatrix3x3();
-            var __return__ = Module1.Matrix33IsNull(__0);
+            var matrix = this.getMatrix3x3();
+            var __return__ = Module1.Matrix33IsNull(matrix);
             return __return__;
         }
 
@@ -101,8 +101,8 @@ namespace ZalviRio.Math
         /// </summary>
         public virtual void InitNull()
         {
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33InitNull(__0);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33InitNull(matrix);
         }
 
         /// <summary>
@@ -113,10 +113,10 @@ namespace ZalviRio.Math
         /// </param>
         public virtual void InitRotOx(double Rotation_angle_in_radian)
         {
-            var __0 = this.getMatrix3x3();
+            var matrix = this.getMatrix3x3();
             // The angle is in radians and turns about X. The other InitRot methods turn about Y
             // and Z.
-            Module1.Matrix33InitRotOx(__0, Rotation_angle_in_radian);
+            Module1.Matrix33InitRotOx(matrix, Rotation_angle_in_radian);
         }
 
         /// <summary>
@@ -127,8 +127,8 @@ namespace ZalviRio.Math
         /// </param>
         public virtual void InitRotOy(double Rotation_angle_in_radian)
         {
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33InitRotOy(__0, Rotation_angle_in_radian);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33InitRotOy(matrix, Rotation_angle_in_radian);
         }
 
         /// <summary>
@@ -139,8 +139,8 @@ namespace ZalviRio.Math
         /// </param>
         public virtual void InitRotOz(double Rotation_angle_in_radian)
         {
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33InitRotOz(__0, Rotation_angle_in_radian);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33InitRotOz(matrix, Rotation_angle_in_radian);
         }
 
         /// <summary>
@@ -164,10 +164,10 @@ namespace ZalviRio.Math
         /// </returns>
         public virtual int InitRot(double AngX, double AngY, double AngZ, short Unit, short iSequence)
         {
-            var __0 = this.getMatrix3x3();
+            var matrix = this.getMatrix3x3();
             // Unit 0 means degrees and 1 means radians. iSequence sets the order in which the
             // three axes are applied. A return of -1 means an error.
-            var __return__ = Module1.Matrix33InitRot(__0, AngX, AngY, AngZ, Unit, iSequence);
+            var __return__ = Module1.Matrix33InitRot(matrix, AngX, AngY, AngZ, Unit, iSequence);
             return __return__;
         }
 
@@ -178,16 +178,16 @@ namespace ZalviRio.Math
             var U_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)U).get();
             var S_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)S).get();
             var Vt_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)Vt).get();
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33ComputeSVD(__0, U_, S_, Vt_);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33ComputeSVD(matrix, U_, S_, Vt_);
         }
 
         public virtual void ComputeGramSchmidtOrtho(global::ZalviRio.Math.IMMatrix3x3 ortho)
         {
             // The result goes into ortho, and this matrix is passed as the input.
             var ortho_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)ortho).get();
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33ComputeGramSchmidtOrtho(__0, ortho_);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33ComputeGramSchmidtOrtho(matrix, ortho_);
         }
 
         public virtual void Interpolate(double iParam, global::ZalviRio.Math.IMMatrix3x3 iMat0, global::ZalviRio.Math.IMMatrix3x3 iMat1)
@@ -195,8 +195,8 @@ namespace ZalviRio.Math
             // iParam blends iMat0 and iMat1, and the result is written into this matrix.
             var iMat0_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)iMat0).get();
             var iMat1_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)iMat1).get();
-            var __0 = this.getMatrix3x3();
-            Module1.Matrix33Interpolate(__0, iParam, iMat0_, iMat1_);
+            var matrix = this.getMatrix3x3();
+            Module1.Matrix33Interpolate(matrix, iParam, iMat0_, iMat1_);
         }
 
         public void NoOperation()

@@ -50,8 +50,8 @@ namespace ZalviRio.Mesh
         {
             // Returns the sum of the three box sides, not the largest one. For a 1×2×3 box the
             // result is 6.
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetMaxDimension(__0);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronGetMaxDimension(polyhedron);
             return __return__;
         }
 
@@ -66,10 +66,10 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual int IsClosed()
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The encoded value is returned unchanged. Values above 10000000 mean there are free
             // edges.
-            var __return__ = Module1.PolyhedronIsClosed(__0);
+            var __return__ = Module1.PolyhedronIsClosed(polyhedron);
             return __return__;
         }
 
@@ -78,8 +78,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual double GetSignature()
         {
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetSignature(__0);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronGetSignature(polyhedron);
             return __return__;
         }
 
@@ -94,10 +94,10 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual int GetNumberOfPieces([MarshalAs(UnmanagedType.U1)] bool isForceUpdate)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // When isForceUpdate is true, the native side recomputes the pieces instead of reusing
             // a stored count.
-            var __return__ = Module1.PolyhedronGetNumberOfPieces(__0, isForceUpdate);
+            var __return__ = Module1.PolyhedronGetNumberOfPieces(polyhedron, isForceUpdate);
             return __return__;
         }
 
@@ -112,9 +112,9 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual double AverageEdgeLength([MarshalAs(UnmanagedType.U1)] bool iTakeIntoAccountFreeEdges)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The flag decides whether free edges count toward the average.
-            var __return__ = Module1.PolyhedronAverageEdgeLength(__0, iTakeIntoAccountFreeEdges);
+            var __return__ = Module1.PolyhedronAverageEdgeLength(polyhedron, iTakeIntoAccountFreeEdges);
             return __return__;
         }
 
@@ -131,10 +131,10 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual short DetectDoublePrecision([MarshalAs(UnmanagedType.U1)] bool isCallFlatTriangleRepair)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The status is narrowed to short. K_P_NO_DEL means nothing was removed, which is not
             // a failure.
-            var __return__ = Module1.PolyhedronDetectDoublePrecision(__0, isCallFlatTriangleRepair);
+            var __return__ = Module1.PolyhedronDetectDoublePrecision(polyhedron, isCallFlatTriangleRepair);
             return (short)__return__;
         }
 
@@ -146,9 +146,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual void Invert(short VectorBitMask)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // VectorBitMask decides how vertex normals are flipped along with the triangle order.
-            Module1.PolyhedronInvert(__0, VectorBitMask);
+            Module1.PolyhedronInvert(polyhedron, VectorBitMask);
         }
 
         /// <summary>
@@ -165,10 +165,10 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual void Clear()
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Leaves the polyhedron in the E_NEED_CREATE state, so later updates that need a built
             // polyhedron will not run.
-            Module1.PolyhedronClear(__0);
+            Module1.PolyhedronClear(polyhedron);
         }
 
         /// <summary>
@@ -179,10 +179,10 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual void NormalCompressedUpdate(int Option)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Option is the angle in degrees, between 0 and 180 exclusive, under which normals are
             // merged.
-            Module1.PolyhedronNormalCompressedUpdate(__0, Option);
+            Module1.PolyhedronNormalCompressedUpdate(polyhedron, Option);
         }
 
         /// <summary>
@@ -196,9 +196,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual uint UpdateTriUsing(short iOption)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Has no effect while the type is E_NEED_CREATE. The updated count is returned.
-            var __return__ = Module1.PolyhedronUpdateTriUsing(__0, iOption);
+            var __return__ = Module1.PolyhedronUpdateTriUsing(polyhedron, iOption);
             return __return__;
         }
 
@@ -207,8 +207,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual void SetAttribFreeEdge()
         {
-            var __0 = this.getGPolyhedron();
-            Module1.PolyhedronSetAttribFreeEdge(__0);
+            var polyhedron = this.getGPolyhedron();
+            Module1.PolyhedronSetAttribFreeEdge(polyhedron);
         }
 
         /// <summary>
@@ -222,9 +222,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual int SetGradientRange(float ValMin, float ValMax)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The native status code is returned unchanged.
-            var __return__ = Module1.PolyhedronSetGradientRange(__0, ValMin, ValMax);
+            var __return__ = Module1.PolyhedronSetGradientRange(polyhedron, ValMin, ValMax);
             return __return__;
         }
 
@@ -236,9 +236,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual void SetType(int Type)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The native side ORs E_NEED_UPDATE into the value, whatever Type is passed.
-            Module1.PolyhedronSetType(__0, Type);
+            Module1.PolyhedronSetType(polyhedron, Type);
         }
 
         /// <summary>
@@ -249,10 +249,10 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual void OptimStruct(int Create)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The two extra arguments are fixed at 1 and null, so callers can only choose the
             // Create value from -2 to 2.
-            Module1.PolyhedronOptimStruct(__0, Create, 1, null);
+            Module1.PolyhedronOptimStruct(polyhedron, Create, 1, null);
         }
 
         /// <summary>
@@ -273,8 +273,8 @@ namespace ZalviRio.Mesh
             // iBorder must wrap a live GMultiLine. iDist sets how far beyond the border triangles
             // are removed.
             var iBorder_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iBorder).get();
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronDeleteTrianglesOnBorder(__0, iBorder_, iDist);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronDeleteTrianglesOnBorder(polyhedron, iBorder_, iDist);
             return __return__;
         }
 
@@ -290,9 +290,9 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual short ReplacePart(float Tension)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The status is narrowed to short: K_P_OK or K_P_FAILURE.
-            var __return__ = Module1.PolyhedronReplacePart(__0, Tension);
+            var __return__ = Module1.PolyhedronReplacePart(polyhedron, Tension);
             return (short)__return__;
         }
 
@@ -310,9 +310,9 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual int FlatTriangleRepair(float iAccuracy, [MarshalAs(UnmanagedType.U1)] bool isProcessOnlyFreeEdges)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // A return of 0 means no error and at least one triangle was changed.
-            var __return__ = Module1.PolyhedronFlatTriangleRepair(__0, iAccuracy, isProcessOnlyFreeEdges);
+            var __return__ = Module1.PolyhedronFlatTriangleRepair(polyhedron, iAccuracy, isProcessOnlyFreeEdges);
             return __return__;
         }
 
@@ -321,8 +321,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual void RemoveDuplicatedVertex()
         {
-            var __0 = this.getGPolyhedron();
-            Module1.PolyhedronRemoveDuplicatedVertex(__0);
+            var polyhedron = this.getGPolyhedron();
+            Module1.PolyhedronRemoveDuplicatedVertex(polyhedron);
         }
 
         /// <summary>
@@ -330,8 +330,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual void RemoveInfCoordinate()
         {
-            var __0 = this.getGPolyhedron();
-            Module1.PolyhedronRemoveInfCoordinate(__0);
+            var polyhedron = this.getGPolyhedron();
+            Module1.PolyhedronRemoveInfCoordinate(polyhedron);
         }
 
         /// <summary>
@@ -345,9 +345,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual uint BadLinkRepair([MarshalAs(UnmanagedType.U1)] bool IsRecreateLinkOnFreeEdges)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Returns the native count as uint.
-            var __return__ = Module1.PolyhedronBadLinkRepair(__0, IsRecreateLinkOnFreeEdges);
+            var __return__ = Module1.PolyhedronBadLinkRepair(polyhedron, IsRecreateLinkOnFreeEdges);
             return __return__;
         }
 
@@ -356,8 +356,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual void ClearTextures()
         {
-            var __0 = this.getGPolyhedron();
-            Module1.PolyhedronClearTextures(__0);
+            var polyhedron = this.getGPolyhedron();
+            Module1.PolyhedronClearTextures(polyhedron);
         }
 
         /// <summary>
@@ -368,9 +368,9 @@ namespace ZalviRio.Mesh
         /// </returns>
         public virtual uint GetNumberOfStaticTextures()
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // The same native call as HasStaticTextures.
-            var __return__ = Module1.PolyhedronGetNumberOfStaticTextures(__0);
+            var __return__ = Module1.PolyhedronGetNumberOfStaticTextures(polyhedron);
             return __return__;
         }
 
@@ -382,8 +382,8 @@ namespace ZalviRio.Mesh
         /// </remarks>
         public virtual uint GetNumberOfTextureMaps()
         {
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetNumberOfTextureMaps(__0);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronGetNumberOfTextureMaps(polyhedron);
             return __return__;
         }
 
@@ -396,9 +396,9 @@ namespace ZalviRio.Mesh
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool HasStaticTextures()
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // True when the native static-texture count is not zero.
-            var __return__ = (Module1.PolyhedronGetNumberOfStaticTextures(__0) != 0);
+            var __return__ = (Module1.PolyhedronGetNumberOfStaticTextures(polyhedron) != 0);
             return __return__;
         }
 
@@ -411,9 +411,9 @@ namespace ZalviRio.Mesh
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool HasTextureMaps()
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // True when the native texture-map count is not zero.
-            var __return__ = (Module1.PolyhedronGetNumberOfTextureMaps(__0) != 0);
+            var __return__ = (Module1.PolyhedronGetNumberOfTextureMaps(polyhedron) != 0);
             return __return__;
         }
 
@@ -426,8 +426,8 @@ namespace ZalviRio.Mesh
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool HasProjectedTextures()
         {
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronHasProjectedTextures(__0);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronHasProjectedTextures(polyhedron);
             return __return__;
         }
 
@@ -436,9 +436,9 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual void TextureMove(float xMove, float yMove)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Both offsets are passed to the native side as floats.
-            Module1.PolyhedronTextureMove(__0, xMove, yMove);
+            Module1.PolyhedronTextureMove(polyhedron, xMove, yMove);
         }
 
         /// <summary>
@@ -452,9 +452,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual void TextureNumberSet(ushort iTexNum, [MarshalAs(UnmanagedType.U1)] bool iForce)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Without iForce, the native side may leave an existing texture number in place.
-            Module1.PolyhedronTextureNumberSet(__0, iTexNum, iForce);
+            Module1.PolyhedronTextureNumberSet(polyhedron, iTexNum, iForce);
         }
 
         /// <summary>
@@ -468,9 +468,9 @@ namespace ZalviRio.Mesh
         /// </param>
         public virtual void TextureNumberUpdate(ushort oldTexNum, ushort newTexNum)
         {
-            var __0 = this.getGPolyhedron();
+            var polyhedron = this.getGPolyhedron();
             // Only triangles that use oldTexNum are renumbered to newTexNum.
-            Module1.PolyhedronTextureNumberUpdate(__0, oldTexNum, newTexNum);
+            Module1.PolyhedronTextureNumberUpdate(polyhedron, oldTexNum, newTexNum);
         }
 
         /// <summary>
@@ -478,8 +478,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual uint GetSplitEDataPartNumber()
         {
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetSplitEDataPartNumber(__0);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronGetSplitEDataPartNumber(polyhedron);
             return __return__;
         }
 
@@ -488,8 +488,8 @@ namespace ZalviRio.Mesh
         /// </summary>
         public virtual uint GetSplitEDataColorTypes()
         {
-            var __0 = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetSplitEDataColorTypes(__0);
+            var polyhedron = this.getGPolyhedron();
+            var __return__ = Module1.PolyhedronGetSplitEDataColorTypes(polyhedron);
             return __return__;
         }
 

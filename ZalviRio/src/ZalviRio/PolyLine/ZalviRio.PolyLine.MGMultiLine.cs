@@ -52,8 +52,8 @@ namespace ZalviRio.PolyLine
         {
             // getGMultiLine does no disposed check, so after Dispose the native call receives a
             // null pointer.
-            var __0 = this.getGMultiLine();
-            Module1.MultiLineClear(__0);
+            var multiLine = this.getGMultiLine();
+            Module1.MultiLineClear(multiLine);
         }
 
         /// <summary>
@@ -67,9 +67,9 @@ namespace ZalviRio.PolyLine
             // Both arguments must wrap a GMultiLine, because the cast from IWrapper.get() is not
             // checked.
             var GMultiLine = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)GMultiLineToSwap).get();
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // Swaps only the native contents. Each wrapper keeps ownership of its own pointer.
-            Module1.MultiLineSwap(__0, GMultiLine);
+            Module1.MultiLineSwap(multiLine, GMultiLine);
         }
 
         /// <summary>
@@ -79,8 +79,8 @@ namespace ZalviRio.PolyLine
         {
             // Callers must make sure the polyline is not empty, because this wrapper does no
             // check.
-            var __0 = this.getGMultiLine();
-            Module1.MultiLineRemoveLast(__0);
+            var multiLine = this.getGMultiLine();
+            Module1.MultiLineRemoveLast(multiLine);
         }
 
         /// <summary>
@@ -89,8 +89,8 @@ namespace ZalviRio.PolyLine
         /// </summary>
         public virtual void RemoveFirst()
         {
-            var __0 = this.getGMultiLine();
-            Module1.MultiLineRemoveFirst(__0);
+            var multiLine = this.getGMultiLine();
+            Module1.MultiLineRemoveFirst(multiLine);
         }
 
         /// <summary>
@@ -98,8 +98,8 @@ namespace ZalviRio.PolyLine
         /// </summary>
         public virtual void Close()
         {
-            var __0 = this.getGMultiLine();
-            Module1.MultiLineClose(__0);
+            var multiLine = this.getGMultiLine();
+            Module1.MultiLineClose(multiLine);
         }
 
         /// <summary>
@@ -113,8 +113,8 @@ namespace ZalviRio.PolyLine
         {
             // iLine must wrap a GMultiLine. Its pointer is read without a disposed check.
             var iLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iLine).get();
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineInSamePlane(__0, iLine_);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineInSamePlane(multiLine, iLine_);
             return __return__;
         }
 
@@ -135,8 +135,8 @@ namespace ZalviRio.PolyLine
             // The same native entry is reached with a GFeature pointer. Only feature types the
             // native side supports give a meaningful answer.
             var other_ = (global::ZalviRio.Feature.GFeature*)((IWrapper)other).get();
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineInSamePlane(__0, other_);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineInSamePlane(multiLine, other_);
             return __return__;
         }
 
@@ -149,8 +149,8 @@ namespace ZalviRio.PolyLine
         /// </remarks>
         public virtual short IsPlanar()
         {
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineIsPlanar(__0);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineIsPlanar(multiLine);
             // The native result is narrowed to short: 0 means planar and -1 means not planar.
             return (short)__return__;
         }
@@ -160,8 +160,8 @@ namespace ZalviRio.PolyLine
         /// </summary>
         public virtual void Reverse()
         {
-            var __0 = this.getGMultiLine();
-            Module1.MultiLineReverse(__0);
+            var multiLine = this.getGMultiLine();
+            Module1.MultiLineReverse(multiLine);
         }
 
         /// <summary>
@@ -171,8 +171,8 @@ namespace ZalviRio.PolyLine
         {
             // GetPerimeter and GetLength call the same native function and always return the same
             // value.
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineGetPerimeter(__0);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineGetPerimeter(multiLine);
             return __return__;
         }
 
@@ -186,8 +186,8 @@ namespace ZalviRio.PolyLine
         {
             // Same call as GetPerimeter. The 3D length of a closed line includes its closing
             // segment only if the native side counts it.
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineGetPerimeter(__0);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineGetPerimeter(multiLine);
             return __return__;
         }
 
@@ -197,8 +197,8 @@ namespace ZalviRio.PolyLine
         public virtual double GetPerim2D()
         {
             // Only meaningful for a 2D polyline, and no check is made here.
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineGetPerim2D(__0);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineGetPerim2D(multiLine);
             return __return__;
         }
 
@@ -207,9 +207,9 @@ namespace ZalviRio.PolyLine
         /// </summary>
         public virtual void ChangeStart(uint IndexNumber)
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // The index is passed on unchanged as uint.
-            Module1.MultiLineChangeStart(__0, IndexNumber);
+            Module1.MultiLineChangeStart(multiLine, IndexNumber);
         }
 
         /// <summary>
@@ -224,10 +224,10 @@ namespace ZalviRio.PolyLine
         /// </returns>
         public virtual int VectorDetach(uint Ind)
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // Returns -1 instead of removing a point when the line would be left with fewer than
             // two separate points.
-            var __return__ = Module1.MultiLineVectorDetach(__0, Ind);
+            var __return__ = Module1.MultiLineVectorDetach(multiLine, Ind);
             return __return__;
         }
 
@@ -248,9 +248,9 @@ namespace ZalviRio.PolyLine
         /// </remarks>
         public virtual int ReSample(uint NbPoint, [MarshalAs(UnmanagedType.U1)] bool iMustSmooth)
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // A return of 0 means success. Other values come from the native side unchanged.
-            var __return__ = Module1.MultiLineReSample(__0, NbPoint, iMustSmooth);
+            var __return__ = Module1.MultiLineReSample(multiLine, NbPoint, iMustSmooth);
             return __return__;
         }
 
@@ -262,10 +262,10 @@ namespace ZalviRio.PolyLine
         /// </param>
         public virtual int ReSampleMaxLength(float MaxLength)
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // MaxLength is a float that sets the segment length limit. The point count follows
             // from the perimeter.
-            var __return__ = Module1.MultiLineReSampleMaxLength(__0, MaxLength);
+            var __return__ = Module1.MultiLineReSampleMaxLength(multiLine, MaxLength);
             return __return__;
         }
 
@@ -281,8 +281,8 @@ namespace ZalviRio.PolyLine
         /// </remarks>
         public virtual short RemovePoint(uint iIndex)
         {
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineRemovePoint(__0, iIndex);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineRemovePoint(multiLine, iIndex);
             // The native error code is narrowed to short. It fails when fewer than 3 points
             // remain.
             return (short)__return__;
@@ -296,9 +296,9 @@ namespace ZalviRio.PolyLine
         /// </returns>
         public virtual uint RemoveNullSegments()
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // The count of removed points is returned, and 0 means there were no null segments.
-            var __return__ = Module1.MultiLineRemoveNullSegments(__0);
+            var __return__ = Module1.MultiLineRemoveNullSegments(multiLine);
             return __return__;
         }
 
@@ -316,10 +316,10 @@ namespace ZalviRio.PolyLine
         /// </returns>
         public virtual int Filter(float iSegmentMaxLength, float iCordalError)
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // A zero iSegmentMaxLength selects the default of 1000 units. iCordalError must not be
             // negative. A return of 2 means the line was left unchanged.
-            var __return__ = Module1.MultiLineFilter(__0, iSegmentMaxLength, iCordalError);
+            var __return__ = Module1.MultiLineFilter(multiLine, iSegmentMaxLength, iCordalError);
             return __return__;
         }
 
@@ -334,10 +334,10 @@ namespace ZalviRio.PolyLine
         /// </returns>
         public virtual int Straighten90(float iThreshold)
         {
-            var __0 = this.getGMultiLine();
+            var multiLine = this.getGMultiLine();
             // A zero threshold selects 10 degrees. Angles are kept close to multiples of 90
             // degrees.
-            var __return__ = Module1.MultiLineStraighten90(__0, iThreshold);
+            var __return__ = Module1.MultiLineStraighten90(multiLine, iThreshold);
             return __return__;
         }
 
@@ -356,8 +356,8 @@ namespace ZalviRio.PolyLine
             // The output slot is written through its native pointer, so oBestRectangle must be a
             // live FSquareSlot wrapper.
             var oBestRectangle_ = (global::ZalviRio.Feature.FSquareSlot*)((IWrapper)oBestRectangle).get();
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineBestRectangle(__0, oBestRectangle_);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineBestRectangle(multiLine, oBestRectangle_);
             return __return__;
         }
 
@@ -375,8 +375,8 @@ namespace ZalviRio.PolyLine
             // iSecondLine must wrap a live GMultiLine. iMinDistance is the distance that decides
             // which lines count as close.
             var iSecondLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iSecondLine).get();
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineAdaptNumberOfPoint(__0, iSecondLine_, iMinDistance);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineAdaptNumberOfPoint(multiLine, iSecondLine_, iMinDistance);
             return __return__;
         }
 
@@ -385,8 +385,8 @@ namespace ZalviRio.PolyLine
         /// </summary>
         public virtual int FilterRadius(float Radius)
         {
-            var __0 = this.getGMultiLine();
-            var __return__ = Module1.MultiLineFilterRadius(__0, Radius);
+            var multiLine = this.getGMultiLine();
+            var __return__ = Module1.MultiLineFilterRadius(multiLine, Radius);
             return __return__;
         }
 
