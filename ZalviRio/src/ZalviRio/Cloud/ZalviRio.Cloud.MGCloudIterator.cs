@@ -50,8 +50,7 @@ namespace ZalviRio.Cloud
             // null.
             var iterator = m_NativeIterator.op_MemberSelection();
             // The index is narrowed to the native UInt64 index type before the call.
-            var __return__ = Module1.IteratorReset(iterator, (TIndex)iPointIndex);
-            return __return__;
+            return Module1.IteratorReset(iterator, (TIndex)iPointIndex);
         }
 
         /// <summary>
@@ -63,8 +62,7 @@ namespace ZalviRio.Cloud
             // The bool returned comes straight from the native step. Callers use it to learn
             // whether a point is still available.
             var iterator = m_NativeIterator.op_MemberSelection();
-            var __return__ = Module1.IteratorIncrement(iterator);
-            return __return__;
+            return Module1.IteratorIncrement(iterator);
         }
 
         /// <summary>
@@ -79,8 +77,7 @@ namespace ZalviRio.Cloud
             var iterator = m_NativeIterator.op_MemberSelection();
             // Adds iIncrement to the index in one native call instead of stepping one point at a
             // time.
-            var __return__ = Module1.IteratorIncrement(iterator, (TIndex)iIncrement);
-            return __return__;
+            return Module1.IteratorIncrement(iterator, (TIndex)iIncrement);
         }
 
         /// <summary>
@@ -91,8 +88,7 @@ namespace ZalviRio.Cloud
         {
             // The answer depends on how the native cloud is laid out, not on the current position.
             var iterator = m_NativeIterator.op_MemberSelection();
-            var __return__ = Module1.IteratorIteratesOnScanDir(iterator);
-            return __return__;
+            return Module1.IteratorIteratesOnScanDir(iterator);
         }
 
         /// <summary>
@@ -102,8 +98,7 @@ namespace ZalviRio.Cloud
         {
             var iterator = m_NativeIterator.op_MemberSelection();
             // The native UInt64 index is converted back to MULongIndex for callers.
-            var __return__ = (global::ZalviRio.MULongIndex)Module1.IteratorGetCurrentIndex(iterator);
-            return __return__;
+            return (global::ZalviRio.MULongIndex)Module1.IteratorGetCurrentIndex(iterator);
         }
 
         public void NoOperation()

@@ -55,8 +55,7 @@ namespace ZalviRio.Math
             // MatrixToCompare must wrap a Matrix3x3, because the cast is not checked.
             var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
             var matrix = this.getMatrix3x3();
-            var __return__ = Module1.Matrix33IsEqual(matrix, MatrixToCompare_);
-            return __return__;
+            return Module1.Matrix33IsEqual(matrix, MatrixToCompare_);
         }
 
         /// <summary>
@@ -71,8 +70,7 @@ namespace ZalviRio.Math
             var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
             // This is a separate native call, not the negation of IsEqual.
             var matrix = this.getMatrix3x3();
-            var __return__ = Module1.Matrix33IsNotEqual(matrix, MatrixToCompare_);
-            return __return__;
+            return Module1.Matrix33IsNotEqual(matrix, MatrixToCompare_);
         }
 
         /// <summary>
@@ -92,8 +90,7 @@ namespace ZalviRio.Math
         {
             // Tests whether every entry is zero.
             var matrix = this.getMatrix3x3();
-            var __return__ = Module1.Matrix33IsNull(matrix);
-            return __return__;
+            return Module1.Matrix33IsNull(matrix);
         }
 
         /// <summary>
@@ -167,8 +164,7 @@ namespace ZalviRio.Math
             var matrix = this.getMatrix3x3();
             // Unit 0 means degrees and 1 means radians. iSequence sets the order in which the
             // three axes are applied. A return of -1 means an error.
-            var __return__ = Module1.Matrix33InitRot(matrix, AngX, AngY, AngZ, Unit, iSequence);
-            return __return__;
+            return Module1.Matrix33InitRot(matrix, AngX, AngY, AngZ, Unit, iSequence);
         }
 
         public virtual void ComputeSVD(global::ZalviRio.Math.IMMatrix3x3 U, global::ZalviRio.Math.IMMatrix3x3 S, global::ZalviRio.Math.IMMatrix3x3 Vt)

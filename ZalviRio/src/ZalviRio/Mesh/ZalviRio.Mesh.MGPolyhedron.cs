@@ -51,8 +51,7 @@ namespace ZalviRio.Mesh
             // Returns the sum of the three box sides, not the largest one. For a 1×2×3 box the
             // result is 6.
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetMaxDimension(polyhedron);
-            return __return__;
+            return Module1.PolyhedronGetMaxDimension(polyhedron);
         }
 
         /// <summary>
@@ -69,8 +68,7 @@ namespace ZalviRio.Mesh
             var polyhedron = this.getGPolyhedron();
             // The encoded value is returned unchanged. Values above 10000000 mean there are free
             // edges.
-            var __return__ = Module1.PolyhedronIsClosed(polyhedron);
-            return __return__;
+            return Module1.PolyhedronIsClosed(polyhedron);
         }
 
         /// <summary>
@@ -79,8 +77,7 @@ namespace ZalviRio.Mesh
         public virtual double GetSignature()
         {
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetSignature(polyhedron);
-            return __return__;
+            return Module1.PolyhedronGetSignature(polyhedron);
         }
 
         /// <summary>
@@ -97,8 +94,7 @@ namespace ZalviRio.Mesh
             var polyhedron = this.getGPolyhedron();
             // When isForceUpdate is true, the native side recomputes the pieces instead of reusing
             // a stored count.
-            var __return__ = Module1.PolyhedronGetNumberOfPieces(polyhedron, isForceUpdate);
-            return __return__;
+            return Module1.PolyhedronGetNumberOfPieces(polyhedron, isForceUpdate);
         }
 
         /// <summary>
@@ -114,8 +110,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // The flag decides whether free edges count toward the average.
-            var __return__ = Module1.PolyhedronAverageEdgeLength(polyhedron, iTakeIntoAccountFreeEdges);
-            return __return__;
+            return Module1.PolyhedronAverageEdgeLength(polyhedron, iTakeIntoAccountFreeEdges);
         }
 
         /// <summary>
@@ -134,8 +129,7 @@ namespace ZalviRio.Mesh
             var polyhedron = this.getGPolyhedron();
             // The status is narrowed to short. K_P_NO_DEL means nothing was removed, which is not
             // a failure.
-            var __return__ = Module1.PolyhedronDetectDoublePrecision(polyhedron, isCallFlatTriangleRepair);
-            return (short)__return__;
+            return (short)Module1.PolyhedronDetectDoublePrecision(polyhedron, isCallFlatTriangleRepair);
         }
 
         /// <summary>
@@ -198,8 +192,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // Has no effect while the type is E_NEED_CREATE. The updated count is returned.
-            var __return__ = Module1.PolyhedronUpdateTriUsing(polyhedron, iOption);
-            return __return__;
+            return Module1.PolyhedronUpdateTriUsing(polyhedron, iOption);
         }
 
         /// <summary>
@@ -224,8 +217,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // The native status code is returned unchanged.
-            var __return__ = Module1.PolyhedronSetGradientRange(polyhedron, ValMin, ValMax);
-            return __return__;
+            return Module1.PolyhedronSetGradientRange(polyhedron, ValMin, ValMax);
         }
 
         /// <summary>
@@ -274,8 +266,7 @@ namespace ZalviRio.Mesh
             // are removed.
             var iBorder_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iBorder).get();
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronDeleteTrianglesOnBorder(polyhedron, iBorder_, iDist);
-            return __return__;
+            return Module1.PolyhedronDeleteTrianglesOnBorder(polyhedron, iBorder_, iDist);
         }
 
         /// <summary>
@@ -292,8 +283,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // The status is narrowed to short: K_P_OK or K_P_FAILURE.
-            var __return__ = Module1.PolyhedronReplacePart(polyhedron, Tension);
-            return (short)__return__;
+            return (short)Module1.PolyhedronReplacePart(polyhedron, Tension);
         }
 
         /// <summary>
@@ -312,8 +302,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // A return of 0 means no error and at least one triangle was changed.
-            var __return__ = Module1.PolyhedronFlatTriangleRepair(polyhedron, iAccuracy, isProcessOnlyFreeEdges);
-            return __return__;
+            return Module1.PolyhedronFlatTriangleRepair(polyhedron, iAccuracy, isProcessOnlyFreeEdges);
         }
 
         /// <summary>
@@ -347,8 +336,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // Returns the native count as uint.
-            var __return__ = Module1.PolyhedronBadLinkRepair(polyhedron, IsRecreateLinkOnFreeEdges);
-            return __return__;
+            return Module1.PolyhedronBadLinkRepair(polyhedron, IsRecreateLinkOnFreeEdges);
         }
 
         /// <summary>
@@ -370,8 +358,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // The same native call as HasStaticTextures.
-            var __return__ = Module1.PolyhedronGetNumberOfStaticTextures(polyhedron);
-            return __return__;
+            return Module1.PolyhedronGetNumberOfStaticTextures(polyhedron);
         }
 
         /// <summary>
@@ -383,8 +370,7 @@ namespace ZalviRio.Mesh
         public virtual uint GetNumberOfTextureMaps()
         {
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetNumberOfTextureMaps(polyhedron);
-            return __return__;
+            return Module1.PolyhedronGetNumberOfTextureMaps(polyhedron);
         }
 
         /// <summary>
@@ -398,8 +384,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // True when the native static-texture count is not zero.
-            var __return__ = (Module1.PolyhedronGetNumberOfStaticTextures(polyhedron) != 0);
-            return __return__;
+            return (Module1.PolyhedronGetNumberOfStaticTextures(polyhedron) != 0);
         }
 
         /// <summary>
@@ -413,8 +398,7 @@ namespace ZalviRio.Mesh
         {
             var polyhedron = this.getGPolyhedron();
             // True when the native texture-map count is not zero.
-            var __return__ = (Module1.PolyhedronGetNumberOfTextureMaps(polyhedron) != 0);
-            return __return__;
+            return (Module1.PolyhedronGetNumberOfTextureMaps(polyhedron) != 0);
         }
 
         /// <summary>
@@ -427,8 +411,7 @@ namespace ZalviRio.Mesh
         public virtual bool HasProjectedTextures()
         {
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronHasProjectedTextures(polyhedron);
-            return __return__;
+            return Module1.PolyhedronHasProjectedTextures(polyhedron);
         }
 
         /// <summary>
@@ -479,8 +462,7 @@ namespace ZalviRio.Mesh
         public virtual uint GetSplitEDataPartNumber()
         {
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetSplitEDataPartNumber(polyhedron);
-            return __return__;
+            return Module1.PolyhedronGetSplitEDataPartNumber(polyhedron);
         }
 
         /// <summary>
@@ -489,8 +471,7 @@ namespace ZalviRio.Mesh
         public virtual uint GetSplitEDataColorTypes()
         {
             var polyhedron = this.getGPolyhedron();
-            var __return__ = Module1.PolyhedronGetSplitEDataColorTypes(polyhedron);
-            return __return__;
+            return Module1.PolyhedronGetSplitEDataColorTypes(polyhedron);
         }
 
         public void NoOperation()

@@ -114,8 +114,7 @@ namespace ZalviRio.PolyLine
             // iLine must wrap a GMultiLine. Its pointer is read without a disposed check.
             var iLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iLine).get();
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineInSamePlane(multiLine, iLine_);
-            return __return__;
+            return Module1.MultiLineInSamePlane(multiLine, iLine_);
         }
 
         /// <summary>
@@ -136,8 +135,7 @@ namespace ZalviRio.PolyLine
             // native side supports give a meaningful answer.
             var other_ = (global::ZalviRio.Feature.GFeature*)((IWrapper)other).get();
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineInSamePlane(multiLine, other_);
-            return __return__;
+            return Module1.MultiLineInSamePlane(multiLine, other_);
         }
 
         /// <summary>
@@ -150,9 +148,9 @@ namespace ZalviRio.PolyLine
         public virtual short IsPlanar()
         {
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineIsPlanar(multiLine);
+            var result = Module1.MultiLineIsPlanar(multiLine);
             // The native result is narrowed to short: 0 means planar and -1 means not planar.
-            return (short)__return__;
+            return (short)result;
         }
 
         /// <summary>
@@ -172,8 +170,7 @@ namespace ZalviRio.PolyLine
             // GetPerimeter and GetLength call the same native function and always return the same
             // value.
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineGetPerimeter(multiLine);
-            return __return__;
+            return Module1.MultiLineGetPerimeter(multiLine);
         }
 
         /// <summary>
@@ -187,8 +184,7 @@ namespace ZalviRio.PolyLine
             // Same call as GetPerimeter. The 3D length of a closed line includes its closing
             // segment only if the native side counts it.
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineGetPerimeter(multiLine);
-            return __return__;
+            return Module1.MultiLineGetPerimeter(multiLine);
         }
 
         /// <summary>
@@ -198,8 +194,7 @@ namespace ZalviRio.PolyLine
         {
             // Only meaningful for a 2D polyline, and no check is made here.
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineGetPerim2D(multiLine);
-            return __return__;
+            return Module1.MultiLineGetPerim2D(multiLine);
         }
 
         /// <summary>
@@ -227,8 +222,7 @@ namespace ZalviRio.PolyLine
             var multiLine = this.getGMultiLine();
             // Returns -1 instead of removing a point when the line would be left with fewer than
             // two separate points.
-            var __return__ = Module1.MultiLineVectorDetach(multiLine, Ind);
-            return __return__;
+            return Module1.MultiLineVectorDetach(multiLine, Ind);
         }
 
         /// <summary>
@@ -250,8 +244,7 @@ namespace ZalviRio.PolyLine
         {
             var multiLine = this.getGMultiLine();
             // A return of 0 means success. Other values come from the native side unchanged.
-            var __return__ = Module1.MultiLineReSample(multiLine, NbPoint, iMustSmooth);
-            return __return__;
+            return Module1.MultiLineReSample(multiLine, NbPoint, iMustSmooth);
         }
 
         /// <summary>
@@ -265,8 +258,7 @@ namespace ZalviRio.PolyLine
             var multiLine = this.getGMultiLine();
             // MaxLength is a float that sets the segment length limit. The point count follows
             // from the perimeter.
-            var __return__ = Module1.MultiLineReSampleMaxLength(multiLine, MaxLength);
-            return __return__;
+            return Module1.MultiLineReSampleMaxLength(multiLine, MaxLength);
         }
 
         /// <summary>
@@ -282,10 +274,10 @@ namespace ZalviRio.PolyLine
         public virtual short RemovePoint(uint iIndex)
         {
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineRemovePoint(multiLine, iIndex);
+            var result = Module1.MultiLineRemovePoint(multiLine, iIndex);
             // The native error code is narrowed to short. It fails when fewer than 3 points
             // remain.
-            return (short)__return__;
+            return (short)result;
         }
 
         /// <summary>
@@ -298,8 +290,7 @@ namespace ZalviRio.PolyLine
         {
             var multiLine = this.getGMultiLine();
             // The count of removed points is returned, and 0 means there were no null segments.
-            var __return__ = Module1.MultiLineRemoveNullSegments(multiLine);
-            return __return__;
+            return Module1.MultiLineRemoveNullSegments(multiLine);
         }
 
         /// <summary>
@@ -319,8 +310,7 @@ namespace ZalviRio.PolyLine
             var multiLine = this.getGMultiLine();
             // A zero iSegmentMaxLength selects the default of 1000 units. iCordalError must not be
             // negative. A return of 2 means the line was left unchanged.
-            var __return__ = Module1.MultiLineFilter(multiLine, iSegmentMaxLength, iCordalError);
-            return __return__;
+            return Module1.MultiLineFilter(multiLine, iSegmentMaxLength, iCordalError);
         }
 
         /// <summary>
@@ -337,8 +327,7 @@ namespace ZalviRio.PolyLine
             var multiLine = this.getGMultiLine();
             // A zero threshold selects 10 degrees. Angles are kept close to multiples of 90
             // degrees.
-            var __return__ = Module1.MultiLineStraighten90(multiLine, iThreshold);
-            return __return__;
+            return Module1.MultiLineStraighten90(multiLine, iThreshold);
         }
 
         /// <summary>
@@ -357,8 +346,7 @@ namespace ZalviRio.PolyLine
             // live FSquareSlot wrapper.
             var oBestRectangle_ = (global::ZalviRio.Feature.FSquareSlot*)((IWrapper)oBestRectangle).get();
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineBestRectangle(multiLine, oBestRectangle_);
-            return __return__;
+            return Module1.MultiLineBestRectangle(multiLine, oBestRectangle_);
         }
 
         /// <summary>
@@ -376,8 +364,7 @@ namespace ZalviRio.PolyLine
             // which lines count as close.
             var iSecondLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iSecondLine).get();
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineAdaptNumberOfPoint(multiLine, iSecondLine_, iMinDistance);
-            return __return__;
+            return Module1.MultiLineAdaptNumberOfPoint(multiLine, iSecondLine_, iMinDistance);
         }
 
         /// <summary>
@@ -386,8 +373,7 @@ namespace ZalviRio.PolyLine
         public virtual int FilterRadius(float Radius)
         {
             var multiLine = this.getGMultiLine();
-            var __return__ = Module1.MultiLineFilterRadius(multiLine, Radius);
-            return __return__;
+            return Module1.MultiLineFilterRadius(multiLine, Radius);
         }
 
         public void NoOperation()

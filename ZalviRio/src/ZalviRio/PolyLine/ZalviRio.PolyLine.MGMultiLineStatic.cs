@@ -19,8 +19,7 @@ namespace ZalviRio.PolyLine
             var iMult1_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iMult1).get();
             var iMult2_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iMult2).get();
             // iAccuracy is the tolerance used to compare the two lines. Neither line is changed.
-            var __return__ = Module1.MultiLineIsEqual(iMult1_, iMult2_, iAccuracy);
-            return __return__;
+            return Module1.MultiLineIsEqual(iMult1_, iMult2_, iAccuracy);
         }
 
         #endregion Public Methods
