@@ -108,7 +108,7 @@ public sealed partial class CFSurfacePoint : IDisposable
         FSurfacePoint* result;
         try
         {
-            if ((((void*)nativePointer) != ((void*)0)))
+            if (nativePointer != null)
             {
                 result = Module1.FSurfacePoint_Construct(nativePointer);
                 constructed = true;
@@ -117,7 +117,7 @@ public sealed partial class CFSurfacePoint : IDisposable
             {
                 // A failed allocation leaves the handle with a null pointer and not disposed, so
                 // IsDisposed reports true.
-                result = ((FSurfacePoint*)(0));
+                result = null;
                 constructed = true;
             }
         }
@@ -127,10 +127,10 @@ public sealed partial class CFSurfacePoint : IDisposable
             // the exception propagates.
             if ((constructed == false))
             {
-                Module1.FreeBlockSized(((void*)(nativePointer)), 208UL);
+                Module1.FreeBlockSized(nativePointer, 208UL);
             }
         }
 
-        this.nativePointer = ((FSurfacePoint*)(result));
+        this.nativePointer = result;
     }
 }

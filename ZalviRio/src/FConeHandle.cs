@@ -104,14 +104,14 @@ public sealed partial class FConeHandle : IDisposable
         FCone* result;
         try
         {
-            if ((((void*)nativePointer) != ((void*)0)))
+            if (nativePointer != null)
             {
                 result = Module1.FCone_Construct(nativePointer);
                 constructed = true;
             }
             else
             {
-                result = ((FCone*)(0));
+                result = null;
                 constructed = true;
             }
         }
@@ -121,10 +121,10 @@ public sealed partial class FConeHandle : IDisposable
             // leak.
             if ((constructed == false))
             {
-                Module1.FreeBlockSized(((void*)(nativePointer)), 224UL);
+                Module1.FreeBlockSized(nativePointer, 224UL);
             }
         }
 
-        this.nativePointer = ((FCone*)(result));
+        this.nativePointer = result;
     }
 }

@@ -31,14 +31,14 @@ public sealed class GridOptionsHandle : IDisposable
         GridOptions* result;
         try
         {
-            if ((((void*)nativePointer) != ((void*)0)))
+            if (nativePointer != null)
             {
                 result = Module1.GridOptions_Construct(nativePointer);
                 constructed = true;
             }
             else
             {
-                result = ((GridOptions*)(0));
+                result = null;
                 constructed = true;
             }
         }
@@ -47,11 +47,11 @@ public sealed class GridOptionsHandle : IDisposable
             // This is reached only when GridOptions_Construct throws, and it returns the 48-byte block.
             if ((constructed == false))
             {
-                Module1.delete(((void*)(nativePointer)), 48UL);
+                Module1.delete(nativePointer, 48UL);
             }
         }
 
-        this.nativePointer = ((GridOptions*)(result));
+        this.nativePointer = result;
     }
 
     /// <summary>

@@ -29,14 +29,14 @@ public sealed class InputParameterHandle : IDisposable
         InputParameter* result;
         try
         {
-            if ((((void*)nativePointer) != ((void*)0)))
+            if (nativePointer != null)
             {
                 result = Module1.InputParameter_Construct(nativePointer);
                 constructed = true;
             }
             else
             {
-                result = ((InputParameter*)(0));
+                result = null;
                 constructed = true;
             }
         }
@@ -45,11 +45,11 @@ public sealed class InputParameterHandle : IDisposable
             // This is reached only when InputParameter_Construct throws, and it frees the raw block.
             if ((constructed == false))
             {
-                Module1.FreeBlockSized(((void*)(nativePointer)), 48UL);
+                Module1.FreeBlockSized(nativePointer, 48UL);
             }
         }
 
-        this.nativePointer = ((InputParameter*)(result));
+        this.nativePointer = result;
     }
 
     /// <summary>
@@ -71,12 +71,12 @@ public sealed class InputParameterHandle : IDisposable
     private unsafe void DeleteNative()
     {
         InputParameter* nativePointer = this.nativePointer;
-        if ((((void*)nativePointer) != ((void*)0)))
+        if (nativePointer != null)
         {
             // DestroyInputParameter runs before ReleaseBlock releases the memory, so the object is used only while its memory
             // is still allocated.
             Module1.DestroyInputParameter(nativePointer);
-            Module1.ReleaseBlock(((void*)(nativePointer)));
+            Module1.ReleaseBlock(nativePointer);
         }
         this.nativePointer = ((InputParameter*)0);
     }

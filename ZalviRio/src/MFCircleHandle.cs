@@ -32,14 +32,14 @@ public sealed partial class MFCircleHandle : IDisposable
         MF_Circle* result;
         try
         {
-            if ((((void*)nativePointer) != ((void*)0)))
+            if (nativePointer != null)
             {
                 result = Module1.MF_Circle_Construct(nativePointer);
                 constructed = true;
             }
             else
             {
-                result = ((MF_Circle*)(0));
+                result = null;
                 constructed = true;
             }
         }
@@ -48,11 +48,11 @@ public sealed partial class MFCircleHandle : IDisposable
             // This is reached only when MF_Circle_Construct throws, and it returns the raw block.
             if ((constructed == false))
             {
-                Module1.FreeBlockSized(((void*)(nativePointer)), 264UL);
+                Module1.FreeBlockSized(nativePointer, 264UL);
             }
         }
 
-        this.nativePointer = ((MF_Circle*)(result));
+        this.nativePointer = result;
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ using ZalviRio.Math;
         {
             // Unlike the iterator handle, this release does not check for a null pointer before
             // the native call.
-            Module1.ReleaseBlock((void *)nativePointer);
+            Module1.ReleaseBlock(nativePointer);
             nativePointer = null;
         }
 

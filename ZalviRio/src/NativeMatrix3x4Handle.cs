@@ -35,7 +35,7 @@ using ZalviRio.Math;
         private void ReleaseNative()
         {
             // The pointer is passed to ReleaseBlock without a null check.
-            Module1.ReleaseBlock((void *)nativePointer);
+            Module1.ReleaseBlock(nativePointer);
             nativePointer = null;
         }
 

@@ -101,7 +101,7 @@ public sealed partial class SensorDataHandle : IDisposable
         SensorData* result;
         try
         {
-            if ((((void*)nativePointer) != ((void*)0)))
+            if (nativePointer != null)
             {
                 // SensorData_Construct is initialised with two zero long arguments.
                 result = Module1.SensorData_Construct(nativePointer, ((long)(0)), ((long)(0)));
@@ -109,7 +109,7 @@ public sealed partial class SensorDataHandle : IDisposable
             }
             else
             {
-                result = ((SensorData*)(0));
+                result = null;
                 constructed = true;
             }
         }
@@ -118,10 +118,10 @@ public sealed partial class SensorDataHandle : IDisposable
             // This is reached only when SensorData_Construct throws, and it returns the raw 72-byte block.
             if ((constructed == false))
             {
-                Module1.FreeBlockSized(((void*)(nativePointer)), 72UL);
+                Module1.FreeBlockSized(nativePointer, 72UL);
             }
         }
 
-        this.nativePointer = ((SensorData*)(result));
+        this.nativePointer = result;
     }
 }
