@@ -51,7 +51,7 @@ namespace GARSALIA.Fitting.Geometry
         public BoundingBox GetBoundingBoxInWorld()
         {
             var boxInNominal = GetBoundingBoxInNominal();
-            if ((object)boxInNominal == null) { return null; }
+            if (boxInNominal == null) { return null; }
             boxInNominal.Grow(new NFreeVector(ExtractionTolerance, ExtractionTolerance, ExtractionTolerance));
             // Maps the nominal-frame box into world with the frame's scaling transform, so it can
             // prefilter raw world points.
@@ -184,7 +184,7 @@ namespace GARSALIA.Fitting.Geometry
             foreach (var nPoint in data.GetLimitedSubset(maxPts))
             {
                 var point = nPoint.ToNVector();
-                if ((object)projectionPlane != null)
+                if (projectionPlane != null)
                 {
                     point = projectionPlane.ProjectPointToPlane(point);
                 }

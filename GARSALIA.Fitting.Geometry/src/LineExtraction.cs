@@ -39,7 +39,7 @@ namespace GARSALIA.Fitting.Geometry
             var ptsInCyl = GeometryExtraction.FilterToCylinder(this.pointsInNominalGeom, 0, this.ExtractionTolerance);
 
             GARSALIA.Geometry.Plane projectionPlane = null;
-            if ((object)this.projectionPlaneInWorld != null)
+            if (this.projectionPlaneInWorld != null)
             {
                 // The world plane is re-expressed in the nominal frame, since the fit points are
                 // in that frame.
