@@ -654,8 +654,8 @@ namespace GARSALIA.Meshing.Reshaper
         /// </summary>
         public void ApplyMeshSettings(MeshCreationGridSettings newSettings)
         {
-            MeshCreationGridSettings.CompareOutcomes flag = GridMeshOpts.SettingsCompare(newSettings);
-            switch (flag)
+            MeshCreationGridSettings.CompareOutcomes outcome = GridMeshOpts.SettingsCompare(newSettings);
+            switch (outcome)
             {
                 case MeshCreationGridSettings.CompareOutcomes.needsStripeFiltering:
                     ResetGridOutput();
