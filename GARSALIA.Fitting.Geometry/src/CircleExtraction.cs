@@ -435,8 +435,7 @@ namespace GARSALIA.Fitting.Geometry
                 double radialMin, double radialMax)
         {
             var plnFiltered = GeometryExtraction.FilterToPlaneByTolerance(ptsInCirle, 0, planarTol);
-            var circFiltered = GeometryExtraction.FilterToCylinder(plnFiltered, radialMin, radialMax);
-            return circFiltered;
+            return GeometryExtraction.FilterToCylinder(plnFiltered, radialMin, radialMax);
         }
 
         public static List<NPoint> FilterToCircleCylinder(List<NPoint> ptsInCircle, double radius,

@@ -180,8 +180,7 @@ namespace GARSALIA.Fitting.Geometry
             // The name says "differs" but the comparison is equality: true when the override has a
             // value and matches MeasuredOutside; a null override never equals a bool, so it yields
             // false.
-            var override_differs_from_measured = (Inward_Pos_Norm_Overide == measured_outside);
-            return override_differs_from_measured;
+            return (Inward_Pos_Norm_Overide == measured_outside);
         }
 
 
@@ -915,8 +914,7 @@ namespace GARSALIA.Fitting.Geometry
                 return probingDir;
             }
 
-            var approachDir = GetFirstApproachDirection();
-            return approachDir;
+            return GetFirstApproachDirection();
         }
 
         /// <summary>

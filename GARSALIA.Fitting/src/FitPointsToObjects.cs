@@ -55,8 +55,7 @@ namespace GARSALIA.Fitting
     public bool RunFit(CancellationTokenSource cancelTokenIn = null)
     {
       var ss = new SystemSolver(this);
-      var success = ss.Solve(cancelTokenIn);
-      return success;
+      return ss.Solve(cancelTokenIn);
     }
 
     /// <summary>

@@ -39,8 +39,7 @@ namespace GARSALIA.GDT
       public override string ToString()
       {
          string format = GDTBase.DoubleFormatString;
-         string retStr = base.ToString() + ", Tolerance: " + Tolerance.ToString(format);
-         return retStr;
+         return base.ToString() + ", Tolerance: " + Tolerance.ToString(format);
       }
 
       /// <summary>

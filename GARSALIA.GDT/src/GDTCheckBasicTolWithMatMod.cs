@@ -34,8 +34,7 @@ namespace GARSALIA.GDT
       public override string ToString()
       {
          // The enum name is written, not its numeric value.
-         string retStr = base.ToString() + string.Format(", Mod: {0}", Mod);
-         return retStr;
+         return base.ToString() + string.Format(", Mod: {0}", Mod);
       }
 
 

@@ -33,8 +33,7 @@ namespace GARSALIA.GDT
 
       public override string ToString()
       {
-         string retStr = base.ToString() + ", CrossSectionCriteria: " + (CrossSectionCriteria?.ToString() ?? "null");
-         return retStr;
+         return base.ToString() + ", CrossSectionCriteria: " + (CrossSectionCriteria?.ToString() ?? "null");
       }
 
       /// <summary>

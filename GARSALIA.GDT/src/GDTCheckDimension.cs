@@ -35,8 +35,7 @@ namespace GARSALIA.GDT
 
       public override string ToString()
       {
-         string retStr = base.ToString() + ", Tolerance: " + Tolerance?.ToString();
-         return retStr;
+         return base.ToString() + ", Tolerance: " + Tolerance?.ToString();
       }
 
       public override void Dump(string indent, LogMethod logger)

@@ -281,8 +281,7 @@ namespace GARSALIA.Meshing.Reshaper
             cadTessellation.MaxTriangleEdgeLength = maxEdgeLength;
             NTransform xf;
             // The transform from tessellation is ignored; the mesh is returned as created.
-            var polyMesh = cadModel.CreateMeshFromCADTessellation(units, cadTessellation, true, IntPtr.Zero, out xf, cancelToken);
-            return polyMesh;
+            return cadModel.CreateMeshFromCADTessellation(units, cadTessellation, true, IntPtr.Zero, out xf, cancelToken);
         }
 
         public List<PointAndNormal> ProjectPointsToMesh(NMesh refMes, IList<NVector> points)

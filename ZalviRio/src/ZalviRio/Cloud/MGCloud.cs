@@ -28,8 +28,7 @@ public partial class MGCloud : MGComp, IMGCloud
 
 	public virtual unsafe float GetMeanDistance()
 	{
-		float result = Module1.CloudGetMeanDistance(getGCloud());
-		return result;
+		return Module1.CloudGetMeanDistance(getGCloud());
 	}
 
 	public virtual unsafe double GetMaxDimension()
@@ -44,14 +43,12 @@ public partial class MGCloud : MGComp, IMGCloud
 
 	public virtual unsafe float GetValMin()
 	{
-		float result = Module1.CloudGetValMin(getGCloud());
-		return result;
+		return Module1.CloudGetValMin(getGCloud());
 	}
 
 	public virtual unsafe float GetValMax()
 	{
-		float result = Module1.CloudGetValMax(getGCloud());
-		return result;
+		return Module1.CloudGetValMax(getGCloud());
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

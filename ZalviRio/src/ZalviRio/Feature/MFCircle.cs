@@ -33,8 +33,7 @@ namespace ZalviRio.Feature
     public virtual unsafe double GetCircumference()
     {
       // Computed natively from the current circle data.
-      var ret = global::Module1.FCircle_GetCircumference(this.getFCircle());
-      return ret;
+      return global::Module1.FCircle_GetCircumference(this.getFCircle());
     }
 
     /// <summary>
@@ -72,8 +71,7 @@ namespace ZalviRio.Feature
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        var ret = this.m_FCircle.IsDisposed();
-        return ret;
+        return this.m_FCircle.IsDisposed();
       }
     }
 

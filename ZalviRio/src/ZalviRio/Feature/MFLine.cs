@@ -66,8 +66,7 @@ namespace ZalviRio.Feature
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        var ret = this.m_FLine.IsDisposed();
-        return ret;
+        return this.m_FLine.IsDisposed();
       }
     }
 

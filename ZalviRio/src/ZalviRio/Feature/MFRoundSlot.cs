@@ -53,8 +53,7 @@ namespace ZalviRio.Feature
         pBest = null;
       }
       // The int status comes straight from native code and is not interpreted here.
-      var ret = global::Module1.FRoundSlot_InitBest(this.getFRoundSlot(), pCloud, iMethod, pWorst, pBest);
-      return ret;
+      return global::Module1.FRoundSlot_InitBest(this.getFRoundSlot(), pCloud, iMethod, pWorst, pBest);
     }
 
     /// <summary>
@@ -92,8 +91,7 @@ namespace ZalviRio.Feature
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        var ret = this.m_FRoundSlot.IsDisposed();
-        return ret;
+        return this.m_FRoundSlot.IsDisposed();
       }
     }
 

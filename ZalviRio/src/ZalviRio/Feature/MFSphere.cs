@@ -55,8 +55,7 @@ namespace ZalviRio.Feature
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        var ret = this.m_FSphere.IsDisposed();
-        return ret;
+        return this.m_FSphere.IsDisposed();
       }
     }
 

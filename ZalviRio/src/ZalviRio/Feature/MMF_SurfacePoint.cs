@@ -28,8 +28,7 @@ namespace ZalviRio.Feature
       // The nominal feature is passed by raw pointer, so it must be live for the call. The int
       // result comes straight from native code.
       var pNominal = (FSurfacePoint*)iNominalFeature.get();
-      var ret = global::Module1.MF_SurfacePoint_SetNominal(this.getMF_SurfacePoint(), pNominal);
-      return ret;
+      return global::Module1.MF_SurfacePoint_SetNominal(this.getMF_SurfacePoint(), pNominal);
     }
 
     /// <summary>
@@ -161,8 +160,7 @@ namespace ZalviRio.Feature
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        var ret = this.m_MF_SurfacePoint.IsDisposed();
-        return ret;
+        return this.m_MF_SurfacePoint.IsDisposed();
       }
     }
 

@@ -29,8 +29,7 @@ namespace ZalviRio.Math
       var pOther = (Matrix3x4*)MatrixToCompare.get();
       // The comparison itself happens in native code; this wrapper only passes the two pointers
       // through.
-      var ret = global::Module1.Matrix34IsEqual(this.getMatrix3x4(), pOther);
-      return ret;
+      return global::Module1.Matrix34IsEqual(this.getMatrix3x4(), pOther);
     }
 
     /// <summary>
@@ -44,8 +43,7 @@ namespace ZalviRio.Math
       var pOther = (Matrix3x4*)MatrixToCompare.get();
       // IsNotEqual calls its own native routine instead of negating IsEqual, so the two results
       // are only complementary if the native side keeps them so.
-      var ret = global::Module1.Matrix34IsNotEqual(this.getMatrix3x4(), pOther);
-      return ret;
+      return global::Module1.Matrix34IsNotEqual(this.getMatrix3x4(), pOther);
     }
 
     /// <summary>
@@ -65,8 +63,7 @@ namespace ZalviRio.Math
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual unsafe bool IsIdentity()
     {
-      var ret = global::Module1.Matrix34IsIdentity(this.getMatrix3x4());
-      return ret;
+      return global::Module1.Matrix34IsIdentity(this.getMatrix3x4());
     }
 
     /// <summary>
@@ -79,8 +76,7 @@ namespace ZalviRio.Math
     {
       // The result reflects the native data only; a disposed or released wrapper is reported by
       // IsDisposed, not here.
-      var ret = global::Module1.Matrix34IsNull(this.getMatrix3x4());
-      return ret;
+      return global::Module1.Matrix34IsNull(this.getMatrix3x4());
     }
 
     /// <summary>
@@ -141,8 +137,7 @@ namespace ZalviRio.Math
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        var ret = this.m_Matrix3x4.IsDisposed();
-        return ret;
+        return this.m_Matrix3x4.IsDisposed();
       }
     }
 
