@@ -22,7 +22,7 @@ public sealed partial class CFSurfacePoint : IDisposable
     }
 
     /// <summary>
-    /// The flag is set before cky runs, so a second Dispose call never frees the native object
+    /// The flag is set before DestroyNative runs, so a second Dispose call never frees the native object
     /// twice.
     /// </summary>
     private void DisposeOnce()
@@ -30,7 +30,7 @@ public sealed partial class CFSurfacePoint : IDisposable
         if (!isDisposed)
         {
             isDisposed = true;
-            cky();
+            DestroyNative();
         }
     }
 
@@ -70,14 +70,14 @@ public sealed partial class CFSurfacePoint : IDisposable
     [HandleProcessCorruptedStateExceptionsAttribute()]
     protected void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
     {
-        // Only the disposing path is guarded by isDisposed; the finalizer path calls cky directly.
+        // Only the disposing path is guarded by isDisposed; the finalizer path calls DestroyNative directly.
         if (disposing)
         {
             DisposeOnce();
         }
         else
                 {
-                    cky();
+                    DestroyNative();
                 }
     }
     

@@ -22,13 +22,13 @@ public sealed partial class CircleHandle : IDisposable
     this.nativePointer = null;
   }
 
-  private void Dispose2()
+  private void DisposeOnce()
   {
     // Makes sure an explicit Dispose frees the native circle only once.
     if (!this.isDisposed)
     {
       this.isDisposed = true;
-      this.Finalize2();
+      this.DestroyNative();
     }
   }
 
@@ -72,12 +72,12 @@ public sealed partial class CircleHandle : IDisposable
   {
     if (disposing)
     {
-      Dispose2();
+      DisposeOnce();
     }
     else
     {
       // The finalizer path frees without checking the flag.
-      Finalize2();
+      DestroyNative();
     }
   }
 

@@ -26,7 +26,7 @@ public sealed partial class CloudHandle : IDisposable
 		if (!isDisposed)
 		{
 			isDisposed = true;
-			cji();
+			DestroyNative();
 		}
 	}
 
@@ -58,7 +58,7 @@ public sealed partial class CloudHandle : IDisposable
 			Destroy();
 			return;
 		}
-		cji();
+		DestroyNative();
 	}
 
 	public void Dispose()

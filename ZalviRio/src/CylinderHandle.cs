@@ -22,13 +22,13 @@ public sealed partial class CylinderHandle : IDisposable
     this.nativePointer = null;
   }
 
-  private void Dispose2()
+  private void DisposeOnce()
   {
     // The flag makes an explicit Dispose free the cylinder only once.
     if (!this.isDisposed)
     {
       this.isDisposed = true;
-      this.Finalize2();
+      this.DestroyNative();
     }
   }
 
@@ -72,12 +72,12 @@ public sealed partial class CylinderHandle : IDisposable
   {
     if (disposing)
     {
-      Dispose2();
+      DisposeOnce();
     }
     else
     {
       // The finalizer path frees without checking the flag.
-      Finalize2();
+      DestroyNative();
     }
   }
 

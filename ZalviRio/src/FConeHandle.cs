@@ -21,14 +21,14 @@ public sealed partial class FConeHandle : IDisposable
     }
 
     /// <summary>
-    /// isDisposed is set before clb runs, so repeated Dispose calls free the native cone only once.
+    /// isDisposed is set before DestroyNative runs, so repeated Dispose calls free the native cone only once.
     /// </summary>
     private void DisposeOnce()
     {
         if (!isDisposed)
         {
             isDisposed = true;
-            clb();
+            DestroyNative();
         }
     }
 
@@ -67,14 +67,14 @@ public sealed partial class FConeHandle : IDisposable
     [HandleProcessCorruptedStateExceptionsAttribute()]
     protected void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
     {
-        // The finalizer branch calls clb without checking isDisposed.
+        // The finalizer branch calls DestroyNative without checking isDisposed.
         if (disposing)
         {
             DisposeOnce();
         }
         else
                 {
-                    clb();
+                    DestroyNative();
                 }
     }
     

@@ -33,7 +33,7 @@ public sealed partial class GridTableHandle : IDisposable
 		if (!isDisposed)
 		{
 			isDisposed = true;
-			cjf();
+			DestroyNative();
 		}
 	}
 
@@ -69,7 +69,7 @@ public sealed partial class GridTableHandle : IDisposable
 			return;
 		}
 		// On finalization the native destroy runs without checking the flag.
-		cjf();
+		DestroyNative();
 	}
 
 	public void Dispose()

@@ -3,7 +3,7 @@
 
 public sealed partial class CFSurfacePoint
 {
-    private unsafe void cky()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -12,7 +12,7 @@ public sealed partial class CFSurfacePoint
 
 public sealed partial class CircleHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -30,7 +30,7 @@ public sealed partial class ConeHandle
 
 public sealed partial class CylinderHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -57,7 +57,7 @@ public sealed partial class ExtendedSurfacePointHandle
 
 public sealed partial class FConeHandle
 {
-    private unsafe void clb()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -66,7 +66,7 @@ public sealed partial class FConeHandle
 
 public sealed partial class CloudHandle
 {
-    private unsafe void cji()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -75,7 +75,7 @@ public sealed partial class CloudHandle
 
 public sealed partial class GridTableHandle
 {
-    private unsafe void cjf()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -84,7 +84,7 @@ public sealed partial class GridTableHandle
 
 public sealed partial class LineHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -93,7 +93,7 @@ public sealed partial class LineHandle
 
 public sealed partial class MFCircleHandle
 {
-    private unsafe void cpi()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -120,7 +120,7 @@ public sealed partial class NativePolyhedronHandle
 
 public sealed partial class RegularPolygonHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -138,7 +138,7 @@ public sealed partial class RegularPolygonHandle2
 
 public sealed partial class RoundSlotHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -156,7 +156,7 @@ public sealed partial class RoundSlotHandle2
 
 public sealed partial class SensorDataHandle
 {
-    private unsafe void cle()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -165,7 +165,7 @@ public sealed partial class SensorDataHandle
 
 public sealed partial class SphereHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -183,7 +183,7 @@ public sealed partial class SphereHandle2
 
 public sealed partial class SquareSlotHandle
 {
-    private unsafe void Finalize2()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;
@@ -192,7 +192,7 @@ public sealed partial class SquareSlotHandle
 
 public sealed partial class StripeDataHandle
 {
-    private unsafe void clh()
+    private unsafe void DestroyNative()
     {
         Module1.DestroyObject(nativePointer);
         nativePointer = null;

@@ -56,14 +56,14 @@ public sealed partial class MFCircleHandle : IDisposable
     }
 
     /// <summary>
-    /// The flag is set before cpi runs, so the native circle is freed at most once through Dispose.
+    /// The flag is set before DestroyNative runs, so the native circle is freed at most once through Dispose.
     /// </summary>
     private void DisposeOnce()
     {
         if (!isDisposed)
         {
             isDisposed = true;
-            cpi();
+            DestroyNative();
         }
     }
 
@@ -102,14 +102,14 @@ public sealed partial class MFCircleHandle : IDisposable
     [HandleProcessCorruptedStateExceptionsAttribute()]
     protected void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
     {
-        // The finalizer branch calls cpi directly, without checking isDisposed.
+        // The finalizer branch calls DestroyNative directly, without checking isDisposed.
         if (disposing)
         {
             DisposeOnce();
         }
         else
                 {
-                    cpi();
+                    DestroyNative();
                 }
     }
     

@@ -22,13 +22,13 @@ public sealed partial class RoundSlotHandle : IDisposable
     this.nativePointer = null;
   }
 
-  private void Dispose2()
+  private void DisposeOnce()
   {
     // Makes an explicit Dispose free the slot only once.
     if (!this.isDisposed)
     {
       this.isDisposed = true;
-      this.Finalize2();
+      this.DestroyNative();
     }
   }
 
@@ -71,12 +71,12 @@ public sealed partial class RoundSlotHandle : IDisposable
   {
     if (disposing)
     {
-      Dispose2();
+      DisposeOnce();
     }
     else
     {
       // The finalizer path frees without checking the flag.
-      Finalize2();
+      DestroyNative();
     }
   }
 

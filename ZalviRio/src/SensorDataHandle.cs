@@ -18,14 +18,14 @@ public sealed partial class SensorDataHandle : IDisposable
     }
 
     /// <summary>
-    /// The flag is set before cle runs, so the native data is freed at most once through Dispose.
+    /// The flag is set before DestroyNative runs, so the native data is freed at most once through Dispose.
     /// </summary>
     private void DisposeOnce()
     {
         if (!isDisposed)
         {
             isDisposed = true;
-            cle();
+            DestroyNative();
         }
     }
 
@@ -64,14 +64,14 @@ public sealed partial class SensorDataHandle : IDisposable
     [HandleProcessCorruptedStateExceptionsAttribute()]
     protected void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
     {
-        // On the finalizer path cle is called without the isDisposed guard.
+        // On the finalizer path DestroyNative is called without the isDisposed guard.
         if (disposing)
         {
             DisposeOnce();
         }
         else
                 {
-                    cle();
+                    DestroyNative();
                 }
     }
     

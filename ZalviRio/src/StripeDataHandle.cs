@@ -21,14 +21,14 @@ public sealed partial class StripeDataHandle : IDisposable
     }
 
     /// <summary>
-    /// The flag is set before clh runs, so the native stripe is freed only once through Dispose.
+    /// The flag is set before DestroyNative runs, so the native stripe is freed only once through Dispose.
     /// </summary>
     private void DisposeOnce()
     {
         if (!isDisposed)
         {
             isDisposed = true;
-            clh();
+            DestroyNative();
         }
     }
 
@@ -68,14 +68,14 @@ public sealed partial class StripeDataHandle : IDisposable
     [HandleProcessCorruptedStateExceptionsAttribute()]
     protected void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
     {
-        // The finalizer branch calls clh without checking isDisposed.
+        // The finalizer branch calls DestroyNative without checking isDisposed.
         if (disposing)
         {
             DisposeOnce();
         }
         else
                 {
-                    clh();
+                    DestroyNative();
                 }
     }
     

@@ -24,17 +24,17 @@ public sealed class SurfacePointHandle : IDisposable
     this.nativePointer = null;
   }
 
-  private void Dispose2()
+  private void DisposeOnce()
   {
     // The flag makes an explicit Dispose free the native object at most once.
     if (!this.isDisposed)
     {
       this.isDisposed = true;
-      this.Finalize2();
+      this.DestroyNative();
     }
   }
 
-  private unsafe void Finalize2()
+  private unsafe void DestroyNative()
   {
     // Frees the object without checking the flag or the pointer, so whatever calls this must rule
     // out a second free.
@@ -83,12 +83,12 @@ public sealed class SurfacePointHandle : IDisposable
   {
     if (disposing)
     {
-      Dispose2();
+      DisposeOnce();
     }
     else
     {
       // On the finalizer path the isDisposed flag is not checked before freeing.
-      Finalize2();
+      DestroyNative();
     }
   }
 
