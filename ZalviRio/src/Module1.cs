@@ -41,7 +41,7 @@ internal unsafe partial class Module1
 	[System.Security.SecurityCritical]
 	[System.Diagnostics.DebuggerStepThrough]
 	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-	internal static void DecrementAndFinalize(d.LanguageSupport* languageSupport, Exception innerException)
+	internal static void DecrementAndFinalize(CrtImplementationDetails.LanguageSupport* languageSupport, Exception innerException)
 	{
 		try
 		{
@@ -67,16 +67,16 @@ internal unsafe partial class Module1
 	}
 
 	[System.Security.SecurityCritical]
-	internal static d.LanguageSupport* AllocHandle(d.LanguageSupport* languageSupport)
+	internal static CrtImplementationDetails.LanguageSupport* AllocHandle(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		AllocHandleValue((nq*)languageSupport);
+		AllocHandleValue((GCHandleSlot*)languageSupport);
 		return languageSupport;
 	}
 
 	[System.Security.SecurityCritical]
-	internal static void FreeHandle(d.LanguageSupport* languageSupport)
+	internal static void FreeHandle(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		FreeHandleValue((nq*)languageSupport);
+		FreeHandleValue((GCHandleSlot*)languageSupport);
 	}
 
 	/// <summary>
@@ -86,7 +86,7 @@ internal unsafe partial class Module1
 	[System.Security.SecurityCritical]
 	[System.Diagnostics.DebuggerStepThrough]
 	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-	internal static void LoadModuleWithFailureMessage(d.LanguageSupport* languageSupport)
+	internal static void LoadModuleWithFailureMessage(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
 		bool counted = false;
 		System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
@@ -94,7 +94,7 @@ internal unsafe partial class Module1
 		{
 			// The failure text is stored before any work so the catch blocks can always read a
 			// message from the handle.
-			SetHandleString((nq*)languageSupport, "The C++ module failed to load.\n");
+			SetHandleString((GCHandleSlot*)languageSupport, "The C++ module failed to load.\n");
 			System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 			// The increment sits in a finally inside a constrained region so it cannot be cut off
 			// halfway by a thread abort, keeping counted in step with the real count.
@@ -116,7 +116,7 @@ internal unsafe partial class Module1
 			{
 				DecrementAndFinalize(languageSupport, ex);
 			}
-			ThrowModuleLoadErrorWithInner(GetHandleString((nq*)languageSupport), ex);
+			ThrowModuleLoadErrorWithInner(GetHandleString((GCHandleSlot*)languageSupport), ex);
 		}
 		catch
 		{
@@ -124,7 +124,7 @@ internal unsafe partial class Module1
 			{
 				DecrementAndFinalize(languageSupport, null);
 			}
-			ThrowModuleLoadErrorWithInner(GetHandleString((nq*)languageSupport), null);
+			ThrowModuleLoadErrorWithInner(GetHandleString((GCHandleSlot*)languageSupport), null);
 		}
 	}
 
@@ -133,7 +133,7 @@ internal unsafe partial class Module1
 	/// fails.
 	/// </summary>
 	[System.Security.SecuritySafeCritical]
-	internal static string GetHandleString(nq* handleSlot)
+	internal static string GetHandleString(GCHandleSlot* handleSlot)
 	{
 		nint handlePtr = new System.IntPtr(*(long*)handleSlot);
 		System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePtr;
@@ -142,7 +142,7 @@ internal unsafe partial class Module1
 
 	[System.Diagnostics.DebuggerStepThrough]
 	[System.Security.SecurityCritical]
-	internal static nq* SetHandleString(nq* handleSlot, string text)
+	internal static GCHandleSlot* SetHandleString(GCHandleSlot* handleSlot, string text)
 	{
 		nint handlePtr = new System.IntPtr(*(long*)handleSlot);
 		System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePtr;
@@ -155,7 +155,7 @@ internal unsafe partial class Module1
 	/// </summary>
 	[System.Security.SecurityCritical]
 	[System.Diagnostics.DebuggerStepThrough]
-	internal static void FreeHandleValue(nq* handleSlot)
+	internal static void FreeHandleValue(GCHandleSlot* handleSlot)
 	{
 		nint handlePtr = new System.IntPtr(*(long*)handleSlot);
 		System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePtr;
@@ -165,7 +165,7 @@ internal unsafe partial class Module1
 
 	[System.Diagnostics.DebuggerStepThrough]
 	[System.Security.SecuritySafeCritical]
-	internal static nq* AllocHandleValue(nq* handleSlot)
+	internal static GCHandleSlot* AllocHandleValue(GCHandleSlot* handleSlot)
 	{
 		// Allocates an empty handle whose target is filled in later by SetHandleString.
 		System.IntPtr intPtr = (nint)System.Runtime.InteropServices.GCHandle.Alloc(null);
@@ -341,7 +341,7 @@ internal unsafe partial class Module1
 	[System.Diagnostics.DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(d.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	/// <summary>

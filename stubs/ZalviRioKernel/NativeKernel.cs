@@ -118,7 +118,7 @@ internal unsafe partial class Module1
     internal static ulong __exit_list_size_m;
     private static object moduleLockObject;
 
-    internal static void InitializeLanguageSupport(d.LanguageSupport* languageSupport) { }
+    internal static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* languageSupport) { }
     internal static void RunFinalCleanup() { }
     internal static void RunAppExitCallback() { }
     internal static void SetLockObject(object value) { moduleLockObject = value; }

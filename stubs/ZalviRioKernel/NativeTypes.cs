@@ -134,7 +134,7 @@ namespace rsh.Collection.details
     public struct ExtentHolder { }
 }
 
-namespace d
+namespace CrtImplementationDetails
 {
     public struct LanguageSupport { }
 
@@ -142,7 +142,7 @@ namespace d
     internal sealed class ThisModule { }
 }
 
-public struct nq { }
+public struct GCHandleSlot { }
 
 public struct type_info { }
 
