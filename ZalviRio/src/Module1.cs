@@ -47,7 +47,7 @@ internal unsafe partial class Module1
 		{
 			// The decrement and the zero test happen as one interlocked step, so only one caller
 			// ever sees itself as the last.
-			bool isLast = (byte)((System.Threading.Interlocked.Decrement(ref ModuleLoadCount) == 0) ? 1 : 0) != 0;
+			bool isLast = System.Threading.Interlocked.Decrement(ref ModuleLoadCount) == 0;
 			// The callback runs for every caller, not just the last, so it must tolerate being
 			// called more than once.
 			RunAppExitCallback();
@@ -207,7 +207,7 @@ internal unsafe partial class Module1
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	internal static bool IsLockInitialized()
 	{
-		return (byte)((GetLockObject() != null) ? 1 : 0) != 0;
+		return GetLockObject() != null;
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
