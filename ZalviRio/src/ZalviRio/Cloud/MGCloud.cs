@@ -231,7 +231,7 @@ public partial class MGCloud : MGComp, IMGCloud
 				}
 				finally
 				{
-					((IDisposable)m_GCloud).Dispose();
+					m_GCloud.Dispose();
 				}
 			}
 		}

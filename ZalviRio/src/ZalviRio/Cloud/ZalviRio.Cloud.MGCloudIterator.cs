@@ -147,7 +147,7 @@ namespace ZalviRio.Cloud
             // finalizer takes care of it.
             if (disposing)
             {
-                ((IDisposable)m_NativeIterator).Dispose();
+                m_NativeIterator.Dispose();
             }
         }
 

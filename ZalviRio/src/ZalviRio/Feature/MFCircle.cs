@@ -110,7 +110,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_FCircle).Dispose();
+            this.m_FCircle.Dispose();
           }
         }
       }

@@ -94,7 +94,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_FCylinder).Dispose();
+            this.m_FCylinder.Dispose();
           }
         }
       }

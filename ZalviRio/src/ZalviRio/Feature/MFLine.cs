@@ -105,7 +105,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_FLine).Dispose();
+            this.m_FLine.Dispose();
           }
         }
       }

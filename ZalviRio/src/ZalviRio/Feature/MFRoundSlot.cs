@@ -130,7 +130,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_FRoundSlot).Dispose();
+            this.m_FRoundSlot.Dispose();
           }
         }
       }

@@ -94,7 +94,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_FSphere).Dispose();
+            this.m_FSphere.Dispose();
           }
         }
       }

@@ -94,7 +94,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_FSquareSlot).Dispose();
+            this.m_FSquareSlot.Dispose();
           }
         }
       }

@@ -71,7 +71,7 @@ public partial class MMF_Circle : MMFeature, IMMF_Circle {
         base.Dispose(true);
       }
       finally {
-        ((IDisposable)m_MF_Circle).Dispose();
+        m_MF_Circle.Dispose();
       }
       return ;
     }

@@ -65,7 +65,7 @@ public partial class MMF_Cone : MMFeature, IMMF_Cone {
         base.Dispose(true);
       }
       finally {
-        ((IDisposable)m_MF_Cone).Dispose();
+        m_MF_Cone.Dispose();
       }
       return ;
     }

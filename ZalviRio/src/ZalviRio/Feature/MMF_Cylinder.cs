@@ -67,7 +67,7 @@ public partial class MMF_Cylinder : MMFeature, IMMF_Cylinder {
         base.Dispose(true);
       }
       finally {
-        ((IDisposable)m_MF_Cylinder).Dispose();
+        m_MF_Cylinder.Dispose();
       }
       return ;
     }

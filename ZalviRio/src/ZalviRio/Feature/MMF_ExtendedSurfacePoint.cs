@@ -29,7 +29,7 @@ public partial class MMF_ExtendedSurfacePoint : MMFeature, IMMF_ExtendedSurfaceP
         base.Dispose(true);
       }
       finally {
-        ((IDisposable)m_MF_ExtendedSurfacePoint).Dispose();
+        m_MF_ExtendedSurfacePoint.Dispose();
       }
       return ;
     }

@@ -58,7 +58,7 @@ public partial class MMF_RegularPolygon : MMFeature, IMMF_RegularPolygon {
         base.Dispose(true);
       }
       finally {
-        ((IDisposable)m_MF_RegularPolygon).Dispose();
+        m_MF_RegularPolygon.Dispose();
       }
       return ;
     }

@@ -65,7 +65,7 @@ public partial class MMF_RoundSlot : MMFeature, IMMF_RoundSlot {
         base.Dispose(true);
       }
       finally {
-        ((IDisposable)m_MF_RoundSlot).Dispose();
+        m_MF_RoundSlot.Dispose();
       }
       return ;
     }

@@ -199,7 +199,7 @@ namespace ZalviRio.Feature
           }
           finally
           {
-            ((System.IDisposable)this.m_MF_SurfacePoint).Dispose();
+            this.m_MF_SurfacePoint.Dispose();
           }
         }
       }

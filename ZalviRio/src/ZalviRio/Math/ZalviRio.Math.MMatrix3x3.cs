@@ -237,7 +237,7 @@ namespace ZalviRio.Math
             // other path.
             if (disposing)
             {
-                ((IDisposable)m_Matrix3x3).Dispose();
+                m_Matrix3x3.Dispose();
             }
         }
 

@@ -521,7 +521,7 @@ namespace ZalviRio.Mesh
                 }
                 finally
                 {
-                    ((IDisposable)m_GPolyhedron).Dispose();
+                    m_GPolyhedron.Dispose();
                 }
             }
             else

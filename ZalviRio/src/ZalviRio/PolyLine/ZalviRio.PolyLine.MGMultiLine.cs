@@ -425,7 +425,7 @@ namespace ZalviRio.PolyLine
                 }
                 finally
                 {
-                    ((IDisposable)m_GMultiLine).Dispose();
+                    m_GMultiLine.Dispose();
                 }
             }
             else

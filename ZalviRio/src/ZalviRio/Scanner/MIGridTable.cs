@@ -62,7 +62,7 @@ public partial class MIGridTable : IMIGridTable
 			}
 			finally
 			{
-				((IDisposable)m_IGridTable).Dispose();
+				m_IGridTable.Dispose();
 			}
 		}
 	}
