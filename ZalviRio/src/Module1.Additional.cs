@@ -267,17 +267,17 @@ internal partial class Module1
         MemoryFree(ipAddress);
     }
 
-    internal static unsafe long FtValue(rsh.Collection.FloatSpan* span)
+    internal static unsafe long FloatSpanValue(rsh.Collection.FloatSpan* span)
     {
         return *(long*)span;
     }
 
-    internal static unsafe long FpValue(rsh.Collection.PointSpan* span)
+    internal static unsafe long PointSpanValue(rsh.Collection.PointSpan* span)
     {
         return *(long*)span;
     }
 
-    internal static unsafe long FrValue(rsh.Collection.PointView* view)
+    internal static unsafe long PointViewValue(rsh.Collection.PointView* view)
     {
         return *(long*)view;
     }
@@ -329,7 +329,7 @@ internal partial class Module1
         return *(long*)holder;
     }
 
-    internal static unsafe rsh.Collection.PointSpan* FillPointRangeAlt(rsh.Collection.PointSpan* span, ZalviRio.Point.GPointDouble* ptr, long count)
+    internal static unsafe rsh.Collection.PointSpan* FillPointSpanRange(rsh.Collection.PointSpan* span, ZalviRio.Point.GPointDouble* ptr, long count)
     {
         FillPointSpanStorage((rsh.Collection.PointSpan.Storage*)span, ptr, count);
         return span;
