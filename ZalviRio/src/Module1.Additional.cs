@@ -86,7 +86,7 @@ internal partial class Module1
         return table;
     }
 
-    internal static unsafe ZalviRio.Collection.MultiLineTableBase* TableAsDs(ZalviRio.Collection.MultiLineTable* table)
+    internal static unsafe ZalviRio.Collection.MultiLineTableBase* AsMultiLineTable(ZalviRio.Collection.MultiLineTable* table)
     {
         return (ZalviRio.Collection.MultiLineTableBase*)table;
     }
@@ -209,12 +209,12 @@ internal partial class Module1
         return (ZalviRio.Math.GVector3*)matrix;
     }
 
-    internal static unsafe ZalviRio.Math.Matrix3x3* Matrix4x4AsMatrix3x3(ZalviRio.Math.Matrix3x4* matrix)
+    internal static unsafe ZalviRio.Math.Matrix3x3* Matrix3x4AsMatrix3x3(ZalviRio.Math.Matrix3x4* matrix)
     {
         return (ZalviRio.Math.Matrix3x3*)matrix;
     }
 
-    internal static unsafe void ResetMatrixTable(ZalviRio.Collection.CompTable* table)
+    internal static unsafe void ResetCompTable(ZalviRio.Collection.CompTable* table)
     {
         ClearSimpleTable((ZalviRio.Collection.TableSimple*)table);
     }
