@@ -72,7 +72,7 @@ public sealed class GridOptionsHandle : IDisposable
     /// </summary>
     private unsafe void DeleteNative()
     {
-        Module1.delete(((void*)(this.nativePointer)), 48UL);
+        Module1.delete(this.nativePointer, 48UL);
         this.nativePointer = ((GridOptions*)0);
     }
 

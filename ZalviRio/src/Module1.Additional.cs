@@ -17,7 +17,7 @@ internal partial class Module1
 
     internal static unsafe void AddLineToTable(ZalviRio.Collection.MultiLineTable* table, ZalviRio.PolyLine.GMultiLine* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.MultiLineTable* ReserveTableSlots(ZalviRio.Collection.MultiLineTable* table, uint Size)
@@ -77,7 +77,7 @@ internal partial class Module1
 
     internal static unsafe void AddCloudToTable(ZalviRio.Collection.CloudTable* table, ZalviRio.Cloud.GCloud* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.CloudTable* ReserveCloudSlots(ZalviRio.Collection.CloudTable* table, uint Size)
@@ -93,7 +93,7 @@ internal partial class Module1
 
     internal static unsafe void AddPointToTable(ZalviRio.Collection.PointTable* table, ZalviRio.Point.GPointDouble* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.PointTable* ReservePointSlots(ZalviRio.Collection.PointTable* table, uint Size)
@@ -125,7 +125,7 @@ internal partial class Module1
 
     internal static unsafe void AddPolyhedronToTable(ZalviRio.Collection.PolyhedronTable* table, ZalviRio.Mesh.GPolyhedron* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.PolyhedronTable* ReservePolyhedronSlots(ZalviRio.Collection.PolyhedronTable* table, uint Size)
@@ -151,7 +151,7 @@ internal partial class Module1
 
     internal static unsafe void AddUintToTable(ZalviRio.Collection.UintTable* table, uint* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.UintTable* ReserveUintSlots(ZalviRio.Collection.UintTable* table, uint Size)
@@ -167,12 +167,12 @@ internal partial class Module1
 
     internal static unsafe void BuildMeshFromFloats(ZalviRio.Mesh.GPolyhedron* mesh, float* VertexTable, float* NormalTable, uint* IndexTable, float* GradientTable, ZalviRio.General.Thermometer* TheThermo)
     {
-        BuildMesh(mesh, (void*)VertexTable, 0, (void*)NormalTable, 0, (void*)IndexTable, 1, GradientTable, TheThermo);
+        BuildMesh(mesh, VertexTable, 0, NormalTable, 0, IndexTable, 1, GradientTable, TheThermo);
     }
 
     internal static unsafe void BuildMeshFromDoubles(ZalviRio.Mesh.GPolyhedron* mesh, double* VertexTable, float* NormalTable, uint* IndexTable, float* GradientTable, ZalviRio.General.Thermometer* TheThermo)
     {
-        BuildMesh(mesh, (void*)VertexTable, 1, (void*)NormalTable, 0, (void*)IndexTable, 1, GradientTable, TheThermo);
+        BuildMesh(mesh, VertexTable, 1, NormalTable, 0, IndexTable, 1, GradientTable, TheThermo);
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -226,7 +226,7 @@ internal partial class Module1
 
     internal static unsafe void AddMatrix34ToTable(ZalviRio.Collection.Matrix34Table* table, ZalviRio.Math.Matrix3x4* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.Matrix34Table* ReserveMatrix34Slots(ZalviRio.Collection.Matrix34Table* table, uint Size)
@@ -237,7 +237,7 @@ internal partial class Module1
 
     internal static unsafe void AddCompToTable(ZalviRio.Collection.CompTable* table, ZalviRio.General.GComp* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.CompTable* ReserveCompSlots(ZalviRio.Collection.CompTable* table, uint Size)
@@ -253,7 +253,7 @@ internal partial class Module1
 
     internal static unsafe void AddFeatureToTable(ZalviRio.Collection.FeatureTable* table, ZalviRio.Feature.MFeature* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.FeatureTable* ReserveFeatureSlots(ZalviRio.Collection.FeatureTable* table, uint Size)
@@ -342,7 +342,7 @@ internal partial class Module1
 
     internal static unsafe void AddStripeToTable(ZalviRio.Collection.StripeTable* table, ZalviRio.Scanner.StripeData* AddressOfElm)
     {
-        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, (void*)AddressOfElm);
+        AppendToSimpleTable((ZalviRio.Collection.TableSimple*)table, AddressOfElm);
     }
 
     internal static unsafe ZalviRio.Collection.StripeTable* ReserveStripeSlots(ZalviRio.Collection.StripeTable* table, uint Size)
@@ -452,21 +452,21 @@ internal partial class Module1
 
     internal static unsafe ZalviRio.Scanner.MIGridTable ThrowGridTableWrap(ZalviRio.Scanner.IGridTable* ipNative)
     {
-        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.Scanner.MIGridTable).Name, new string(TypeInfoName((type_info*)__RTtypeid((void*)ipNative)))));
+        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.Scanner.MIGridTable).Name, new string(TypeInfoName((type_info*)__RTtypeid(ipNative)))));
     }
 
     internal static unsafe ZalviRio.Feature.MGFeature ThrowFeatureWrap(ZalviRio.Feature.GFeature* ipNative)
     {
-        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.Feature.MGFeature).Name, new string(TypeInfoName((type_info*)__RTtypeid((void*)ipNative)))));
+        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.Feature.MGFeature).Name, new string(TypeInfoName((type_info*)__RTtypeid(ipNative)))));
     }
 
     internal static unsafe ZalviRio.Feature.MMFeature ThrowMFeatureWrap(ZalviRio.Feature.MFeature* ipNative)
     {
-        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.Feature.MMFeature).Name, new string(TypeInfoName((type_info*)__RTtypeid((void*)ipNative)))));
+        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.Feature.MMFeature).Name, new string(TypeInfoName((type_info*)__RTtypeid(ipNative)))));
     }
 
     internal static unsafe ZalviRio.General.MGComp ThrowCompWrap(ZalviRio.General.GComp* ipNative)
     {
-        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.General.MGComp).Name, new string(TypeInfoName((type_info*)__RTtypeid((void*)ipNative)))));
+        throw new System.Exception(string.Format("GcNew: Unable to create {0} class from {1}", typeof(ZalviRio.General.MGComp).Name, new string(TypeInfoName((type_info*)__RTtypeid(ipNative)))));
     }
 }

@@ -189,7 +189,7 @@ internal unsafe partial class Module1
 		if (ModuleStateHandle != null)
 		{
 			nint handlePtr = new System.IntPtr(ModuleStateHandle);
-			return (ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(handlePtr);
+			return System.Runtime.InteropServices.GCHandle.FromIntPtr(handlePtr);
 		}
 		return null;
 	}

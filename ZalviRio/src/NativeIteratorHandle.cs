@@ -39,7 +39,7 @@ using ZalviRio.Cloud;
                 Module1.DestroyCloudIterator(handlePointer);
                 // The size passed here must match the size of the block that holds the iterator.
                 // Change both together if the native layout changes.
-                Module1.delete((void *)handlePointer, 136ul);
+                Module1.delete(handlePointer, 136ul);
             }
             // Cleared so that a finalizer running after an explicit release sees null and does
             // nothing.

@@ -117,7 +117,7 @@ using ZalviRio.Math;
                 if (!preAllocs)
                 {
                     // Must use the same 96-byte size as the block was obtained with.
-                    Module1.FreeBlockSized((void *)alloc, 96ul);
+                    Module1.FreeBlockSized(alloc, 96ul);
                 }
             }
         }

@@ -114,7 +114,7 @@ using ZalviRio.PolyLine;
                 if (!preAllocs)
                 {
                     // Must use the same 128-byte size as the block was obtained with.
-                    Module1.FreeBlockSized((void *)alloc, 128ul);
+                    Module1.FreeBlockSized(alloc, 128ul);
                 }
             }
         }

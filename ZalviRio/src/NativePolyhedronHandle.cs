@@ -108,7 +108,7 @@ using ZalviRio.Mesh;
                 if (!preAllocs)
                 {
                     // Must use the same 320-byte size as the block was obtained with.
-                    Module1.FreeBlockSized((void *)alloc, 320ul);
+                    Module1.FreeBlockSized(alloc, 320ul);
                 }
             }
         }

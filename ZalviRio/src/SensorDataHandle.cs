@@ -104,7 +104,7 @@ public sealed partial class SensorDataHandle : IDisposable
             if (nativePointer != null)
             {
                 // SensorData_Construct is initialised with two zero long arguments.
-                result = Module1.SensorData_Construct(nativePointer, ((long)(0)), ((long)(0)));
+                result = Module1.SensorData_Construct(nativePointer, 0, 0);
                 constructed = true;
             }
             else

@@ -364,7 +364,7 @@ namespace ZalviRio.Cloud
         public unsafe MGCloud(IMGCloud iCloudToCopy)
             : this()
         {
-            Module1.CloudAppend(getGCloud(), (GCloud*)((global::ZalviRio.IWrapper)iCloudToCopy).get());
+            Module1.CloudAppend(getGCloud(), (GCloud*)iCloudToCopy.get());
         }
     }
 }
@@ -446,7 +446,7 @@ namespace ZalviRio.Cloud
         {
             // 136 bytes, the size the handle frees the iterator with.
             GCloud.Iterator* iterator = (GCloud.Iterator*)Module1.AllocateBlock(136uL);
-            Module1.InitCloudIterator(iterator, (GCloud*)((global::ZalviRio.IWrapper)iCloud).get(), (ulong)iPointIndex, iScanDirection);
+            Module1.InitCloudIterator(iterator, (GCloud*)iCloud.get(), (ulong)iPointIndex, iScanDirection);
             m_NativeIterator = new global::NativeIteratorHandle(iterator);
         }
     }

@@ -102,7 +102,7 @@ internal unsafe partial class Module1
         {
             return;
         }
-        nint bytes = (nint)((long)size * sizeof(void*));
+        nint bytes = (nint)(size * sizeof(void*));
         table->Items = table->Items == null
             ? (void**)System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes)
             : (void**)System.Runtime.InteropServices.Marshal.ReAllocHGlobal((nint)table->Items, bytes);

@@ -21,7 +21,7 @@ namespace ZalviRio.Cloud
     {
         public virtual void Transform(IMMatrix3x4 MatToMult)
         {
-            Module1.CloudTransform(getGCloud(), (Matrix3x4*)((IWrapper)MatToMult).get());
+            Module1.CloudTransform(getGCloud(), (Matrix3x4*)MatToMult.get());
         }
 
         public virtual void Translate(MGVectorT<double> VectorToAdd)
@@ -91,7 +91,7 @@ namespace ZalviRio.Cloud
 
         public virtual bool Append(IMGCloud CloudToAppend, ProgressDelegate iThermo = null, int Mode = 2)
         {
-            Module1.CloudAppend(getGCloud(), (GCloud*)((IWrapper)CloudToAppend).get());
+            Module1.CloudAppend(getGCloud(), (GCloud*)CloudToAppend.get());
             return true;
         }
 

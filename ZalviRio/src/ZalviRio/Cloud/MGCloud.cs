@@ -77,13 +77,13 @@ public partial class MGCloud : MGComp, IMGCloud
 	/// </summary>
 	public virtual unsafe void ComputeDeviationsToFeature(IMGFeature iFeature)
 	{
-		GFeature* feature = (GFeature*)((IWrapper)iFeature).@get();
+		GFeature* feature = (GFeature*)iFeature.@get();
 		Module1.CloudComputeDeviationsToFeature(getGCloud(), feature);
 	}
 
 	public virtual unsafe double GetMeanDist2Cone(IMFCone iCone)
 	{
-		return Module1.CloudGetMeanDist2Cone(getGCloud(), (FCone*)((IWrapper)iCone).@get());
+		return Module1.CloudGetMeanDist2Cone(getGCloud(), (FCone*)iCone.@get());
 	}
 
 	public virtual unsafe uint GetSplitEDataPartNumber()
@@ -103,14 +103,14 @@ public partial class MGCloud : MGComp, IMGCloud
 	{
 		GCloud* outsideCloud = null;
 		GCloud* insideCloud = null;
-		GFeature* feature = (GFeature*)((IWrapper)iFeatureType).@get();
+		GFeature* feature = (GFeature*)iFeatureType.@get();
 		if (oInsidePoints != null)
 		{
-			insideCloud = (GCloud*)((IWrapper)oInsidePoints).@get();
+			insideCloud = (GCloud*)oInsidePoints.@get();
 		}
 		if (oOutsidePoints != null)
 		{
-			outsideCloud = (GCloud*)((IWrapper)oOutsidePoints).@get();
+			outsideCloud = (GCloud*)oOutsidePoints.@get();
 		}
 		return Module1.CloudAddPointsInOutFeature(getGCloud(), feature, iTolerance, insideCloud, outsideCloud);
 	}
@@ -153,7 +153,7 @@ public partial class MGCloud : MGComp, IMGCloud
 
 	public virtual unsafe int NormalTableGetCloud(IMGCloud outCloud)
 	{
-		return Module1.CloudNormalTableGetCloud(getGCloud(), (GCloud*)((IWrapper)outCloud).@get());
+		return Module1.CloudNormalTableGetCloud(getGCloud(), (GCloud*)outCloud.@get());
 	}
 
 	/// <summary>
@@ -161,8 +161,8 @@ public partial class MGCloud : MGComp, IMGCloud
 	/// </summary>
 	public virtual unsafe int NoiseReductionSplit(uint Threshold, IMGCloud GoodPoints, IMGCloud BadPoints)
 	{
-		GCloud* goodCloud = (GCloud*)((IWrapper)GoodPoints).@get();
-		GCloud* iBadCloud = (GCloud*)((IWrapper)BadPoints).@get();
+		GCloud* goodCloud = (GCloud*)GoodPoints.@get();
+		GCloud* iBadCloud = (GCloud*)BadPoints.@get();
 		return Module1.CloudNoiseReductionSplit(getGCloud(), Threshold, goodCloud, iBadCloud);
 	}
 

@@ -11,8 +11,8 @@ public partial class MGCloudStatic : IMGCloudStatic
 	/// </summary>
 	public virtual unsafe int Swap(IMGCloud Cloud1, IMGCloud Cloud2)
 	{
-		void* first = ((IWrapper)Cloud1).@get();
-		GCloud* second = (GCloud*)((IWrapper)Cloud2).@get();
+		void* first = Cloud1.@get();
+		GCloud* second = (GCloud*)Cloud2.@get();
 		return Module1.CloudSwap((GCloud*)first, second);
 	}
 }

@@ -115,7 +115,7 @@ namespace ZalviRio.Cloud
         public virtual void * get()
         {
             // No disposed check: this can return null after releasePtr or Dispose.
-            return (void *)this.m_NativeIterator.get();
+            return this.m_NativeIterator.get();
         }
 
         /// <summary>

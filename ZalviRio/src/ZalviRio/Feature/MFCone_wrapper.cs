@@ -22,7 +22,7 @@ namespace ZalviRio.Feature
         public override unsafe void* GetPointer()
         {
             // The pointer returns null once released or disposed, and no check is done here.
-            return ((void*)(m_FCone.GetNativePointer()));
+            return m_FCone.GetNativePointer();
         }
         
         public override void releasePtr()

@@ -29,7 +29,7 @@ namespace ZalviRio.Feature
         
         public override unsafe void* GetPointer()
         {
-            return ((void*)(m_FRegularPolygon.get()));
+            return m_FRegularPolygon.get();
         }
         
         public override void releasePtr()

@@ -21,7 +21,7 @@ namespace ZalviRio.Feature
         public override unsafe void* GetPointer()
         {
             // This may be null after release or dispose, because the handle does no check.
-            return ((void*)(m_FSurfacePoint.GetNativePointer()));
+            return m_FSurfacePoint.GetNativePointer();
         }
         
         public override void releasePtr()

@@ -29,7 +29,7 @@ public abstract partial class MGFeature : MGComp, IMGFeature
 	public virtual unsafe void CopyFeature(IMGFeature ObjToCopy)
 	{
 		// The argument must also wrap a native feature; a null argument fails at this cast.
-		GFeature* source = (GFeature*)((IWrapper)ObjToCopy).@get();
+		GFeature* source = (GFeature*)ObjToCopy.@get();
 		Module1.GFeature_CopyFeature((GFeature*)GetPointer(), source);
 	}
 

@@ -7,7 +7,7 @@ public partial class MMF_Circle : MMFeature, IMMF_Circle {
   /// over a live native object. The returned int is the kernel's status.
   /// </summary>
   public virtual unsafe int SetNominal(IMFCircle iNominalFeature) {
-    FCircle* n=(FCircle*)((ZalviRio.IWrapper)iNominalFeature).@get();
+    FCircle* n=(FCircle*)iNominalFeature.@get();
     return global::Module1.MF_Circle_SetNominal(getMF_Circle(),n);
   }
 

@@ -6,7 +6,7 @@ public partial class MMF_Cone : MMFeature, IMMF_Cone {
   /// Hands the nominal's native pointer to the kernel. The argument must wrap a live native cone.
   /// </summary>
   public virtual unsafe int SetNominal(IMFCone iNominalFeature) {
-    FCone* n=(FCone*)((ZalviRio.IWrapper)iNominalFeature).@get();
+    FCone* n=(FCone*)iNominalFeature.@get();
     return global::Module1.MF_Cone_SetNominal(getMF_Cone(),n);
   }
 

@@ -7,7 +7,7 @@ public partial class MMF_Cylinder : MMFeature, IMMF_Cylinder {
   /// status code.
   /// </summary>
   public virtual unsafe int SetNominal(IMFCylinder iNominalFeature) {
-    FCylinder* n=(FCylinder*)((ZalviRio.IWrapper)iNominalFeature).@get();
+    FCylinder* n=(FCylinder*)iNominalFeature.@get();
     return global::Module1.MF_Cylinder_SetNominal(getMF_Cylinder(),n);
   }
 

@@ -6,7 +6,7 @@ public partial class MMF_RoundSlot : MMFeature, IMMF_RoundSlot {
   /// Sends the wrapped native slot to the kernel. The argument must wrap a live native round slot.
   /// </summary>
   public virtual unsafe int SetNominal(IMFRoundSlot iNominalFeature) {
-    FRoundSlot* n=(FRoundSlot*)((ZalviRio.IWrapper)iNominalFeature).@get();
+    FRoundSlot* n=(FRoundSlot*)iNominalFeature.@get();
     return global::Module1.MF_RoundSlot_SetNominal(getMF_RoundSlot(),n);
   }
 

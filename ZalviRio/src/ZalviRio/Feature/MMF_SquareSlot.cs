@@ -80,7 +80,7 @@ namespace ZalviRio.Feature
         /// </summary>
         public virtual int SetNominal(IMGFeature iNominalFeature)
         {
-            return Module1.MF_SquareSlot_SetNominal(nativePointer, (FSquareSlot*)((IWrapper)iNominalFeature).get());
+            return Module1.MF_SquareSlot_SetNominal(nativePointer, (FSquareSlot*)iNominalFeature.get());
         }
 
         /// <summary>An owned copy of the nominal slot, or null when the kernel holds none.</summary>

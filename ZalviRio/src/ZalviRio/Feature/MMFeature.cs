@@ -38,15 +38,15 @@ public abstract partial class MMFeature : MGComp, IMMFeature
 		InputParameter* inputParameter = null;
 		if (iInputParameters != null)
 		{
-			inputParameter = (InputParameter*)((IWrapper)iInputParameters).@get();
+			inputParameter = (InputParameter*)iInputParameters.@get();
 		}
 		if (oOutputInfo != null)
 		{
-			outputInfo = (OutputInformation*)((IWrapper)oOutputInfo).@get();
+			outputInfo = (OutputInformation*)oOutputInfo.@get();
 		}
 		if (iComp != null)
 		{
-			comp = (GComp*)((IWrapper)iComp).@get();
+			comp = (GComp*)iComp.@get();
 		}
 		return Module1.MFeature_SpecificCompute((MFeature*)GetPointer(), iComputationMethod, inputParameter, outputInfo, comp);
 	}
@@ -66,7 +66,7 @@ public abstract partial class MMFeature : MGComp, IMMFeature
 		GComp* comp = null;
 		if (iComp != null)
 		{
-			comp = (GComp*)((IWrapper)iComp).@get();
+			comp = (GComp*)iComp.@get();
 		}
 		Module1.MFeature_SetMeasuredOn((MFeature*)GetPointer(), comp);
 	}
@@ -86,7 +86,7 @@ public abstract partial class MMFeature : MGComp, IMMFeature
 	{
 		// DiscretCurve is required; unlike the optional arguments in SpecificCompute it has no
 		// null check and fails at the cast if null.
-		GMultiLine* multiLine = (GMultiLine*)((IWrapper)DiscretCurve).@get();
+		GMultiLine* multiLine = (GMultiLine*)DiscretCurve.@get();
 		Module1.MFeature_Discretize((MFeature*)GetPointer(), WhichElement, DiscValue, multiLine);
 	}
 

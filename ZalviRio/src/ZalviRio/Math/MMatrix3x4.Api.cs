@@ -22,7 +22,7 @@ namespace ZalviRio.Math
         public virtual IMMatrix3x4 Transform(IMMatrix3x4 Matrix_On_Right_of_Operator)
         {
             MMatrix3x4 result = new MMatrix3x4();
-            Module1.Matrix34Multiply(getMatrix3x4(), (Matrix3x4*)((IWrapper)Matrix_On_Right_of_Operator).get(), result.getMatrix3x4());
+            Module1.Matrix34Multiply(getMatrix3x4(), (Matrix3x4*)Matrix_On_Right_of_Operator.get(), result.getMatrix3x4());
             return result;
         }
 
@@ -156,7 +156,7 @@ namespace ZalviRio.Math
 
         public virtual void SetRotationMatrix(IMMatrix3x3 iMatrix)
         {
-            Module1.Matrix34SetRotation(getMatrix3x4(), (Matrix3x3*)((IWrapper)iMatrix).get());
+            Module1.Matrix34SetRotation(getMatrix3x4(), (Matrix3x3*)iMatrix.get());
         }
 
         public virtual MGVectorT<double> GetTranslationVector()
@@ -173,7 +173,7 @@ namespace ZalviRio.Math
         public virtual short BestFitInertia(IMGComp RefComp, IMGComp CompToAlign, ProgressDelegate ThermoRoot = null)
         {
             Module1.KernelCall("IMMatrix3x4.BestFitInertia");
-            return (short)Module1.KernelRefused;
+            return Module1.KernelRefused;
         }
 
         public virtual int InitInverse(IMMatrix3x4 Mat)

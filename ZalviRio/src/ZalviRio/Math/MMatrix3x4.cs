@@ -170,7 +170,7 @@ namespace ZalviRio.Math
         }
         finally
         {
-          ((global::System.IDisposable)this.m_Matrix3x4).Dispose();
+          this.m_Matrix3x4.Dispose();
         }
       }
     }

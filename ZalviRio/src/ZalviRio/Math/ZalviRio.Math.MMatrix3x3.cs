@@ -53,7 +53,7 @@ namespace ZalviRio.Math
         public virtual bool IsEqual(global::ZalviRio.Math.IMMatrix3x3 MatrixToCompare)
         {
             // MatrixToCompare must wrap a Matrix3x3, because the cast is not checked.
-            var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
+            var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)MatrixToCompare.get();
             var matrix = this.getMatrix3x3();
             return Module1.Matrix33IsEqual(matrix, MatrixToCompare_);
         }
@@ -67,7 +67,7 @@ namespace ZalviRio.Math
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool IsNotEqual(global::ZalviRio.Math.IMMatrix3x3 MatrixToCompare)
         {
-            var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)MatrixToCompare).get();
+            var MatrixToCompare_ = (global::ZalviRio.Math.Matrix3x3*)MatrixToCompare.get();
             // This is a separate native call, not the negation of IsEqual.
             var matrix = this.getMatrix3x3();
             return Module1.Matrix33IsNotEqual(matrix, MatrixToCompare_);
@@ -171,9 +171,9 @@ namespace ZalviRio.Math
         {
             // U, S and Vt must be live Matrix3x3 wrappers, because the native side writes the
             // results into them.
-            var U_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)U).get();
-            var S_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)S).get();
-            var Vt_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)Vt).get();
+            var U_ = (global::ZalviRio.Math.Matrix3x3*)U.get();
+            var S_ = (global::ZalviRio.Math.Matrix3x3*)S.get();
+            var Vt_ = (global::ZalviRio.Math.Matrix3x3*)Vt.get();
             var matrix = this.getMatrix3x3();
             Module1.Matrix33ComputeSVD(matrix, U_, S_, Vt_);
         }
@@ -181,7 +181,7 @@ namespace ZalviRio.Math
         public virtual void ComputeGramSchmidtOrtho(global::ZalviRio.Math.IMMatrix3x3 ortho)
         {
             // The result goes into ortho, and this matrix is passed as the input.
-            var ortho_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)ortho).get();
+            var ortho_ = (global::ZalviRio.Math.Matrix3x3*)ortho.get();
             var matrix = this.getMatrix3x3();
             Module1.Matrix33ComputeGramSchmidtOrtho(matrix, ortho_);
         }
@@ -189,8 +189,8 @@ namespace ZalviRio.Math
         public virtual void Interpolate(double iParam, global::ZalviRio.Math.IMMatrix3x3 iMat0, global::ZalviRio.Math.IMMatrix3x3 iMat1)
         {
             // iParam blends iMat0 and iMat1, and the result is written into this matrix.
-            var iMat0_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)iMat0).get();
-            var iMat1_ = (global::ZalviRio.Math.Matrix3x3*)((IWrapper)iMat1).get();
+            var iMat0_ = (global::ZalviRio.Math.Matrix3x3*)iMat0.get();
+            var iMat1_ = (global::ZalviRio.Math.Matrix3x3*)iMat1.get();
             var matrix = this.getMatrix3x3();
             Module1.Matrix33Interpolate(matrix, iParam, iMat0_, iMat1_);
         }
@@ -209,7 +209,7 @@ namespace ZalviRio.Math
         public virtual void * get()
         {
             // Can return null after release or dispose.
-            return (void *)this.m_Matrix3x3.get();
+            return this.m_Matrix3x3.get();
         }
 
         public virtual void releasePtr()

@@ -316,7 +316,7 @@ namespace ZalviRio.Mesh
         public virtual short StitchOverlap(IMGPolyhedron iOverlapMesh, float iTolDist, short iOption, ProgressDelegate ProgressBar = null)
         {
             Module1.KernelCall("IMGPolyhedron.StitchOverlap");
-            return (short)Module1.KernelRefused;
+            return Module1.KernelRefused;
         }
 
         public virtual bool CorrectVeryNear(IList<IMGMultiLine> SetOfMultilines, float iThresDist)

@@ -264,7 +264,7 @@ namespace ZalviRio.Mesh
         {
             // iBorder must wrap a live GMultiLine. iDist sets how far beyond the border triangles
             // are removed.
-            var iBorder_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iBorder).get();
+            var iBorder_ = (global::ZalviRio.PolyLine.GMultiLine*)iBorder.get();
             var polyhedron = this.getGPolyhedron();
             return Module1.PolyhedronDeleteTrianglesOnBorder(polyhedron, iBorder_, iDist);
         }
@@ -488,7 +488,7 @@ namespace ZalviRio.Mesh
         public override void * GetPointer()
         {
             // Can return null after release or dispose.
-            return (void *)this.m_GPolyhedron.get();
+            return this.m_GPolyhedron.get();
         }
 
         public override void releasePtr()

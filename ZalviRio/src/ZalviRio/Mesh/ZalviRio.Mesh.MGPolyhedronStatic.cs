@@ -19,8 +19,8 @@ namespace ZalviRio.Mesh
         public virtual void Swap(global::ZalviRio.Mesh.IMGPolyhedron ioPoly1, global::ZalviRio.Mesh.IMGPolyhedron ioPoly2)
         {
             // Both arguments must wrap GPolyhedron objects, because the casts are not checked.
-            var ioPoly1_ = (global::ZalviRio.Mesh.GPolyhedron*)((IWrapper)ioPoly1).get();
-            var ioPoly2_ = (global::ZalviRio.Mesh.GPolyhedron*)((IWrapper)ioPoly2).get();
+            var ioPoly1_ = (global::ZalviRio.Mesh.GPolyhedron*)ioPoly1.get();
+            var ioPoly2_ = (global::ZalviRio.Mesh.GPolyhedron*)ioPoly2.get();
             // Only the native contents are exchanged. Each wrapper keeps its own pointer and
             // ownership.
             Module1.PolyhedronSwap(ioPoly1_, ioPoly2_);

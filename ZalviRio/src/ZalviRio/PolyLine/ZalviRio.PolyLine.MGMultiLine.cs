@@ -66,7 +66,7 @@ namespace ZalviRio.PolyLine
         {
             // Both arguments must wrap a GMultiLine, because the cast from IWrapper.get() is not
             // checked.
-            var GMultiLine = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)GMultiLineToSwap).get();
+            var GMultiLine = (global::ZalviRio.PolyLine.GMultiLine*)GMultiLineToSwap.get();
             var multiLine = this.getGMultiLine();
             // Swaps only the native contents. Each wrapper keeps ownership of its own pointer.
             Module1.MultiLineSwap(multiLine, GMultiLine);
@@ -112,7 +112,7 @@ namespace ZalviRio.PolyLine
         public virtual bool InSamePlane(global::ZalviRio.PolyLine.IMGMultiLine iLine)
         {
             // iLine must wrap a GMultiLine. Its pointer is read without a disposed check.
-            var iLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iLine).get();
+            var iLine_ = (global::ZalviRio.PolyLine.GMultiLine*)iLine.get();
             var multiLine = this.getGMultiLine();
             return Module1.MultiLineInSamePlane(multiLine, iLine_);
         }
@@ -133,7 +133,7 @@ namespace ZalviRio.PolyLine
         {
             // The same native entry is reached with a GFeature pointer. Only feature types the
             // native side supports give a meaningful answer.
-            var other_ = (global::ZalviRio.Feature.GFeature*)((IWrapper)other).get();
+            var other_ = (global::ZalviRio.Feature.GFeature*)other.get();
             var multiLine = this.getGMultiLine();
             return Module1.MultiLineInSamePlane(multiLine, other_);
         }
@@ -344,7 +344,7 @@ namespace ZalviRio.PolyLine
         {
             // The output slot is written through its native pointer, so oBestRectangle must be a
             // live FSquareSlot wrapper.
-            var oBestRectangle_ = (global::ZalviRio.Feature.FSquareSlot*)((IWrapper)oBestRectangle).get();
+            var oBestRectangle_ = (global::ZalviRio.Feature.FSquareSlot*)oBestRectangle.get();
             var multiLine = this.getGMultiLine();
             return Module1.MultiLineBestRectangle(multiLine, oBestRectangle_);
         }
@@ -362,7 +362,7 @@ namespace ZalviRio.PolyLine
         {
             // iSecondLine must wrap a live GMultiLine. iMinDistance is the distance that decides
             // which lines count as close.
-            var iSecondLine_ = (global::ZalviRio.PolyLine.GMultiLine*)((IWrapper)iSecondLine).get();
+            var iSecondLine_ = (global::ZalviRio.PolyLine.GMultiLine*)iSecondLine.get();
             var multiLine = this.getGMultiLine();
             return Module1.MultiLineAdaptNumberOfPoint(multiLine, iSecondLine_, iMinDistance);
         }
@@ -390,7 +390,7 @@ namespace ZalviRio.PolyLine
         public override void * GetPointer()
         {
             // Can return null once the handle has been released or disposed.
-            return (void *)this.m_GMultiLine.get();
+            return this.m_GMultiLine.get();
         }
 
         public override void releasePtr()

@@ -29,7 +29,7 @@ namespace ZalviRio.Scanner
         
         public virtual unsafe void* GetNativePointer()
         {
-            return ((void*)(m_GridOptions.GetNativePointer()));
+            return m_GridOptions.GetNativePointer();
         }
         
         public virtual void releasePtr()

@@ -20,7 +20,7 @@ namespace ZalviRio.Scanner
         /* IMGridOptions  */ iGridOptions)
         {
             // iGridOptions must implement IWrapper; the cast throws otherwise.
-            GridOptions* gridOptions = ((GridOptions*)(((global::ZalviRio.IWrapper)(iGridOptions)).get()));
+            GridOptions* gridOptions = ((GridOptions*)(iGridOptions.get()));
             // The native options are dereferenced and passed by value, so a null pointer from a
             // disposed wrapper is not guarded.
             return (new MIGridTable(Module1.CreateGridTable(iGridSize, (*gridOptions))));

@@ -53,26 +53,26 @@ namespace ZalviRio.Scanner
         {
             Module1.SensorSetPosition(getSensorData(), SensorPosition.HasValue
                 ? new GPointDouble { x = SensorPosition.Value.X, y = SensorPosition.Value.Y, z = SensorPosition.Value.Z }
-                : (GPointDouble?)null);
+                : null);
         }
 
         public virtual MGPointT<double>? GetSensorPosition()
         {
             GPointDouble? p = Module1.SensorGetPosition(getSensorData());
-            return p.HasValue ? new MGPointT<double>(p.Value.x, p.Value.y, p.Value.z) : (MGPointT<double>?)null;
+            return p.HasValue ? new MGPointT<double>(p.Value.x, p.Value.y, p.Value.z) : null;
         }
 
         public virtual void SetSensorDirection(MGVectorT<double>? NormalizedVectorSensorDir)
         {
             Module1.SensorSetDirection(getSensorData(), NormalizedVectorSensorDir.HasValue
                 ? new GVector3 { x = NormalizedVectorSensorDir.Value.X, y = NormalizedVectorSensorDir.Value.Y, z = NormalizedVectorSensorDir.Value.Z }
-                : (GVector3?)null);
+                : null);
         }
 
         public virtual MGVectorT<double>? GetSensorDirection()
         {
             GVector3? v = Module1.SensorGetDirection(getSensorData());
-            return v.HasValue ? new MGVectorT<double>(v.Value.x, v.Value.y, v.Value.z) : (MGVectorT<double>?)null;
+            return v.HasValue ? new MGVectorT<double>(v.Value.x, v.Value.y, v.Value.z) : null;
         }
 
         public virtual void Transform(IMMatrix3x4 MatToMult)

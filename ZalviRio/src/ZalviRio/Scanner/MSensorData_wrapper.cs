@@ -24,7 +24,7 @@ namespace ZalviRio.Scanner
         /// </summary>
         public virtual unsafe void* GetNativePointer()
         {
-            return ((void*)(m_SensorData.GetNativePointer()));
+            return m_SensorData.GetNativePointer();
         }
         
         public virtual void releasePtr()

@@ -49,7 +49,7 @@ namespace ZalviRio.Scanner
         /// </summary>
         public override unsafe void* GetNativePointer()
         {
-            return ((void*)(m_StripeData.GetNativePointer()));
+            return m_StripeData.GetNativePointer();
         }
         
         public override void releasePtr()

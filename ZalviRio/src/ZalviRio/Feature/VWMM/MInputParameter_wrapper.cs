@@ -84,7 +84,7 @@ namespace ZalviRio.Feature.VWMM
         /* ZalviRio.Cloud.IMGCloud */ iAdditionalData)
         {
             // iAdditionalData must implement IWrapper; the cast throws otherwise.
-            ZalviRio.Cloud.GCloud* additionalData = ((ZalviRio.Cloud.GCloud*)(((global::ZalviRio.IWrapper)(iAdditionalData)).get()));
+            ZalviRio.Cloud.GCloud* additionalData = ((ZalviRio.Cloud.GCloud*)(iAdditionalData.get()));
             // Only the raw cloud pointer is passed, so the cloud wrapper must outlive any native
             // use of it.
             Module1.InputParameterSetAdditionalData(this.getInputParameter(), additionalData);
@@ -174,7 +174,7 @@ namespace ZalviRio.Feature.VWMM
         
         public virtual unsafe void* GetNativePointer()
         {
-            return ((void*)(m_InputParameter.GetNativePointer()));
+            return m_InputParameter.GetNativePointer();
         }
         
         public virtual void releasePtr()
