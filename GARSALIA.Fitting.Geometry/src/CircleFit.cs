@@ -46,7 +46,7 @@ namespace GARSALIA.Fitting.Geometry
             var (_, _, outputArray) = RunCheck(va);
             // Product of all three extents over the cube of the largest; equals 1 only when all
             // three are equal. Example: extents 2, 1, 0.5 give 1/8 = 0.125.
-            return outputArray == null ? (double?)null : outputArray[0] * outputArray[1] * outputArray[2] / Math.Pow(outputArray[0], 3);
+            return outputArray == null ? null : outputArray[0] * outputArray[1] * outputArray[2] / Math.Pow(outputArray[0], 3);
         }
 
         public static double? CheckPlane(IEnumerable<NVector> va)

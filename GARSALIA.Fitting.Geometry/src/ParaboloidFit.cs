@@ -114,7 +114,7 @@ namespace GARSALIA.Fitting.Geometry
             // Focal length is radius / 12; for example, radius 12 gives a focal length of 1,
             // placed one unit along the axis from the point average.
             focalLength = sp.Radius / 3 / 4;
-            localFocalPoint = spCenter + (NVector)direction * focalLength;
+            localFocalPoint = spCenter + direction * focalLength;
             localFocalPoint -= this.DataCentroid;
 
             return ValidateGeometry();

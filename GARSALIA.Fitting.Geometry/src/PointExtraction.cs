@@ -71,7 +71,7 @@ namespace GARSALIA.Fitting.Geometry
             var distsToAvg = ptsInSphere.Select(inSpherePt => inSpherePt.Distance(avg)).ToList();
 
             // A point has no direction, hence the null unit vector.
-            var fitGeom = new PointGeometry(avg.ToNVector(), (NUnitVector)null);
+            var fitGeom = new PointGeometry(avg.ToNVector(), null);
             fitGeom.Frame = this.nominalGeometry.Frame * fitGeom.Frame;
             this.extractedGeometryInWorld = fitGeom;
 

@@ -146,7 +146,7 @@ namespace GARSALIA.Fitting
         public List<Tuple<int, int>> MatchByTransformingThenProximity(NScalingTransform bringBtoA)
         {
             //B is moved to match A, so copies are used to compare to the label (set A). The indexes are all for the originals.
-            var bMapped = setB.Select(nVector => ((NTransform) bringBtoA) * nVector.GetNVector()).ToList();
+            var bMapped = setB.Select(nVector => bringBtoA * nVector.GetNVector()).ToList();
             var autoSync = new AutoCorrespondPointSets(setA, bMapped, this);
             return autoSync.MatchByProximity();
         }
@@ -172,7 +172,7 @@ namespace GARSALIA.Fitting
                 return matchup;
 
             //replace setB with the transformed ones
-            var bMapped = setB.Select(nVector => ((NTransform)fit.trans) * nVector.GetNVector()).ToList();
+            var bMapped = setB.Select(nVector => fit.trans * nVector.GetNVector()).ToList();
 
             //redo part of ctor
             var autoSync = new AutoCorrespondPointSets(setA, bMapped, this);

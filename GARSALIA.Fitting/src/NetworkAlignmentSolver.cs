@@ -201,7 +201,7 @@ namespace GARSALIA.Fitting
 			foreach (var networkAlignmentInstrument in Instruments)
 				foreach (var measurement in networkAlignmentInstrument.Measurements)
 					if (measurement.MeasurementUncertaintyInMeasurementFrame is not null)
-						uncertaintyComponents.AddRange(((NVector)measurement.MeasurementUncertaintyInMeasurementFrame).ToArray());
+						uncertaintyComponents.AddRange(measurement.MeasurementUncertaintyInMeasurementFrame.ToArray());
 
 			AverageMeasurementComponentUncertainty = uncertaintyComponents.Avg();
 

@@ -31,7 +31,7 @@ namespace GARSALIA.GDT
             base.Set(source, reuseMgr);
             GDTCheck x = source as GDTCheck;
             // Measurements are copied without the reuse manager. Only datums need shared identity.
-            Measurements = x?.Measurements?.DeepCopy() as List<GDTMeasurement>;
+            Measurements = x?.Measurements?.DeepCopy();
             Datums = x?.Datums?.DeepCopy(reuseMgr);
         }
 

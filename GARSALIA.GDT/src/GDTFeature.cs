@@ -35,7 +35,7 @@ namespace GARSALIA.GDT
             Nominal = source?.Nominal?.MakeCopy();
             Actual = source?.Actual?.MakeCopy();
             // The cast yields null if DeepCopy returns a type other than List<GDTMeasurement>.
-            Measurements = source?.Measurements?.DeepCopy() as List<GDTMeasurement>;
+            Measurements = source?.Measurements?.DeepCopy();
         }
 
         public override string ToString()

@@ -27,7 +27,7 @@ namespace GARSALIA.Meshing.Reshaper
         public static bool ConvertMeshToStl(NMesh inputMesh, string stlPath, double scale)
         {
             // No cancellation source is passed, so this conversion cannot be cancelled.
-            Poly pMesh = Operations.ConvertNMeshToPoly(inputMesh, (System.Threading.CancellationTokenSource)null);
+            Poly pMesh = Operations.ConvertNMeshToPoly(inputMesh, null);
             if (pMesh == null)
             {
                 // Conversion wasn't successful - maybe invalid mesh?

@@ -167,7 +167,7 @@ namespace GARSALIA.Meshing.Reshaper
             List<NVector> points = new List<NVector>();
             // The iterator is stepped once per point, so the loop count has to match the cloud
             // size after the reduction.
-            for (ulong i = 0; (ulong)i < (ulong)planeCloud.GetNumber(); i++)
+            for (ulong i = 0; i < (ulong)planeCloud.GetNumber(); i++)
             {
                 MGPointT<double> coord = mgin.PointCoord();          
                 points.Add (new NVector(coord.X, coord.Y, coord.Z));
@@ -510,16 +510,16 @@ namespace GARSALIA.Meshing.Reshaper
 
             MGPointT<Double> circleCenterRef = new MGPointT<Double>();
             MGVectorT<Double> circleNormalRef = new MGVectorT<Double>();
-            Double radiusRef = (Double)0;
-            uint circleAlgorithm = (uint)0;
-            float maxErrorRef = (float)0;
-            float stdDevRef = (float)0;
+            Double radiusRef = 0;
+            uint circleAlgorithm = 0;
+            float maxErrorRef = 0;
+            float stdDevRef = 0;
             try
             {
                 this.ResetProgressExtract();
                 // A returned null means the fit threw. An unqualified fit still returns a result,
                 // with Successful set to false.
-                LocalOutputCloud.BestCircle(circleAlgorithm, ref circleCenterRef, ref circleNormalRef, ref radiusRef, (uint)0, false, ref maxErrorRef, ref stdDevRef, (IMGMultiLine)null, (IMGCloud)null, (IMGCloud)null, ExtractProgressCallback);
+                LocalOutputCloud.BestCircle(circleAlgorithm, ref circleCenterRef, ref circleNormalRef, ref radiusRef, 0, false, ref maxErrorRef, ref stdDevRef, null, null, null, ExtractProgressCallback);
             }
             catch (Exception ex)
             {
@@ -638,7 +638,7 @@ namespace GARSALIA.Meshing.Reshaper
                     IMGCloud LocalOutputCloud = new MGCloud();
                     ContourLine.GetCloud(LocalOutputCloud);
 
-                    uint circleAlgorithm = (uint)0;
+                    uint circleAlgorithm = 0;
                     MGPointT<Double> RectangleCenterRef = new MGPointT<Double>();
                     MGVectorT<Double> LengthDirRef = new MGVectorT<Double>();
                     MGVectorT<Double> WidthDirRef = new MGVectorT<Double>();
@@ -648,8 +648,8 @@ namespace GARSALIA.Meshing.Reshaper
                     Double WidthRef = 0.5;
                     MBestRectangleForce forceRectangle = MBestRectangleForce.EXTEND_MINIMIZE_BOUNDARY;
                     MBestRoundSlotForce forceSlot = MBestRoundSlotForce.EXTEND_MINIMIZE_BOUNDARY;
-                    float maxErrorRef = (float)0;
-                    float stdDevRef = (float)0;
+                    float maxErrorRef = 0;
+                    float stdDevRef = 0;
 
                     // Roundslot chooses both the fitting call and the SlotType recorded on the
                     // result below.
@@ -672,7 +672,7 @@ namespace GARSALIA.Meshing.Reshaper
                         try
                         {
                             this.ResetProgressExtract();
-                            LocalOutputCloud.BestRectangle(circleAlgorithm, forceRectangle, ref RectangleCenterRef, ref LengthDirRef, ref WidthDirRef, ref LengthRef, ref WidthRef, ref maxErrorRef, ref stdDevRef, (IMGCloud)null, (IMGCloud)null, (ProgressDelegate)null);
+                            LocalOutputCloud.BestRectangle(circleAlgorithm, forceRectangle, ref RectangleCenterRef, ref LengthDirRef, ref WidthDirRef, ref LengthRef, ref WidthRef, ref maxErrorRef, ref stdDevRef, null, null, null);
                         }
                         catch (Exception ex)
                         {
@@ -832,7 +832,7 @@ namespace GARSALIA.Meshing.Reshaper
                 return returnValue;
             }
             MGVectorT<double> rNominalPlaneNormal = new MGVectorT<double>(localNormalResult.Value);
-            NUnitVector theNormal = new NUnitVector((double)rNominalPlaneNormal.X, (double)rNominalPlaneNormal.Y, (double)rNominalPlaneNormal.Z);
+            NUnitVector theNormal = new NUnitVector(rNominalPlaneNormal.X, rNominalPlaneNormal.Y, rNominalPlaneNormal.Z);
 
             // MaxError and StdDev are reported as 0 because this path does not read fit error
             // figures from the output information.
@@ -973,8 +973,8 @@ namespace GARSALIA.Meshing.Reshaper
                 return returnValue;
             }
             MGVectorT<double> rNominalXAXis = new MGVectorT<double>(circleXAxis.Value);
-            NUnitVector theNormal = new NUnitVector((double)rNominalPlaneNormal.X, (double)rNominalPlaneNormal.Y, (double)rNominalPlaneNormal.Z);
-            NUnitVector theXAxis = new NUnitVector((double)rNominalXAXis.X, (double)rNominalXAXis.Y, (double)rNominalXAXis.Z);
+            NUnitVector theNormal = new NUnitVector(rNominalPlaneNormal.X, rNominalPlaneNormal.Y, rNominalPlaneNormal.Z);
+            NUnitVector theXAxis = new NUnitVector(rNominalXAXis.X, rNominalXAXis.Y, rNominalXAXis.Z);
             // The fitted X direction serves as the clocking axis for the frame, so the slot keeps
             // the orientation found by the fit.
             modifiedSlot.Transform.SetOriginZAxisAndClockX(rNominalPlanePoint, theNormal, theXAxis);

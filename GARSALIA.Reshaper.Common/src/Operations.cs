@@ -866,7 +866,7 @@ namespace GARSALIA.Reshaper.Common
 
       for (uint i = 0; i < rsParsedCloud.GetNumber(); i++)
       {
-        MGPointT<double> pt = new MGCloudIterator(rsParsedCloud, (uint)i, false).PointCoord();
+        MGPointT<double> pt = new MGCloudIterator(rsParsedCloud, i, false).PointCoord();
         NPoint nPt = new NPoint(pt.X, pt.Y, pt.Z);
         ret.Add(nPt);
       }
