@@ -220,7 +220,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? ActDir => _act?.Axis;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : (V3?)null;
+		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : null;
 	}
 
 	public class GdtCircle : GdtMeasuredFeature
@@ -251,8 +251,8 @@ namespace PrizMetrik.GdtAnalysis
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? ActDir => _act?.Axis;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : (V3?)null;
-		internal override double? ActSize => _act == null ? (double?)null : 2 * _act.R;
+		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : null;
+		internal override double? ActSize => _act == null ? null : 2 * _act.R;
 		internal override double? NomSize => 2 * _nom.R;
 	}
 
@@ -269,7 +269,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override int MinPoints => 5;
 		internal override bool Fit(List<V3> pts, FitKind kind)
 		{
-			V3? hint = _nom.HasAxis ? _nom.Axis : (V3?)null;
+			V3? hint = _nom.HasAxis ? _nom.Axis : null;
 			if (!Fits.Cylinder(pts, kind, hint, FixedRadius, out V3 o, out V3 d, out double r)) return false;
 			if (FixedOrientation && hint.HasValue)
 			{
@@ -295,8 +295,8 @@ namespace PrizMetrik.GdtAnalysis
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? ActDir => _act?.Axis;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : (V3?)null;
-		internal override double? ActSize => _act == null ? (double?)null : 2 * _act.R;
+		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : null;
+		internal override double? ActSize => _act == null ? null : 2 * _act.R;
 		internal override double? NomSize => 2 * _nom.R;
 	}
 
@@ -317,7 +317,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override double[] Deviations(List<V3> pts) => pts.Select(p => (p - _act.Origin).Len - _act.R).ToArray();
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override double? ActSize => _act == null ? (double?)null : 2 * _act.R;
+		internal override double? ActSize => _act == null ? null : 2 * _act.R;
 		internal override double? NomSize => 2 * _nom.R;
 	}
 
@@ -334,7 +334,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override bool Fit(List<V3> pts, FitKind kind)
 		{
 			bool hint = StartFromNominal && _nom.HasAxis;
-			if (!Fits.Cone(pts, hint ? _nom.Origin : (V3?)null, hint ? _nom.Axis : (V3?)null, hint ? _nom.FullAngle : (double?)null,
+			if (!Fits.Cone(pts, hint ? _nom.Origin : null, hint ? _nom.Axis : null, hint ? _nom.FullAngle : null,
 			               out V3 apex, out V3 axis, out double angle)) return false;
 			_act = new GeoCone(); _act.XYZIJKA(apex.X, apex.Y, apex.Z, axis.X, axis.Y, axis.Z, angle);
 			return true;
@@ -348,7 +348,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? ActDir => _act?.Axis;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : (V3?)null;
+		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : null;
 	}
 
 	public class GdtEllipse : GdtMeasuredFeature
@@ -370,7 +370,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? ActDir => _act?.Axis;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : (V3?)null;
+		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : null;
 	}
 
 	/// <summary>Slot feature (closed round, closed square or open).</summary>
@@ -406,7 +406,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override int MinPoints => 7;
 		internal override bool Fit(List<V3> pts, FitKind kind)
 		{
-			if (!Fits.Torus(pts, _nom.HasAxis ? _nom.Axis : (V3?)null, out V3 c, out V3 d, out double R, out double r)) return false;
+			if (!Fits.Torus(pts, _nom.HasAxis ? _nom.Axis : null, out V3 c, out V3 d, out double R, out double r)) return false;
 			if (_nom.HasAxis && d.Dot(_nom.Axis) < 0) d = -d;
 			_act = new GeoTorus(); _act.XYZIJK(c.X, c.Y, c.Z, d.X, d.Y, d.Z, R, r);
 			return true;
@@ -443,7 +443,7 @@ namespace PrizMetrik.GdtAnalysis
 		internal override V3? ActCenter => _act?.Origin;
 		internal override V3? ActDir => _act?.Axis;
 		internal override V3? NomCenter => _nom.Origin;
-		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : (V3?)null;
+		internal override V3? NomDir => _nom.HasAxis ? _nom.Axis : null;
 	}
 
 	/// <summary>A free-form surface (CAD face): only its probe points' nominal points and normals describe it.</summary>

@@ -437,7 +437,7 @@ namespace PrizMetrik.GdtAnalysis
 			var f = Feature;
 			V3 no = f.NomCenter.Value, nd = (f.NomDir ?? new V3(0, 0, 1)).Unit();
 			var pts = f.Points.Select(drf.Point).ToList();
-			Func<V3, double> reading = f is GdtPlane ? (Func<V3, double>)(p => (p - no).Dot(nd)) : p => { var w = p - no; return (w - nd * w.Dot(nd)).Len; };
+			Func<V3, double> reading = f is GdtPlane ? (p => (p - no).Dot(nd)) : p => { var w = p - no; return (w - nd * w.Dot(nd)).Len; };
 			MeasuredDeviation = Total || f is GdtPlane ? Spread(pts.Select(reading)) : Sections(pts, no, nd).Max(s => Spread(s.Select(reading)));
 			return true;
 		}
@@ -585,7 +585,7 @@ namespace PrizMetrik.GdtAnalysis
 			{
 				var a = p.Subs[0]; var b = p.Subs[1];
 				var c = nominal ? a.NomCenter : a.ActCenter; var d = nominal ? a.NomDir : a.ActDir; var c2 = nominal ? b.NomCenter : b.ActCenter;
-				return c.HasValue && d.HasValue && c2.HasValue ? Math.Abs((c2.Value - c.Value).Dot(d.Value)) : (double?)null;
+				return c.HasValue && d.HasValue && c2.HasValue ? Math.Abs((c2.Value - c.Value).Dot(d.Value)) : null;
 			}
 			return nominal ? null : f.ActSize;
 		}
