@@ -62,7 +62,7 @@ internal partial class Module1
 
     internal static double GetPi()
     {
-        return 3.141592653589793;
+        return System.Math.PI;
     }
 
     internal static unsafe void ResetPointTable(ZalviRio.Collection.PointTable* table)
