@@ -119,7 +119,7 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty DocumentHostProperty =
             DependencyProperty.Register(nameof(DocumentHost), typeof(object), typeof(RadDocking), new PropertyMetadata(null, OnDocumentHostChanged));
 
-        /// <summary>The content shown in the docking's document area (015's script editor); a logical child, so it takes the docking's DataContext.</summary>
+        /// <summary>The content shown in the docking's document area (UI.Scripting.Wpf's script editor); a logical child, so it takes the docking's DataContext.</summary>
         public object DocumentHost
         {
             get => GetValue(DocumentHostProperty);

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace UI.Shell.Tests
 {
-	// The cursor manager (020, WPF) does not load under Mono: its lookup is read from its source.
+	// The cursor manager (UI.WpfCore, WPF) does not load under Mono: its lookup is read from its source.
 	public class CursorTests
 	{
 		[Fact]

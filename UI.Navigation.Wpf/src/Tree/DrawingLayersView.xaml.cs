@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace UI.Navigation.Wpf.Views.Tree
 {
     /// <summary>
-    /// The layers pane of the drawing editor (035's DrawingWindowView names it from this assembly);
+    /// The layers pane of the drawing editor (UI.Reporting.Wpf's DrawingWindowView names it from this assembly);
     /// its DataContext is the editor's layers view model.
     /// </summary>
     public partial class DrawingLayersView : UserControl
