@@ -83,7 +83,7 @@ namespace UI.Settings
                 }
 
                 // 96 logical pixels per inch means 100% scaling, so 144 gives 1.5.
-                return ((double)LogicalScreenHeight / 96.0d);
+                return (LogicalScreenHeight / 96.0d);
             }
         }
 

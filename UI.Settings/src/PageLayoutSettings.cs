@@ -151,7 +151,7 @@ namespace UI.Settings
                 {
                     // PaperSize reports hundredths of an inch, so Letter gives 850 by 1100, which
                     // becomes 1100 by 850 in landscape.
-                    return GetSizeWithCorrectOrientation(new Size((double) paperSize.Width, (double) paperSize.Height), orientation);
+                    return GetSizeWithCorrectOrientation(new Size(paperSize.Width, paperSize.Height), orientation);
                 }
                 
             }

@@ -128,7 +128,7 @@ namespace DryIoc
         public void RegisterInstance<TService>(TService instance, IfAlreadyRegistered ifAlreadyRegistered = IfAlreadyRegistered.AppendNotKeyed, Setup setup = null)
         {
             var weak = (setup ?? Setup.Default).WeaklyReferenced;
-            object held = weak ? (object)new WeakReference(instance) : instance;
+            object held = weak ? new WeakReference(instance) : instance;
             Add(typeof(TService), new Factory(_ => weak ? ((WeakReference)held).Target : held, false, false), ifAlreadyRegistered);
         }
 

@@ -49,7 +49,7 @@ namespace Telerik.Windows.Controls
         /// <summary>The element of type T under the placement point, or null.</summary>
         public T GetClickedElement<T>() where T : DependencyObject
         {
-            var target = PlacementTarget as UIElement;
+            var target = PlacementTarget;
             if (target == null)
                 return null;
             var hit = target.InputHitTest(Mouse.GetPosition(target)) as DependencyObject;

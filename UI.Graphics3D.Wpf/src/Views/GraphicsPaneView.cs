@@ -146,9 +146,7 @@ namespace UI.Graphics3D.Views
             // returns null and later handlers that touch it will fail.
             var pane = facade.GraphicsPaneMgr.AddPane(_vm.FilteredPane,
                                                           GraphicsTranslatorSetFactory.GetTranslatorSet(facade,
-                                                                                                        (
-                                                                                                            IGraphicsPaneViewModel
-                                                                                                            )_vm),
+                                                                                                        _vm),
                                                           AttachPoint, _vm,
                                                           OverwriteSettingsProfile<ApplicationSettings>.Instance.
                                                               GraphicsEffects, facade.Building.Converter.BuildingUnits, factory);
@@ -235,7 +233,7 @@ namespace UI.Graphics3D.Views
                                                                             // A node that is unselected, or the only selection,
                                                                             // gets its own menu; otherwise the menu covers every
                                                                             // selected item.
-                                                                            if (!_vm.Facade.SelectionManager.IsSelected((IDataTreeNode)treeNode) ||
+                                                                            if (!_vm.Facade.SelectionManager.IsSelected(treeNode) ||
                                                                                 _vm.Facade.SelectionManager.SelectedCubbyViewModels.Count == 1)
                                                                             {
                                                                                 var decorator =
@@ -280,9 +278,9 @@ namespace UI.Graphics3D.Views
                                                                                     // Actions on an unselected node get an explicit
                                                                                     // context, since the selection manager would
                                                                                     // otherwise supply the current selection.
-                                                                                    if (!_vm.Facade.SelectionManager.IsSelected((IDataTreeNode)treeNode))
+                                                                                    if (!_vm.Facade.SelectionManager.IsSelected(treeNode))
                                                                                     {
-                                                                                        itemsList.SetContextOnUserActions(new List<IDataTreeNode>() { (IDataTreeNode)treeNode });
+                                                                                        itemsList.SetContextOnUserActions(new List<IDataTreeNode>() { treeNode });
                                                                                     }
 
 
@@ -305,7 +303,7 @@ namespace UI.Graphics3D.Views
                                                                                 // Context stays set while the menu is open;
                                                                                 // PreviewMouseDown swallows clicks on the pane until
                                                                                 // ContextMenu_Closed clears it.
-                                                                                _vm.Facade.SelectionManager.Context = (IDataTreeNode)treeNode;
+                                                                                _vm.Facade.SelectionManager.Context = treeNode;
                                                                             }
 
                                                                             // Also closes any open menu when no actions were

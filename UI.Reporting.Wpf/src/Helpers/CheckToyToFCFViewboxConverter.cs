@@ -21,7 +21,7 @@ namespace UI.Reporting.Wpf.Helpers
                 if (string.IsNullOrEmpty(line))
                     continue;
                 var text = new TextBlock { Text = line, Foreground = brush, Margin = new Thickness(3, 0, 3, 0) };
-                lines.Children.Add(fcf.UseFeatureControlFrame ? (UIElement)new Border { Child = text, BorderBrush = brush, BorderThickness = new Thickness(1) } : text);
+                lines.Children.Add(fcf.UseFeatureControlFrame ? new Border { Child = text, BorderBrush = brush, BorderThickness = new Thickness(1) } : text);
             }
             return new Viewbox { Child = lines, Stretch = Stretch.Uniform, HorizontalAlignment = HorizontalAlignment.Left };
         }

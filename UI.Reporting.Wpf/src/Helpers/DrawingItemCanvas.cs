@@ -62,7 +62,7 @@ namespace UI.Reporting.Wpf.Helpers
         /// </summary>
         public static object GetChildren(DependencyObject element)
         {
-            return (object)element.GetValue(ChildrenProperty);
+            return element.GetValue(ChildrenProperty);
         }
 
         /// <summary>

@@ -175,7 +175,7 @@ namespace UI.Reporting.Wpf.Helpers
                 StackPanel stackPanel = new StackPanel();
                 // The table's TypedToy must be a DrawingItemWithToy whose items toy is a
                 // ReportItemToy. Any other type makes these casts throw.
-                var itemsToy = (ReportItemToy)((DrawingItemWithToy)table.TypedToy).GetItemsToy();
+                var itemsToy = (ReportItemToy)table.TypedToy.GetItemsToy();
 
                 foreach (FrameworkElement element in ReportFactory.GetReportItems(
                    itemsToy.GetItemToReport(),

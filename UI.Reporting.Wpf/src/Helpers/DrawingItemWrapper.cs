@@ -132,7 +132,7 @@ namespace UI.Reporting.Wpf.Helpers
             Height = e.NewSize.Height;
             ToyViewModel.Height = Height;
             ToyViewModel.Width = Width;
-            ((IRefreshManager)ToyViewModel.Facade).RequestRefresh(ToyViewModel);
+            ToyViewModel.Facade.RequestRefresh(ToyViewModel);
         }
 
         /// <summary>

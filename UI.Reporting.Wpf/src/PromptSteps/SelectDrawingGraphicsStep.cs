@@ -59,7 +59,7 @@ namespace UI.Reporting.Wpf.PromptSteps
             }
             else
             {
-                var dwGraphicBases = ((Thing)_drawingWindowViewModel.DrawingViewModel.Toy).GetSpecificChildToysAndDrillContainers<DrawingGraphicalBase>();
+                var dwGraphicBases = _drawingWindowViewModel.DrawingViewModel.Toy.GetSpecificChildToysAndDrillContainers<DrawingGraphicalBase>();
                 // With zero or several graphics views in the drawing, the user must choose.
                 if (dwGraphicBases.Count == 1)
                 {
@@ -85,7 +85,7 @@ namespace UI.Reporting.Wpf.PromptSteps
         public override bool IsSelectable(IToyViewModel candidate)
         {
             // Casts without a check, so every candidate must implement IExposeToy.
-            return ((IExposeToy) candidate).GetToy() is DrawingGraphicalBase;
+            return candidate.GetToy() is DrawingGraphicalBase;
         }
 
         protected override async Task<IEnumerable<IPromptStep>> OnSelected(List<object> selectedObjects, SelectionSource selectionSource)

@@ -17,7 +17,7 @@ namespace UI.Reporting.Wpf.Reports
     {
         public override void GenerateReportItems()
         {
-            if (!(((UI.Interfaces.Data.IExposeToy)ToyVmToReport).GetToy() is ImageToy imageToy)) { return; }
+            if (!(ToyVmToReport.GetToy() is ImageToy imageToy)) { return; }
 
             System.Drawing.Image theImage = imageToy.TheImage;
 

@@ -134,7 +134,7 @@ namespace UI.Reporting.Wpf.Reports
       var size = PageLayoutSettings.Instance.GetSizeForPageSettings(_currentPageOrientation, System.Drawing.Printing.PaperKind.Letter.ToString());
       _currentPageSize = new Size(size.Width, size.Height);
 
-      var inspRepSectionToys = ((IExposeToy) _reportToyViewModel).GetToy().GetSpecificDescendentToys<ReportSectionToy>();
+      var inspRepSectionToys = _reportToyViewModel.GetToy().GetSpecificDescendentToys<ReportSectionToy>();
       foreach (var inspRepSectionToy in inspRepSectionToys) {
         //Set page template
         var repSectVm = _facade.ViewModelForToy(inspRepSectionToy) as ReportSectionToyViewModel;
@@ -169,7 +169,7 @@ namespace UI.Reporting.Wpf.Reports
         var options = (ReportItemOptionsToyViewModel) _facade.ViewModelForToy(reportItem.GetReportOptions());
 
         //Its ok if ref frame is null as we look at the options to see if we are using working frame or the new frame fom the report item.
-        var itemFrameOfRef = (FrameToy) reportItem.GetFrameOfReference();
+        var itemFrameOfRef = reportItem.GetFrameOfReference();
 
         IReportProvider provider = _providerFactory.GetReportProvider(reportItem.GetItemToReport(), _facade, options, itemFrameOfRef, this);
         if (provider != null) {

@@ -23,7 +23,7 @@ namespace UI.Reporting.Wpf.Reports
       {
         // Falls back to the comparison's vector group child, so this report also serves comparison
         // toys.
-        vecGrp = (((IExposeToy)ToyVmToReport).GetToy() as ComparisonToy)?.GetVectorGroup();
+        vecGrp = (ToyVmToReport.GetToy() as ComparisonToy)?.GetVectorGroup();
       }
 
       if (vecGrp == null)
@@ -44,7 +44,7 @@ namespace UI.Reporting.Wpf.Reports
       {
         // The cast assumes the ShowOOTOnly option returns a value whenever the error graph option
         // is on.
-        AddVectorGroupTable(vecGrp, (bool)options.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));
+        AddVectorGroupTable(vecGrp, options.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));
       }
     }
   }

@@ -43,7 +43,7 @@ namespace UI.Reporting.Wpf.RichTextBoxCommands
             get
             {
                 var all = _boxes.Values.Select(b => b.Document.Alignment).Distinct().ToList();
-                return all.Count == 1 ? all[0] : (RadTextAlignment?)null;
+                return all.Count == 1 ? all[0] : null;
             }
             set
             {
@@ -101,7 +101,7 @@ namespace UI.Reporting.Wpf.RichTextBoxCommands
             get
             {
                 var all = _boxes.Values.Select(b => b.Document.FontSize).Distinct().ToList();
-                return all.Count == 1 ? all[0] : (double?)null;
+                return all.Count == 1 ? all[0] : null;
             }
             set
             {

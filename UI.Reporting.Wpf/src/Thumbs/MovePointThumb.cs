@@ -40,7 +40,7 @@ namespace UI.Reporting.Wpf.Thumbs
             {
                 // The position is relative to the line wrapper, so the end points are stored in
                 // the item's local coordinates.
-                var mousePosition = Mouse.GetPosition(designerItem as IInputElement);
+                var mousePosition = Mouse.GetPosition(designerItem);
 
                 if (FirstPoint)
                 {

@@ -46,7 +46,7 @@ namespace UI.Reporting.Wpf.ViewModels
         {
             // All selected items are added through a single command before the window closes, so
             // the whole addition goes through the drawing window's add-and-select path at once.
-            await this._drawingWindowViewModel.AddItemAndSetSelection(new AddDrawingItemCommand(Facade, _drawingWindowViewModel.DrawingViewModel.Toy, selectedCubbyVms.Select(cvm => ((IExposeToy)cvm).GetToy()).ToList()));
+            await this._drawingWindowViewModel.AddItemAndSetSelection(new AddDrawingItemCommand(Facade, _drawingWindowViewModel.DrawingViewModel.Toy, selectedCubbyVms.Select(cvm => cvm.GetToy()).ToList()));
             ForceClose();
         }
     }

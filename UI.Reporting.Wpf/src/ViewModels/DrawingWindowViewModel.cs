@@ -547,7 +547,7 @@ namespace UI.Reporting.Wpf.ViewModels
 
                 if (drawingWindow != null)
                 {
-                    _drawingWindowRef = new WeakReference<IGarsaliaWindow>((IGarsaliaWindow)drawingWindow);
+                    _drawingWindowRef = new WeakReference<IGarsaliaWindow>(drawingWindow);
                 }
             }
 

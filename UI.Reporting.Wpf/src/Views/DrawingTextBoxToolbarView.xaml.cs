@@ -289,7 +289,7 @@ namespace UI.Reporting.Wpf.Views
                     case RadTextAlignment.Left:
                         // These names must match the x:Name values in the template, the same ones
                         // SetStateForTextAlignmentButtons looks up.
-                        if (((FrameworkElement)button).Name == "LeftAlign")
+                        if (button.Name == "LeftAlign")
                         {
                             button.IsChecked = true;
                             return;
@@ -298,7 +298,7 @@ namespace UI.Reporting.Wpf.Views
                         break;
 
                     case RadTextAlignment.Center:
-                        if (((FrameworkElement)button).Name == "CenterAlign")
+                        if (button.Name == "CenterAlign")
                         {
                             button.IsChecked = true;
                             return;
@@ -307,7 +307,7 @@ namespace UI.Reporting.Wpf.Views
                         break;
 
                     case RadTextAlignment.Right:
-                        if (((FrameworkElement)button).Name == "RightAlign")
+                        if (button.Name == "RightAlign")
                         {
                             button.IsChecked = true;
                             return;
@@ -316,7 +316,7 @@ namespace UI.Reporting.Wpf.Views
                         break;
 
                     case RadTextAlignment.Justified:
-                        if (((FrameworkElement)button).Name == "JustifyAlign")
+                        if (button.Name == "JustifyAlign")
                         {
                             button.IsChecked = true;
                             return;

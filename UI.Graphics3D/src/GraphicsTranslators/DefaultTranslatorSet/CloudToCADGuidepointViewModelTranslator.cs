@@ -48,7 +48,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     var framez = vm.SelectedCADMarkers[i].ComponentInfo.SelectedNormalOnModel != null ?  new NUnitVector(vm.SelectedCADMarkers[i].ComponentInfo.SelectedNormalOnModel) : new NUnitVector(0, 0, 1);
                     // Lifts the label 0.01 along the normal off the surface point, e.g. a point at
                     // z = 2 with normal +Z gives z = 2.01.
-                    var framex = pt + (NVector)framez * 0.01;
+                    var framex = pt + framez * 0.01;
 
                     var gfxText = gPro.AddText();
                     gfxText.SizeUnits = TextSizeUnits.Points;

@@ -89,9 +89,9 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             #region Colorization
 
             var currentColorRevision = vm.GetColorRevision();
-            var facade = ((ToyViewModel<CloudToy>)vm).Facade;
+            var facade = vm.Facade;
 
-            var selectedIndicies = facade.SelectionManager.GetSelectedIndicies((Toy)((ToyViewModel<CloudToy>)vm).Toy);
+            var selectedIndicies = facade.SelectionManager.GetSelectedIndicies(vm.Toy);
             var desiredColorizationMode = DesiredColorizationMode(facade, toy, vm);
             // Colours are rebuilt when points, colour revision or colorization mode change.
             var distingishRecolorizeCase = toyStateChanged || currentColorRevision != drawnResults.ColorRevisionLevel || drawnResults.DesiredColorizationMode != desiredColorizationMode;
@@ -151,7 +151,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
             #endregion
 
-            gfxEntity.Frame = (NTransform)toy.GetCloudToWorldOrIdentity();
+            gfxEntity.Frame = toy.GetCloudToWorldOrIdentity();
             gfxEntity.ClippingPlanes = toy.GetClippingPlanesInCloudFrameWithoutWedge();
             var pointSize = vm.CloudPointSize;
             // A parent bundle's point size overrides the cloud's own.

@@ -228,7 +228,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                 // RCMM and VisionCMM instruments show nothing until they report that they are
                 // ready to measure.
-                if (((InstrumentToyViewModelBase)vm).Type == InstType.RCMM || ((InstrumentToyViewModelBase)vm).Type == InstType.VisionCMM)
+                if (vm.Type == InstType.RCMM || vm.Type == InstType.VisionCMM)
                 {
                     if (!addInAdapter.ReadyToMeasure) return;
                 }
@@ -618,7 +618,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
 
                     // Stubby cylinder aligned with the surface normal to draw the "inside" of the tolerance
                     // field which you might hit.
-                    var newFrame = new NTransform(guidancePoint.Point - (NVector) guidancePoint.Normal * (3 * 0.5),
+                    var newFrame = new NTransform(guidancePoint.Point - guidancePoint.Normal * (3 * 0.5),
                         guidancePoint.Normal);
 
                     cylDraw.Frame = newFrame;
@@ -651,7 +651,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             }
 
             guidanceArrow.Points[0] = guidanceRayWithUnits.startPoint;
-            guidanceArrow.Points[1] = guidanceRayWithUnits.startPoint + (NVector)guidanceRayWithUnits.normal * distanceFromTarget;
+            guidanceArrow.Points[1] = guidanceRayWithUnits.startPoint + guidanceRayWithUnits.normal * distanceFromTarget;
 
             guidanceArrow.Update();
             return false;

@@ -299,7 +299,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                     // Offset is a fraction of the length along the line, e.g. 0.5 on a 40-unit
                     // dimension places the label 20 units from ptA.
                     double offsetPercent = physicalVm.LabelManager.GetOffsetForIdx((int)dimChar.ID);
-                    NVector offDis = (NVector)direction * offsetPercent * length;
+                    NVector offDis = direction * offsetPercent * length;
                     dimEntLabel.Frame.SetTranslation(ptA + offDis);
                     dimEntLabel.Text = converter.ToDisplay(length).DisplayValue;
                     dimEntLabel.Size = physicalVm.DimensionLabelSize;

@@ -107,7 +107,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                 }
                 var vec = vectors[i];
                 var arrow = gPro.AddLine();
-                arrow.Frame.SetOriginAndZAxis(vec.Origin, new NUnitVector((NVector)vec.Delta));
+                arrow.Frame.SetOriginAndZAxis(vec.Origin, new NUnitVector(vec.Delta));
                 arrow.Length = GetVecLengthToUseForGraphics(vec, vm.VectorMagnification);
                 arrow.DrawArrowAtEnd = true;
                 arrow.LineThicknessInPixels = vm.VectorLineThickness;
@@ -125,7 +125,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
                 {
                     var label = gPro.AddText();
                     label.Frame.SetTranslation(GetVectorAnnotationPosition(vec, vm.VectorMagnification));
-                    label.Text = vm.Facade.Building.Converter.ToDisplay(((NVector)vec.Delta).Length()).DisplayValue;
+                    label.Text = vm.Facade.Building.Converter.ToDisplay(vec.Delta.Length()).DisplayValue;
                     label.SizeUnits = TextSizeUnits.Pixels;
                     label.DisplayColor = arrow.DisplayColor;
                     label.Visible = arrow.Visible;
@@ -145,7 +145,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             double vectorMagnifiation
         )
         {
-            double intendedDisplayLen = ((NVector)vec.Delta).Length() * vectorMagnifiation;
+            double intendedDisplayLen = vec.Delta.Length() * vectorMagnifiation;
             if (intendedDisplayLen < 1e-6)
             {
                 intendedDisplayLen = 1e-6;
@@ -177,13 +177,13 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             double magnification
         )
         {
-            double arrowLen = ((NVector)sourceVector.Delta).Length() * magnification;
-            var nudge = new NVector(new NUnitVector((NVector)sourceVector.Delta));
+            double arrowLen = sourceVector.Delta.Length() * magnification;
+            var nudge = new NVector(new NUnitVector(sourceVector.Delta));
             nudge.Scale(0.05);
 
             NVector pos =
                 sourceVector.Origin
-                + (NVector)new NUnitVector((NVector)sourceVector.Delta) * arrowLen
+                + new NUnitVector(sourceVector.Delta) * arrowLen
                 + nudge;
             return pos;
         }

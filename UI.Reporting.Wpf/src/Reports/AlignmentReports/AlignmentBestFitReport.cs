@@ -56,7 +56,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			{
 				if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowDetails) == true)
 				{
-					var errDetails = SetupNewTable(string.Format(Strings._0__Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.NamedXdYdZdMag, null);
+					var errDetails = SetupNewTable(string.Format(Strings._0__Details, ToyVmToReport.GetToy().Name), ColumnFormats.NamedXdYdZdMag, null);
 
 					var tol = Settings.Tolerance;
 					// Only vector error items are listed; any other error kind is silently

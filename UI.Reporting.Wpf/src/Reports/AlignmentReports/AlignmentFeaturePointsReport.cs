@@ -26,7 +26,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			if (featurePoints == null)
 				return;
 
-			var errAlignment = SetupNewTable(((IExposeToy)ToyVmToReport).GetToy().Name + " (" + featurePoints.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
+			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + featurePoints.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
 
 			string errLengthUnitString = Facade.Settings.UnitsProfile.LengthUnits.GetLocalizationKey(true).Translate();
 			AddLength(ref errAlignment, string.Format(Strings.Max_Error___0__, errLengthUnitString), Alignment.LastFitResults?.Max, false, featurePoints.TypedSettings.Tolerance);
@@ -46,7 +46,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			if (errorSet == null || errorSet.ErrorList.Count <= 0 || subfeatures.Count != errorSet.ErrorList.Count)
 				return;
 
-			var errorTable = SetupNewTable(string.Format(Strings._0__Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.FeaturedXdYdZdMagWeight, null);
+			var errorTable = SetupNewTable(string.Format(Strings._0__Details, ToyVmToReport.GetToy().Name), ColumnFormats.FeaturedXdYdZdMagWeight, null);
 
 			var tol = featurePoints.TypedSettings.Tolerance;
 			for (int i = 0; i < errorSet.ErrorList.Count; i++)

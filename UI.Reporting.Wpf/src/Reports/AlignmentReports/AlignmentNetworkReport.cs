@@ -33,7 +33,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			var options = (NetworkAlignmentReportItemOptionsViewModel)ReportItemOptions;
 
 			//8.4, instead just do inputs here
-			var errAlignment = SetupNewTable(string.Format(Strings._0__Inputs, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.None, ToyVmToReport.IconResource);
+			var errAlignment = SetupNewTable(string.Format(Strings._0__Inputs, ToyVmToReport.GetToy().Name), ColumnFormats.None, ToyVmToReport.IconResource);
 
 			// Each input row has an empty value cell; the headers group the names by instrument,
 			// point group and nominal point.
@@ -75,7 +75,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowSummary) != false)
 			{
 				var fit = alignment.LastFitResults;
-				errAlignment = SetupNewTable(string.Format(Strings._0__Summary, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.StatisticValueTolAmtOut);
+				errAlignment = SetupNewTable(string.Format(Strings._0__Summary, ToyVmToReport.GetToy().Name), ColumnFormats.StatisticValueTolAmtOut);
 				// Unlike the other reports, all three statistics here are compared against the
 				// tolerance.
 				AddLength(ref errAlignment, Strings.Max_Error, fit?.Max, false, behavior.Settings.Tolerance);
@@ -94,7 +94,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 				var errorSet = alignment.LastErrorSet;
 				// The details table is added even when the error set is null, so it may print with
 				// no rows.
-				var errDet = SetupNewTable(string.Format(Strings._0__Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.NameError);
+				var errDet = SetupNewTable(string.Format(Strings._0__Details, ToyVmToReport.GetToy().Name), ColumnFormats.NameError);
 				if (errorSet != null)
 				{
 					foreach (ErrorItem item in errorSet.ErrorList)
@@ -118,7 +118,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 				// The nominal best-fit summary is always added in this branch, with empty cells
 				// when no nominal results exist.
 				var nominalBestFitDetails = alignment.NominalFitResults;
-				errAlignment = SetupNewTable(string.Format(Strings._0__Nominal_Best_Fit_Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.StatisticValueTolAmtOut);
+				errAlignment = SetupNewTable(string.Format(Strings._0__Nominal_Best_Fit_Details, ToyVmToReport.GetToy().Name), ColumnFormats.StatisticValueTolAmtOut);
 				AddLength(ref errAlignment, Strings.Max_Error, nominalBestFitDetails?.Max, false, behavior.Settings.Tolerance);
 				AddLength(ref errAlignment, Strings.RMS_Error, nominalBestFitDetails?.Rms, false, behavior.Settings.Tolerance);
 				AddLength(ref errAlignment, Strings.Avg_Error, nominalBestFitDetails?.Avg, false, behavior.Settings.Tolerance);
@@ -128,7 +128,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 				var nominalSetDetails = alignment.NominalErrorSet;
 				if (nominalSetDetails != null)
 				{
-					errDet = SetupNewTable(string.Format(Strings._0__Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.NameError);
+					errDet = SetupNewTable(string.Format(Strings._0__Details, ToyVmToReport.GetToy().Name), ColumnFormats.NameError);
 					foreach (ErrorItem item in nominalSetDetails.ErrorList)
 					{
 						AddLength(ref errDet, item.Name, item.Value);

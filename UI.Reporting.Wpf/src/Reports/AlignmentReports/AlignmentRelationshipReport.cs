@@ -31,7 +31,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			var angularTol = alignment.TypedSettings.AngularTolerance;
 			double robustnessFactor = alignment.RelationshipFitRobustnessFactor;
 
-			var errAlignment = SetupNewTable(((IExposeToy)ToyVmToReport).GetToy().Name + " (" + alignment.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
+			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + alignment.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
 
 			AddIntermediateHeaderToTable(ref errAlignment, HorizontalAlignment.Left,
 				Strings.Distance.YieldList<object>());
@@ -56,13 +56,13 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 			// The robustness factor is blanked when the computation is not valid, so a stale value
 			// never prints.
-			AddUnitless(ref errAlignment, Strings.Robustness_Factor, Alignment.ComputationValid ? robustnessFactor : (double?)null, true); //Issue #2202
+			AddUnitless(ref errAlignment, Strings.Robustness_Factor, Alignment.ComputationValid ? robustnessFactor : null, true); //Issue #2202
 			FinalizeAndAddTable(errAlignment);
 
 			var relationshipResults = alignment.RelationshipResults;
 			if (relationshipResults != null && relationshipResults.Count > 0)
 			{
-				var errorTable = SetupNewTable(string.Format(Strings._0__Details, ((IExposeToy)ToyVmToReport).GetToy().Name), ColumnFormats.RelationshipAlignmentDetails);
+				var errorTable = SetupNewTable(string.Format(Strings._0__Details, ToyVmToReport.GetToy().Name), ColumnFormats.RelationshipAlignmentDetails);
 				foreach (ResidualContributorSummary contributorSummary in relationshipResults)
 				{
 					// Null contributors are skipped rather than producing empty rows.

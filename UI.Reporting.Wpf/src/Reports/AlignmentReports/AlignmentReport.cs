@@ -10,6 +10,6 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
         /// Is null when the reported toy is not an Alignment; Settings and derived reports then
         /// throw on access.
         /// </summary>
-        protected Alignment Alignment => ((IExposeToy)ToyVmToReport).GetToy() as Alignment;
+        protected Alignment Alignment => ToyVmToReport.GetToy() as Alignment;
     }
 }

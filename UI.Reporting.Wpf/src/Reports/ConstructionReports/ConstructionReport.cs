@@ -60,7 +60,7 @@ namespace UI.Reporting.Wpf.Reports.ConstructionReports
       if (opts?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowDetails) == true)
       {
         // WorstFitErrors decides whether only the worst errors are listed.
-        AddFitDetails(vm.FitDetailsWorstErrors,(bool)opts.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));        
+        AddFitDetails(vm.FitDetailsWorstErrors,opts.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));        
       }
 
     }

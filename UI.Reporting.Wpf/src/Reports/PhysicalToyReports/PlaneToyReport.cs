@@ -52,7 +52,7 @@ namespace UI.Reporting.Wpf.Reports.PhysicalToyReports
       AddUnitVector(ref g, SLL.Direction__ijk__ABC, direction);
       // The D row is gated on Valid separately, because d is a plain double and not a nullable
       // one.
-      AddLength(ref g, "D", pln.Valid ? d : (double?)null);
+      AddLength(ref g, "D", pln.Valid ? d : null);
       AddRow(ref g, new[] { "" });
       AddIntermediateHeaderToTable(ref g, HorizontalAlignment.Right, new List<object> { "", SLL.Rx_from_Y, SLL.Ry_from_Z, SLL.Rz_from_X });
       AddProjectedAngles(ref g, SLL.Projected_Angles, direction);

@@ -133,7 +133,7 @@ namespace UI.WpfCore.Behaviors
                 var dropLocation = mousePosition.Y < nearestRowHeight / 2 ? TreeListViewDropPosition.Before : TreeListViewDropPosition.After;
 
                 Cubby DroppedCubby = cubbyVm.Cubby;
-                var parent = ((Thing)cubbyVm.GetToy()).GetParent();
+                var parent = cubbyVm.GetToy().GetParent();
                 int index;
 
                 if (dropLocation == TreeListViewDropPosition.Before)

@@ -48,7 +48,7 @@ namespace UI.WpfCore.Behaviors
 			}
 
 			// Support for dragging items from elsewhere on to the report inputs control
-			IFacade facade = ((SectionInputsBindable)((RadTreeListView)AssociatedObject).DataContext).Facade;
+			IFacade facade = ((SectionInputsBindable)AssociatedObject.DataContext).Facade;
 			// Items dragged in from other controls are accepted only if at least one of them gives
 			// a reportable toy. Otherwise the drop is refused.
 			if (!AddReportItemCommand.GetReportableToys(details.CurrentDraggedCubbies.Select(cub => cub.GetToy()), facade).Any())
@@ -75,7 +75,7 @@ namespace UI.WpfCore.Behaviors
 
 			var draggedCubbies = details.CurrentDraggedCubbies.Select(cvm => cvm.Cubby).ToList();
 			int insertIndex = GetIndexForDrop(e);
-			IFacade facade = ((SectionInputsBindable)((RadTreeListView)AssociatedObject).DataContext).Facade;
+			IFacade facade = ((SectionInputsBindable)AssociatedObject.DataContext).Facade;
 			// Same-tree drops move the cubbies under the parent of the first dragged cubby, so all
 			// dragged cubbies are treated as siblings of it.
 			if (ReferenceEquals(details.DragSource, AssociatedObject))

@@ -59,7 +59,7 @@ namespace UI.WpfCore.Behaviors
 			// The move targets the parent of the first dragged cubby. Indexing [0] relies on
 			// OnDragOver having refused empty drags.
 			var moveCommand = new MoveCommand(
-				((ReportSectionsBindable)((RadTreeListView)AssociatedObject).DataContext).Facade, 
+				((ReportSectionsBindable)AssociatedObject.DataContext).Facade, 
 				draggedCubbies, 
 				draggedCubbies[0].Parent.GetToy(), 
 				false, 

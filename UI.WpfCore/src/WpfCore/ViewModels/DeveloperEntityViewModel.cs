@@ -111,7 +111,7 @@ namespace UI.WpfCore.ViewModels
                         var desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                         foreach (var toyViewModel in Facade.SelectionManager.SelectedToyViewModels)
                         {
-                            var toy = ((IExposeToy)toyViewModel).GetToy() as CADToy;
+                            var toy = toyViewModel.GetToy() as CADToy;
                             if (toy != null)
                             {
                                 var path = Path.Combine(desktopPath, "Exported CAD Models");
@@ -1860,7 +1860,7 @@ namespace UI.WpfCore.ViewModels
                                 vectorItem.IsDeltaPositive = true;
                                 vectorItem.Origin = new NVector(point.GetTranslation());
                                 var zAxis = new NFreeVector((NFreeVector)point.GetZAxis());
-                                vectorItem.Delta = ((NVector)zAxis).ToFreeVector();
+                                vectorItem.Delta = zAxis.ToFreeVector();
                                 centers.Vectors.Add(vectorItem);
                             }
                             Facade.Building.AddToy(Facade.Building.Root, "Scan Transform Vectors", centers);
