@@ -918,7 +918,7 @@ namespace UI.Settings
             }
         }
 
-        // From notes hin task SVN#4244 these are now features that can be enabled. 
+        // These are now features that can be enabled. 
         // Created bool Get Set to do so.
         public bool EnablePointExtract
         {

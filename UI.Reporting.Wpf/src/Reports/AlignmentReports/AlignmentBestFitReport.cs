@@ -24,7 +24,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 		public override void GenerateReportItems()
 		{
-			var errAlignment = SetupNewTable(Alignment.Name + " (" + Alignment.Behavior.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
+			var errAlignment = SetupNewTable(Alignment.Name + " (" + Alignment.Behavior.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource);
 
 			var options = (PointsToPointsAlignmentReportItemOptionsViewModel)ReportItemOptions;
 

@@ -30,7 +30,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			var fit = Alignment.LastFitResults;
 			var settings = alignment.TypedSettings;
 
-			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + alignment.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
+			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + alignment.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource);
 
 			string errLengthUnitString = Facade.Settings.UnitsProfile.LengthUnits.GetLocalizationKey(true).Translate();
 

@@ -26,13 +26,13 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			if (featurePoints == null)
 				return;
 
-			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + featurePoints.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
+			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + featurePoints.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource);
 
 			string errLengthUnitString = Facade.Settings.UnitsProfile.LengthUnits.GetLocalizationKey(true).Translate();
 			AddLength(ref errAlignment, string.Format(Strings.Max_Error___0__, errLengthUnitString), Alignment.LastFitResults?.Max, false, featurePoints.TypedSettings.Tolerance);
 			AddLength(ref errAlignment, string.Format(Strings.RMS_Error___0__, errLengthUnitString), Alignment.LastFitResults?.Rms);
 			AddLength(ref errAlignment, string.Format(Strings.Avg_Error___0__, errLengthUnitString), Alignment.LastFitResults?.Avg);
-			var constraintStatus = RpsAlignmentViewModel.GetConstraintSituationText(featurePoints.LastConstraintSituation); //Issue #3725 #3727
+			var constraintStatus = RpsAlignmentViewModel.GetConstraintSituationText(featurePoints.LastConstraintSituation);
 			AddString(ref errAlignment, Strings.Constraint_Situation, constraintStatus);
 			// The fit count is labelled as features here, since each feature contributes one fit
 			// result.
@@ -76,7 +76,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 				// A feature with zero overall weight is shown without deviations, since it played
 				// no part in the fit.
-				if (overallWeight.IsEqualWithinTolerance(0, 1e-14)) //Issue #3684
+				if (overallWeight.IsEqualWithinTolerance(0, 1e-14))
 				{
 					AddLengthVector(ref errorTable, vec.Name, null, true);
 				}

@@ -53,7 +53,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 				AddString(ref errAlignment, pointGroup.Name, "");
 			}
 
-			//Issue #3513 #3514 - need to add nominal points after point groups
+			//Need to add nominal points after point groups
 			var theInputBucket = alignment.GetNominalPointsBucket()
 										?.GetChildToysAndDrillContainers();
 			var nominalPoints = theInputBucket?.OfType<PointGroupToy>().ToList();

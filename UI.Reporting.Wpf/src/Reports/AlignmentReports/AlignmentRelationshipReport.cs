@@ -26,12 +26,12 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 			var linearResults = alignment.RelationshipLinearResults;
 			// The linear tolerance is wrapped in a ToleranceDouble, while the angular tolerance is
 			// passed as it stands.
-			var linearTol = new ToleranceDouble(alignment.TypedSettings.Tolerance); //Issue #2635
+			var linearTol = new ToleranceDouble(alignment.TypedSettings.Tolerance);
 			var angularResults = alignment.RelationshipAngularResults;
 			var angularTol = alignment.TypedSettings.AngularTolerance;
 			double robustnessFactor = alignment.RelationshipFitRobustnessFactor;
 
-			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + alignment.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource); //Issue #2879
+			var errAlignment = SetupNewTable(ToyVmToReport.GetToy().Name + " (" + alignment.DescriptiveName + ")", ColumnFormats.StatisticValueTolAmtOut, ToyVmToReport.IconResource);
 
 			AddIntermediateHeaderToTable(ref errAlignment, HorizontalAlignment.Left,
 				Strings.Distance.YieldList<object>());
@@ -56,7 +56,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 			// The robustness factor is blanked when the computation is not valid, so a stale value
 			// never prints.
-			AddUnitless(ref errAlignment, Strings.Robustness_Factor, Alignment.ComputationValid ? robustnessFactor : null, true); //Issue #2202
+			AddUnitless(ref errAlignment, Strings.Robustness_Factor, Alignment.ComputationValid ? robustnessFactor : null, true);
 			FinalizeAndAddTable(errAlignment);
 
 			var relationshipResults = alignment.RelationshipResults;
@@ -70,7 +70,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 
 					var contributorWeight = contributorSummary.WeightUsed;
 
-					//Issue #3131 fix - add a row for linear / dist cubby
+					//Add a row for linear / dist cubby
 					var linearResultSet = contributorSummary.SummaryResultsLinear;
 					// A contributor can yield up to two rows, one for distance and one for angle,
 					// each only when it has residuals.
@@ -89,7 +89,7 @@ namespace UI.Reporting.Wpf.Reports.AlignmentReports
 						AddRow(ref errorTable, linearErrorObj.ToArray());
 					}
 
-					//Issue #3131 fix - add a row for angle cubby
+					//Add a row for angle cubby
 					var angularResultSet = contributorSummary.SummaryResultsAngular;
 					if (angularResultSet != null && angularResultSet.Count > 0)
 					{

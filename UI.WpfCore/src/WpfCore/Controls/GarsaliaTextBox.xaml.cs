@@ -206,7 +206,7 @@ namespace UI.WpfCore.Controls
 
         // The focusable test is to ensure we don't head into the middle of something like a
         // scrollviewer, and focus the scrollviewer, disabling scroll events on the containing
-        // item. #768 Doesn't use UiHelper#TryMoveFocusFromElementToParent since FocusManager won't
+        // item. Doesn't use UiHelper#TryMoveFocusFromElementToParent since FocusManager won't
         // preserve focus once out of the scope.
         private void MoveFocusToNextEligibleAncestor()
         {
