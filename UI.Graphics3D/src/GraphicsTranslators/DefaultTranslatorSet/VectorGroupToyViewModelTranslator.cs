@@ -181,11 +181,10 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             var nudge = new NVector(new NUnitVector(sourceVector.Delta));
             nudge.Scale(0.05);
 
-            NVector pos =
+            return
                 sourceVector.Origin
                 + new NUnitVector(sourceVector.Delta) * arrowLen
                 + nudge;
-            return pos;
         }
     }
 }
