@@ -166,7 +166,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             gfxEntity.Update();
         }
 
-        protected override void DeemphasizeGraphicsEntity(IGraphicsEntity gfx, bool forPrompting)
+        protected override void DeemphasizeGraphicsEntity(IGraphicsEntity gfx, bool isCurrentTargetNomOrActual)
         {
 
             // De-emphasis greys the cloud only when the override is explicitly false-not; with it

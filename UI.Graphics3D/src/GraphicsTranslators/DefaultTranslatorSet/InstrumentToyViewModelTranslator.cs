@@ -657,7 +657,7 @@ namespace UI.Graphics3D.GraphicsTranslators.DefaultTranslatorSet
             return false;
         }
 
-        protected override void DeemphasizeGraphicsEntity(IGraphicsEntity gfx, bool c)
+        protected override void DeemphasizeGraphicsEntity(IGraphicsEntity gfx, bool isCurrentTargetNomOrActual)
         {
             // Applies the grey translucent color only while the translator set is overriding
             // deemphasis. Turning the RGB override on lets the CAD model and scene object colors
