@@ -362,7 +362,7 @@ namespace UI.Graphics3D.ViewModels
                         // vector index.
                         l.Clear();
                         l.Add(i);
-                        GraphicsPane.UpdateGraphicsForObjects(CutToyVm.VectorGroupToyViewModel.Yield(), 999);
+                        GraphicsPane.UpdateGraphicsForObjects(CutToyVm.VectorGroupToyViewModel.Yield(), GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
                         // Refreshes the readout, whose visibility and value depend on the
                         // highlight list just changed.
                         VectorMagnitude?.ProcessorRefresh();
@@ -378,7 +378,7 @@ namespace UI.Graphics3D.ViewModels
                     if (ReferenceEquals(((SelectedObInfo)payload).Ob, CutToyVm.VectorGroupToyViewModel))
                     {
                         CutToyVm.VectorGroupToyViewModel.VectorHighlightList.Clear();
-                        GraphicsPane.UpdateGraphicsForObjects(CutToyVm.VectorGroupToyViewModel.Yield(), 999);
+                        GraphicsPane.UpdateGraphicsForObjects(CutToyVm.VectorGroupToyViewModel.Yield(), GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
                         VectorMagnitude?.ProcessorRefresh();
                     }
                 });

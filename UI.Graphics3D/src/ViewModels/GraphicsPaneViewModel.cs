@@ -316,7 +316,7 @@ namespace UI.Graphics3D.ViewModels
                 GraphicSettings.ShowCallouts = value;
                 RaisePropertyChanged(nameof(ShowCallouts));
                 // Callouts can belong to any toy, so every toy view model is redrawn.
-                GraphicsPane.UpdateGraphicsForObjects(Facade.AllToyViewModels, 999);
+                GraphicsPane.UpdateGraphicsForObjects(Facade.AllToyViewModels, GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
             }
         }
 
@@ -331,7 +331,7 @@ namespace UI.Graphics3D.ViewModels
 
                 // Normals are drawn only for directional toys, so only those are redrawn.
                 var directionalTVMs = Facade.AllToyViewModels.Where(tvm => tvm is IDirectionalToyViewModel);
-                GraphicsPane.UpdateGraphicsForObjects(directionalTVMs, 999);
+                GraphicsPane.UpdateGraphicsForObjects(directionalTVMs, GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
             }
         }
 
@@ -351,7 +351,7 @@ namespace UI.Graphics3D.ViewModels
                 RaisePropertyChanged(nameof(DrawPointLabels));
 
                 var pointToys = Facade.AllToyViewModels.OfType<PointToyViewModel>();
-                GraphicsPane.UpdateGraphicsForObjects(pointToys, 999);
+                GraphicsPane.UpdateGraphicsForObjects(pointToys, GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
             }
         }
 
@@ -577,7 +577,7 @@ namespace UI.Graphics3D.ViewModels
                     //
                     if (GraphicViewRole != GraphicViewRole.Drawing)
                     {
-                        GraphicsPane.UpdateGraphicsForObjects(Facade.AllToyViewModels, 999);
+                        GraphicsPane.UpdateGraphicsForObjects(Facade.AllToyViewModels, GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
                     }
                 }, ThreadOption.UIThread, true);
             }

@@ -927,7 +927,7 @@ namespace UI.WpfCore.ViewModels
                     {
                         // 999 is passed as the second argument to UpdateGraphicsForObjects for
                         // every selected object.
-                        Facade?.GraphicsPaneMgr?.UpdateGraphicsForObjects(selected, 999);
+                        Facade?.GraphicsPaneMgr?.UpdateGraphicsForObjects(selected, GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
 
                         var showToastPayload = new ShowToastPayload("Update Requested", $"Requested graphical update for {selected.Count} selected objects", ToastSeverity.Notification);
                         Aggregator.GetEvent<ShowToastEvent>().Publish(showToastPayload);

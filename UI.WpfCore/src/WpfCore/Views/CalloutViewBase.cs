@@ -108,7 +108,7 @@ namespace UI.WpfCore.Views
 
                 SetClampedPosition(left, top);
 
-                CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: 999);
+                CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
             }
         }
 
@@ -131,7 +131,7 @@ namespace UI.WpfCore.Views
 
         protected void Toggle_OnClicked(object sender, RoutedEventArgs e)
         {
-            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: 999);
+            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
         }
 
         protected void CalloutBody_OnSizeChanged(object sender, SizeChangedEventArgs e)
@@ -143,7 +143,7 @@ namespace UI.WpfCore.Views
             {
                 SetClampedPosition();
             }
-            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: 999);
+            CalloutOverlayViewModel.GraphicsPaneViewModel.GraphicsPane.UpdateGraphicsForObjects(CalloutToyViewModel.Yield(), updateLevel: GraphicsPaneUpdateLevels.UPDATELEVEL_NOT_SPECIFIED);
         }
     }
 }
