@@ -83,7 +83,7 @@ namespace UI.Shell.Tests
 			// the title bar is made: the application shortcuts are registered
 			Assert.NotNull(UI.BusinessLogic.KeyboardShortcuts.ApplicationShortcuts.GetShortcut(Key.N, ModifierKeys.Control, Key.None));
 			// the default instrument is in the new project
-			Assert.Equal("Fake_Tracker", Assert.Single(((MetrologyBuilding)facade.Building).Root.GetSpecificDescendentToys<Instrument>()).InterfacePlugInID);
+			Assert.Equal("Fake_Tracker", Assert.Single(facade.Building.Root.GetSpecificDescendentToys<Instrument>()).InterfacePlugInID);
 		}
 
 		[Fact]
