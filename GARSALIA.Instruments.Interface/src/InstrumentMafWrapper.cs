@@ -279,7 +279,6 @@ namespace GARSALIA.Instruments.Interface {
       return AddIn.ShowSettings(settingsName, out results);
     }
 
-    // # 3085
     public void ApplyUIwithOkButton(InstrumentAction settings, bool closedWithOK) {
       AddIn.ApplyUIwithOkButton(settings, closedWithOK);
     }
