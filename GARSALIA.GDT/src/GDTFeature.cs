@@ -34,7 +34,6 @@ namespace GARSALIA.GDT
             // Geometry is copied with MakeCopy so scaling the copy leaves the source untouched.
             Nominal = source?.Nominal?.MakeCopy();
             Actual = source?.Actual?.MakeCopy();
-            // The cast yields null if DeepCopy returns a type other than List<GDTMeasurement>.
             Measurements = source?.Measurements?.DeepCopy();
         }
 
