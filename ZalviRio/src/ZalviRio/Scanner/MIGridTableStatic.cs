@@ -19,7 +19,6 @@ namespace ZalviRio.Scanner
         /* System.Double  */ iGridSize, IMGridOptions
         /* IMGridOptions  */ iGridOptions)
         {
-            // iGridOptions must implement IWrapper; the cast throws otherwise.
             GridOptions* gridOptions = ((GridOptions*)(iGridOptions.get()));
             // The native options are dereferenced and passed by value, so a null pointer from a
             // disposed wrapper is not guarded.

@@ -83,7 +83,6 @@ namespace ZalviRio.Feature.VWMM
         /* System.Void    */ SetAdditionalData(ZalviRio.Cloud.IMGCloud
         /* ZalviRio.Cloud.IMGCloud */ iAdditionalData)
         {
-            // iAdditionalData must implement IWrapper; the cast throws otherwise.
             ZalviRio.Cloud.GCloud* additionalData = ((ZalviRio.Cloud.GCloud*)(iAdditionalData.get()));
             // Only the raw cloud pointer is passed, so the cloud wrapper must outlive any native
             // use of it.
