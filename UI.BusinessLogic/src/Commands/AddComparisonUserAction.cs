@@ -34,7 +34,6 @@ namespace UI.BusinessLogic.Commands
             // steps rather than an empty bucket.
             Func<List<Toy>> getToys = (() =>
             {
-                // The cast assumes the input bucket is a Thing; any other type throws here.
                 Thing input = holder.Toy.GetInputBucket();
                 var clouds = input.GetSpecificChildToysAndDrillContainers<CloudToy>();
                 var bundles = input.GetSpecificChildToysAndDrillContainers<CloudBundle>();

@@ -49,7 +49,7 @@ namespace UI.BusinessLogic.Commands
         }
 
         /// <summary>
-        /// This cast assumes that every nested command also implements IStatusMessage.
+        /// The nested command's delay is used when there is one (every ICommandBase is an IStatusMessage).
         /// </summary>
         public override int? ProgressIndicatorDelay => GetNestedCommand() != null ?
             GetNestedCommand().ProgressIndicatorDelay :

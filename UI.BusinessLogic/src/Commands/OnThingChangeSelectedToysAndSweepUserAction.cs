@@ -27,8 +27,7 @@ namespace UI.BusinessLogic.Commands
 
             await Task.Run(async () =>
             {
-                // The cast assumes every computable item is a Thing; the dirt sweep runs only
-                // after every item has been notified.
+                // The dirt sweep runs only after every item has been notified.
                 toys.ForEach(t => t.OnThingChangedAutoCancel());
                 await Facade.DemandDirtSweep();
                 // Over 10 items the toast says "more than ten"; otherwise it lists the names

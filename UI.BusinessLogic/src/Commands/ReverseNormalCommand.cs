@@ -43,8 +43,7 @@ namespace UI.BusinessLogic.Commands
                 return;
             }
             PostChangesToToy(toy);
-            // The cast assumes every supported toy is a MetrologyBuildingToy; the owning
-            // construction gets a cosmetic refresh after the change.
+            // The owning construction gets a cosmetic refresh after the change.
             Facade.Building.OnToyCosmeticChange(toy.GetConstructionForWhichIAmTheNominalOrActual());
         }
 

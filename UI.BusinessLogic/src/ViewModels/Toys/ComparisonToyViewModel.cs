@@ -301,8 +301,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             // MeshToyVm is computed on every access, so bindings must be told to requery it.
             RaisePropertyChanged(nameof(MeshToyVm));
             // The output toy's view model is refreshed separately because it is a different toy.
-            // The cast assumes Facade also implements IRefreshManager. Without one, nothing is
-            // requested.
+            // Without an output view model, nothing is requested.
             var outputViewModel = Facade.ViewModelForToy(Toy.GetOutputToy());
             if (outputViewModel != null)
                 Facade.RequestRefresh(outputViewModel);

@@ -87,8 +87,8 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
             {
                 if (_reverseProjectionOffset == null)
                 {
-                    // The cast to LineBehavior is redundant with TypedSettings but reads the same
-                    // settings object that the command writes.
+                    // TypedSettings reads the same settings object that the command writes through
+                    // Settings.
                     _reverseProjectionOffset = new BoolValue(() => Strings.Reverse_Projection_Offset, DisplayPropertyTooltip.None)
                     {
                         DataSource = () => Behavior.TypedSettings.ReverseOffsetDirectionOfLineInProjectionPlane,

@@ -205,7 +205,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         #region Tolerance
         /// <summary>
         /// Both tolerance members assume a provider exists; for meshes without regional values the
-        /// cast yields null and the call throws.
+        /// provider is null and the call throws.
         /// </summary>
         public ToleranceDouble GetToleranceDouble => GetColorizationSettingsProvider().GetToleranceDouble;
 
