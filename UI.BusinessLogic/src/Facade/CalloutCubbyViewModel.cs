@@ -122,7 +122,7 @@ namespace UI.BusinessLogic.Facade
             get { return _actualExpansionState; }
         }
 
-        [Property(Group.None, (true), 1000, PreferedTemplate = "SelectableValueLabelLeft")]
+        [Property(Group.None, (true), MappingConstants.DefaultPriority, PreferedTemplate = "SelectableValueLabelLeft")]
         public SelectableValue<CalloutExpansionState> ExpansionState
         {
             get

@@ -32,7 +32,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		/// </summary>
 		private int _numberOfPasses = 2;
 		private double _delayBetweenPasses = 1;
-		[Container(Group.Measurements, Group.None, 1000, null, false, Order = 100)]
+		[Container(Group.Measurements, Group.None, MappingConstants.DefaultPriority, null, false, Order = 100)]
 		public ContainerDetail MeasurementsContainer { get; } = new ContainerDetail { IsExpanded = true };
 		protected AutoMeasurePointsViewModel(SerializationInfo info, StreamingContext context) : base(info, context)
 		{

@@ -96,7 +96,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		public bool UsingSpecialColor => _usingSpecialColor;
 
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, Intersectable = true, Order = 10, PreferedTemplate = "ToyColorTemplate")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Intersectable = true, Order = 10, PreferedTemplate = "ToyColorTemplate")]
 		public ColorBindable ColorBindable => _colorBindable ?? (_colorBindable = GetColorDisplayProperty(true, () => true, () => Strings.Use_CAD_Colors, () => _usingSpecialColor));
 
 		[Property(Group.None, true, 15, "BoolEntryLabelLeft")]

@@ -87,7 +87,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 			});
 
 		private LengthIterator _regionRadius;
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.None, Intersectable = true, Order = 2, PreferedTemplate = "UpDownLabelLeft")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.None, Intersectable = true, Order = 2, PreferedTemplate = "UpDownLabelLeft")]
 		public LengthIterator RegionRadius => _regionRadius ?? (_regionRadius = BuildRegionRadius());
 		
 		public LengthIterator BuildRegionRadius(ICommandRunner overrideRunner = null)
@@ -118,7 +118,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		}
 
 		private BoolValue _showRegionDisplay;
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.None, Intersectable = true, Order = 4, PreferedTemplate = "BoolEntryLabelLeft")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.None, Intersectable = true, Order = 4, PreferedTemplate = "BoolEntryLabelLeft")]
 		public BoolValue ShowRegionDisplay
 		{
 			get

@@ -215,7 +215,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		protected UI.Data.Data.ICalloutOverlayViewModel MainGraphicsCalloutOverlay => Facade.MainGraphicsViewModel?.CalloutOverlayViewModel;
 
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "SelectableValueLabelLeft")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "SelectableValueLabelLeft")]
         public SelectableValue<CalloutExpansionState> ExpansionState => ((CalloutCubbyViewModel)Facade.ViewModelForCubby(Toy.GetFirstHolderOfMe())).ExpansionState;
 
         /// <summary>

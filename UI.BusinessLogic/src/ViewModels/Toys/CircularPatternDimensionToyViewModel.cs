@@ -115,16 +115,16 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
 
         #region Properties
-        [Mapping.Container(Group.PatternInputs, Group.None, 1000, null, false, Order = 50)]
+        [Mapping.Container(Group.PatternInputs, Group.None, Mapping.MappingConstants.DefaultPriority, null, false, Order = 50)]
         public ContainerDetail Patternnputs { get; } = new ContainerDetail { IsExpanded = true };
 
-        [Mapping.Container(Group.Settings, Group.None, 1000, null, false, Order = 100)]
+        [Mapping.Container(Group.Settings, Group.None, Mapping.MappingConstants.DefaultPriority, null, false, Order = 100)]
         public ContainerDetail DimensionSettingsContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         [Property(Group.None, true, 15, "BoolEntryLabelLeft", CompositeGroup.None, false)]
         public BoolValue CreateCallout => _createCallout ?? (_createCallout = GetCreateCalloutBoolValue(Facade, Toy));
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "BoolEntryLabelLeft", Intersectable = true, Order = 10)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "BoolEntryLabelLeft", Intersectable = true, Order = 10)]
         public BoolValue ShouldClosePattern => _shouldClosePattern ?? (_shouldClosePattern = new BoolValue(() => Strings.Close_Pattern, DisplayPropertyTooltip.None)
         {
             DataSource = () => Toy.CloseCircle,
@@ -132,7 +132,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             EnabledCheck = () => Toy.RelativeAngleDimensions
         });
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "BoolEntryLabelLeft", Intersectable = true, Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "BoolEntryLabelLeft", Intersectable = true, Order = 15)]
         public BoolValue DimensionFromPrevious => _dimensionFromPrevious ?? (_dimensionFromPrevious = new BoolValue(() => Strings.Dimension_Each_Hole_from_Previous, DisplayPropertyTooltip.None)
         {
             DataSource = () => Toy.RelativeAngleDimensions,
@@ -143,7 +143,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         /// The radius factor is limited to the range 0.1 to 10 and steps by 0.005, so going from 1
         /// to 1.01 takes two steps.
         /// </summary>
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "UpDownLabelLeft", Intersectable = true, Order = 18)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "UpDownLabelLeft", Intersectable = true, Order = 18)]
         public UnitlessIterator DimensionRadiusFactor => _radiusFactor ?? (_radiusFactor = new UnitlessIterator(Facade, new UnitlessValue(() => Facade, () => Strings.Dimension_Radius_Factor, DisplayPropertyTooltip.None, false, -1)
         {
             DataSource = () => Toy.RadiusFactorForDimensions,
@@ -155,16 +155,16 @@ namespace UI.BusinessLogic.ViewModels.Toys
             StepSizeFunction = value => 0.005,
         });
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "ButtonNoLabel", Intersectable = true, Order = 20)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.Settings, PreferedTemplate = "ButtonNoLabel", Intersectable = true, Order = 20)]
         public MultiCriteriaButtonValue ShowCriteriaSet => GetShowCriteriaSetButtonValue();
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.PatternInputs, Intersectable = true, Order = 10, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.PatternInputs, Intersectable = true, Order = 10, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper FeaturesInputWrapper =>
             _featuresInputWrapper ?? (_featuresInputWrapper =
                 new PromptInputsWrapper(Facade, Toy.GetFeaturesBucket().YieldList(),
                     new CircularPatternDimensionFeaturesStep(() => Toy).YieldList<IPromptStep>(), () => Strings.Features, () => Strings.Pick_the_pattern_features));
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.PatternInputs, Intersectable = true, Order = 20, PreferedTemplate = "CapsuleToggleLabelLeft")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.PatternInputs, Intersectable = true, Order = 20, PreferedTemplate = "CapsuleToggleLabelLeft")]
         public PromptToggleButtonValue OriginInputSelector
         {
             get

@@ -26,10 +26,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private PromptInputsWrapper _clippingPlanes;
 
-        [Container(Group.ClippingPlanes, Group.None, 1000, null, false, Order = 40)]
+        [Container(Group.ClippingPlanes, Group.None, MappingConstants.DefaultPriority, null, false, Order = 40)]
         public ContainerDetail ClippingPlanesContainer { get; } = new ContainerDetail() { IsExpanded = true };
 
-        [Container(Group.VoxelCloud, Group.None, 1000, null, false, Order = 50)]
+        [Container(Group.VoxelCloud, Group.None, MappingConstants.DefaultPriority, null, false, Order = 50)]
         public ContainerDetail VoxelCloudContainer { get; } = new ContainerDetail() { IsExpanded = true };
 
         private UlongValue _voxelPointCount;

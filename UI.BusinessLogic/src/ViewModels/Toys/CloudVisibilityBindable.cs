@@ -32,11 +32,11 @@ namespace UI.BusinessLogic.ViewModels.Toys
             _facade = facade;
         }
 
-        [Property(Group.None, true, 1000)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority)]
         public ButtonValue ShowRaw => _showRaw ?? (_showRaw =
             CreateButtonValue(() => _cloudBundle.GetScanBucket()));
         
-        [Property(Group.None, true, 1000)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority)]
         public ButtonValue ShowVoxel => _showVoxel ?? (_showVoxel =
             CreateButtonValue(() => _cloudBundle.GetVoxelReducedCloud()));
         

@@ -67,27 +67,27 @@ namespace UI.BusinessLogic.ViewModels.Toys
         
         public override string IconResource => "ComparisonIcon";
 
-        [Container(Group.Summary, Group.None, 1000, Order = 75)]
+        [Container(Group.Summary, Group.None, MappingConstants.DefaultPriority, Order = 75)]
         public ContainerDetail SummaryContainer => _summaryContainer ?? (_summaryContainer = new ContainerDetail {IsExpanded = true});
         
-        [Container(Group.Colorization, Group.None, 1000, Order = 250)]
+        [Container(Group.Colorization, Group.None, MappingConstants.DefaultPriority, Order = 250)]
         public ContainerDetail ColorizationContainer => _colorizationContainer ?? (_colorizationContainer = new ContainerDetail {IsExpanded = true});
 
         /// <summary>
         /// These three containers share one rule: each is visible only when DesiredOutput matches
         /// its mode. At most one of vectors, cloud or mesh settings is shown at a time.
         /// </summary>
-        [Container(Group.VectorSettings, Group.None, 1000, Order = 250)]
+        [Container(Group.VectorSettings, Group.None, MappingConstants.DefaultPriority, Order = 250)]
         public ContainerDetail VectorSettingsContainer =>
             _vectorSettingsContainer ?? (_vectorSettingsContainer = _vectorSettingsContainer = new ContainerDetail { IsExpanded = true,
                 IsVisible = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.VectorGroup});
 
-        [Container(Group.CloudSettings, Group.None, 1000, Order = 250)]
+        [Container(Group.CloudSettings, Group.None, MappingConstants.DefaultPriority, Order = 250)]
         public ContainerDetail CloudSettingsContainer =>
             _cloudSettingsContainer ?? (_cloudSettingsContainer = _cloudSettingsContainer = new ContainerDetail { IsExpanded = true,
                 IsVisible = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.Cloud});
 
-        [Container(Group.MeshSettings, Group.None, 1000, Order = 250)]
+        [Container(Group.MeshSettings, Group.None, MappingConstants.DefaultPriority, Order = 250)]
         public ContainerDetail MeshSettingsContainer =>
             _meshSettingsContainer ?? (_meshSettingsContainer = _meshSettingsContainer = new ContainerDetail { IsExpanded = true,
                 IsVisible = () => Toy.Settings.DesiredOutput == GARSALIA.Data.Metrology.ComparisonSettings.OutputMode.Mesh});
@@ -99,7 +99,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public IVectorGroupSettings VectorGroupSettings => _vectorGroupSettings ?? (_vectorGroupSettings = _vectorGroupSettings = new VectorGroupSettings());
 
         [Drillable(Group.VectorSettings)]
-        [Composite(CompositeGroup.VectorGroup, null, 1000, true)]
+        [Composite(CompositeGroup.VectorGroup, null, MappingConstants.DefaultPriority, true)]
         public IVectorGroupBindable VectorGroupBindable => _vectorGroupBindable ?? (_vectorGroupBindable = _vectorGroupBindable = new VectorGroupBindable(Facade, this));
         
         [Property(Group.CloudSettings, PreferedTemplate = "ComparisonCloudSettingsTemplate")]

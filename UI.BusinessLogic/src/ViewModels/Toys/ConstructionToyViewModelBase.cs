@@ -69,7 +69,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         /// <summary>Container for the inputs groups.</summary>
         /// <value>The inputs group.</value>
-        [Container(Group.Inputs, Group.None, 1000, Order = 50)]
+        [Container(Group.Inputs, Group.None, MappingConstants.DefaultPriority, Order = 50)]
         public ContainerDetail InputsGroup { get; } = new ContainerDetail()
         {
             IsExpanded = true
@@ -187,16 +187,16 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         /// <summary>Gets the actual group.</summary>
         /// <value>The actual group.</value>
-        [Container(Group.Actual, Group.None, 1000, Order = 110)]
+        [Container(Group.Actual, Group.None, MappingConstants.DefaultPriority, Order = 110)]
         public ContainerDetail ActualGroup { get; private set; }
 
         /// <summary>Gets the nominal group.</summary>
         /// <value>The nominal group.</value>
-        [Container(Group.Nominal, Group.None, 1000, Order = 200)]
+        [Container(Group.Nominal, Group.None, MappingConstants.DefaultPriority, Order = 200)]
         public ContainerDetail NominalGroup { get; private set; }
         /// <summary>Gets the nominalCreate group.</summary>
         /// <value>The nominal group.</value>
-        [Container(Group.NominalCreate, Group.None, 1000, Order = 200)]
+        [Container(Group.NominalCreate, Group.None, MappingConstants.DefaultPriority, Order = 200)]
         public ContainerDetail NominalCreateGroup { get; private set; }
 
         /// <summary>Gets the type of the geometry.</summary>

@@ -17,7 +17,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
     [Serializable]
     public class DataFieldsToyViewModel : ToyViewModel<DataFieldsToy>
     {
-        [Container(Group.Fields, Group.None, 1000, null, false, Order = 10)]
+        [Container(Group.Fields, Group.None, MappingConstants.DefaultPriority, null, false, Order = 10)]
         public ContainerDetail FieldsContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
     [Serializable]
     public class DriftCheckViewModel : PointGroupMeasurementViewModel<DriftCheck>
     {
-        [Container(Group.Checks, Group.None, 1000, null, false, Order = 150)]
+        [Container(Group.Checks, Group.None, MappingConstants.DefaultPriority, null, false, Order = 150)]
         public ContainerDetail ChecksContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         protected DriftCheckViewModel(SerializationInfo info, StreamingContext context) : base(info, context)

@@ -52,7 +52,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		#region Inner Image
 
-		[Property(Group.None, true, 1000, PreferedTemplate = "ImageTemplate", Intersectable = false, Order = 10)]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "ImageTemplate", Intersectable = false, Order = 10)]
 		public Image InnerImage => Toy.TheImage;
 
 		#endregion Inner Image
@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
 		private ButtonValue _saveImage;
 
-		[Property(Group.None, true, 1000, PreferedTemplate = "ButtonNoLabel", Intersectable = false, Order = 10)]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "ButtonNoLabel", Intersectable = false, Order = 10)]
 		public ButtonValue SaveImage
 		{
 			get

@@ -98,7 +98,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         [Container(Group.TransformGroup,
                     Group.None,
-                    1000,
+                    MappingConstants.DefaultPriority,
                     null,
                     false,
                     Order = 50)]
@@ -286,7 +286,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         #region Details
 
         private TextValue _hardwareDetails;
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             PreferedTemplate = nameof(PropertyTemplate.TextEntryLabelLeft),
             Intersectable = false,
             Group = Group.None, Order = 30)]
@@ -299,7 +299,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private TransformValue _instrumentTransformDisplay;
 
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             PreferedTemplate = nameof(PropertyTemplate.ToyTransformTemplate),
             Intersectable = true,
             Group = Group.TransformGroup, Order = 10)]
@@ -323,7 +323,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private SelectableValue<ScaleMethod> _scaleMethodDisplay;
 
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             Intersectable = true,
             Composite = CompositeGroup.InstrumentScale,
             Group = Group.TransformGroup, Order = 20)]
@@ -349,7 +349,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private ScaleValue _instrumentScale;
 
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             Intersectable = true,
             Composite = CompositeGroup.InstrumentScale,
             Group = Group.TransformGroup, Order = 30)]
@@ -373,7 +373,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private ButtonValue _editCTE;
 
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             Composite = CompositeGroup.InstrumentScale,
             Group = Group.TransformGroup)]
         public ButtonValue EditCTE
@@ -400,7 +400,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private PromptToggleButtonValue _pickScaleBarForInstrumentScale;
 
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             Composite = CompositeGroup.InstrumentScale,
             Group = Group.TransformGroup)]
         public PromptToggleButtonValue PickScaleBarForInstrumentScale
@@ -426,7 +426,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         private ButtonValue _resetScale;
 
-        [Property(Group.None, true, 1000,
+        [Property(Group.None, true, MappingConstants.DefaultPriority,
             Composite = CompositeGroup.InstrumentScale,
             Group = Group.TransformGroup)]
         public ButtonValue ResetInstrumentScale

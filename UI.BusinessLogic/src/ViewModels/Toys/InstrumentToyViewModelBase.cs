@@ -129,7 +129,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Group = Group.None, Order = 40, Intersectable = true, PreferedTemplate = "BoolEntryLabelLeft")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Group = Group.None, Order = 40, Intersectable = true, PreferedTemplate = "BoolEntryLabelLeft")]
         public BoolValue DrawLinesOfSightDisplay
         {
             get

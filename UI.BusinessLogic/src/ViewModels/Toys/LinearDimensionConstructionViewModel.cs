@@ -120,13 +120,13 @@ namespace UI.BusinessLogic.ViewModels.Toys
             get { return _createCallout ?? (_createCallout = GetCreateCalloutBoolValue(Facade, Toy)); }
         }
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "ButtonNoLabel", Intersectable = true, Order = 20)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "ButtonNoLabel", Intersectable = true, Order = 20)]
         public MultiCriteriaButtonValue ShowCriteriaSet
         {
             get { return GetShowCriteriaSetButtonValue(); }
         }
 
-        [Container(Group.DimensionInputs, Group.None, 1000, null, false, Order = 50)]
+        [Container(Group.DimensionInputs, Group.None, MappingConstants.DefaultPriority, null, false, Order = 50)]
         public ContainerDetail DimensionInputsContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         [Composite(CompositeGroup.DimensionInputs, "LinearDimensionEndpointsTemplate", 10, true)]
@@ -213,10 +213,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
             }
         }
 
-        [Container(Group.Geometry, Group.None, 1000, null, false, Order = 100)]
+        [Container(Group.Geometry, Group.None, MappingConstants.DefaultPriority, null, false, Order = 100)]
         public ContainerDetail GeometryContainer { get; } = new ContainerDetail { IsExpanded = true };
 
-        [Container(Group.Settings, Group.None, 1000, null, false, Order = 150)]
+        [Container(Group.Settings, Group.None, MappingConstants.DefaultPriority, null, false, Order = 150)]
         public ContainerDetail SettingsContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         #endregion

@@ -33,10 +33,10 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		private BoolValue _makeVertexCloud;
 		private RefreshableVmBase _settingsVm;
 
-		[Container(Group.Inputs, Group.None, 1000, Order = 10)]
+		[Container(Group.Inputs, Group.None, MappingConstants.DefaultPriority, Order = 10)]
 		public ContainerDetail InputsGroup { get; } = new ContainerDetail {IsExpanded = true};
 
-		[Container(Group.Settings, Group.None, 1000, Order = 50)]
+		[Container(Group.Settings, Group.None, MappingConstants.DefaultPriority, Order = 50)]
 		public ContainerDetail SettingsContainer { get; } = new ContainerDetail {IsExpanded = true};
 
 		protected MeshMakerToyViewModel(SerializationInfo info, StreamingContext context)

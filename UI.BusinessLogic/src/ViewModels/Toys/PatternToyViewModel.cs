@@ -30,7 +30,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 		private CriteriaSetViewModel _criteria;
 		private GarsaliaThreadSafeDictionary<GARSALIA.Data.Metrology.Criteria.Type, bool> _activeCriteriaSettings;
 
-		[Container(Group.PatternInputs, Group.None, 1000, Order = 30)]
+		[Container(Group.PatternInputs, Group.None, MappingConstants.DefaultPriority, Order = 30)]
 		public ContainerDetail Patternnputs { get; } = new ContainerDetail {IsExpanded = true};
 
 		public PatternToyViewModel(SerializationInfo info, StreamingContext context)

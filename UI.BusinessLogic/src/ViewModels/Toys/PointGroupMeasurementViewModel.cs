@@ -28,7 +28,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 	[Serializable]
 	public abstract class PointGroupMeasurementViewModel<TGroupMeas> : MeasurementTargetViewModel<TGroupMeas>, IPointGroupMeasurementViewModel where TGroupMeas : PointGroupMeasurement
 	{
-		[Container(Group.ReferencePoints, Group.None, 1000, Order = 50)]
+		[Container(Group.ReferencePoints, Group.None, MappingConstants.DefaultPriority, Order = 50)]
 		public ContainerDetail ReferencePointsContainer { get; } = new ContainerDetail {IsExpanded = true};
 
 		private PromptInputsWrapper _inputBucketsWrapper;

@@ -25,7 +25,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 	public class PointGroupToyViewModel : MeasurementTargetViewModel<PointGroupToy>, IHaveInputBucketControl, IColorableToyViewModel
 	{
 		#region Props for Grouping
-		[Container(Group.Points, Group.None, 1000, Order = 50)]
+		[Container(Group.Points, Group.None, MappingConstants.DefaultPriority, Order = 50)]
 		public ContainerDetail InputsGroup { get; } = new ContainerDetail {IsExpanded = false};
 		#endregion
 

@@ -549,7 +549,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
         }
         #endregion
 
-        [Property(Group.None, true, 1000, Order = 0, Intersectable = false, PreferedTemplate = "TextEntryLabelLeft")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Order = 0, Intersectable = false, PreferedTemplate = "TextEntryLabelLeft")]
         public virtual ITextValue Name
         {
             get

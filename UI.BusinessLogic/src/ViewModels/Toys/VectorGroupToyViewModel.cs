@@ -34,13 +34,13 @@ namespace UI.BusinessLogic.ViewModels.Toys
         public readonly GarsaliaThreadSafeHashSet<int> VectorHighlightList = new GarsaliaThreadSafeHashSet<int>();
 
         #region Properties
-        [Container(Group.Statistics, Group.None, 1000, null, false, Order = 50)]
+        [Container(Group.Statistics, Group.None, MappingConstants.DefaultPriority, null, false, Order = 50)]
         public ContainerDetail StatisticsGroup { get; } = new ContainerDetail { IsExpanded = true };
 
-        [Container(Group.Vectors, Group.None, 1000, null, false, Order = 100)]
+        [Container(Group.Vectors, Group.None, MappingConstants.DefaultPriority, null, false, Order = 100)]
         public ContainerDetail VectorGroupContainer { get; } = new ContainerDetail { IsExpanded = true };
 
-        [Container(Group.Colorization, Group.None, 1000, null, false, Order = 150)]
+        [Container(Group.Colorization, Group.None, MappingConstants.DefaultPriority, null, false, Order = 150)]
         public ContainerDetail ColorizationContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         #endregion
@@ -247,7 +247,7 @@ namespace UI.BusinessLogic.ViewModels.Toys
 
         #region Rendering Help
         
-        [Property(order: 1000, PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
+        [Property(order: MappingConstants.DefaultPriority, PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
         public IColorizerBindable ColorizerBindable => ToleranceSettingsBindable?.ColorizerBindable;
 
         #endregion

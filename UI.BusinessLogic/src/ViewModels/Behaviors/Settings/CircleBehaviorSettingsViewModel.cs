@@ -238,11 +238,11 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
         /// Null whenever the vector group view model or its tolerance settings are missing, so the
         /// colorizer template may get null.
         /// </summary>
-        [Property(Group.None, order: 1000, PreferedTemplate = "ColorizerTemplate", Group = Group.CenterToAxisColorization)]
+        [Property(Group.None, order: MappingConstants.DefaultPriority, PreferedTemplate = "ColorizerTemplate", Group = Group.CenterToAxisColorization)]
         public IColorizerBindable CenterToAxisColorizerBindable =>
             VectorGroupResult1ToyVm?.ToleranceSettingsBindable?.ColorizerBindable;
 
-        [Property(Group.None, order: 1000, PreferedTemplate = "ColorizerTemplate", Group = Group.CenterToCenterColorization)]
+        [Property(Group.None, order: MappingConstants.DefaultPriority, PreferedTemplate = "ColorizerTemplate", Group = Group.CenterToCenterColorization)]
         public IColorizerBindable CenterToCenterColorizerBindable =>
             VectorGroupResult2ToyVm?.ToleranceSettingsBindable?.ColorizerBindable;
 

@@ -104,7 +104,7 @@ namespace UI.BusinessLogic.ViewModels.Behaviors.Settings
 
         private BoolValue _reverseDirection;
 
-        [Property(Mapping.Group.Output, true, 1000, PreferedTemplate = "BoolEntryLabelLeft", Order = 1)]
+        [Property(Mapping.Group.Output, true, MappingConstants.DefaultPriority, PreferedTemplate = "BoolEntryLabelLeft", Order = 1)]
         public BoolValue ReverseDirection
         {
             get

@@ -28,7 +28,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         {
         }
 
-        [Container(Group.Advanced, Group.None, 1000, null, false, Order = 900)]
+        [Container(Group.Advanced, Group.None, MappingConstants.DefaultPriority, null, false, Order = 900)]
         public virtual ContainerDetail AdvancedContainer { get; } = new ContainerDetail { IsExpanded = false };
 
         /// <summary>The scale the last solution applied to the instrument (1 when none).</summary>

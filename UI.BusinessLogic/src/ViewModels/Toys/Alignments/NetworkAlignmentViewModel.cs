@@ -42,7 +42,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         /// Group for the nominal best-fit details and summary. It starts collapsed, while the
         /// inputs group starts expanded.
         /// </summary>
-        [Container(Group.NominalBestFitDetails, Group.None, 1000, Order = 60)]
+        [Container(Group.NominalBestFitDetails, Group.None, MappingConstants.DefaultPriority, Order = 60)]
         public ContainerDetail NominalDetailsGroup { get;} = new ContainerDetail
         {
             IsExpanded = false
@@ -50,7 +50,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         #endregion
 
         #region process properties for normal fit containers
-        [Container(Group.Inputs, Group.None,  1000, Order = 20)]
+        [Container(Group.Inputs, Group.None,  MappingConstants.DefaultPriority, Order = 20)]
         public ContainerDetail InputsGroup { get; } = new ContainerDetail
         {
             IsExpanded = true
@@ -154,7 +154,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         /// point groups, then nominal points. The active-state delegate is read each time, so the
         /// buckets follow Toy.Active without being rebuilt.
         /// </summary>
-        [Property(Group.None, true, 1000, Group = Group.Inputs, Order = 10, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Group = Group.Inputs, Order = 10, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper NetworkAlignmentInputBucket => _networkAlignmentInputBucket ?? (_networkAlignmentInputBucket = new PromptInputsWrapper(
                                                                      Facade,
                                                                      AlignmentNetwork.GetInstrumentsBucket().YieldList(),
@@ -167,7 +167,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         /// Input list for point groups. It adds groups through its own step, which reaches the
         /// network lazily through a delegate.
         /// </summary>
-        [Property(Group.None, true, 1000, Group = Group.Inputs, Order = 20, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Group = Group.Inputs, Order = 20, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper PointInputBucket => _pointInputBucket ?? (_pointInputBucket = new PromptInputsWrapper(
                                                            Facade,
                                                            AlignmentNetwork.GetPointGroupsBucket().YieldList(),
@@ -179,7 +179,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         /// <summary>
         /// Input list for the nominal (reference) points used by the nominal fit.
         /// </summary>
-        [Property(Group.None, true, 1000, Group = Group.Inputs, Order = 30, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Group = Group.Inputs, Order = 30, PreferedTemplate = "WrappedPhysicalToyInputsDataTemplateWithoutXYZ")]
         public PromptInputsWrapper NominalInputBucket => _nominalInputBucket ?? (_nominalInputBucket = new PromptInputsWrapper(
                                                            Facade,
                                                            AlignmentNetwork.GetNominalPointsBucket().YieldList(),

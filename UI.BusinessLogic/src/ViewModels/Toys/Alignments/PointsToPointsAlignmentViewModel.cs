@@ -50,7 +50,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 
         #region container properties
 
-        [Container(Group.Points, Group.None, 1000, Order = 10)]
+        [Container(Group.Points, Group.None, MappingConstants.DefaultPriority, Order = 10)]
         public ContainerDetail PointsContainer { get; } = new ContainerDetail
         {
             IsExpanded = true
@@ -96,7 +96,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         #endregion
 
         #region Colorization Container
-        [Container(Group.Colorization, Group.None, 1000, Order = 60)]
+        [Container(Group.Colorization, Group.None, MappingConstants.DefaultPriority, Order = 60)]
         public ContainerDetail ColorizationGroup => _colorizationGroup ?? (_colorizationGroup =
                                                         new ContainerDetail
                                                         {
@@ -170,7 +170,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         /// Null until a tolerance bindable exists, and ToleranceSettingsBindable always makes one
         /// on access.
         /// </summary>
-        [Property(Group.None, true, 1000, PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
         public IColorizerBindable ColorizerBindable => ToleranceSettingsBindable?.ColorizerBindable;
 
         /// <summary>

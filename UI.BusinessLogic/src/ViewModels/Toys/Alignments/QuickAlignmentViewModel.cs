@@ -80,7 +80,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         [Container(Group.Colorization, Group.None, Order = 60)]
         public ContainerDetail ColorizationGroup => _colorizationGroup ?? (_colorizationGroup = new ContainerDetail { IsExpanded = true });
 
-        [Property(Group.None, true, 1000, Hide = true)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Hide = true)]
         public override ScaleValue InstrumentScaleFactor => base.InstrumentScaleFactor;
 
         [Property(Group.Hardpoints, false, 0, PreferedTemplate = "IComputableInputsWithNoLabel")]
@@ -153,7 +153,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         [Drillable(Group.Vectors)]
         public IVectorGroupBindable VectorGroupBindable => _vectorGroupBindable ?? (_vectorGroupBindable = new VectorGroupBindable(Facade, this));
 
-        [Property(Group.Colorization, true, 1000, PreferedTemplate = "ColorizerTemplate")]
+        [Property(Group.Colorization, true, MappingConstants.DefaultPriority, PreferedTemplate = "ColorizerTemplate")]
         public IColorizerBindable ColorizerBindable => ToleranceSettingsBindable?.ColorizerBindable;
 
         [Refreshable]

@@ -62,7 +62,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
             RaisePropertyChanged(nameof(LastConstraintSituation));
         }
 
-        [Property(Group.None, true, 1000, Hide = true)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Hide = true)]
         public override ScaleValue InstrumentScaleFactor => base.InstrumentScaleFactor;
 
         public static string GetConstraintSituationText(AlignmentRelationship.ConstraintSituation constraintSituation)
@@ -282,7 +282,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
 
         private LinearAngularFitResultsBindable _overrallFitResults;
 
-        [Container(Group.Tolerances, Group.None, 1000, null, false, Order = 10)]
+        [Container(Group.Tolerances, Group.None, MappingConstants.DefaultPriority, null, false, Order = 10)]
         public ContainerDetail TolerancesContainer { get; } = new ContainerDetail() {IsExpanded = true};
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Alignments
         private bool _useShowOverallWeight;
         private bool _useAdvanced;
 
-        [Container(Group.Features, Group.None, 1000, Order = 10)]
+        [Container(Group.Features, Group.None, MappingConstants.DefaultPriority, Order = 10)]
         public ContainerDetail FeaturesContainer { get; } = new ContainerDetail { IsExpanded = true };
 
         #endregion

@@ -94,7 +94,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
         /// </summary>
         public CalloutCubbyViewModel CalloutCubbyVm => (CalloutCubbyViewModel) Facade.ViewModelForCubby(((DrawingCallout)Toy).GetPrescribedChild((int)StockChildIds.Data));
 
-        [Property(Group.None, true, 1000, PreferedTemplate = "SelectableValueLabelLeft")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "SelectableValueLabelLeft")]
         public SelectableValue<CalloutExpansionState> ExpansionState => CalloutCubbyVm?.ExpansionState;
 
         public override LengthValue WidthValue

@@ -90,7 +90,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
          _schema = Schema;
       }
 
-      [Container(Group.DrawingOptions, Group.None, 1000, null, false, Order = 50)]
+      [Container(Group.DrawingOptions, Group.None, MappingConstants.DefaultPriority, null, false, Order = 50)]
       public ContainerDetail OptionsContainer { get; } = new ContainerDetail { IsExpanded = true };
 
       #region Member Variables
@@ -128,7 +128,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings
       }
       #endregion
 
-      [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "ButtonNoLabel", Intersectable = true, Order = 20)]
+      [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "ButtonNoLabel", Intersectable = true, Order = 20)]
       public ButtonValue EditDrawing
       {
           get

@@ -123,7 +123,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// The colorization group only shows when the producing computation supplies tolerance
         /// settings.
         /// </summary>
-        [Container(Group.Colorization, Group.None, 1000, null, false, Order = 250)]
+        [Container(Group.Colorization, Group.None, MappingConstants.DefaultPriority, null, false, Order = 250)]
         public ContainerDetail ColorizationContainer => _colorizationContainer ??
                                                         (_colorizationContainer = new ContainerDetail
                                                         {
@@ -181,7 +181,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         public IToleranceSettingsBindable ToleranceSettingsBindable => GetColorizationSettingsProvider()
             ?.ToleranceSettingsBindable;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false,
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false,
             PreferedTemplate = "ColorizerTemplate", Group = Group.Colorization)]
         public IColorizerBindable ColorizerBindable => ToleranceSettingsBindable?.ColorizerBindable;
 
@@ -271,7 +271,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 
         public bool HasColorValues => Toy.CanHaveRegionalValues();
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Order = 10, Intersectable = true, PreferedTemplate = "ToyColorTemplate")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Order = 10, Intersectable = true, PreferedTemplate = "ToyColorTemplate")]
         public override ColorBindable ColorBindable
         {
             get

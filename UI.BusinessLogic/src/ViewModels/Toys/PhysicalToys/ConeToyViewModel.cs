@@ -43,7 +43,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 
         public override string IconResource => "ConeIcon";
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Intersectable = true, Order = 20,
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Intersectable = true, Order = 20,
             PreferedTemplate = "BoolEntryLabelLeft")]
         public BoolValue ShowDimensions => GetShowDimensionsDisplayProperty();
 

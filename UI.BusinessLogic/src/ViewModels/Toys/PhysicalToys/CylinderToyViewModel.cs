@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             }
         }
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Intersectable = true, Order = 20,
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Intersectable = true, Order = 20,
             PreferedTemplate = "BoolEntryLabelLeft")]
         public BoolValue ShowDimensions => GetShowDimensionsDisplayProperty();
 
@@ -75,7 +75,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         [Property(Group.None, true, 21, null, CompositeGroup.DimensionLabelSize, false)]
         public BoolValue DimensionLabelSizeDefaultValue => GetDimensionLabelSizeDefaultValue();
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, Intersectable = true, Order = 30,
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Intersectable = true, Order = 30,
             PreferedTemplate = "BoolEntryLabelLeft")]
         public BoolValue DrawDirectionDisplay
         {

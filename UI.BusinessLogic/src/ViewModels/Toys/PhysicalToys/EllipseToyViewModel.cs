@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 
     #region General Properties
 
-    [Property(Group.None, true, 1000, Intersectable = true, Order = 20, PreferedTemplate = "BoolEntryLabelLeft")]
+    [Property(Group.None, true, MappingConstants.DefaultPriority, Intersectable = true, Order = 20, PreferedTemplate = "BoolEntryLabelLeft")]
     public BoolValue ShowDimensions => GetShowDimensionsDisplayProperty();
 
     [Property(Group.None, true, 21, compositeGroup: CompositeGroup.DimensionLabelSize)]
@@ -71,7 +71,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
     public BoolValue DimensionLabelSizeDefaultValue => GetDimensionLabelSizeDefaultValue();
 
     private BoolValue _drawDirectionDisplay;
-    [Property(Group.None, true, 1000, Intersectable = true, Order = 30, PreferedTemplate = "BoolEntryLabelLeft")]
+    [Property(Group.None, true, MappingConstants.DefaultPriority, Intersectable = true, Order = 30, PreferedTemplate = "BoolEntryLabelLeft")]
     public BoolValue DrawDirectionDisplay {
       get {
         if (_drawDirectionDisplay == null) {

@@ -64,7 +64,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// Intersectable lets this entry appear when several lines are selected together; Order
         /// places it before draw direction (20 before 30).
         /// </summary>
-        [Mapping.Property(Mapping.Group.None, true, 1000, null, Mapping.CompositeGroup.None, false, Intersectable = true, Order = 20, PreferedTemplate = Mapping.PropertyTemplate.BoolEntryLabelLeft)]
+        [Mapping.Property(Mapping.Group.None, true, Mapping.MappingConstants.DefaultPriority, null, Mapping.CompositeGroup.None, false, Intersectable = true, Order = 20, PreferedTemplate = Mapping.PropertyTemplate.BoolEntryLabelLeft)]
         public virtual BoolValue ShowDimensions => GetShowDimensionsDisplayProperty();
         #endregion
 
@@ -79,7 +79,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         #region Draw Direction Display
         private BoolValue _drawDirectionDisplay;
 
-        [Mapping.Property(Mapping.Group.None, true, 1000, null, Mapping.CompositeGroup.None, false, Intersectable = true, Order = 30, PreferedTemplate = Mapping.PropertyTemplate.BoolEntryLabelLeft)]
+        [Mapping.Property(Mapping.Group.None, true, Mapping.MappingConstants.DefaultPriority, null, Mapping.CompositeGroup.None, false, Intersectable = true, Order = 30, PreferedTemplate = Mapping.PropertyTemplate.BoolEntryLabelLeft)]
         public virtual BoolValue DrawDirectionDisplay
         {
             get

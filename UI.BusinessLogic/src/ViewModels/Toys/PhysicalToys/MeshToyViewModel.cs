@@ -86,7 +86,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         }
 
         private ContainerDetail _colorizationContainer;
-        [Mapping.Container(Mapping.Group.Colorization, Mapping.Group.None, 1000, null, false, Order = 250)]
+        [Mapping.Container(Mapping.Group.Colorization, Mapping.Group.None, Mapping.MappingConstants.DefaultPriority, null, false, Order = 250)]
         public ContainerDetail ColorizationContainer => _colorizationContainer ?? (_colorizationContainer = new ContainerDetail() { IsExpanded = true });
 
         public IProvideColorizationSettingsViewModel GetColorizationSettingsProvider()
@@ -104,7 +104,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         /// </summary>
         private bool ColorSettingsVisible => ToleranceSettingsBindable != null;
 
-        [Mapping.Property(Mapping.Group.None, true, 1000, null, Mapping.CompositeGroup.None, false, Order = 10, Intersectable = true, PreferedTemplate = Mapping.PropertyTemplate.ToyColorTemplate)]
+        [Mapping.Property(Mapping.Group.None, true, Mapping.MappingConstants.DefaultPriority, null, Mapping.CompositeGroup.None, false, Order = 10, Intersectable = true, PreferedTemplate = Mapping.PropertyTemplate.ToyColorTemplate)]
         public override ColorBindable ColorBindable => _colorBindable ?? (_colorBindable = GetColorDisplayProperty(true, () => !ColorSettingsVisible, () => Strings.Use_Default, () => _usingSpecialColor));
         public override string IconResource => "MeshIcon";
 
@@ -136,7 +136,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
             (_calloutInfo = new MeshToyCalloutInformation(Toy, GetColorizationSettingsProvider() != null ?  "RegionalValueStatisticsCalloutTemplate" : "MeshCalloutTemplate"));
 
         #region Colorization
-        [Mapping.Property(Mapping.Group.None, true, 1000, null, Mapping.CompositeGroup.None, false, PreferedTemplate = Mapping.PropertyTemplate.ColorizerTemplate, Group = Mapping.Group.Colorization)]
+        [Mapping.Property(Mapping.Group.None, true, Mapping.MappingConstants.DefaultPriority, null, Mapping.CompositeGroup.None, false, PreferedTemplate = Mapping.PropertyTemplate.ColorizerTemplate, Group = Mapping.Group.Colorization)]
         public IColorizerBindable ColorizerBindable => ToleranceSettingsBindable?.ColorizerBindable;
 
         [Refreshable]

@@ -74,7 +74,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 		[Property(Group.Geometry_ProjectedAngles, true, 5, "ToyProjectedAnglesTemplate")]
 		public ProjectedAnglesValue ProjectedAngles => GetProjectedAnglesDisplayProperty();
 
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, Intersectable = true, Order = 20, PreferedTemplate = "BoolEntryLabelLeft")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Intersectable = true, Order = 20, PreferedTemplate = "BoolEntryLabelLeft")]
 		public BoolValue ShowDimensions => GetShowDimensionsDisplayProperty();
 
 		[Property(Group.None, true, 21, compositeGroup: CompositeGroup.DimensionLabelSize)]

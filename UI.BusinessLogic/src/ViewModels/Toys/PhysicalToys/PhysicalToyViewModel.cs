@@ -393,7 +393,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
 
 		#region ColorBindable
 
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, Order = 10, Intersectable = true, PreferedTemplate = "ToyColorTemplate")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, Order = 10, Intersectable = true, PreferedTemplate = "ToyColorTemplate")]
 		public virtual ColorBindable ColorBindable
 		{
 			get

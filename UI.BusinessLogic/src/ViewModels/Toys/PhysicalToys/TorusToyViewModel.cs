@@ -125,7 +125,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PhysicalToys
         [Property(Group.Geometry_ProjectedAngles, true, 5, "ToyProjectedAnglesTemplate")]
         public ProjectedAnglesValue ProjectedAngles => GetProjectedAnglesDisplayProperty();
 
-        [Property(Group.None, true, 1000, Intersectable = true, Order = 20, PreferedTemplate = "BoolEntryLabelLeft")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Intersectable = true, Order = 20, PreferedTemplate = "BoolEntryLabelLeft")]
         public BoolValue ShowDimensions => GetShowDimensionsDisplayProperty();
 
         /// <summary>

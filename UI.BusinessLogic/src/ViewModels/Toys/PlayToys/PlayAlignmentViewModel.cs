@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
             return new SetAlignmentActiveCommand(Facade, Toy.GetData(), _activateOrDeactivate == ActivateOrDeactivateAlignmentOption.Activate);
         };
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
         public PromptToggleButtonValue PickAlignment
         {
             get

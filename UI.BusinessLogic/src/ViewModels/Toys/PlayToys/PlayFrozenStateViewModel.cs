@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
                 target as Toy);
         };
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
         public PromptToggleButtonValue PickComputable
         {
             get

@@ -61,7 +61,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         private PromptToggleButtonValue _selectFromInstrument;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
         public PromptToggleButtonValue SelectFromInstrument
         {
             get
@@ -95,7 +95,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         private PromptToggleButtonValue _selectToInstrument;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 20)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 20)]
         public PromptToggleButtonValue SelectToInstrument
         {
             get

@@ -57,7 +57,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         private PromptToggleButtonValue _pickReport;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
         public PromptToggleButtonValue PickReport
         {
             get

@@ -88,7 +88,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         private PromptToggleButtonValue _pickReport;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
         public PromptToggleButtonValue PickReport
         {
             get
@@ -122,7 +122,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         private BoolValue _promptForFilenameDisplay;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "BoolEntryLabelLeft", Order = 30)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "BoolEntryLabelLeft", Order = 30)]
         public BoolValue PromptForFilename
         {
             get
@@ -148,7 +148,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         private ToggleButtonValue _reportFileNameDisplay;
         private string _reportFileName = string.Empty;
 
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Intersectable = false, Order = 40)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "CapsuleToggleLabelLeft", Intersectable = false, Order = 40)]
         public ToggleButtonValue ReportFilenameDisplay
         {
             get
@@ -196,7 +196,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// control is disabled while prompting is on.
         /// </summary>
         private bool _overwriteExisting = true;
-        [Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "BoolEntryLabelLeft", Order = 50)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "BoolEntryLabelLeft", Order = 50)]
         public BoolValue OverwritePromptDisplay
         {
             get

@@ -90,7 +90,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// Built on first access. The options are every value of the target type enum, the current
         /// selection is read from the field, and the label text is a localized string.
         /// </summary>
-        [Property(Group.None, true, 1000, PreferedTemplate = "SelectableValueLabelLeft", Order = 30)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "SelectableValueLabelLeft", Order = 30)]
         public SelectableValue<targetType> TargetTypeSelectableValue => _targetTypeSelectableValue ??
                                                                       (_targetTypeSelectableValue =
                                                                           new SelectableValue<targetType>(false,
@@ -118,7 +118,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// <summary>
         /// Order 40 places this selector after the target type selector, which uses order 30.
         /// </summary>
-        [Property(Group.None, true, 1000, PreferedTemplate = "SelectableValueLabelLeft", Order = 40)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "SelectableValueLabelLeft", Order = 40)]
         public SelectableValue<RadiusWithUnits> DiameterOptions
         {
             get

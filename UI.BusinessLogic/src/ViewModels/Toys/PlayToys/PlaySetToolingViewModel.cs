@@ -86,7 +86,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// Wraps the same ToolingDefinition instance, so edits made through the bindable are the
         /// ones Play sends and GetObjectData saves.
         /// </summary>
-        [Property(Group.None, false, 1000, PreferedTemplate = "PlaySetToolingTemplate")]
+        [Property(Group.None, false, MappingConstants.DefaultPriority, PreferedTemplate = "PlaySetToolingTemplate")]
         public ToolingDefinitionBindable ToolingDefinitionBindable => _toolingDefinitionBindable ??
                                                                     (_toolingDefinitionBindable =
                                                                         new ToolingDefinitionBindable(Facade,

@@ -374,7 +374,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
             new PlayActionUserAction(Facade)
         };
         
-        [ContainerAttribute(Group.Message, Group.None, 1000, Order = 999)]
+        [ContainerAttribute(Group.Message, Group.None, MappingConstants.DefaultPriority, Order = 999)]
         public ContainerDetail MessageGroup { get; protected set; } 
 
 
@@ -428,7 +428,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         string _instructionText;
 
         TextValue _instructionTextValue;
-        [Property(Group.None, true, 1000, Order = 901, Group = Group.Message, PreferedTemplate = "ToyGeneralMultiLineTextEntry")]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Order = 901, Group = Group.Message, PreferedTemplate = "ToyGeneralMultiLineTextEntry")]
         public TextValue InstructionTextValue => _instructionTextValue ??
                                                  (_instructionTextValue =
                                                      new TextValue(() => Facade, () => Strings.Message)
@@ -445,7 +445,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         private bool _timeout;
         BoolValue _timeoutValue;
 
-        [Property(Group.None, true, 1000, Order = 902, Group = Group.Message, Composite = CompositeGroup.PlayInstructionDuration)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Order = 902, Group = Group.Message, Composite = CompositeGroup.PlayInstructionDuration)]
         public BoolValue TimeoutValue => _timeoutValue ?? (_timeoutValue =
             new BoolValue()
             {
@@ -458,7 +458,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
 
         UnitlessValue _timeoutDurationValue;
 
-        [Property(Group.None, true, 1000, Order = 902, Group = Group.Message, Composite = CompositeGroup.PlayInstructionDuration)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, Order = 902, Group = Group.Message, Composite = CompositeGroup.PlayInstructionDuration)]
         public UnitlessValue TimeoutDurationValue => _timeoutDurationValue ??
                                                      (_timeoutDurationValue =
                                                          new UnitlessValue(() => Facade)

@@ -33,7 +33,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
         /// <summary>
         /// The button shows the chosen instrument's name, or the pick label while none is set.
         /// </summary>
-        [Property(Group.None, true, 1000, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
+        [Property(Group.None, true, MappingConstants.DefaultPriority, PreferedTemplate = "CapsuleToggleLabelLeft", Order = 15)]
         public PromptToggleButtonValue PickInstrument => _pickInstrument ??
                                                   (_pickInstrument =
                                                       new PromptToggleButtonValue(

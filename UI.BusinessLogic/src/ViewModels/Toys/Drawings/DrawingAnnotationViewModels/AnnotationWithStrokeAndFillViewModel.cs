@@ -60,7 +60,7 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
 
 		private ColorBindable _fillColorBindable;
 
-		[Property(Group.None, true, 1000, null, CompositeGroup.None, false, PreferedTemplate = "ToyColorTemplate")]
+		[Property(Group.None, true, MappingConstants.DefaultPriority, null, CompositeGroup.None, false, PreferedTemplate = "ToyColorTemplate")]
 		public ColorBindable FillColorBindable
 		{
 			get
