@@ -173,8 +173,8 @@ namespace UI.Reporting.Wpf.Helpers
 
                 // create a stack panel of items
                 StackPanel stackPanel = new StackPanel();
-                // The table's TypedToy must be a DrawingItemWithToy whose items toy is a
-                // ReportItemToy. Any other type makes these casts throw.
+                // The table's items toy must be a ReportItemToy. Any other type makes this cast
+                // throw.
                 var itemsToy = (ReportItemToy)table.TypedToy.GetItemsToy();
 
                 foreach (FrameworkElement element in ReportFactory.GetReportItems(

@@ -84,7 +84,6 @@ namespace UI.Reporting.Wpf.PromptSteps
 
         public override bool IsSelectable(IToyViewModel candidate)
         {
-            // Casts without a check, so every candidate must implement IExposeToy.
             return candidate.GetToy() is DrawingGraphicalBase;
         }
 

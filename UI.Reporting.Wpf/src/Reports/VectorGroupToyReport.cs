@@ -42,8 +42,6 @@ namespace UI.Reporting.Wpf.Reports
       ReportItemOptionsDetailsAndReportingFrameToyViewModel options = (ReportItemOptionsDetailsAndReportingFrameToyViewModel)ReportItemOptions;
       if (options?.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowGraph) == true)
       {
-        // The cast assumes the ShowOOTOnly option returns a value whenever the error graph option
-        // is on.
         AddVectorGroupTable(vecGrp, options.GetReportOption(ReportItemOptionsToyViewModel.Options.ShowOutOfToleranceOnly));
       }
     }
