@@ -342,8 +342,7 @@ namespace GARSALIA.Data.Metrology
             var pointsGroup = GetCompositeGroupOrAdd();
             foreach (var pt in points)
             {
-                // The cast to NTransform applies the nominal alignment as a rigid transform to
-                // each composite point.
+                // The nominal alignment, scale included, is applied to each composite point.
                 var aug = new PointToy { Name = pt.Name, Point = nominalAlignTrans == null ? pt.Point : nominalAlignTrans * pt.Point };
                 pointsGroup.AddChildAugmentToyNameIfNeeded(new Cubby(aug));
             }
