@@ -161,7 +161,7 @@ namespace CADExchange.Tests
         }
 
         /// <summary>
-        /// A measured feature takes the CAD nominal that matches it (GeometryFitBehavior's auto nominal); the
+        /// A measured feature takes the CAD nominal that matches it (GeometryBehavior's auto nominal); the
         /// actuals are shaped as the fits give them: a bounded plane, a circle, a cylinder over the measured stretch.
         /// </summary>
         [Fact]
