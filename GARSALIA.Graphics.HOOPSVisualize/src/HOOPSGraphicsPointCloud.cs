@@ -116,18 +116,10 @@ namespace GARSALIA.Graphics.HOOPSVisualize
             
             // A transformed min corner can end up above the transformed max corner under rotation
             // or mirroring, so the cuboid is rebuilt per axis from all eight transformed corners.
-            NVector pMin = null;
-            NVector pMax = null;
-
-            for (int c = 0; c < 8; c++)
-            {
-                NVector t = this.Frame * new NVector((c & 1) == 0 ? _minExtent.x : _maxExtent.x, (c & 2) == 0 ? _minExtent.y : _maxExtent.y, (c & 4) == 0 ? _minExtent.z : _maxExtent.z);
-                pMin = pMin == null ? new NVector(t.x, t.y, t.z) : new NVector(System.Math.Min(pMin.x, t.x), System.Math.Min(pMin.y, t.y), System.Math.Min(pMin.z, t.z));
-                pMax = pMax == null ? new NVector(t.x, t.y, t.z) : new NVector(System.Math.Max(pMax.x, t.x), System.Math.Max(pMax.y, t.y), System.Math.Max(pMax.z, t.z));
-            }
+            var box = new BoundingBox(_minExtent, _maxExtent).Map(this.Frame);
 
             HPS.BoundingKit bk = new BoundingKit();
-            bk.SetVolume(new SimpleCuboid(pMin.GetHPSPoint(), pMax.GetHPSPoint()));
+            bk.SetVolume(new SimpleCuboid(box.Min.GetHPSPoint(), box.Max.GetHPSPoint()));
 
             if (!wasVisible)
             {
