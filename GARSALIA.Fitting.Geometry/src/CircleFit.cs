@@ -302,16 +302,7 @@ namespace GARSALIA.Fitting.Geometry
                 UnitsProfile convertUnits = new UnitsProfile();
                 // Zeroes each point's radial offset in place for the provider fits; the saved values
                 // are put back once the provider fits are done.
-                List<double> savedOffsets = null;
-                if (IgnoreOffset == true)
-                {
-                    savedOffsets = new List<double>();
-                    foreach (FitPoint vdp in points)
-                    {
-                        savedOffsets.Add(vdp.offsetRadial);
-                        vdp.offsetRadial = 0;
-                    }
-                }
+                var savedOffsets = IgnoreOffset == true ? ZeroRadialOffsets() : null;
 
                 Circle outputGeom;
                 FitSuccessful = provider.DoCircleFit(hintGeom, !MeasuredOutside, points, MapFitTypeToCircleFitMethod(desiredFitType), convertUnits, LockRadius != null, out outputGeom);

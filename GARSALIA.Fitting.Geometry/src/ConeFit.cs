@@ -71,14 +71,7 @@ namespace GARSALIA.Fitting.Geometry
 
             UnitsProfile convertUnits = new UnitsProfile();
             // The offsets are zeroed on the points only for the provider fits and put back after.
-            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
-            if (IgnoreOffset == true)
-            {
-                foreach (FitPoint vdp in points)
-                {
-                    vdp.offsetRadial = 0;
-                }
-            }
+            var savedOffsets = IgnoreOffset ? ZeroRadialOffsets() : null;
             Cone outputGeom;
             FitSuccessful = provider.DoConeFit(hint,
                                                !MeasuredOutside,

@@ -338,14 +338,7 @@ namespace GARSALIA.Fitting.Geometry
             UnitsProfile profile = new UnitsProfile();
 
             // The offsets are zeroed on the points only for the provider fits and put back after.
-            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
-            if (IgnoreOffset)
-            {
-                foreach (var pnt in points)
-                {
-                    pnt.offsetRadial = 0.0;
-                }
-            }
+            var savedOffsets = IgnoreOffset ? ZeroRadialOffsets() : null;
 
             Cylinder result;
             FitSuccessful = geomFit.DoCylinderFit(input, !MeasuredOutside, points, MapFitTypeToCylinderFitMethod(desiredFitType), profile, LockRadius != null, false, out result);

@@ -68,13 +68,7 @@ namespace GARSALIA.Fitting.Geometry
             Ellipse e;
             NUnitVector norm;
             // The offsets are zeroed on the points only for the provider fits and put back after.
-            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
-            if (IgnoreOffset)
-            {
-                //just kill any offset.  
-                foreach (FitPoint p in points)
-                { p.offsetRadial = 0; }
-            }
+            var savedOffsets = IgnoreOffset ? ZeroRadialOffsets() : null;
 
             FitSuccessful = provider.DoEllipseFit(buildOn, !MeasuredOutside, points, EllipseFitMethod.LeastSquares,
                 unitsProfile, out e);

@@ -113,6 +113,17 @@ namespace GARSALIA.Fitting.Geometry
         /// </summary>
         public List<FitPoint> points = new List<FitPoint>();
 
+        /// <summary>Zeroes every point's radial offset for IgnoreOffset and returns the values it replaced, for RestoreRadialOffsets.</summary>
+        protected List<double> ZeroRadialOffsets()
+        {
+            var savedOffsets = points.ConvertAll(p => p.offsetRadial);
+            foreach (FitPoint vdp in points)
+            {
+                vdp.offsetRadial = 0;
+            }
+            return savedOffsets;
+        }
+
         /// <summary>Puts back the radial offsets saved before a fit zeroed them for IgnoreOffset; null does nothing.</summary>
         protected void RestoreRadialOffsets(List<double> savedOffsets)
         {

@@ -65,15 +65,11 @@ namespace GARSALIA.Fitting.Geometry
             var gOrigin = new Torus(torusGeom) { InwardPositiveNormals = !MeasuredOutside };
             var units = new UnitsProfile();
 
+            //The customer did not apply offset when it made the original measurements (likely the DMIS logic didn't account for
+            //the end measure datum).
+            //When this condition occurs, ignore the offset in the fit and replace it with tolerance band 0
             // The offsets are zeroed on the points only for the provider fits and put back after.
-            var savedOffsets = IgnoreOffset ? points.ConvertAll(p => p.offsetRadial) : null;
-            if (IgnoreOffset)
-            {
-                //The customer did not apply offset when it made the original measurements (likely the DMIS logic didn't account for
-                //the end measure datum).
-                //When this condition occurs, ignore the offset in the fit and replace it with tolerance band 0
-				points.ForEach(p => p.offsetRadial = 0);
-            }
+            var savedOffsets = IgnoreOffset ? ZeroRadialOffsets() : null;
 
             // Unlike SlotFit, a failure is not retried with the opposite side.
             FitSuccessful = gfp.DoTorusFit(gOrigin, !MeasuredOutside, points, TorusFitMethod.LeastSquares, units, out Torus torus);
