@@ -465,15 +465,15 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
 
         public bool ProcessPowerSearchWindow(InstrumentAction region)
         {
-            if (!(region.GetParameterByName("HzLeft") is ActionParamDoubleWithRange) || !(region.GetParameterByName("HzRight") is ActionParamDoubleWithRange)
-                || !(region.GetParameterByName("VUpper") is ActionParamDoubleWithRange) || !(region.GetParameterByName("VLower") is ActionParamDoubleWithRange)
-                || !(region.GetParameterByName("Enable") is ActionParamBool))
+            if (!(region.GetParameterByName("HzLeft") is ActionParamDoubleWithRange hzLeftParam) || !(region.GetParameterByName("HzRight") is ActionParamDoubleWithRange hzRightParam)
+                || !(region.GetParameterByName("VUpper") is ActionParamDoubleWithRange vUpperParam) || !(region.GetParameterByName("VLower") is ActionParamDoubleWithRange vLowerParam)
+                || !(region.GetParameterByName("Enable") is ActionParamBool enableParam))
                 return false;
-            double hzLeft = (region.GetParameterByName("HzLeft") as ActionParamDoubleWithRange).value;
-            double hzRight = (region.GetParameterByName("HzRight") as ActionParamDoubleWithRange).value;
-            double vUp = (region.GetParameterByName("VUpper") as ActionParamDoubleWithRange).value;
-            double vLow = (region.GetParameterByName("VLower") as ActionParamDoubleWithRange).value;
-            bool bEnable = (region.GetParameterByName("Enable") as ActionParamBool).value;
+            double hzLeft = hzLeftParam.value;
+            double hzRight = hzRightParam.value;
+            double vUp = vUpperParam.value;
+            double vLow = vLowerParam.value;
+            bool bEnable = enableParam.value;
 
 
             var searchArea = new AUT_SEARCH_AREA();
