@@ -1401,9 +1401,12 @@ namespace GARSALIA.Instruments.AlrinorATScannerAddIn
                     return;
                 }
             }
-            if (_probing is AlrinorATScannerProbing iProbe) iProbe.isStablePtMeasuring = false;
-            ((AlrinorATScannerProbing)(_probing))?.Measure();  // since we couldn't discern the stable 
-            // condition before now, we try to measure once again
+            if (_probing is AlrinorATScannerProbing iProbe)
+            {
+                iProbe.isStablePtMeasuring = false;
+                iProbe.Measure();  // since we couldn't discern the stable 
+                // condition before now, we try to measure once again
+            }
         }
 
         public override bool Home()

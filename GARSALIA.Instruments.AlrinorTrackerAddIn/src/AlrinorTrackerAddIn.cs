@@ -1884,8 +1884,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
                     return;
                 }
             }
-            if (_probing is AlrinorTrackerProbing iProbe) iProbe.isStablePtMeasuring = false;
-            ((AlrinorTrackerProbing)_probing)?.Measure();
+            if (_probing is AlrinorTrackerProbing iProbe)
+            {
+                iProbe.isStablePtMeasuring = false;
+                iProbe.Measure();
+            }
             return;
         }
         /// <summary>
