@@ -67,9 +67,8 @@ namespace GARSALIA.Meshing.Reshaper
             {
                 return false;
             }
-            PointAndNormal pointAndNormal = projected;
-            pointAndNormal.point = new NVector(proj[0].X, proj[0].Y, proj[0].Z);
-            pointAndNormal.normal = new NUnitVector(proNm[0].X, proNm[0].Y, proNm[0].Z);
+            projected.point = new NVector(proj[0].X, proj[0].Y, proj[0].Z);
+            projected.normal = new NUnitVector(proNm[0].X, proNm[0].Y, proNm[0].Z);
             return true;
         }
         /// <summary>
