@@ -305,15 +305,11 @@ namespace GARSALIA.Instruments.FakeInstrumentAddIn
                             double lineWidthSim = 1.0;
                             //Look for specialized GARSALIA filter that this device uses
                             var lineWidthParam = GARSALIALineScanFilter.GetParameterByName("Line Width");
-                            if (lineWidthParam is ActionParamDoubleWithRange apScalar)
+                            if (lineWidthParam is ActionParamDoubleWithRange aps)
                             {
-                                var v1 = apScalar.value;
-                                if (lineWidthParam is ActionParamDoubleWithRange aps)
-                                {
-                                    // Non-positive widths keep the 1.0 fallback.
-                                    if (aps.value > 0)
-                                        lineWidthSim = aps.value;
-                                }
+                                // Non-positive widths keep the 1.0 fallback.
+                                if (aps.value > 0)
+                                    lineWidthSim = aps.value;
                             }
 
                             for (int i = 0; i < n; i++)
