@@ -261,7 +261,6 @@ namespace GARSALIA.Fitting
                     // distanceB = 10, max(0.01, 0.05) = 0.05.
                     var minDelta = Math.Max(distanceB * isItDistanceMatchRatio, isItDistanceMatchMinimum);
 
-                    var foundMatch = false;
                     foreach (var set in aIPDSets1)
                     {
                         var delta = Math.Abs(set.distance - distanceB);
@@ -281,13 +280,9 @@ namespace GARSALIA.Fitting
                                 set.b2 = j;
                                 set.delta = delta;
                             }
-                            foundMatch = true;
                             break;  //now move on to next b points
                         }
                     }
-
-                    if (foundMatch)
-                        continue;  //and move on to next b
                 }
             }
 
