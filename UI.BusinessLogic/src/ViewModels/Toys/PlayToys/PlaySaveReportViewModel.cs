@@ -33,21 +33,12 @@ namespace UI.BusinessLogic.ViewModels.Toys.PlayToys
             : base(info, context)
         {
             // Older saved steps may not carry these values; the field defaults are kept for them.
-            foreach (SerializationEntry entry in info)
-            {
-                switch (entry.Name)
-                {
-                    case "PromptForFilename":
-                        _promptForFilename = (bool)entry.Value;
-                        break;
-                    case "ReportFileName":
-                        _reportFileName = entry.Value as string ?? string.Empty;
-                        break;
-                    case "OverwriteExisting":
-                        _overwriteExisting = (bool)entry.Value;
-                        break;
-                }
-            }
+            if (info.GetValue("PromptForFilename", out bool promptForFilename))
+                _promptForFilename = promptForFilename;
+            if (info.GetValue("ReportFileName", out string reportFileName))
+                _reportFileName = reportFileName ?? string.Empty;
+            if (info.GetValue("OverwriteExisting", out bool overwriteExisting))
+                _overwriteExisting = overwriteExisting;
         }
 
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
