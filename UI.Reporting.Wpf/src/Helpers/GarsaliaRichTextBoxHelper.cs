@@ -133,16 +133,19 @@ namespace UI.Reporting.Wpf.Helpers
          var rad = RtfFormatter.Import( tb.TextSource );
          var editorTemp = new RadDocumentEditor( rad );
 
-         var added = new HashSet<string>();
+         // The facade's type names are read once, at the first custom field: the commands that
+         // would add a field have not run during this loop, so they cannot change. Each type name
+         // given a command joins them, so a field that appears twice yields one command.
+         HashSet<string> knownTypeNames = null;
          foreach ( var t in editorTemp.Document.EnumerateChildrenOfType<FieldRangeStart>() )
          {
-            // The list is rebuilt on every pass. A field registered earlier in the loop is still
-            // not in it, because the commands that would add it have not run, so the type names
-            // that already have a command are tracked separately.
-            var all = GetAllCustomFields( facade );
             var field = t.Field;
+            if ( !( field is RtbCustomUserField custField ) )
+               continue;
             // The Cast throws if any facade custom field is not an RtbCustomUserField.
-            if ( field is RtbCustomUserField custField && all.Cast<RtbCustomUserField>().Select( f => f.FieldTypeName ).Contains( custField.FieldTypeName ) == false && added.Add( custField.FieldTypeName ) )
+            if ( knownTypeNames == null )
+               knownTypeNames = new HashSet<string>( GetAllCustomFields( facade ).Cast<RtbCustomUserField>().Select( f => f.FieldTypeName ) );
+            if ( knownTypeNames.Add( custField.FieldTypeName ) )
             {
                var rtbCustomUserField = new RtbCustomUserField
                {
