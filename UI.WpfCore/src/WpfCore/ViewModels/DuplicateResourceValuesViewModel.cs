@@ -189,28 +189,7 @@ namespace UI.WpfCore.ViewModels
         {
             get
             {
-                return new DelegateCommand(() =>
-                {
-                    var items = new List<DuplicateResxValues>();
-                    // Rebuilds each group with the selection flag set, carrying over the duplicate
-                    // key lists and chosen key.
-                    foreach (var mr in DuplicateResxValues)
-                    {
-                        items.Add(new DuplicateResxValues
-                        {
-                            ResourceValue = mr.ResourceValue,
-                            DuplicateValues = mr.DuplicateValues,
-                            SelectedItem = mr.SelectedItem,
-                            PreferredKey = mr.PreferredKey,
-                            IsSelected = true
-                        });
-                    }
-
-                    // Replaces the whole collection, so the view must rebind through the property
-                    // change.
-                    DuplicateResxValues = new SafeObservableCollection<DuplicateResxValues>(items);
-                    OnPropertyChanged(nameof(DuplicateResxValues));
-                });
+                return new DelegateCommand(() => SetAllSelected(true));
             }
         }
 
@@ -221,25 +200,31 @@ namespace UI.WpfCore.ViewModels
         {
             get
             {
-                return new DelegateCommand(() =>
-                {
-                    var items = new List<DuplicateResxValues>();
-                    foreach (var mr in DuplicateResxValues)
-                    {
-                        items.Add(new DuplicateResxValues
-                        {
-                            ResourceValue = mr.ResourceValue,
-                            DuplicateValues = mr.DuplicateValues,
-                            SelectedItem = mr.SelectedItem,
-                            PreferredKey = mr.PreferredKey,
-                            IsSelected = false
-                        });
-                    }
+                return new DelegateCommand(() => SetAllSelected(false));
+            }
+        }
 
-                    DuplicateResxValues = new SafeObservableCollection<DuplicateResxValues>(items);
-                    OnPropertyChanged(nameof(DuplicateResxValues));
+        private void SetAllSelected(bool isSelected)
+        {
+            var items = new List<DuplicateResxValues>();
+            // Rebuilds each group with the selection flag set, carrying over the duplicate
+            // key lists and chosen key.
+            foreach (var mr in DuplicateResxValues)
+            {
+                items.Add(new DuplicateResxValues
+                {
+                    ResourceValue = mr.ResourceValue,
+                    DuplicateValues = mr.DuplicateValues,
+                    SelectedItem = mr.SelectedItem,
+                    PreferredKey = mr.PreferredKey,
+                    IsSelected = isSelected
                 });
             }
+
+            // Replaces the whole collection, so the view must rebind through the property
+            // change.
+            DuplicateResxValues = new SafeObservableCollection<DuplicateResxValues>(items);
+            OnPropertyChanged(nameof(DuplicateResxValues));
         }
 
         /// <summary>
