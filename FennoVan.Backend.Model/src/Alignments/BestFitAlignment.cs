@@ -189,10 +189,7 @@ namespace FennoVan.Backend.Model.Alignments
                 case nameof(ReferenceTargetGroup):
                     // An unresolved key keeps the old group, but a recalculation is scheduled
                     // either way.
-                    if (newValue == null)
-                        _referenceTargetGroup.Set((Group) null);
-                    else if (ModelManager.TryResolve(newValue as BfKey, out Group group))
-                        _referenceTargetGroup.Set(group);
+                    _referenceTargetGroup.SetFromKey<Group>(newValue);
                     ModelManager.ScheduleUpdate(this);
                     break;
             }

@@ -2,6 +2,7 @@ namespace FennoVan.Backend.Model.Dependencies {
 
     using System;
     using System.Collections.Generic;
+    using LanreFen.FennoVan.Core.Data;
 
     /// <summary>
     /// Holds one reference from an owner item to a dependency and keeps both sides' dependency
@@ -78,6 +79,18 @@ namespace FennoVan.Backend.Model.Dependencies {
             _dependency?.DependencyManager.Register(this);
             NotifyOwnerOnDependencyChanged();
             return true;
+        }
+
+        /// <summary>
+        /// Sets the reference from a key received in a property change, as Set does: a null key
+        /// clears it, and a key that does not resolve leaves it unchanged.
+        /// </summary>
+        internal void SetFromKey<T>(object key) where T : Item, IDependency {
+            if (key == null) {
+                Set(default(T));
+            } else if (Owner.ModelManager.TryResolve(key as BfKey, out T item)) {
+                Set(item);
+            }
         }
 
         /// <summary>

@@ -98,11 +98,7 @@ namespace FennoVan.Backend.Model.Measurements
             switch (propertyName)
             {
                 case nameof(Tool):
-                    Tool tool = null;
-                    if(newValue == null || ModelManager.TryResolve<Tool>(newValue as BfKey, out tool))
-                    {
-                        _tool.Set(tool);
-                    }
+                    _tool.SetFromKey<Tool>(newValue);
                     break;
                 case nameof(JointSet):
                     // The field is written directly, so no change is published back out for a

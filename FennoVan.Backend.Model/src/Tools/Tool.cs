@@ -203,14 +203,7 @@ namespace FennoVan.Backend.Model.Tools
                 case nameof(CalibrationParameters):
                     // The value arrives as a key; a null key clears the parameters and an unknown
                     // key leaves them unchanged.
-                    if (newValue == null)
-                    {
-                        _calibrationParameters.Set((ToolCalibrationParameters)null);
-                    }
-                    else if (ModelManager.TryResolve(newValue as BfKey, out ToolCalibrationParameters ctp))
-                    {
-                        _calibrationParameters.Set(ctp);
-                    }
+                    _calibrationParameters.SetFromKey<ToolCalibrationParameters>(newValue);
                     break;
                 case nameof(IsAttachedToRobot):
                     _isAttachedToRobot = (bool) newValue;

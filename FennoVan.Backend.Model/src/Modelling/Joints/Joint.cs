@@ -380,11 +380,7 @@ namespace FennoVan.Backend.Model.Modelling.Joints
                 // A null key clears the parameters; a key that cannot be resolved leaves them
                 // unchanged.
                 case nameof(CalibrationParameters):
-                    JointCalibrationParameters pars;
-                    if (newValue == null)
-                        _calibrationParameters.Set((JointCalibrationParameters)null);
-                    else if (ModelManager.TryResolve(newValue as BfKey, out pars))
-                        _calibrationParameters.Set(pars);
+                    _calibrationParameters.SetFromKey<JointCalibrationParameters>(newValue);
                     break;
 
                 // Written directly, so the link update the setter would trigger is scheduled here

@@ -112,16 +112,12 @@ namespace FennoVan.Backend.Model.Reporting.Dimensions
             switch (propertyName)
             {
                 case "Reference1":
-                    VisualItem reference1;
                     // A null key clears the reference. If a key does not resolve, the old
                     // reference stays as it was.
-                    if (newValue == null) _reference1.Set((VisualItem) null);
-                    else if (ModelManager.TryResolve(newValue as BfKey, out reference1)) _reference1.Set(reference1);
+                    _reference1.SetFromKey<VisualItem>(newValue);
                     break;
                 case "Reference2":
-                    VisualItem reference2;
-                    if (newValue == null) _reference2.Set((VisualItem) null);
-                    else if (ModelManager.TryResolve(newValue as BfKey, out reference2)) _reference2.Set(reference2);
+                    _reference2.SetFromKey<VisualItem>(newValue);
                     break;
                 case "Distance":
                     // Writes the field directly instead of going through the setter, so the change

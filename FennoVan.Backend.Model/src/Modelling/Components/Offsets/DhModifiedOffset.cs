@@ -331,14 +331,7 @@ namespace FennoVan.Backend.Model.Modelling.Components.Offsets
                 case nameof(this.CalibrationParameters):
                     // A null key clears the parameter set. When the key does not resolve, the
                     // previous parameter set is kept, but an update is still scheduled.
-                    if (newValue == null)
-                    {
-                        this._calibrationParameters.Set((DhCalibrationParameters)null);
-                    }
-                    else if (this.ModelManager.TryResolve(newValue as BfKey, out DhCalibrationParameters parameters))
-                    {
-                        this._calibrationParameters.Set(parameters);
-                    }
+                    this._calibrationParameters.SetFromKey<DhCalibrationParameters>(newValue);
 
                     this.NotifyOffsetChanged();
                     break;

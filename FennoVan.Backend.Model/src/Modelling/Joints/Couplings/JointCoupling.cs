@@ -89,11 +89,7 @@ namespace FennoVan.Backend.Model.Modelling.Joints.Couplings
             {
                 // A null key clears the parameters. An unresolved key keeps the old set.
                 case nameof (CalibrationParameters):
-                    CouplingCalibrationParameters pars;
-                    if (newValue == null)
-                        _calibrationParameters.Set((CouplingCalibrationParameters)null);
-                    else if (ModelManager.TryResolve(newValue as BfKey, out pars))
-                        _calibrationParameters.Set(pars);
+                    _calibrationParameters.SetFromKey<CouplingCalibrationParameters>(newValue);
                     break;
 
                 case nameof (CalibrateRatio):
