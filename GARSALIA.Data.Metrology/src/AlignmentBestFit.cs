@@ -262,9 +262,10 @@ namespace GARSALIA.Data.Metrology
                 // match.Item1 indexes nomPoints/nominalPts and match.Item2 indexes
                 // actualPts/actualPoints; both lists were built in the same order.
                 var nomToy = nomPoints[match.Item1];
-                var nomCub = nominalCubToys.Where(nominalFeatAndCubby => nominalFeatAndCubby.toy == nomToy)
-                    .Select(nominalFeatAndCubby => nominalFeatAndCubby.cubby).FirstOrDefault();
-                var weightVector = weightToyVectors[nominalCubToys.FindIndex(nominalFeatAndCubby => nominalFeatAndCubby.toy == nomToy)];
+                // weightToyVectors was built in nominalCubToys order, so one index finds both.
+                var nomIndex = nominalCubToys.FindIndex(nominalFeatAndCubby => nominalFeatAndCubby.toy == nomToy);
+                var nomCub = nominalCubToys[nomIndex].cubby;
+                var weightVector = weightToyVectors[nomIndex];
 
                 var newPoint = new BestFitPoint
                 {
