@@ -256,11 +256,7 @@ namespace GARSALIA.Data.Metrology
 					align.LastFitResults = fitstats;
 					align.LastErrorSet = errSet;
 					align.LastAlignmentWasApproximate = true;
-					align.LastAlignmentWasReallyRough = false;
-					if( refinedDataSet.points.Count < 3 )
-					{
-						align.LastAlignmentWasReallyRough = true;
-					}
+					align.LastAlignmentWasReallyRough = refinedDataSet.points.Count < 3;
 
 					return (motion, true);
 				}

@@ -167,11 +167,7 @@ namespace GARSALIA.Data.Metrology
 						align.LastAlignmentWasApproximate = true;
 						// With one or two points some degrees of freedom are undetermined, so the
 						// result is flagged as really rough.
-						align.LastAlignmentWasReallyRough = false;
-						if (pointFit.points.Count < 3)
-						{
-							align.LastAlignmentWasReallyRough = true;
-						}
+						align.LastAlignmentWasReallyRough = pointFit.points.Count < 3;
 
 						return (finalTrans, true);
 					}
