@@ -24,7 +24,7 @@ namespace FennoVan.Backend.Model.Tools
         /// <summary>
         /// The default offset places the tip at the default 100 shaft length.
         /// </summary>
-        private Transform _tipOffset = FaceFactory.TProbeTipOffset * Transform.Create(0,0,100,0,0,0);
+        private Transform _tipOffset = TipOffsetFor(100);
         private double _shaftLength = 100;
 		private double _shaftDiameter = 3;
         private double _ballRadius = 3;
@@ -83,10 +83,18 @@ namespace FennoVan.Backend.Model.Tools
 			{
 				Set(ref _shaftLength, value, (oldValue, newValue) =>
 				{
-					TipOffset = FaceFactory.TProbeTipOffset * Transform.Create(0, 0, newValue, 0, 0, 0);
+					TipOffset = TipOffsetFor(newValue);
 					ModelManager.ScheduleUpdate(this);
 				}, nameof(ShaftLength));
 			}
+		}
+
+		/// <summary>
+		/// The tip offset of a shaft of the given length, along the z axis of the probe tip offset.
+		/// </summary>
+		private static Transform TipOffsetFor(double shaftLength)
+		{
+			return FaceFactory.TProbeTipOffset * Transform.Create(0, 0, shaftLength, 0, 0, 0);
 		}
 
 		public double ShaftDiameter
@@ -167,7 +175,7 @@ namespace FennoVan.Backend.Model.Tools
                     _shaftLength = (double)newValue;
                     // Goes through the setter, so it raises its own change and updates
                     // OffsetDifference again, e.g. length 150 places the tip at z=150.
-                    TipOffset = FaceFactory.TProbeTipOffset * Transform.Create(0, 0, _shaftLength, 0, 0, 0);
+                    TipOffset = TipOffsetFor(_shaftLength);
                     ModelManager.ScheduleUpdate(this);
                     break;
 				case "IsTouchTrigger":
