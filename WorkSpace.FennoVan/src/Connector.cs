@@ -307,9 +307,7 @@ namespace WorkSpace.FennoVan
 
 				if (bCreated)
 				{
-					proj.PropertyChanged += Project_OnPropertyChanged;
-					proj.Features.OnFeatureRemoved += Project_OnFeatureRemoved;
-					proj.Features.OnFeatureAdded += Project_OnFeatureAdded;
+					SubscribeToProject(proj);
 				}
 
 				_automationComponent.Projects.AddProject(proj);
@@ -362,6 +360,20 @@ namespace WorkSpace.FennoVan
 			}
 		}
 
+		/// <summary>
+		/// Attaches the project's change handlers. Each is detached first, so a project that is
+		/// subscribed again gets every handler only once.
+		/// </summary>
+		private void SubscribeToProject(MetrologyProject project)
+		{
+			project.PropertyChanged -= Project_OnPropertyChanged;
+			project.PropertyChanged += Project_OnPropertyChanged;
+			project.Features.OnFeatureRemoved -= Project_OnFeatureRemoved;
+			project.Features.OnFeatureRemoved += Project_OnFeatureRemoved;
+			project.Features.OnFeatureAdded -= Project_OnFeatureAdded;
+			project.Features.OnFeatureAdded += Project_OnFeatureAdded;
+		}
+
 		private void SyncMetrologyData()
 		{
 			var guid = _integrator.ActiveFacade.Building.Root.SerialNumber;
@@ -384,12 +396,7 @@ namespace WorkSpace.FennoVan
 						// True allows the FennoVan instrument to be created if it is missing, so
 						// the project's transform always has an alignment to land in.
 						UpdateInspireInstrumentTransform(bfProject.Transform, true);
-						bfProject.PropertyChanged -= Project_OnPropertyChanged;
-						bfProject.PropertyChanged += Project_OnPropertyChanged;
-						bfProject.Features.OnFeatureRemoved -= Project_OnFeatureRemoved;
-						bfProject.Features.OnFeatureRemoved += Project_OnFeatureRemoved;
-						bfProject.Features.OnFeatureAdded -= Project_OnFeatureAdded;
-						bfProject.Features.OnFeatureAdded += Project_OnFeatureAdded;
+						SubscribeToProject(bfProject);
 
 						// Register the FennoVan Project's
 						// MetrologyCadPrimitives and MetrologyFeatures
