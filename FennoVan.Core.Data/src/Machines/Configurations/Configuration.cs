@@ -66,7 +66,7 @@ namespace FennoVan.Core.Data.Machines.Configurations
 
                 // Calculate how many digits it takes to represent the largest value.
                 // Base=10, hence the base-10 log function call.
-                positionalWeight += BfMath.Max(1, (int)System.Math.Log10(BfMath.Max(1, maxValue)) + 1);
+                positionalWeight += (int)System.Math.Log10(BfMath.Max(1, maxValue)) + 1;
             }
 
             // Example for Fanuc with flags 0, 0, 0 and turns 0, 0, 0: the shifted turns 5, 5, 5
