@@ -16,6 +16,8 @@ namespace System.AddIn.Hosting
         internal const string AddIns = "AddIns";
 
         private static readonly List<string> ProbeDirs = new List<string>();
+        // Mono crashes when two threads read assembly names from files at once, as stores scanned side by side do.
+        private static readonly object NameReadLock = new object();
 
         static PipelineLoader()
         {
@@ -77,7 +79,9 @@ namespace System.AddIn.Hosting
         /// </summary>
         internal static Assembly Load(string path)
         {
-            var name = AssemblyName.GetAssemblyName(path);
+            AssemblyName name;
+            lock (NameReadLock)
+                name = AssemblyName.GetAssemblyName(path);
             var loaded = FindLoaded(name.Name);
             if (loaded != null)
                 return loaded;
