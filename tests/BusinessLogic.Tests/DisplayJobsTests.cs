@@ -25,6 +25,7 @@ using Strings = UI.Localization.Strings;
 
 namespace BusinessLogic.Tests
 {
+    [Collection("Unit-test mode switched off")]
     public class DisplayJobsTests
     {
         private static async Task<(UI.BusinessLogic.Facade.Facade, GeometryConstruction)> FacadeWithFeature()

@@ -12,6 +12,14 @@ using Xunit;
 
 namespace BusinessLogic.Tests
 {
+    /// <summary>
+    /// Classes whose tests switch unit-test mode (Globals.InUnitTest) off for a while. The switch is process-wide: it makes
+    /// the undo funneler refuse an undo while another runs, so these classes run alone, not beside other test classes.
+    /// </summary>
+    [CollectionDefinition("Unit-test mode switched off", DisableParallelization = true)]
+    public class UnitTestModeSwitchedOff { }
+
+    [Collection("Unit-test mode switched off")]
     public class FacadeCommandTests
     {
         /// <summary>The services the start registers before it makes a facade (see UI.Shell).</summary>

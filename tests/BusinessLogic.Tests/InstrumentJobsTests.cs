@@ -56,6 +56,10 @@ namespace BusinessLogic.Tests
         public static List<TargetToy> Points(Toy parent) => parent.GetSpecificChildToysAndDrillContainers<TargetToy>().ToList();
     }
 
+    /// <summary>Instrument jobs also switch unit-test mode off (see UnitTestModeSwitchedOff), so they too run alone.</summary>
+    [CollectionDefinition("Instrument jobs", DisableParallelization = true)]
+    public class InstrumentJobs { }
+
     [Collection("Instrument jobs")]
     public class InstrumentJobsTests
     {

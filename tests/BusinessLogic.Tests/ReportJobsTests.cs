@@ -19,6 +19,7 @@ using Xunit;
 
 namespace BusinessLogic.Tests
 {
+    [Collection("Unit-test mode switched off")]
     public class ReportJobsTests
     {
         /// <summary>
