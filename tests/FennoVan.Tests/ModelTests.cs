@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FennoVan.Backend.Model;
+using FennoVan.Backend.Model.Cell;
 using FennoVan.Backend.Model.Fixtures;
 using FennoVan.Backend.Model.Parts;
 using FennoVan.Communication.Channel;
 using FennoVan.Communication.Messaging.Data;
+using FennoVan.Communication.Messaging.Services.Business;
 using LanreFen.FennoVan.Core.Math;
 using Xunit;
 using Data = FennoVan.Core.Data;
@@ -68,6 +70,24 @@ namespace FennoVan.Tests
 
             Assert.Equal("Bracket", part.Name);
             Assert.Single(changes);
+        }
+
+        [Fact]
+        public void CellItemsDroppedBeforeOrAfterAGroupAreMovedNextToIt()
+        {
+            var host = new ModelHost(new Bus().GetPublisher());
+            var repository = host.Create<Repository>();
+            var group = host.Create<CellItemGroup>();
+            var last = host.Create<CellItem>();
+            repository.CellItems.AddRange(new List<Item> { group, last });
+            var before = host.Create<CellItem>();
+            var after = host.Create<CellItem>();
+
+            group.Drop(new List<Item> { before }, DropPosition.Before);
+            group.Drop(new List<Item> { after }, DropPosition.After);
+
+            Assert.Equal(new Item[] { before, group, after, last }, repository.CellItems.ToList());
+            Assert.Empty(group.Children);
         }
     }
 }

@@ -42,13 +42,16 @@ namespace FennoVan.Backend.Model.Cell
         public ObservableCollection Children { get; }
 
         /// <summary>
-        /// Only a drop onto the group itself (position Inside) is handled; Before and After drops
-        /// return without calling the base class.
+        /// A drop onto the group itself (position Inside) moves the items into Children; Before and
+        /// After drops go to the base class, which places them next to the group.
         /// </summary>
         public override void Drop(List<Item> dropItems, DropPosition dropPosition)
         {
             if(dropPosition != DropPosition.Inside)
+            {
+                base.Drop(dropItems, dropPosition);
                 return;
+            }
 
             var items = new List<Item>();
 
