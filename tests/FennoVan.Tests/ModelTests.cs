@@ -5,6 +5,7 @@ using FennoVan.Backend.Model;
 using FennoVan.Backend.Model.Cell;
 using FennoVan.Backend.Model.Fixtures;
 using FennoVan.Backend.Model.Parts;
+using FennoVan.Backend.Model.Primitives;
 using FennoVan.Communication.Channel;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Communication.Messaging.Services.Business;
@@ -88,6 +89,19 @@ namespace FennoVan.Tests
 
             Assert.Equal(new Item[] { before, group, after, last }, repository.CellItems.ToList());
             Assert.Empty(group.Children);
+        }
+
+        [Fact]
+        public void ReversingAPlaneLeavesTheStoredPointsAsTheyWere()
+        {
+            var host = new ModelHost(new Bus().GetPublisher());
+            var stored = new Data.Primitives.Plane { Points = new List<Point> { new Point(10, 20, 0), new Point(-10, 20, 0) } };
+            var plane = host.ToModel<Plane>(stored);
+
+            plane.Reverse();
+
+            Assert.Equal(new double[] { -20, -20 }, plane.Points.Select(p => p.Y));
+            Assert.Equal(new double[] { 20, 20 }, stored.Points.Select(p => p.Y));
         }
     }
 }

@@ -115,11 +115,11 @@ namespace FennoVan.Backend.Model.Primitives
             var transform = Transform.CreateFromEulerXyz(System.Math.PI, 0, 0);
 
             // Mirror plane points in Y axis
-            var points = this.Points.ToList();
+            var points = this.Points.Select(point => new Point(point)).ToList();
             foreach (var point in points)
             {
-                // Point is assigned in place, so if Point is a reference type this also alters
-                // points shared with the old list.
+                // Each point is a copy, so the old list and the data item sharing it keep their
+                // points.
                 point.Y = -point.Y;
             }
 
