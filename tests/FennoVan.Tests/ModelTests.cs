@@ -6,6 +6,7 @@ using FennoVan.Backend.Model.Cell;
 using FennoVan.Backend.Model.Fixtures;
 using FennoVan.Backend.Model.Parts;
 using FennoVan.Backend.Model.Primitives;
+using FennoVan.Backend.Model.Programs.Motions;
 using FennoVan.Communication.Channel;
 using FennoVan.Communication.Messaging.Data;
 using FennoVan.Communication.Messaging.Services.Business;
@@ -102,6 +103,22 @@ namespace FennoVan.Tests
 
             Assert.Equal(new double[] { -20, -20 }, plane.Points.Select(p => p.Y));
             Assert.Equal(new double[] { 20, 20 }, stored.Points.Select(p => p.Y));
+        }
+
+        [Fact]
+        public void ArcAuxiliaryWorldFrameIsTheAuxiliaryPointInTheParentFrame()
+        {
+            var host = new ModelHost(new Bus().GetPublisher());
+            var parent = host.Create<CellItem>();
+            parent.Transform = Transform.Create(100, 0, 0, 0, 0, 0);
+            var arc = host.Create<ArcMotion>();
+            arc.PhysicalParent = parent;
+            arc.Transform = Transform.Create(0, 0, 50, 0, 0, 0);
+            arc.Auxiliary = Transform.Create(10, 20, 0, 0, 0, 0);
+
+            var origin = arc.AuxiliaryAbsoluteTransform.Origin;
+
+            Assert.Equal(new[] { 110d, 20, 0 }, new[] { origin.X, origin.Y, origin.Z });
         }
     }
 }

@@ -40,8 +40,8 @@ namespace FennoVan.Backend.Model.Programs.Motions
         }
 
         /// <summary>
-        /// Parent absolute transform times Transform, or Transform alone when there is no physical
-        /// parent. It is built from Transform, not from Auxiliary.
+        /// Parent absolute transform times Auxiliary, or Auxiliary alone when there is no physical
+        /// parent.
         /// </summary>
         public Transform AuxiliaryAbsoluteTransform
         {
@@ -49,7 +49,7 @@ namespace FennoVan.Backend.Model.Programs.Motions
             {
                 // Composition order matters. Parent times local maps the local frame into world
                 // space.
-                return PhysicalParent != null ? PhysicalParent.AbsoluteTransform*Transform : Transform;
+                return PhysicalParent != null ? PhysicalParent.AbsoluteTransform*Auxiliary : Auxiliary;
             }
         }
 
