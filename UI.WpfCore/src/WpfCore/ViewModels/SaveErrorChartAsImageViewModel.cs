@@ -101,10 +101,10 @@ namespace UI.WpfCore.ViewModels
                     string fileType;
                     switch (sfd.FilterIndex)
                     {
-                        case 1:
+                        case 2:
                             fileType = "JPG";
                             break;
-                        case 2:
+                        case 3:
                             fileType = "GIF";
                             break;
                         default:
