@@ -561,8 +561,8 @@ namespace UI.WpfCore.ViewModels
                     {
                         string exportFP = null; // show user filepickerdialog to get this guy
 
-                        // The save dialog is shown from inside Task.Run, on a pool thread rather
-                        // than the UI thread.
+                        // The save dialog is built inside Task.Run but shown on the UI thread
+                        // through the dispatcher, as the dialog needs an STA thread.
                         SaveFileDialog saveFile = new SaveFileDialog();
                         saveFile.AddExtension = true;
                         saveFile.OverwritePrompt = true;
@@ -573,7 +573,9 @@ namespace UI.WpfCore.ViewModels
                         // across panel instances for the process lifetime.
                         saveFile.FilterIndex = _lastFilterIdx;
 
-                        if (saveFile.ShowDialog() == true)
+                        bool? confirmed = null;
+                        GarsaliaLightVmBase.Dispatcher.Invoke(() => confirmed = saveFile.ShowDialog());
+                        if (confirmed == true)
                         {
                             _lastFilterIdx = saveFile.FilterIndex;
                             exportFP = saveFile.FileName;
