@@ -43,18 +43,18 @@ namespace UI.Graphics3D.Views
         [ImportingConstructor]
         public MainGraphicsView(IServiceLocator serviceLocator)
         {
-            // In unit tests the XAML and the pane manager startup are skipped.
+            // In unit tests the XAML, the pane manager startup and the HUD resize hook are skipped.
             if (!Globals.InUnitTest)
             {
                 InitializeComponent();
 
                 serviceLocator.GetInstance<IGraphicsPaneMgrController>().OnAppStartup();
+                // The HUD calls back here when it resizes, so labels are kept clear of it as well as
+                // of the view's own size changes.
+                HudView.ResizeAction = UpdateAutoArrangeRegion;
             }
 
             DataContextChanged += OnDataContextChanged;
-            // The HUD calls back here when it resizes, so labels are kept clear of it as well as
-            // of the view's own size changes.
-            HudView.ResizeAction = UpdateAutoArrangeRegion;
         }
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
