@@ -63,9 +63,11 @@ namespace UI.Navigation.Wpf.Behaviors
             }
 
             // Handle empties
-            draggedItems = draggedItems.OfType<ImportFieldValue>().Where(f => f.Value != ImportField.Ignored);
+            draggedItems = draggedItems.OfType<ImportFieldValue>().Where(f => f.Value != ImportField.Ignored || (state.IsSameControl && IsMovingItems(state)));
 
-            // Blanks are filtered out here, so dropping a Blank inserts nothing.
+            // Blanks are filtered out here, so dropping a Blank from another list or copying one
+            // inserts nothing; a Blank moved within its own list was removed above and goes back
+            // at the insert index.
             InsertItems(state.DestinationItemsSource, insertIndex, draggedItems);
         }
     }
