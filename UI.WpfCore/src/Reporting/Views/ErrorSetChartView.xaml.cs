@@ -236,7 +236,7 @@ namespace UI.Reporting.Views
             _shortcutsWindow = mainWindow;
 
             var deletePointsShortcut =
-                new KeyboardShortcut(RemoveSelectedPointsFromErrorSet, Key.Space, ModifierKeys.None);
+                new KeyboardShortcut(RemoveSelectedPointsFromErrorSet, Key.Delete, ModifierKeys.None);
             var deselectAllShortcut =
                 new KeyboardShortcut(DeselectAll, Key.Escape, ModifierKeys.Shift | ModifierKeys.Control);
             var zoomInShortcut          = new KeyboardShortcut(()=>ZoomChart(true), Key.F10, ModifierKeys.Control);
