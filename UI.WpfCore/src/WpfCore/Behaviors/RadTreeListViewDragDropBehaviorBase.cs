@@ -46,6 +46,28 @@ namespace UI.WpfCore.Behaviors
         {
             base.OnAttached();
             AssociatedObject.Loaded += AssociatedObject_Loaded;
+            // A behavior put on a tree that is already shown gets no Loaded until the next load,
+            // so it registers its drag handlers now.
+            if (AssociatedObject.IsLoaded)
+            {
+                AssociatedObject_Loaded(AssociatedObject, null);
+            }
+        }
+
+        /// <summary>
+        /// Takes the handlers off the tree, so a detached behavior no longer runs beside its
+        /// replacement.
+        /// </summary>
+        protected override void OnDetaching()
+        {
+            AssociatedObject.Loaded -= AssociatedObject_Loaded;
+            AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
+            DragDropManager.RemoveDragInitializeHandler((DependencyObject)AssociatedObject, OnDragInitialize);
+            DragDropManager.RemoveGiveFeedbackHandler((DependencyObject) AssociatedObject, OnGiveFeedback);
+            DragDropManager.RemoveDropHandler((DependencyObject)AssociatedObject, OnDrop);
+            DragDropManager.RemoveDragOverHandler((DependencyObject)AssociatedObject, OnDragOver);
+            DragDropManager.RemoveDragLeaveHandler((DependencyObject)AssociatedObject, OnDragLeave);
+            base.OnDetaching();
         }
 
         //required for "DropLineControl"

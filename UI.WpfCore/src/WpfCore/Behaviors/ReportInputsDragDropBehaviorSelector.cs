@@ -28,6 +28,8 @@ namespace UI.WpfCore.Behaviors
                 return;
             }
 
+            // The behavior of the previous DataContext comes off before its replacement goes on.
+            _desiredDragDropBehavior?.Detach();
             if (AssociatedObject.DataContext is ReportSectionsBindable)
             {
                 // A fresh behavior instance is created on each matching DataContext change.
@@ -38,7 +40,6 @@ namespace UI.WpfCore.Behaviors
                 _desiredDragDropBehavior = new ReportInputsControlDragDropBehavior();
             }
 
-            _desiredDragDropBehavior?.Detach();
             _desiredDragDropBehavior.Attach(AssociatedObject);
         }
     }
