@@ -57,10 +57,10 @@ namespace UI.WpfCore.Controls
                 var list = ReportItems.SelectedItems.Cast<CubbyViewModel>().ToList();
                 if (!list.Any()) return;
 
-                await new DeleteCommand(list.First().Facade, list.Select(cvm => cvm.Cubby)).Run();
-                // Marked handled only after the command finishes, so the grid does not also
-                // process the Delete key.
+                // Marked handled before the await, while the key is still routing, so nothing above
+                // the grid (such as the window's Delete shortcut) also processes the Delete key.
                 e.Handled = true;
+                await new DeleteCommand(list.First().Facade, list.Select(cvm => cvm.Cubby)).Run();
             }
            
         }
