@@ -200,7 +200,7 @@ namespace GARSALIA.Reshaper.Common
     }
 
     /// Function which takes a scanned point cloud and fills a RS Cloud with its stripes
-    public static bool ConvertNScannedPointCloudToGCloudWihStripes(NScannedPointCloud NSPC, MGCloud RSCloud)
+    public static bool ConvertNScannedPointCloudToGCloudWihStripes(NScannedPointCloud NSPC, ref MGCloud RSCloud)
     {
       // Clouds without stripe data are rejected.
       if (!NSPC.HasStripeData())
@@ -209,8 +209,7 @@ namespace GARSALIA.Reshaper.Common
         return false;
       }
 
-      // RSCloud is a value parameter. The cloud built below is assigned to the local copy and is
-      // not visible to the caller's argument.
+      // RSCloud is a ref parameter, so the cloud built below replaces the caller's argument.
       RSCloud = new MGCloud();
 
       foreach (NScanLine line in NSPC.Lines)
