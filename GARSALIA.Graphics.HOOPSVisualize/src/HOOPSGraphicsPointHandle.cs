@@ -91,22 +91,21 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                 }
                 // Owners are appended in vertex order, so list position matches vertex index.
                 hgpList.Add(_owner);
-            }
 
-
-            //
-            // add entry to shell key-to-handle mapping
-            //
-            lock (_graphicsProvider.LivePointHandles)
-            {
-
-                List<HOOPSGraphicsPointHandle> hgphList;
-                if (!_graphicsProvider.LivePointHandles.TryGetValue(iShellId, out hgphList))
+                //
+                // add entry to shell key-to-handle mapping
+                //
+                lock (_graphicsProvider.LivePointHandles)
                 {
-                    hgphList = new List<HOOPSGraphicsPointHandle>();
-                    _graphicsProvider.LivePointHandles.Add(iShellId, hgphList);
+
+                    List<HOOPSGraphicsPointHandle> hgphList;
+                    if (!_graphicsProvider.LivePointHandles.TryGetValue(iShellId, out hgphList))
+                    {
+                        hgphList = new List<HOOPSGraphicsPointHandle>();
+                        _graphicsProvider.LivePointHandles.Add(iShellId, hgphList);
+                    }
+                    hgphList.Add(this);
                 }
-                hgphList.Add(this);
             }
         }
 
@@ -161,23 +160,23 @@ namespace GARSALIA.Graphics.HOOPSVisualize
                     // with the shell.
                     hgpList.RemoveAt(iPtIdx);
                 }
-            }
 
-            //
-            // remove entry in shell key-to-handle mapping
-            //
-            lock (_graphicsProvider.LivePointHandles)
-            {
-                if (_graphicsProvider.LivePointHandles.TryGetValue(iShellId, out var hgphList))
+                //
+                // remove entry in shell key-to-handle mapping
+                //
+                lock (_graphicsProvider.LivePointHandles)
                 {
-                    hgphList.RemoveAt(iPtIdx);
-                    // Deleting a vertex shifts later ones down by one, so handles after it take
-                    // one off their index; removing index 1 of 4 turns 2 and 3 into 1 and 2.
-                    for (int i = iPtIdx; i < hgphList.Count(); ++i)
+                    if (_graphicsProvider.LivePointHandles.TryGetValue(iShellId, out var hgphList))
                     {
-                        hgphList[i]._ptIdx -= 1;
-                    }
+                        hgphList.RemoveAt(iPtIdx);
+                        // Deleting a vertex shifts later ones down by one, so handles after it take
+                        // one off their index; removing index 1 of 4 turns 2 and 3 into 1 and 2.
+                        for (int i = iPtIdx; i < hgphList.Count(); ++i)
+                        {
+                            hgphList[i]._ptIdx -= 1;
+                        }
 
+                    }
                 }
             }
 
