@@ -60,12 +60,12 @@ namespace GARSALIA.Data.Metrology
 
         public override double? GetProximityToFeature( TargetToy target, bool useRadialOffset )
         {
-            // The variable holds twice the width, not half of it. Example: width 10 gives 20.
-            double halfWidth = 2.0 * SlotGeom.Width;
+            // Half the slot width. Example: width 10 gives 5.
+            double halfWidth = 0.5 * SlotGeom.Width;
 
-            // Out-of-plane distance in the slot frame, compared against that value times the
+            // Out-of-plane distance in the slot frame, compared against that value plus the
             // target offset; beyond it the slot is not a candidate and null is returned.
-            if ( Math.Abs( ( !SlotGeom.Frame * target.Point ).z ) > halfWidth * target.GetTargetOffset() )
+            if ( Math.Abs( ( !SlotGeom.Frame * target.Point ).z ) > halfWidth + target.GetTargetOffset() )
             {
                 return null;
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using GARSALIA.Geometry;
 using Xunit;
 
 namespace DataMetrology.Tests
@@ -69,6 +70,22 @@ namespace DataMetrology.Tests
             Assert.False(point.Dirty);
             TestBuilding.Near(new NVector(2, 2, 7), ((PointToy)point.GetActualPhysicalToy()).Point);
             Assert.Equal(7.0, ((LinearDimensionToy)length.GetActual()).LineGeom.Length, 9);
+        }
+
+        /// <summary>
+        /// A 40 by 10 slot in the world XY plane: a target counts as a candidate while it lies within half
+        /// the width plus its offset of the slot plane.
+        /// </summary>
+        [Fact]
+        public void SlotProximity_TakesTargetsWithinHalfTheWidthPlusTheOffsetOfTheSlotPlane()
+        {
+            var slot = new SlotToy { SlotGeom = new Slot(new NTransform(), 40, 10) };
+            var near = new TargetToy { Point = new NVector(0, 7, 1) };
+            var far = new TargetToy { Point = new NVector(0, 7, 8) };
+            far.GetObservationBucketOrAdd().AddChild(new Cubby(new Observation { Offsets = new TargetOffsets(1) }));
+
+            Assert.Equal(2, slot.GetProximityToFeature(near, false).Value, 9);
+            Assert.Null(slot.GetProximityToFeature(far, false));
         }
 
         /// <summary>
