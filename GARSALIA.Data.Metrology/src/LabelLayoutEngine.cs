@@ -260,11 +260,11 @@ namespace GARSALIA.Data.Metrology
                     if (edge == NRectangle.Side.Top)
                         displacement.y = spotMove.y;
                     else if (edge == NRectangle.Side.Left)
-                        displacement.x = -spotMove.x;
+                        displacement.x = spotMove.x;
                     else if (edge == NRectangle.Side.Bottom)
                         displacement.y = -spotMove.y;
                     else if (edge == NRectangle.Side.Right)
-                        displacement.x = spotMove.x;
+                        displacement.x = -spotMove.x;
 
 
                     // x and y are swapped on purpose
