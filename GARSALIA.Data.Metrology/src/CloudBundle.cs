@@ -695,8 +695,8 @@ namespace GARSALIA.Data.Metrology
 			logger.Debug($"Sole Scan Instrument = {allPassesInstrument}");
 			SoleInputInstrument = allPassesInstrument;
 			// The sole instrument is dropped when any clipping plane is bound to a different
-			// instrument. Planes without an instrument do not count. The wedge-frame voxel path is
-			// then disabled, because worldVoxel uses allPassesInstrument.
+			// instrument. Planes without an instrument do not count. The voxel cloud still keeps
+			// the passes' wedge frame, because worldVoxel uses allPassesInstrument.
 			if (SoleInputInstrument != null && 
 				( asClippingPlanes?.Select(clippingPlaneToy => (clippingPlaneToy as PhysicalToy)?.GetSoleInstrument())
 													.Where(planeInst => planeInst != null).Any(planeInst => planeInst != SoleInputInstrument ) ?? false))
@@ -871,9 +871,9 @@ namespace GARSALIA.Data.Metrology
 					}
 
 					// A world-frame voxel cloud has no base transform. Otherwise the base is a
-					// copy of the instrument transform, so later changes to the instrument do not
-					// alias into it.
-					voxToy.CloudBaseToWorld = worldVoxel ? null : SoleInputInstrument?.InstTrans.MakeCopy();
+					// copy of the passes' instrument transform, so later changes to the instrument
+					// do not alias into it.
+					voxToy.CloudBaseToWorld = worldVoxel ? null : allPassesInstrument?.InstTrans.MakeCopy();
 
 					voxToy.MarkRevision();
 					voxToy.Valid = voxToy.HasPoints();
