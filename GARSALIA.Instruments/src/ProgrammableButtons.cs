@@ -91,9 +91,9 @@ namespace GARSALIA.Instruments
                 }
                 if (previousFunctionName != null)
                 {
-                    // Only buttonNum is zeroed; hitType is kept. The object may be shared with the
-                    // buttons dictionary, so this can change that entry too.
-                    functions[previousFunctionName].buttonNum = (int)ProgrammableButton.eButtonHitType.shortClick; // zero
+                    // The previous function gets a new button 0 with its hitType kept; the held
+                    // object is shared with the buttons dictionary and the caller, so it is not changed.
+                    functions[previousFunctionName] = new ProgrammableButton(0, functions[previousFunctionName].hitType);
                 }                
             }
             
