@@ -62,6 +62,19 @@ namespace GARSALIA.Instruments.Tests
             view.Disconnect();
         }
 
+        [Fact]
+        public void The_level_monitor_parameters_come_as_a_monitor_action()
+        {
+            PlugIn("API Tracker", T3);
+            var view = Pipeline.Connect("API Tracker", Attributes("API Tracker"), new Statuses(), out var connected);
+            Assert.True(connected);
+            var level = view.GetLevelInterface();
+            Assert.True(level.CanMonitorLevel(out var monitor));
+            Assert.Equal(InstrumentAction.AcType.LevelMonitor, monitor.ActionType);
+            Assert.Equal(level.GetLevelMonitorParameters().name, monitor.name);
+            view.Disconnect();
+        }
+
         [Theory]
         [InlineData("API Tracker", T3)]
         [InlineData("API OTII Tracker", OtTwo)]

@@ -222,8 +222,8 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             // already.
             CreateLevelMeasureParameters();
 
-            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMeas);
-            LevelMonitorParams.name = measureLevel.name;
+            LevelMonitorParams = new InstrumentAction(InstrumentAction.AcType.LevelMonitor);
+            LevelMonitorParams.name = monitorLevel.name;
             foreach (InstrumentActionParameter p in monitorLevel.parameters)
             {
                 LevelMonitorParams.parameters.Add(p);
