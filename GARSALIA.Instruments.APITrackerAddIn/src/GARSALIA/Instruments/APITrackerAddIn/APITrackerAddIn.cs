@@ -270,7 +270,13 @@ namespace GARSALIA.Instruments.APITrackerAddIn
             if (ret == 0)
 			{
 				SendHUDStatusMsg(hudStatusType.waitingForLaserStabilize);
-				WaitForAPITaskID(ret, APIDEVICE_TASK.APIDEVICE_CONNECT);
+				if (!WaitForAPITaskID(ret, APIDEVICE_TASK.APIDEVICE_CONNECT))
+				{
+					conStatus.hudStat = hudStatusType.error;
+					conStatus.generalStatusMsg = "Failed to Connect";
+					SendHUDStatusMsgwGenStatStrg(hudStatusType.error, "Failed to Connect");
+					return false;
+				}
 
 				// Verify we connected to the correct model
 				APIDEVICE_MODEL eModel = 0;
