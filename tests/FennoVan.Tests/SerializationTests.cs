@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Common.Logging.Simple;
+using FennoVan.Communication.Logging;
 using FennoVan.Communication.Messaging;
 using FennoVan.Communication.Messaging.Data;
+using FennoVan.Communication.Messaging.Services.Business;
 using LanreFen.FennoVan.Core.Data;
 using LanreFen.FennoVan.Core.Math;
 using LanreFen.FennoVan.Core.Services.Serialization.Binary;
@@ -49,6 +52,26 @@ namespace FennoVan.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void BinaryMessageReadsBackTheProgramsEventsAndRefusesAForeignType()
+        {
+            var serializer = new BinarySerializationService(new NoOpLogger());
+            var item = new BfKey(Guid.NewGuid());
+            var sent = new EventLog(new List<Event>
+            {
+                new PropertyChangedEvent(item, "Transform", Transform.Identity, Transform.Create(1, 2, 3, 0.1, 0.2, 0.3)),
+                new RequestAddItemToListEvent(item, "Targets", typeof(Transform))
+            });
+
+            Assert.True(serializer.TrySerialize(sent, out var message));
+            Assert.True(serializer.TryDeserialize(message, out EventLog received));
+            Assert.Equal(2, Assert.IsType<Transform>(Assert.IsType<PropertyChangedEvent>(received[0]).NewValue).Y, 9);
+            Assert.Equal(typeof(Transform), Assert.IsType<RequestAddItemToListEvent>(received[1]).DataType);
+
+            Assert.True(serializer.TrySerialize(new Version(1, 2), out message));
+            Assert.False(serializer.TryDeserialize(message, out object _));
         }
     }
 }

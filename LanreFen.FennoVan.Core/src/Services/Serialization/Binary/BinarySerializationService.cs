@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Common.Logging;
 
@@ -27,7 +30,54 @@ namespace LanreFen.FennoVan.Core.Services.Serialization.Binary
 
         private BinaryFormatter GetSerializer()
         {
-            return new BinaryFormatter();
+            return new BinaryFormatter { Binder = new SavedTypesBinder() };
+        }
+
+        #endregion
+
+        #region Nested Types
+
+        /// <summary>
+        /// Builds only the types that the service's files and messages hold: the program's own
+        /// (FennoVan.*, LanreFen.*) types, enums, primitives and the plain framework values and
+        /// collections they keep, with the default comparers of their dictionaries (DayOfWeek stands
+        /// for any enum key); any other type is refused.
+        /// </summary>
+        private sealed class SavedTypesBinder : SerializationBinder
+        {
+            private static readonly HashSet<Type> FrameworkTypes = new HashSet<Type>
+            {
+                typeof(object), typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan), typeof(Guid), typeof(Nullable<>),
+                typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>), typeof(Tuple<,>),
+                typeof(IPAddress), typeof(System.Drawing.Bitmap), typeof(object).Assembly.GetType("System.UnitySerializationHolder"),
+                EqualityComparer<string>.Default.GetType().GetGenericTypeDefinition(),
+                EqualityComparer<object>.Default.GetType().GetGenericTypeDefinition(),
+                EqualityComparer<DayOfWeek>.Default.GetType().GetGenericTypeDefinition()
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsSavedType(type))
+                {
+                    throw new SerializationException("Type " + typeName + ", " + assemblyName + " is not one the program saves");
+                }
+
+                return type;
+            }
+
+            private static bool IsSavedType(Type type)
+            {
+                if (type.HasElementType)
+                {
+                    return IsSavedType(type.GetElementType());
+                }
+
+                var assemblyName = type.Assembly.GetName().Name;
+                return (!type.IsGenericType || type.GetGenericArguments().All(IsSavedType))
+                       && (type.IsPrimitive || type.IsEnum || assemblyName.StartsWith("FennoVan.") || assemblyName.StartsWith("LanreFen.")
+                           || FrameworkTypes.Contains(type.IsGenericType ? type.GetGenericTypeDefinition() : type));
+            }
         }
 
         #endregion
