@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
 using DryIoc;
+using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
 using GARSALIA.Graphics;
 using GARSALIA.Fitting.Geometry;
@@ -115,6 +118,30 @@ namespace BusinessLogic.Tests
             Assert.Equal(path, opened.FilePath);
             Assert.Contains("Saved point", opened.Names());
             File.Delete(path);
+        }
+
+        [Fact]
+        public async Task SavedProjectOpensAndItsSegmentReadersRefuseAForeignType()
+        {
+            var facade = await ManagedFacade.New();
+            var path = Path.Combine(Path.GetTempPath(), "filejobs-" + System.Guid.NewGuid() + ".sai");
+            await facade.Save(path);
+
+            // The facade segment reads back whole; it is not rebuilt around the building.
+            Assert.Equal(LoadFileDescription.NoError, (await FacadelessRunner.RunOpenFile(path, false)).Result);
+            File.Delete(path);
+
+            // A type the program never saves is not built from any segment of a project file (facade,
+            // building, other) or from a layout template.
+            foreach (var reader in new BinarySerializer[] { new BinarySerializerFacade(), new BinarySerializerMetrology(), new BinarySerializer() })
+            {
+                using (var foreign = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(foreign, new Version(1, 2));
+                    foreign.Position = 0;
+                    Assert.Throws<SerializationException>(() => reader.Deserialize<object>(foreign));
+                }
+            }
         }
     }
 }
