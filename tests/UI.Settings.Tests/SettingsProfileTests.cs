@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.IO;
 using GARSALIA.Core;
+using GARSALIA.Data.Metrology;
 using Prism.Events;
 using UI.Injection;
 using UI.Settings;
@@ -62,6 +64,38 @@ namespace UI.Settings.Tests
 
             Assert.False(JsonSettingsManager.RetrieveSettings(out LicenseState afterDelete));
             Assert.Equal(0, afterDelete.LastNoticeDaysLeft);
+        }
+
+        [Fact]
+        public void BinarySettingsFile_LoadsBackTheProgramsSettings_AndRefusesATypeTheProgramNeverStores()
+        {
+            var marker = Guid.NewGuid().ToString("N");
+            var limits = new MeasurementCountLimits();
+            limits.Settings[typeof(PlaneBehavior)].MeasurementLimit = 11;
+            try
+            {
+                Assert.True(SettingsManager.SaveSettings(limits, out _, marker));
+                Assert.True(SettingsManager.SaveSettings(new DefaultColors { PlaneToyColor = Color.Teal }, out _, marker));
+                Assert.True(SettingsManager.SaveSettings(new ApplicationSettings { MaxRowsPerTable = 77 }, out _, marker));
+
+                Assert.True(SettingsManager.RetrieveSettings(out MeasurementCountLimits loadedLimits, marker));
+                Assert.Equal(11, loadedLimits.Settings[typeof(PlaneBehavior)].MeasurementLimit);
+                Assert.True(SettingsManager.RetrieveSettings(out DefaultColors loadedColors, marker));
+                Assert.Equal(Color.Teal.ToArgb(), loadedColors.PlaneToyColor.ToArgb());
+                Assert.True(SettingsManager.RetrieveSettings(out ApplicationSettings loadedSettings, marker));
+                Assert.Equal(77, loadedSettings.MaxRowsPerTable);
+
+                // A file naming a type that settings never hold is refused and read as defaults, as an unreadable file is.
+                Assert.True(SettingsManager.SaveSettings(new Version(1, 2), out _, marker));
+                Assert.False(SettingsManager.RetrieveSettings(out Version foreign, marker));
+                Assert.Equal(new Version(), foreign);
+            }
+            finally
+            {
+                var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Contoso Measurement", "Inspire", "Settings");
+                foreach (var file in Directory.Exists(folder) ? Directory.GetFiles(folder, "*." + marker + ".settings") : new string[0])
+                    File.Delete(file);
+            }
         }
 
         [Fact]

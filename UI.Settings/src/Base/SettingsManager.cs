@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using GARSALIA.Core;
 using GARSALIA.Logging;
 using UI.Injection;
 
@@ -93,7 +94,7 @@ namespace UI.Settings.Base
 
                 if (File.Exists(fileName))
                 {
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter { Binder = new DeserializationBinder(null) };
                     using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                     {
                         settingsObject = formatter.Deserialize(stream) as TSettingsClass;
