@@ -8,6 +8,7 @@ using FennoVan.Communication.Messaging.Data;
 using FennoVan.Communication.Messaging.Services.Business;
 using LanreFen.FennoVan.Core.Data;
 using LanreFen.FennoVan.Core.Math;
+using LanreFen.FennoVan.Core.Services.Serialization;
 using LanreFen.FennoVan.Core.Services.Serialization.Binary;
 using LanreFen.FennoVan.Core.Services.Serialization.JSon;
 using Xunit;
@@ -55,23 +56,25 @@ namespace FennoVan.Tests
         }
 
         [Fact]
-        public void BinaryMessageReadsBackTheProgramsEventsAndRefusesAForeignType()
+        public void MessagesReadBackTheProgramsEventsAndRefuseAForeignType()
         {
-            var serializer = new BinarySerializationService(new NoOpLogger());
-            var item = new BfKey(Guid.NewGuid());
-            var sent = new EventLog(new List<Event>
+            foreach (ISerializer serializer in new ISerializer[] { new BinarySerializationService(new NoOpLogger()), new JsonSerializationService(new NoOpLogger()) })
             {
-                new PropertyChangedEvent(item, "Transform", Transform.Identity, Transform.Create(1, 2, 3, 0.1, 0.2, 0.3)),
-                new RequestAddItemToListEvent(item, "Targets", typeof(Transform))
-            });
+                var item = new BfKey(Guid.NewGuid());
+                var sent = new EventLog(new List<Event>
+                {
+                    new PropertyChangedEvent(item, "Transform", Transform.Identity, Transform.Create(1, 2, 3, 0.1, 0.2, 0.3)),
+                    new RequestAddItemToListEvent(item, "Targets", typeof(Transform))
+                });
 
-            Assert.True(serializer.TrySerialize(sent, out var message));
-            Assert.True(serializer.TryDeserialize(message, out EventLog received));
-            Assert.Equal(2, Assert.IsType<Transform>(Assert.IsType<PropertyChangedEvent>(received[0]).NewValue).Y, 9);
-            Assert.Equal(typeof(Transform), Assert.IsType<RequestAddItemToListEvent>(received[1]).DataType);
+                Assert.True(serializer.TrySerialize(sent, out var message));
+                Assert.True(serializer.TryDeserialize(message, out EventLog received));
+                Assert.Equal(2, Assert.IsType<Transform>(Assert.IsType<PropertyChangedEvent>(received[0]).NewValue).Y, 9);
+                Assert.Equal(typeof(Transform), Assert.IsType<RequestAddItemToListEvent>(received[1]).DataType);
 
-            Assert.True(serializer.TrySerialize(new Version(1, 2), out message));
-            Assert.False(serializer.TryDeserialize(message, out object _));
+                Assert.True(serializer.TrySerialize(new PropertyChangedEvent(item, "Queue", null, new Queue<int>(new[] { 1 })), out message));
+                Assert.False(serializer.TryDeserialize(message, out Event _));
+            }
         }
     }
 }

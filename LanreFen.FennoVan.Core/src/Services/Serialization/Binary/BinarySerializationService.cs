@@ -43,7 +43,7 @@ namespace LanreFen.FennoVan.Core.Services.Serialization.Binary
         /// collections they keep, with the default comparers of their dictionaries (DayOfWeek stands
         /// for any enum key); any other type is refused.
         /// </summary>
-        private sealed class SavedTypesBinder : SerializationBinder
+        internal sealed class SavedTypesBinder : SerializationBinder
         {
             private static readonly HashSet<Type> FrameworkTypes = new HashSet<Type>
             {
@@ -66,7 +66,7 @@ namespace LanreFen.FennoVan.Core.Services.Serialization.Binary
                 return type;
             }
 
-            private static bool IsSavedType(Type type)
+            internal static bool IsSavedType(Type type)
             {
                 if (type.HasElementType)
                 {

@@ -2,15 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Common.Logging;
+using LanreFen.FennoVan.Core.Services.Serialization.Binary;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace LanreFen.FennoVan.Core.Services.Serialization.JSon
 {
     /// <summary>
     /// JSON (Newtonsoft) serializer for events and data sent over the bus or kept in files. Type
     /// names are written where the declared type differs from the actual one (interface-typed and
-    /// base-typed properties), so such members come back with their real type. A multi-entry file
-    /// holds one JSON entry per line.
+    /// base-typed properties), so such members come back with their real type; a type name is
+    /// admitted only for the types the binary service saves. A multi-entry file holds one JSON entry
+    /// per line.
     /// </summary>
     public class JsonSerializationService : ISerializer
     {
@@ -19,6 +22,7 @@ namespace LanreFen.FennoVan.Core.Services.Serialization.JSon
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
+            SerializationBinder = new SavedTypesJsonBinder(),
             Formatting = Formatting.None
         };
 
@@ -105,6 +109,21 @@ namespace LanreFen.FennoVan.Core.Services.Serialization.JSon
             {
                 _logger.Error(f => f("Deserialization failed"), e);
                 return false;
+            }
+        }
+
+        /// <summary>Resolves a written type name as Newtonsoft does, then refuses a type the program does not send.</summary>
+        private sealed class SavedTypesJsonBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!BinarySerializationService.SavedTypesBinder.IsSavedType(type))
+                {
+                    throw new JsonSerializationException("Type " + typeName + ", " + assemblyName + " is not one the program sends");
+                }
+
+                return type;
             }
         }
 
