@@ -81,7 +81,7 @@ namespace GARSALIA.Core
             return type;
         }
 
-        private static bool IsSavedType(Type type)
+        public static bool IsSavedType(Type type)
         {
             if (type.HasElementType)
             {

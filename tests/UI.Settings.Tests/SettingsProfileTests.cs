@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using GARSALIA.Core;
@@ -67,7 +68,7 @@ namespace UI.Settings.Tests
         }
 
         [Fact]
-        public void BinarySettingsFile_LoadsBackTheProgramsSettings_AndRefusesATypeTheProgramNeverStores()
+        public void SettingsFiles_LoadBackTheProgramsSettings_AndRefuseATypeTheProgramNeverStores()
         {
             var marker = Guid.NewGuid().ToString("N");
             var limits = new MeasurementCountLimits();
@@ -89,6 +90,14 @@ namespace UI.Settings.Tests
                 Assert.True(SettingsManager.SaveSettings(new Version(1, 2), out _, marker));
                 Assert.False(SettingsManager.RetrieveSettings(out Version foreign, marker));
                 Assert.Equal(new Version(), foreign);
+
+                // A JSON settings segment naming such a type is refused as well.
+                using (var stream = new MemoryStream())
+                {
+                    new JsonSerializer().Serialize(stream, new SortedDictionary<string, int> { { "a", 1 } });
+                    stream.Position = 0;
+                    Assert.Throws<Newtonsoft.Json.JsonSerializationException>(() => new JsonSerializer().Deserialize<object>(stream));
+                }
             }
             finally
             {

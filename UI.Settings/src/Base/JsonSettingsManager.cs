@@ -46,6 +46,7 @@ namespace UI.Settings.Base
                                            TypeNameHandling = TypeNameHandling.Objects,
                                            TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple,   // easier to remove and reference version changes
                                            PreserveReferencesHandling = PreserveReferencesHandling.All,              // keep track of same object in graph
+                                           SerializationBinder = new SavedTypesJsonBinder(),                         // only the types the program saves
                                            CheckAdditionalContent = false
                                        });
             if (assemblyResolver != null)
@@ -54,6 +55,21 @@ namespace UI.Settings.Base
             }
 
             return data;
+        }
+
+        /// <summary>Resolves a written type name as Newtonsoft does, then refuses a type the program does not save.</summary>
+        private sealed class SavedTypesJsonBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!DeserializationBinder.IsSavedType(type))
+                {
+                    throw new JsonSerializationException("Type " + typeName + ", " + assemblyName + " is not one the program saves");
+                }
+
+                return type;
+            }
         }
     }
 
