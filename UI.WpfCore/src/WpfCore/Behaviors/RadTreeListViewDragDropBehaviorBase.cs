@@ -60,13 +60,11 @@ namespace UI.WpfCore.Behaviors
         /// </summary>
         protected override void OnDetaching()
         {
+            // The unload cleanup takes the handlers off and subscribes Loaded again, so Loaded is
+            // unsubscribed before and after it, loaded or not.
             AssociatedObject.Loaded -= AssociatedObject_Loaded;
-            AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
-            DragDropManager.RemoveDragInitializeHandler((DependencyObject)AssociatedObject, OnDragInitialize);
-            DragDropManager.RemoveGiveFeedbackHandler((DependencyObject) AssociatedObject, OnGiveFeedback);
-            DragDropManager.RemoveDropHandler((DependencyObject)AssociatedObject, OnDrop);
-            DragDropManager.RemoveDragOverHandler((DependencyObject)AssociatedObject, OnDragOver);
-            DragDropManager.RemoveDragLeaveHandler((DependencyObject)AssociatedObject, OnDragLeave);
+            AssociatedObject_Unloaded(AssociatedObject, null);
+            AssociatedObject.Loaded -= AssociatedObject_Loaded;
             base.OnDetaching();
         }
 
