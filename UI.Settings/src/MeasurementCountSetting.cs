@@ -59,6 +59,7 @@ namespace UI.Settings
             info.AddValue("MeasurementLimitType", MeasurementLimitType);
             info.AddValue("IsEnabled", IsEnabled);
             info.AddValue("MeasurementLimit", MeasurementLimit);
+            info.AddValue("DefaultLimit", _defaultLimit);
         }
 
         protected MeasurementCountSetting(SerializationInfo info, StreamingContext context)
@@ -66,9 +67,9 @@ namespace UI.Settings
             MeasurementLimitType = info.GetValueSafe<string>("MeasurementLimitType");
             IsEnabled = info.GetValueSafe<bool>("IsEnabled");
             MeasurementLimit = info.GetValueSafe<int>("MeasurementLimit");
-            // After loading, the stored limit becomes the default, so a reset restores the saved
-            // value rather than the value the settings were first built with.
-            _defaultLimit = MeasurementLimit;
+            // The default is saved beside the limit, so a reset restores the value the settings were
+            // first built with; a file written before it was saved falls back to the stored limit.
+            _defaultLimit = info.GetValueSafe<int?>("DefaultLimit") ?? MeasurementLimit;
         }
     }
 }

@@ -52,6 +52,21 @@ namespace UI.Settings.Tests
         }
 
         [Fact]
+        public void MeasurementLimits_LoadedBackFromTheFile_ResetToTheProgramsDefaults()
+        {
+            var settings = new ApplicationSettings();
+            settings.MeasurementCountLimits.Settings[typeof(PlaneBehavior)].MeasurementLimit = 11;
+            Assert.True(JsonSettingsManager.SaveSettings(settings, out _));
+
+            Assert.True(JsonSettingsManager.RetrieveSettings(out ApplicationSettings loaded));
+            var plane = loaded.MeasurementCountLimits.Settings[typeof(PlaneBehavior)];
+            Assert.Equal(11, plane.MeasurementLimit);
+            // "Reset to defaults" brings back the program's limit for a plane, not the one saved.
+            loaded.LoadDefaults();
+            Assert.Equal(4, plane.MeasurementLimit);
+        }
+
+        [Fact]
         public void ProfileSavedOnChange_IsGoneAfterDeleteAllSettings_AndLoadsAsDefaults()
         {
             // LicenseState is not IManuallySave: a change writes its file at once.
@@ -81,6 +96,8 @@ namespace UI.Settings.Tests
 
                 Assert.True(SettingsManager.RetrieveSettings(out MeasurementCountLimits loadedLimits, marker));
                 Assert.Equal(11, loadedLimits.Settings[typeof(PlaneBehavior)].MeasurementLimit);
+                loadedLimits.SetDefaults();
+                Assert.Equal(4, loadedLimits.Settings[typeof(PlaneBehavior)].MeasurementLimit);
                 Assert.True(SettingsManager.RetrieveSettings(out DefaultColors loadedColors, marker));
                 Assert.Equal(Color.Teal.ToArgb(), loadedColors.PlaneToyColor.ToArgb());
                 Assert.True(SettingsManager.RetrieveSettings(out ApplicationSettings loadedSettings, marker));
