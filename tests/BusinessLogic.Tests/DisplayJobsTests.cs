@@ -14,6 +14,7 @@ using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Managers;
+using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Data.Data;
 using UI.Interfaces.Data;
@@ -203,5 +204,25 @@ namespace BusinessLogic.Tests
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(before, vm.VectorGroupSettings.Magnification);
         }
+
+        [Fact]
+        public async Task OverallWeightIsEditedThroughItsComponentWrapper()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var weight = new WeightToyVector(2.0);
+            facade.Building.AddWeight(facade.Building.Root, "W1", weight);
+            await facade.Settle();
+            var overall = new ComponentWrapper(facade, weight, () => true, ComponentDirection.Overall);
+
+            overall.ComponentValue.BindableText = "3";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            Assert.Equal(3.0, weight.OverallWeight);
+
+            overall.UsingComponent.ProcessorRefresh();
+            overall.UsingComponent.DisplayValue = false;
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            Assert.Equal(0.0, weight.OverallWeight);
+        }
+
     }
 }

@@ -109,6 +109,8 @@ namespace UI.BusinessLogic.Bindables
         {
             switch (this.Direction)
             {
+                case ComponentDirection.Overall:
+                    return new Commands.SetPropertyOrFieldCommand(this.Weight.GetFacade(), this.Weight, "OverallWeight", newValue, this.Weight);
                 case ComponentDirection.X:
                     // Replaces the whole vector, copying the other two components, so only the
                     // edited axis changes.
@@ -132,8 +134,6 @@ namespace UI.BusinessLogic.Bindables
                         y = this.Weight.ComponentWeights.y,
                         z = newValue
                     }, this.Weight);
-                // Overall has no case here, so editing the overall direction through this wrapper
-                // produces a null command.
                 default:
                     return null;
             }
