@@ -12,6 +12,7 @@ using GARSALIA.Graphics;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Commands;
+using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
@@ -203,6 +204,19 @@ namespace BusinessLogic.Tests
 
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(before, vm.VectorGroupSettings.Magnification);
+        }
+
+        [Fact]
+        public async Task PickingAnItemInACollectionRunsItsCommand()
+        {
+            var (facade, feature) = await FacadeWithFeature();
+            var names = new CollectionValue<string>(() => new[] { "P1", "Datum" }, () => feature.Name);
+            names.OnUserChanged = () => new SetPropertyOrFieldCommand(facade, feature, nameof(feature.Name), names.CurrentSelection, feature);
+
+            names.CurrentSelection = "Datum";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+
+            Assert.Equal("Datum", feature.Name);
         }
 
         [Fact]

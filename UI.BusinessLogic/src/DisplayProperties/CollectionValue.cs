@@ -95,9 +95,12 @@ namespace UI.BusinessLogic.DisplayProperties
                     RaisePropertyChanged(nameof(SelectedItem));
 
 
-                    // The command returned by OnUserChanged is discarded here; it is neither run
-                    // nor recorded.
-                    OnUserChanged?.Invoke();
+                    var command = OnUserChanged?.Invoke();
+                    if (command != null)
+                    {
+                        UpdateCommandDescriptionIfNeeded(command);
+                        command.Run();
+                    }
                 }
             }
         }
