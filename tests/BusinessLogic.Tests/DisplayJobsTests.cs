@@ -18,6 +18,7 @@ using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Data.Data;
+using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
 using UI.Settings;
@@ -238,5 +239,30 @@ namespace BusinessLogic.Tests
             Assert.Equal(0.0, weight.OverallWeight);
         }
 
+        [Fact]
+        public async Task UnitlessValueTypedOverDifferingWeightsSetsThemAll()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var weights = new[] { new WeightToyVector(1.0, new NVector(0, 1, 1)), new WeightToyVector(1.0, new NVector(2, 1, 1)) };
+            foreach (var w in weights)
+                facade.Building.AddWeight(facade.Building.Root, "W", w);
+            await facade.Settle();
+            var values = weights.Select(w => new ComponentWrapper(facade, w, () => true, ComponentDirection.X).ComponentValue).ToList();
+            var both = new MultiUnitlessValue(facade, values, weights, () => new QuietPanel());
+            Assert.True(both.RepresentsDifferentValues);
+
+            // The differing X weights show as 0; typing 0 still sets every one of them.
+            both.BindableText = "0";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            Assert.All(weights, w => Assert.Equal(0.0, w.ComponentWeights.X));
+        }
+
+        private class QuietPanel : IMultiPanel
+        {
+            public void ProcessorRefresh() { }
+            public void SuppressMultiEditRefreshes() { }
+            public Task EnableMultiEditRefreshes() => Task.CompletedTask;
+            public void RemoveItemFromPanel(IToyViewModel toyVmToRemove) { }
+        }
     }
 }

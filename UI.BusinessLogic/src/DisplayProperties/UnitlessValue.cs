@@ -119,10 +119,9 @@ namespace UI.BusinessLogic.DisplayProperties
                     return;
                 }
 
-                // DisplayValue.Value is dereferenced here without a null check, so editing while
-                // there is no value throws. A mixed selection also compares against the stored
-                // value rather than NaN.
-                if (((double)entryAsDouble).IsEqualWithinTolerance((double)DisplayValue.Value, 1e-14)) { return; }
+                // An entry equal to the shown value changes nothing, unless there is no value or the
+                // selection holds differing values.
+                if (!RepresentsDifferentValues && DisplayValue?.Value != null && ((double)entryAsDouble).IsEqualWithinTolerance((double)DisplayValue.Value, 1e-14)) { return; }
 
                 var candidateDisplayValue = new DisplayUnitless((double)entryAsDouble, DisplayFormatter);
                 double candidateAsBldUnits = Converter.ToBuilding(candidateDisplayValue);
