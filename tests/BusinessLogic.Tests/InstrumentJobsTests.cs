@@ -272,6 +272,23 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task Swapping_to_a_model_without_an_add_in_leaves_the_instrument_as_it_was()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var add = new AddInstrumentCommand(facade, "Fake_Tracker");
+            await add.Run();
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(add.NewToy);
+            var attributes = vm.ConnectionAttributes.MakeCopy();
+            attributes.modelID = "No_Such_Model";
+
+            var swap = new SwapInstrumentCommand(facade, new Dictionary<Instrument, GARSALIA.Instruments.ConnectionAttributes> { { add.NewToy, attributes } });
+            await swap.Run();
+            Assert.IsType<ArgumentOutOfRangeException>(swap.LastException);
+            Assert.Equal("Fake_Tracker", add.NewToy.InterfacePlugInID);
+            Assert.Equal("Fake_Tracker", vm.ConnectionAttributes.modelID);
+        }
+
+        [Fact]
         public async Task A_scan_triggered_with_the_scanner_switched_on_in_the_fake_window_lands_as_a_cloud()
         {
             var facade = await InstrumentStart.NewFacade();

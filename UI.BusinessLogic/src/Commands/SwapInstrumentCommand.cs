@@ -31,20 +31,23 @@ namespace UI.BusinessLogic.Commands
 
         /// <summary>
         /// Applies the new attributes and returns a copy of the old ones for Undo. The attributes
-        /// are applied before the lookup, so a missing add-in throws only after the view model and
-        /// InterfacePlugInID have already changed.
+        /// are applied before the lookup, so a missing add-in puts the old attributes and
+        /// InterfacePlugInID back before it throws.
         /// </summary>
         private ConnectionAttributes SetConnectionParametersAndInstInfo(Instrument instrument, ConnectionAttributes connectionAttributes)
         {
             var id = connectionAttributes.modelID;
             var vm = Facade.WaitForToyToBeWrapped(instrument) as InstrumentToyViewModel;
             var previousConnectionParams = vm.ConnectionAttributes.MakeCopy();
+            var previousPlugInID = instrument.InterfacePlugInID;
             vm.SetConnectionParametersOnWrapped(connectionAttributes);
             var instInfo = InstrumentManager.FindAddinInfo(id);
             instrument.InterfacePlugInID = id;
 
             if (instInfo == null)
             {
+                vm.SetConnectionParametersOnWrapped(previousConnectionParams);
+                instrument.InterfacePlugInID = previousPlugInID;
                 throw new ArgumentOutOfRangeException("Could not find AddInInfo!");
             }
 
