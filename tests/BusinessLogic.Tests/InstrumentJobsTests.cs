@@ -272,6 +272,22 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task Undoing_the_instrument_chosen_for_a_new_alignment_takes_it_off_the_alignment()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var add = new AddInstrumentCommand(facade, "Fake_Tracker");
+            await add.Run();
+            // As the alignment prompts do it: the alignment is made without an instrument, then one is chosen for it.
+            var alignment = new AddAlignmentCommand(facade, null, new AlignmentBestFit());
+            await alignment.Run();
+            await new SetInstrumentForAlignmentCommand(facade, alignment.NewToy, add.NewToy).Run();
+            Assert.Same(add.NewToy, alignment.NewToy.GetInstrument());
+
+            await facade.Undo();
+            Assert.Null(alignment.NewToy.GetInstrument());
+        }
+
+        [Fact]
         public async Task Swapping_to_a_model_without_an_add_in_leaves_the_instrument_as_it_was()
         {
             var facade = await InstrumentStart.NewFacade();

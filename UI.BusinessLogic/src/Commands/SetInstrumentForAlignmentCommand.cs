@@ -13,6 +13,7 @@ namespace UI.BusinessLogic.Commands
     public class SetInstrumentForAlignmentCommand : CommandBase
     {
         private NScalingTransform _oldInstrumentTransform;
+        private Instrument _oldInstrument;
 
         public SetInstrumentForAlignmentCommand(IFacade facade, Alignment alignment, Instrument instrument) :
             base(facade)
@@ -29,6 +30,7 @@ namespace UI.BusinessLogic.Commands
             // The transform is saved before SetInstrument, which may move the instrument; Undo
             // moves it back to this transform.
             _oldInstrumentTransform = Instrument?.InstTrans;
+            _oldInstrument = Alignment.GetInstrument();
             Alignment.SetInstrument(Instrument);
             Facade.Building.OnThingChangedAutoCancel(Alignment);
             this.RequestDirtSweep();
@@ -37,9 +39,14 @@ namespace UI.BusinessLogic.Commands
         public override async Task Undo()
         {
             logger.Debug("Restoring instrument transform to transform before instrument was set on the alignment.");
-            // If Do returned early nothing was saved, so Undo does nothing.
+            // If Do returned early nothing was saved, so Undo does nothing. Otherwise the alignment
+            // gets its previous instrument (or none) back before the instrument is moved back.
             if (_oldInstrumentTransform != null)
             {
+                Alignment.GetPrescribedChild(def.PrescChildTypeIds.Instrument)?.DetachToy();
+                if (_oldInstrument != null)
+                    Alignment.SetInstrument(_oldInstrument);
+                Facade.Building.OnThingChangedAutoCancel(Alignment);
                 Facade.Building.MoveInstrument(Instrument, _oldInstrumentTransform);
                 RequestDirtSweep();
             }
