@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
+using GARSALIA.Data.Metrology;
+using GARSALIA.GDT;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Commands.Base;
@@ -88,6 +90,33 @@ namespace BusinessLogic.Tests
             await group.Run();
             await new UngroupCommand(facade, new List<Cubby> { group.FirstNewCubbyCreated }).Run();
             Assert.Equal(new[] { "A", "B", "C" }, Order());
+        }
+
+        /// <summary>
+        /// Minus 3 entered for the diameters of two circles, nominal 2 and nominal 50: only the small one's minus
+        /// is held to its nominal, and Undo gives both their tolerances back.
+        /// </summary>
+        [Fact]
+        public async Task MinusHeldToASmallDiameterIsNotGivenToALargeOne()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var bld = facade.Building;
+            var checks = new List<GDTCheckDimensionToy>();
+            foreach (var nominal in new[] { 2.0, 50.0 })
+            {
+                var circle = (GeometryConstruction)bld.AddConstruction(bld.Root, "C" + nominal, new CircleBehavior()).GetToy();
+                var check = new GDTCheckDiameterToy { Tolerance = new GDTDimensionTolPlusMinus { Nominal = nominal, Plus = 0.1, Minus = -0.1 } };
+                await facade.CommandRunner.Run(new AddGDTCheckCommand(facade, check, circle));
+                checks.Add(check);
+            }
+            await facade.Settle();
+
+            await facade.CommandRunner.Run(new SetDimensionChecksToleranceCommand(facade, checks, new GDTDimensionTolPlusMinus { Plus = 0.1, Minus = -3 }));
+            Assert.Equal(new[] { -2.0, -3.0 }, checks.Select(c => ((GDTDimensionTolPlusMinus)c.Tolerance).Minus));
+
+            await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
+            Assert.Equal(new[] { 2.0, 50.0 }, checks.Select(c => ((GDTDimensionTolPlusMinus)c.Tolerance).Nominal));
+            Assert.All(checks, c => Assert.Equal(-0.1, ((GDTDimensionTolPlusMinus)c.Tolerance).Minus));
         }
     }
 }

@@ -58,25 +58,25 @@ namespace UI.BusinessLogic.Commands
             {
                 await _reorderCommand.Do();
             }
+            // Each check gets its own copy of the new tolerance.
+            var newTolerances = DimensionChecks.ToDictionary( d => d, d => _newTolerance.MakeCopy() );
             foreach(var dimensionCheck in DimensionChecks)
             {
                 var tol = dimensionCheck.Tolerance as GDTDimensionTolPlusMinus;
                 if ( tol != null &&
-                     _newTolerance is GDTDimensionTolPlusMinus newTol )
+                     newTolerances[dimensionCheck] is GDTDimensionTolPlusMinus newTol )
                 {
                     // For plus/minus tolerances the minus is clamped so nominal minus it cannot go
                     // below zero. Example: nominal 2 with minus 3 sets Minus to -2. The clamp
-                    // edits the shared new tolerance object, so a later check can clamp it again,
-                    // and Undo does not revert it.
+                    // edits only this check's copy, which Undo replaces with the old tolerance.
                     if ( ( tol.Nominal - Math.Abs( newTol.Minus ) ) < 0 )
                     {
-                        _setProp = new SetPropertyOrFieldCommand( Facade, _newTolerance, "Minus", -1 * tol.Nominal );
+                        _setProp = new SetPropertyOrFieldCommand( Facade, newTol, "Minus", -1 * tol.Nominal );
                         await _setProp.Do();
                     }
                 }
             }
-            // Every check gets the same tolerance instance, not a copy.
-            DimensionChecks.ForEach( d => SetTolerance( d, _newTolerance ) );
+            newTolerances.ForEach( d => SetTolerance( d.Key, d.Value ) );
             await UpdateGDTBucket();
         }
 
