@@ -75,7 +75,7 @@ namespace UI.BusinessLogic.Commands
 
         public override async Task Undo()
         {
-            foreach (var cmd in _cmds)
+            foreach (var cmd in _cmds.AsEnumerable().Reverse())
             {
                 await cmd.Undo();
             }
@@ -84,7 +84,7 @@ namespace UI.BusinessLogic.Commands
 
         public override async Task Redo()
         {
-            foreach (var cmd in _cmds.AsEnumerable().Reverse())
+            foreach (var cmd in _cmds)
             {
                 await cmd.Redo();
             }
