@@ -95,5 +95,39 @@ namespace BusinessLogic.Tests
 
             facade.Dispose();
         }
+
+        [Fact]
+        public async Task ChangeIsRefreshedWhileAnotherFacadePausesItsChangeProcessor()
+        {
+            StartServices();
+
+            var facade = new UI.BusinessLogic.Facade.Facade(new MetrologyBuilding(), false);
+            facade.SetRootCubby();
+            facade.Initialize();
+            var other = new UI.BusinessLogic.Facade.Facade(new MetrologyBuilding(), false);
+            other.SetRootCubby();
+            other.Initialize();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            var toy = facade.Building.AddPoint(facade.Building.Root, "P1", new NVector(1, 2, 3)).GetToy();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            await facade.WaitForRefreshesToComplete();
+            var refreshed = false;
+            facade.ViewModelForToy(toy).PropertyChanged += (s, e) => refreshed |= e.PropertyName == "IsValid";
+
+            // Pausing, as an import into the other facade does, switches a flag shared by every facade.
+            other.PauseBuildingChangeProcessor();
+            try
+            {
+                await facade.CommandRunner.Run(new RenameToyCommand(facade, toy, "Renamed by test", true, false));
+                await facade.WaitForBuildingChangeQueueToCatchUp();
+                await facade.WaitForRefreshesToComplete();
+                Assert.True(refreshed);
+            }
+            finally { other.ResumeBuildingChangeProcessor(); }
+
+            other.Dispose();
+            facade.Dispose();
+        }
     }
 }

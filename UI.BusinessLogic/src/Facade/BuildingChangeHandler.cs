@@ -515,10 +515,14 @@ namespace UI.BusinessLogic.Facade
 
         private void RefreshViewModels(IEnumerable<IToyViewModel> changedToys)
         {
-            // When the flag is off, nothing is refreshed. Changed view models are dropped, not
-            // updated immediately.
+            // When the flag is off, changed view models are refreshed here at once instead of
+            // being queued.
             if (!OptimizeForNullObjects)
             {
+                foreach (var refreshable in changedToys.OfType<IRefreshable>())
+                {
+                    refreshable.ProcessorRefresh();
+                }
                 return;
             }
 
