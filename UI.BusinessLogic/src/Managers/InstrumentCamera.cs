@@ -39,6 +39,11 @@ namespace UI.BusinessLogic.Managers
 
         private readonly IFacade _facade;
 
+        /// <summary>
+        /// Taken by the timer tick, Update, ForceUpdate and the Stop of Enabled, which run on
+        /// different threads.
+        /// </summary>
+        private readonly object _lock = new object();
         private Timer _updateTimer;
         private CameraState _initialCameraState;
         private CameraState _destinationCameraState;
@@ -69,7 +74,10 @@ namespace UI.BusinessLogic.Managers
                 // next Update.
                 if (!value)
                 {
-                    Stop();
+                    lock (_lock)
+                    {
+                        Stop();
+                    }
                 }
             }
         }
@@ -91,9 +99,12 @@ namespace UI.BusinessLogic.Managers
         public void Update()
         {
             _isIdle = false;
-            if (Enabled && _updateTimer == null)
+            lock (_lock)
             {
-                Start();
+                if (Enabled && _updateTimer == null)
+                {
+                    Start();
+                }
             }
         }
 
@@ -102,11 +113,14 @@ namespace UI.BusinessLogic.Managers
         /// </summary>
         public void ForceUpdate()
         {
-            if (_updateTimer != null || Globals.InUnitTest)
+            lock (_lock)
             {
-                return;
+                if (_updateTimer != null || Globals.InUnitTest)
+                {
+                    return;
+                }
+                UpdateCamera(true);
             }
-            UpdateCamera(true);
         }
         #endregion
 
@@ -154,8 +168,8 @@ namespace UI.BusinessLogic.Managers
 
             if (UpdateCamera(false))
             {
-                // The null check covers UpdateCamera or Enabled having stopped and cleared the
-                // timer in between.
+                // Start runs under the lock and Stop, the only place that clears the timer, takes
+                // it too, so the timer made above is still set here.
                 _updateTimer?.Start();
             }
             else
@@ -193,13 +207,16 @@ namespace UI.BusinessLogic.Managers
         /// </summary>
         private void CameraTimerTick(object sender, ElapsedEventArgs e)
         {
-            if (UpdateCamera(false))
+            lock (_lock)
             {
-                _updateTimer?.Start();
-            }
-            else
-            {
-                Stop();
+                if (UpdateCamera(false))
+                {
+                    _updateTimer?.Start();
+                }
+                else
+                {
+                    Stop();
+                }
             }
         }
 
