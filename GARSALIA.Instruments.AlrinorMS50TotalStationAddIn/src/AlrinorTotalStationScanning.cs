@@ -24,6 +24,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         string ScanDeviceFileName = null;
 
         procWaitStatus eScanWaiting = procWaitStatus.pw_donesuccess;
+        bool bScanWaiterRunning = false;
         static readonly ILogIt logger = LogItFactory.Instance.GetLogger("AlrinorTotalStationScanning");
 
         public AlrinorTotalStationScanning() { }
@@ -256,12 +257,13 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     {
                         // Start separate 'auto' thread to look at our scanner progress 
                         RunAutoScanWaiter();
-                        // Wait here until the background waiter leaves eSTARTED. eABORTED also
-                        // keeps the loop going: EndScan sets it, and RunAutoScanWaiter then exits
-                        // its loop and replaces it with eSUCCEEDED or eFAILED once it has asked
-                        // for the file name. This depends on RunAutoScanWaiter having set eSTARTED
-                        // before this check, which it does synchronously before its first await.
-                        while(eScanWaiting == procWaitStatus.pw_waiting || eScanWaiting == procWaitStatus.pw_doneabort)
+                        // Wait here until the background waiter has finished. EndScan sets eABORTED,
+                        // and RunAutoScanWaiter then exits its loop and replaces it with eSUCCEEDED
+                        // or eFAILED once it has asked for the file name; an EndScan after that
+                        // leaves eABORTED, which stops the transfer below. This depends on
+                        // RunAutoScanWaiter having marked itself running before this check, which
+                        // it does synchronously before its first await.
+                        while(bScanWaiterRunning)
                         {
                             InsertDelay(100);
                         }
@@ -381,10 +383,12 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
         /// </summary>
         private async void RunAutoScanWaiter()
         {
-            // This must be set before the await. BeginScan's wait loop starts right after this
-            // call returns, and it would fall straight through if the status were still eSUCCEEDED
-            // from an earlier run.
+            // These must be set before the await. BeginScan's wait loop starts right after this
+            // call returns, and it would fall straight through if the waiter were not yet marked
+            // running; the loop below would not run if the status were still eSUCCEEDED from an
+            // earlier run.
             eScanWaiting = procWaitStatus.pw_waiting;
+            bScanWaiterRunning = true;
 
             await Task.Run(() =>
             {
@@ -455,6 +459,7 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                     parent.SendHUDStatusMsg(hudStatusType.measureStopped);
                     eScanWaiting = procWaitStatus.pw_donefail;
                 }
+                bScanWaiterRunning = false;
             });
         }
     } // class AlrinorTotalStationScanning

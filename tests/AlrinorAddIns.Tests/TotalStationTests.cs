@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Instruments.HostView;
 using Xunit;
@@ -120,6 +121,44 @@ namespace GARSALIA.Instruments.Tests
             var cloud = Assert.Single(scans.Measurements).cloudData;
             var points = cloud.Lines.SelectMany(l => l.points).ToList();
             Assert.Equal(16, points.Count);
+            view.Disconnect();
+        }
+
+        /// <summary>Presses stop a moment after the station reports its scan complete.</summary>
+        private class StopsAtScanEnd : Statuses
+        {
+            public System.Action Stop;
+
+            public override void OnStatusChangedHandler(StatusChangedEventArgs args)
+            {
+                base.OnStatusChangedHandler(args);
+                if (args.generalStatusMsg != null && args.generalStatusMsg.StartsWith("Scan Progress") && args.generalStatusMsg.Contains("100"))
+                    Task.Delay(20).ContinueWith(_ => Stop());
+            }
+        }
+
+        [Fact]
+        public async Task A_scan_stopped_as_it_completes_still_returns()
+        {
+            var view = Connected(out _);
+            var probe = view.GetProbingInterface();
+            view.RegisterConnectionEventHandler(new StopsAtScanEnd { Stop = () => probe.StopMeasure("AutoScan") });
+
+            var autoScan = probe.GetAcquisitionProfiles().acs.Single(a => a.name == "AutoScan").MakeCopy();
+            void Set(string name, double value) => ((ActionParamDoubleWithRange)autoScan.GetParameterByName(name)).value = value;
+            Set("Distance", 10); Set("HzResolution", 0.5); Set("VResolution", 0.5);
+            Set("HzLeft", 0); Set("HzRight", 10); Set("VUpper", 85); Set("VLower", 95);
+            var profiles = new ActionProfiles();
+            profiles.acs.Add(autoScan);
+            Assert.True(probe.SetAcquisitionProfiles(profiles));
+
+            // The stop comes after the scan's background waiter has finished; the scan call looks at the
+            // waiter only every 100 ms, so most tries stop it before that look.
+            for (int i = 0; i < 3; i++)
+            {
+                var measure = Task.Run(() => probe.Measure("AutoScan"));
+                Assert.Same(measure, await Task.WhenAny(measure, Task.Delay(10000)));
+            }
             view.Disconnect();
         }
     }
