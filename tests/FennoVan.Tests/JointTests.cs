@@ -27,5 +27,18 @@ namespace FennoVan.Tests
             Assert.NotEqual(a.GetUniqueCode(), b.GetUniqueCode());
             Assert.False(a.Equals(b));
         }
+
+        [Fact]
+        public void RemovingAMiddleJointDropsItsOwnHomeValue()
+        {
+            var table = new Data.Machines.DhTables.DhTable();
+            var middle = new Data.Machines.DhTables.DhLink();
+            table.AddJointRange(new System.Collections.Generic.List<Data.Machines.DhTables.DhLink> { new Data.Machines.DhTables.DhLink(), middle, new Data.Machines.DhTables.DhLink() });
+            table.HomePosition = new LanreFen.FennoVan.Core.Math.JointSet(new[] { 1d, 2d, 3d });
+
+            table.RemoveJoint(middle);
+
+            Assert.Equal(new[] { 1d, 3d }, table.HomePosition);
+        }
     }
 }

@@ -68,10 +68,12 @@ namespace FennoVan.Core.Data.Machines.DhTables
         {
             // If the link is not in the list, Remove does nothing and the count stays the same.
             // The home position is still replaced by a resized clone of the same length.
+            var index = Joints.IndexOf(dhLink);
             Joints.Remove(dhLink);
-            // Resize works on count only, so removing a middle joint does not drop that joint's
-            // own home value.
-            HomePosition = HomePosition.Clone().Resize(Joints.Count);
+            // The removed joint's own home value is dropped, so the later joints keep theirs.
+            var homePosition = HomePosition.Clone();
+            if (index >= 0 && index < homePosition.Count) homePosition.RemoveAt(index);
+            HomePosition = homePosition.Resize(Joints.Count);
         }
     }
 }
