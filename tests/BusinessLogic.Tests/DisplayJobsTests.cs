@@ -240,7 +240,7 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
-        public async Task UnitlessValueTypedOverDifferingWeightsSetsThemAll()
+        public async Task NumbersTypedOverDifferingWeightsSetThemAll()
         {
             var facade = await StartForJobs.NewFacade();
             var weights = new[] { new WeightToyVector(1.0, new NVector(0, 1, 1)), new WeightToyVector(1.0, new NVector(2, 1, 1)) };
@@ -255,6 +255,20 @@ namespace BusinessLogic.Tests
             both.BindableText = "0";
             await facade.CommandRunner.WaitForQueueToEmpty();
             Assert.All(weights, w => Assert.Equal(0.0, w.ComponentWeights.X));
+
+            // So does a percentage.
+            weights[1].OverallWeight = 0.5;
+            var percents = weights.Select(w =>
+            {
+                var p = new PercentageValue(() => facade, () => "W", DisplayPropertyTooltip.None, false, true) { DataSource = () => w.OverallWeight };
+                p.OnUserChanged = () => new SetPropertyOrFieldCommand(facade, w, nameof(w.OverallWeight), p.BuildingValue, w);
+                return p;
+            }).ToList();
+            var bothPercents = new MultiPercentageValue(facade, percents, weights, () => new QuietPanel());
+            Assert.True(bothPercents.RepresentsDifferentValues);
+            bothPercents.BindableText = "0";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            Assert.All(weights, w => Assert.Equal(0.0, w.OverallWeight));
         }
 
         private class QuietPanel : IMultiPanel

@@ -63,8 +63,9 @@ namespace UI.BusinessLogic.DisplayProperties
 					InvalidValueText = errorMessage;
 					return;
 				}
-				// Entering the current value again does nothing, so no command is raised.
-				if (x.Value.IsEqualWithinTolerance(DisplayValue.Value.Value))
+				// Entering the current value again does nothing, so no command is raised, unless there
+				// is no value or the selection holds differing values.
+				if (!RepresentsDifferentValues && DisplayValue?.Value != null && x.Value.IsEqualWithinTolerance(DisplayValue.Value.Value))
 				{
 					return;
 				}
