@@ -11,10 +11,12 @@ using Moq;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.Drawings;
+using UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels;
 using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Interfaces.Reports;
+using UI.Interfaces.UI;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -187,6 +189,36 @@ namespace BusinessLogic.Tests
             Assert.Same(p1, ((ReportItemToy)table.GetItemsToy()).GetItemToReport());
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Empty(drawing.GetSpecificChildToysAndDrillContainers<DrawingTable>());
+        }
+
+        /// <summary>
+        /// A picture read back from a project is rebuilt from its bytes by the image service (a WPF part), which
+        /// may finish after Restore returns: the view is told when the picture is there.
+        /// </summary>
+        [Fact]
+        public async Task RestoredPictureIsAnnouncedWhenItsBytesAreConverted()
+        {
+            var facade = await StartForJobs.NewFacade();
+            if (!DryCannoli.DryContainer.IsRegistered(typeof(IBitmapImageService)))
+            {
+                DryCannoli.DryContainer.RegisterInstance(new Mock<IBitmapImageService>().Object);
+            }
+            var conversion = new TaskCompletionSource<(bool Success, object BitmapImage)>();
+            Mock.Get(IoC.GetInstance<IBitmapImageService>()).Setup(s => s.ToBitmapImage(It.IsAny<byte[]>())).Returns(conversion.Task);
+            var picture = new ImageAnnotationViewModel(facade, new DrawingAnnotation()) { ImageData = new byte[] { 1, 2, 3 } };
+            var announced = new TaskCompletionSource<object>();
+            picture.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(picture.Image))
+                    announced.TrySetResult(picture.Image);
+            };
+
+            picture.Restore();
+            var image = new object();
+            conversion.SetResult((true, image));
+
+            Assert.Same(announced.Task, await Task.WhenAny(announced.Task, Task.Delay(10000)));
+            Assert.Same(image, announced.Task.Result);
         }
 
         [Fact]

@@ -62,7 +62,10 @@ namespace UI.BusinessLogic.ViewModels.Toys.Drawings.DrawingAnnotationViewModels
             {
                 var converted = await _bitmapImageService.ToBitmapImage(_imageData);
                 if (converted.Success)
+                {
                     _image = converted.BitmapImage;
+                    RaisePropertyChanged(nameof(Image));
+                }
             }
         }
 
