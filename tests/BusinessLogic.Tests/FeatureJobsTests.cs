@@ -8,6 +8,8 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
+using UI.Interfaces.Data;
+using UI.Interfaces.Prompting;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -69,6 +71,27 @@ namespace BusinessLogic.Tests
             var pattern = new CreatePatternCommand(facade, new List<Toy> { point.NewToy });
             await pattern.Run();
             Assert.Single(pattern.NewToy.GetFeaturesBucket().GetSpecificChildToysAndDrillContainers<Construction>());
+        }
+
+        /// <summary>A drift check's reference list follows the tree's selection as it moves from one reference point to another.</summary>
+        [Fact]
+        public async Task ReferenceListSelectionMovesWithTheTreesSelection()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            var inst = new Instrument();
+            bld.AddInstrument(bld.Root, "Tracker", inst);
+            var drift = new DriftCheck();
+            bld.AddDriftCheck(bld.Root, "Drift", inst, drift);
+            var a = bld.AddPoint(drift.GetTouchstoneBucket(), "A", new NVector(1, 0, 0));
+            var b = bld.AddPoint(drift.GetTouchstoneBucket(), "B", new NVector(0, 1, 0));
+            await facade.Settle();
+            var list = ((PointGroupMeasurementViewModel<DriftCheck>)facade.WaitForToyToBeWrapped(drift)).TouchstonePoints.TouchstonePointsDisplay;
+
+            await facade.SelectionManager.SetSelection((IDataTreeNode)facade.WaitForCubbyToBeWrapped(a), SelectionSource.User);
+            Assert.Same(facade.WaitForToyToBeWrapped(a.GetToy()), list.SelectedItems.Single());
+            await facade.SelectionManager.SetSelection((IDataTreeNode)facade.WaitForCubbyToBeWrapped(b), SelectionSource.User);
+            Assert.Same(facade.WaitForToyToBeWrapped(b.GetToy()), list.SelectedItems.Single());
         }
 
         [Fact]

@@ -67,8 +67,8 @@ namespace UI.BusinessLogic.Bindables
                         return;
                     }
 
-                    // When a selection change carries both added and removed items, only the
-                    // additions are applied, because the added branch returns early.
+                    // A selection change can carry both added and removed items (the tree moving
+                    // from one point to another); both are applied.
                     if(sel.Added.Any() || sel.Removed.Any())
                     {
                         var added = sel.Added.Select(p => (p as CubbyViewModel).GetToy().GetViewModel()).OfType<PointToyViewModel>();
@@ -78,7 +78,6 @@ namespace UI.BusinessLogic.Bindables
                             // selecting an unrelated point elsewhere never shows up here.
                             var newItems = added.Intersect(TouchstonePointsDisplay.Items);
                             TouchstonePointsDisplay.SelectedItems.AddRange(newItems);
-                            return;
                         }
 
                         added = sel.Removed.Select(p => (p as CubbyViewModel).GetToy().GetViewModel()).OfType<PointToyViewModel>();
