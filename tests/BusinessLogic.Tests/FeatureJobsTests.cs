@@ -4,12 +4,18 @@ using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
 using GARSALIA.Data.Metrology;
+using Moq;
+using UI.BusinessLogic.Bindables;
+using UI.BusinessLogic.Bindables.Components;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Managers;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
+using UI.Injection;
 using UI.Interfaces.Data;
+using UI.Interfaces.Dialogs;
 using UI.Interfaces.Prompting;
+using UI.Interfaces.UI;
 using Xunit;
 
 namespace BusinessLogic.Tests
@@ -92,6 +98,39 @@ namespace BusinessLogic.Tests
             Assert.Same(facade.WaitForToyToBeWrapped(a.GetToy()), list.SelectedItems.Single());
             await facade.SelectionManager.SetSelection((IDataTreeNode)facade.WaitForCubbyToBeWrapped(b), SelectionSource.User);
             Assert.Same(facade.WaitForToyToBeWrapped(b.GetToy()), list.SelectedItems.Single());
+        }
+
+        /// <summary>
+        /// Create on a point without a normal, while the program is still busy with an earlier command, gives the point
+        /// the working frame's z axis and then opens the normal's editor on it.
+        /// </summary>
+        [Fact]
+        public async Task CreateNormalOpensItsEditorOnceThePointHasTheDefaultNormal()
+        {
+            var facade = await ManagedFacade.New();
+            var bld = facade.Building;
+            var point = (PointToy)bld.AddPoint(bld.Root, "P", new NVector(1, 2, 3)).GetToy();
+            await facade.Settle();
+            var normalWhenShown = new TaskCompletionSource<NUnitVector>();
+            var dialogs = Mock.Get(IoC.GetInstance<IGarsaliaDialogService>());
+            dialogs.Setup(d => d.ShowDialog(It.IsAny<EditNormalVectorViewModel>(), It.IsAny<IGarsaliaWindow>(), It.IsAny<bool>()))
+                .Callback(() => normalWhenShown.TrySetResult(point.Normal)).Returns(Task.CompletedTask);
+            try
+            {
+                var busy = new TaskCompletionSource<bool>();
+                var earlier = facade.CommandRunner.Run(new GenericCommand(facade) { OnDo = () => busy.Task });
+                await PointNormalBindable.GetPointNormalBindable(facade, point).CreateNormal.ExecuteCommand.ExecuteAsync();
+                busy.SetResult(true);
+                await earlier;
+
+                Assert.Same(normalWhenShown.Task, await Task.WhenAny(normalWhenShown.Task, Task.Delay(10000)));
+                Assert.NotNull(normalWhenShown.Task.Result);
+                Assert.True(normalWhenShown.Task.Result.IsEqualWithinTolerance(bld.Converter.WorkingFrame.GetZAxis()));
+            }
+            finally
+            {
+                dialogs.Reset();
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.ViewModels.Base;
@@ -46,14 +47,15 @@ namespace UI.BusinessLogic.Bindables
                                         VisibilityCheck = () => (PointToy.Normal == null) && !PointToy.IsComputed,
                                         OnUserClicked = () => {
                                                                   var ptToys = _createNormal.Data().OfType<PointToy>().ToList();
-                                                                  // Not awaited, because the method is async void; the
-                                                                  // dialog below can open before the default normal is
-                                                                  // stored, and exceptions from the command are not
-                                                                  // seen here.
-                                                                  SetDefaultNormalOnPoints(ptToys);
-                                                                  var viewModels = ptToys.Select(t => t.GetViewModel<IPhysicalToyViewModel>(_facade));
-                                                                  var dummy = new Components.EditNormalVectorViewModel(_facade, viewModels, () => _facade.PropertyPanelViewModel, () => Strings.Edit_Normal);
-                                                                  dummy.ShowAndForget();
+                                                                  // The dialog opens once the default normal is stored;
+                                                                  // Execute awaits the work and logs a failure.
+                                                                  new AsyncDelegateCommand(async _ =>
+                                                                  {
+                                                                      await SetDefaultNormalOnPoints(ptToys);
+                                                                      var viewModels = ptToys.Select(t => t.GetViewModel<IPhysicalToyViewModel>(_facade));
+                                                                      var dummy = new Components.EditNormalVectorViewModel(_facade, viewModels, () => _facade.PropertyPanelViewModel, () => Strings.Edit_Normal);
+                                                                      dummy.ShowAndForget();
+                                                                  }).Execute(null);
 
                                                                   return null;
                                                               },
@@ -65,7 +67,7 @@ namespace UI.BusinessLogic.Bindables
             }
         }
 
-        private async void SetDefaultNormalOnPoints(IEnumerable<PointToy> ptToys)
+        private async Task SetDefaultNormalOnPoints(IEnumerable<PointToy> ptToys)
         {
             // The default normal is the Z axis of the building's current working frame.
             await new SetPointNormalCommand(_facade,
