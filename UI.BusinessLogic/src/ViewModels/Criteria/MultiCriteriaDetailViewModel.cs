@@ -276,18 +276,18 @@ namespace UI.BusinessLogic.ViewModels.Criteria
         {
             get
             {
-                // Merges the states by priority: OutOfTolerance beats InTolerance, which beats
-                // InToleranceWarning, which beats NoValue. One out-of-tolerance item marks the whole
+                // Merges the states by priority: OutOfTolerance beats InToleranceWarning, which beats
+                // InTolerance, which beats NoValue. One out-of-tolerance item marks the whole
                 // row. An empty list gives NoValue.
                 var states = SourceItems.Select(si => si.CriteriaDeviationState).ToList();
                 if (states.Any(s => s == CriteriaDeviationState.OutOfTolerance))
                     return CriteriaDeviationState.OutOfTolerance;
 
-                if (states.Any(s => s == CriteriaDeviationState.InTolerance))
-                    return CriteriaDeviationState.InTolerance;
-
                 if (states.Any(s => s == CriteriaDeviationState.InToleranceWarning))
                     return CriteriaDeviationState.InToleranceWarning;
+
+                if (states.Any(s => s == CriteriaDeviationState.InTolerance))
+                    return CriteriaDeviationState.InTolerance;
 
                 return CriteriaDeviationState.NoValue;
             }
