@@ -105,14 +105,7 @@ namespace GARSALIA.Instruments.Tests
             var probeEvents = new ProbeEvents();
             probe.RegisterProbeEventHandler(probeEvents);
 
-            // The host edits a copy, as across the add-in boundary.
-            var autoScan = probe.GetAcquisitionProfiles().acs.Single(a => a.name == "AutoScan").MakeCopy();
-            void Set(string name, double value) => ((ActionParamDoubleWithRange)autoScan.GetParameterByName(name)).value = value;
-            Set("Distance", 10); Set("HzResolution", 0.5); Set("VResolution", 0.5);
-            Set("HzLeft", 0); Set("HzRight", 10); Set("VUpper", 85); Set("VLower", 95);
-            var profiles = new ActionProfiles();
-            profiles.acs.Add(autoScan);
-            Assert.True(probe.SetAcquisitionProfiles(profiles));
+            Assert.True(probe.SetAcquisitionProfiles(SmallAutoScan(probe)));
 
             Assert.True(probe.Measure("AutoScan"));
 
@@ -122,6 +115,18 @@ namespace GARSALIA.Instruments.Tests
             var points = cloud.Lines.SelectMany(l => l.points).ToList();
             Assert.Equal(16, points.Count);
             view.Disconnect();
+        }
+
+        /// <summary>An AutoScan of 4 x 4 points on the wall; the host edits a copy, as across the add-in boundary.</summary>
+        private static ActionProfiles SmallAutoScan(ProbeHostView probe)
+        {
+            var autoScan = probe.GetAcquisitionProfiles().acs.Single(a => a.name == "AutoScan").MakeCopy();
+            void Set(string name, double value) => ((ActionParamDoubleWithRange)autoScan.GetParameterByName(name)).value = value;
+            Set("Distance", 10); Set("HzResolution", 0.5); Set("VResolution", 0.5);
+            Set("HzLeft", 0); Set("HzRight", 10); Set("VUpper", 85); Set("VLower", 95);
+            var profiles = new ActionProfiles();
+            profiles.acs.Add(autoScan);
+            return profiles;
         }
 
         /// <summary>Presses stop a moment after the station reports its scan complete.</summary>
@@ -143,14 +148,7 @@ namespace GARSALIA.Instruments.Tests
             var view = Connected(out _);
             var probe = view.GetProbingInterface();
             view.RegisterConnectionEventHandler(new StopsAtScanEnd { Stop = () => probe.StopMeasure("AutoScan") });
-
-            var autoScan = probe.GetAcquisitionProfiles().acs.Single(a => a.name == "AutoScan").MakeCopy();
-            void Set(string name, double value) => ((ActionParamDoubleWithRange)autoScan.GetParameterByName(name)).value = value;
-            Set("Distance", 10); Set("HzResolution", 0.5); Set("VResolution", 0.5);
-            Set("HzLeft", 0); Set("HzRight", 10); Set("VUpper", 85); Set("VLower", 95);
-            var profiles = new ActionProfiles();
-            profiles.acs.Add(autoScan);
-            Assert.True(probe.SetAcquisitionProfiles(profiles));
+            Assert.True(probe.SetAcquisitionProfiles(SmallAutoScan(probe)));
 
             // The stop comes after the scan's background waiter has finished; the scan call looks at the
             // waiter only every 100 ms, so most tries stop it before that look.
