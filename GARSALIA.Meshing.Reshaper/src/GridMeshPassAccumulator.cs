@@ -658,6 +658,8 @@ namespace GARSALIA.Meshing.Reshaper
             switch (outcome)
             {
                 case MeshCreationGridSettings.CompareOutcomes.needsStripeFiltering:
+                    // Set first, so ResetGridOutput creates the new table with the new grid size.
+                    GridMeshOpts.Set(newSettings);
                     ResetGridOutput();
                     GridMeshValid = false;
                     FinalMeshValid = false;
@@ -666,11 +668,9 @@ namespace GARSALIA.Meshing.Reshaper
                         pass.HasFilteredStripes = false;
                         pass.HasMiniGrid = false;
                     }
-                    // ResetGridOutput has already created the new table at this point, so it was
-                    // built with the settings in place before this line.
-                    GridMeshOpts.Set(newSettings);
                     return;
                 case MeshCreationGridSettings.CompareOutcomes.needsMiniGrids:
+                    GridMeshOpts.Set(newSettings);
                     ResetGridOutput();
                     GridMeshValid = false;
                     FinalMeshValid = false;
@@ -678,7 +678,6 @@ namespace GARSALIA.Meshing.Reshaper
                     {
                         pass.HasMiniGrid = false;
                     }
-                    GridMeshOpts.Set(newSettings);
                     return;
                 case MeshCreationGridSettings.CompareOutcomes.needsFinalize:
                     GridMeshOpts.Set(newSettings);
