@@ -458,14 +458,14 @@ namespace GARSALIA.Reshaper.Common
     {
       // This is the old MiniGrid-style. There are currently issues with directing the SW stripe filter to actually remove isolated points.
       Stopwatch functionTimer = Stopwatch.StartNew();
-      // Without stripe data, one unfiltered point list fills both outputs. These are assignments
-      // to value parameters, so the caller's clouds are left unchanged.
+      // Without stripe data, the unfiltered points are added to both of the caller's clouds.
       if (!NSPC.HasStripeData())
       {
         // All clouds must have stripe data for conversion to grid. When loading PLY clouds or earlier files, that isn't guarenteed.
         // Solution: Return a PointList instead
-        FilteredCloud = ConvertNPointListToGCloud(NSPC.GetAllPoints());
-        EdgeCloud = FilteredCloud;
+        MGCloud allPoints = ConvertNPointListToGCloud(NSPC.GetAllPoints());
+        FilteredCloud.Append(allPoints);
+        EdgeCloud.Append(allPoints);
         return true;
       }
 

@@ -9,7 +9,9 @@ using GARSALIA.Fitting.Geometry;
 using GARSALIA.Geometry;
 using GARSALIA.Meshing;
 using GARSALIA.Meshing.Reshaper;
+using GARSALIA.Reshaper.Common;
 using Xunit;
+using ZalviRio.Cloud;
 
 namespace Reshaper.Tests
 {
@@ -134,6 +136,19 @@ namespace Reshaper.Tests
 
             Assert.False(result.Success);
             Assert.Equal(0, result.Count);
+        }
+
+        [Fact]
+        public void ACloudWithoutStripeDataFillsTheCallersFilteredAndEdgeClouds()
+        {
+            NScannedPointCloud cloud = new NScannedPointCloud();
+            cloud.AddPoints(PlanePoints());
+            MGCloud filtered = new MGCloud();
+            MGCloud edge = new MGCloud();
+
+            Assert.True(Operations.ConvertNScannedPointCloudToFilteredAndEdgeCloud(cloud, new ScanPassAccumulatorOptions(), 0, 0, filtered, edge));
+            Assert.Equal(100ul, (ulong)filtered.GetNumber());
+            Assert.Equal(100ul, (ulong)edge.GetNumber());
         }
     }
 }
