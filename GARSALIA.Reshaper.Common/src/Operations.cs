@@ -438,10 +438,13 @@ namespace GARSALIA.Reshaper.Common
       GARSALIAExt ext = new GARSALIAExt();
       var scoreList = new List<float>();
 
-      // OptScores is a value parameter, so this assignment does not reach the caller.
-      if (ext.GetScoreGlobalVrtx(Poly, scoreList) == 0)
+      // OptScores may be null; when given, it is filled in place like OutPoints.
+      if (ext.GetScoreGlobalVrtx(Poly, scoreList) == 0 && OptScores != null)
       {
-        OptScores = scoreList;
+        foreach (float score in scoreList)
+        {
+          OptScores.Add(score);
+        }
       }
 
       return true;
