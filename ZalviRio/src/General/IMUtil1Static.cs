@@ -123,12 +123,12 @@ namespace ZalviRio.General
         /// int IntLine3DBest (pb dumb intersection of nearby lines with cross-perpendicular directions...)
         /// Only for identification purpose on aligned circles section by trying to find 3D centers
         /// With a list of (more than 2) intersecting lines Dir & Pt i.e. compute a 3D intersection 
-        /// of N 3D lines as defined where iNbLines is the dim. of _oResult
+        /// of N 3D lines as defined where iNbLines is the dim. of _iPtsLine and _iPtDirection
         /// if iArray of pts on line is NULL or 0, iArray of oPtsLine[0] default to [0 0 0]
         /// algo used: minimizing distances instead intersecting lines
         /// returns 0 if failed   
         /// </summary>
-        int IntLine3DBest(ref MGPointT<double> _oResult, MGPointT<double>? _iPtsLine, MGVectorT<double>? _iPtDirection, int _iNbLines);
+        int IntLine3DBest(ref MGPointT<double> _oResult, MGPointT<double>[] _iPtsLine, MGVectorT<double>[] _iPtDirection, int _iNbLines);
 
         // 3D : Intersectionde 2 plans
         int IntPlanePlane(MGPointT<double> Ptplan1, MGVectorT<double> NormalPlan1, MGPointT<double> Ptplan2, MGVectorT<double> NormalPlan2, ref MGPointT<double> PtOnLine, ref MGVectorT<double> DirLine);
