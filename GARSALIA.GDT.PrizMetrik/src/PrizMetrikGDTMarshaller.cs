@@ -167,19 +167,19 @@ namespace GARSALIA.GDT.PrizMetrik
 		#region Prizmetrik GdtMCM, GdtAnnotation, and ancillary marshalling
 
 		/// <summary>
-		/// None is mapped to LMC, the same as any unknown value.
+		/// None is mapped to RFS; any unknown value is mapped to LMC.
 		/// </summary>
 		public static Gat.GdtMCM GetMatMod(this GDTMatMod mod)
 		{
 			Gat.GdtMCM res;
 			switch (mod) {
-				case GDTMatMod.None:
 				case GDTMatMod.LMC:
 					res = Gat.GdtMCM.at_LMC;
 					break;
 				case GDTMatMod.MMC:
 					res = Gat.GdtMCM.at_MMC;
 					break;
+				case GDTMatMod.None:
 				case GDTMatMod.RFS:
 					res = Gat.GdtMCM.at_RFS;
 					break;
