@@ -198,6 +198,32 @@ print('import: ' + str(points.Run()))
         }
 
         [Fact]
+        public async Task PointsImportedWithAnEmptyDecimalSeparatorReadThePointAsTheDecimalMark()
+        {
+            var facade = await NewFacade();
+            var file = Path.Combine(Path.GetTempPath(), "scripted-decimal-points.txt");
+            File.WriteAllText(file, "P1 10.5 20 30\n");
+            var runner = IoC.Current.Container.GetInstance<IScriptRunner>();
+
+            var output = await runner.LoadAndRun(@"
+points = IN_ImportPoints()
+points.FilePath = r'" + file + @"'
+points.Delimiter = 'Space'
+points.DecimalSeparator = ''
+points.ThousandsSeparator = 'None'
+points.SelectedColumnFormat = 'Name,X,Y,Z'
+points.Distance = 'Millimeters'
+print('import: ' + str(points.Run()))
+", facade);
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            Assert.Contains("import: True", output);
+            var point = facade.Building.Root.GetSpecificDescendentToys<PointToy>().Single(p => p.Name == "P1");
+            Assert.True(point.GetNVector().IsEqualWithinTolerance(new NVector(10.5, 20, 30) / 25.4, 1e-9));
+            facade.Dispose();
+        }
+
+        [Fact]
         public async Task ScriptGoesOnWithTheProjectItOpened()
         {
             var saved = await NewFacade();

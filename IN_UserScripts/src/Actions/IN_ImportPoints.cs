@@ -60,9 +60,9 @@ namespace IN_UserScripts.Actions
     {
       var parent = Parent?.Object;
       var cmdOptions = new FileParseDetails();
-      // Each unparsable or empty setting silently falls back to a fixed default (comma, degree,
+      // Each unparsable or empty setting silently falls back to a fixed default (point, comma, degree,
       // inch, Points) rather than failing, so a misspelled value imports with those defaults.
-      cmdOptions.DecimalMark = Enum.TryParse(DecimalSeparator, out DecimalMark d) ? d : DecimalMark.Comma;
+      cmdOptions.DecimalMark = Enum.TryParse(DecimalSeparator, out DecimalMark d) ? d : DecimalMark.Point;
       cmdOptions.DelimeterType = Enum.TryParse(Delimiter, out DelimeterType db) ? db : DelimeterType.Comma;
       // Formats are matched by their comma-joined text, the same form ParseDetailsToProperties and
       // the autocomplete list produce; a string that matches no saved format leaves FieldsToImport
