@@ -8,6 +8,8 @@ using GARSALIA.GDT;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Commands.Base;
+using UI.BusinessLogic.ViewModels;
+using UI.BusinessLogic.ViewModels.Toys;
 using UI.Interfaces.Data;
 using Xunit;
 
@@ -117,6 +119,20 @@ namespace BusinessLogic.Tests
             await facade.CommandRunner.Undoer.UndoLast.ExecuteAsync();
             Assert.Equal(new[] { 2.0, 50.0 }, checks.Select(c => ((GDTDimensionTolPlusMinus)c.Tolerance).Nominal));
             Assert.All(checks, c => Assert.Equal(-0.1, ((GDTDimensionTolPlusMinus)c.Tolerance).Minus));
+        }
+
+        [Fact]
+        public async Task GlassTenDegreesAboveTheReferenceScalesByGlassExpansion()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var add = new AddInstrumentCommand(facade, "Fake_Tracker");
+            await add.Run();
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(add.NewToy);
+            vm.CalculatorSetting = new ScaleCalculatorSetting { CTEMaterial = Materials.Glass, ReferenceTemperature = 68, ActualTemperature = 78 };
+
+            // Glass grows 1.8 (borosilicate) to 5 (plate) millionths per degree Fahrenheit.
+            var scale = new ScaleCTEViewModel(facade, vm).ScaleFactorDisplay.DisplayValue.Value.Value;
+            Assert.InRange(1 - scale, 0.00001, 0.00006);
         }
     }
 }

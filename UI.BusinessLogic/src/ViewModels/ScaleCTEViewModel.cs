@@ -180,7 +180,7 @@ namespace UI.BusinessLogic.ViewModels
             {Materials.CopperC71500, 0.000009},
             {Materials.CopperC93200, 0.00001},
             {Materials.Fiberglass, 0.000007},
-            {Materials.Glass, 0.000044},
+            {Materials.Glass, 0.0000044},
             {Materials.Granite, 0.000004},
             {Materials.GraphiteAeroCarbonFiber, 0.0000005},
             {Materials.GraphiteCommCarbonFiber, 0.0000015},
