@@ -271,6 +271,26 @@ namespace BusinessLogic.Tests
             Assert.All(weights, w => Assert.Equal(0.0, w.OverallWeight));
         }
 
+        [Fact]
+        public async Task RotationTypedOverDifferingCylindersSetsThemAll()
+        {
+            var facade = await StartForJobs.NewFacade();
+            var cylinders = new[] { new CylinderToy(), new CylinderToy() };
+            foreach (var c in cylinders)
+                facade.Building.AddToy(facade.Building.Root, "C", c);
+            cylinders[1].Transform = new NTransform(30, 0, 0);
+            await facade.Settle();
+            var values = cylinders.Select(c => ((CylinderToyViewModel)facade.WaitForToyToBeWrapped(c)).Transform).ToList();
+            values.ForEach(v => v.ProcessorRefresh());
+            var both = new MultiTransformValue(facade, values, cylinders, () => new QuietPanel());
+            Assert.True(both.RepresentsDifferentValues4);
+
+            // The first cylinder already has rotation X 0; typing 0 still sets the other one.
+            both.BindableText4 = "0";
+            await facade.CommandRunner.WaitForQueueToEmpty();
+            Assert.All(cylinders, c => Assert.Equal(0.0, c.Transform.GetRotation().rX, 9));
+        }
+
         private class QuietPanel : IMultiPanel
         {
             public void ProcessorRefresh() { }

@@ -221,12 +221,11 @@ namespace UI.BusinessLogic.DisplayProperties
 					// keeps its own translation and other rotations.
 					newValue = t.CheckForValidEntry(doubleVal, false, NVector.Component.XYZ, NAngleVector.Component.X);
 
-					// A rejected item stops the loop, but items before it already hold the new
-					// value.
+					// Null means this item already holds the new value, so it is skipped and the
+					// other items still take it.
 					if (newValue == null)
 					{
-						// Invalid new value
-						return;
+						continue;
 					}
 					else
 					{
@@ -235,9 +234,13 @@ namespace UI.BusinessLogic.DisplayProperties
 					}
 				}
 
-				// This value is checked only after every item passed, and then it is applied
-				// through UpdateValue.
+				// This value is checked only after every item, and then it is applied through
+				// UpdateValue. Null means every item already held the new value.
 				newValue = CheckForValidEntry(doubleVal, false, NVector.Component.XYZ, NAngleVector.Component.X);
+				if (newValue == null)
+				{
+					return;
+				}
 				RepresentsDifferentValues4 = false;
 				UpdateValue(newValue, Converter.ToBuilding(newValue));
 			}
@@ -269,14 +272,13 @@ namespace UI.BusinessLogic.DisplayProperties
 				//check for valid entry for each one
 				foreach (var t in _values)
 				{
-					// Per-item check of rotation Y; the same early stop and in-order writes as
+					// Per-item check of rotation Y; the same skip and in-order writes as
 					// rotation X.
 					newValue = t.CheckForValidEntry(doubleVal, false, NVector.Component.XYZ, NAngleVector.Component.Y);
 
 					if (newValue == null)
 					{
-						// Invalid new value
-						return;
+						continue;
 					}
 					else
 					{
@@ -284,8 +286,12 @@ namespace UI.BusinessLogic.DisplayProperties
 					}
 				}
 
-				// This value is updated only after every item accepted the new rotation Y.
+				// This value is updated only after every item took the new rotation Y.
 				newValue = CheckForValidEntry(doubleVal, false, NVector.Component.XYZ, NAngleVector.Component.Y);
+				if (newValue == null)
+				{
+					return;
+				}
 				RepresentsDifferentValues5 = false;
 				UpdateValue(newValue, Converter.ToBuilding(newValue));
 			}
@@ -317,14 +323,13 @@ namespace UI.BusinessLogic.DisplayProperties
 				//check for valid entry for each one
 				foreach (var t in _values)
 				{
-					// Per-item check of rotation Z; the same early stop and in-order writes as
+					// Per-item check of rotation Z; the same skip and in-order writes as
 					// rotation X.
 					newValue = t.CheckForValidEntry(doubleVal, false, NVector.Component.XYZ, NAngleVector.Component.Z);
 
 					if (newValue == null)
 					{
-						// Invalid new value
-						return;
+						continue;
 					}
 					else
 					{
@@ -332,8 +337,12 @@ namespace UI.BusinessLogic.DisplayProperties
 					}
 				}
 
-				// This value is updated only after every item accepted the new rotation Z.
+				// This value is updated only after every item took the new rotation Z.
 				newValue = CheckForValidEntry(doubleVal, false, NVector.Component.XYZ, NAngleVector.Component.Z);
+				if (newValue == null)
+				{
+					return;
+				}
 				RepresentsDifferentValues6 = false;
 				UpdateValue(newValue, Converter.ToBuilding(newValue));
 			}
