@@ -199,7 +199,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			get => base.BindableText4;
 			set
 			{
-				var parsedValue = ArithmeticParser.ParseExpression(value, out var invalidText, UnitType.Length, DisplayFormatter.UnitsProfile, false);
+				var parsedValue = ArithmeticParser.ParseExpression(value, out var invalidText, UnitType.Angle, DisplayFormatter.UnitsProfile, false);
 
 				if (!parsedValue.HasValue)
 				{
@@ -255,7 +255,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			get => base.BindableText5;
 			set
 			{
-				var parsedValue = ArithmeticParser.ParseExpression(value, out var invalidText, UnitType.Length, DisplayFormatter.UnitsProfile, false);
+				var parsedValue = ArithmeticParser.ParseExpression(value, out var invalidText, UnitType.Angle, DisplayFormatter.UnitsProfile, false);
 
 				if (!parsedValue.HasValue)
 				{
@@ -306,7 +306,7 @@ namespace UI.BusinessLogic.DisplayProperties
 			get => base.BindableText6;
 			set
 			{
-				var parsedValue = ArithmeticParser.ParseExpression(value, out var invalidText, UnitType.Length, DisplayFormatter.UnitsProfile, false);
+				var parsedValue = ArithmeticParser.ParseExpression(value, out var invalidText, UnitType.Angle, DisplayFormatter.UnitsProfile, false);
 
 				if (!parsedValue.HasValue)
 				{
