@@ -18,7 +18,9 @@ using UI.Graphics3D.GraphicsTranslatorSets;
 using UI.Graphics3D.ViewModels;
 using UI.Injection;
 using UI.Interfaces;
+using UI.Interfaces.Data;
 using UI.Interfaces.Managers;
+using UI.Interfaces.Prompting;
 using UI.Interfaces.UI;
 using Xunit;
 using Facade = UI.BusinessLogic.Facade.Facade;
@@ -198,6 +200,21 @@ namespace Graphics3D.Tests
             Assert.True(Called("SetProjection", projection));
             Assert.True(Called("SetCameraState", fitted));
             facade.Dispose();
+        }
+
+        [Fact]
+        public void AClickWhoseSelectionFailsDoesNotThrowOutOfTheHandler()
+        {
+            // not async: xunit fails a synchronous test when an async void it started throws
+            var paneVm = new GraphicsPaneViewModel(NewFacade().Result, false, GraphicViewRole.MetrologyGraphicsView, CrossSectionCutToyViewModel.DefaultCrossSectionGraphicSettings());
+            var facade = new Mock<IFacade> { DefaultValue = DefaultValue.Mock };
+            Mock.Get(facade.Object.SelectionManager).Setup(m => m.DeselectAll(It.IsAny<SelectionSource>())).Returns(Task.FromException(new InvalidOperationException("deselect failed")));
+            paneVm.Facade = facade.Object;
+
+            // a left-click on empty space deselects all; the handler is async void, so xunit fails the test if it throws
+            paneVm.OnGraphicsPaneObjectMouseSelect(new SelectedObInfo(), GraphicalSelectionMethod.LeftClick, null);
+
+            Mock.Get(facade.Object.SelectionManager).Verify(m => m.DeselectAll(SelectionSource.HoopsUserAction));
         }
 
         [Fact]

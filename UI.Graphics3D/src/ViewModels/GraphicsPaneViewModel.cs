@@ -979,10 +979,8 @@ namespace UI.Graphics3D.ViewModels
             }
             catch (Exception ex)
             {
-                logger.Debug(ex.ToString());
-                // The rethrown exception carries only the stack trace text. The original type and
-                // message appear only in the debug log.
-                throw new InvalidOperationException(ex.StackTrace);
+                // Callers are async void UI handlers, so the failure is logged here, not rethrown.
+                logger.Error("ProcessSelect failed", ex);
             }
         }
 
