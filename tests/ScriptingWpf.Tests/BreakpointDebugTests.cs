@@ -111,6 +111,22 @@ c = a + b
         }
 
         [Fact]
+        public async Task DeletingTheLastLinesRemovesTheirMarkers()
+        {
+            var (_, service, facade) = await OpenEditor();
+            Line(service, 5).OnClick.Execute(null);
+            Assert.True(Line(service, 5).IsSet);
+
+            // deletes "b = twice(a)" and "c = a + b"; the breakpoint was on the second
+            var from = service.Document.GetOffset(5, 0);
+            service.Document.Replace(from, service.Document.TextLength - from, "");
+
+            Assert.Equal(5, service.Markers.Count);
+            Assert.DoesNotContain(service.Markers.Cast<BreakpointMarker>(), m => m.IsSet);
+            facade.Dispose();
+        }
+
+        [Fact]
         public async Task StepInFromTheBreakpointStopsInsideTheCalledFunction()
         {
             var (vm, service, facade) = await OpenEditor();

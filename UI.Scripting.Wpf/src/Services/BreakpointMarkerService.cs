@@ -499,6 +499,8 @@ namespace UI.Scripting.Wpf.Services
                         logger.Debug($"created marker for line {line} at linenumber {i}");
 
                     }
+                    // When lines were deleted, the markers past the new last line are removed.
+                    RemoveAll(m => ((BreakpointMarker)m).LineNumber >= _currentLines.Length);
                     logger.Debug($"There are {_currentLines.Length} lines; there are {Markers.Count} markers");
                 };
                 // Handlers are added for each assigned document and are never removed.
