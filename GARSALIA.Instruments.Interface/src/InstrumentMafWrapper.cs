@@ -65,6 +65,12 @@ namespace GARSALIA.Instruments.Interface {
     /// </summary>
     private AutoResetEvent ConnectWaiter = new AutoResetEvent(false);
 
+    /// <summary>
+    /// Set by OnConnect only, so Connect can tell a confirmed connection from a shutdown-required
+    /// notice that released the waiter instead.
+    /// </summary>
+    private bool connectConfirmed;
+
     public InstrumentMafWrapper() {
       // hold on to event handlers so that they don't get GC'd
       connectionEventHandlers = new HostConnectionEventHandlers(this);
@@ -183,10 +189,11 @@ namespace GARSALIA.Instruments.Interface {
           logger.Info("ConnectWaiter for AddIn response message from connect request");
           // WaitOne has no timeout, so Connect returns only after OnConnect or a shutdown-required
           // notice calls Set. Because this is an AutoResetEvent, a Set that lands before this wait
-          // is kept and consumed here, and each Set releases only one wait.
+          // is kept and consumed here, and each Set releases only one wait. Only OnConnect confirms
+          // the connection; a shutdown-required notice makes Connect return false.
           ConnectWaiter.WaitOne();
           logger.Info("ConnectWaiter complete... connect response received");
-          connected = true;
+          connected = connectConfirmed;
         }
       }
 
@@ -325,6 +332,7 @@ namespace GARSALIA.Instruments.Interface {
       AddIn.InitializeHeartbeat(HEARTBEAT_TIME);
 
       // Set this last, because Connect resumes as soon as it is signalled.
+      connectConfirmed = true;
       ConnectWaiter.Set();
     }
 
