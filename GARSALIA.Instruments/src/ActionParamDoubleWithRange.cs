@@ -108,7 +108,8 @@ namespace GARSALIA.Instruments
             try
             {
                 value       = (double)info.GetValue("value", typeof(double));
-                defaultValue       = (double)info.GetValue("defaultValue", typeof(double));
+                // Older files may lack the default; it then stays 0 and the range still loads.
+                CanGetValue(info, "defaultValue", out defaultValue);
                 min         = (double)info.GetValue("min", typeof(double));
                 max         = (double)info.GetValue("max", typeof(double));
                 _unitType   = (UnitType)info.GetValue("_unitType", typeof(UnitType));
