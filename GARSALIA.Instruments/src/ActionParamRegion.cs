@@ -115,9 +115,8 @@ namespace GARSALIA.Instruments
             if (source == null)
                 return false;
 
-            // Compares with the != operator, which checks references unless
-            // ActionParamDoubleWithRange overloads it. Copies made by SetEqualTo share these
-            // objects, so such copies pass.
+            // Compares with the != operator, which InstrumentActionParameter overloads to compare
+            // values, so the distance copies made by SetEqualTo pass.
             if (this.ptToPt != source.ptToPt)
                 return false;
             if (this.lineToLine != source.lineToLine)
@@ -137,10 +136,10 @@ namespace GARSALIA.Instruments
             if (source == null)
                 return;
             base.SetEqualTo(source);
-            // The two distance objects are shared with the source, not copied. A later
-            // SetPtToPtDist on either object changes both.
-            ptToPt = source.ptToPt;
-            lineToLine = source.lineToLine;
+            // The two distance objects are copied, like the perimeters, so changing one on
+            // either region leaves the other alone.
+            ptToPt = source.ptToPt.MakeCopy();
+            lineToLine = source.lineToLine.MakeCopy();
             perims.Clear();
             foreach (var item in source.perims)
             {
