@@ -212,6 +212,9 @@ namespace GARSALIA.Instruments.Interface {
         retValue = false;
       }
 
+      // As in InstrumentConduit.UnLoadAddIn, the add-in's dispatcher is stopped first; while it
+      // runs the add-in's app domain cannot be unloaded.
+      AddIn.ShutdownAppSpaceDispatcher();
       if (!HostAddInWrapper.UnLoadInstrumentAddIn(AddIn)) {
         logger.Debug("InstrumentConduit -- UnLoadInstrumentAddIn failed.");
         retValue = false;
