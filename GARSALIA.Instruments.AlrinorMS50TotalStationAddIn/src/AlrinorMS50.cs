@@ -1793,9 +1793,9 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                 _LastGeoComResult = _GeoCom.AUS_SetUserAtrState(eAction);
             }
             bRet = (_LastGeoComResult == 0) ? true : false;
-            // ATRActive records whether the set call succeeded, not the requested state, so a
-            // failed attempt to switch ATR off leaves it false as well.
-            ATRActive = bRet;
+            // ATRActive records the state the device accepted; a failed set leaves it unchanged.
+            if (bRet)
+                ATRActive = bActive;
             return bRet;
         }
 

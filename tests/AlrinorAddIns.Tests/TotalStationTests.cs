@@ -95,6 +95,28 @@ namespace GARSALIA.Instruments.Tests
         }
 
         [Fact]
+        public void Atr_switched_off_stays_off_when_a_prism_is_selected()
+        {
+            var view = Connected(out var statuses);
+            // The station's name follows its own target selection at connect.
+            Assert.True(Pipeline.WaitFor(statuses.Received, s => s.instrumentName != null));
+            var probe = view.GetProbingInterface();
+            probe.RegisterProbeEventHandler(new ProbeEvents());
+            var drive = view.GetDrivingInterface();
+            Assert.True(drive.TogglePowerLock(false));
+
+            // Selecting a prism puts the cached ATR state back on the station (only outside unit-test mode).
+            Globals.InUnitTest = false;
+            try { Assert.True(probe.SelectTarget(probe.GetSelectableTargets().targets.First(t => !t.name.Contains("Reflectorless")).name)); }
+            finally { Globals.InUnitTest = true; }
+
+            // With ATR off a target search returns at once without searching.
+            Assert.True(drive.DoTargetSearch(null));
+            Assert.DoesNotContain(statuses.Received, s => s.hudStat == hudStatusType.searching);
+            view.Disconnect();
+        }
+
+        [Fact]
         public void Scans_a_region_of_the_wall_into_a_cloud()
         {
             var view = Connected(out _);
