@@ -803,8 +803,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     hexJointAngles[6] = 90 - hexJointAngles[6];
                 }
                 // The joint rotations go into link transforms starting at index 2, switching yaw
-                // and pitch in turn. Seven links are set here, so a six-joint arm would throw at
-                // hexJointAngles[6].
+                // and pitch in turn. The seventh link is set only when the arm reports a seventh
+                // joint, as in OnProbeUpdate.
                 if (hexJointAngles.Count >= 6 && link.Count >= 8)
                 {
                     int l = 2;
@@ -815,7 +815,8 @@ namespace GARSALIA.Instruments.HexagonRomerAbsoluteAddIn
                     link[l++].SetRotationComponent(NAngleVector.Component.pitch, hexJointAngles[j++]);
                     link[l++].SetRotationComponent(NAngleVector.Component.yaw, hexJointAngles[j++]);
                     link[l++].SetRotationComponent(NAngleVector.Component.pitch, hexJointAngles[j++]);
-                    link[l++].SetRotationComponent(NAngleVector.Component.yaw, hexJointAngles[j++]);
+                    if (hexJointAngles.Count >= 7)
+                        link[l++].SetRotationComponent(NAngleVector.Component.yaw, hexJointAngles[j++]);
                     hiMod.UpdateAndPushModelTransforms();
                 }
             }

@@ -112,6 +112,51 @@ namespace GARSALIA.Instruments.Tests
             view.Disconnect();
         }
 
+        private class ModelUpdates : ModelHostEventHandlers
+        {
+            public int Count;
+            public override void OnInstrumentModelUpdate(System.Collections.Generic.List<GARSALIA.Core.NTransform> transforms) => System.Threading.Interlocked.Increment(ref Count);
+        }
+
+        [Fact]
+        public void A_long_press_on_a_six_axis_arm_turns_the_arm_model()
+        {
+            // A six-axis arm with 1200 mm tubes standing level along x: the probe's centre is 2550 mm out.
+            var arm = new RdsServer
+            {
+                ArmType = cRDS_API.eRDSArmType.eAbsoluteArm, Model = cRDS_API.eArmType.eAT_Absolute6Axis, SerialNumber = "A6-0001",
+                Tube1Length = 1200, Tube2Length = 1200, ProbeLength = 150
+            };
+            arm.MoveJoints(0, Math.PI / 2, 0, 0, 0, 0);
+            arm.Mount("Ball 6mm", cRDS_API.eProbeType.eProbeType_Unknown_Tip, 6);
+            RdsServer.Instance = arm;
+            var view = Pipeline.Connect(AddIn, new ConnectionAttributes { modelID = "Romer_Absolute_Generic_6Axis" }, new Statuses(), out var connected);
+            Assert.True(connected);
+            var probe = view.GetProbingInterface();
+            var probed = new ProbeEvents();
+            probe.RegisterProbeEventHandler(probed);
+            probe.GetInitialProgrammableButtons();
+            var modeling = view.GetModelingInterface();
+            var updates = new ModelUpdates();
+            modeling.RegisterModelEventHandler(updates);
+            var model = new InstrumentModel();
+            for (int i = 0; i < 8; i++)
+                model.Models.Add(new InstrumentModelData());
+            Assert.True(modeling.AcceptModelAndBuildKinematics(model, Pipeline.Root, "Romer_Absolute_Generic_6Axis"));
+            // The model is pushed when accepted and again with the first pose.
+            Assert.True(Pipeline.WaitUntil(() => updates.Count >= 2));
+            int before = updates.Count;
+
+            // Held and swung 0.08 degrees about the base: the probe goes 3.6 mm, past the 3 mm scan increment, while
+            // no joint moves past the tolerance of the plain position updates.
+            arm.Button(1, true);
+            arm.MoveJoints(0.08 * Math.PI / 180, Math.PI / 2, 0, 0, 0, 0);
+            Assert.True(Pipeline.WaitFor(probed.Measurements, m => m.info.Any(i => i.Contains("Scan Increment"))));
+            Assert.True(Pipeline.WaitUntil(() => updates.Count > before, 2000));
+            arm.Button(1, false);
+            view.Disconnect();
+        }
+
         [Fact]
         public void Pulling_the_scanner_trigger_sends_the_sweep_as_scan_lines_and_refuses_probe_measuring()
         {
