@@ -228,6 +228,20 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task A_cloud_target_that_already_holds_a_first_pass_offers_the_next_pass_name()
+        {
+            var facade = await InstrumentStart.NewFacade();
+            var instrument = await InstrumentStart.AddAndConnect(facade, "Fake_Tracker");
+            var vm = (InstrumentToyViewModel)facade.WaitForToyToBeWrapped(instrument);
+            var bld = facade.Building;
+            var bundle = (CloudBundle)bld.AddCloudBundle(bld.Root, "Scan", true).GetToy();
+            bld.AddMeasuredPointCloud(bundle.GetScanBucket(), UI.Localization.Strings.Pass1);
+
+            await new SetMeasurementTargetCommand(facade, instrument, bundle).Run();
+            Assert.Equal(UI.Localization.Strings.Pass1.IncrementName(), vm.MeasurementController.NextMeasurementName);
+        }
+
+        [Fact]
         public async Task Pointing_again_and_undoing_drives_the_instrument_back_to_the_point_before()
         {
             var facade = await InstrumentStart.NewFacade();

@@ -863,10 +863,8 @@ namespace UI.BusinessLogic.Managers
 			if (NextMeasurementName is null)
 			{
 				// A null name restarts at the first name, with scan pass names for clouds and
-				// point names otherwise. That first name is not checked against names already in
-				// use.
+				// point names otherwise, and then moves past names already in use.
 				NextMeasurementName = _measurementTarget is CloudBundle ? FirstScanPassName : FirstPointName;
-				return;
 			}
 			while (CurrentTargetMeasurementNamesInUse.Contains(NextMeasurementName.ToUpper())) NextMeasurementName = NextMeasurementName.IncrementOrStartNumbering();
 		}
