@@ -9,6 +9,7 @@ using UI.BusinessLogic.Bindables;
 using UI.BusinessLogic.Bindables.Components;
 using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.Managers;
+using UI.BusinessLogic.Mapping;
 using UI.BusinessLogic.ViewModels.Toys;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Injection;
@@ -144,6 +145,27 @@ namespace BusinessLogic.Tests
             var slot = (SlotToyViewModel)facade.WaitForToyToBeWrapped(cmd.NewToy.GetActual());
             Assert.Equal("RoundSlotIcon", slot.IconResource);
             Assert.NotEmpty(slot.SlotType.NamerFunc(slot.SlotType.CurrentSelection));
+        }
+
+        [Fact]
+        public async Task A_settings_group_drilled_again_while_empty_stays_the_default_after_the_inner_drill()
+        {
+            var facade = await ManagedFacade.New();
+            var cmd = new CreateConstructionCommand(facade, new PlaneBehavior(), false);
+            await cmd.Run();
+            var vm = (GeometryConstructionToyViewModel)facade.WaitForToyToBeWrapped(cmd.NewToy);
+            var settings = typeof(GeometryConstructionToyViewModel).GetProperty(nameof(vm.GeometrySettings));
+            var callout = typeof(GeometryConstructionToyViewModel).GetProperty(nameof(vm.CreateCallout));
+            var map = new ContainerMap();
+            map.AddContainer(vm, settings, (ContainerAttribute)settings.GetCustomAttributes(typeof(ContainerAttribute), false).Single());
+
+            // The feature's settings are drilled into, and a settings view model inside them drills its own settings group.
+            map.SetCurrentDefaultContainerWithGroup(Group.Geomfit_Settings);
+            map.SetCurrentDefaultContainerWithGroup(Group.Geomfit_Settings);
+            map.CurrentDefaultContainerComplete();
+            map.AddProperty(vm, callout, (PropertyAttribute)callout.GetCustomAttributes(typeof(PropertyAttribute), true).Single(), null);
+            Assert.Null(map.RootContainerWithNoGroup);
+            Assert.Single(map.Roots.Single().Properties);
         }
 
         [Fact]

@@ -70,11 +70,16 @@ namespace UI.BusinessLogic.Mapping
                 }
                 else
                 {
-                    // A head without children can only be re-entered with its own group; any other
-                    // group is logged and nothing is pushed.
+                    // A head without children can only be re-entered with its own group, which pushes
+                    // it again so the paired completion pops only that entry; any other group is
+                    // logged and nothing is pushed.
                     if (head.Definition.Self != group)
                     {
                         logger.Error($"Group {group} is not associated to any parent Group!");
+                    }
+                    else
+                    {
+                        DefaultContainers.Push(head);
                     }
                 }
             }
