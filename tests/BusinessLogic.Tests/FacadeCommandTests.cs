@@ -1,8 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DryIoc;
+using GARSALIA.CAD;
 using GARSALIA.Core;
 using GARSALIA.Data.Metrology;
+using GARSALIA.GraphicsPanes;
 using Prism.Events;
 using UI.BusinessLogic;
 using UI.BusinessLogic.Commands;
@@ -128,6 +132,38 @@ namespace BusinessLogic.Tests
 
             other.Dispose();
             facade.Dispose();
+        }
+
+        [Fact]
+        public async Task FacesPickedOnAModelWhoseSelectionNamesNoCadToyAreNotDeleted()
+        {
+            StartServices();
+
+            var facade = new UI.BusinessLogic.Facade.Facade(new MetrologyBuilding(), false);
+            facade.SetRootCubby();
+            facade.Initialize();
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+
+            // The pick carries the face but no object that exposes its CAD toy.
+            var model = new FaceDeletingModel();
+            var pick = new SelectedObCADModelInfo { SubEntity = new CADModelEntityWrapper { Entity = new CADModelEntity(model, "face", CADModelEntity.EntityType.Face, null) } };
+            await facade.CommandRunner.Run(new DeleteCadFacesCommand(facade, new[] { pick }));
+            await facade.WaitForBuildingChangeQueueToCatchUp();
+            Assert.Empty(model.Deleted);
+
+            facade.Dispose();
+        }
+
+        /// <summary>A CAD model that records the faces deleted from it.</summary>
+        private sealed class FaceDeletingModel : CADModel
+        {
+            public readonly List<string> Deleted = new List<string>();
+
+            public override bool DeleteFacesFromModel(List<string> facesToDelete, CancellationTokenSource CancelToken)
+            {
+                Deleted.AddRange(facesToDelete);
+                return true;
+            }
         }
     }
 }

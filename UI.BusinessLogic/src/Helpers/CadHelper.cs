@@ -291,18 +291,21 @@ namespace UI.BusinessLogic.Helpers
                 var existingPack = packs.Keys.FirstOrDefault(k => k.theModel == selCadModel);
                 if(existingPack == null)
                 {
-                    // The toy comes from the first selection seen for that model and is the one
-                    // redrawn and notified afterwards.
-                    existingPack = new CADModelPack() { theModel = selCadModel, theToy = (info?.Ob as IExposeToy)?.GetToy() };
+                    existingPack = new CADModelPack() { theModel = selCadModel };
                     packs.Add(existingPack, new HashSet<string>());
                 }
+                // The toy comes from the first selection of that model that exposes one and is the
+                // one redrawn and notified afterwards.
+                existingPack.theToy = existingPack.theToy ?? (info?.Ob as IExposeToy)?.GetToy();
                 packs[existingPack].Add(info.SubEntity.Entity.EntityPath);
 
 
             }
             foreach(var pack in packs.Keys)
             {
-                if(packs[pack].Count == 0)
+                // A model whose selection exposes no toy is left as it is: it could not be redrawn
+                // nor notified, and the edit commands take no undo snapshot of it.
+                if(packs[pack].Count == 0 || pack.theToy == null)
                 {
                     continue;
                 }
