@@ -257,8 +257,8 @@ namespace GARSALIA.GraphicsPanes
 
 			var oldFilteredObjects = _filteredObjects;
 
-			// A null or empty input produces an empty, non-null set, which ends filtering
-			// entirely. Later, DoesObjectPassFilter tests Contains against the empty set.
+			// A null or empty input produces an empty, non-null set, so nothing passes the filter
+			// until objects are given again (DoesObjectPassFilter tests Contains against it).
 			var newFilteredObjects = (obs.HasElements()) ? new HashSet<object>(obs) : new HashSet<object>();
 
 			var obsNotInNewFilter = new List<object>();
@@ -306,11 +306,10 @@ namespace GARSALIA.GraphicsPanes
 				return;
 
 			//
-			//  could be the case that our filtered set is empty meaning we are not filtering.
-			//  in that case there is no point in doing anything.
+			//  an unfiltered pane (null set) shows everything - in that case there is no point in doing anything.
+			//  an empty set passes nothing, so the objects are added to it like to any other.
 			//
-			if ((_filteredObjects != null) &&
-				(_filteredObjects.Count > 0))
+			if (_filteredObjects != null)
 			{
 				foreach (var ob in obs)
 				{
@@ -332,7 +331,7 @@ namespace GARSALIA.GraphicsPanes
 				return;
 
 			//
-			//  could be the case that our filtered set is empty meaning we are not filtering.
+			//  could be the case that our filtered set is null (not filtering) or empty (nothing to remove).
 			//  in that case there is no point in doing anything.
 			//
 			if ((_filteredObjects != null) &&

@@ -232,5 +232,23 @@ namespace Graphics3D.Tests
             Assert.Equal(new[] { c }, pane.GetObjectFilter());
             facade.Dispose();
         }
+
+        [Fact]
+        public async Task AnObjectAddedToAnEmptyFilterPassesIt()
+        {
+            var facade = await NewFacade();
+            var paneVm = new GraphicsPaneViewModel(facade, true, GraphicViewRole.CrossSection, CrossSectionCutToyViewModel.DefaultCrossSectionGraphicSettings());
+            var (_, factory, _) = RecordingProvider();
+            var pane = AddPane(facade, paneVm, factory);
+            object a = new object(), b = new object();
+
+            // a filtered pane starts with nothing in its filter, so nothing passes until objects are given
+            Assert.False(pane.DoesObjectPassFilter(a));
+            pane.AddToObjectFilter(new[] { a });
+
+            Assert.True(pane.DoesObjectPassFilter(a));
+            Assert.False(pane.DoesObjectPassFilter(b));
+            facade.Dispose();
+        }
     }
 }
