@@ -89,6 +89,7 @@ namespace GARSALIA.Meshing.Reshaper
             gridTable = GetNewGridTable();
             GridScoresValid = false;
             GridMeshValid = false;
+            GridCloudPtsValid = false;
             GridPoly = null;
             MiniGrids = new List<IMIGridTable>();
             GridCloudPts = new List<NPoint>();
@@ -133,6 +134,7 @@ namespace GARSALIA.Meshing.Reshaper
             newPass.AlreadyInAccumulator = false;
             GridMeshValid = false;
             FinalMeshValid = false;
+            GridCloudPtsValid = false;
             logger.Trace($"(RSH)    - Added Pass - Duration {watch.Elapsed}   Total Passes = {GridPasses.Count}  GridSize = {GridMeshOpts.GridSize}");
             return true;
         }
