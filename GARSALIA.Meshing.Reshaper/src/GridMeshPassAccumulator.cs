@@ -140,7 +140,7 @@ namespace GARSALIA.Meshing.Reshaper
         }
 
         /// <summary>
-        /// Moves the cached rough mesh and grid cloud in place, without marking them invalid.
+        /// Moves the cached rough mesh, final mesh and grid cloud in place, without marking them invalid.
         /// Returns true when there is nothing to move, and false only when the transform throws.
         /// </summary>
         public bool TransformMeshAccumulator(NScalingTransform delta)
@@ -155,8 +155,9 @@ namespace GARSALIA.Meshing.Reshaper
                 else DoGrid = false;
 
                 if (GridCloudPts == null || GridCloudPts?.Count < 1) DoCloud = false;
+                bool DoFinal = FinalPoly != null && FinalPoly.IsDisposed == false && FinalPoly.GetTriangleNumber() >= 1;
 
-                if (!(DoGrid | DoCloud)) { return true; }
+                if (!(DoGrid | DoCloud | DoFinal)) { return true; }
 
                 // The rotation block of the scaling transform is copied row by row into a 3x3
                 // matrix, with its translation, so the kernel polyhedron receives the same motion
@@ -172,6 +173,10 @@ namespace GARSALIA.Meshing.Reshaper
                 if (DoGrid)
                 {
                     GridPoly.Transform(transform);
+                }
+                if (DoFinal)
+                {
+                    FinalPoly.Transform(transform);
                 }
                 if (DoCloud)
                 {
