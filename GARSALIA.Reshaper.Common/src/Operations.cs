@@ -684,8 +684,8 @@ namespace GARSALIA.Reshaper.Common
       gCloud.Purge(); // Fixes tiling asymetry.
       MGVectorT<double> gDir = new MGVectorT<double>(), lastGdir = new MGVectorT<double>();
       NScanLine scanLine = new NScanLine();
-      // gDir is still default-constructed here. The first line's frame comes from it, not from the
-      // cloud's first direction.
+      // gDir is still default-constructed here. The first pack's direction replaces this frame
+      // below, so only the empty line of an empty cloud keeps it.
       NUnitVector sd = new NUnitVector(-gDir.X, -gDir.Y, -gDir.Z);
       NTransform nTrans = new NTransform(new NVector(), sd);
       scanLine.scannerFrame = nTrans;
@@ -699,6 +699,8 @@ namespace GARSALIA.Reshaper.Common
         {
           iPack.GetScanningDirection(out gDir);
           lastGdir = gDir;
+          sd = new NUnitVector(-gDir.X, -gDir.Y, -gDir.Z);
+          scanLine.scannerFrame = new NTransform(new NVector(), sd);
         }
         MGPointT<double> ptOnStripe = iPack.PointCoord();
 
