@@ -2007,11 +2007,12 @@ namespace GARSALIA.Instruments.AlrinorMS50TotalStationAddIn
                         writer.Close();
                     } // !using
 
-                    // After the download, device files matching the name followed by a wildcard
-                    // are deleted, whether or not every block succeeded.
+                    // Only after a download in which every block succeeded and that was not
+                    // cancelled are device files matching the name followed by a wildcard deleted.
                     string delFile = deviceFileName + "*";
                     ushort NumFilesDeleted;
-                    FTRDeleteDeviceFile(eDeviceType, eFileType, delFile, out NumFilesDeleted);
+                    if (bRet)
+                        FTRDeleteDeviceFile(eDeviceType, eFileType, delFile, out NumFilesDeleted);
                 } // !bRet
             } // !lock
             return bRet;

@@ -1,7 +1,11 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using GARSALIA.Core;
+using GARSALIA.Instruments.AlrinorMS50TotalStationAddIn;
 using GARSALIA.Instruments.HostView;
+using GeoComClient.GeoComTypes;
 using Xunit;
 
 namespace GARSALIA.Instruments.Tests
@@ -137,6 +141,25 @@ namespace GARSALIA.Instruments.Tests
             var points = cloud.Lines.SelectMany(l => l.points).ToList();
             Assert.Equal(16, points.Count);
             view.Disconnect();
+        }
+
+        [Fact]
+        public void A_scan_file_whose_download_is_cancelled_stays_on_the_station()
+        {
+            var station = new AlrinorMS50();
+            Assert.True(station.Connect("127.0.0.1", 0));
+            var region = new List<NVectorSpheric> { new NVectorSpheric(10, 0, 89), new NVectorSpheric(10, 1, 91) };
+            Assert.True(station.BeginRegionScan(region, SCN_SCAN_DEF_TYPE.SCN_DEF_REG, SCN_MEMORY_TYPE.SCN_INTMEMORY, SCN_SCAN_RATE_TYPE.SCANRATE_1_000_800, 0.1, 0.1, 0, 0));
+            Assert.True(station.WaitForScanCompletion(5000));
+            Assert.True(station.GetScanDataFileName(out var name));
+            var local = Path.GetTempFileName();
+
+            Assert.False(station.TransferFile(FTR_DEVICETYPE.INTERNAL, FTR_FILETYPE.FTR_FILETYPE_ROCEXEFORMAT, name, local, true, (block, blocks) => false));
+
+            Assert.True(station.TransferFile(FTR_DEVICETYPE.INTERNAL, FTR_FILETYPE.FTR_FILETYPE_ROCEXEFORMAT, name, local, true, null));
+            Assert.NotEmpty(File.ReadAllLines(local));
+            File.Delete(local);
+            station.Disconnect();
         }
 
         /// <summary>An AutoScan of 4 x 4 points on the wall; the host edits a copy, as across the add-in boundary.</summary>
