@@ -1361,8 +1361,9 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 					}
 				}
 
-				// Only the last poll's return code is checked, and measValid is not examined.
-				if (retVal != 0)
+				// Only the last poll's return code is checked; a point the device flags invalid fails
+				// the same way.
+				if (retVal != 0 || !measValid)
 				{
 					thisProbingObj.OnProbingStopped();
                     SendHUDStatusMsg(hudStatusType.measureStopped);
