@@ -16,6 +16,7 @@ namespace GARSALIA.Instruments.Tests
         [DllImport(T3Sdk, EntryPoint = "standin_set_target")] private static extern void T3Target(double x, double y, double z);
         [DllImport(Ot2Sdk, EntryPoint = "standin_set_tracker")] private static extern void Ot2Tracker(byte a, byte b, byte c, byte d, int type, string name, int accessoryModel);
         [DllImport(Ot2Sdk, EntryPoint = "standin_set_target")] private static extern void Ot2Target(double x, double y, double z);
+        [DllImport(T3Sdk, EntryPoint = "Disconnect")] private static extern int T3LinkDrops();
 
         private const int T3 = 20, OtTwo = 60, TrackerOnly = 320;
 
@@ -97,6 +98,25 @@ namespace GARSALIA.Instruments.Tests
                 Assert.Equal(-100, point.y, 3);
                 Assert.Equal(300, point.z, 3);
             }
+        }
+
+        [Fact]
+        public void Two_connected_trackers_each_report_the_lost_link()
+        {
+            PlugIn("API Tracker", T3);
+            Statuses first = new Statuses(), second = new Statuses();
+            var views = new[]
+            {
+                Pipeline.Connect("API Tracker", Attributes("API Tracker"), first, out var firstConnected),
+                Pipeline.Connect("API Tracker", Attributes("API Tracker"), second, out var secondConnected),
+            };
+            Assert.True(firstConnected && secondConnected);
+
+            // The link drops under both: the SDK stops giving real-time data, so each add-in keeps its last reading.
+            T3LinkDrops();
+            Assert.True(Pipeline.WaitUntil(() => first.Saw(hudStatusType.disconnected) && second.Saw(hudStatusType.disconnected), 20000));
+            foreach (var view in views)
+                view.Disconnect();
         }
     }
 }

@@ -55,8 +55,8 @@ namespace GARSALIA.Instruments.APITrackerAddIn
 		public REALTIME_INFO rtInfo;
 		public static bool laserReady = false;
 		static bool laserWarmUpMsgPosted = false;
-		static uint lastTimeStamp = 0;
-		static int missedConsecutiveRTInfoIterations = 0;
+		uint lastTimeStamp = 0;
+		int missedConsecutiveRTInfoIterations = 0;
 		bool isMeasuring = false;
 		public bool isPointScanning = false;
 		public bool wasPointScanning = false;
