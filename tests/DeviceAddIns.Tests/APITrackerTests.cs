@@ -17,6 +17,7 @@ namespace GARSALIA.Instruments.Tests
         [DllImport(Ot2Sdk, EntryPoint = "standin_set_tracker")] private static extern void Ot2Tracker(byte a, byte b, byte c, byte d, int type, string name, int accessoryModel);
         [DllImport(Ot2Sdk, EntryPoint = "standin_set_target")] private static extern void Ot2Target(double x, double y, double z);
         [DllImport(T3Sdk, EntryPoint = "Disconnect")] private static extern int T3LinkDrops();
+        [DllImport(Ot2Sdk, EntryPoint = "Disconnect")] private static extern int Ot2LinkDrops();
 
         private const int T3 = 20, OtTwo = 60, TrackerOnly = 320;
 
@@ -100,20 +101,25 @@ namespace GARSALIA.Instruments.Tests
             }
         }
 
-        [Fact]
-        public void Two_connected_trackers_each_report_the_lost_link()
+        [Theory]
+        [InlineData("API Tracker", T3)]
+        [InlineData("API OTII Tracker", OtTwo)]
+        public void Two_connected_trackers_each_report_the_lost_link(string name, int own)
         {
-            PlugIn("API Tracker", T3);
+            PlugIn(name, own);
             Statuses first = new Statuses(), second = new Statuses();
             var views = new[]
             {
-                Pipeline.Connect("API Tracker", Attributes("API Tracker"), first, out var firstConnected),
-                Pipeline.Connect("API Tracker", Attributes("API Tracker"), second, out var secondConnected),
+                Pipeline.Connect(name, Attributes(name), first, out var firstConnected),
+                Pipeline.Connect(name, Attributes(name), second, out var secondConnected),
             };
             Assert.True(firstConnected && secondConnected);
 
             // The link drops under both: the SDK stops giving real-time data, so each add-in keeps its last reading.
-            T3LinkDrops();
+            if (name == "API Tracker")
+                T3LinkDrops();
+            else
+                Ot2LinkDrops();
             Assert.True(Pipeline.WaitUntil(() => first.Saw(hudStatusType.disconnected) && second.Saw(hudStatusType.disconnected), 20000));
             foreach (var view in views)
                 view.Disconnect();

@@ -134,11 +134,11 @@ namespace GARSALIA.Instruments.BralaZa
         private object scanLock = new object();
 
         /// <summary>
-        /// Static and compared against each tick's Time_Stamp; an unchanged stamp counts as a
+        /// This instance's timer compares it against each tick's Time_Stamp; an unchanged stamp counts as a
         /// missed update.
         /// </summary>
-        static uint lastTimeStamp = 0;
-        static int missedConsecutiveRTInfoIterations = 0;
+        uint lastTimeStamp = 0;
+        int missedConsecutiveRTInfoIterations = 0;
 
         /// <summary>
         /// Number of stream points collected before a batch is sent to the host; recalculated by
