@@ -1526,7 +1526,7 @@ namespace GARSALIA.Instruments.BralaZa
                         return false;
                     }
                 }
-                if (retVal != 0)
+                if (retVal != 0 || !bSigmaValid)
                 {
                     apiProbing.OnProbingStopped();
                     SendHUDStatusMsg(hudStatusType.measureStopped);
