@@ -457,8 +457,11 @@ namespace UI.BusinessLogic
                 }
             }
 
-            // An empty list runs the extractor on default(TBuildingType), and that result is
-            // returned.
+            // An empty list has no value to agree on, so the extractor is not run.
+            if (typedList.Count == 0)
+            {
+                return default(TType);
+            }
             var first = valueExtractor.Invoke(typedList.FirstOrDefault());
             foreach (TBuildingType buildingType in typedList.Skip(1))
             {

@@ -23,5 +23,11 @@ namespace BusinessLogic.Tests
             current.Synchronize(new List<object> { 1, 2 });
             Assert.Equal(new List<object> { 1, 2 }, current);
         }
+
+        [Fact]
+        public void DefineOnAnEmptyListOfReferenceItemsHasNoValue()
+        {
+            Assert.Null(new List<string>().Define(s => s.Trim()));
+        }
     }
 }
