@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Threading.Tasks;
 using GARSALIA.Core;
 using GARSALIA.Data.Framework;
@@ -15,9 +16,11 @@ using UI.BusinessLogic.Commands;
 using UI.BusinessLogic.DisplayProperties;
 using UI.BusinessLogic.Facade;
 using UI.BusinessLogic.Managers;
+using UI.BusinessLogic.ViewModels.Base;
 using UI.BusinessLogic.ViewModels.Toys.Alignments;
 using UI.BusinessLogic.ViewModels.Toys.PhysicalToys;
 using UI.Data.Data;
+using UI.Injection;
 using UI.Interfaces;
 using UI.Interfaces.Data;
 using UI.Localization;
@@ -289,6 +292,53 @@ namespace BusinessLogic.Tests
             both.BindableText4 = "0";
             await facade.CommandRunner.WaitForQueueToEmpty();
             Assert.All(cylinders, c => Assert.Equal(0.0, c.Transform.GetRotation().rX, 9));
+        }
+
+        /// <summary>
+        /// A region's view-model shown and then disposed on the UI thread before the UI thread has run the show:
+        /// the dispose does not wait for work only that thread can do, and the show then puts up no view.
+        /// </summary>
+        [Fact]
+        public void RegionViewModelDisposedOnTheUiThreadBeforeItsShowRunsDoesNotHang()
+        {
+            Task shown = null;
+            var uiThread = new Thread(() =>
+            {
+                var posted = new PostedWork();
+                SynchronizationContext.SetSynchronizationContext(posted);
+                GarsaliaLightVmBase.Dispatcher = new ContextDispatcher();
+                var vm = new StatusRegionViewModel();
+                shown = vm.Show();
+                vm.Dispose();
+                posted.RunAll();
+            }) { IsBackground = true };
+            try
+            {
+                uiThread.Start();
+                Assert.True(uiThread.Join(TimeSpan.FromSeconds(10)), "dispose blocked the UI thread");
+                Assert.Equal(TaskStatus.RanToCompletion, shown.Status);
+            }
+            finally
+            {
+                GarsaliaLightVmBase.Dispatcher = null;
+            }
+        }
+
+        private class PostedWork : SynchronizationContext
+        {
+            private readonly Queue<Action> _work = new Queue<Action>();
+            public override void Post(SendOrPostCallback d, object state) => _work.Enqueue(() => d(state));
+            public void RunAll()
+            {
+                while (_work.Count > 0)
+                    _work.Dequeue()();
+            }
+        }
+
+        private class StatusRegionViewModel : ViewBoss
+        {
+            public StatusRegionViewModel() : base(regionName: "StatusBar", reactToUnitChangeEvent: false,
+                reactToWorkingFrameChangeEvent: false, reactToApplicationOptionsChangeEvent: false, manageFacade: false) { }
         }
 
         private class QuietPanel : IMultiPanel

@@ -202,6 +202,11 @@ namespace UI.BusinessLogic.ViewModels.Base
 				// first, so this view replaces whatever was shown there.
 				await Dispatcher.BeginInvoke(async () =>
 				{
+					// Disposed on the UI thread while this was queued: no view is made or shown.
+					if (_disposed)
+					{
+						return;
+					}
 					_view = GetView();
 					_view.DataContext = this;
 					await RegionManager.EmptyAndAddToRegion(_regionName, ()=> _view);
@@ -257,10 +262,14 @@ namespace UI.BusinessLogic.ViewModels.Base
 		protected override void OnDispose()
 		{
 			// Blocks until any started show has completed. If Show was never called,
-			// _showRequested is null and this returns at once.
+			// _showRequested is null and this returns at once. On the UI thread a pending show
+			// can't run while this blocks, so it is not waited for there; it then shows nothing.
 			lock (_safety)
 			{
-				_showRequested?.Wait();
+				if (_showRequested?.IsSet == false && !Dispatcher.CheckAccess())
+				{
+					_showRequested.Wait();
+				}
 			}
 			// Unsubscribed before teardown so a dying facade can't raise ForceClose on a disposed
 			// view model.
