@@ -429,12 +429,11 @@ namespace GARSALIA.Instruments.AlrinorTrackerAddIn
         public override UnitsProfile GetInstrumentUnitsProfile()
         {
             // These units must agree with the LMF unit settings applied in Connect (degrees,
-            // millimetres, Celsius). Pressure is declared here as Pascals while Connect sets LMF
-            // to Millibar.
+            // millimetres, Celsius, millibar).
             return new UnitsProfile { AngleUnits = UnitOfAngle.UnitType.Degree,
                                       LengthUnits = UnitOfLength.UnitType.Millimeter,
                                       TemperatureUnits = UnitOfTemperature.UnitType.Celsius,
-                                      PressureUnits = UnitOfPressure.UnitType.Pascal 
+                                      PressureUnits = UnitOfPressure.UnitType.MilliBar 
             };
         }
 
