@@ -57,25 +57,10 @@ namespace GARSALIA.Instruments.Tests
             Assert.True(probe.Measure("Stationary"));
 
             Assert.True(Pipeline.WaitFor(events.Measurements, m => m.pointData?.Count > 0));
-            Assert.Equal(3000.0, events.Measurements.First(m => m.pointData?.Count > 0).pointData[0].point3d.Length(), 6);
-            view.Disconnect();
-        }
-
-        [Fact]
-        public void A_measurement_carries_the_air_pressure_in_the_unit_the_host_is_told()
-        {
-            var view = Statuses.ConnectSimulator(AddIn, "Alrinor AT960", out _);
-            var probe = view.GetProbingInterface();
-            var events = new ProbeEvents();
-            probe.RegisterProbeEventHandler(events);
-            probe.GetAcquisitionProfiles();
-
-            Assert.True(probe.Measure("Stationary"));
-
-            // The simulator's meteo station reads 1013.25 mbar.
-            Assert.True(Pipeline.WaitFor(events.Measurements, m => m.pointData?.Count > 0));
-            var pressure = events.Measurements.First(m => m.pointData?.Count > 0).pointData[0].pressure.Value;
-            Assert.Equal(101325.0, UnitOfPressure.Convert(pressure, view.GetInstrumentUnitsProfile().PressureUnits, UnitOfPressure.UnitType.Pascal), 6);
+            var point = events.Measurements.First(m => m.pointData?.Count > 0).pointData[0];
+            Assert.Equal(3000.0, point.point3d.Length(), 6);
+            // The simulator's meteo station reads 1013.25 mbar; the host reads it in the unit the add-in declares.
+            Assert.Equal(101325.0, UnitOfPressure.Convert(point.pressure.Value, view.GetInstrumentUnitsProfile().PressureUnits, UnitOfPressure.UnitType.Pascal), 6);
             view.Disconnect();
         }
 
